@@ -1,0 +1,13 @@
+using PSSharedData;
+using UnityEngine;
+
+/// <summary>
+/// Row data for one suggested opponent in the adapter-based list.
+/// </summary>
+public class BestMatchModel
+{
+    public string name;
+    public string refId;
+    public string fbId;
+    public string url;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class LeaderboardIntroPopupSubpanel : MonoBehaviour
+{
+    public abstract void Init(params object[] args);
+}

@@ -1,0 +1,12 @@
+using WellaLor;
+using UnityEngine;
+
+public class SpellTestRewardAnimation : PopupScreen {
+
+    /// <summary>
+    /// Hides right away and shows nothing of its own.
+    /// </summary>
+    public override void IntroAnimation() {
+        CheckHide();
+    }
+}
