@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine.Application: a desktop player whose folders come from environment variables.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+
+    public static class Application
+    {
+        internal static string Folder(string envVar, string fallback)
+        {
+            var p = Environment.GetEnvironmentVariable(envVar);
+            if (string.IsNullOrEmpty(p)) p = Path.Combine(Directory.GetCurrentDirectory(), fallback);
+            Directory.CreateDirectory(p);
+            return p;
+        }
+        public static string persistentDataPath => Folder("UNITY_PERSISTENT_DATA_PATH", "PersistentData");
+        public static string streamingAssetsPath => Folder("UNITY_STREAMING_ASSETS_PATH", "StreamingAssets");
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isMobilePlatform => false;
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void RaiseLog(string text, string stack, LogType type) => logMessageReceived?.Invoke(text, stack, type);
+
+        /// <summary>Ends the frame loop at the end of the current frame (PlayerLoop.HasQuit turns true).</summary>
+        public static void Quit() => PlayerLoop.QuitRequested = true;
+        public static void Quit(int exitCode) => Quit();
+    }
+}

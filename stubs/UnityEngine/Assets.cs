@@ -1,0 +1,127 @@
+// Stand-in for Unity's asset types (ScriptableObject, TextAsset, Sprite, Texture2D, AudioClip, Font),
+// AssetBundle and Resources: a bundle is a folder holding one file per asset; art loads as a blank placeholder.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            foreach (var m in new[] { "Awake", "OnEnable" })
+                type.GetMethod(m, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(so, null);
+            return so;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+        public string text => Encoding.UTF8.GetString(data);
+        public byte[] bytes => data;
+        public override string ToString() => text;
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        internal Texture2D() : this(2, 2) { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        internal Sprite() { texture = new Texture2D(); rect = new Rect(0, 0, 2, 2); pivot = new Vector2(1, 1); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+    }
+
+    public class Font : Object
+    {
+        public Font() { }
+        public Font(string name) { this.name = name; }
+    }
+
+    // Finds "name" or "name.<any extension>" in a folder and makes the asset of the asked type from it.
+    static class AssetFiles
+    {
+        static readonly string[] TextExt = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".yml", ".md" };
+        static readonly string[] ImageExt = { ".png", ".jpg", ".jpeg", ".psd", ".tga", ".gif", ".bmp" };
+        static readonly string[] AudioExt = { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
+        static readonly string[] FontExt = { ".ttf", ".otf", ".fontsettings" };
+
+        internal static string Find(string folder, string name)
+        {
+            var full = Path.Combine(folder, name);
+            if (File.Exists(full)) return full;
+            var dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir)) return null;
+            var stem = Path.GetFileName(full);
+            return Directory.GetFiles(dir).OrderBy(f => f, StringComparer.Ordinal)
+                .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase));
+        }
+
+        internal static Object Load(string folder, string name, Type type)
+        {
+            if (folder == null || name == null) return null;
+            var file = Find(folder, name);
+            if (file == null) return null;
+            var ext = Path.GetExtension(file).ToLowerInvariant();
+            if (type == null || type == typeof(Object))
+                type = TextExt.Contains(ext) || ext == "" ? typeof(TextAsset) : ImageExt.Contains(ext) ? typeof(Texture2D)
+                    : AudioExt.Contains(ext) ? typeof(AudioClip) : FontExt.Contains(ext) ? typeof(Font) : null;
+            if (type == null || type.IsAbstract || typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return null;
+            Object asset = type == typeof(TextAsset) ? new TextAsset(File.ReadAllBytes(file))
+                : typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type)
+                : typeof(Object).IsAssignableFrom(type) ? (Object)Activator.CreateInstance(type, true) : null;
+            if (asset != null) asset.name = Path.GetFileNameWithoutExtension(file);
+            return asset;
+        }
+    }
+
+    public class AssetBundle : Object
+    {
+        string folder;
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!Directory.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            return new AssetBundle { folder = path, name = Path.GetFileName(path) };
+        }
+        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+        public Object LoadAsset(string name, Type type) => folder == null ? null : AssetFiles.Load(folder, name, type);
+        public void Unload(bool unloadAllLoadedObjects) { folder = null; destroyed = true; }
+    }
+
+    public static class Resources
+    {
+        static string Folder => Application.Folder("UNITY_RESOURCES_PATH", "Resources");
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type systemTypeInstance) => AssetFiles.Load(Folder, path, systemTypeInstance);
+    }
+}

@@ -1,0 +1,146 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: lifecycle messages, coroutines, Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        public GameObject gameObject { get; internal set; }
+        public Transform transform => gameObject?.transform;
+        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+
+        internal virtual void SyncState(bool active) { }
+        internal virtual void DestroyComponent()
+        {
+            destroyed = true;
+            gameObject.components.Remove(this);
+            PlayerLoop.Unregister(this);
+        }
+
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => gameObject.GetComponent(type);
+        public Component GetComponent(string type) => gameObject.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+        public void GetComponents<T>(List<T> results) => gameObject.GetComponents(results);
+        public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
+        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public Component GetComponentInChildren(Type type) => gameObject.GetComponentInChildren(type);
+        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => gameObject.GetComponentsInChildren(includeInactive, result);
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
+        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+        public Component GetComponentInParent(Type type) => gameObject.GetComponentInParent(type);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
+        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
+    }
+
+    public class Behaviour : Component
+    {
+        bool enabledField = true;
+        public bool enabled
+        {
+            get => enabledField;
+            set
+            {
+                if (enabledField == value) return;
+                enabledField = value;
+                if (gameObject != null && !gameObject.building && !destroyed) SyncState(gameObject.activeInHierarchy);
+            }
+        }
+        public bool isActiveAndEnabled => enabledField && gameObject != null && gameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, onEnabledCalled, started;
+
+        internal override void SyncState(bool active)
+        {
+            if (!active)
+            {
+                if (onEnabledCalled) { onEnabledCalled = false; Send("OnDisable"); }
+                PlayerLoop.StopCoroutines(this, null);
+                return;
+            }
+            if (!awoken)
+            {
+                awoken = true;
+                Send("Awake");
+                if (destroyed || !gameObject.activeInHierarchy) return;
+            }
+            if (enabled && !onEnabledCalled) { onEnabledCalled = true; Send("OnEnable"); }
+            else if (!enabled && onEnabledCalled) { onEnabledCalled = false; Send("OnDisable"); }
+        }
+
+        internal override void DestroyComponent()
+        {
+            if (destroyed) return;
+            if (onEnabledCalled) { onEnabledCalled = false; Send("OnDisable"); }
+            if (awoken) Send("OnDestroy");
+            PlayerLoop.StopCoroutines(this, null);
+            PlayerLoop.CancelInvokes(this, null);
+            base.DestroyComponent();
+        }
+
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        internal static MethodInfo FindMethod(Type type, string name)
+        {
+            if (methods.TryGetValue((type, name), out var m)) return m;
+            for (var t = type; t != null && m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (mi.Name == name && (mi.GetParameters().Length == 0 || mi.GetParameters().Length == 1 && mi.GetParameters()[0].ParameterType == typeof(bool))) { m = mi; break; }
+            return methods[(type, name)] = m;
+        }
+
+        // Calls a message method by name, as Unity does; an exception is logged and play goes on.
+        internal object Send(string name, bool arg = false)
+        {
+            var m = FindMethod(GetType(), name);
+            if (m == null) return null;
+            try
+            {
+                var r = m.Invoke(this, m.GetParameters().Length == 1 ? new object[] { arg } : null);
+                if (r is IEnumerator e) return StartCoroutine(e);
+                return r;
+            }
+            catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex, this); return null; }
+        }
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return PlayerLoop.Start(this, routine, null);
+        }
+        public Coroutine StartCoroutine(string methodName)
+        {
+            var m = FindMethod(GetType(), methodName);
+            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            if (!gameObject.activeInHierarchy) return StartCoroutine((IEnumerator)null);
+            return PlayerLoop.Start(this, (IEnumerator)m.Invoke(this, null), methodName);
+        }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
+        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.Root == routine);
+        public void StopCoroutine(string methodName) => PlayerLoop.StopCoroutines(this, c => c.methodName == methodName);
+        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, null);
+
+        public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1f);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => PlayerLoop.CancelInvokes(this, null);
+        public void CancelInvoke(string methodName) => PlayerLoop.CancelInvokes(this, methodName);
+        public bool IsInvoking() => PlayerLoop.IsInvoking(this, null);
+        public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
+
+        public static void print(object message) => Debug.Log(message);
+    }
+}

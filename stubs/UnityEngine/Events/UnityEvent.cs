@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+    public abstract class UnityEventBase
+    {
+        public abstract void RemoveAllListeners();
+    }
+
+    public abstract class UnityEventBase<TAction> : UnityEventBase where TAction : Delegate
+    {
+        readonly List<TAction> listeners = new List<TAction>();
+        public void AddListener(TAction call) => listeners.Add(call);
+        public void RemoveListener(TAction call) => listeners.Remove(call);
+        public override void RemoveAllListeners() => listeners.Clear();
+        protected void Raise(Action<TAction> call) { foreach (var l in listeners.ToArray()) call(l); }
+    }
+
+    [Serializable] public class UnityEvent : UnityEventBase<UnityAction> { public void Invoke() => Raise(a => a()); }
+    [Serializable] public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>> { public void Invoke(T0 arg0) => Raise(a => a(arg0)); }
+    [Serializable] public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>> { public void Invoke(T0 arg0, T1 arg1) => Raise(a => a(arg0, arg1)); }
+}

@@ -1,0 +1,125 @@
+// Stand-in for the Unity player's frame loop: the host and the tests call RunFrame to run one frame.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class PlayerLoop
+    {
+        internal static readonly List<GameObject> gameObjects = new List<GameObject>();
+        static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        static readonly List<(MonoBehaviour owner, string method, float at, float rate)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
+
+        /// <summary>Length of one frame in seconds; Time advances by this much each RunFrame.</summary>
+        public static float FrameStep = 1f / 60f;
+        /// <summary>Per-frame work of other stand-ins (tweens): runs after coroutines and invokes, before LateUpdate.</summary>
+        public static event Action OnTweenStep;
+        /// <summary>Raised by Reset so other stand-ins can drop their own state.</summary>
+        public static event Action OnReset;
+        /// <summary>True once Application.Quit has been called.</summary>
+        public static bool QuitRequested { get; internal set; }
+        /// <summary>True once the quit has been carried out (OnApplicationQuit sent, PlayerPrefs saved).</summary>
+        public static bool HasQuit { get; private set; }
+
+        internal static void Register(GameObject go) => gameObjects.Add(go);
+        internal static void Register(Component c) { if (c is MonoBehaviour mb) behaviours.Add(mb); }
+        internal static void Unregister(GameObject go) => gameObjects.Remove(go);
+        internal static void Unregister(Component c) { if (c is MonoBehaviour mb) behaviours.Remove(mb); }
+        internal static void QueueDestroy(Object obj, float at) => destroyQueue.Add((obj, at));
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            var c = new Coroutine(owner, routine, methodName);
+            if (c.Step(false)) coroutines.Add(c);
+            return c;
+        }
+        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        {
+            foreach (var c in coroutines) if (ReferenceEquals(c.owner, owner) && (which == null || which(c))) c.stopped = true;
+        }
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float rate)
+        {
+            if (MonoBehaviour.FindMethod(owner.GetType(), method) == null) { Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called."); return; }
+            invokes.Add((owner, method, Time.time + delay, rate));
+        }
+        internal static void CancelInvokes(MonoBehaviour owner, string method) => invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
+        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
+
+        static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
+        static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
+
+        /// <summary>Runs one frame: scene loads, Start, Update, coroutines, invokes, OnTweenStep, LateUpdate, end-of-frame coroutines, destroys; then Time advances.</summary>
+        public static void RunFrame()
+        {
+            if (HasQuit) return;
+            Time.BeginFrame(FrameStep);
+            SceneManagement.SceneManager.ProcessPending();
+            foreach (var b in behaviours.ToArray())
+                if (!b.started && b.awoken && Live(b)) { b.started = true; b.Send("Start"); }
+            foreach (var b in behaviours.ToArray())
+                if (b.started && Live(b)) b.Send("Update");
+
+            foreach (var c in coroutines.ToArray())
+                if (c.lastFrame != Time.frameCount && !c.Finished) c.Step(false);
+            coroutines.RemoveAll(c => c.Finished);
+
+            foreach (var i in invokes.ToArray())
+            {
+                if (i.at > Time.time || !invokes.Contains(i)) continue;
+                invokes.Remove(i);
+                if (i.owner.destroyed) continue;
+                if (i.rate > 0) invokes.Add((i.owner, i.method, i.at + i.rate, i.rate));
+                i.owner.Send(i.method);
+            }
+
+            if (OnTweenStep != null) Guard(OnTweenStep);
+
+            foreach (var b in behaviours.ToArray())
+                if (b.started && Live(b)) b.Send("LateUpdate");
+            foreach (var c in coroutines.ToArray())
+                if (c.WaitsForEndOfFrame && !c.Finished) c.Step(true);
+            coroutines.RemoveAll(c => c.Finished);
+
+            foreach (var d in destroyQueue.ToArray())
+                if (d.at <= Time.time) { destroyQueue.Remove(d); Object.DestroyImmediate(d.obj); }
+
+            if (QuitRequested) DoQuit();
+        }
+
+        /// <summary>Runs frames until the game quits, the condition holds, or maxFrames have run; answers the frames run.</summary>
+        public static int Run(int maxFrames, Func<bool> until = null)
+        {
+            int n = 0;
+            while (n < maxFrames && !HasQuit && (until == null || !until())) { RunFrame(); n++; }
+            return n;
+        }
+
+        /// <summary>Sends OnApplicationPause or OnApplicationFocus to every live behaviour, as the player does.</summary>
+        public static void SendPause(bool paused) { foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationPause", paused); }
+        public static void SendFocus(bool focus) { foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationFocus", focus); }
+
+        static void DoQuit()
+        {
+            foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationQuit");
+            PlayerPrefs.Save();
+            HasQuit = true;
+        }
+
+        /// <summary>Drops every object, coroutine, invoke and scene, and resets Time, Random, PlayerPrefs cache and the quit state (between tests).</summary>
+        public static void Reset()
+        {
+            foreach (var go in gameObjects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
+            gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+            QuitRequested = HasQuit = false;
+            Time.Reset();
+            Random.InitState(0);
+            PlayerPrefs.Reload();
+            SceneManagement.SceneManager.Reset();
+            OnReset?.Invoke();
+        }
+    }
+}

@@ -1,0 +1,156 @@
+// Stand-in for UnityEngine.Transform and RectTransform: hierarchy and position, rotation, scale.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentField;
+        internal readonly List<Transform> children = new List<Transform>();
+        public Vector3 localPosition { get; set; }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        internal void CopyLocalTo(Transform t)
+        {
+            t.localPosition = localPosition; t.localRotation = localRotation; t.localScale = localScale;
+            if (this is RectTransform a && t is RectTransform b)
+            { b.anchorMin = a.anchorMin; b.anchorMax = a.anchorMax; b.pivot = a.pivot; b.sizeDelta = a.sizeDelta; }
+        }
+
+        public Transform parent { get => parentField; set => SetParent(value, true); }
+        public Transform root => parentField == null ? this : parentField.root;
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
+        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == parentField) return;
+            Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
+            Detach();
+            AttachTo(p);
+            if (worldPositionStays)
+            {
+                position = pos; rotation = rot;
+                var ps = p == null ? Vector3.one : p.lossyScale;
+                localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            GameObject.Sync(gameObject);
+        }
+        static float Div(float a, float b) => b == 0 ? a : a / b;
+        internal void Detach() { parentField?.children.Remove(this); parentField = null; }
+        internal void AttachTo(Transform p)
+        {
+            parentField = p;
+            if (p != null) { p.children.Add(this); gameObject.sceneHandle = p.gameObject.sceneHandle; }
+        }
+
+        public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
+        public void SetSiblingIndex(int index)
+        {
+            if (parentField == null) return;
+            var l = parentField.children;
+            l.Remove(this);
+            l.Insert(Mathf.Clamp(index, 0, l.Count), this);
+        }
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
+        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
+
+        public Transform Find(string n)
+        {
+            Transform cur = this;
+            foreach (var part in n.Split('/'))
+            {
+                Transform next = null;
+                foreach (var c in cur.children) if (c.name == part) { next = c; break; }
+                if (next == null) return null;
+                cur = next;
+            }
+            return cur;
+        }
+
+        public Vector3 position
+        {
+            get => parentField == null ? localPosition : parentField.TransformPoint(localPosition);
+            set => localPosition = parentField == null ? value : parentField.InverseTransformPoint(value);
+        }
+        public Quaternion rotation
+        {
+            get => parentField == null ? localRotation : parentField.rotation * localRotation;
+            set => localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
+        }
+        public Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 right => rotation * Vector3.right;
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 forward => rotation * Vector3.forward;
+
+        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            var s = lossyScale;
+            var v = Quaternion.Inverse(rotation) * (p - position);
+            return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
+        }
+        public void Translate(Vector3 translation) => position += translation;
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+    }
+
+    public sealed class RectTransform : Transform
+    {
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        public Vector2 anchoredPosition
+        {
+            get => localPosition;
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
+        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
+
+        Vector2 ParentSize => parentField is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
+        public Rect rect
+        {
+            get
+            {
+                var ps = ParentSize;
+                float w = sizeDelta.x + (anchorMax.x - anchorMin.x) * ps.x, h = sizeDelta.y + (anchorMax.y - anchorMin.y) * ps.y;
+                return new Rect(-pivot.x * w, -pivot.y * h, w, h);
+            }
+        }
+        public enum Axis { Horizontal, Vertical }
+        public enum Edge { Left, Right, Top, Bottom }
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            var ps = ParentSize;
+            var d = sizeDelta;
+            if (axis == Axis.Horizontal) d.x = size - (anchorMax.x - anchorMin.x) * ps.x;
+            else d.y = size - (anchorMax.y - anchorMin.y) * ps.y;
+            sizeDelta = d;
+        }
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            var r = rect;
+            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
+            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
+            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
+            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
+        }
+        public void GetLocalCorners(Vector3[] corners)
+        {
+            var r = rect;
+            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
+            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
+        }
+    }
+}
