@@ -26,8 +26,8 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         internal static void RaiseLog(string text, string stack, LogType type) => logMessageReceived?.Invoke(text, stack, type);
 
-        /// <summary>Ends the frame loop at the end of the current frame (PlayerLoop.HasQuit turns true).</summary>
-        public static void Quit() => PlayerLoop.QuitRequested = true;
+        /// <summary>Ends the frame loop at the end of the current frame (FrameLoop.HasQuit turns true).</summary>
+        public static void Quit() => FrameLoop.QuitRequested = true;
         public static void Quit(int exitCode) => Quit();
     }
 }

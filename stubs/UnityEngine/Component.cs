@@ -17,7 +17,7 @@ namespace UnityEngine
         {
             destroyed = true;
             gameObject.components.Remove(this);
-            PlayerLoop.Unregister(this);
+            FrameLoop.Unregister(this);
         }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -65,7 +65,7 @@ namespace UnityEngine
             if (!active)
             {
                 if (onEnabledCalled) { onEnabledCalled = false; Send("OnDisable"); }
-                PlayerLoop.StopCoroutines(this, null);
+                FrameLoop.StopCoroutines(this, null);
                 return;
             }
             if (!awoken)
@@ -83,8 +83,8 @@ namespace UnityEngine
             if (destroyed) return;
             if (onEnabledCalled) { onEnabledCalled = false; Send("OnDisable"); }
             if (awoken) Send("OnDestroy");
-            PlayerLoop.StopCoroutines(this, null);
-            PlayerLoop.CancelInvokes(this, null);
+            FrameLoop.StopCoroutines(this, null);
+            FrameLoop.CancelInvokes(this, null);
             base.DestroyComponent();
         }
 
@@ -120,26 +120,26 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return PlayerLoop.Start(this, routine, null);
+            return FrameLoop.Start(this, routine, null);
         }
         public Coroutine StartCoroutine(string methodName)
         {
             var m = FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             if (!gameObject.activeInHierarchy) return StartCoroutine((IEnumerator)null);
-            return PlayerLoop.Start(this, (IEnumerator)m.Invoke(this, null), methodName);
+            return FrameLoop.Start(this, (IEnumerator)m.Invoke(this, null), methodName);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.Root == routine);
-        public void StopCoroutine(string methodName) => PlayerLoop.StopCoroutines(this, c => c.methodName == methodName);
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, null);
+        public void StopCoroutine(IEnumerator routine) => FrameLoop.StopCoroutines(this, c => c.Root == routine);
+        public void StopCoroutine(string methodName) => FrameLoop.StopCoroutines(this, c => c.methodName == methodName);
+        public void StopAllCoroutines() => FrameLoop.StopCoroutines(this, null);
 
-        public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => PlayerLoop.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => PlayerLoop.CancelInvokes(this, methodName);
-        public bool IsInvoking() => PlayerLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
+        public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time, -1f);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => FrameLoop.CancelInvokes(this, null);
+        public void CancelInvoke(string methodName) => FrameLoop.CancelInvokes(this, methodName);
+        public bool IsInvoking() => FrameLoop.IsInvoking(this, null);
+        public bool IsInvoking(string methodName) => FrameLoop.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

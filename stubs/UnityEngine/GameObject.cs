@@ -29,7 +29,7 @@ namespace UnityEngine
             transform = rect ? new RectTransform() : new Transform();
             transform.gameObject = this;
             this.components.Add(transform);
-            PlayerLoop.Register(this);
+            FrameLoop.Register(this);
             foreach (var t in components) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
         }
 
@@ -68,7 +68,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObject = this;
             components.Add(c);
-            PlayerLoop.Register(c);
+            FrameLoop.Register(c);
             if (!building) c.SyncState(activeInHierarchy);
             return c;
         }
@@ -100,7 +100,7 @@ namespace UnityEngine
             foreach (var t in go.transform.children.ToArray()) DestroyTree(t.gameObject);
             go.transform.destroyed = true;
             go.destroyed = true;
-            PlayerLoop.Unregister(go);
+            FrameLoop.Unregister(go);
         }
 
         public T GetComponent<T>()
@@ -158,7 +158,7 @@ namespace UnityEngine
         {
             if (name == null) return null;
             var path = name.Trim('/').Split('/');
-            foreach (var go in PlayerLoop.gameObjects.ToArray())
+            foreach (var go in FrameLoop.gameObjects.ToArray())
             {
                 if (!go.activeInHierarchy || go.name != path[0] || (name.StartsWith("/") && go.transform.parent != null)) continue;
                 if (path.Length == 1) return go;
@@ -168,7 +168,7 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => PlayerLoop.gameObjects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => PlayerLoop.gameObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+        public static GameObject FindGameObjectWithTag(string tag) => FrameLoop.gameObjects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => FrameLoop.gameObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

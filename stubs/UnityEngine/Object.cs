@@ -42,7 +42,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (obj is null || obj.destroyed) return;
-            PlayerLoop.QueueDestroy(obj, Time.time + t);
+            FrameLoop.QueueDestroy(obj, Time.time + t);
         }
         public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
@@ -110,7 +110,7 @@ namespace UnityEngine
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.gameObject = go;
                 go.components.Add(copy);
-                PlayerLoop.Register(copy);
+                FrameLoop.Register(copy);
                 map[c] = copy;
             }
             foreach (var child in src.transform.children.ToArray())
@@ -169,7 +169,7 @@ namespace UnityEngine
 
         static IEnumerable<Object> FindAll(Type type, bool includeInactive)
         {
-            foreach (var go in PlayerLoop.gameObjects.ToArray())
+            foreach (var go in FrameLoop.gameObjects.ToArray())
             {
                 if (go.destroyed || !includeInactive && !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;

@@ -19,7 +19,7 @@ namespace UnityEngine.SceneManagement
         public GameObject[] GetRootGameObjects()
         {
             int h = handle == SceneManager.DontDestroyHandle ? -1 : handle;
-            return PlayerLoop.gameObjects.Where(g => g.transform.parent == null && g.sceneHandle == h).ToArray();
+            return FrameLoop.gameObjects.Where(g => g.transform.parent == null && g.sceneHandle == h).ToArray();
         }
     }
 
@@ -54,13 +54,13 @@ namespace UnityEngine.SceneManagement
             pending = e;
         }
 
-        // Called by PlayerLoop at the start of a frame: unloads the old scene's objects, then builds the new one.
+        // Called by FrameLoop at the start of a frame: unloads the old scene's objects, then builds the new one.
         internal static void ProcessPending()
         {
             var e = pending;
             if (e == null) return;
             pending = null;
-            foreach (var go in PlayerLoop.gameObjects.ToArray())
+            foreach (var go in FrameLoop.gameObjects.ToArray())
                 if (go.transform.parent == null && go.sceneHandle != -1) Object.DestroyImmediate(go);
             e.handle = nextHandle++;
             ActiveHandle = e.handle;

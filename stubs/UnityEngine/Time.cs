@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Time: advanced by PlayerLoop.RunFrame by a fixed step.
+// Stand-in for UnityEngine.Time: advanced by FrameLoop.RunFrame by a fixed step.
 namespace UnityEngine
 {
     public static class Time

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player's frame loop: the host and the tests call RunFrame to run one frame.
+// Stand-in for the Unity player's frame loop: the host and the tests call FrameLoop.RunFrame to run one frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public static class PlayerLoop
+    public static class FrameLoop
     {
         internal static readonly List<GameObject> gameObjects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
