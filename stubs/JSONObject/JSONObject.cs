@@ -94,6 +94,7 @@ public class JSONObject
     public bool IsNull { get { return kind == Kind.NULL; } }
     public int Count { get { return list == null ? -1 : list.Count; } }
 
+    // Present is true, except a JSON false, which callers also cast to read its value.
     public static implicit operator bool(JSONObject o)
     {
         return o != null && (o.kind != Kind.BOOL || o.flag);
