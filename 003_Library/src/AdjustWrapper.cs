@@ -1,7 +1,4 @@
 using com.adjust.sdk;
-using PlaySimpleAnalytics;
-using PlaySimpleBugsnag;
-using PlaySimpleNetwork;
 using UnityEngine;
 
 /// <summary>

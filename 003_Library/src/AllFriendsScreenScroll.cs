@@ -8,7 +8,6 @@ using frame8.ScrollRectItemsAdapter.Util;
 using frame8.ScrollRectItemsAdapter.Util.FramerateSpy;
 using Library;
 using WELREREN;
-using Globals;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using DG.Tweening;
-using PlaySimpleAnalytics;
 using WellaLor;
-using PlaySimpleResource;
 using WELREREN;
 using UnityEngine;
 using UnityEngine.UI;

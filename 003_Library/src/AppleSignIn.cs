@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
-using AOT;
 using Firebase.Auth;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using PSSharedData;
 using UnityEngine;
 
 /// <summary>

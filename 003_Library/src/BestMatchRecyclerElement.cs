@@ -1,9 +1,5 @@
 using GameAnalyticsSDK;
-using Parse;
-using PlayerPrefsHelper;
-using PSSharedData;
 using WELREREN;
-using StackableController;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -2,8 +2,6 @@ using WellaLor;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
-using UIPopups;
-using PlaySimple.SocialHub;
 using TMPro;
 
 public class BoosterEndedEmptyPopup : PopupScreen

@@ -1,7 +1,5 @@
 using System;
 using StateMachine;
-using Com.Scorpion.Rummy.MiniGame;
-using Com.Scorpion.Rummy.MiniGame.UI;
 using Firebase.Crashlytics;
 
 /// <summary>

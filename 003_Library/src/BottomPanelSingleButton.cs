@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
-using Brineria;
-using Obsario;
 using WELREREN;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using TMPro;
-using Brineria;
-using Obsario;
 using WELREREN;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Doozy.Engine.UI;
 using WELREREN;
 using TMPro;
 using UnityEngine;

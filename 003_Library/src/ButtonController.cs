@@ -6,7 +6,6 @@ using Coffee.UIExtensions;
 using TMPro;
 using System.Collections.Generic;
 using WELREREN;
-using PlayType = PSAssets.PlayType;
 
 /// <summary>
 /// Switches a button between enabled and disabled looks by swapping sprite, colours, gradient and

@@ -1,9 +1,6 @@
 using System.Text;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
-using Playsimple;
-using Playsimple.Ads;
-using Playsimple.Mime;
 using WELREREN;
 using WellaLor;
 using SimpleJSON;
@@ -15,7 +12,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using AdvancedInputFieldPlugin;
-using WellaLor.Services;
 
 public class ChatScreen : PopupScreen
 {

@@ -1,8 +1,5 @@
 using System;
 using StateMachine;
-using Com.Scorpion.Rummy.MiniGame.Models;
-using Com.Scorpion.Rummy.MiniGame;
-using Com.Scorpion.Rummy.MiniGame.UI;
 using Firebase.Crashlytics;
 
 /// <summary>

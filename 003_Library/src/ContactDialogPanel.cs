@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Core.Controller.SoundController;
-using Core.Controller.AnimationController;
 
 /// <summary>
 /// Row view for one contact with a selection tick; it keeps the ContactModel it was given so

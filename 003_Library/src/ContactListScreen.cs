@@ -4,11 +4,7 @@ using UnityEngine.UI;
 using TMPro;
 using System.ComponentModel;
 using frame8.Logic.Misc.Visual.UI;
-using Core.Controller.SoundController;
-using Core.Controller.AnimationController;
-using Core.PSUnitySDK.Scripts;
 using WellaLor;
-using PSScreenManagement;
 
 /// <summary>
 /// Searchable contact list screen; the list itself is built by ContactManager and shown through

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Core.Controller.SoundController;
 using WellaLor;
-using Core.Controller.AnimationController;
-using PSScreenManagement;
 
 /// <summary>
 /// Popup that asks for contact permission; Back returns to the screen recorded in LastScreen.

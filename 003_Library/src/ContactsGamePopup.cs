@@ -3,8 +3,6 @@ using TMPro;
 using UnityEngine.UI;
 using DG.Tweening;
 using System;
-using Core.Controller.AnimationController;
-using Core.Controller.SoundController;
 using WellaLor;
 
 /// <summary>

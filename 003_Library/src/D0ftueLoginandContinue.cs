@@ -1,14 +1,10 @@
 using DG.Tweening;
 using WellaLor;
-using SRF;
 using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using PSUtils;
-using SocialEngine;
 using WELREREN;
-using PokerSocialCommon;
 
 public class D0ftueLoginandContinue : PopupScreen
 {

@@ -1,7 +1,5 @@
 using DG.Tweening;
-using Game.Popups.In_Game_Battle_Lobby;
 using WellaLor;
-using WellaLor.Popups;
 using WELREREN;
 using UnityEngine;
 using UnityEngine.UI;

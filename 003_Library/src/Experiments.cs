@@ -1,5 +1,4 @@
 using commonInfra.Unity.LootTable;
-using PSExperimentWrapper;
 using UnityEngine;
 
 public class Experiments

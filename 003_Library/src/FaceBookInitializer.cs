@@ -4,9 +4,7 @@ using UnityEngine;
 using Facebook.Unity;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using CleverTap = CleverTapSDK.CleverTap;
 using System.Linq;
-using PSLib.Analytics;
 
 public class FaceBookInitializer : MonoBehaviour {
     #region handle_declaration

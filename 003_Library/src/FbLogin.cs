@@ -6,7 +6,6 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using AppleSignin;
 using Google;
 
 public class FbLogin : TweenedScreen

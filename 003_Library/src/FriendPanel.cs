@@ -3,10 +3,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using FacebookOrganic;
 using TMPro;
 using Library;
-using Devdog.General2;
 using UnityEngine.Events;
 
 

@@ -3,9 +3,7 @@ using System.Text;
 using System;
 using UnityEngine;
 
-using Talsavik;
 
-using libPSUtil;
 using Library;
 using System.Linq;
 

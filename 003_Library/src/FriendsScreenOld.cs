@@ -8,7 +8,6 @@ using Library;
 using Firebase.Analytics;
 using TMPro;
 using UnityEngine.Events;
-using RTLTMPro;
 
 public class FriendsScreenOld : TweenedScreen
 {

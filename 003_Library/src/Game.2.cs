@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Obsario;
 using UnityEngine;
 using Firebase.RemoteConfig;
 

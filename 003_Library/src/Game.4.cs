@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ObsaRio.AdSystem;
 using DG.Tweening;
 using TMPro;
 using Library;

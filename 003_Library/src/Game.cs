@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using PolyAndCode.UI;
 using Newtonsoft.Json;
 
 public static partial class Game {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using WELREREN;
-using WELREREN.WELRERENTween;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 using Library;
-using ObsaRioCore;
 using WellaLor;
 using System;
-using DailyQuests;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -14,7 +12,6 @@ using UnityEngine.Profiling;
 using Debug = UnityEngine.Debug;
 #endif
 
-using static CameraView;
 
 public class GameboardScreen : TweenedScreen
 {

@@ -4,7 +4,6 @@ using WellaLor;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using ObsaRioCore;
 using Random = UnityEngine.Random;
 
 public class HomeCarousel : MonoBehaviour

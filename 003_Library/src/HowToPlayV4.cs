@@ -1,8 +1,5 @@
 using System;
-using ObsaRio;
 using WellaLor;
-using PSEngineConstants;
-using PSSharedData;
 using WELREREN;
 using UnityEngine;
 

@@ -10,7 +10,6 @@ using com.adjust.sdk;
 using com.adjust.sdk.purchase;
 using commonInfra.Unity;
 using UnityEngine.Purchasing.Security;
-using Obsario;
 
 public class IAPManager : MonoBehaviour, IStoreListener {
 

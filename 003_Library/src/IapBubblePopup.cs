@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using WELREREN;
 using WellaLor;
-using WellaLor.Scripts.Ads.AdProvider.FirebaseEvents;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using WellaLor;
 using DG.Tweening;
 using WELREREN;
 using UnityEngine.UI;
-using PSUtil;
 using com.adjust.sdk;
 
 /// <summary>

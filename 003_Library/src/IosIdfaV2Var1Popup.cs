@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using WellaLor;
 using DG.Tweening;
 using WELREREN;
-using PSUtil;
 
 /// <summary>
 /// First variant of the pre-permission popup; its texts step through three sets according to how

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using WellaLor;
 using DG.Tweening;
 using WELREREN;
-using PSUtil;
 
 /// <summary>
 /// Carousel variant with three body pages; it also tracks how often each page has been visited.

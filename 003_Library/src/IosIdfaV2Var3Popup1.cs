@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using WellaLor;
 using DG.Tweening;
 using WELREREN;
-using PSUtil;
 
 /// <summary>
 /// First screen of variant 3. Its decline buttons lead to the second screen, iosIdfaV2Var3Popup2.

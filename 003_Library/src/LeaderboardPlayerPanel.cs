@@ -1,7 +1,4 @@
-using Com.PlaySimple.PSCommon;
-using Parse;
 using WELREREN;
-using Rave.PeriodicQuest;
 using System;
 using System.Collections;
 using TMPro;

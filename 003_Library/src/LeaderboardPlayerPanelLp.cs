@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using AnimationManager;
 using ZallaVan;
 using UnityEngine;
 using UnityEngine.UI;

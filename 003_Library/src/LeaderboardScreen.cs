@@ -2,7 +2,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using TMPro;
-using ObsaRio;
 using WellaLor;
 using DG.Tweening;
 using I2.Loc;

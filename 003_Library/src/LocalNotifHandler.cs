@@ -1,12 +1,10 @@
 using Library;
-using ObsaRioLibrary;
 using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityNativeUI;
 
 public class LocalNotifHandler : MonoBehaviour 
 {

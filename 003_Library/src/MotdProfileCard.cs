@@ -1,6 +1,5 @@
 using DG.Tweening;
 using WellaLor;
-using PSDataStructs;
 using System;
 using TMPro;
 using UnityEngine;

@@ -1,21 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BoardsUtils;
-using common;
-using commonCasson.Services;
-using commonCasson.UIScripts;
 using commonInfra.Unity;
 using I2.Loc;
-using PlaySimple;
 using UnityEngine;
 using UnityEngine.UI;
 using ZallaVan;
-using PlaySimpleCommonDb;
-using mpsData;
 using WellaLor;
-using Playsimple.Ads;
-using PsWorldWheel;
 
 public class MpGameListV2 : MpGameList
 {

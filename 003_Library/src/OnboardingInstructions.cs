@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using WELREREN;
 using DG.Tweening;
 using System.Collections.Generic;
-using PlaySimple;
 
 /// <summary>
 /// Swipe-driven onboarding carousel. currentScreen is 1-based: 1 means screens[0] is showing.

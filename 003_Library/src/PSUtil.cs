@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System.Text;
-using UnityNotification;
 using Firebase.Crashlytics;
 
 /// <summary>

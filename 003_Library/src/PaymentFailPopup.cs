@@ -1,9 +1,7 @@
-using AlSdk;
 using DG.Tweening;
 using WellaLor;
 using UnityEngine;
 using UnityEngine.UI;
-using PSDataController;
 
 /// <summary>
 /// Shown after a subscription payment fails; parameters[0] is the product id to buy again.

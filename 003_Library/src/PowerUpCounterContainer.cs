@@ -1,4 +1,3 @@
-using PaperPlaneTools;
 using WellaLor;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
-using Pelvafen.LevelProgression.Scripts.FTUE;
 using UnityEngine;
-using PowerupData.Scripts.Helpers;
 
 public class PowerupDataManager
 {

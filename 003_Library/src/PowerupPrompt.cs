@@ -3,14 +3,11 @@ using Button = UnityEngine.UI.Button;
 #region
 
 using DG.Tweening;
-using com.obsario.words;
 using Newtonsoft.Json;
 using WellaLor;
-using Store;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Applicationmanager = Applicationmanager;
 using Image = UnityEngine.UI.Image;
 
 #endregion

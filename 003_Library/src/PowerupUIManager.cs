@@ -3,16 +3,13 @@ using Button = UnityEngine.UI.Button;
 #region
 
 using System.Collections.Generic;
-using com.obsario.words;
 using DG.Tweening;
 using Newtonsoft.Json;
 using WellaLor;
 using SimpleJSON;
-using Store;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Applicationmanager = Applicationmanager;
 using Image = UnityEngine.UI.Image;
 
 #endregion

@@ -1,9 +1,7 @@
-using com.obsario.words;
 using Newtonsoft.Json;
 using WellaLor;
 using SimpleJSON;
 using UnityEngine;
-using Applicationmanager = Applicationmanager;
 using Button = UnityEngine.UI.Button;
 using TMPro;
 

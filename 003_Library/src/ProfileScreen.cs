@@ -2,7 +2,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ObsaRio;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

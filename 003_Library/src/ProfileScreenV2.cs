@@ -2,20 +2,16 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using Library;
-using SquareDance.Generic.AI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
-using WarsUI;
 using System.Linq;
 using WELREREN;
-using Soomla.Store;
 using System.Text;
 using System.Security.Cryptography;
 using Coffee.UIExtensions;
 using WellaLor;
-using IAPUI;
 
 public class ProfileScreenV2 : TweenedScreen
 {

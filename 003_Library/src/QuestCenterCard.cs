@@ -1,19 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Airplane.Fruit.MySpace;
-using Quests;
-using TightTripLike.Utils;
+using static Quests;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;
-using PlayerInfo;
-using Match3;
-using Dices;
-using UI;
-using UI.Screens;
-using EPoolAssets.Effects.Scripts.UI;
-using Games.Riddle.Scriptables;
 using UnityEngine.Events;
 
 public abstract class QuestCenterCard : MonoBehaviour

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using WELREREN;
-using Quests;
+using static Quests;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,10 +5,9 @@ using DG.Tweening;
 
 using System.Collections;
 using System.Collections.Generic;
-using Constants;
 using System;
 using System.Text;
-using Quests;
+using static Quests;
 using WellaLor;
 using Debug = UnityEngine.Debug;
 

@@ -1,5 +1,4 @@
 using System;
-using ASL;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,7 +6,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Firebase;
 using Firebase.Analytics;
-using PlaySimple;
 using WellaLor;
 using TMPro;
 

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using WellaLor;
 
 using TMPro;
-using Playsimple;
 using System.Linq;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using PlaySimpleAttributes;
 using System.Collections.Generic;
 using Random = System.Random;
 using System.Text.RegularExpressions;
@@ -7,9 +6,6 @@ using System;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using Direction = QuestParam.Direction;
-using Shape = QuestParam.Shape;
-using TdlsDir = QuestParam.TdlsDir;
 
 public class QuestsWrapper
 {

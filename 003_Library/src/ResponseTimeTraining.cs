@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using ObsaRio;
 
 /// <summary>
 /// Levels are compared by their int values, so the declared order from NONE up to Bonus is the

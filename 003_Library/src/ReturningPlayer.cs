@@ -4,12 +4,10 @@ using DG.Tweening;
 using Library;
 using Newtonsoft.Json.Linq;
 using TMPro;
-using UI.GaplessPagination;
 using UnityEngine;
 using UnityEngine.UI;
 using WellaLor;
 using WELREREN;
-using Tango_I;
 
 /// <summary>
 /// Welcome-back popup offering a classic game against a friend or bot, plus either the solo series

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 using UnityEngine;
-using PSM_Quest;
-using DigitTwist.GameLevelData;
 
 /// <summary>
 /// Static holder for remotely configured settings. Most getters read the current remote string on

@@ -1,14 +1,11 @@
 using Library;
 using System;
-using Tango_I;
 using System.Collections;
 using System.Collections.Generic;
-using MadFireOn;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Tango_I.UI.ProfileCustomization;
 using Toggle = UnityEngine.UI.Toggle;
 
 /// <summary>

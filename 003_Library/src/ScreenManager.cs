@@ -3,12 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
 using WellaLor;
-using PSLog;
-using com.obsario.apicall;
 using UnityEngine;
 using UnityEngine.UI;
 using WELREREN;
-using MoPub;
 
 /// <summary>
 /// Singleton screen manager. It sets MpGameListV2 as the home screen type, chooses the canvas for

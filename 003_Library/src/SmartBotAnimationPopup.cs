@@ -1,4 +1,3 @@
-using PSCommonPluginInterface;
 using System.Collections;
 using UnityEngine;
 using WellaLor;

@@ -1,4 +1,3 @@
-using com.bugsnag.Runtime;
 using commonInfra.Unity;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using WELREREN;
 using Coffee.UIExtensions;
 using TMPro;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 
 
 public class StoreRewardsStickyPanel : MonoBehaviour

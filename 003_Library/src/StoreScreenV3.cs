@@ -3,7 +3,6 @@ using System.Linq;
 using DG.Tweening;
 using WELREREN;
 using WellaLor;
-using _mopub;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
   using UnityEngine;
   using UnityEngine.UI;
-  using PSCommon;
   using WELREREN;
   using System;
   using DG.Tweening;

@@ -1,6 +1,5 @@
 using System.Text;
 using DG.Tweening;
-using PSApi;
 using WELREREN;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PSApi;
 using WELREREN;
 using UnityEngine;
 

@@ -1,10 +1,7 @@
-using DunGen;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using LocalNotifAlarm;
-using MTAssets.EasyMobileMinimap;
 
 public class Timer : MonoBehaviour
 {

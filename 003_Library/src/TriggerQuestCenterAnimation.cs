@@ -1,12 +1,6 @@
-using Dices;
-using Economy;
 using Newtonsoft.Json;
-using PlayerInfo;
-using Quests;
-using Dices.UI;
 using System.Linq;
 using System.Collections.Generic;
-using TightTripLike.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;

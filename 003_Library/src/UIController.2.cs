@@ -1,8 +1,4 @@
-using EventProperties = Library.EventProperties;
-using AutoMessage = GameEvents.AutoMessage;
 using UnityEngine.Purchasing;
-using BestMatchPlayer = Game.BestMatchPlayer;
-using BestMatchPlayerResponse = Game.BestMatchPlayerResponse;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -11,8 +7,6 @@ using System;
 using System.ComponentModel;
 using TMPro;
 using DG.Tweening;
-using MotionHandleVibrateJSON;
-using PlayfabOffers;
 
 public partial class UIController : MonoBehaviour {
 

@@ -10,7 +10,6 @@ using UnityEngine.UI;
 
 using SimpleJSON;
 using Facebook.Unity;
-using EasyUI.PickerWheelUI;
 using WELREREN;
 
 // ReSharper disable PossibleNullReferenceException

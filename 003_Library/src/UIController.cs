@@ -1,9 +1,7 @@
 using System;
 using DG.Tweening;
 using System.Collections.Generic;
-using ComposerAction;
 using Library;
-using NodeSystem;
 using WELREREN;
 using UnityEngine;
 using UnityEngine.EventSystems;

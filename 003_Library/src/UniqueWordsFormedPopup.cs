@@ -1,4 +1,3 @@
-using ParticleEffects;
 using WellaLor;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
-using FullSerializer;
 using System;
 using UnityEngine;
 using System.Text.RegularExpressions;
 using System.Text;
-using CodeStage.AntiCheat.Storage;
 using Firebase.DynamicLinks;
 using DG.Tweening;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;
 using Library;
-using ContentLoader;
 
 public class User : UserWrapper
 {

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Facebook.Unity.MiniJSON;
 using WellaLor;
 using System;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using WellaLor;
 using WELREREN;
-using Quiz;
 using TMPro;
 using UnityEngine;
 using UnityEngine.PlayerLoop;

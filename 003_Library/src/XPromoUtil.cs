@@ -1,4 +1,3 @@
-using Obsario;
 using WellaLor;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Challenges;
-using SharedModule;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

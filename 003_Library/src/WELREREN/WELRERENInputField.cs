@@ -1,6 +1,5 @@
 using System;
 using AdvancedInputFieldPlugin;
-using UI.Base;
 using UnityEngine;
 
 namespace WELREREN
