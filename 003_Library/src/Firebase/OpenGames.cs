@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 
-namespace Firebase
-{
 	public class OpenGames
 	{
 
@@ -92,7 +90,7 @@ namespace Firebase
 
 			val.Add (gameObj.GameId, gameObj.LastPlayed);
 			string oppRefId = gameObj.GetOpponentRefId ();
-			string gameType = Friends.typeOfFriend (oppRefId);
+			string gameType = FriendsDataManager.TypeOfFriend (oppRefId);
 			// Community games are written under this user's own node. Bot games are recorded
 			// locally and never written to the server.
 			if (oppRefId == "na" || oppRefId == "fna") {
@@ -358,4 +356,3 @@ namespace Firebase
 			UpdateOpponentData (mpGame);
 		}
 	}//class ends
-}
