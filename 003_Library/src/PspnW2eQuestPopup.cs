@@ -8,9 +8,6 @@ using TMPro;
 using WellaLor;
 using UnityEngine.Rendering;
 using System.Collections.Generic;
-#if PBSDK
-using Obsario.Ads;
-#endif
 
 public class PspnW2eQuestPopup : PopupScreen
 {
