@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
 using Facebook.Unity;
-using Facebook.MiniJSON;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

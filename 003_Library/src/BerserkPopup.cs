@@ -3,7 +3,6 @@ using Library;
 using UnityEngine;
 using WELREREN;
 using DG.Tweening;
-using SimpleJSON;
 
 public class BerserkPopup : PopupScreen
 {

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Facebook.MiniJSON;
 using WELREREN;
 using WellaLor;
 using System;

@@ -3,7 +3,6 @@ using DG.Tweening;
 using Newtonsoft.Json.Linq;
 using WELREREN;
 using WellaLor;
-using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Newtonsoft.Json;
 using WellaLor;
-using SimpleJSON;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

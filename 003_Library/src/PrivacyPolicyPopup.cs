@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using WellaLor;
-using SimpleJSON;
 using UnityEngine;
 using Button = UnityEngine.UI.Button;
 using TMPro;

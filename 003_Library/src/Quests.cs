@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
-using MiniJSON;
 
 public class Quests : QuestsWrapper
 {

@@ -8,7 +8,6 @@ using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using SimpleJSON;
 using Facebook.Unity;
 using WELREREN;
 
