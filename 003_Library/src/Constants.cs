@@ -73,15 +73,15 @@ public static class Constants
         "Iris", "Finn", "Eva", "Luke", "Kate", "Alex", "Sara", "Cole", "Robin" };
 
     /// <summary>
-    /// Multiplayer bot profiles 0..56 ("%BOT%_n", with numbers above 17 shifted up by one); -1 is
-    /// the smart bot. Stats are derived from the index so each bot keeps the same profile.
+    /// Multiplayer bot profiles 0..56 ("%BOT%_n", with numbers above 17 shifted up by one, and pic
+    /// "bot_" + index + 1); -1 is the smart bot. Stats are derived from the index so each bot keeps the same profile.
     /// </summary>
     public static Dictionary<string, string> GET_BOT_INFO(int index = -1)
     {
         if (index < 0 || index >= BOT_NAMES.Length)
             return BotInfo("Smart Bot", "smartbot", "%BOT%", 0);
         int number = index > 17 ? index + 1 : index;
-        return BotInfo(BOT_NAMES[index], "bot_" + index, "%BOT%_" + number, index);
+        return BotInfo(BOT_NAMES[index], "bot_" + (index + 1), "%BOT%_" + number, index);
     }
 
     public static Dictionary<string, string> GET_BROADCAST_BOT_INFO(int index)
@@ -102,8 +102,9 @@ public static class Constants
             { "ttu", (300 + seed * 37 % 2500).ToString() } };
     }
 
-    // Bot numbers kept out of random multiplayer matching.
-    public static readonly List<int> EXCLUDED_MP_BOTS = new List<int> { 56 };
+    // Bot indices kept out of random multiplayer matching (56 is the tutorial opponent). A new list
+    // each read, since callers add to it.
+    public static List<int> EXCLUDED_MP_BOTS { get { return new List<int> { 56 }; } }
 
     public static readonly List<string> BROADCAST_MOVES = new List<string> {
         "{\"word\":\"QUIZ\",\"score\":\"44\"}", "{\"word\":\"JOKER\",\"score\":\"38\"}", "{\"word\":\"WAXES\",\"score\":\"30\"}",

@@ -24,6 +24,7 @@ public partial class GameController
         currentGame = game;
         game.checkAndInitOptionalFields();
         game.DecodeGrid(true);
+        game.UpdateLettersList();
         SetupBoard(game.GridDim);
         placedTiles.Clear();
         tilesToSwap.Clear();

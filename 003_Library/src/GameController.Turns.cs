@@ -116,6 +116,7 @@ public partial class GameController
         int score = CurrentScore;
         placedTiles.Clear();
 
+        game.UpdateLettersList();
         SetRack(game.GenerateNewLettersForRack(RackInTiles(false)));
         game.PlayTurn(0, score.ToString(), words);
         AfterTurnPlayed(game);
@@ -239,6 +240,7 @@ public partial class GameController
             else
                 kept += tile.Letter;
         }
+        game.UpdateLettersList();
         string newRack = game.GenerateNewLettersForRackAfterSwap(kept, swapped);
         foreach (UITile tile in tilesToSwap)
             game.Alphabet.ConsumeLetterBack(tile.Letter);
@@ -322,6 +324,7 @@ public partial class GameController
             return;
         CancelLetters(false);
         string rack = RackInTiles(false);
+        game.UpdateLettersList();
         string newRack = game.GenerateNewLettersForRackAfterSwap("", new HashSet<string>(rack.Select(c => c.ToString())));
         foreach (char c in rack)
             game.Alphabet.ConsumeLetterBack(c.ToString());
@@ -509,6 +512,7 @@ public partial class GameController
         int score = placed.Count > 0 ? ScorePlacement(game, game.GridMatrix, game.IsJoker, placed, blanks, out words, out invalid, out error) : 0;
         if (placed.Count == 0 || words.Count == 0 || error != null)
         {
+            game.UpdateLettersList();
             game.PlayTurn(-1);
         }
         else
@@ -535,6 +539,7 @@ public partial class GameController
             }
             game.LastWordPlayed = main.Word;
             game.BotRack = botRack;
+            game.UpdateLettersList();
             game.PlayTurn(0, score.ToString(), wordScores);
         }
         BotMoveInProgress = false;

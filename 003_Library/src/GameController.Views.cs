@@ -65,12 +65,14 @@ public partial class GameController
         SetActive(cameraScale, on);
     }
 
+    /// <summary>
+    /// Re-themes the board after the theme changed.
+    /// </summary>
     public void SetCameraColor()
     {
-        Camera cam = cameraScale != null ? cameraScale.GetComponent<Camera>() : null;
         curThemeInUse = WELRERENThemeEngine.currentTheme.Theme;
-        if (cam != null && CameraScale.CAMERA_THEMED_COLOR.ContainsKey(curThemeInUse))
-            cam.backgroundColor = CameraScale.CAMERA_THEMED_COLOR[curThemeInUse];
+        if (_Gameboard != null && _Gameboard.GetComponent<BaseGameboard>() != null)
+            _Gameboard.GetComponent<BaseGameboard>().SetGameBoardBg();
     }
 
     public Vector3 GetScreenPositionForObject(GameObject go)
@@ -402,13 +404,14 @@ public partial class GameController
     }
 
     /// <summary>
-    /// Clears the hint and radar marks on the board.
+    /// Clears the move hint on the board; the word radar's marks stay for the turn it was used.
     /// </summary>
     public void DestroyBoardGhostTiles()
     {
+        bool radar = currentGame != null && currentGame.powerupWordRadarTurn == currentGame.TurnCount && currentGame.wordRadarSlotIds != null;
         foreach (GameObject slot in BoardSlots)
             if (slot != null)
-                slot.GetComponent<BoardSlot>().SetHighlight(false);
+                slot.GetComponent<BoardSlot>().SetHighlight(radar && currentGame.wordRadarSlotIds.Contains(slot.GetComponent<BoardSlot>().slotId));
     }
 
     #endregion

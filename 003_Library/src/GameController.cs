@@ -144,7 +144,7 @@ public partial class GameController : MonoBehaviour
 
     public static bool CheckIfAnyMiniGameExists()
     {
-        foreach (MultiPlayerGame game in UIController.mlGameList)
+        foreach (MultiPlayerGame game in UIController.instance.mlGameList)
             if (game.IsMiniGame() && !game.GameOver)
                 return true;
         return false;
