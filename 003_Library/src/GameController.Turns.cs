@@ -565,6 +565,13 @@ public partial class GameController
     {
         if (currentGame == null || !hasToShowBotAnimation)
             return;
+        // A quest popup on screen plays the animation when it closes.
+        if (BingoPopup.willShowQuestPopup || (UIController.instance.questCompletePopup != null && UIController.instance.questCompletePopup.activeSelf))
+        {
+            showBotAnimation = ShowBotAnim;
+            StartBotReply();
+            return;
+        }
         hasToShowBotAnimation = false;
         if (currentGame.isSoloPlayGame())
             ShowSoloPlayAnimation();
@@ -680,6 +687,8 @@ public partial class GameController
             gameOverPanel.GetComponent<GameOverScrabble>().init(game);
             gameOverPanel.SetActive(true);
         }
+        // Offers the next game a moment after the result is shown.
+        Invoke("AutoTriggerNextGamePanel", 3f);
     }
 
     #endregion

@@ -233,6 +233,20 @@ public partial class GameController : MonoBehaviour
         data = this;
     }
 
+    /// <summary>
+    /// The board is enabled when its screen opens: it then shows the current game.
+    /// </summary>
+    void OnEnable()
+    {
+        if (currentGame == null)
+            return;
+        currentGame.gameboardOpenCount++;
+        UpdateGameBoard(currentGame);
+        UpdateLastWordPlayedTemp(currentGame);
+        UpdateCoins();
+        ResetHelpTimers();
+    }
+
     void OnDestroy()
     {
         if (data == this)
