@@ -110,9 +110,9 @@ public partial class GameController
     /// </summary>
     public GameObject GetFreeUISlot()
     {
-        for (int i = 0; i < UITiles.Count && i < UITileSlots.Count; i++)
+        for (int i = 0; i < UITiles.Count; i++)
             if (UITiles[i].GetComponent<UITile>().IsPlaced)
-                return UITileSlots[i];
+                return i < UITileSlots.Count ? UITileSlots[i] : UITiles[i].transform.parent.gameObject;
         return null;
     }
 

@@ -27,4 +27,13 @@ public class UITile : MonoBehaviour
         boardTile = null;
         gameObject.SetActive(!finished);
     }
+
+    /// <summary>
+    /// A tap while the swap panel is open marks the tile for the swap, or unmarks it.
+    /// </summary>
+    public void OnTileClicked()
+    {
+        if (GameController.data != null && GameController.data.canSwapTiles)
+            GameController.data.ToggleTileForSwap(this);
+    }
 }
