@@ -1,0 +1,62 @@
+// Stand-in for the AdvancedInputField plugin (AdvancedInputFieldPlugin): an input field that holds its
+// text and selection and fires its events, and the native keyboard manager (a desktop player has no
+// native keyboard). Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace AdvancedInputFieldPlugin
+{
+    public enum EndEditReason { KEYBOARD_DONE }
+
+    public static class Settings
+    {
+        public static bool SimulateMobileBehaviourInEditor { get; set; }
+    }
+
+    public class TextRenderer : MonoBehaviour { }
+
+    public class AdvancedInputField : Selectable
+    {
+        [Serializable] public class ValueChangedEvent : UnityEvent<string> { }
+        [Serializable] public class EndEditEvent : UnityEvent<string, EndEditReason> { }
+
+        [SerializeField] string m_Text = "";
+        public ValueChangedEvent OnValueChanged = new ValueChangedEvent();
+        public EndEditEvent OnEndEdit = new EndEditEvent();
+
+        public string Text
+        {
+            get => m_Text;
+            set { value = value ?? ""; if (m_Text == value) return; m_Text = value; OnValueChanged.Invoke(value); }
+        }
+        public bool Selected { get; private set; }
+        public virtual RectTransform TextAreaTransform => null;
+        public virtual RectTransform TextContentTransform => null;
+
+        public override void Select()
+        {
+            base.Select();
+            Selected = true;
+        }
+
+        // Sizing and alignment follow the text renderer; with nothing drawn there is nothing to fit.
+        protected virtual void UpdateSize(TextRenderer textRenderer) { }
+        protected virtual void UpdateTextAlignment(TextRenderer textRenderer) { }
+        protected void InitializeInputField() => Selected = false;
+    }
+
+    // A desktop player shows no native keyboard: its height is never set and stays 0.
+    public static class NativeKeyboardManager
+    {
+        static readonly List<Action<int>> heightListeners = new List<Action<int>>();
+        public static bool isKeyboardHeightSet => false;
+        public static int KeyboardHeight => 0;
+
+        public static void AddKeyboardHeightChangedListener(Action<int> listener) => heightListeners.Add(listener);
+        public static void RemoveKeyboardHeightChangedListener(Action<int> listener) => heightListeners.Remove(listener);
+        public static void HideKeyboard() { }
+    }
+}
