@@ -11,6 +11,7 @@ using WELREREN;
 using Globals;
 using UnityEngine;
 using UnityEngine.UI;
+using frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
 
 /// <summary>
 /// Recycling friends list. The adapter's data holds either all friends sorted by name or the

@@ -4,7 +4,7 @@ using frame8.Logic.Misc.Visual.UI;
 using Library;
 using UnityEngine;
 
-public class BestMatchScroll : ScrollRectItemsAdapter.SRIA<BestMatchParams, BestMatchPrefabHolder>
+public class BestMatchScroll : frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter.SRIA<BestMatchParams, BestMatchPrefabHolder>
 {
     public static bool initialisedScrollMainScreen = false;
     public static bool initialisedScrollCreateScreen = false;
