@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace AdvancedInputFieldPlugin
@@ -32,20 +33,15 @@ namespace AdvancedInputFieldPlugin
             get => m_Text;
             set { value = value ?? ""; if (m_Text == value) return; m_Text = value; OnValueChanged.Invoke(value); }
         }
-        public bool Selected { get; private set; }
+        public bool Selected => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
         public virtual RectTransform TextAreaTransform => null;
         public virtual RectTransform TextContentTransform => null;
-
-        public override void Select()
-        {
-            base.Select();
-            Selected = true;
-        }
 
         // Sizing and alignment follow the text renderer; with nothing drawn there is nothing to fit.
         protected virtual void UpdateSize(TextRenderer textRenderer) { }
         protected virtual void UpdateTextAlignment(TextRenderer textRenderer) { }
-        protected void InitializeInputField() => Selected = false;
+        // The native text box is set up here in the plugin; a desktop player has none.
+        protected void InitializeInputField() { }
     }
 
     // A desktop player shows no native keyboard: its height is never set and stays 0.
