@@ -91,7 +91,7 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
             if (scrollRect == null || itemsCount < 2) return;
             float t = Mathf.Clamp01(itemIndex / (itemsCount - 1f));
             if (scrollRect.horizontal) scrollRect.horizontalNormalizedPosition = t;
-            else scrollRect.verticalNormalizedPosition = 1f - t;
+            if (scrollRect.vertical) scrollRect.verticalNormalizedPosition = 1f - t;
         }
     }
 }
