@@ -1,7 +1,6 @@
 using System;
 using frame8.Logic.Misc.Other.Extensions;
 using frame8.Logic.Misc.Visual.UI;
-using frame8.Logic.Misc.Visual.UI.MyUIComponents;
 using frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
 using frame8.ScrollRectItemsAdapter.Util;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using frame8.Logic.Misc.Visual.UI.MonoBehaviours;
 using frame8.Logic.Misc.Visual.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Library;
-using frame8.Logic.Misc.Visual.UI.MyScrollView;
 using frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Purchasing;
-using UnityEngine.UI.Extensions;
 
 
 /// <summary>
