@@ -6,6 +6,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
 
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
     public static class Application
     {
         internal static string Folder(string envVar, string fallback)
@@ -19,8 +21,18 @@ namespace UnityEngine
         public static string streamingAssetsPath => Folder("UNITY_STREAMING_ASSETS_PATH", "StreamingAssets");
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
+        public static string version => Setting("UNITY_APP_VERSION", "1.0");
+        public static string identifier => Setting("UNITY_APP_IDENTIFIER", "com.example.app");
+        static string Setting(string envVar, string fallback) { var v = Environment.GetEnvironmentVariable(envVar); return string.IsNullOrEmpty(v) ? fallback : v; }
+        public static int targetFrameRate { get; set; } = -1;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
+
+        public delegate void LowMemoryCallback();
+        public static event LowMemoryCallback lowMemory;
+        public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
+        /// <summary>Answers false: a desktop player has no advertising identifier.</summary>
+        public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;

@@ -37,10 +37,26 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
+    public enum TextureFormat { ARGB32 = 5, RGB565 = 7, RGBA32 = 4 }
+
+    // Art is not decoded or drawn: a texture keeps the image bytes it was given and hands them back when encoded.
     public class Texture2D : Texture
     {
+        internal byte[] image;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
         internal Texture2D() : this(2, 2) { }
+        public bool LoadImage(byte[] data) { image = data; return data != null && data.Length > 0; }
+        public byte[] EncodeToJPG() => image ?? new byte[0];
+        public byte[] EncodeToPNG() => image ?? new byte[0];
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+        public void Apply() { }
+    }
+
+    public static class ImageConversion
+    {
+        public static bool LoadImage(Texture2D tex, byte[] data) => tex.LoadImage(data);
+        public static byte[] EncodeToJPG(Texture2D tex) => tex.EncodeToJPG();
     }
 
     public class Sprite : Object
@@ -93,11 +109,13 @@ namespace UnityEngine
             var ext = Path.GetExtension(file).ToLowerInvariant();
             if (type == null || type == typeof(Object))
                 type = TextExt.Contains(ext) || ext == "" ? typeof(TextAsset) : ImageExt.Contains(ext) ? typeof(Texture2D)
-                    : AudioExt.Contains(ext) ? typeof(AudioClip) : FontExt.Contains(ext) ? typeof(Font) : null;
+                    : AudioExt.Contains(ext) ? typeof(AudioClip) : FontExt.Contains(ext) ? typeof(Font) : ext == ".spriteatlas" ? typeof(U2D.SpriteAtlas) : null;
             if (type == null || type.IsAbstract || typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return null;
             Object asset = type == typeof(TextAsset) ? new TextAsset(File.ReadAllBytes(file))
                 : typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type)
                 : typeof(Object).IsAssignableFrom(type) ? (Object)Activator.CreateInstance(type, true) : null;
+            if (asset is U2D.SpriteAtlas atlas)
+                foreach (var line in File.ReadAllLines(file)) if (line.Trim() != "") atlas.Add(line.Trim());
             if (asset != null) asset.name = Path.GetFileNameWithoutExtension(file);
             return asset;
         }

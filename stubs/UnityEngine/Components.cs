@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's built-in components (canvas, camera, animation, audio, sprites, particles, 2D physics):
 // they hold the state the game sets; nothing is drawn, played or simulated.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -10,28 +11,174 @@ namespace UnityEngine
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
-    public sealed class Canvas : Behaviour { }
-    public sealed class Camera : Behaviour { public static Camera main => FindObjectOfType<Camera>(); }
-    public sealed class Animator : Behaviour { public static int StringToHash(string name) => name.GetHashCode(); }
-    public sealed class Animation : Behaviour { }
-    public sealed class AnimationClip : Object { }
-    public sealed class AudioSource : Behaviour { }
-    public sealed class SpriteRenderer : Component { }
-    public sealed class ParticleSystem : Component { }
-    public sealed class Rigidbody2D : Component { }
+
+    public enum TextAnchor { UpperLeft = 0, UpperRight = 2 }
+
+    [Flags] public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+
+    public sealed class Canvas : Behaviour
+    {
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
+        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; }
+                return root;
+            }
+        }
+    }
+
+    // An orthographic camera at the origin looking down z, showing orthographicSize world units above and below the centre of the screen.
+    public sealed class Camera : Behaviour
+    {
+        public static Camera main => FindObjectOfType<Camera>();
+        public float orthographicSize { get; set; } = 5f;
+        float UnitsPerPixel => 2f * orthographicSize / Screen.height;
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            var c = transform.position;
+            return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 s)
+        {
+            var c = transform.position;
+            return new Vector3((s.x - Screen.width / 2f) * UnitsPerPixel + c.x, (s.y - Screen.height / 2f) * UnitsPerPixel + c.y, s.z + c.z);
+        }
+    }
+
+    public sealed class Animator : Behaviour
+    {
+        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        readonly HashSet<string> triggers = new HashSet<string>();
+        public static int StringToHash(string name) => name.GetHashCode();
+        public void SetBool(string name, bool value) => bools[name] = value;
+        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
+        public void SetTrigger(string name) => triggers.Add(name);
+        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void Play(string stateName) { }
+        public void Play(string stateName, int layer) { }
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public sealed class Animation : Behaviour
+    {
+        readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+        public AnimationClip clip { get; set; }
+        public void AddClip(AnimationClip clip, string newName) => clips[newName] = clip;
+        public bool Play() => clip != null;
+        public bool Play(string animation) => clips.ContainsKey(animation);
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = clip != null;
+        public void Stop() => isPlaying = false;
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        public struct MinMaxGradient
+        {
+            public Color color;
+            public MinMaxGradient(Color color) { this.color = color; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+        // A view on the particle system, as in Unity: setting through a copy changes the system.
+        public struct MainModule
+        {
+            readonly ParticleSystem ps;
+            internal MainModule(ParticleSystem ps) { this.ps = ps; }
+            public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value; }
+        }
+        MinMaxGradient startColor = new MinMaxGradient(Color.white);
+        public MainModule main => new MainModule(this);
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+    }
+
+    public sealed class Rigidbody2D : Component
+    {
+        public Vector2 velocity { get; set; }
+    }
+
     public class Collider2D : Behaviour { }
-    public sealed class EdgeCollider2D : Collider2D { }
     public sealed class BoxCollider2D : Collider2D { }
-    public class Collision2D { }
+    public sealed class EdgeCollider2D : Collider2D
+    {
+        public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
+    }
+
+    public class Collision2D
+    {
+        public Collider2D collider { get; internal set; }
+    }
+
     public class Gradient { }
     public struct GradientColorKey { }
     public struct GradientAlphaKey { }
-    public static class Input { }
-    public static class SystemInfo { }
-    public static class QualitySettings { }
-    public static class Physics2D { }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider { get; internal set; }
+    }
+
+    // No physics is simulated: a ray hits nothing.
+    public static class Physics2D
+    {
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default;
+    }
 }
+
 namespace UnityEngine.U2D
 {
-    public class SpriteAtlas : Object { }
+    // Unity raises atlasRequested when a sprite of an atlas not yet loaded is needed; nothing here is late-bound, so it is never raised.
+    public static class SpriteAtlasManager
+    {
+        public static event Action<string, Action<SpriteAtlas>> atlasRequested { add { } remove { } }
+    }
+
+    // An atlas of the sprites named in its file (one name a line), each a blank placeholder; a sprite it does not hold answers null, as in Unity.
+    public class SpriteAtlas : Object
+    {
+        readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
+        internal void Add(string name) => sprites[name] = new Sprite { name = name };
+        public int spriteCount => sprites.Count;
+        public Sprite GetSprite(string name) => sprites.TryGetValue(name, out var s) ? s : null;
+        public int GetSprites(Sprite[] result)
+        {
+            int i = 0;
+            foreach (var s in sprites.Values) { if (i >= result.Length) break; result[i++] = s; }
+            return i;
+        }
+    }
 }

@@ -5,11 +5,17 @@ namespace UnityEngine
 {
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
+    public interface ILogger { LogType filterLogType { get; set; } }
+
     public static class Debug
     {
         public static bool isDebugBuild => true;
+        public static ILogger unityLogger { get; } = new UnityLogger();
+        sealed class UnityLogger : ILogger { public LogType filterLogType { get; set; } = LogType.Log; }
         static void Write(LogType type, object message)
         {
+            var filter = unityLogger.filterLogType;
+            if (type != LogType.Exception && (filter == LogType.Exception || type > filter)) return;
             var text = message?.ToString() ?? "Null";
             Console.WriteLine(type == LogType.Log ? text : "[" + type + "] " + text);
             Application.RaiseLog(text, type == LogType.Exception ? (message as Exception)?.StackTrace ?? "" : "", type);
@@ -25,6 +31,7 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
+        public static void LogAssertion(object message) => Write(LogType.Assert, message);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
     }

@@ -98,6 +98,7 @@ namespace UnityEngine
             var v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
+        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
         public void Translate(Vector3 translation) => position += translation;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
@@ -115,6 +116,26 @@ namespace UnityEngine
         {
             get => localPosition;
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - new Vector2(sizeDelta.x * pivot.x, sizeDelta.y * pivot.y);
+            set
+            {
+                var d = value - offsetMin;
+                sizeDelta -= d;
+                anchoredPosition += new Vector2(d.x * (1 - pivot.x), d.y * (1 - pivot.y));
+            }
+        }
+        public Vector2 offsetMax
+        {
+            get => anchoredPosition + new Vector2(sizeDelta.x * (1 - pivot.x), sizeDelta.y * (1 - pivot.y));
+            set
+            {
+                var d = value - offsetMax;
+                sizeDelta += d;
+                anchoredPosition += new Vector2(d.x * pivot.x, d.y * pivot.y);
+            }
         }
         public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 
