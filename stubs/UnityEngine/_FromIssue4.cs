@@ -1,9 +1,7 @@
-// Stand-in for two UnityEngine types that the UI layout stand-ins need (written on issue 4; they
-// belong with the engine stand-in and move there when it has them): TextAnchor and RectOffset.
+// Stand-in for UnityEngine.RectOffset, which the UI layout stand-ins need (written on issue 4; it
+// belongs with the engine stand-in and moves there when it has it).
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperRight }
-
     public class RectOffset
     {
         public int bottom { get; set; }
