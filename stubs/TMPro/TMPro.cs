@@ -20,6 +20,7 @@ namespace TMPro
         public float fontSize { get; set; } = 36f;
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public Vector4 margin { get; set; }
+        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
         // No glyphs are laid out: the width is estimated as half the font size per visible character
         // of the longest line (rich-text tags removed), plus the left and right margins.

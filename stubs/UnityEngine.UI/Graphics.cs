@@ -21,6 +21,7 @@ namespace UnityEngine.UI
         public bool preserveAspect { get; set; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public int fillOrigin { get; set; }
+        public float pixelsPerUnitMultiplier { get; set; } = 1f;
     }
 
     public class Text : MaskableGraphic
