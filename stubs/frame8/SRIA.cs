@@ -32,8 +32,8 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
         where TItemViewsHolder : BaseItemViewsHolder
     {
         [SerializeField] protected TParams _Params = Activator.CreateInstance<TParams>();
-        readonly List<TItemViewsHolder> holders = new List<TItemViewsHolder>();
-        int itemsCount;
+        [NonSerialized] readonly List<TItemViewsHolder> holders = new List<TItemViewsHolder>();
+        [NonSerialized] int itemsCount;
 
         protected virtual void Awake() { }
         protected virtual void Start() => Content();
