@@ -1,7 +1,8 @@
 using System;
 using UnityEngine;
 
-public abstract class BaseScreen : MonoBehaviour, IBaseScreen
+namespace WellaLor {
+public abstract partial class BaseScreen : MonoBehaviour, IBaseScreen
 {
 	public virtual void Hide()
 	{
@@ -52,4 +53,5 @@ public abstract class BaseScreen : MonoBehaviour, IBaseScreen
 			}
 		}
 	}
+}
 }

@@ -184,9 +184,9 @@ public class WELRERENThemeEngine : MonoBehaviour
     {
         if (themedActions != null)
         {
-            // Any handler that adds or removes itself while this loop runs makes the enumeration
-            // throw.
-            foreach (Action isThemedElement in themedActions)
+            // A copy is walked, so a handler may add or remove elements (a themed prefab that
+            // loads new themed components) while this loop runs.
+            foreach (Action isThemedElement in themedActions.ToArray())
             {
                 isThemedElement?.Invoke();
             }
