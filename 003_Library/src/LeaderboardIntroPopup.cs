@@ -4,7 +4,7 @@ using WellaLor;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class LeaderboardIntroPopup : PopupScreen {
+public class LeaderboardFTUEPopup : PopupScreen {
     [Space][Header("FOR ANIMATION")]
     public GameObject panel;
     public Image blackOverlay;

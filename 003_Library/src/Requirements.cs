@@ -23,7 +23,7 @@ public class Requirements
         typeof(DailyLoginPopup),
         typeof(DailyQuestsGameboardPopupVar1),
         typeof(FbLoginPopup),
-        typeof(LeaderboardIntroPopupGameboard),
+        typeof(LeaderboardIntroPopupGameboardV2),
         typeof(LeaderboardBerserkOverPopup),
         typeof(MysteryBoxDescPopup),
         typeof(MysteryBoxIntroPopup),

@@ -3,6 +3,7 @@ using WellaLor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using WELREREN;
 
 public class ResignPopUp : PopupScreen
 {

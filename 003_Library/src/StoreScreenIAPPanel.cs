@@ -3,6 +3,7 @@ using System.Text;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using WELREREN;
 
 /// <summary>
 /// One coin-pack row in the store. StoreScreenScroll creates one per package and calls Init once

@@ -5,6 +5,7 @@ using TMPro;
 using System.Collections.Generic;
 using System.Text;
 using Coffee.UIExtensions;
+using WELREREN;
 
 /// <summary>
 /// Card selling one power-up type for coins. It shows a lock with the moves remaining until
