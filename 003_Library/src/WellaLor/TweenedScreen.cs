@@ -8,9 +8,11 @@ using UnityEngine.UI;
 namespace WellaLor
 {
 	/// <summary>
-	/// A full screen. It keeps the popups open over it and the popup queue of the popup manager:
-	/// CheckAndQueuePopups queues the popups of Requirements.PopupConfigsMap whose requirements hold,
-	/// lowest priority value first, and each closed popup lets the next queued one show.
+	/// A full screen. It keeps the popups open over it and the popup queue of the popup manager.
+	/// CheckAndQueuePopups starts a round: the popups of Requirements.PopupConfigsMap whose
+	/// requirements hold are queued, lowest priority value first, and the first that can show does;
+	/// once one has shown, the rest of the round is dropped. Popups the screen manager could not show
+	/// at once wait in the queue until the popups over the screen have closed.
 	/// </summary>
 	public class TweenedScreen : BaseScreen
 	{
@@ -19,6 +21,7 @@ namespace WellaLor
 			public Type type;
 			public object[] parameters;
 			public Action alternateCallback;
+			public bool fromConfig;
 		}
 
 		public bool bottomNotchStrech;
@@ -31,12 +34,6 @@ namespace WellaLor
 
 		protected virtual void Start()
 		{
-		}
-
-		public override BaseScreen Initialize(params object[] parameters)
-		{
-			AdjustForNotch();
-			return base.Initialize(parameters);
 		}
 
 		public override void Hide()
@@ -93,13 +90,14 @@ namespace WellaLor
 			{
 				return;
 			}
+			popupQueue.RemoveAll(q => q.fromConfig);
 			foreach (KeyValuePair<Type, PopupConfigData> config in configs.OrderBy(c => c.Value.priority != null ? c.Value.priority() : int.MaxValue))
 			{
-				if (popupQueue.Any(q => q.type == config.Key) || (config.Value.requirements != null && !config.Value.requirements()))
+				if (config.Value.requirements != null && !config.Value.requirements())
 				{
 					continue;
 				}
-				popupQueue.Add(new QueuedPopup { type = config.Key, parameters = config.Value.initParameters?.Invoke() ?? new object[0], alternateCallback = config.Value.alternateCallback });
+				popupQueue.Add(new QueuedPopup { type = config.Key, parameters = config.Value.initParameters?.Invoke() ?? new object[0], alternateCallback = config.Value.alternateCallback, fromConfig = true });
 			}
 			ShowNextPopupInQueue();
 		}
@@ -151,10 +149,13 @@ namespace WellaLor
 			}
 		}
 
-		/// <summary>A popup of this type is on screen; popups under the global cooldown start it.</summary>
+		/// <summary>
+		/// A popup of this type is on screen: the current round ends, and popups under the global
+		/// cooldown start it.
+		/// </summary>
 		public void OnPopupShownFromScreenManager(Type popupType)
 		{
-			popupQueue.RemoveAll(q => q.type == popupType);
+			popupQueue.RemoveAll(q => q.fromConfig || q.type == popupType);
 			if (Requirements.IsGlobalCooldownApplicableForPopup(popupType))
 			{
 				PSScreenManager.lastPopupSeenAt = PSUtil.GetCurrentTimestamp();
