@@ -5,7 +5,8 @@ namespace WELREREN
 {
     /// <summary>
     /// Text that takes its colour (and, with useThemeFont, its font) from the current theme, when it
-    /// is set up and whenever the theme changes. useTheme false keeps the colour set in code.
+    /// is set up and whenever the theme changes. Setting textColor applies that colour at once; with
+    /// useTheme false it then stays when the theme changes.
     /// </summary>
     public class WELRERENText : TextMeshProUGUI, IPSUIThemedElement
     {
@@ -20,7 +21,7 @@ namespace WELREREN
             set
             {
                 m_TextColor = value;
-                OnThemedSetup();
+                color = WELRERENThemeEngine.currentTheme.GetTextColor(m_TextColor, color);
             }
         }
 
