@@ -45,6 +45,13 @@ namespace Facebook.Unity
         internal static Result Fail(string error) => new Result { Error = error, RawResult = "{\"error\":" + Newtonsoft.Json.JsonConvert.ToString(error) + "}" };
     }
 
+    public static class Utilities
+    {
+        /// <summary>Seconds since 1970-01-01 UTC; a local time is converted to UTC first.</summary>
+        public static long TotalSeconds(this DateTime dateTime) =>
+            (long)((dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime) - new DateTime(1970, 1, 1)).TotalSeconds;
+    }
+
     public static class FB
     {
         public static bool IsInitialized { get; private set; }

@@ -64,6 +64,7 @@ namespace Firebase.DynamicLinks
     public class ShortDynamicLink
     {
         public Uri Url { get; internal set; }
+        public IEnumerable<string> Warnings { get; } = new List<string>();
     }
 
     public class ReceivedDynamicLink

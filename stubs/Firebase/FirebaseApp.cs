@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Firebase
 {
-    public enum DependencyStatus { Available }
+    public enum DependencyStatus { Available, UnavailableOther }
 
     public enum LogLevel { Debug }
 
