@@ -179,7 +179,7 @@ namespace Firebase.Database
             internal readonly Query Query;
             internal readonly int Kind;
             internal readonly Delegate Handler;
-            private string _lastValue;
+            private string _lastValue = "\0";   // not yet told: the first check always fires
             private List<KeyValuePair<string, object>> _last;
 
             internal Listener(Query query, int kind, Delegate handler) { Query = query; Kind = kind; Handler = handler; }
