@@ -109,7 +109,7 @@ namespace Firebase.Database
             {
                 case null: return null;
                 case string _: case bool _: return value;
-                case JToken token: return Normalize(token.Type == JTokenType.Null ? null : token is JValue v ? v.Value : token is JArray a ? (object)a.ToList() : token.ToObject<Dictionary<string, object>>(), now);
+                case JToken token: return Normalize(token.Type == JTokenType.Null ? null : token is JValue v ? v.Value : token is JArray a ? (object)a.ToList() : ((JObject)token).Properties().ToDictionary(e => e.Name, e => (object)e.Value), now);
                 case IDictionary dict:
                     if (dict.Count == 1 && dict.Contains(".sv") && Equals(dict[".sv"], "timestamp")) return now;
                     var node = new Dictionary<string, object>();
@@ -122,12 +122,11 @@ namespace Firebase.Database
                 case IEnumerable list:
                     var items = new Dictionary<string, object>();
                     int i = 0;
-                    foreach (var item in list) { var child = Normalize(item, now); if (child != null) items[(i).ToString()] = child; i++; }
+                    foreach (var item in list) { var child = Normalize(item, now); if (child != null) items[i.ToString()] = child; i++; }
                     return items.Count == 0 ? null : items;
                 case float _: case double _: case decimal _:
                     double d = Convert.ToDouble(value);
                     return d == Math.Floor(d) && Math.Abs(d) < 9e18 ? (object)(long)d : d;
-                case Enum _: throw new ArgumentException("Unsupported value type " + value.GetType());
                 case IConvertible _ when value.GetType().IsPrimitive: return Convert.ToInt64(value);
                 default: throw new ArgumentException("Unsupported value type " + value.GetType());
             }
@@ -346,8 +345,6 @@ namespace Firebase.Database
         internal DatabaseReference(FirebaseDatabase db, string path) : base(db, path) { }
 
         public string Key => PathName == "" ? null : PathName.Substring(PathName.LastIndexOf('/') + 1);
-        public DatabaseReference Parent => PathName == "" ? null : new DatabaseReference(Db, PathName.Contains("/") ? PathName.Substring(0, PathName.LastIndexOf('/')) : "");
-        public DatabaseReference Root => new DatabaseReference(Db, "");
 
         public DatabaseReference Child(string pathString) => new DatabaseReference(Db, FirebaseDatabase.Join(PathName, pathString));
 
@@ -359,7 +356,12 @@ namespace Firebase.Database
         public Task SetRawJsonValueAsync(string jsonValue)
         {
             object value;
-            try { value = jsonValue == null ? null : JToken.Parse(jsonValue); }
+            try
+            {
+                // Strings stay strings: no date parsing.
+                using (var reader = new JsonTextReader(new System.IO.StringReader(jsonValue ?? "null")) { DateParseHandling = DateParseHandling.None })
+                    value = JToken.ReadFrom(reader);
+            }
             catch (Exception e) { return Task.FromException(e); }
             return SetValueAsync(value);
         }
@@ -390,8 +392,6 @@ namespace Firebase.Database
         public string Key => Reference.Key;
         public object Value => FirebaseDatabase.Export(_node);
         public bool Exists => _node != null;
-        public bool HasChildren => _children.Count > 0;
-        public long ChildrenCount => _children.Count;
         public IEnumerable<DataSnapshot> Children => _children.Select(c => new DataSnapshot(Reference.Child(c.Key), c.Value)).ToList();
 
         public DataSnapshot Child(string path)
@@ -402,7 +402,6 @@ namespace Firebase.Database
             return new DataSnapshot(Reference.Child(path), node);
         }
 
-        public bool HasChild(string path) => Child(path).Exists;
         public string GetRawJsonValue() => _node == null ? null : FirebaseDatabase.Json(_node);
     }
 
