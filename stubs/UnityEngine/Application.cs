@@ -29,7 +29,8 @@ namespace UnityEngine
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
 
         public delegate void LowMemoryCallback();
-        public static event LowMemoryCallback lowMemory;
+        // A desktop player with memory to spare never raises lowMemory.
+        public static event LowMemoryCallback lowMemory { add { } remove { } }
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
         /// <summary>Answers false: a desktop player has no advertising identifier.</summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;

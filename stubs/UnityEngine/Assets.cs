@@ -1,6 +1,7 @@
 // Stand-in for Unity's asset types (ScriptableObject, TextAsset, Sprite, Texture2D, AudioClip, Font),
 // AssetBundle and Resources: a bundle is a folder holding one file per asset; art loads as a blank placeholder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -101,8 +102,29 @@ namespace UnityEngine
                 .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase));
         }
 
+        static readonly Dictionary<string, Action<GameObject>> prefabBuilders = new Dictionary<string, Action<GameObject>>();
+        static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        static GameObject holder;
+        internal static void RegisterPrefab(string name, Action<GameObject> build) { prefabBuilders[name] = build; prefabs.Remove(name); }
+
+        // A prefab is kept under an inactive holder, so it is never awake; Instantiate makes live copies.
+        static GameObject Prefab(string name)
+        {
+            if (prefabs.TryGetValue(name, out var p) && p != null) return p;
+            if (holder == null) { holder = new GameObject("Prefabs"); holder.SetActive(false); Object.DontDestroyOnLoad(holder); }
+            p = new GameObject(System.IO.Path.GetFileName(name));
+            p.transform.SetParent(holder.transform, false);
+            prefabBuilders[name](p);
+            return prefabs[name] = p;
+        }
+
         internal static Object Load(string folder, string name, Type type)
         {
+            if (name != null && prefabBuilders.ContainsKey(name) && (type == null || type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+            {
+                var go = Prefab(name);
+                return type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
+            }
             if (folder == null || name == null) return null;
             var file = Find(folder, name);
             if (file == null) return null;
@@ -124,6 +146,9 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         string folder;
+        /// <summary>Host API: registers the code that fills the prefab asset called assetName (a root GameObject of that name,
+        /// inactive in the hierarchy); AssetBundle.LoadAsset and Resources.Load answer it under that name.</summary>
+        public static void RegisterPrefab(string assetName, Action<GameObject> build) => AssetFiles.RegisterPrefab(assetName, build);
         public static AssetBundle LoadFromFile(string path)
         {
             if (!Directory.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }

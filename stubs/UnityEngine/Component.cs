@@ -23,20 +23,16 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public Component GetComponent(string type) => gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => gameObject.GetComponents(results);
         public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
         public Component GetComponentInChildren(Type type) => gameObject.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => gameObject.GetComponentsInChildren(includeInactive, result);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public Component GetComponentInParent(Type type) => gameObject.GetComponentInParent(type);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
     }
 

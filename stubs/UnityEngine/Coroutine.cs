@@ -112,9 +112,6 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        internal Func<bool> doneWhen;
-        public virtual bool isDone => doneWhen == null || doneWhen();
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
+        public virtual bool isDone => true;
     }
 }

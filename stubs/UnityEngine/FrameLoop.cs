@@ -52,7 +52,7 @@ namespace UnityEngine
         static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
         static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
-        /// <summary>Runs one frame: scene loads, Start, Update, coroutines, invokes, OnTweenStep, LateUpdate, end-of-frame coroutines, destroys; then Time advances.</summary>
+        /// <summary>Runs one frame: scene loads, Start, FixedUpdate (each fixedDeltaTime passed), Update, coroutines, invokes, OnTweenStep, LateUpdate, end-of-frame coroutines, destroys; then Time advances.</summary>
         public static void RunFrame()
         {
             if (HasQuit) return;
@@ -60,6 +60,9 @@ namespace UnityEngine
             SceneManagement.SceneManager.ProcessPending();
             foreach (var b in behaviours.ToArray())
                 if (!b.started && b.awoken && Live(b)) { b.started = true; b.Send("Start"); }
+            for (; Time.fixedTime + Time.fixedDeltaTime <= Time.time; Time.fixedTime += Time.fixedDeltaTime)
+                foreach (var b in behaviours.ToArray())
+                    if (b.started && Live(b)) b.Send("FixedUpdate");
             foreach (var b in behaviours.ToArray())
                 if (b.started && Live(b)) b.Send("Update");
 
@@ -109,7 +112,7 @@ namespace UnityEngine
             HasQuit = true;
         }
 
-        /// <summary>Drops every object, coroutine, invoke and scene, and resets Time, Random, PlayerPrefs cache and the quit state (between tests).</summary>
+        /// <summary>Drops every object, coroutine, invoke and scene, and resets Time, Random, the log filter, the PlayerPrefs cache and the quit state (between tests).</summary>
         public static void Reset()
         {
             foreach (var go in gameObjects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
@@ -117,6 +120,7 @@ namespace UnityEngine
             QuitRequested = HasQuit = false;
             Time.Reset();
             Random.InitState(0);
+            Debug.unityLogger.filterLogType = LogType.Log;
             PlayerPrefs.Reload();
             SceneManagement.SceneManager.Reset();
             OnReset?.Invoke();

@@ -10,21 +10,17 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfField = true;
         internal bool building;
-        internal int sceneHandle;
+        internal bool keepOnLoad;
 
         public Transform transform { get; private set; }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-        public GameObject gameObject => this;
-        public SceneManagement.Scene scene => new SceneManagement.Scene(sceneHandle == -1 ? SceneManagement.SceneManager.DontDestroyHandle : sceneHandle);
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            sceneHandle = SceneManagement.SceneManager.ActiveHandle;
             bool rect = components.Contains(typeof(RectTransform));
             transform = rect ? new RectTransform() : new Transform();
             transform.gameObject = this;
@@ -118,9 +114,7 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         internal IEnumerable<GameObject> Subtree(bool includeInactive)
@@ -141,7 +135,6 @@ namespace UnityEngine
             => Subtree(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Subtree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Subtree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 
         IEnumerable<GameObject> Ancestry()
@@ -150,7 +143,6 @@ namespace UnityEngine
         }
         public T GetComponentInParent<T>() => Ancestry().Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
         public Component GetComponentInParent(Type type) => Ancestry().Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Ancestry().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
 
         public bool CompareTag(string tag) => this.tag == tag;
 
@@ -167,8 +159,5 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FrameLoop.gameObjects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => FrameLoop.gameObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

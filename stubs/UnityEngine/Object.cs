@@ -20,8 +20,6 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.name = value; else _name = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? Same(this, o) : other == null && destroyed;
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -57,7 +55,7 @@ namespace UnityEngine
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go == null) return;
-            go.transform.root.gameObject.sceneHandle = -1;
+            go.transform.root.gameObject.keepOnLoad = true;
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null);
@@ -123,17 +121,25 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
-        // The fields Unity serializes: public or [SerializeField] ones of game types, all state of the stand-ins.
+        // The fields Unity serializes: public or [SerializeField] ones of game types whose type Unity can serialize,
+        // and the state of the stand-ins; the rest keep what the constructor gave the copy.
         static FieldInfo[] FieldsOf(Type t)
         {
             if (fieldCache.TryGetValue(t, out var fs)) return fs;
             var list = new List<FieldInfo>();
             for (var k = t; k != typeof(Component); k = k.BaseType)
                 foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (k != typeof(MonoBehaviour) && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute))
-                        && (k.Assembly == typeof(Object).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                    if (k != typeof(MonoBehaviour) && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute))
+                        && (k.Assembly == typeof(Object).Assembly || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType)))
                         list.Add(f);
             return fieldCache[t] = list.ToArray();
+        }
+        static bool Serializable(Type t)
+        {
+            if (t.IsArray) return Serializable(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Events.UnityEventBase).IsAssignableFrom(t)
+                || !t.IsInterface && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true;
         }
 
         // Copies the serialized fields; references into the copied hierarchy point at the copies, containers are new.
@@ -161,23 +167,16 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
-        public static Object FindObjectOfType(Type type, bool includeInactive) => FindAll(type, includeInactive).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => FindAll(typeof(T), false).Cast<T>().ToArray();
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => FindAll(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        static IEnumerable<Object> FindAll(Type type, bool includeInactive)
+        public static Object FindObjectOfType(Type type)
         {
             foreach (var go in FrameLoop.gameObjects.ToArray())
             {
-                if (go.destroyed || !includeInactive && !go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) yield return go;
-                foreach (var c in go.components.ToArray())
-                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+                if (!go.activeInHierarchy) continue;
+                if (type.IsInstanceOfType(go)) return go;
+                foreach (var c in go.components)
+                    if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             }
+            return null;
         }
     }
-
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -9,43 +9,28 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        public int handle { get; }
-        internal Scene(int handle) { this.handle = handle; }
-        SceneManager.Entry Entry { get { int h = handle; return SceneManager.entries.FirstOrDefault(e => e.handle == h); } }
-        public string name => handle == SceneManager.DontDestroyHandle ? "DontDestroyOnLoad" : Entry?.name;
-        public int buildIndex => Entry?.index ?? -1;
-        public bool isLoaded => handle == SceneManager.ActiveHandle || handle == SceneManager.DontDestroyHandle;
-        public bool IsValid() => handle != 0;
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle == SceneManager.DontDestroyHandle ? -1 : handle;
-            return FrameLoop.gameObjects.Where(g => g.transform.parent == null && g.sceneHandle == h).ToArray();
-        }
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
-        internal sealed class Entry { public string name; public int index; public Action builder; public int handle; }
-        internal static readonly List<Entry> entries = new List<Entry>();
-        internal const int DontDestroyHandle = 1;
-        internal static int ActiveHandle;
-        static int nextHandle = 2;
-        static Entry pending;
+        sealed class Entry { public string name; public int index; public Action builder; }
+        static readonly List<Entry> entries = new List<Entry>();
+        static Entry pending, active;
 
-        /// <summary>Host API: registers the code that builds the scene called name, at build index index.</summary>
+        /// <summary>Host API: registers the code that builds the scene called name, at build index index.
+        /// LoadScene runs it at the start of the next frame, after destroying the old scene's objects.</summary>
         public static void Register(string name, int index, Action builder)
         {
             entries.RemoveAll(e => e.name == name || e.index == index);
             entries.Add(new Entry { name = name, index = index, builder = builder });
         }
 
-        public static Scene GetActiveScene() => new Scene(ActiveHandle);
-        public static int sceneCountInBuildSettings => entries.Count;
+        public static Scene GetActiveScene() => new Scene { name = active?.name, buildIndex = active?.index ?? -1 };
 
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(entries.FirstOrDefault(e => e.name == sceneName), sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Queue(entries.FirstOrDefault(e => e.index == sceneBuildIndex), "#" + sceneBuildIndex, mode);
+        public static void LoadScene(int sceneBuildIndex) => Queue(entries.FirstOrDefault(e => e.index == sceneBuildIndex), "#" + sceneBuildIndex, LoadSceneMode.Single);
 
         static void Queue(Entry e, string what, LoadSceneMode mode)
         {
@@ -61,13 +46,11 @@ namespace UnityEngine.SceneManagement
             if (e == null) return;
             pending = null;
             foreach (var go in FrameLoop.gameObjects.ToArray())
-                if (go.transform.parent == null && go.sceneHandle != -1) Object.DestroyImmediate(go);
-            e.handle = nextHandle++;
-            ActiveHandle = e.handle;
-            Time.levelLoadTime = Time.time;
+                if (go.transform.parent == null && !go.keepOnLoad) Object.DestroyImmediate(go);
+            active = e;
             try { e.builder(); } catch (Exception ex) { Debug.LogException(ex); }
         }
 
-        internal static void Reset() { pending = null; ActiveHandle = 0; }
+        internal static void Reset() { pending = active = null; }
     }
 }

@@ -45,7 +45,7 @@ namespace UnityEngine
         internal void AttachTo(Transform p)
         {
             parentField = p;
-            if (p != null) { p.children.Add(this); gameObject.sceneHandle = p.gameObject.sceneHandle; }
+            if (p != null) { p.children.Add(this); gameObject.keepOnLoad = p.gameObject.keepOnLoad; }
         }
 
         public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
@@ -58,8 +58,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
         public Transform Find(string n)
         {
@@ -86,10 +84,6 @@ namespace UnityEngine
         }
         public Vector3 lossyScale => parentField == null ? localScale : Vector3.Scale(parentField.lossyScale, localScale);
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -99,11 +93,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
         public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
-        public void Translate(Vector3 translation) => position += translation;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+        public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
     }
 
     public sealed class RectTransform : Transform
@@ -137,7 +127,6 @@ namespace UnityEngine
                 anchoredPosition += new Vector2(d.x * pivot.x, d.y * pivot.y);
             }
         }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 
         Vector2 ParentSize => parentField is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
         public Rect rect

@@ -183,7 +183,6 @@ namespace UnityEngine
         public bool isDone => request == null || request.isDone;
         public override bool keepWaiting => !isDone;
         public float uploadProgress => isDone ? 1f : 0f;
-        public float progress => isDone ? 1f : 0f;
         public string error => request == null ? fileError : !request.isDone ? null : request.error;
         public byte[] bytes => request == null ? fileBytes ?? new byte[0] : request.downloadHandler?.data ?? new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
