@@ -1,6 +1,7 @@
 // Stand-in for Unity's asset types (ScriptableObject, TextAsset, Sprite, Texture2D, AudioClip, Font),
 // AssetBundle and Resources: a bundle is a folder holding one file per asset; art loads as a blank placeholder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -37,10 +38,26 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
+    public enum TextureFormat { ARGB32 = 5, RGB565 = 7, RGBA32 = 4 }
+
+    // Art is not decoded or drawn: a texture keeps the image bytes it was given and hands them back when encoded.
     public class Texture2D : Texture
     {
+        internal byte[] image;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
         internal Texture2D() : this(2, 2) { }
+        public bool LoadImage(byte[] data) { image = data; return data != null && data.Length > 0; }
+        public byte[] EncodeToJPG() => image ?? new byte[0];
+        public byte[] EncodeToPNG() => image ?? new byte[0];
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+        public void Apply() { }
+    }
+
+    public static class ImageConversion
+    {
+        public static bool LoadImage(Texture2D tex, byte[] data) => tex.LoadImage(data);
+        public static byte[] EncodeToJPG(Texture2D tex) => tex.EncodeToJPG();
     }
 
     public class Sprite : Object
@@ -85,19 +102,42 @@ namespace UnityEngine
                 .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase));
         }
 
+        static readonly Dictionary<string, Action<GameObject>> prefabBuilders = new Dictionary<string, Action<GameObject>>();
+        static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        static GameObject holder;
+        internal static void RegisterPrefab(string name, Action<GameObject> build) { prefabBuilders[name] = build; prefabs.Remove(name); }
+
+        // A prefab is kept under an inactive holder, so it is never awake; Instantiate makes live copies.
+        static GameObject Prefab(string name)
+        {
+            if (prefabs.TryGetValue(name, out var p) && p != null) return p;
+            if (holder == null) { holder = new GameObject("Prefabs"); holder.SetActive(false); Object.DontDestroyOnLoad(holder); }
+            p = new GameObject(System.IO.Path.GetFileName(name));
+            p.transform.SetParent(holder.transform, false);
+            prefabBuilders[name](p);
+            return prefabs[name] = p;
+        }
+
         internal static Object Load(string folder, string name, Type type)
         {
+            if (name != null && prefabBuilders.ContainsKey(name) && (type == null || type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+            {
+                var go = Prefab(name);
+                return type == null || type == typeof(Object) || type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
+            }
             if (folder == null || name == null) return null;
             var file = Find(folder, name);
             if (file == null) return null;
             var ext = Path.GetExtension(file).ToLowerInvariant();
             if (type == null || type == typeof(Object))
                 type = TextExt.Contains(ext) || ext == "" ? typeof(TextAsset) : ImageExt.Contains(ext) ? typeof(Texture2D)
-                    : AudioExt.Contains(ext) ? typeof(AudioClip) : FontExt.Contains(ext) ? typeof(Font) : null;
+                    : AudioExt.Contains(ext) ? typeof(AudioClip) : FontExt.Contains(ext) ? typeof(Font) : ext == ".spriteatlas" ? typeof(U2D.SpriteAtlas) : null;
             if (type == null || type.IsAbstract || typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type)) return null;
             Object asset = type == typeof(TextAsset) ? new TextAsset(File.ReadAllBytes(file))
                 : typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type)
                 : typeof(Object).IsAssignableFrom(type) ? (Object)Activator.CreateInstance(type, true) : null;
+            if (asset is U2D.SpriteAtlas atlas)
+                foreach (var line in File.ReadAllLines(file)) if (line.Trim() != "") atlas.Add(line.Trim());
             if (asset != null) asset.name = Path.GetFileNameWithoutExtension(file);
             return asset;
         }
@@ -106,6 +146,9 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         string folder;
+        /// <summary>Host API: registers the code that fills the prefab asset called assetName (a root GameObject of that name,
+        /// inactive in the hierarchy); AssetBundle.LoadAsset and Resources.Load answer it under that name.</summary>
+        public static void RegisterPrefab(string assetName, Action<GameObject> build) => AssetFiles.RegisterPrefab(assetName, build);
         public static AssetBundle LoadFromFile(string path)
         {
             if (!Directory.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }

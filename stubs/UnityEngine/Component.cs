@@ -17,26 +17,22 @@ namespace UnityEngine
         {
             destroyed = true;
             gameObject.components.Remove(this);
-            PlayerLoop.Unregister(this);
+            FrameLoop.Unregister(this);
         }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public Component GetComponent(string type) => gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => gameObject.GetComponents(results);
         public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
         public Component GetComponentInChildren(Type type) => gameObject.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => gameObject.GetComponentsInChildren(includeInactive, result);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public Component GetComponentInParent(Type type) => gameObject.GetComponentInParent(type);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
     }
 
@@ -65,7 +61,7 @@ namespace UnityEngine
             if (!active)
             {
                 if (onEnabledCalled) { onEnabledCalled = false; Send("OnDisable"); }
-                PlayerLoop.StopCoroutines(this, null);
+                FrameLoop.StopCoroutines(this, null);
                 return;
             }
             if (!awoken)
@@ -83,8 +79,8 @@ namespace UnityEngine
             if (destroyed) return;
             if (onEnabledCalled) { onEnabledCalled = false; Send("OnDisable"); }
             if (awoken) Send("OnDestroy");
-            PlayerLoop.StopCoroutines(this, null);
-            PlayerLoop.CancelInvokes(this, null);
+            FrameLoop.StopCoroutines(this, null);
+            FrameLoop.CancelInvokes(this, null);
             base.DestroyComponent();
         }
 
@@ -120,26 +116,26 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return PlayerLoop.Start(this, routine, null);
+            return FrameLoop.Start(this, routine, null);
         }
         public Coroutine StartCoroutine(string methodName)
         {
             var m = FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             if (!gameObject.activeInHierarchy) return StartCoroutine((IEnumerator)null);
-            return PlayerLoop.Start(this, (IEnumerator)m.Invoke(this, null), methodName);
+            return FrameLoop.Start(this, (IEnumerator)m.Invoke(this, null), methodName);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, c => c.Root == routine);
-        public void StopCoroutine(string methodName) => PlayerLoop.StopCoroutines(this, c => c.methodName == methodName);
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, null);
+        public void StopCoroutine(IEnumerator routine) => FrameLoop.StopCoroutines(this, c => c.Root == routine);
+        public void StopCoroutine(string methodName) => FrameLoop.StopCoroutines(this, c => c.methodName == methodName);
+        public void StopAllCoroutines() => FrameLoop.StopCoroutines(this, null);
 
-        public void Invoke(string methodName, float time) => PlayerLoop.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => PlayerLoop.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => PlayerLoop.CancelInvokes(this, methodName);
-        public bool IsInvoking() => PlayerLoop.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
+        public void Invoke(string methodName, float time) => FrameLoop.AddInvoke(this, methodName, time, -1f);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => FrameLoop.CancelInvokes(this, null);
+        public void CancelInvoke(string methodName) => FrameLoop.CancelInvokes(this, methodName);
+        public bool IsInvoking() => FrameLoop.IsInvoking(this, null);
+        public bool IsInvoking(string methodName) => FrameLoop.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
