@@ -2,12 +2,10 @@ using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
 using Facebook.Unity;
-using Facebook.MiniJSON;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
-using AOT;
 using Firebase.Auth;
 
 /// <summary>

@@ -8,9 +8,7 @@ using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using SimpleJSON;
 using Facebook.Unity;
-using EasyUI.PickerWheelUI;
 using WELREREN;
 
 // ReSharper disable PossibleNullReferenceException
