@@ -167,16 +167,18 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type)
+        public static Object FindObjectOfType(Type type) => FindAll(type).FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => FindAll(typeof(T)).Cast<T>().ToArray();
+
+        static IEnumerable<Object> FindAll(Type type)
         {
             foreach (var go in FrameLoop.gameObjects.ToArray())
             {
                 if (!go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) return go;
-                foreach (var c in go.components)
-                    if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+                if (type.IsInstanceOfType(go)) yield return go;
+                foreach (var c in go.components.ToArray())
+                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
             }
-            return null;
         }
     }
 }
