@@ -1,4 +1,3 @@
-using GameAnalyticsSDK;
 using WELREREN;
 using System;
 using System.Collections.Generic;

@@ -25,9 +25,3 @@ namespace BugsnagUnity
         }
     }
 }
-
-// The game names this namespace in a using directive but calls nothing in it.
-namespace com.bugsnag.Runtime
-{
-    public static class BugsnagRuntime { }
-}

@@ -101,14 +101,3 @@ namespace Facebook.Unity
         }
     }
 }
-
-// The game names these namespaces in using directives but calls nothing in them.
-namespace Facebook.MiniJSON
-{
-    public static class Json { }
-}
-
-namespace Facebook.Unity.MiniJSON
-{
-    public static class Json { }
-}

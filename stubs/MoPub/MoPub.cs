@@ -30,9 +30,3 @@ public class MoPubManager
 {
     public static event Action<string> OnSdkInitializedEvent;
 }
-
-// The game names this namespace in a using directive but calls nothing in it.
-namespace _mopub
-{
-    public static class MoPubNamespace { }
-}
