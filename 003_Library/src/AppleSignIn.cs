@@ -64,7 +64,7 @@ public class AppleSignIn : MonoBehaviour
         TRUE = 2,
     }
 
-    [UnityEngine.Serializable]
+    [System.Serializable]
     public class SignInWithAppleEvent : UnityEvent<CallbackArgs>
     {
     }
