@@ -12,6 +12,11 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
     }
 
+    public class RectOffset
+    {
+        public int bottom { get; set; }
+    }
+
     public enum TextAnchor { UpperLeft = 0, UpperRight = 2 }
 
     [Flags] public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
@@ -45,10 +50,27 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
         }
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            var s = WorldToScreenPoint(p);
+            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
+        }
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
             var c = transform.position;
             return new Vector3((s.x - Screen.width / 2f) * UnitsPerPixel + c.x, (s.y - Screen.height / 2f) * UnitsPerPixel + c.y, s.z + c.z);
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        // With no camera (a screen-space overlay canvas) world and screen coordinates are the same.
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            var c = new Vector3[4];
+            rect.GetWorldCorners(c);
+            return screenPoint.x >= c[0].x && screenPoint.x <= c[2].x && screenPoint.y >= c[0].y && screenPoint.y <= c[2].y;
         }
     }
 

@@ -59,6 +59,8 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
+        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
+
         public Transform Find(string n)
         {
             Transform cur = this;
