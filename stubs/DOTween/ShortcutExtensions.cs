@@ -28,3 +28,12 @@ namespace DG.Tweening
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
     }
 }
+
+namespace DG.Tweening
+{
+    // Stand-in for DOTween's sprite module.
+    public static class DOTweenModuleSprite
+    {
+        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) => Lerp.Fade(target, () => target.color, c => target.color = c, endValue, duration);
+    }
+}

@@ -1,9 +1,7 @@
-// Stand-in for two UnityEngine types that the UI layout stand-ins need (written on issue 4; they
-// belong with the engine stand-in and move there when it has them): TextAnchor and RectOffset.
+// Stand-in for a UnityEngine type that the UI layout stand-ins need (written on issue 4; they
+// belong with the engine stand-in and move there when it has them): RectOffset (TextAnchor came with issue 3).
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperRight }
-
     public class RectOffset
     {
         public int bottom { get; set; }
