@@ -32,11 +32,11 @@ namespace DG.Tweening
             Lerp.Make(null, () => getter(), v => setter(v), endValue, duration);
 
         /// <summary>Kills every top-level tween whose id or target is targetOrId; answers how many.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
+        public static int Kill(object targetOrId)
         {
             int n = 0;
             foreach (var t in TweenManager.All.ToArray())
-                if (t.active && (Equals(t.id, targetOrId) || ReferenceEquals(t.target, targetOrId))) { t.Kill(complete); n++; }
+                if (t.active && (Equals(t.id, targetOrId) || ReferenceEquals(t.target, targetOrId))) { t.Kill(); n++; }
             return n;
         }
     }
@@ -101,9 +101,7 @@ namespace DG.Tweening
     {
         public static T Play<T>(this T t) where T : Tween { if (t != null && t.active && !t.isComplete) t.isPlaying = true; return t; }
         public static void Kill(this Tween t, bool complete = false) => t?.Kill(complete);
-        public static void Complete(this Tween t) => t?.Complete();
-        public static void Restart(this Tween t, bool includeDelay = true) => t?.Restart(includeDelay);
-        public static float Duration(this Tween t, bool includeLoops = true) => t == null ? 0 : t.Duration(includeLoops);
+        public static float Duration(this Tween t) => t == null ? 0 : t.Duration();
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => t == null ? null : t.WaitForCompletion();
     }
 }

@@ -16,7 +16,7 @@ namespace DG.Tweening
 
         public void DOPlay() => tween.Play();
         public void DOPause() { if (tween != null) tween.isPlaying = false; }
-        public void DORestart() => tween.Restart();
+        public void DORestart() => tween?.Restart();
         public void DOKill() => tween.Kill();
     }
 }

@@ -14,8 +14,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        public object id;
-        public object target;
+        internal object id, target;
         internal float delay, duration, delayElapsed, fullPosition;
         internal int loops = 1;
         internal LoopType loopType;
@@ -23,7 +22,7 @@ namespace DG.Tweening
         internal Sequence parent;
         internal Ease ease = Ease.OutQuad;
         internal float overshoot = 1.70158f;
-        internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+        internal TweenCallback onStart, onPlay, onComplete, onKill;
 
         // Whole span inside a sequence: delay plus every loop (endless loops count once there).
         internal float Span => delay + duration * (loops < 0 ? 1 : Math.Max(1, loops));
@@ -90,14 +89,12 @@ namespace DG.Tweening
                 if (to < loopEnd || loop == n - 1) { RenderIn(loop, to, callbacks); fullPosition = to; break; }
                 RenderIn(loop, loopEnd, callbacks);
                 fullPosition = loopEnd;
-                if (callbacks) Call(onStepComplete);
                 if (loopType == LoopType.Restart) RenderStart();
             }
-            if (callbacks) Call(onUpdate);
             if (n > 0 && fullPosition >= total && !isComplete)
             {
                 isComplete = true;
-                if (callbacks) { Call(onStepComplete); Call(onComplete); }
+                if (callbacks) Call(onComplete);
             }
         }
         int LoopOf(float pos, int n)
@@ -155,26 +152,17 @@ namespace DG.Tweening
             if (isComplete) { if (autoKill) Kill(); else isPlaying = false; }
         }
 
-        internal void Rewind(bool includeDelay)
+        internal void Restart()
         {
             if (!active) return;
-            isPlaying = false;
             if (startupDone) Goto(0, false);
-            isComplete = false;
-            if (includeDelay) delayElapsed = 0;
+            isComplete = false; delayElapsed = 0; isPlaying = true;
         }
 
-        internal void Restart(bool includeDelay)
-        {
-            if (!active) return;
-            Rewind(includeDelay);
-            isPlaying = true;
-        }
-
-        internal float Duration(bool includeLoops)
+        internal float Duration()
         {
             if (this is Sequence s) s.Measure();
-            return includeLoops ? (loops < 0 ? float.PositiveInfinity : duration * LoopCount) : duration;
+            return loops < 0 ? float.PositiveInfinity : duration * LoopCount;
         }
 
         sealed class Waiter : CustomYieldInstruction
@@ -186,10 +174,9 @@ namespace DG.Tweening
         internal CustomYieldInstruction WaitForCompletion() => new Waiter(this);
     }
 
-    public class Tweener : Tween
+    public abstract class Tweener : Tween
     {
         internal Tweener() { }
-        internal override void Render(float pos, bool callbacks) { }
     }
 
     // A tweener of one value of type T read through a getter and written through a setter.
