@@ -1,12 +1,8 @@
 using System.Text;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
-using Playsimple;
-using Playsimple.Ads;
-using Playsimple.Mime;
 using WELREREN;
 using WellaLor;
-using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +11,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using AdvancedInputFieldPlugin;
-using WellaLor.Services;
 
 public class ChatScreen : PopupScreen
 {

@@ -1,5 +1,5 @@
-// Stand-in for a UnityEngine type that the UI layout stand-ins need (written on issue 4; they
-// belong with the engine stand-in and move there when it has them): RectOffset (TextAnchor came with issue 3).
+// Stand-in for UnityEngine.RectOffset, which the UI layout stand-ins need (written on issue 4; it
+// belongs with the engine stand-in and moves there when it has it).
 namespace UnityEngine
 {
     public class RectOffset

@@ -32,8 +32,8 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
         where TItemViewsHolder : BaseItemViewsHolder
     {
         [SerializeField] protected TParams _Params = Activator.CreateInstance<TParams>();
-        readonly List<TItemViewsHolder> holders = new List<TItemViewsHolder>();
-        int itemsCount;
+        [NonSerialized] readonly List<TItemViewsHolder> holders = new List<TItemViewsHolder>();
+        [NonSerialized] int itemsCount;
 
         protected virtual void Awake() { }
         protected virtual void Start() => Content();
@@ -91,7 +91,7 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
             if (scrollRect == null || itemsCount < 2) return;
             float t = Mathf.Clamp01(itemIndex / (itemsCount - 1f));
             if (scrollRect.horizontal) scrollRect.horizontalNormalizedPosition = t;
-            else scrollRect.verticalNormalizedPosition = 1f - t;
+            if (scrollRect.vertical) scrollRect.verticalNormalizedPosition = 1f - t;
         }
     }
 }
