@@ -20,12 +20,10 @@ namespace DG.Tweening
 {
     public static class DOTween
     {
-        public static void Init(bool recycleAllByDefault = false, bool useSafeMode = true, LogBehaviour logBehaviour = LogBehaviour.ErrorsOnly) { }
+        public static void Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour) { }
 
         public static Sequence Sequence() => TweenManager.Add(new Sequence());
 
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            Lerp.Make(null, () => getter(), v => setter(v), endValue, duration);
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) =>
             Lerp.Make(null, () => getter(), v => setter(v), endValue, duration);
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
@@ -49,9 +47,9 @@ namespace DG.Tweening
         internal static Tweener Make(object target, Func<float> get, Action<float> set, float end, float duration) =>
             Reg(new ValueTweener<float>(get, set, end, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b) { target = target });
         internal static Tweener Make(object target, Func<Vector2> get, Action<Vector2> set, Vector2 end, float duration) =>
-            Reg(new ValueTweener<Vector2>(get, set, end, duration, Vector2.LerpUnclamped, (a, b) => a + b) { target = target });
+            Reg(new ValueTweener<Vector2>(get, set, end, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b) { target = target });
         internal static Tweener Make(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration) =>
-            Reg(new ValueTweener<Vector3>(get, set, end, duration, Vector3.LerpUnclamped, (a, b) => a + b) { target = target });
+            Reg(new ValueTweener<Vector3>(get, set, end, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b) { target = target });
         internal static Tweener Make(object target, Func<Color> get, Action<Color> set, Color end, float duration) =>
             Reg(new ValueTweener<Color>(get, set, end, duration,
                 (a, b, t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t),
@@ -70,8 +68,8 @@ namespace DG.Tweening
         internal static Tweener Punch(object target, Func<Vector3> get, Action<Vector3> set, Vector3 punch, float duration, int vibrato, float elasticity)
         {
             var t = (ValueTweener<Vector3>)Make(target, get, set, Vector3.zero, duration);
-            float k = Mathf.Clamp01(elasticity), n = Math.Max(1, vibrato);
-            t.offset = p => { float s = Mathf.Sin(p * Mathf.PI * n); return punch * ((1 - p) * (s < 0 ? s * k : s)); };
+            float k = Math.Clamp(elasticity, 0f, 1f), n = Math.Max(1, vibrato);
+            t.offset = p => { float s = MathF.Sin(p * MathF.PI * n); return punch * ((1 - p) * (s < 0 ? s * k : s)); };
             t.ease = Ease.Linear;
             return t;
         }

@@ -18,11 +18,11 @@ namespace DG.Tweening
         public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false) => Lerp.Make(t, () => t.localPosition.y, v => { var p = t.localPosition; p.y = v; t.localPosition = p; }, endValue, duration);
 
         public static Tweener DORotate(this Transform t, Vector3 endValue, float duration) => Lerp.Rotate(t, () => t.eulerAngles, v => t.eulerAngles = v, endValue, duration);
-        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration) => Lerp.Rotate(t, () => t.localEulerAngles, v => t.localEulerAngles = v, endValue, duration);
+        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration) => Lerp.Rotate(t, () => t.localRotation.eulerAngles, v => t.localRotation = Quaternion.Euler(v), endValue, duration);
 
         public static Tweener DOPunchScale(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) => Lerp.Punch(t, () => t.localScale, v => t.localScale = v, punch, duration, vibrato, elasticity);
         public static Tweener DOPunchPosition(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1, bool snapping = false) => Lerp.Punch(t, () => t.localPosition, v => t.localPosition = v, punch, duration, vibrato, elasticity);
-        public static Tweener DOPunchRotation(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) => Lerp.Punch(t, () => t.localEulerAngles, v => t.localEulerAngles = v, punch, duration, vibrato, elasticity);
+        public static Tweener DOPunchRotation(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) => Lerp.Punch(t, () => t.localRotation.eulerAngles, v => t.localRotation = Quaternion.Euler(v), punch, duration, vibrato, elasticity);
 
         /// <summary>Kills the tweens whose target is this component; answers how many.</summary>
         public static int DOKill(this Component target) => DOTween.Kill(target);

@@ -38,9 +38,9 @@ namespace DG.Tweening
         {
             switch (e)
             {
-                case Ease.InSine: return 1 - Mathf.Cos(t * Mathf.PI / 2);
-                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2);
-                case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1) / 2;
+                case Ease.InSine: return 1 - MathF.Cos(t * MathF.PI / 2);
+                case Ease.OutSine: return MathF.Sin(t * MathF.PI / 2);
+                case Ease.InOutSine: return -(MathF.Cos(MathF.PI * t) - 1) / 2;
                 case Ease.InQuad: return t * t;
                 case Ease.OutQuad: return 1 - (1 - t) * (1 - t);
                 case Ease.OutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
@@ -73,7 +73,7 @@ namespace DG.Tweening
             if (!startupDone) { startupDone = true; Startup(); }
             int n = LoopCount;
             float total = n < 0 ? float.MaxValue : duration * n;
-            to = Mathf.Clamp(to, 0, total);
+            to = Math.Clamp(to, 0, total);
             if (callbacks && !started) { started = true; Call(onStart); Call(onPlay); }
             if (to < fullPosition)
             {
@@ -205,7 +205,7 @@ namespace DG.Tweening
         internal override void Render(float pos, bool callbacks)
         {
             if (!active && parent == null) return;
-            float t = duration <= 0 ? 1 : Mathf.Clamp01(pos / duration);
+            float t = duration <= 0 ? 1 : Math.Clamp(pos / duration, 0f, 1f);
             try { setter(offset != null ? (t >= 1 ? from : add(from, offset(t))) : lerp(from, to, Evaluate(ease, t, overshoot))); }
             catch (Exception) { if (parent == null) { active = false; isPlaying = false; TweenManager.Remove(this); } }
         }

@@ -1,4 +1,5 @@
 // Stand-in for DOTween's UI module (DOTweenModuleUI): tweens of CanvasGroup, RectTransform and the UI components.
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,7 +10,7 @@ namespace DG.Tweening
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) => Lerp.Make(target, () => target.alpha, v => target.alpha = v, endValue, duration);
         public static Tweener DOFade(this Graphic target, float endValue, float duration) => Lerp.Fade(target, () => target.color, c => target.color = c, endValue, duration);
         public static Tweener DOColor(this Graphic target, Color endValue, float duration) => Lerp.Make(target, () => target.color, c => target.color = c, endValue, duration);
-        public static Tweener DOFillAmount(this Image target, float endValue, float duration) => Lerp.Make(target, () => target.fillAmount, v => target.fillAmount = v, Mathf.Clamp01(endValue), duration);
+        public static Tweener DOFillAmount(this Image target, float endValue, float duration) => Lerp.Make(target, () => target.fillAmount, v => target.fillAmount = v, Math.Clamp(endValue, 0f, 1f), duration);
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false) =>
             Lerp.Make(target, () => target.anchoredPosition, v => target.anchoredPosition = Snap(v, snapping), endValue, duration);
@@ -35,7 +36,7 @@ namespace DG.Tweening
             Lerp.Make(target, () => new Vector2(target.preferredWidth, target.preferredHeight),
                 v => { v = Snap(v, snapping); target.preferredWidth = v.x; target.preferredHeight = v.y; }, endValue, duration);
 
-        static float Snap(float v, bool snapping) => snapping ? Mathf.Round(v) : v;
-        static Vector2 Snap(Vector2 v, bool snapping) => snapping ? new Vector2(Mathf.Round(v.x), Mathf.Round(v.y)) : v;
+        static float Snap(float v, bool snapping) => snapping ? MathF.Round(v) : v;
+        static Vector2 Snap(Vector2 v, bool snapping) => snapping ? new Vector2(MathF.Round(v.x), MathF.Round(v.y)) : v;
     }
 }
