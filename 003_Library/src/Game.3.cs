@@ -240,7 +240,7 @@ public static partial class Game
         conn.SendRequest(Constants.GAME_SERVER, mainObj, false, null, true);
     }
 
-    public static void Nudge(string oppRefId, MultiPlayerGame mpGame, GameObject panel = null, callback playNudgeAnimation = null, bool isInGame = false)
+    public static void Nudge(string oppRefId, MultiPlayerGame mpGame, GameObject panel = null, UIController.callback playNudgeAnimation = null, bool isInGame = false)
     {
         SoundController.data.playTap();
         // Once a refid is in nudgedPlayers, further taps only show the recent-nudge notice and

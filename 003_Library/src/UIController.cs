@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using AssetLoader = Game.AssetLoader;
 
 public partial class UIController : MonoBehaviour
 {
