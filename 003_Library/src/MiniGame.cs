@@ -10,7 +10,7 @@ using StateMachine;
 /// events are not persisted. Ordering sorts by LastPlayed, most recent first, and equality uses
 /// GameId only.
 /// </summary>
-public class MiniGame : IStateMachineSaver<MiniGameStateMachineManager.GameStates, MiniGameStateMachineManager.Events>, IStateMachineLoader<MiniGameStateMachineManager.GameStates, MiniGameStateMachineManager.Events>, IComparable<MiniGame>, IEqualityComparer<MiniGame>
+public abstract class MiniGame : IStateMachineSaver<MiniGameStateMachineManager.GameStates, MiniGameStateMachineManager.Events>, IStateMachineLoader<MiniGameStateMachineManager.GameStates, MiniGameStateMachineManager.Events>, IComparable<MiniGame>, IEqualityComparer<MiniGame>
 {
     
     public enum CompletionType
@@ -20,6 +20,15 @@ public class MiniGame : IStateMachineSaver<MiniGameStateMachineManager.GameState
         LOST,
         DRAW
     }
+
+    // Each kind of mini-game supplies its own rules; the turn states call these on entry and exit.
+    public abstract bool CheckForGameCompletion();
+    public abstract void PerformPlayerTurnStateEntryTasks();
+    public abstract void PerformPlayerTurnStateExitTasks();
+    public abstract void PerformBotTurnStateEntryTasks();
+    public abstract void PerformBotTurnStateExitTasks();
+    public abstract CompletionType GetGameCompletionType();
+    public abstract void PerFormCompletedGameTasks();
 
     public void SaveCurrentState(IInitializable<MiniGameStateMachineManager.GameStates> currentStateId)
     {
