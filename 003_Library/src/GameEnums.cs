@@ -39,8 +39,8 @@ public enum LB_PLAYER_RANK { ACE, KING, QUEEN, THIRD, BRONZE, RANK4TO5, RANK6TO1
 
 public enum LEADERBOARD_STATE { INACTIVE, ACTIVE }
 
-/// <summary>Values of LeaderboardDataManager.GetIntroPopupIndex() (-1: no intro popup).</summary>
-public enum LbState { LeaderboardIntro, LeaderboardResultsForUser }
+/// <summary>Values of LeaderboardDataManager.GetIntroPopupIndex() (the intro popup variant; -1: none).</summary>
+public enum LbState { LeaderboardResultsForUser = 4 }
 
 /// <summary>Leaderboard notifications; the values are NotifPanel's notif types.</summary>
 public enum NotifType

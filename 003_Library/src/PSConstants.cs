@@ -14,6 +14,8 @@ public static class PSConstants
 
     public static readonly string LOGIN_SERVER_LOGIN = Setting("LOGIN_SERVER_LOGIN", "https://login-server.example/login");
     public static readonly string LOGIN_SERVER_REST = Setting("LOGIN_SERVER_REST", "https://login-server.example/rest");
+    /// <summary>Where downloaded config files (the leaderboard schedule) live.</summary>
+    public static readonly string CONFIG_SERVER = Setting("CONFIG_SERVER", "https://config-host.example/misc_web_server/configs");
     public static readonly string TRACKING_SERVER = Setting("TRACKING_SERVER", "https://tracking-server.example/track");
 
     /// <summary>
