@@ -128,8 +128,6 @@ public static class QuestParam
     public enum TdlsDir { }
 }
 
-public enum AdType { Banner, StaticInterstitial, IS, Rewarded, RV_V1 }
-
 public enum MediationType { Mopub, Ironsource }
 
 public enum WowMomentsTypes { }
