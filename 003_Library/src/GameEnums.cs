@@ -182,3 +182,22 @@ public static class PowerupsController { public const int POWERUP_REWARD_VID_MUL
 
 /// <summary>Game.GameDataLoadedAction: a handler answers whether it handled the loaded data.</summary>
 public delegate bool GameDataLoadedDelegate();
+
+public static class Localization
+{
+    /// <summary>Message keys of the in-play notification (passed by name).</summary>
+    public enum LOCALIZATION_FROM_KEY { noInternet }
+}
+
+public static class GameUtil
+{
+    /// <summary>Codes that stand in a turn's word indices when it ended without a word (-1 pass, -2 swap).</summary>
+    public enum SubmitSpecialCases { Timer = -4, Resign = -3 }
+}
+
+public static class GeneralConstants
+{
+    public const int SECONDS_IN_MINUTE = 60, SECONDS_IN_DAY = 86400, SECONDS_IN_THREE_DAYS = 3 * SECONDS_IN_DAY;
+}
+
+public static class Platforms { public const int iOS = PSConstants.PLATFORM_IOS; }

@@ -424,7 +424,7 @@ public class Requirements
                 {
                     typeof(MiniPowerUpCard), new PopupConfigData
                     {
-                        requirements = () => GameController.turnPlayedOnGameboard && GameController.IsCurrentGameInProgress && Economy.TotalCash >= PowerupDataManager.GetPowerupPurchaseValue ((PowerupType)GameController.powerupType) && !Game.MiniPowerupCardSeen && GameController.WillShowMiniPowerUpCardPopup(),
+                        requirements = () => GameController.turnPlayedOnGameboard && GameController.IsCurrentGameInProgress && Economy.TotalCash >= PowerupDataManager.GetPowerupPurchaseValue ((PowerupTypes)GameController.powerupType) && !Game.MiniPowerupCardSeen && GameController.WillShowMiniPowerUpCardPopup(),
                         priority = () => 38,
                         initParameters = () => { return new object[] { GameController.powerupType }; },
                     }
