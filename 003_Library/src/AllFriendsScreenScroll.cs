@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using frame8.Logic.Misc.Visual.UI;
-using frame8.Logic.Misc.Visual.UI.MonoBehaviours;
 using frame8.ScrollRectItemsAdapter.Util;
-using frame8.ScrollRectItemsAdapter.Util.FramerateSpy;
 using Library;
 using WELREREN;
 using UnityEngine;
 using UnityEngine.UI;
+using frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
 
 /// <summary>
 /// Recycling friends list. The adapter's data holds either all friends sorted by name or the
