@@ -129,6 +129,7 @@ namespace UnityEngine
             var file = Find(folder, name);
             if (file == null) return null;
             var ext = Path.GetExtension(file).ToLowerInvariant();
+            if (ext == ".asset") return LoadScriptableObject(file, type ?? typeof(Object));
             if (type == null || type == typeof(Object))
                 type = TextExt.Contains(ext) || ext == "" ? typeof(TextAsset) : ImageExt.Contains(ext) ? typeof(Texture2D)
                     : AudioExt.Contains(ext) ? typeof(AudioClip) : FontExt.Contains(ext) ? typeof(Font) : ext == ".spriteatlas" ? typeof(U2D.SpriteAtlas) : null;
@@ -140,6 +141,19 @@ namespace UnityEngine
                 foreach (var line in File.ReadAllLines(file)) if (line.Trim() != "") atlas.Add(line.Trim());
             if (asset != null) asset.name = Path.GetFileNameWithoutExtension(file);
             return asset;
+        }
+
+        // A ScriptableObject asset (.asset) is JSON: "m_Script" names its class, the other keys are its serialized fields.
+        static Object LoadScriptableObject(string file, Type type)
+        {
+            var json = File.ReadAllText(file);
+            var script = (string)Newtonsoft.Json.Linq.JObject.Parse(json)["m_Script"];
+            var t = script == null ? null : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script)).FirstOrDefault(x => x != null);
+            if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t) || !type.IsAssignableFrom(t)) return null;
+            var so = ScriptableObject.CreateInstance(t);
+            JsonUtility.Overwrite(json, so);
+            so.name = Path.GetFileNameWithoutExtension(file);
+            return so;
         }
     }
 

@@ -1,0 +1,167 @@
+// The start: does the Unity player's part and no more. It registers the builders of the game's two scenes,
+// loads scene 0 and runs the frame loop until the game quits or for the number of frames given as the first argument.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using ZallaVan;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
+        // The data shipped with the game (asset bundles as folders) sits beside the program.
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH")))
+            Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
+
+        UnityEngine.SceneManagement.SceneManager.Register("Splash", 0, BuildSplash);
+        UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, BuildLoginScene);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        int ran = FrameLoop.Run(frames);
+        Console.WriteLine("Host: " + ran + " frames run" + (FrameLoop.HasQuit ? ", the game quit." : "."));
+        return 0;
+    }
+
+    // Scene 0: the splash. Scene loads LoginScene once the splash panel reports its animation complete;
+    // the stand-in plays no clips, so the panel carries the game's clip-less SplashAnimationStatic.
+    static void BuildSplash()
+    {
+        var root = Root("Splash");
+        var scene = Add<Scene>(root);
+        scene.tipsText = Add<TMPro.TextMeshProUGUI>(Child("TipsText", root));
+        var panel = Child("SplashAnimationPanel", root, false);
+        Add<SplashAnimationStatic>(panel);
+        Set(scene, "splashAnimationPanel", panel);
+        Set(scene, "loadingPanel", Child("LoadingPanel", root, false));
+        Set(scene, "screenTransform", Child("Screen", root).transform);
+        root.SetActive(true);
+    }
+
+    // LoginScene: the scene-level components the code reads through `instance` and that no code creates.
+    static void BuildLoginScene()
+    {
+        var camera = Root("Main Camera");
+        camera.tag = "MainCamera";
+        Add<Camera>(camera);
+        var mainCanvas = CanvasRoot("Canvas");
+        var animatingCanvas = CanvasRoot("AnimatingCanvas");
+        var popupCanvas = CanvasRoot("PopupCanvas");
+        var tweenedCanvas = CanvasRoot("TweenedCanvas");
+        var unstretchedTweenedCanvas = CanvasRoot("UnstretchedTweenedCanvas");
+        var unstretchedPopupCanvas = CanvasRoot("UnstretchedPopupCanvas");
+        var eventSystem = Root("EventSystem");
+
+        // Awake order: the loaders and services first, the controllers that read them last.
+        var roots = new List<GameObject> { camera, mainCanvas, animatingCanvas, popupCanvas, tweenedCanvas, unstretchedTweenedCanvas, unstretchedPopupCanvas, eventSystem };
+        GameObject Single<T>() where T : MonoBehaviour { var go = Root(typeof(T).Name); Add<T>(go); roots.Add(go); return go; }
+
+        Single<WarsAssetLoader>();
+        Single<ConnectionWrapper>();
+        Single<Track>();
+        Single<TimeManager>();
+        Single<IntentReceiver>();
+        Single<NativeCallbackManager>();
+        Single<FirebaseDynamicLink>();
+        Single<FaceBookInitializer>();
+        Single<FirebaseNotificationInitializer>();
+        Single<FirebaseDB>();
+        Single<AdjustWrapper>();
+        var adNetwork = Single<AdNetwork>().GetComponent<AdNetwork>();
+        Set(adNetwork, "_scripatableObject", new AssetBundleReference<AdNetworkConfigScripatableObject> { BundleName = WarsAssetLoader.CONTENT_ASSET_BUNDLE, AssetName = "AdNetworkConfig" });
+        var sound = Single<SoundController>().GetComponent<SoundController>();
+        sound.soundSource = Add<AudioSource>(sound.gameObject);
+        sound.soundSourceBackground = Add<AudioSource>(sound.gameObject);
+        Single<KeyboardController>();
+        Single<WELRERENThemeEngine>();
+        Single<WeeklyQuests>();
+        Single<UserObjectLoader>();
+        Single<LocalNotifHandler>();
+        Single<LoadImage>();
+        Single<ContactManager>();
+        Single<BroadcastController>();
+        Single<ResponseTimeTraining>();
+        Single<ActionSequenceManager>();
+        Single<Managers>();
+
+        var screens = Single<ScreenManager>().GetComponent<ScreenManager>();
+        Set(screens, "popupCanvas", popupCanvas.transform);
+        Set(screens, "tweenedCanvas", tweenedCanvas.transform);
+        Set(screens, "unstrechedtweenedCanvas", unstretchedTweenedCanvas.transform);
+        Set(screens, "unstrechedPopupCanvas", unstretchedPopupCanvas.transform);
+
+        var ui = Single<UIController>().GetComponent<UIController>();
+        ui.mainCamera = camera;
+        ui.mainCanvas = mainCanvas;
+        ui.animatingCanvas = animatingCanvas;
+        ui.eventSystem = eventSystem;
+        ui.homeCanvas = Child("HomeCanvas", mainCanvas);
+        ui.loadingIconScreen = Child("LoadingIconScreen", mainCanvas, false);
+        ui.loadingAnimationPanel = Child("LoadingAnimationPanel", mainCanvas, false);
+
+        foreach (var go in roots) go.SetActive(true);
+    }
+
+    // A scene object is built inactive, so no Awake runs until the whole scene is wired, as when Unity loads a scene.
+    static GameObject Root(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    static GameObject CanvasRoot(string name)
+    {
+        var go = Root(name);
+        go.AddComponent<RectTransform>();
+        Add<Canvas>(go);
+        return go;
+    }
+
+    static GameObject Child(string name, GameObject parent, bool active = true)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(active);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static T Add<T>(GameObject go) where T : Component
+    {
+        var c = go.AddComponent<T>();
+        if (c.GetType().Assembly != typeof(Component).Assembly) Deserialize(c, 0);
+        return c;
+    }
+
+    // Sets a serialized field, public or private, as the scene file does.
+    static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(target, value); return; }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    // What loading a scene gives a game script's serialized fields that the scene leaves unset: strings are empty,
+    // lists and arrays are empty, and [Serializable] classes of the game are new instances; object references stay null.
+    static void Deserialize(object target, int depth)
+    {
+        for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(target) != null) continue;
+                var ft = f.FieldType;
+                object value = ft == typeof(string) ? ""
+                    : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+                    : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft)
+                    : ft.IsClass && ft.IsSerializable && !ft.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                      && !(ft.Namespace ?? "").StartsWith("System") && ft.GetConstructor(Type.EmptyTypes) != null && depth < 7 ? Activator.CreateInstance(ft) : null;
+                if (value == null) continue;
+                f.SetValue(target, value);
+                if (!(value is string) && !(value is System.Collections.IEnumerable)) Deserialize(value, depth + 1);
+            }
+    }
+}
