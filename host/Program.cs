@@ -99,6 +99,8 @@ static class Program
         ui.homeCanvas = Child("HomeCanvas", mainCanvas);
         ui.loadingIconScreen = Child("LoadingIconScreen", mainCanvas, false);
         ui.loadingAnimationPanel = Child("LoadingAnimationPanel", mainCanvas, false);
+        ui.notifPanel = Child("NotifPanel", mainCanvas);
+        ui.notifPanelComp = Add<NotifPanel>(ui.notifPanel);
 
         foreach (var go in roots) go.SetActive(true);
     }
