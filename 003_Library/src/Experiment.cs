@@ -91,6 +91,11 @@ public class Variant
 /// </summary>
 public class Experiment
 {
+    /// <summary>Variant values of on/off experiments: 0 is the control.</summary>
+    public enum HowToPlayV4 { Disabled, Enabled }
+    public enum NextGameAutoPopup { Disabled }
+    public enum PickOpponents { Disabled, Enabled }
+
     private string expName = "";
 
     private int version = 0;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class IosIDFAV2
@@ -464,7 +465,7 @@ public class IosIDFAV2
     {
         // OSSupportsATT is always false, so this branch never runs and only the skip warning is
         // logged.
-        if(PSUtil.GetPlatform() == RuntimePlatform.OSXPlayer && OSSupportsATT)
+        if(PSUtil.GetPlatform() == 1 && OSSupportsATT)
         {
             CurrentAttStatus =
                 (AttStatus) com.adjust.sdk.Adjust.getAppTrackingAuthorizationStatus();
@@ -487,6 +488,49 @@ public class IosIDFAV2
     }
     
     public static bool OSSupportsATT => false;
+
+    /// <summary>
+    /// The player's ATT variant (the same experiment as IosIdfaV3), and each variant's settings.
+    /// </summary>
+    public static int Variant => Experiments.IosIdfaV3;
+    public static IdfaRuntimeData VarData => GetVarData(Variant);
+    public static IdfaRuntimeData Var1Data => GetVarData(1);
+    public static IdfaRuntimeData Var3Data => GetVarData(3);
+
+    private static readonly Dictionary<int, IdfaRuntimeData> _varData = new Dictionary<int, IdfaRuntimeData>();
+
+    /// <summary>
+    /// Runtime.IdfaAttV2 holds one row per setting with one entry per variant, so a variant's
+    /// settings are column variant - 1. Built once per variant.
+    /// </summary>
+    private static IdfaRuntimeData GetVarData(int variant)
+    {
+        if (!_varData.TryGetValue(variant, out var data))
+            _varData[variant] = data = new IdfaRuntimeData(Runtime.IdfaAttV2.Where(row => variant > 0 && row.Count >= variant).Select(row => row[variant - 1]).ToList());
+        return data;
+    }
+
+    /// <summary>
+    /// Opens the second pseudo-native popup with the variant's texts; the flags tell which answer
+    /// led here.
+    /// </summary>
+    public static void ShowNativePopup2(int playerVariant, bool fromYesOnFirstNative, bool fromNoOnFirstNative, bool fromYesOnInGameVar2 = false, bool fromYesOnInGameVar3 = false)
+    {
+        var texts = GetVarData(playerVariant).PseudoNative2TextDict;
+        PSScreenManager.ShowPopup<IosIDFAV2PseudoNativePopup>(new IosIDFAV2PseudoNativePopup.IosIDFAV2PseudoNativePopupData
+        {
+            PlayerVariant = playerVariant,
+            PopupNumber = 2,
+            TitleText = texts["title"],
+            SubtitleText = texts["subtitle"],
+            YesCtaText = texts["yes"],
+            NoCtaText = texts["no"],
+            FromYesOnFirstNative = fromYesOnFirstNative,
+            FromNoOnFirstNative = fromNoOnFirstNative,
+            FromYesOnInGameVar2 = fromYesOnInGameVar2,
+            FromYesOnInGameVar3 = fromYesOnInGameVar3
+        });
+    }
 
     public static bool OSHasAttStatus{
         get{ return false; }

@@ -27,11 +27,17 @@ public class Util : PSUtil
     public static bool shouldInitializeNotifications = true;
     public static bool sameAdwallSession = false;
 
+    private const int TAG = Logger.TAG_WORD_WARS;
+    public enum SCREENS { MESSAGE_CENTER_SCREEN = 25 }
+
     public static int CurScreen
     {
         get { return curScreen; }
         set { curScreen = value; }
     }
+
+    /// <summary>True when the theme a view was set up in is no longer the theme engine's current one.</summary>
+    public static bool PrimeIsThemeDirty(WELREREN.WELRERENThemes theme) => theme != WELRERENThemeEngine.currentTheme.Theme;
 
     static string persistentDataPath = "";
 
@@ -834,7 +840,7 @@ public class Util : PSUtil
         currentActivity.Call("startActivity", jChooser);
     }
     //function which tells if the user has played within last X days or not
-    public static bool hasPlayedInLastXDays(string refid, int x)
+    public static bool hasPlayedInLastXDays(string refid, int x = 7)
     {
         ProfileData playerProfile = ProfileManager.GetProfileData(refid, false);
         if (playerProfile == null)
@@ -1764,7 +1770,7 @@ public class Util : PSUtil
         return v;
     }
 
-    public static void ShareTo(string application, string url, string message, string file, string trackG = "")
+    public static void ShareTo(string application, string url, string message, string file = "", string trackG = "")
     {
         // Check for internet connectivity
         if (!UIController.instance.CheckForInternet())
@@ -1977,7 +1983,7 @@ public class Util : PSUtil
         return players[0];
     }
 
-    public static void EnableUserInputs(bool enable)
+    public static void EnableUserInputs(bool enable = true)
     {
         if (UIController.instance != null)
         {
@@ -2721,7 +2727,7 @@ public class Util : PSUtil
     }
 
     // Cuts the string down to the given length
-    public static string MinifyStringByLength(string responseLog, int len)
+    public static string MinifyStringByLength(string responseLog, int len = 50)
     {
         if (string.IsNullOrEmpty(responseLog))
         {
