@@ -193,6 +193,12 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
         }
     }
     public int GameStatus { get { return gameStatus; } set { gameStatus = value; } }
+    /// <summary>GameStatus values by outcome (a timeout of one player is the other's win).</summary>
+    public enum GAME_STATUS
+    {
+        PLAYER1_WON = global::GameStatus.WonP1, PLAYER2_WON = global::GameStatus.WonP2, PLAYER1_QUIT = global::GameStatus.ResignedP1, PLAYER2_QUIT = global::GameStatus.ResignedP2,
+        PLAYER1_WON_BY_TIMEOUT = global::GameStatus.ResultTimedOutP2, PLAYER2_WON_BY_TIMEOUT = global::GameStatus.ResultTimedOutP1
+    }
     public char[,] GridMatrix { get { return gridMatrix; } set { gridMatrix = value; } }
     public char[,] GridClone { get { return gridClone; } set { gridClone = value; } }
     public List<Move> PossibleMoves { get { return possibleMoves; } }
@@ -1452,7 +1458,7 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
                         if (GameController.CheckIfGameBoardIsActiveOrNot(this) && GameController.currentGame.GameId == this.GameId)
                         {
                             GameController.data.CheckAndComputePossibleMoves();
-                            GameController.data.UpdateGameBoard(this, true);
+                            GameController.data.UpdateGameBoard(this);
                         }
                         else
                         {

@@ -622,8 +622,8 @@ public class PSScreenManager : MonoBehaviour
                     {
                         GameObject tempObject = screenBase.gameObject;
                         tempObject.transform.SetParent(GetTopMostBaseScreen().transform);
-                        tempObject.transform.localScale = WellaLor.Constants.VECTOR3_ONE;
-                        tempObject.GetComponent<RectTransform>().anchoredPosition = WellaLor.Constants.VECTOR3_ZERO;
+                        tempObject.transform.localScale = Constants.VECTOR3_ONE;
+                        tempObject.GetComponent<RectTransform>().anchoredPosition = Constants.VECTOR3_ZERO;
                     }
                     else
                     {

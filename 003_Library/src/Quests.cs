@@ -76,6 +76,9 @@ public class Quests : QuestsWrapper
         followInstagram
     }
 
+    /// <summary>Weekly quest tasks (QUEST_TYPES numbers) that sharing a new game's link on Messenger advances.</summary>
+    public enum WeeklyQuestTask { messengerMultiplayer = QUEST_TYPES.QUEST_TYPE_INVITE_FRIEND, multiplayerWordsPlayed = QUEST_TYPES.QUEST_TYPE_SEND_CHALLENGE }
+
     public enum QuestCenterQuestStatus
     {
         QuestNotStarted = 0,
