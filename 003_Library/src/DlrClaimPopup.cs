@@ -56,7 +56,7 @@ public class DlrClaimPopup : PopupScreen {
                 .Replace("%QTY%", _popupData.subsRewardItemQty + "")
                 .Replace("%RWD%", DailyLoginPopup.PowerupNameMap[_popupData.subsRewardItemText]);
 
-            subsDisplayArt.sprite = Game.LoadPowerupSprite(_popupData.subsRewardItemText, false);
+            subsDisplayArt.sprite = PowerupUIManager.LoadPowerupSprite(_popupData.subsRewardItemText, false);
         } else {
             subsDisplaySection.SetActive(false);
         }
@@ -74,14 +74,14 @@ public class DlrClaimPopup : PopupScreen {
                 rewardQty.text = DailyLoginRewardsManager.rewardsData[_popupData.streakDays].RewardCount.ToString();
                 switch(rewardType) {
                     case DailyLoginRewardType.SUPER_SWAP:
-                        rewardArt.sprite = Game.LoadPowerupSprite(PowerupTypes.SuperSwap, false);
+                        rewardArt.sprite = PowerupUIManager.LoadPowerupSprite(PowerupTypes.SuperSwap, false);
                         break;
                     case DailyLoginRewardType.WORD_RADAR:
-                        rewardArt.sprite = Game.LoadPowerupSprite(PowerupTypes.WordRadar, false);
+                        rewardArt.sprite = PowerupUIManager.LoadPowerupSprite(PowerupTypes.WordRadar, false);
                         break;
                     case DailyLoginRewardType.WORD_REVEAL:
                         // WORD_REVEAL uses the Alliance powerup sprite as its art.
-                        rewardArt.sprite = Game.LoadPowerupSprite(PowerupTypes.Alliance, false);
+                        rewardArt.sprite = PowerupUIManager.LoadPowerupSprite(PowerupTypes.Alliance, false);
                         break;
                 }
                 break;

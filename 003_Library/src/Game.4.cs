@@ -659,6 +659,12 @@ public static partial class Game {
 
             DecodeUserData(res);
         }
+        else if (action == "getUwf" && jsonData.GetField("d").HasField("uwf")) {
+            uniqueWordsFormed = PSUtil.StringToIntArray(PSUtil.decompressText(jsonData.GetField("d").GetField("uwf").str)).ToList();
+        }
+        else if (action == "getBotStats" && jsonData.GetField("d").HasField("bs")) {
+            ProfileManager.DecodeDownloadedBotStats(jsonData.GetField("d").GetField("bs").str);
+        }
 
         else if (action == "getReferrals") {
             JSONObject idJson = jsonData.GetField("d");
