@@ -810,6 +810,13 @@ public class BubblePopDataManager
     public const int W2E_BUBBLE = 1;
     public const int XPROMO_BUBBLE = 2;
     public const int IAP_BUBBLE = 3;
+    /// <summary>The bubble indexes above by name, as CanShowBubblePopAnimation and Bubble.index take them.</summary>
+    public static class BubblePopTrigger
+    {
+        public const int Coin = COIN_BUBBLE, W2E = W2E_BUBBLE, XPromo = XPROMO_BUBBLE, Iap = IAP_BUBBLE;
+    }
+    /// <summary>Experiments.BubblePop values of the time-based bubble variants.</summary>
+    public enum BubblePopVariant { Variant3 = 3, Variant4 = 4 }
     public const int MIN_TEN_DAYS = 10;
 
     const char VALUES_DELIM = '$';

@@ -63,7 +63,7 @@ public class CoinToaster : MonoBehaviour
 	/// <summary>
 	/// Only the COINS type hides; any other type would never fade out or be destroyed.
 	/// </summary>
-	private void HideToaster()
+	public void HideToaster()
 	{
 		if (currentType.Equals(Type.COINS))
 		{

@@ -29,7 +29,7 @@ public static partial class Game
             if (serverTime == 0)
                 return PSUtil.GetCurrentTimestamp();
 
-            return PSUtil.GetCurrentTimestamp(true);
+            return TimeManager.ServerTime;
         }
 
         set

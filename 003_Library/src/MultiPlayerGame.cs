@@ -3575,7 +3575,7 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
 
     //Network Communication
 
-    public static void GetCompletedGamesData(bool force)
+    public static void GetCompletedGamesData(bool force = false)
     {
         if (UserWrapper.SyncId == "")
         {

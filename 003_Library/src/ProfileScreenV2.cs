@@ -1687,5 +1687,11 @@ public class ProfileScreenV2 : TweenedScreen
         RESUME,
         ACCEPT
     }
+
+    /// <summary>Card types the profile cards take: 0 plain, 2 opened from the match of the day.</summary>
+    public static class PreviousScreenData
+    {
+        public const int none = 0, motd = 2;
+    }
     #endregion
 }

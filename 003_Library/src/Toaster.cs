@@ -51,7 +51,7 @@ public class Toaster : MonoBehaviour
         Invoke("HideToaster", 2);
     }
 
-    private void HideToaster()
+    public void HideToaster()
     {
         panel.GetComponent<CanvasGroup>().DOFade(0, 0.5f).OnComplete(() =>
         {

@@ -26,7 +26,7 @@ public partial class UIController : MonoBehaviour
             // Time in the foreground since the last resume, in seconds. The time outside the game
             // board is that total minus the board session time, which is then reset so the next
             // session starts from zero.
-            long timeSpent = Game.LastPauseTime - UIController.appResume;
+            long timeSpent = Game.LastPauseTime - appResume;
             ClassifierDataTracking.UpdateTimeSpentForDay((int)timeSpent);
             ClassifierDataTracking.UpdateTotalTimeOnGameBoard((int)ClassifierDataTracking.GameboardSessionTime);
             ClassifierDataTracking.UpdateTotalTimeOutsideGameBoard((int)(timeSpent - ClassifierDataTracking.GameboardSessionTime));
@@ -229,8 +229,8 @@ public partial class UIController : MonoBehaviour
                 BroadcastDataManager.FetchNewBroadcastGames();
                 bool setIncludeAlliancePowerUp = Application.platform == RuntimePlatform.IPhonePlayer ? true : false;
                 MessageCenterDataManager.FetchMessageCenterTokensFromServer(setIncludeAlliancePowerUp);
-                Game.GetBestMatchPlayers(shouldCreateRequest: false);
-                Game.syncToServer(onlyIfDirty: false);
+                Game.GetBestMatchPlayers(false);
+                Game.syncToServer(false);
                 Inventory.SyncToServer();
                 // An earlier pending call is cancelled so that only one bot-game check is
                 // scheduled, 15 seconds from now.
@@ -302,9 +302,9 @@ public partial class UIController : MonoBehaviour
             }
             Util.ClearLocalNotifications();
             CheckForInternet(true);
-            if (UIController.openGames != null)
+            if (openGames != null)
             {
-                UIController.openGames.subscribeForNewData(UserWrapper.SyncId);
+                openGames.subscribeForNewData(UserWrapper.SyncId);
             }
             // LastLaunchTime is refreshed only while the previous launch was less than 3 days ago
             // (259200 seconds); after a longer gap the old value is kept.
@@ -892,8 +892,8 @@ public partial class UIController : MonoBehaviour
             mp.UpdateLettersList();                    
 
 
-            mp.Rack = mp.GenerateNewLettersForRack();
-            mp.BotRack = mp.GenerateNewLettersForRack();
+            mp.Rack = mp.GenerateNewLettersForRack("");
+            mp.BotRack = mp.GenerateNewLettersForRack("");
 
             string rack = mp.Rack;
 

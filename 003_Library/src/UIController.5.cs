@@ -1099,7 +1099,7 @@ public partial class UIController : MonoBehaviour
         else
         {
             CheckAndDisableGameBoard();
-            StartNewGame(fli, currentTrackType: "onlineStatus");
+            StartNewGame(fli, trackO: "onlineStatus");
         }
     }
 

@@ -528,7 +528,7 @@ public partial class UIController : MonoBehaviour
             // already set when local data loads.
             if (isReferrerInstall())
             {
-                Library.Track.TrackCounter("install", "apps.facebook.com", "", "", "", "", "", "", "");
+                Track.TrackCounter("install", "apps.facebook.com", "", "", "", "", "", "", "");
                 isFbInviteInstall = true;
             }
             CheckAndLoadLocalData(false);
@@ -572,7 +572,7 @@ public partial class UIController : MonoBehaviour
         // Added here and never removed, so each Start adds another subscription.
         FriendsDataManager.FriendsSyncComplete += CheckAndSendOnlinePlayerList;
         CheckAndShowForceUpgradePopup();
-        Library.Track.TrackCounter("session", "start", ymList.Count.ToString(),
+        Track.TrackCounter("session", "start", ymList.Count.ToString(),
             tmList.Count.ToString(), grList.Count.ToString(), cmpList.Count.ToString(), "", "", "");
         FirebasePredictions.trackSessions();
         // Scheduled 15 seconds before a full minute elapses, 45 s with a 60-second minute.
