@@ -296,7 +296,7 @@ public class BingoAnimationController : MonoBehaviour
             UIController.instance.ShareWithStaticImage("com.twitter.android", shareMsg, this.screenShotFileName, this.shareInfo.ToString(), "", (int)ShareType.BINGO, "bingo");
             // The tracking label keeps the "+" (such as "30+"), unlike the share payload built in
             // OnEnable.
-            Track.TrackCounter(trackFeature: "dialog", p_group1: "bingo", p_group2: "twitter", p_group3: track_g);
+            Track.TrackCounter("dialog", "", "", "bingo", "twitter", track_g);
         }
     }
 
@@ -312,7 +312,7 @@ public class BingoAnimationController : MonoBehaviour
             // The Facebook share sends no message text, only the stored link.
             // PlayerPrefs.GetString returns an empty string when the key is missing.
             UIController.instance.ShareWithStaticImage("com.facebook.katana", "", this.screenShotFileName, this.shareInfo.ToString(), PlayerPrefs.GetString("BINGO_DYNAMIC_LINK"), (int)ShareType.BINGO, "bingo");
-            Track.TrackCounter(trackFeature: "dialog", p_group1: "bingo", p_group2: "fb", p_group3: track_g);
+            Track.TrackCounter("dialog", "", "", "bingo", "fb", track_g);
         }
     }
 
@@ -327,7 +327,7 @@ public class BingoAnimationController : MonoBehaviour
             string shareMsg = Strings.BINGO_SHARE_MESSAGE_TWITTER;
             shareMsg = shareMsg.Replace("%SCORE%", score.ToString());
             UIController.instance.ShareWithStaticImage("com.facebook.orca", shareMsg, this.screenShotFileName, this.shareInfo.ToString(), "", (int)ShareType.BINGO, "bingo");
-            Track.TrackCounter(trackFeature: "dialog", p_group1: "bingo", p_group2: "messenger", p_group3: track_g);
+            Track.TrackCounter("dialog", "", "", "bingo", "messenger", track_g);
         }
     }
 
@@ -343,7 +343,7 @@ public class BingoAnimationController : MonoBehaviour
             string shareMsg = Strings.BINGO_SHARE_MESSAGE_TWITTER;
             shareMsg = shareMsg.Replace("%SCORE%", score.ToString());
             UIController.instance.ShareWithStaticImage("com.whatsapp", shareMsg, this.screenShotFileName, this.shareInfo.ToString(), "", (int)ShareType.BINGO, "bingo");
-            Track.TrackCounter(trackFeature: "dialog", p_group1: "bingo", p_group2: "whatsapp", p_group3: track_g);
+            Track.TrackCounter("dialog", "", "", "bingo", "whatsapp", track_g);
         }
     }
 
@@ -358,7 +358,7 @@ public class BingoAnimationController : MonoBehaviour
             string shareMsg = Strings.BINGO_SHARE_MESSAGE_FB;
             shareMsg = shareMsg.Replace("%SCORE%", score.ToString());
             UIController.instance.ShareWithStaticImage("", shareMsg, this.screenShotFileName, this.shareInfo.ToString(), PlayerPrefs.GetString("BINGO_DYNAMIC_LINK"), (int)ShareType.BINGO, "bingo");
-            Track.TrackCounter(trackFeature: "dialog", p_group1: "bingo", p_group2: "more", p_group3: track_g);
+            Track.TrackCounter("dialog", "", "", "bingo", "more", track_g);
         }
     }
 

@@ -327,7 +327,7 @@ public class BroadcastGameboardPopup : PopupScreen
     #region TRACKING
     public void SendTracking(string track_o = "", string track_f = "", string track_g = "")
     {
-        Track.TrackCounter(track_s: "dialog", track_t: "", track_u: "", track_o: track_o, track_f: track_f, track_g: track_g, track_h: "", track_i: "", track_j: "");
+        Track.TrackCounter("dialog", "", "", track_o, track_f, track_g, "", "", "");
     }
     #endregion
 

@@ -222,7 +222,7 @@ public class BroadcastStartMoreGamesPopup: PopupScreen
 
     void SendTracking(string track_f = "", string track_g = "", string track_s = "")
     {
-        Track.TrackCounter(track_obj: "dialog", track_pg: "more_games", track_f: track_f, track_g: track_g, track_s: track_s);
+        Track.TrackCounter("dialog", "", "", "more_games", track_f, track_g, track_s);
     }
     
     

@@ -468,13 +468,13 @@ public class EditProfile : MonoBehaviour
 			{
 				if (i == toggleIndex)
 				{
-					this.toggleImage[i].sprite = AssetLoader.mainAtlas.GetSprite("OvelBtn_noshadow");
+					this.toggleImage[i].sprite = WarsAssetLoader.mainAtlas.GetSprite("OvelBtn_noshadow");
 					this.toggleImage[i].color = EditProfile.COLOR_GREEN;
 					this.toggleText[i].color = EditProfile.COLOR_WHITE;
 				}
 				else
 				{
-					this.toggleImage[i].sprite = AssetLoader.mainAtlas.GetSprite("OvalOutlined");
+					this.toggleImage[i].sprite = WarsAssetLoader.mainAtlas.GetSprite("OvalOutlined");
 					this.toggleImage[i].color = EditProfile.COLOR_BLACK;
 					this.toggleText[i].color = EditProfile.COLOR_BLACK;
 				}
@@ -483,7 +483,7 @@ public class EditProfile : MonoBehaviour
 			return;
 		}
 		this.toggleText[toggleIndex].color = EditProfile.COLOR_BLACK;
-		this.toggleImage[toggleIndex].sprite = AssetLoader.mainAtlas.GetSprite("OvalOutlined");
+		this.toggleImage[toggleIndex].sprite = WarsAssetLoader.mainAtlas.GetSprite("OvalOutlined");
 		this.toggleImage[toggleIndex].color = EditProfile.COLOR_BLACK;
 	}
 

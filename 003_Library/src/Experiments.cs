@@ -92,4 +92,14 @@ public class Experiments
 	public static int IapPricing => GetExperimentVariant("iap_pricing");
 	public static int PlayerLevelProgression => GetExperimentVariant("player_level_progression");
 	public static int AdMediation => GetExperimentVariant("ad_mediation");
+	public static int NewUILayout => GetExperimentVariant("new_ui_layout");
+	public static int ResponseTimeTrainingV2 => GetExperimentVariant("response_time_training_v2");
+	public static int WeeklyQuests => GetExperimentVariant("weekly_quests");
+	public static int Powerups => GetExperimentVariant("powerups");
+	public static int ContactsSurfacing => GetExperimentVariant("contacts_surfacing");
+	public static int NonAppUserInvite => GetExperimentVariant("non_app_user_invite");
+
+	/// <summary>Variant 0 of the subscriptions and vintage-theme experiments: the feature is off.</summary>
+	public static class SubscriptionsState { public const int Off = 0; }
+	public static class VintageThemeState { public const int Off = 0; }
 }

@@ -31,6 +31,16 @@ public class Logger{
     public const int TAG_PROFILE = 15;
     public const int TAG_W2E_TILE_RACK = 16;
 
+    // Other names callers give the tags above.
+    public const int ERROR_TAG = TAG_PROFILE;
+    public static class Type { public const int FLOW = TAG_MOPUB, MP = TAG_OPENGAMES, STORE_SCREEN = TAG_STORE_SCREEN_V2; }
+    public static class Events { public const int PROFILE_SYNC = TAG_PROFILE; }
+    public static class ActionLogType { public const int FullProfileSync = TAG_PROFILE; }
+    public static class Environment { public const int FEATURE_ENV = TAG_CHAT; }
+    public static class Level { public const int ERROR = TAG_RESP_TIME_TRAINING; }
+    public static class LogFeature { public const int AppSession = TAG_WORD_WARS; }
+    public static class EventType { public const int AssetBundle = TAG_WORD_WARS; }
+
     /// <summary>
     /// Every tag other than TAG_WORD_WARS must have an entry here, or GetString throws
     /// KeyNotFoundException when looking it up.

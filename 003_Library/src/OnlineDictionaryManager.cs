@@ -77,8 +77,8 @@ public class OnlineDictionaryManager {
             });
         }
 
-        Track.TrackCounter(_cat: "debug", _subcat: "dictionary", _subcat2: "request_start",
-            _data: searchedWord);
+        Track.TrackCounter("debug", "dictionary", "request_start",
+            searchedWord);
     }
 
     public static void ResponseHandler(string data) {

@@ -78,7 +78,7 @@ public class ProfileScreen : MonoBehaviour
             if (editProfileV2Prefab == null)
             {
                 const string prefabName = "EditProfile";
-                editProfileV2Prefab = (GameObject)AssetLoader.LoadAsset(editProfileV2Prefab, AssetLoader.AssetType.PREFAB, prefabName);
+                editProfileV2Prefab = (GameObject)WarsAssetLoader.LoadAsset(editProfileV2Prefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, prefabName);
             }
 
             return editProfileV2Prefab;
@@ -92,7 +92,7 @@ public class ProfileScreen : MonoBehaviour
             // Loaded once on demand and reused on later shares.
             if (profileScreenSharePrefab == null)
             {
-                profileScreenSharePrefab = (GameObject)AssetLoader.LoadAsset(profileScreenSharePrefab, AssetLoader.AssetType.PREFAB, "ProfileScreenShare");
+                profileScreenSharePrefab = (GameObject)WarsAssetLoader.LoadAsset(profileScreenSharePrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "ProfileScreenShare");
             }
 
             return profileScreenSharePrefab;

@@ -475,6 +475,21 @@ public class Runtime
         }
     }
 
+    static int pspnCarouselCooldownMinutes = 30;
+    /// <summary>Minutes the quest-centre carousel banner rests after a click ("pspn_carousel_cd").</summary>
+    public static int PspnCarouselCooldownMinutes
+    {
+        get
+        {
+            string value = RuntimeWrapper.GetRuntimeString("pspn_carousel_cd");
+            if (!value.Equals(""))
+            {
+                pspnCarouselCooldownMinutes = Convert.ToInt32(value);
+            }
+            return pspnCarouselCooldownMinutes;
+        }
+    }
+
     public static int InviteCarouselSwitch
     {
         get

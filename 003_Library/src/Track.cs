@@ -227,6 +227,8 @@ public class Track : MonoBehaviour
     /// </summary>
     private const int MAX_TRACKING_COUNT_LOAD = 5000;
     public const char TRACK_FIELD_SEPERATOR = ':';
+    // Field values the tracking calls share.
+    public const string BLANK = "", TRACK_DIALOG = "dialog", VIEW = "view", PLAY = "play", CLICK = "click", SOCIAL_QUEST = "social_quest";
     private const char TRACKING_SEPERATOR = '^';
     #endregion
     private static int trackClient = -1;

@@ -250,6 +250,43 @@ public partial class UIController : MonoBehaviour
         StartNewGame(playerInfo, true, "best_match", index.ToString());
     }
 
+    /// <summary>
+    /// Acts on a received dynamic link once. An invite link fetches the game it carries; any other link
+    /// ("fbid:firstName:refid:type") opens the game with its sender, continuing an open one or starting a new one.
+    /// </summary>
+    public void ParseDataAndStartDynamicLinkGame(string url, bool receivedWhileRunning = false)
+    {
+        FirebaseDynamicLink.LinkReceived = false;
+        int type = FirebaseDynamicLink.getLinkType(url);
+        if (type == FirebaseDynamicLink.LINK_TYPE_NON_APP_INVITE || type == FirebaseDynamicLink.LINK_TYPE_FRIEND_NON_APP_INVITE ||
+            type == FirebaseDynamicLink.LINK_TYPE_CONTACT_NON_APP_INVITE || type == FirebaseDynamicLink.LINK_TYPE_BROADCAST_GAME)
+        {
+            MultiPlayerGame.fetchDLinkGame(MultiPlayerGame.DecodeDataForNewGameStart(url), url);
+            return;
+        }
+        if (FirebaseDynamicLink.instance.DynamicLinksList.Contains(url))
+        {
+            return;
+        }
+        string[] tokens = url.Split('=')[1].Split(':');
+        string refId = tokens[2].Split('&')[0];
+        if (refId == UserWrapper.SyncId)
+        {
+            ShowInPlayNotif("", "You can't start a game with yourself");
+            return;
+        }
+        FirebaseDynamicLink.instance.appendLink(url);
+        MultiPlayerGame openGame = mlGameList.Find(g => !g.GameOver && g.GetOpponentRefId() == refId);
+        if (openGame != null)
+        {
+            ContinueGame(openGame);
+        }
+        else
+        {
+            StartNewGame(new Library.PlayerInfo(tokens[1], tokens[0], refId), false, "deep_link", receivedWhileRunning ? "app_open" : "launch");
+        }
+    }
+
     public void GamesButtonClicked()
     {
         SoundController.data.playTap();

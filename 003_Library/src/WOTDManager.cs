@@ -144,7 +144,7 @@ public class WOTDManager
 		}
 	}
 
-	public static void Save(JSONObject obj)
+	public static void Save(JSONObject obj = null)
 	{
 		string text = GetFileData();
 		JSONObject jSONObject = ((!string.IsNullOrEmpty(text)) ? new JSONObject(text) : new JSONObject());

@@ -46,7 +46,7 @@ using UnityEngine;
 		public void Load (bool register)
 		{
 			Debug.Log ("loading open games");
-			object o = Util.LoadFromFile (FILENAME, false);
+			object o = Util.LoadFromFile (FILENAME);
 			if (o != null) {
 				openGamesDictionary = (Dictionary<string, object>)o;
 				if (openGamesDictionary.ContainsKey ("lf")) {
@@ -56,6 +56,30 @@ using UnityEngine;
 			}
 			if (register) {
 				subscribeForNewData ();
+			}
+		}
+
+		/// <summary>
+		/// The last move time stored for a game, 0 when the game is not in the list.
+		/// </summary>
+		public long GetLastPlayedForGame (string gameId)
+		{
+			return openGamesDictionary.ContainsKey (gameId) ? (long)openGamesDictionary [gameId] : 0;
+		}
+
+		/// <summary>
+		/// Writes the open games this player moved last in to the opponents' lists, so games played
+		/// before the list was kept reach it too. Games already stored as up to date are skipped.
+		/// </summary>
+		public void WriteOldDataToDB ()
+		{
+			if (UIController.instance == null || UIController.instance.mlGameList == null) {
+				return;
+			}
+			foreach (MultiPlayerGame game in UIController.instance.mlGameList.ToArray ()) {
+				if (!game.GameOver && game.LastPlayedBy == User.RefId) {
+					UpdateOpponentData (game);
+				}
 			}
 		}
 
