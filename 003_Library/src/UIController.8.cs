@@ -17,7 +17,8 @@ public partial class UIController : MonoBehaviour
     // Reachability is read again at most this often unless a check is forced.
     private const long INTERNET_CHECK_INTERVAL = 5;
 
-    public static bool showDebugOnSettings = Debug.isDebugBuild;
+    // The settings panel shows its debug options when the in-game debug console is on.
+    public static bool showDebugOnSettings => DebugConsoleSpawner.ShouldSpawnConsole;
     // Their-move games about to expire, for the expiring-games panel.
     public static List<MultiPlayerGame> tmexpList => tmList.FindAll(g => g.IsGameExpiring());
 
@@ -39,7 +40,8 @@ public partial class UIController : MonoBehaviour
         }
         lastInternetChecked = now;
         bool wasAvailable = internetAvailable;
-        userIsNetworkConnected = Application.internetReachability != NetworkReachability.NotReachable;
+        userIsNetworkConnected = Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork ||
+                                 Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork;
         internetAvailable = networkAvailable && userIsNetworkConnected;
         if (force && wasAvailable != internetAvailable)
         {
