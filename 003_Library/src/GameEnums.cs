@@ -201,3 +201,6 @@ public static class GeneralConstants
 }
 
 public static class Platforms { public const int iOS = PSConstants.PLATFORM_IOS; }
+
+/// <summary>A plain completion callback (Game.Nudge's animation); classes with their own callback delegate keep theirs.</summary>
+public delegate void callback();
