@@ -2,13 +2,14 @@
 
 public enum PowerupTypes { SuperSwap, WordRadar, Alliance, Booster }
 
+/// <summary>Power-up prompts; the numbers are the prompt ids of PowerupPromptsManager.PromptsDict.</summary>
 public enum PowerupPromptType
 {
-    None, lessThan7TilesLeft, useAllianceToFinishTiles, useAllianceForHelp, useAllianceFor50PlusWord, useAllianceQuestPresent,
-    allianceScoreMoreThan30, allianceScoreMoreThan30WhenLosing, allianceScoreMoreThan30WhenLeading, allianceIsA7LetterWord,
-    allianceWordIsABingoWord, opponentPlaysBingoWord, play7LetterWordFromRack, playJqxzOnBonusTile, useTWFor20PlusScore,
-    useSwapToGetVowels, useSwapToReplaceVowels, useSwapToReplaceSameTiles, useSwapForHigherScoreTiles, useSwapAfter5ShuffleRecall,
-    useWordRadarAfter5ShuffleRecall, useWordRadarForHelp
+    None, useAllianceToFinishTiles, lessThan7TilesLeft, allianceScoreMoreThan30WhenLosing, allianceScoreMoreThan30,
+    allianceScoreMoreThan30WhenLeading, allianceWordIsABingoWord, opponentPlaysBingoWord, useAllianceQuestPresent,
+    allianceIsA7LetterWord, play7LetterWordFromRack, useTWFor20PlusScore, playJqxzOnBonusTile, useSwapForHigherScoreTiles,
+    useSwapToReplaceSameTiles, useSwapToGetVowels, useAllianceFor50PlusWord, useSwapToReplaceVowels,
+    useWordRadarAfter5ShuffleRecall, useSwapAfter5ShuffleRecall, useAllianceForHelp, useWordRadarForHelp
 }
 
 /// <summary>Daily quest kinds; the server names them, parsed with Enum.TryParse.</summary>
