@@ -213,7 +213,7 @@ namespace DG.Tweening
 
     public sealed class Sequence : Tween
     {
-        sealed class Item { public float at; public Tween tween; public TweenCallback callback; }
+        sealed class Item { public float at; public Tween tween; }
         readonly List<Item> items = new List<Item>();
         float lastInsert, intervals, lastPos = -1;
 
@@ -222,43 +222,35 @@ namespace DG.Tweening
         internal void Measure()
         {
             float d = intervals;
-            foreach (var i in items) d = Math.Max(d, i.at + (i.tween?.Span ?? 0));
+            foreach (var i in items) d = Math.Max(d, i.at + i.tween.Span);
             duration = d;
         }
         internal override void Startup() => Measure();
 
-        Sequence Add(float at, Tween t, TweenCallback cb)
+        Sequence Add(float at, Tween t)
         {
-            if (t != null)
-            {
-                if (!t.active || t.parent != null) return this;
-                TweenManager.Remove(t);
-                t.parent = this; t.isPlaying = false;
-                if (t.loops < 0) t.loops = 1;
-            }
-            items.Add(new Item { at = at, tween = t, callback = cb });
+            if (t == null || !t.active || t.parent != null) return this;
+            TweenManager.Remove(t);
+            t.parent = this; t.isPlaying = false;
+            if (t.loops < 0) t.loops = 1;
+            items.Add(new Item { at = at, tween = t });
             Measure();
             return this;
         }
-        void Shift(float by)
-        {
-            foreach (var i in items) i.at += by;
-            intervals += by; lastInsert = 0;
-        }
-
-        public Sequence Append(Tween t) { Measure(); lastInsert = duration; return Add(duration, t, null); }
-        public Sequence Join(Tween t) => Add(lastInsert, t, null);
-        public Sequence Insert(float atPosition, Tween t) { lastInsert = atPosition; return Add(atPosition, t, null); }
+        public Sequence Append(Tween t) { Measure(); lastInsert = duration; return Add(duration, t); }
+        public Sequence Join(Tween t) => Add(lastInsert, t);
+        public Sequence Insert(float atPosition, Tween t) { lastInsert = atPosition; return Add(atPosition, t); }
+        // Puts t at the start and moves everything else back by its length.
         public Sequence Prepend(Tween t)
         {
             if (t == null || !t.active || t.parent != null) return this;
-            Shift(t.loops < 0 ? t.delay + t.duration : t.Span);
-            return Add(0, t, null);
+            float by = t.loops < 0 ? t.delay + t.duration : t.Span;
+            foreach (var i in items) i.at += by;
+            intervals += by; lastInsert = 0;
+            return Add(0, t);
         }
-        public Sequence AppendCallback(TweenCallback callback) { Measure(); return Add(duration, null, callback); }
-        public Sequence InsertCallback(float atPosition, TweenCallback callback) => Add(atPosition, null, callback);
-        public Sequence AppendInterval(float interval) { Measure(); intervals = duration + interval; Measure(); return this; }
-        public Sequence PrependInterval(float interval) { Shift(interval); Measure(); return this; }
+        // An empty stretch at the end (the DOTweenAnimation stand-in's idle loop).
+        internal Sequence AppendInterval(float interval) { Measure(); intervals = duration + interval; Measure(); return this; }
 
         internal override void RenderStart() { Render(0, false); lastPos = -1; }
 
@@ -272,8 +264,7 @@ namespace DG.Tweening
                 foreach (var i in items.ToArray())
                 {
                     if (!active && parent == null) return;
-                    if (i.tween == null) { if (callbacks && prev < i.at && i.at <= pos) Call(i.callback); }
-                    else if (pos >= i.at && prev < i.at + i.tween.Span) i.tween.NestedGoto(Math.Min(pos - i.at, i.tween.Span), callbacks);
+                    if (pos >= i.at && prev < i.at + i.tween.Span) i.tween.NestedGoto(Math.Min(pos - i.at, i.tween.Span), callbacks);
                 }
             }
             else
@@ -281,8 +272,7 @@ namespace DG.Tweening
                 for (int k = items.Count - 1; k >= 0; k--)
                 {
                     var i = items[k];
-                    if (i.tween == null) { if (callbacks && pos < i.at && i.at <= prev) Call(i.callback); }
-                    else if (prev > i.at && pos < i.at + i.tween.Span) i.tween.NestedGoto(Math.Max(pos - i.at, 0), callbacks);
+                    if (prev > i.at && pos < i.at + i.tween.Span) i.tween.NestedGoto(Math.Max(pos - i.at, 0), callbacks);
                 }
             }
         }
@@ -290,7 +280,7 @@ namespace DG.Tweening
         internal override void Killed()
         {
             foreach (var i in items)
-                if (i.tween != null && i.tween.active) { i.tween.active = false; i.tween.Killed(); Call(i.tween.onKill); }
+                if (i.tween.active) { i.tween.active = false; i.tween.Killed(); Call(i.tween.onKill); }
         }
     }
 
