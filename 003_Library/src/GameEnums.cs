@@ -55,8 +55,11 @@ public enum InPlayNotifEnums { BerserkModeEnded = NotifPanel.NOTIF_TYPE_LEADERBO
 
 public enum MiniGameStatus { LIVE, COMPLETE, COMPLETED = COMPLETE }
 
-/// <summary>Mini-game ids of the events config (the config names them; id 1 is Word Strike).</summary>
-public enum MiniGameType { Cricket = 0, WORD_STRIKE = 1 }
+/// <summary>
+/// Mini-game ids of the events config, which names them. Word Strike is id 1, the only mini game; the live-event
+/// lookups call it Cricket, so both names stand for it (WORD_STRIKE first, the name ToString gives).
+/// </summary>
+public enum MiniGameType { WORD_STRIKE = 1, Cricket = WORD_STRIKE }
 
 public enum DailyLoginRewardType { COIN, SUPER_SWAP, WORD_RADAR, WORD_REVEAL, BRONZE_MYSTERY_BOX, SILVER_MYSTERY_BOX, GOLD_MYSTERY_BOX }
 
