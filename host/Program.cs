@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using ZallaVan;
 
 static class Program
@@ -16,6 +17,8 @@ static class Program
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH")))
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 
+        AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go));
+        AssetBundle.RegisterPrefab("FbLoginScreen", BuildFbLoginScreen);
         UnityEngine.SceneManagement.SceneManager.Register("Splash", 0, BuildSplash);
         UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, BuildLoginScene);
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
@@ -105,6 +108,40 @@ static class Program
         foreach (var go in roots) go.SetActive(true);
     }
 
+    // The prefabs the start loads from the asset bundles ("common", "login"), filled as their prefab files would be.
+    // FbLoginScreen: the login screen the screen manager shows a new player (screenManagerDictionary maps FbLogin to it).
+    static void BuildFbLoginScreen(GameObject root)
+    {
+        root.AddComponent<RectTransform>();
+        var login = Add<FbLogin>(root);
+        var android = Child("AndroidSection", root);
+        var ios = Child("IosSection", root, false);
+        Set(login, "androidSection", android);
+        Set(login, "iosSection", ios);
+        Set(login, "fbLoginButtonAndroid", Add<Button>(Child("FbLoginButton", android)));
+        Set(login, "guestLoginButtonAndroid", Add<Button>(Child("GuestLoginButton", android)));
+        Set(login, "googleLoginButtonAndroid", Add<Button>(Child("GoogleLoginButton", android)));
+        Set(login, "descTextAndroid", Add<TMPro.TextMeshProUGUI>(Child("DescText", android)));
+        Set(login, "fbLoginButtonIos", Add<Button>(Child("FbLoginButton", ios)));
+        Set(login, "guestLoginButtonIos", Add<Button>(Child("GuestLoginButton", ios)));
+        Set(login, "AppleLoginButtonIos", Add<Button>(Child("AppleLoginButton", ios)));
+        Set(login, "googleLoginButtonIos", Add<Button>(Child("GoogleLoginButton", ios)));
+        Set(login, "descTextIos", Add<TMPro.TextMeshProUGUI>(Child("DescText", ios)));
+        Set(login, "loseGameAndroidSection", Child("LoseGameAndroidSection", root));
+        Set(login, "loseGameIosSection", Child("LoseGameIosSection", root, false));
+        Set(login, "introTextSection", Child("IntroTextSection", root));
+        login.onboardingScreen = Child("OnboardingScreen", root);
+        var invite = login.inviteGameObject = Child("Invite", root, false);
+        login.opponentName = Add<TMPro.TextMeshProUGUI>(Child("OpponentName", invite));
+        login.inviteMessage = Add<TMPro.TextMeshProUGUI>(Child("InviteMessage", invite));
+        var picture = Child("Picture", invite);
+        login.playerImage = Add<Image>(Child("PlayerImage", picture));
+        login.nameLetter = Add<TMPro.TextMeshProUGUI>(Child("NameLetter", picture));
+        login.loseGamePopup = Child("LoseGamePopup", root, false);
+        Add<Image>(login.loseGamePopup);
+        Child("Panel", login.loseGamePopup);
+    }
+
     // A scene object is built inactive, so no Awake runs until the whole scene is wired, as when Unity loads a scene.
     static GameObject Root(string name)
     {
@@ -160,7 +197,8 @@ static class Program
                     : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
                     : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft)
                     : ft.IsClass && ft.IsSerializable && !ft.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
-                      && !(ft.Namespace ?? "").StartsWith("System") && ft.GetConstructor(Type.EmptyTypes) != null && depth < 7 ? Activator.CreateInstance(ft) : null;
+                      && !(ft.Namespace ?? "").StartsWith("System") && depth < 7
+                      ? (ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft)) : null;
                 if (value == null) continue;
                 f.SetValue(target, value);
                 if (!(value is string) && !(value is System.Collections.IEnumerable)) Deserialize(value, depth + 1);
