@@ -188,7 +188,7 @@ static class Program
     // lists and arrays are empty, and [Serializable] classes of the game are new instances; object references stay null.
     static void Deserialize(object target, int depth)
     {
-        for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+        for (var t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(target) != null) continue;
@@ -196,7 +196,7 @@ static class Program
                 object value = ft == typeof(string) ? ""
                     : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
                     : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft)
-                    : ft.IsClass && ft.IsSerializable && !ft.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                    : ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
                       && !(ft.Namespace ?? "").StartsWith("System") && depth < 7
                       ? (ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft)) : null;
                 if (value == null) continue;
