@@ -2,13 +2,14 @@
 
 public enum PowerupTypes { SuperSwap, WordRadar, Alliance, Booster }
 
+/// <summary>Power-up prompts; the numbers are the prompt ids of PowerupPromptsManager.PromptsDict.</summary>
 public enum PowerupPromptType
 {
-    None, lessThan7TilesLeft, useAllianceToFinishTiles, useAllianceForHelp, useAllianceFor50PlusWord, useAllianceQuestPresent,
-    allianceScoreMoreThan30, allianceScoreMoreThan30WhenLosing, allianceScoreMoreThan30WhenLeading, allianceIsA7LetterWord,
-    allianceWordIsABingoWord, opponentPlaysBingoWord, play7LetterWordFromRack, playJqxzOnBonusTile, useTWFor20PlusScore,
-    useSwapToGetVowels, useSwapToReplaceVowels, useSwapToReplaceSameTiles, useSwapForHigherScoreTiles, useSwapAfter5ShuffleRecall,
-    useWordRadarAfter5ShuffleRecall, useWordRadarForHelp
+    None, useAllianceToFinishTiles, lessThan7TilesLeft, allianceScoreMoreThan30WhenLosing, allianceScoreMoreThan30,
+    allianceScoreMoreThan30WhenLeading, allianceWordIsABingoWord, opponentPlaysBingoWord, useAllianceQuestPresent,
+    allianceIsA7LetterWord, play7LetterWordFromRack, useTWFor20PlusScore, playJqxzOnBonusTile, useSwapForHigherScoreTiles,
+    useSwapToReplaceSameTiles, useSwapToGetVowels, useAllianceFor50PlusWord, useSwapToReplaceVowels,
+    useWordRadarAfter5ShuffleRecall, useSwapAfter5ShuffleRecall, useAllianceForHelp, useWordRadarForHelp
 }
 
 /// <summary>Daily quest kinds; the server names them, parsed with Enum.TryParse.</summary>
@@ -54,8 +55,11 @@ public enum InPlayNotifEnums { BerserkModeEnded = NotifPanel.NOTIF_TYPE_LEADERBO
 
 public enum MiniGameStatus { LIVE, COMPLETE, COMPLETED = COMPLETE }
 
-/// <summary>Mini-game ids of the events config (the config names them; id 1 is Word Strike).</summary>
-public enum MiniGameType { Cricket = 0, WORD_STRIKE = 1 }
+/// <summary>
+/// Mini-game ids of the events config, which names them. Word Strike is id 1, the only mini game; the live-event
+/// lookups call it Cricket, so both names stand for it (WORD_STRIKE first, the name ToString gives).
+/// </summary>
+public enum MiniGameType { WORD_STRIKE = 1, Cricket = WORD_STRIKE }
 
 public enum DailyLoginRewardType { COIN, SUPER_SWAP, WORD_RADAR, WORD_REVEAL, BRONZE_MYSTERY_BOX, SILVER_MYSTERY_BOX, GOLD_MYSTERY_BOX }
 
@@ -201,3 +205,6 @@ public static class GeneralConstants
 }
 
 public static class Platforms { public const int iOS = PSConstants.PLATFORM_IOS; }
+
+/// <summary>A plain completion callback (Game.Nudge's animation); classes with their own callback delegate keep theirs.</summary>
+public delegate void callback();
