@@ -13,11 +13,9 @@ namespace UnityEngine
         internal static string Folder(string envVar, string fallback)
         {
             var p = Environment.GetEnvironmentVariable(envVar);
-            if (string.IsNullOrEmpty(p)) p = Path.Combine(Directory.GetCurrentDirectory(), fallback);
-            Directory.CreateDirectory(p);
-            return p;
+            return string.IsNullOrEmpty(p) ? Path.Combine(Directory.GetCurrentDirectory(), fallback) : p;
         }
-        public static string persistentDataPath => Folder("UNITY_PERSISTENT_DATA_PATH", "PersistentData");
+        public static string persistentDataPath => Directory.CreateDirectory(Folder("UNITY_PERSISTENT_DATA_PATH", "PersistentData")).FullName;
         public static string streamingAssetsPath => Folder("UNITY_STREAMING_ASSETS_PATH", "StreamingAssets");
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;

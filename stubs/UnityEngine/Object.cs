@@ -149,7 +149,7 @@ namespace UnityEngine
             {
                 var v = f.GetValue(src);
                 if (v is Object o) { if (map.TryGetValue(o, out var n)) v = n; }
-                else if (v is Events.UnityEventBase) v = Activator.CreateInstance(v.GetType());
+                else if (v is Events.UnityEventBase ev) v = ev.CopyFor(e => map.TryGetValue(e, out var n) ? n : e);
                 else if (v is Array a)
                 {
                     var na = (Array)a.Clone();

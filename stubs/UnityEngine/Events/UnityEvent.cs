@@ -12,6 +12,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         public abstract void RemoveAllListeners();
+        internal abstract UnityEventBase CopyFor(Func<Object, Object> remap);
     }
 
     public abstract class UnityEventBase<TAction> : UnityEventBase where TAction : Delegate
@@ -20,6 +21,16 @@ namespace UnityEngine.Events
         public void AddListener(TAction call) => listeners.Add(call);
         public void RemoveListener(TAction call) => listeners.Remove(call);
         public override void RemoveAllListeners() => listeners.Clear();
+        // For Instantiate: a listener on an engine object (what the editor wires) is carried over to that object's copy;
+        // closures are runtime listeners, which Unity does not copy.
+        internal override UnityEventBase CopyFor(Func<Object, Object> remap)
+        {
+            var e = (UnityEventBase<TAction>)Activator.CreateInstance(GetType(), true);
+            foreach (var l in listeners)
+                if (l.Target is Object o) e.listeners.Add((TAction)Delegate.CreateDelegate(typeof(TAction), remap(o), l.Method));
+                else if (l.Target == null) e.listeners.Add(l);
+            return e;
+        }
         protected void Raise(Action<TAction> call) { foreach (var l in listeners.ToArray()) call(l); }
     }
 
