@@ -49,7 +49,7 @@ namespace UnityEngine.Networking
             if (task == null) { result = Result.InProgress; task = Task.Run(Run); }
             return new UnityWebRequestAsyncOperation(this);
         }
-        [Obsolete("Use SendWebRequest.")] public AsyncOperation Send() => SendWebRequest();
+        public AsyncOperation Send() => SendWebRequest();
 
         async Task Run()
         {
@@ -99,29 +99,30 @@ namespace UnityEngine.Networking
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerTexture() };
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         public byte[] data { get; private set; }
         public string text => data == null ? null : Encoding.UTF8.GetString(data);
         internal virtual void Receive(byte[] body) => data = body;
-        public void Dispose() { }
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
-    // Art is not decoded: the texture is a blank placeholder.
-    public sealed class DownloadHandlerTexture : DownloadHandler { public Texture2D texture { get; } = new Texture2D(2, 2); }
+    // Art is not decoded: the texture is a blank placeholder that keeps the downloaded bytes.
+    public sealed class DownloadHandlerTexture : DownloadHandler
+    {
+        public Texture2D texture { get; } = new Texture2D(2, 2);
+        internal override void Receive(byte[] body) { base.Receive(body); texture.LoadImage(body); }
+    }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         public byte[] data { get; protected set; }
         public string contentType { get; set; }
-        public void Dispose() { }
     }
     public sealed class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { this.data = data; } }
 
-    public class CertificateHandler : IDisposable
+    public class CertificateHandler
     {
         protected internal virtual bool ValidateCertificate(byte[] certificateData) => false;
-        public void Dispose() { }
     }
 }
 
@@ -161,7 +162,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         readonly UnityWebRequest request;
         readonly byte[] fileBytes;
@@ -169,7 +170,6 @@ namespace UnityEngine
         public WWW(string url) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             var path = url.StartsWith("file://") ? url.Substring(7) : url;
             if (!url.Contains("://") || url.StartsWith("file://"))
             {
@@ -179,18 +179,15 @@ namespace UnityEngine
             request = form == null ? UnityWebRequest.Get(url) : UnityWebRequest.Post(url, form);
             request.SendWebRequest();
         }
-        public string url { get; }
         public bool isDone => request == null || request.isDone;
         public override bool keepWaiting => !isDone;
         public float uploadProgress => isDone ? 1f : 0f;
         public string error => request == null ? fileError : !request.isDone ? null : request.error;
         public byte[] bytes => request == null ? fileBytes ?? new byte[0] : request.downloadHandler?.data ?? new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
-        public Texture2D texture => new Texture2D(2, 2);
-        // Art is not decoded: the texture keeps its size and stays blank.
-        public void LoadImageIntoTexture(Texture2D tex) { }
+        // Art is not decoded: the texture keeps its size and takes the downloaded bytes.
+        public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(bytes);
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
         public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
-        public void Dispose() => request?.Dispose();
     }
 }
