@@ -19,7 +19,7 @@ namespace UnityEngine
 
     public enum TextAnchor { UpperLeft = 0, UpperRight = 2 }
 
-    [Flags] public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+    [Flags] public enum AdditionalCanvasShaderChannels { TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
 
     public sealed class Canvas : Behaviour
     {

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3 }
 
     public struct Touch
     {
@@ -20,8 +20,8 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => false;
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum BatteryStatus { Unknown, Charging, Discharging, NotCharging, Full }
+    public enum DeviceType { Desktop = 3 }
+    public enum BatteryStatus { Unknown = 0 }
 
     public static class SystemInfo
     {

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -29,13 +29,13 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene { name = active?.name, buildIndex = active?.index ?? -1 };
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(entries.FirstOrDefault(e => e.name == sceneName), sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex) => Queue(entries.FirstOrDefault(e => e.index == sceneBuildIndex), "#" + sceneBuildIndex, LoadSceneMode.Single);
+        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(entries.FirstOrDefault(e => e.name == sceneName), sceneName);
+        public static void LoadScene(int sceneBuildIndex) => Queue(entries.FirstOrDefault(e => e.index == sceneBuildIndex), "#" + sceneBuildIndex);
 
-        static void Queue(Entry e, string what, LoadSceneMode mode)
+        static void Queue(Entry e, string what)
         {
             if (e == null) { Debug.LogError("Scene '" + what + "' couldn't be loaded because it has not been added to the build settings."); return; }
-            if (mode == LoadSceneMode.Additive) Debug.LogWarning("Additive scene loads are done as single loads.");
             pending = e;
         }
 
