@@ -153,7 +153,7 @@ public class DailyQuestPanel : MonoBehaviour
     /// </summary>
     void SetupPanel(DailyQuest dq)
     {
-        if (dq.status != DailyQuest.Status.RUNNING)
+        if (dq.status != DailyQuest.Status.IN_PROGRESS)
         {
             backgroundShadow.useTheme = false;
             backgroundShadow.color = COMPLETED_SHADOW_COLOR;
@@ -284,7 +284,7 @@ public class DailyQuestPanel : MonoBehaviour
         {
             StartCoroutine(AnimationManager.Style.PlayBurstAnimationEnumerator(UIController.instance.CoinPrefabGetter,
                 from,to, GameEvents.RaiseOnRefreshEconomyWithAnim, parentScreen,
-                count:10, spawnDelay:0.5f));
+                count:10, durationForAnim:0.5f));
         }
     }
 
@@ -304,7 +304,7 @@ public class DailyQuestPanel : MonoBehaviour
 
         yield return new WaitForSeconds(0.5f);
         AnimationManager.Style.BurstAnimation(UIController.instance.CoinPrefabGetter, this.transform,
-            claimButton.GetComponent<RectTransform>().position, _coinsCounterObj.CoinPos, reward, gravity: 0.5f, 3.0f, 0.4f, 0.5f, persist: true);
+            claimButton.GetComponent<RectTransform>().position, _coinsCounterObj.CoinPos, reward, 0.5f, 3.0f, 0.4f, 0.5f);
         
         StartCoroutine(PlayScoreAnim(coinVaueText, Economy.TotalCash));
 

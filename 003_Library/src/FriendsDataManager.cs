@@ -1225,7 +1225,7 @@ public class FriendsDataManager
             var refid = gameFriendList[selectedInd];
             // A game friend with no profile data is skipped and not replaced, so the result can be
             // shorter than count.
-            var pd = ProfileManager.GetProfileData(refid, requiresOnline : false);
+            var pd = ProfileManager.GetProfileData(refid, false);
             if (pd == null) {
                 continue;
             }
@@ -1246,7 +1246,7 @@ public class FriendsDataManager
         var refCount = refidList.Count;
         for (var i = 0; i < refCount; i++) {
             var refId = refidList[i];
-            var pd = ProfileManager.GetProfileData(refId, requiresOnline : false);
+            var pd = ProfileManager.GetProfileData(refId, false);
             if (pd == null) {
                 continue;
             }

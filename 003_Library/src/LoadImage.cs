@@ -290,6 +290,12 @@ public class LoadImage : MonoBehaviour
         ImageRunner(coroutine);
     }
 
+    /// <summary>The same for a legacy UI Text initial, loaded at once through LoadUserPhotoDirectly.</summary>
+    public void LoadLocalImage(Image playerImage, Text nameLetter, string refId, string fbId, string name, string fbUrl = "")
+    {
+        LoadUserPhotoDirectly(playerImage, nameLetter, refId, fbId, name, fbUrl);
+    }
+
 
     private void ImageRunner(IEnumerator coroutine)
     {
@@ -1205,7 +1211,7 @@ public class LoadImage : MonoBehaviour
     /// download directly, so it can overlap queued loads. An empty tempId means the result is not
     /// cached.
     /// </summary>
-    public void LoadUserPhotoDirectly(Image playerImage, Text nameLetter, string refId, string fbId, string name)
+    public void LoadUserPhotoDirectly(Image playerImage, Text nameLetter, string refId, string fbId, string name, string fbUrl = "")
     {
         if (playerImage == null || nameLetter == null)
         {
@@ -1289,7 +1295,7 @@ public class LoadImage : MonoBehaviour
         }
         else
         {
-            StartCoroutine(LoadUrlImage(playerImage, nameLetter, refId, fbId, "", name, "", profilePicId));
+            StartCoroutine(LoadUrlImage(playerImage, nameLetter, refId, fbId, "", name, fbUrl, profilePicId));
         }
     }
 
