@@ -23,6 +23,8 @@ public class BroadcastController : MonoBehaviour
     private const string BROADCAST_MINI_GAME_LOAD_TEXT = "Loading mini game now!";
     public const string BROADCAST_MINI_GAME_REMINDER = "1 hour left before you lose the game against <Player name>. Play Now!";
     public const int USER_PANEL_INDEX = 0;
+    /// <summary>Card index the broadcast panel opens at: the player's own (create) card, or the first game to join.</summary>
+    public enum BroadcastItemIndex { CreateBroadcast = USER_PANEL_INDEX, JoinBroadcast = USER_PANEL_INDEX + 1 }
     public const int MAX_GAMES_CREATED_ALLOWED = 3;
 
     private const string INVOKE_HIDE_LOADING_SCREEN = "HideLoadingScreen";
@@ -267,7 +269,7 @@ public class BroadcastController : MonoBehaviour
 
 	}
 
-    public void ShowBroadcastScrollPanel(int index, RectTransform userObject = null)
+    public void ShowBroadcastScrollPanel(int index = USER_PANEL_INDEX, RectTransform userObject = null)
     {
         PSScreenManager.ShowPopup<BroadcastPanel>(BroadcastDataManager.BroadcastGamesToShow.Count, userObject, index);
 

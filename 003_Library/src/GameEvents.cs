@@ -95,6 +95,7 @@ public class GameEvents
     //on backbutton is pressed or pop-ups are closed on back button
     public delegate void UiEventCloseScreen(System.Type baseScreenChild);
     public delegate void UiEventOnBackButtonPressed(System.Type baseScreenChild);
+    public static UiEventCloseScreen OnUiEventCloseScreen;
     public static UiEventCloseScreen OnUiEventOnBackButtonPressed;
     /// <summary>
     /// The user record is updated before subscribers run, so handlers already see the new consent

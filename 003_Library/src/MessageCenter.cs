@@ -11,6 +11,8 @@ using System;
 public class MessageCenter : PopupScreen
 {
     public enum SectionType { ClaimSection, HelpSection, AskSection };
+    /// <summary>Screen ids the message center returns to: the home screen or the game board.</summary>
+    public enum CallerScreen { Home = 2, Scrabble = 3 }
     public static MessageCenter instance;
     public GameObject screen;
     [Header("Component References")]

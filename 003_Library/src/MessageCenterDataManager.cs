@@ -13,6 +13,10 @@ Token Fields :
 */
 public class MessageCenterToken
 {
+    /// <summary>Token types: a friend asks for help (request) or has helped (sent, to claim).</summary>
+    public enum MessageCenterTokenType { REQUEST = MessageCenterDataManager.TOKEN_TYPE_HELP, SEND = MessageCenterDataManager.TOKEN_TYPE_CLAIM }
+    public enum TypeAndAction { ShowHelpToken = MessageCenterDataManager.TOKEN_TYPE_HELP, ClaimToken = MessageCenterDataManager.TOKEN_TYPE_CLAIM }
+
     //Attributes;
     private int tokenId;
     private string senderRefId;

@@ -62,6 +62,7 @@ public class MpGameList : TweenedScreen
 
     private GameObject returnPlayerPrefabV2 = null;
     private GameObject theirMovePanelPrefab = null;
+    private GameObject rateGamePrefab = null;
     private GameObject yourMovePanelPrefab = null;
     private GameObject motdPanelPrefab = null;
 
@@ -110,6 +111,19 @@ public class MpGameList : TweenedScreen
             }
 
             return completedGamePrefab;
+        }
+    }
+
+    public GameObject RateGamePrefab
+    {
+        get
+        {
+            if (rateGamePrefab == null)
+            {
+                rateGamePrefab = (GameObject)WarsAssetLoader.LoadAsset(rateGamePrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "RatePopup", "home");
+            }
+
+            return rateGamePrefab;
         }
     }
 
@@ -1073,6 +1087,12 @@ public class MpGameList : TweenedScreen
         yield return new WaitForEndOfFrame();
         bestMatchContainer.GetComponent<RectTransform>().pivot = new Vector2(0, 0.5f);
         bestMatchContainer.GetComponent<RectTransform>().offsetMin = new Vector2(10, 0);
+    }
+
+    /// <summary>Lays the their-move section out again, so each expiring game shows in its own panel.</summary>
+    public void ExpandExpiringGames()
+    {
+        CheckAndShowTheirMoveSection();
     }
 
     protected void CheckAndShowTheirMoveSection()

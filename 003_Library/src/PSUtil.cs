@@ -13,6 +13,7 @@ public class PSUtil
 {
     public static System.Random randomObj = new System.Random();
     public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    public const long SECONDS_IN_12_HOURS = 12 * 60 * 60;
     /// <summary>
     /// Cache sentinel for GetPlatform: -2 means not yet computed. Editor on Windows maps to 3.
     /// </summary>

@@ -699,7 +699,7 @@ public class ProfileCard : PopupScreen
 		// Does nothing when there is no profile, so no badge is shown.
 		if (pd == null)
 			return;
-		float playerRating = pd.TotalResponseTimePoints;
+		int playerRating = pd.TotalResponseTimePoints;
 		ResponseTimeTraining.CheckAndShowResponseTimeBadge(pd.RefId, playerRating, responseTimeBadge);
 	}
 

@@ -295,7 +295,7 @@ public class QuestCenterScreen : TweenedScreen
 
         if (LevelProgressionManager.IsFeatureOn)
         {
-            LevelProgressionManager.ToggleFtueSeenList(LevelProgressionManager.LPScreens.QuestCenter,true);
+            LevelProgressionManager.ToggleFtueSeenList(LevelProgressionConstants.UNLOCK_QC_LEVEL,true);
         }
     }
     #endregion

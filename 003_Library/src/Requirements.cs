@@ -36,6 +36,9 @@ public class Requirements
         typeof(EventPopupGbNormal),
     };
 
+    /// <summary>The notification-permission prompt resurfaces only while notifications are not granted.</summary>
+    public static bool IsNotifPermissionResurfacingOn => !Util.CheckIfNotifPermissionGranted;
+
     /// <summary>
     /// True means the notification-permission prompt must not be shown yet. The rules differ
     /// depending on whether a sighting has been recorded both as a turn count and as a timestamp.
@@ -137,7 +140,7 @@ public class Requirements
                     {
                         requirements = () => BroadcastController.showBroadcastScrollPanel,
                         priority = () => 10,
-                        initParameters = () => { return new object[] { BroadcastController.eType.UNSPECIFIED, null, 0 }; },
+                        initParameters = () => { return new object[] { BroadcastDataManager.BroadcastGamesToShow.Count, null, BroadcastController.USER_PANEL_INDEX }; },
                     }
                 },
                 {

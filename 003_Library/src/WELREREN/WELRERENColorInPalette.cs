@@ -13,6 +13,9 @@ namespace WELREREN
         public WELRERENColorType colorType;
         public WELRERENIndexInPalette indexInPalette;
         [Range(0, 100)] public int alpha = 100;
+        /// <summary>While set, alphaPercent (0..100) is used in place of alpha.</summary>
+        public bool overrideAlphaValue;
+        [Range(0, 100)] public int alphaPercent = 100;
 
         public WELRERENColorInPalette(WELRERENColorType colorType, WELRERENIndexInPalette indexInPalette, int alpha = 100)
         {
@@ -26,7 +29,7 @@ namespace WELREREN
             get
             {
                 Color32 color = WELRERENThemeEngine.currentTheme.GetSpecificColor(colorType, indexInPalette);
-                color.a = (byte)(color.a * alpha / 100);
+                color.a = (byte)(color.a * (overrideAlphaValue ? alphaPercent : alpha) / 100);
                 return color;
             }
         }
