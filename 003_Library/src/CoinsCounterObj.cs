@@ -69,8 +69,12 @@ public class CoinsCounterObj : MonoBehaviour
 	#endregion
 
     #region setup
-    public void Init()
+	// Set by the store screens that place this counter themselves (inStore), which count as the store being in view.
+	private bool _inStore;
+
+    public void Init(bool inStore = false)
     {
+		_inStore = inStore;
 		CheckAndShowCoinsCounterObj();
 		RefreshCoinsLabel();	
 		CheckAndShowNotifDot();
@@ -295,7 +299,7 @@ public class CoinsCounterObj : MonoBehaviour
 
 	private bool IsStoreScreenInView()
 	{
-		return PSScreenManager.IsTopBaseScreenOfType(typeof(StoreScreenV3));
+		return _inStore || PSScreenManager.IsTopBaseScreenOfType(typeof(StoreScreenV3));
 	}
 
 	public static bool glowAnimationRunning = false;

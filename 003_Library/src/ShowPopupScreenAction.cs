@@ -36,7 +36,7 @@ public class ShowPopupScreenAction : GameAction
             return;
         }
         bool show = param2 == SHOW;
-        BaseWELRERENPopup popup;
+        WellaLor.PopupScreen popup;
 
         switch (param1)
         {

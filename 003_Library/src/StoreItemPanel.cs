@@ -50,7 +50,7 @@ public class StoreItemPanel : MonoBehaviour
         }
     }
 
-    public void SetState(bool state)
+    public void SetState(bool state = true)
     {
         if (state)
         {

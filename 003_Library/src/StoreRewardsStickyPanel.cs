@@ -533,7 +533,7 @@ public class StoreRewardsStickyPanel : MonoBehaviour
             {
                 powerupPos = _powerUpCounterContainer.WordRadarPos;
 
-                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Init(earnCount,
+                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Initialize(earnCount,
                     PowerupTypes.WordRadar, powerupPos);
             }
             else if (powerupType == PowerupTypes.SuperSwap)
@@ -541,7 +541,7 @@ public class StoreRewardsStickyPanel : MonoBehaviour
                 powerupPos = _powerUpCounterContainer.SuperSwapPos;
 
              
-                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Init(earnCount,
+                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Initialize(earnCount,
                     PowerupTypes.SuperSwap, powerupPos);
             }
         }

@@ -463,11 +463,11 @@ public class StoreScreen : TweenedScreen
             // the object without initialising it.
             if (powerupType == PACKAGE_COIN_REWARD)
             {
-                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Init(earnCount, 0);
+                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Initialize(earnCount, 0);
             }
             else if (powerupType == PACKAGE_BUY_SUPERSWAP)
             {
-                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Init(earnCount, 1);
+                powerupRewardAniObj.GetComponent<StorePowerupClaimAnimation>().Initialize(earnCount, 1);
             }
         }
     }

@@ -227,7 +227,7 @@ public class StoreScreenPowerupCard : MonoBehaviour
             var targetTransform = storeScreenPowerupCardModel._powerUpType == PowerupTypes.SuperSwap ? _powerUpCounterContainer.SuperSwapPos : _powerUpCounterContainer.WordRadarPos;
             // The 3 here matches the count printed on the card in SetupPowerupCountText.
             claimAnim.GetComponent<StorePowerupClaimAnimation>().
-                Init(3, storeScreenPowerupCardModel._powerUpType, targetTransform, false);
+                Initialize(3, storeScreenPowerupCardModel._powerUpType, targetTransform, false);
         }
     }
 
