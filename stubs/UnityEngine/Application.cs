@@ -33,9 +33,6 @@ namespace UnityEngine
         /// <summary>Answers false: a desktop player has no advertising identifier.</summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;
 
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-        internal static void RaiseLog(string text, string stack, LogType type) => logMessageReceived?.Invoke(text, stack, type);
 
         /// <summary>Ends the frame loop at the end of the current frame (FrameLoop.HasQuit turns true).</summary>
         public static void Quit() => FrameLoop.QuitRequested = true;

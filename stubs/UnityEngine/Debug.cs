@@ -17,7 +17,6 @@ namespace UnityEngine
             if (type != LogType.Exception && (filter == LogType.Exception || type > filter)) return;
             var text = message?.ToString() ?? "Null";
             Console.WriteLine(type == LogType.Log ? text : "[" + type + "] " + text);
-            Application.RaiseLog(text, type == LogType.Exception ? (message as Exception)?.StackTrace ?? "" : "", type);
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);

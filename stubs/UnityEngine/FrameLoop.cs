@@ -101,9 +101,8 @@ namespace UnityEngine
             return n;
         }
 
-        /// <summary>Sends OnApplicationPause or OnApplicationFocus to every live behaviour, as the player does.</summary>
+        /// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the player does when the app goes to or comes back from the background.</summary>
         public static void SendPause(bool paused) { foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationPause", paused); }
-        public static void SendFocus(bool focus) { foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationFocus", focus); }
 
         static void DoQuit()
         {
