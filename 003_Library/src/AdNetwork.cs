@@ -1132,12 +1132,12 @@ public class AdNetwork : MonoBehaviour
 
 		if (CanShowBannerAd())
 		{
-			_baseAdMediation.RequestAds(requestBanner: true, false, false);
+			_baseAdMediation.RequestAds(true, false, false);
 		}
 
 		if (CanShowInterstitialAd())
 		{
-			_baseAdMediation.RequestAds(false, requestInterstitial: true, false);
+			_baseAdMediation.RequestAds(false, true, false);
 		}
 	}
 

@@ -922,8 +922,8 @@ public class BroadcastCard : MonoBehaviour {
         {
             patternSprite = WarsAssetLoader.LoadAsset(patternSprite,
             AssetLoader.AssetTypes.ASSET_TYPE_SPRITE,
-            name: "Broadcast card bg",
-            bundleName: "popupassetbundle") as Sprite;
+            "Broadcast card bg",
+            "popupassetbundle") as Sprite;
         }
         return patternSprite;
     }

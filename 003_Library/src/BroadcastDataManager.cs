@@ -189,7 +189,7 @@ public class BroadcastDataManager
 					{
 						foreach (JSONObject item in list)
 						{
-							BroadcastGameInfo broadcastGameInfo = new BroadcastGameInfo(item, fromServer: true);
+							BroadcastGameInfo broadcastGameInfo = new BroadcastGameInfo(item);
 							broadcastGames.Add(broadcastGameInfo);
 							playerRefids.Add(broadcastGameInfo.PlayerId);
 						}
@@ -197,7 +197,7 @@ public class BroadcastDataManager
 				}
 				if (jSONObject.HasField("selfGame"))
 				{
-					createdBroadcast = new BroadcastGameInfo(new JSONObject(jSONObject.GetField("selfGame").Print()), fromServer: true);
+					createdBroadcast = new BroadcastGameInfo(new JSONObject(jSONObject.GetField("selfGame").Print()));
 					// A cached own broadcast that fails the sync checks is dropped together with
 					// its local game. A valid one is refreshed from the server, and that response
 					// also resets the expiry and cooldown.
@@ -282,7 +282,7 @@ public class BroadcastDataManager
 		{
 			JSONObject jSONObject = new JSONObject();
 			jSONObject.SetField("aws", Game.GetAverageWordScore().ToString());
-			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "miniBroadcastGames", "mpgame", jSONObject, useCache: true, responseHandlerNeeded: true);
+			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "miniBroadcastGames", "mpgame", jSONObject);
 		}
 	}
 
@@ -305,7 +305,7 @@ public class BroadcastDataManager
 			string data = PSUtil.ConvertStringListToString(list);
 			JSONObject jSONObject = new JSONObject();
 			jSONObject.SetField("gameIds", data);
-			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastGamesStatus", "mpgame", jSONObject, useCache: true, responseHandlerNeeded: true);
+			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastGamesStatus", "mpgame", jSONObject);
 		}
 	}
 
@@ -338,7 +338,7 @@ public class BroadcastDataManager
 				lastListUpdate = PSUtil.GetCurrentTimestamp();
 				dirtyBit = true;
 				CheckAndInitBroadcastCarousel();
-				ProfileManager.SyncFullProfiles(sync: true);
+				ProfileManager.SyncFullProfiles(true);
 			}
 			return;
 		}
@@ -365,7 +365,7 @@ public class BroadcastDataManager
 				lastStatusUpdate = PSUtil.GetCurrentTimestamp();
 				dirtyBit = true;
 				CheckAndInitBroadcastCarousel();
-				ProfileManager.SyncFullProfiles(sync: true);
+				ProfileManager.SyncFullProfiles(true);
 			}
 			return;
 		}
@@ -542,7 +542,7 @@ public class BroadcastDataManager
 			int value4 = Mathf.RoundToInt((float)profileData.WinValue / ((float)profileData.WinValue + (float)profileData.LossValue) * 100f);
 			jSONObject2.SetField("wr", value4);
 		}
-		return new BroadcastGameInfo(jSONObject2, fromServer: true);
+		return new BroadcastGameInfo(jSONObject2);
 	}
 
 	private static List<BroadcastGameInfo> RemoveUserEntryFromList(List<BroadcastGameInfo> broadcastGamesList)
@@ -863,12 +863,12 @@ public class BroadcastDataManager
 				if (multiPlayerGame.BotRack.Contains(value))
 				{
 					multiPlayerGame.BotRack = multiPlayerGame.BotRack.Remove(multiPlayerGame.BotRack.IndexOf(value), 1);
-					multiPlayerGame.UpdateJokerStatus(num2, num3, isJoker: false);
+					multiPlayerGame.UpdateJokerStatus(num2, num3, false);
 				}
 				else if (multiPlayerGame.BotRack.Contains("*"))
 				{
 					multiPlayerGame.BotRack = multiPlayerGame.BotRack.Remove(multiPlayerGame.BotRack.IndexOf("*"), 1);
-					multiPlayerGame.UpdateJokerStatus(num2, num3, isJoker: true);
+					multiPlayerGame.UpdateJokerStatus(num2, num3, true);
 				}
 				multiPlayerGame.GridMatrix[num2, num3] = text[i];
 				list.Add(num2 * multiPlayerGame.GridDim + num3);
@@ -998,7 +998,7 @@ public class BroadcastDataManager
 			JSONObject jSONObject = new JSONObject();
 			jSONObject = UserWrapper.GetUserInfo(jSONObject);
 			jSONObject.SetField("gameId", gameId);
-			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastInfoForGameId", "mpgame", jSONObject, useCache: true, responseHandlerNeeded: true);
+			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastInfoForGameId", "mpgame", jSONObject);
 		}
 	}
 

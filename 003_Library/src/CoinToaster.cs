@@ -112,7 +112,7 @@ public class CoinToaster : MonoBehaviour
 			if (GameController.data != null)
 			{
 				var coinDstn = GameController.data.coinsCounterObj.GetComponent<CoinsCounterObj>().CoinPos;
-				AnimationManager.Style.BurstAnimation(UIController.instance.CoinPrefabGetter, transform.parent, coinSrc, coinDstn, 10, 1.0f, 5.0f,0.4f,0.5f,0.25f, forceMassiveDivision: true);
+				AnimationManager.Style.BurstAnimation(UIController.instance.CoinPrefabGetter, transform.parent, coinSrc, coinDstn, 10, 1.0f, 5.0f,0.4f,0.5f,0.25f);
 				if(instantUpdate) {
 					GameController.data.UpdateCoins();
 					GameEvents.RaiseOnRefreshEconomyWithAnim();
@@ -128,7 +128,7 @@ public class CoinToaster : MonoBehaviour
 			var coinDstn = MpGameListV2.instance.CoinsCounterObj.GetComponent<CoinsCounterObj>().CoinPos;
 
 			StartCoroutine(
-				AnimationManager.Style.PlayBurstAnimationEnumerator(UIController.instance.CoinPrefabGetter, coinSrc, coinDstn, GameEvents.RaiseOnRefreshEconomyWithAnim, MpGameListV2.instance.transform, 10, 0.5f, forceMassiveDivision: true));
+				AnimationManager.Style.PlayBurstAnimationEnumerator(UIController.instance.CoinPrefabGetter, coinSrc, coinDstn, GameEvents.RaiseOnRefreshEconomyWithAnim, MpGameListV2.instance.transform, 10, 0.5f));
 		}
 	}
 

@@ -1232,7 +1232,7 @@ public class ConnectionWrapper : MonoBehaviour
             strBuilder.Append(":");
             strBuilder.Append(error);
             FirebaseEvents.FireFirebaseEvent("network_error_track", false, "server_response", strBuilder.ToString());
-            Track.TrackCounter("network_error", controllerAndAction, Util.MinifyStringByLength(error), responseCode.ToString(), PSUtil.GetInternetSource(), requestUrl, GetInternetStatus());
+            Track.TrackCounter("network_error", controllerAndAction, Util.MinifyStringByLength(error, 50), responseCode.ToString(), PSUtil.GetInternetSource(), requestUrl, GetInternetStatus());
         } catch (Exception e) {
             Debug.LogError("Exception sending network error tracking : " + e.Message);
         }

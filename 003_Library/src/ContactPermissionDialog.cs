@@ -32,7 +32,7 @@ public class ContactPermissionDialog : PopupScreen
             Image profileTexture = botProfileFrames[i].transform.GetChild(1).GetComponent<Image>();
             var refText = botProfileFrames[i].transform.GetChild(0).GetComponent<TMP_Text>();
             var botInfo = Util.GetAnyBotInfo(botRefIds[i]);
-            LoadImage.instance.LoadLocalImage(profileTexture, refText, botRefIds[i], botInfo["pic"], botInfo["name"], "", action: null, loadBorders: true);
+            LoadImage.instance.LoadLocalImage(profileTexture, refText, botRefIds[i], botInfo["pic"], botInfo["name"], "");
         }
     }
 

@@ -96,7 +96,7 @@ public class CreateScreen : TweenedScreen
 	public override void IntroAnimation()
 	{
 		if (EventsDataManager.IsEventsEnabled)
-			AnimationManager.Style.OpenLeftPanel(panel, delayIn: 0f);
+			AnimationManager.Style.OpenLeftPanel(panel);
 	}
 
 	public override void OutroAnimation(Action outroCallback)
@@ -104,9 +104,9 @@ public class CreateScreen : TweenedScreen
 		// OnKill re-enables input even when the tween is killed before it completes, which would
 		// otherwise leave the UI locked.
 		if (EventsDataManager.IsEventsEnabled)
-			AnimationManager.Style.CloseLeftPanel(panel, delayIn: 0f)
+			AnimationManager.Style.CloseLeftPanel(panel)
 				.OnComplete(outroCallback.Invoke)
-				.OnKill(() => Util.EnableUserInputs());
+				.OnKill(() => Util.EnableUserInputs(true));
 		else
 			outroCallback.Invoke();
 	}

@@ -284,7 +284,7 @@ public class DailyQuestPanel : MonoBehaviour
         {
             StartCoroutine(AnimationManager.Style.PlayBurstAnimationEnumerator(UIController.instance.CoinPrefabGetter,
                 from,to, GameEvents.RaiseOnRefreshEconomyWithAnim, parentScreen,
-                count:10, spawnDelay:0.5f));
+                count:10));
         }
     }
 
@@ -304,7 +304,7 @@ public class DailyQuestPanel : MonoBehaviour
 
         yield return new WaitForSeconds(0.5f);
         AnimationManager.Style.BurstAnimation(UIController.instance.CoinPrefabGetter, this.transform,
-            claimButton.GetComponent<RectTransform>().position, _coinsCounterObj.CoinPos, reward, gravity: 0.5f, 3.0f, 0.4f, 0.5f, persist: true);
+            claimButton.GetComponent<RectTransform>().position, _coinsCounterObj.CoinPos, reward);
         
         StartCoroutine(PlayScoreAnim(coinVaueText, Economy.TotalCash));
 
@@ -527,16 +527,16 @@ public class DailyQuestPanel : MonoBehaviour
                 {
                     PSScreenManager._instance.ShowHomeScreen();
                 }
-                UIController.instance.StartRandomGame("start", "game",hideTabs:false,showTutorial:false, trackListingType: "dq",
-                    trackPropType: "quest_center");
+                UIController.instance.StartRandomGame("start", "game", false, false, "dq",
+                    "quest_center");
                 break;
             case DailyQuestType.dailyWarsStartBotGame:
                 if (fromGameboardPopup||fromNextGamePanel)
                 {
                     PSScreenManager._instance.ShowHomeScreen();
                 }
-                UIController.instance.CreateNewBotGame("start", "game",hideTabs:false,showTutorial:false, "dq",
-                    "quest_center", startIndex:0);
+                UIController.instance.CreateNewBotGame("start", "game", false, false, "dq",
+                    "quest_center", 0);
                 break;
             case DailyQuestType.dailyWarsCreateMiniGame:
                 if (!UIController.instance.CheckForInternet(false))

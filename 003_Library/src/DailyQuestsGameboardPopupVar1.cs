@@ -133,7 +133,7 @@ public class DailyQuestsGameboardPopupVar1 : PopupScreen
         foreach (KeyValuePair<DailyQuestType, DailyQuest> kvp in quests)
         {
             DailyQuestPanel questPanel = dailyQuestPanels[i].GetComponent<DailyQuestPanel>();
-            questPanel.init(kvp.Value, transform, coinsCounter, forPopup: true);
+            questPanel.init(kvp.Value, transform, coinsCounter, fromGameBoardPopup: true);
             ++i;
         }
     }

@@ -29,7 +29,7 @@ public class DailyQuestsNextGamePanelHeader : MonoBehaviour
         foreach(KeyValuePair<DailyQuestType, DailyQuest> kvp in quests)
         {
             DailyQuestPanel questPanel = _dailyQuestPanels[i].GetComponent<DailyQuestPanel>();
-            questPanel.init(kvp.Value, showQuestFilled: true);
+            questPanel.init(kvp.Value, null, null, fromNextGamePanel: true);
 
             if (kvp.Value.status != DailyQuest.Status.CLAIMED)
                 shouldPlayBlinkAnimation = false;

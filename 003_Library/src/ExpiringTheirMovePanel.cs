@@ -9,7 +9,7 @@ public class ExpiringTheirMovePanel : MonoBehaviour {
     [Header ("PUBLIC GAMEOBJECT REFERENCES")]
     public Button panelButton;
     public GameObject imageObj;
-    public Text nameLetter;
+    public TMPro.TMP_Text nameLetter;
     public Button nudgeButton;
     public Button nudgeButtonDisabled;
     public TMPro.TMP_Text moreGamesText;

@@ -198,11 +198,11 @@ public class FaceBookInitializer : MonoBehaviour {
         if (User.LoginCompleted)
         {
             PickOpponentV2.OnSuccessfulFacebookLogin();
-            UIController.instance.ShowLoadingAnimation(isAppLaunch: false);
+            UIController.instance.ShowLoadingAnimation(false);
         }
         else
         {
-            UIController.instance.ShowLoadingAnimation(isAppLaunch: true);
+            UIController.instance.ShowLoadingAnimation(true);
         }
 
         Track.TrackCounter("debug", "fb_login_play", "fb_login_start_2");

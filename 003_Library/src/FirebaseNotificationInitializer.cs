@@ -515,7 +515,7 @@ public class FirebaseNotificationInitializer : MonoBehaviour
     private void ProcessKey_forcePsFriendRefresh(Dictionary<string, string> notifData)
     {
         FriendsDataManager.SyncPsFriends(true);
-        FriendsDataManager.SyncFriendLists(forceSync: true);
+        FriendsDataManager.SyncFriendLists(true);
     }
 
     private void ProcessKey_gameToLaunch(Dictionary<string, string> notifData)

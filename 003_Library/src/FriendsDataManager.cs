@@ -1225,7 +1225,7 @@ public class FriendsDataManager
             var refid = gameFriendList[selectedInd];
             // A game friend with no profile data is skipped and not replaced, so the result can be
             // shorter than count.
-            var pd = ProfileManager.GetProfileData(refid, requiresOnline : false);
+            var pd = ProfileManager.GetProfileData(refid);
             if (pd == null) {
                 continue;
             }

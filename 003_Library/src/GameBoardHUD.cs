@@ -10,12 +10,12 @@ public class GameBoardHUD : MonoBehaviour {
 	[Space]
 	[Header("PUBLIC GAMEOBJECT REFERENCES")]
 	public TMP_Text p1NameText;
-	public Text p1NameLetter;
+	public TMP_Text p1NameLetter;
 	public TMP_Text p1Score;
 	public Image p1Image, p2Image;
 	
 	public TMP_Text p2NameText;
-	public Text p2NameLetter;
+	public TMP_Text p2NameLetter;
 	public TMP_Text p2Score;
 	public GameObject p1ImageBlock, p2ImageBlock;
 	public Color defaultBlockColor, HighlitedBlockColor, HighlitedTextColor, ringColor;

@@ -60,14 +60,14 @@ public class GameBoardLetterBagViewer : MonoBehaviour
 
     private void PlaySlideUpAnimation()
     {
-        AnimationManager.Style.AnimateSlideupPanel(0, panel, blackOverlay, fadeDuration: 0.25f);
+        AnimationManager.Style.AnimateSlideupPanel(0, panel, blackOverlay);
     }
 
     private void PlaySlideDownAnimation()
     {
         // HUD buttons and the unpause are restored only after the slide-down completes, so input
         // stays blocked during the animation.
-        AnimationManager.Style.CloseSlideupPanel(panel, blackOverlay, fadeDuration: 0.25f).OnComplete(() =>
+        AnimationManager.Style.CloseSlideupPanel(panel, blackOverlay).OnComplete(() =>
         {
             GameBoardBottomHUD.instance.CheckAndToggleSwapPassButtons();
             GameBoardBottomHUD.instance.ToggleShuffleVisibility(true, true);

@@ -121,7 +121,7 @@ public class GameBoardMoreInvitePanel : PopupScreen
 
     public override void IntroAnimation()
     {
-        AnimationManager.Style.AnimateSlideupPanel(0, panel, blackOverlay, fadeDuration: 0.25f);
+        AnimationManager.Style.AnimateSlideupPanel(0, panel, blackOverlay);
     }
 
     public override void OutroAnimation(System.Action outroCallback)

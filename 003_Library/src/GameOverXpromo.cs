@@ -462,7 +462,7 @@ public class GameOverXpromo : MonoBehaviour
         
         SoundController.data.playTap();
 
-        Quests.UpdateCrossGameStatus(_questData.Id);
+        Quests.UpdateCrossGameStatus(_questData.Id, "1");
         QuestsWrapper.ResetCrossGameDataAvailable();
 
         int gameCode = QuestsWrapper.CurrQuestsDict[_questData.Id].GameHost;

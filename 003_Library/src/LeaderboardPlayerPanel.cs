@@ -141,7 +141,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
             lbPlayerModel.refId,
             null,
             ProfileScreenV2.BottomButtonState.PLAY,
-            callerScreen: "leaderboard");
+            source: "leaderboard");
         }
     }
 
@@ -527,7 +527,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
                 _leaderboardScroll.CoinCounterPos,
                 GameEvents.RaiseOnRefreshEconomyWithAnim,
                 animLayer.transform,
-                lbPlayerModel.reward, moveDuration: 0.5f, skipDelay: true, spawnRadius: 150f, spawnDuration: 0.25f
+                lbPlayerModel.reward, durationForAnim: 0.5f, xyVariation: 150f
             )
         );
     }

@@ -88,6 +88,11 @@ public class Logger{
         Debug.Log(GetString(TAG, MESSAGE, "<color=#000000>"));
     }
 
+    // Untagged messages go under the default tag.
+    public static void Log(string MESSAGE) => Log(TAG_WORD_WARS, MESSAGE);
+    public static void LogWarning(string MESSAGE) => LogWarning(TAG_WORD_WARS, MESSAGE);
+    public static void LogError(string MESSAGE) => LogError(TAG_WORD_WARS, MESSAGE);
+
     private static StringBuilder GetString(int TAG = TAG_WORD_WARS, string MESSAGE = "", string COLOR_CODE = "")
     {
         // Clears the shared builder so text from the previous call does not carry over.

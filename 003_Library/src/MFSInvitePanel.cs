@@ -34,7 +34,7 @@ public class MFSInvitePanel : MonoBehaviour
 
 	public Image playerImage;
 
-	public Text nameLetter;
+	public TMPro.TMP_Text nameLetter;
 
 	private string pName = "";
 

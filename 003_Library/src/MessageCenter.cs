@@ -915,7 +915,7 @@ public class MessageCenter : PopupScreen
         // CheckAndClaimPowerup.
         SetupProgressSection();
         CheckAndFillBar();
-        Util.EnableUserInputs();
+        Util.EnableUserInputs(true);
     }
     private IEnumerator PlayScoreAnim(WELRERENText textObj, int maxScore)
     {
@@ -993,7 +993,7 @@ public class MessageCenter : PopupScreen
 
             SetupProgressSection();
             CheckAndFillBar();
-            Util.EnableUserInputs();
+            Util.EnableUserInputs(true);
 
             Destroy(powerupAnim.gameObject);
         });

@@ -553,7 +553,7 @@ public class MpGameList : TweenedScreen
                         }
                         else if (BroadcastController.showBroadcastScrollPanel)
                         {
-                            BroadcastController.instance.ShowBroadcastScrollPanel();
+                            BroadcastController.instance.ShowBroadcastScrollPanel(0);
                         }
                         else if (CheckAndShowInvitePopup())
                         {

@@ -386,7 +386,7 @@ public class NextGamePanel : PopupScreen
             else
             {
                 // Other solo-panel setup runs only when no solo game is active.
-                soloYourMovePanel.NextGamePaneSetup();
+                soloYourMovePanel.NextGamePaneSetup(true);
             }
         }
 

@@ -346,7 +346,7 @@ public class NextGameUserPanel : MonoBehaviour
         }
         else {
 			passSwapText.text = "";
-			letterTileDisplay.Init(tiles, selected_tiles, isUsedInUIMsgPanel: true);
+			letterTileDisplay.Init(tiles, selected_tiles, fromMovePanel: true);
         }
 
     }

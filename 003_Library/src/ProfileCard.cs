@@ -700,7 +700,7 @@ public class ProfileCard : PopupScreen
 		if (pd == null)
 			return;
 		float playerRating = pd.TotalResponseTimePoints;
-		ResponseTimeTraining.CheckAndShowResponseTimeBadge(pd.RefId, playerRating, responseTimeBadge);
+		ResponseTimeTraining.CheckAndShowResponseTimeBadge(pd.RefId, (int)playerRating, responseTimeBadge);
 	}
 
 	public void OpenChatScreen()

@@ -360,7 +360,7 @@ public class ProfileScreen : MonoBehaviour
                     for (int i = tempPlacekeeeper.Length - 1; i >= 0 && placeKeeeper < 3; i--)
                     {
                         int questId = tempPlacekeeeper[i];
-                        Sprite badgeSprite = WeeklyQuests.GetSpriteForQuestId(questId, true);
+                        Sprite badgeSprite = WeeklyQuests.GetSpriteForQuestId(questId);
                         badgePlaceHolder[placeKeeeper].sprite = badgeSprite;
                         Button badgeButton = badgePlaceHolder[placeKeeeper].gameObject.GetComponent<Button>();
                         // Clears listeners first because this method runs on every Show; without

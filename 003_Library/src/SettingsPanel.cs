@@ -348,7 +348,7 @@ public class SettingsPanel : PopupScreen
 		SoundController.data.playTap();
 		CheckHide();
 
-		UIController.instance.ShowHowToPlayScreen();
+		UIController.instance.ShowHowToPlayScreen(Util.CurScreen, true);
 	}
 
 	public void SupportButtonClicked()

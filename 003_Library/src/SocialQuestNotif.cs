@@ -25,8 +25,8 @@ public class SocialQuestNotif : MonoBehaviour
 
     public void Init(ProfileData pd)
     {
-        LoadImage.instance.LoadLocalImage(playerImage, nameLetter, pd.RefId, pd.FbId, pd.Name, onLoaded: null, setPic: true,
-            picId: pd.ProfilePicId);
+        LoadImage.instance.LoadLocalImage(playerImage, nameLetter, pd.RefId, pd.FbId, pd.Name,
+            profilePicId: pd.ProfilePicId);
 
         notifText.text = QuestCenterScreen.GetSocialQuestText();
 

@@ -705,6 +705,13 @@ public class Track : MonoBehaviour
         }
     }
 
+    /// <summary>The fields after the fifth given as a list; missing ones are blank.</summary>
+    public static void TrackCounter(string k, string p, string c, string o, string f, params object[] rest)
+    {
+        string At(int i) => rest != null && i < rest.Length && rest[i] != null ? rest[i].ToString() : "";
+        TrackCounter(k, p, c, o, f, At(0), At(1), At(2), At(3));
+    }
+
     public static void TrackCounterSampled(string k, string p, string c, string o, string f, string g, string s, string co, string oppId)
     {
         // Range(0, 100) returns 0..99, so about 1 call in 100 is tracked.
@@ -716,7 +723,7 @@ public class Track : MonoBehaviour
         }
     }
 
-    public static void TrackDialog(string o, string f, string g, string s, string co, string oppId)
+    public static void TrackDialog(string o, string f, string g = "", string s = "", string co = "", string oppId = "")
     {
         TrackCounter("dialog", "", "", o, f, g, s, co, oppId);
     }

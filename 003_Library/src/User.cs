@@ -449,7 +449,7 @@ public class User : UserWrapper
     {
         Debug.LogError("Game data loaded");
         Game.GameDataLoadedAction -= OnGameDataLoaded;
-        LocalSessionDataManager.CheckAndEnableIapPricing(sendIapConfigEvent: true);
+        LocalSessionDataManager.CheckAndEnableIapPricing();
         return true;
     }
 

@@ -451,11 +451,11 @@ public class WSGameOverScreen : PopupScreen
         ProfileData opponent = ProfileManager.GetProfileData(game.Player2Refid);
         if (user != null)
         {
-            userProfile.Setup(user, false, isShowRank:true);
+            userProfile.Setup(user, false);
         }
         if (opponent != null)
         {
-            opponentProfile.Setup(opponent, false, isShowRank:true);
+            opponentProfile.Setup(opponent, false);
         }
     }
 
@@ -622,7 +622,7 @@ public class WSGameOverScreen : PopupScreen
             var panel = Instantiate(lbPanel, scrollViewContent, false);
             panel.transform.localScale = Constants.VECTOR3_ONE;
             panel.SetActive(true);
-            panel.GetComponent<WsLeaderboardPanel>().Setup(new WSLeaderboardData(i + 1, kvp.Value, kvp.Key), isPostReward:true);
+            panel.GetComponent<WsLeaderboardPanel>().Setup(new WSLeaderboardData(i + 1, kvp.Value, kvp.Key), forGameOverScreen: true);
             if (kvp.Key == UserWrapper.SyncId) {
                 _selfPanel = panel.GetComponent<RectTransform>();
             }

@@ -78,7 +78,7 @@ public class WelcomeBackPanel : TogglePanel {
 
         // Name and avatar change only when a profile is found; otherwise they keep what was shown
         // before.
-        ProfileData profileData = ProfileManager.GetProfileData(playerId, fromFetch: false);
+        ProfileData profileData = ProfileManager.GetProfileData(playerId);
 
         if (profileData != null) playerName.text = Util.getFirstName(profileData.Name);
 

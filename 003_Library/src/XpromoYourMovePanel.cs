@@ -253,7 +253,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             questIcon.gameObject.SetActive(true);
             return;
         }
-        LoadImage.instance.LoadLocalImage(playerImage, nameLetter, _friend.RefId, _friend.FbId, _friend.Name, "", null, inQuestCenter : true, 0, null, _friend.ProfilePicId, forceUpdate: true);
+        LoadImage.instance.LoadLocalImage(playerImage, nameLetter, _friend.RefId, _friend.FbId, _friend.Name, "", null, true, 0, null, _friend.ProfilePicId, true);
         SetGameIcon(socialQuestIcon);
     }
 

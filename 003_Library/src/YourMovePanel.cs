@@ -271,7 +271,7 @@ public class YourMovePanel : BasicMovePanel
         // screen switches only after that.
         OpenGames openGames = OpenGames.getOpenGames();
         openGames.RemoveGameFromOpponentsList(multiPlayerGame.GameId, multiPlayerGame.GetOpponentRefId());
-        multiPlayerGame.syncToServer(fireEndOfGame: true, logTurn: false, disableOpenGamesAddEvent: false);
+        multiPlayerGame.syncToServer();
         UIController.instance.ShowMultipleGameScreen();
         Track.TrackCounter("dialog", multiPlayerGame.GameId, "", trackO, "decline", trackG);
     }
@@ -392,7 +392,7 @@ public class YourMovePanel : BasicMovePanel
         else
         {
             passSwapText.gameObject.SetActive(value: false);
-            letterTileDisplay.Init(key, empty, setMeaningEvenIfDefaultLanguage: true);
+            letterTileDisplay.Init(key, empty, fromMovePanel: true);
         }
     }
 
