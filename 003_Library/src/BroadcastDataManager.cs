@@ -821,7 +821,7 @@ public class BroadcastDataManager
 		{
 			text2 = text2.Substring(12);
 		}
-		LocalNotification.SendNotification(-17, timeFromNow, "WordWars", Util.getFirstName(text) + " joined your Open challenge!", new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), repeat: true, vibrate: true, isFullLocalisedMessage: true, text2, jSONObject.Print());
+		LocalNotification.SendNotification(-17, timeFromNow, "WordWars", Util.getFirstName(text) + " joined your Open challenge!", new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), true, true, true, text2, jSONObject.Print());
 	}
 
 	public static void PerformBotMoveForBroadcast(JSONObject jObj)

@@ -1246,7 +1246,7 @@ public class FriendsDataManager
         var refCount = refidList.Count;
         for (var i = 0; i < refCount; i++) {
             var refId = refidList[i];
-            var pd = ProfileManager.GetProfileData(refId, requiresOnline : false);
+            var pd = ProfileManager.GetProfileData(refId);
             if (pd == null) {
                 continue;
             }

@@ -333,7 +333,7 @@ public class FriendsScreen: TweenedScreen{
         }
 
 
-        List<Contact> contacts = ContactManager.instance.GetPriorityContacts();
+        List<Contact> contacts = ContactManager.instance.GetPriorityContacts(1);
         // contactToShow is only set here, never cleared, so with no priority contacts the previous
         // contact stays.
         if(contacts.Count > 0)
@@ -601,7 +601,7 @@ public class FriendsScreen: TweenedScreen{
     /// </summary>
     void SetContactToShow()
     {
-        List<Contact> contacts = ContactManager.instance.GetPriorityContacts();
+        List<Contact> contacts = ContactManager.instance.GetPriorityContacts(1);
         if(contacts.Count == 0)
         {
             contactToShow = null;

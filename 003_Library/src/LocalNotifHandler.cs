@@ -1143,7 +1143,7 @@ public class LocalNotifHandler : MonoBehaviour
         }
     }
 
-    public void CancelScheduledMove(string notifType, MultiPlayerGame mp)
+    public void CancelScheduledMove(string notifType, MultiPlayerGame mp = null)
     {
         KeyValuePair<string, string> tempKvp = new KeyValuePair<string, string>();
         foreach (var kvp in localNotifInfo)

@@ -834,7 +834,7 @@ public class Util : PSUtil
         currentActivity.Call("startActivity", jChooser);
     }
     //function which tells if the user has played within last X days or not
-    public static bool hasPlayedInLastXDays(string refid, int x)
+    public static bool hasPlayedInLastXDays(string refid, int x = 7)
     {
         ProfileData playerProfile = ProfileManager.GetProfileData(refid, false);
         if (playerProfile == null)
@@ -1764,7 +1764,7 @@ public class Util : PSUtil
         return v;
     }
 
-    public static void ShareTo(string application, string url, string message, string file, string trackG = "")
+    public static void ShareTo(string application, string url, string message, string file = "", string trackG = "")
     {
         // Check for internet connectivity
         if (!UIController.instance.CheckForInternet())
