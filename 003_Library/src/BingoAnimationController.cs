@@ -216,7 +216,7 @@ public class BingoAnimationController : MonoBehaviour
 
         string trackToUse = track_g.Replace("+", "");
 
-        var lastPlayedWordScorePair = UIController.GetWordScoreForLastPlayedTurn(GameController.currentGame.GetSelfInfo(), GameController.currentGame);
+        var lastPlayedWordScorePair = GameController.currentGame.GetWordScoreForLastPlayedTurn(GameController.currentGame.GetSelfInfo());
 
         // The share payload is name:track:word:score, with the "+" stripped from the track. For
         // example, a 34-point play scoring 30+ gives "Name:30:WORD:34".

@@ -23,6 +23,8 @@ public class BroadcastController : MonoBehaviour
     private const string BROADCAST_MINI_GAME_LOAD_TEXT = "Loading mini game now!";
     public const string BROADCAST_MINI_GAME_REMINDER = "1 hour left before you lose the game against <Player name>. Play Now!";
     public const int USER_PANEL_INDEX = 0;
+    /// <summary>Start positions in the broadcast panel: the player's own (create) entry, then the first game to join.</summary>
+    public enum BroadcastItemIndex { CreateBroadcast = USER_PANEL_INDEX, JoinBroadcast }
     public const int MAX_GAMES_CREATED_ALLOWED = 3;
 
     private const string INVOKE_HIDE_LOADING_SCREEN = "HideLoadingScreen";

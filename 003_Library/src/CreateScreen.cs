@@ -378,7 +378,7 @@ public class CreateScreen : TweenedScreen
 
 		searchedName = searchInputfield.text;
 		// Empty input and input that starts with numbers are ignored without any message.
-		if (string.IsNullOrEmpty(searchedName) || searchedName.stringStartsWithNumbers())
+		if (string.IsNullOrEmpty(searchedName) || Util.stringStartsWithNumbers(searchedName))
 		{
 			return;
 		}

@@ -98,7 +98,7 @@ public class CrossPromoDailyQuestPanel : MonoBehaviour
         SetPanelWidth();
         // Progress is binary here: started or not-started quests draw an empty bar and every other
         // status draws a full one.
-        float totalProgress = (dq.Status == QuestCenterQuestStatus.QuestStarted || dq.Status == QuestCenterQuestStatus.NotStarted) ? 0.0f : 1.0f;
+        float totalProgress = (dq.Status == QuestCenterQuestStatus.QuestStarted || dq.Status == QuestCenterQuestStatus.QuestNotStarted) ? 0.0f : 1.0f;
         float scaleFactor = progressBar.localScale.y;
         // Subtracts 22 units of padding, then divides by the bar's Y scale so the scaled bar fills
         // the panel; e.g. a 1020 wide panel at scale 2 gives (1020 - 22) / 2 = 499.
@@ -191,7 +191,7 @@ public class CrossPromoDailyQuestPanel : MonoBehaviour
 
     private void SetupPanel(QuestCenterParsedQuestData dq)
     {
-        if (dq.Status != QuestCenterQuestStatus.QuestStarted && dq.Status != QuestCenterQuestStatus.NotStarted)
+        if (dq.Status != QuestCenterQuestStatus.QuestStarted && dq.Status != QuestCenterQuestStatus.QuestNotStarted)
         {
             backgroundShadow.useTheme = false;
             backgroundShadow.color = COMPLETED_SHADOW_COLOR;

@@ -153,7 +153,7 @@ public class DailyQuestPanel : MonoBehaviour
     /// </summary>
     void SetupPanel(DailyQuest dq)
     {
-        if (dq.status != DailyQuest.Status.RUNNING)
+        if (dq.status != DailyQuest.Status.IN_PROGRESS)
         {
             backgroundShadow.useTheme = false;
             backgroundShadow.color = COMPLETED_SHADOW_COLOR;

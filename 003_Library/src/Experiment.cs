@@ -91,6 +91,11 @@ public class Variant
 /// </summary>
 public class Experiment
 {
+    // Variant values of the onboarding experiments and runtimes: 0 off, 1 on.
+    public enum HowToPlayV4 { Disabled, Enabled }
+    public enum PickOpponents { Disabled, Enabled }
+    public enum NextGameAutoPopup { Disabled }
+
     private string expName = "";
 
     private int version = 0;

@@ -557,6 +557,17 @@ public class FaceBookInitializer : MonoBehaviour {
         );
     }
 
+    /// <summary>Sends the install request to the Facebook friends picked in the friend selector.</summary>
+    public void SendCustomInvite(List<Friend> friends)
+    {
+        FB.AppRequest(
+            message: "install",
+            to: friends.Select(f => f.FbId),
+            title: "Word Wars",
+            callback: SentInviteCallback
+        );
+    }
+
     public void ShareGameStartNonApp(string token_name, MultiPlayerGame mpgame,delegateFunction func= null, string trackG = "")
     {
         SendGameStartMessage(mpgame);

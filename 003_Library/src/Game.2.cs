@@ -868,7 +868,9 @@ public static partial class Game
     {
         Old,
         Multiple,
-        New
+        New,
+        NONE,
+        GUEST_OLD
     }
     public static InstallStateEnum InstallStateForMultipleLogin {
         // This is stored as an int, so the persisted values depend on the enum's order: Old=0,

@@ -96,6 +96,8 @@ public class GameEvents
     public delegate void UiEventCloseScreen(System.Type baseScreenChild);
     public delegate void UiEventOnBackButtonPressed(System.Type baseScreenChild);
     public static UiEventCloseScreen OnUiEventOnBackButtonPressed;
+    // Screens close themselves when this names their type.
+    public static UiEventCloseScreen OnUiEventCloseScreen;
     /// <summary>
     /// The user record is updated before subscribers run, so handlers already see the new consent
     /// state. The reason defaults to an empty string, not null.

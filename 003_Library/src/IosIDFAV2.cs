@@ -464,7 +464,7 @@ public class IosIDFAV2
     {
         // OSSupportsATT is always false, so this branch never runs and only the skip warning is
         // logged.
-        if(PSUtil.GetPlatform() == RuntimePlatform.OSXPlayer && OSSupportsATT)
+        if(Application.platform == RuntimePlatform.OSXPlayer && OSSupportsATT)
         {
             CurrentAttStatus =
                 (AttStatus) com.adjust.sdk.Adjust.getAppTrackingAuthorizationStatus();
@@ -487,6 +487,30 @@ public class IosIDFAV2
     }
     
     public static bool OSSupportsATT => false;
+
+    /// <summary>The player's variant of the ATT flow experiment.</summary>
+    public static int Variant => Experiments.IosIDFA;
+    /// <summary>Runtime settings of the player's variant, and of variants 1 and 3, from "ios_idfa_v&lt;n&gt;" (':'-separated).</summary>
+    public static IdfaRuntimeData VarData => RuntimeDataFor(Variant);
+    public static IdfaRuntimeData Var1Data => RuntimeDataFor(1);
+    public static IdfaRuntimeData Var3Data => RuntimeDataFor(3);
+    private static IdfaRuntimeData RuntimeDataFor(int variant) =>
+        new IdfaRuntimeData(RuntimeWrapper.GetRuntimeString("ios_idfa_v" + variant).Split(':'));
+
+    /// <summary>
+    /// Opens the system tracking prompt. The answer becomes CurrentAttStatus, is tracked with the variant and the
+    /// popup that led to it, and is passed on to the ad network.
+    /// </summary>
+    public static void ShowNativePopup2(int variant, bool fromVar1Popup, bool fromPseudoNative, bool fromVar2Popup = false, bool fromVar3Popup = false)
+    {
+        string source = fromPseudoNative ? "pseudo_native" : fromVar1Popup ? "var1" : fromVar2Popup ? "var2" : fromVar3Popup ? "var3" : "";
+        com.adjust.sdk.Adjust.requestTrackingAuthorizationWithCompletionHandler(status =>
+        {
+            CurrentAttStatus = (AttStatus)status;
+            Track.TrackCounter("ios14_idfa", "native_popup", AttStatusToTrackC(CurrentAttStatus), variant.ToString(), source);
+            UpdateAttStatusToFan();
+        });
+    }
 
     public static bool OSHasAttStatus{
         get{ return false; }

@@ -47,7 +47,10 @@ public class LeaderboardScreen : TweenedScreen
     public enum TAB_STATE
     {
         GENERAL,
-        FRIENDS
+        FRIENDS,
+        // The panels' name for the main (general) board, the one the current ranks and crowns belong to.
+        LB_TAB_CURRENT = GENERAL,
+        CURRENT = GENERAL
     }
 
     public static bool showAlertBox = false;

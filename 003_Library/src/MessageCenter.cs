@@ -74,6 +74,8 @@ public class MessageCenter : PopupScreen
     List<string> askFriendsListToShow = new List<string>();
     List<string> askFriendsMainList = new List<string>();
     int lastScreen = -1;
+    /// <summary>Screen the message centre returns to: the game board, or the friends screen outside a game.</summary>
+    public enum CallerScreen { Scrabble = 3, Home = 7 }
     public int LastScreen { get { return lastScreen; } set { lastScreen = value; } }
 
     const int MAX_TOKENS_TO_SHOW = 20;

@@ -13,6 +13,9 @@ Token Fields :
 */
 public class MessageCenterToken
 {
+    // Token types by role: a help request (TOKEN_TYPE_HELP) and a sent help to claim (TOKEN_TYPE_CLAIM).
+    public enum MessageCenterTokenType { REQUEST = MessageCenterDataManager.TOKEN_TYPE_HELP, SEND = MessageCenterDataManager.TOKEN_TYPE_CLAIM }
+    public enum TypeAndAction { ShowHelpToken = MessageCenterDataManager.TOKEN_TYPE_HELP, ClaimToken = MessageCenterDataManager.TOKEN_TYPE_CLAIM }
     //Attributes;
     private int tokenId;
     private string senderRefId;
@@ -557,7 +560,7 @@ public class MessageCenterDataManager
                     {
                         AddToTokensList(request);
                         //if a token is received
-                        if (Util.CurScreen != (int)Util.SCREENS.MESSAGE_CENTER_SCREEN)
+                        if (Util.CurScreen != (int)ScreenNumbers.MessageCenter)
                         {
                             BottomButtonPanel.ShowOrHideFriendsTabNotifDot(true);
                             FriendsScreen.RaiseOnToggleMessagePanelNotif(true);

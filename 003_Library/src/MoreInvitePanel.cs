@@ -48,7 +48,7 @@ public class MoreInvitePanel : MonoBehaviour {
             // text.
             if (GameController.currentGame.TurnCount == 1)
             {
-                KeyValuePair<string, string> wordScoreKeyValuePair = UIController.GetWordScoreForLastPlayedTurn(GameController.currentGame.GetSelfInfo(), GameController.currentGame);
+                KeyValuePair<string, string> wordScoreKeyValuePair = GameController.currentGame.GetWordScoreForLastPlayedTurn(GameController.currentGame.GetSelfInfo());
                 string word = wordScoreKeyValuePair.Key;
                 string score = wordScoreKeyValuePair.Value;
 

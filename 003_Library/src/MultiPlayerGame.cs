@@ -14,6 +14,9 @@ using Random = UnityEngine.Random;
 [Serializable()]
 public class MultiPlayerGame : IComparable<MultiPlayerGame>
 {
+    /// <summary>Finished-game values of GameStatus: a win, the other seat resigning, or the other seat timing out.</summary>
+    public enum GAME_STATUS { PLAYER1_WON = 1, PLAYER2_WON = 2, PLAYER1_QUIT = -3, PLAYER2_QUIT = -4, PLAYER2_WON_BY_TIMEOUT = -5, PLAYER1_WON_BY_TIMEOUT = -6 }
+
     public static bool dLinkGamesToHandle = false, inviteGamesFetched = false;
     public static MultiPlayerGame inviteGameToLaunch = null, defaultLinkGameToLaunch = null;
     private static List<string> gamesCompletedInSession = new List<string>();

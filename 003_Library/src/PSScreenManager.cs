@@ -34,6 +34,12 @@ public class PSScreenManager : MonoBehaviour
 
     protected static List<Action> pendingActions = null;
     public static int ScreenManagerCurrentScreen = 0;
+    /// <summary>Screen numbers (as kept in Util.CurScreen) of the screens the bottom panel switches between.</summary>
+    public static class SCREEN_TAG_ENUM
+    {
+        public const int ScreenGameList = 2, ScreenCreate = 4, ScreenProfile = 5, ScreenFriendList = 7, ScreenQuestCenter = 28,
+            ScreenLeaderboard = 30, ScreenStore = 32;
+    }
     public static long lastPopupSeenAt = 0;
 
     public static bool PopupGlobalCooldownSatisfied

@@ -11,6 +11,7 @@ using Firebase.Crashlytics;
 /// </summary>
 public class PSUtil
 {
+    public const long SECONDS_IN_12_HOURS = 12 * 3600;
     public static System.Random randomObj = new System.Random();
     public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     /// <summary>

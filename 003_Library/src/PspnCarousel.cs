@@ -32,7 +32,7 @@ public class PspnCarousel : MonoBehaviour
         SetupData();    
         // Runs on every init, so each init reports one banner view.
         PSPNSkAdNetwork.FetchAdSignatureDelayed(Quests.GetGameIdFromPSPNQuestId(_questData.Id),PSConstants.SKADNETWORK_CAMPAIGNS.PSPN_CAROUSEL);
-        Quests.HitAdjustTracking(Quests.AdjustEvents.CROSS_GAME_CAROUSEL_BANNER_VIEWED, _questData.Id);
+        Quests.HitAdjustTracking(Quests.SOURCE_ID_PSPN_CAROUSEL, _questData.Id);
     }
 
     private void CheckAndSetIcon()
@@ -74,7 +74,7 @@ public class PspnCarousel : MonoBehaviour
     {
         // File name comes from the quest's "gh" field, e.g. gh 12 gives "icon_12.png"; the same
         // name keys the icon cache.
-        string gameIcon = "icon_" + QuestsWrapper.CurQuests.GetField(_questData.Id).GetField("gh").n.ToString() + ".png";
+        string gameIcon = "icon_" + QuestsWrapper.CurrQuestsDict[_questData.Id].GameHost.ToString() + ".png";
         StartCoroutine(DownloadIconForGame(gameIcon, icon));
     }
     
@@ -132,7 +132,7 @@ public class PspnCarousel : MonoBehaviour
         QuestsWrapper.ResetCrossGameDataAvailable();
         Track.TrackCounter("main", "footer", "quest_center", "start", _questData.BucketId.ToString() ?? "", _questData.Id);
         Track.TrackCounter("main", "footer", "quest_center", "lq_click", _questData.BucketId.ToString() ?? "", _questData.Id);
-        var gameId = (int)QuestsWrapper.CurQuests.GetField(_questData.Id).GetField("gh").i;
+        var gameId = QuestsWrapper.CurrQuestsDict[_questData.Id].GameHost;
         XpromoUtil.RedirectToStore(gameId, PSConstants.SKADNETWORK_CAMPAIGNS.PSPN_CAROUSEL);
         // Runs before the state change below, so it reports the banner state at the moment of the
         // click.

@@ -295,7 +295,7 @@ public class QuestCenterScreen : TweenedScreen
 
         if (LevelProgressionManager.IsFeatureOn)
         {
-            LevelProgressionManager.ToggleFtueSeenList(LevelProgressionManager.LPScreens.QuestCenter,true);
+            LevelProgressionManager.ToggleFtueSeenList(LevelProgressionManager.GetRewardUnlockLevel(LevelReward.UnlockQC),true);
         }
     }
     #endregion

@@ -77,6 +77,13 @@ public class Quests : QuestsWrapper
         followInstagram
     }
 
+    /// <summary>Share actions counted for the weekly quest: sending an invite and sending a challenge.</summary>
+    public enum WeeklyQuestTask
+    {
+        messengerMultiplayer = QUEST_TYPES.QUEST_TYPE_INVITE_FRIEND,
+        multiplayerWordsPlayed = QUEST_TYPES.QUEST_TYPE_SEND_CHALLENGE
+    }
+
     public enum QuestCenterQuestStatus
     {
         QuestNotStarted = 0,

@@ -40,6 +40,9 @@ public class Requirements
     /// True means the notification-permission prompt must not be shown yet. The rules differ
     /// depending on whether a sighting has been recorded both as a turn count and as a timestamp.
     /// </summary>
+    /// <summary>The permission prompt is brought back only while notifications are still not allowed.</summary>
+    public static bool IsNotifPermissionResurfacingOn => !Util.CheckIfNotifPermissionGranted;
+
     public static bool IsNotifPermissionResurfacingPopupInCooldown
     {
         get
@@ -137,7 +140,7 @@ public class Requirements
                     {
                         requirements = () => BroadcastController.showBroadcastScrollPanel,
                         priority = () => 10,
-                        initParameters = () => { return new object[] { BroadcastController.eType.UNSPECIFIED, null, 0 }; },
+                        initParameters = () => { return new object[] { BroadcastDataManager.BroadcastGamesToShow.Count, null, 0 }; },
                     }
                 },
                 {

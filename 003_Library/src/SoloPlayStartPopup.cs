@@ -38,7 +38,7 @@ public class SoloPlayStartPopup : PopupScreen
         soloFtuePanel.SetActive(false);
         // Variant 8 hides "not now", and the empty branch below leaves the start buttons in
         // whatever state the prefab holds.
-        notNowButton.SetActive(SoloPlayManager.ManagerData.Variant != 8);
+        notNowButton.SetActive(SoloPlayManager.ManagerData.SavedExperiment != 8);
         
         if(isFtue)
         {
@@ -53,7 +53,7 @@ public class SoloPlayStartPopup : PopupScreen
             // Invoke, so StopAllCoroutines in DoBeforeHide does not cancel it.
             Invoke(nameof(AutoStartGame), FTUE_GAME_START_DELAY);
         }
-        else if (SoloPlayManager.ManagerData.Variant == 8)
+        else if (SoloPlayManager.ManagerData.SavedExperiment == 8)
         {
              
         }

@@ -103,7 +103,7 @@ public class SoloPlayYourMovePanel : MonoBehaviour
         }
 
         _timer.enabled = true;
-        _timer.finalTime = SoloPlayManager.FeatureEndDateTime.ConvertToTimestamp();
+        _timer.finalTime = PSUtil.ConvertToTimestamp(SoloPlayManager.FeatureEndDateTime);
         _timer._finishedTimer = false;
         if(SoloPlayManager.ManagerData.SavedExperiment == 1)
         {

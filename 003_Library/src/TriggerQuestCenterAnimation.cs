@@ -484,7 +484,7 @@ public class TriggerQuestCenterAnimation
 		}
 		
 		//min balance check
-		if ( PspnMinimumBalanceToShow != 1000 && !(Economy.Economy.TotalCash < PspnMinimumBalanceToShow) ){
+		if ( PspnMinimumBalanceToShow != 1000 && !(Economy.TotalCash < PspnMinimumBalanceToShow) ){
 			return false;
 		}
 
@@ -505,7 +505,7 @@ public class TriggerQuestCenterAnimation
 	{
 
 		//check balance trigger condition
-		if ( _isChanged && Economy.Economy.TotalCash <= PspnTriggerBalance && PspnTriggerBalance != 1000 ){
+		if ( _isChanged && Economy.TotalCash <= PspnTriggerBalance && PspnTriggerBalance != 1000 ){
 			_isChanged = false;
 			return true;
 		}

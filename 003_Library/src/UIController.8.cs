@@ -240,12 +240,6 @@ public partial class UIController : MonoBehaviour
         SaveAllCompletedGames();
     }
 
-    public static KeyValuePair<string, string> GetWordScoreForLastPlayedTurn(Dictionary<string, string> playerInfo, MultiPlayerGame game)
-    {
-        instance.GetLastWordScrore(playerInfo["wl"], playerInfo["sl"], game);
-        return new KeyValuePair<string, string>(instance.LetterText, instance.LetterScore);
-    }
-
     public void PlayWithBestMatch(Library.PlayerInfo playerInfo, int index)
     {
         HideKeyboard();

@@ -20,6 +20,14 @@ using System.Globalization;
 using System.Security.Cryptography;
 public class Util : PSUtil
 {
+    private const int TAG = Logger.TAG_IN_GAME_NOTIF;
+
+    /// <summary>True when the theme now in force differs from the one a view was set up with.</summary>
+    public static bool PrimeIsThemeDirty(WELREREN.WELRERENThemes themeInUse)
+    {
+        return WELRERENThemeEngine.currentTheme.Theme != themeInUse;
+    }
+
 	private static AndroidJavaClass utilJavaClass = null;
     static int curScreen = 0;
     static int versionCode = 0;

@@ -198,7 +198,7 @@ public class XpromoYourMovePanel : MonoBehaviour
         SetupData();
         CheckAndSetIcon();
         PSPNSkAdNetwork.FetchAdSignatureDelayed(Quests.GetGameIdFromPSPNQuestId(_questData.Id), PSConstants.SKADNETWORK_CAMPAIGNS.YOUR_MOVE_PSPN);
-        Quests.HitAdjustTracking(Quests.PSPN_YOUR_MOVE_PANEL_VIEW, _questData.Id);
+        Quests.HitAdjustTracking(Quests.SOURCE_ID_YM_QUEST, _questData.Id);
     }
 
     /// <summary>
@@ -349,7 +349,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             string _qid = _gameReward.GetField("questId").str;
             string _status = QuestsWrapper.GetStatusOfQuest(_qid);
             // A quest that is already claimed pays nothing, but its key is still removed below.
-            if (_status != QuestCenterScreen.QUEST_STATUS_CLAIMED)
+            if (_status != QuestsWrapper.QUEST_CLAIMED)
             {
                 int _reward = (int)_gameReward.GetField("reward").i;
                 // A reward of 0 still marks the quest claimed, just without a toaster or coins.
