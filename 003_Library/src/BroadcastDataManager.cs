@@ -189,7 +189,7 @@ public class BroadcastDataManager
 					{
 						foreach (JSONObject item in list)
 						{
-							BroadcastGameInfo broadcastGameInfo = new BroadcastGameInfo(item, true);
+							BroadcastGameInfo broadcastGameInfo = new BroadcastGameInfo(item);
 							broadcastGames.Add(broadcastGameInfo);
 							playerRefids.Add(broadcastGameInfo.PlayerId);
 						}
@@ -197,7 +197,7 @@ public class BroadcastDataManager
 				}
 				if (jSONObject.HasField("selfGame"))
 				{
-					createdBroadcast = new BroadcastGameInfo(new JSONObject(jSONObject.GetField("selfGame").Print()), true);
+					createdBroadcast = new BroadcastGameInfo(new JSONObject(jSONObject.GetField("selfGame").Print()));
 					// A cached own broadcast that fails the sync checks is dropped together with
 					// its local game. A valid one is refreshed from the server, and that response
 					// also resets the expiry and cooldown.
@@ -282,7 +282,7 @@ public class BroadcastDataManager
 		{
 			JSONObject jSONObject = new JSONObject();
 			jSONObject.SetField("aws", Game.GetAverageWordScore().ToString());
-			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "miniBroadcastGames", "mpgame", jSONObject, useCache: true, responseHandlerNeeded: true);
+			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "miniBroadcastGames", "mpgame", jSONObject);
 		}
 	}
 
@@ -305,7 +305,7 @@ public class BroadcastDataManager
 			string data = PSUtil.ConvertStringListToString(list);
 			JSONObject jSONObject = new JSONObject();
 			jSONObject.SetField("gameIds", data);
-			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastGamesStatus", "mpgame", jSONObject, useCache: true, responseHandlerNeeded: true);
+			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastGamesStatus", "mpgame", jSONObject);
 		}
 	}
 
@@ -542,7 +542,7 @@ public class BroadcastDataManager
 			int value4 = Mathf.RoundToInt((float)profileData.WinValue / ((float)profileData.WinValue + (float)profileData.LossValue) * 100f);
 			jSONObject2.SetField("wr", value4);
 		}
-		return new BroadcastGameInfo(jSONObject2, true);
+		return new BroadcastGameInfo(jSONObject2);
 	}
 
 	private static List<BroadcastGameInfo> RemoveUserEntryFromList(List<BroadcastGameInfo> broadcastGamesList)
@@ -998,7 +998,7 @@ public class BroadcastDataManager
 			JSONObject jSONObject = new JSONObject();
 			jSONObject = UserWrapper.GetUserInfo(jSONObject);
 			jSONObject.SetField("gameId", gameId);
-			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastInfoForGameId", "mpgame", jSONObject, useCache: true, responseHandlerNeeded: true);
+			ConnectionWrapper.Conn.SendRequest(Constants.GAME_SERVER, "fetchMiniBroadcastInfoForGameId", "mpgame", jSONObject);
 		}
 	}
 

@@ -106,7 +106,7 @@ public class CreateScreen : TweenedScreen
 		if (EventsDataManager.IsEventsEnabled)
 			AnimationManager.Style.CloseLeftPanel(panel)
 				.OnComplete(outroCallback.Invoke)
-				.OnKill(() => Util.EnableUserInputs());
+				.OnKill(() => Util.EnableUserInputs(true));
 		else
 			outroCallback.Invoke();
 	}

@@ -91,10 +91,10 @@ public class Variant
 /// </summary>
 public class Experiment
 {
-    /// <summary>Variant values of on/off experiments: 0 is the control.</summary>
+    // Variant values of the onboarding experiments and runtimes: 0 off, 1 on.
     public enum HowToPlayV4 { Disabled, Enabled }
-    public enum NextGameAutoPopup { Disabled }
     public enum PickOpponents { Disabled, Enabled }
+    public enum NextGameAutoPopup { Disabled }
 
     private string expName = "";
 

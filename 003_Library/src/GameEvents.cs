@@ -95,8 +95,9 @@ public class GameEvents
     //on backbutton is pressed or pop-ups are closed on back button
     public delegate void UiEventCloseScreen(System.Type baseScreenChild);
     public delegate void UiEventOnBackButtonPressed(System.Type baseScreenChild);
-    public static UiEventCloseScreen OnUiEventCloseScreen;
     public static UiEventCloseScreen OnUiEventOnBackButtonPressed;
+    // Screens close themselves when this names their type.
+    public static UiEventCloseScreen OnUiEventCloseScreen;
     /// <summary>
     /// The user record is updated before subscribers run, so handlers already see the new consent
     /// state. The reason defaults to an empty string, not null.

@@ -141,7 +141,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
             lbPlayerModel.refId,
             null,
             ProfileScreenV2.BottomButtonState.PLAY,
-            callerScreen: "leaderboard");
+            source: "leaderboard");
         }
     }
 

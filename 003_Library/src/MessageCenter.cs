@@ -11,8 +11,6 @@ using System;
 public class MessageCenter : PopupScreen
 {
     public enum SectionType { ClaimSection, HelpSection, AskSection };
-    /// <summary>Screen ids the message center returns to: the home screen or the game board.</summary>
-    public enum CallerScreen { Home = 2, Scrabble = 3 }
     public static MessageCenter instance;
     public GameObject screen;
     [Header("Component References")]
@@ -76,6 +74,8 @@ public class MessageCenter : PopupScreen
     List<string> askFriendsListToShow = new List<string>();
     List<string> askFriendsMainList = new List<string>();
     int lastScreen = -1;
+    /// <summary>Screen the message centre returns to: the game board, or the friends screen outside a game.</summary>
+    public enum CallerScreen { Scrabble = 3, Home = 7 }
     public int LastScreen { get { return lastScreen; } set { lastScreen = value; } }
 
     const int MAX_TOKENS_TO_SHOW = 20;
@@ -917,7 +917,7 @@ public class MessageCenter : PopupScreen
         // CheckAndClaimPowerup.
         SetupProgressSection();
         CheckAndFillBar();
-        Util.EnableUserInputs();
+        Util.EnableUserInputs(true);
     }
     private IEnumerator PlayScoreAnim(WELRERENText textObj, int maxScore)
     {
@@ -995,7 +995,7 @@ public class MessageCenter : PopupScreen
 
             SetupProgressSection();
             CheckAndFillBar();
-            Util.EnableUserInputs();
+            Util.EnableUserInputs(true);
 
             Destroy(powerupAnim.gameObject);
         });

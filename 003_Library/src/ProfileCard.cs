@@ -699,8 +699,8 @@ public class ProfileCard : PopupScreen
 		// Does nothing when there is no profile, so no badge is shown.
 		if (pd == null)
 			return;
-		int playerRating = pd.TotalResponseTimePoints;
-		ResponseTimeTraining.CheckAndShowResponseTimeBadge(pd.RefId, playerRating, responseTimeBadge);
+		float playerRating = pd.TotalResponseTimePoints;
+		ResponseTimeTraining.CheckAndShowResponseTimeBadge(pd.RefId, (int)playerRating, responseTimeBadge);
 	}
 
 	public void OpenChatScreen()

@@ -36,7 +36,7 @@ public class Requirements
         typeof(EventPopupGbNormal),
     };
 
-    /// <summary>The notification-permission prompt resurfaces only while notifications are not granted.</summary>
+    /// <summary>The permission prompt is brought back only while notifications are still not allowed.</summary>
     public static bool IsNotifPermissionResurfacingOn => !Util.CheckIfNotifPermissionGranted;
 
     /// <summary>
@@ -140,7 +140,7 @@ public class Requirements
                     {
                         requirements = () => BroadcastController.showBroadcastScrollPanel,
                         priority = () => 10,
-                        initParameters = () => { return new object[] { BroadcastDataManager.BroadcastGamesToShow.Count, null, BroadcastController.USER_PANEL_INDEX }; },
+                        initParameters = () => { return new object[] { BroadcastDataManager.BroadcastGamesToShow.Count, null, 0 }; },
                     }
                 },
                 {

@@ -20,6 +20,14 @@ using System.Globalization;
 using System.Security.Cryptography;
 public class Util : PSUtil
 {
+    private const int TAG = Logger.TAG_IN_GAME_NOTIF;
+
+    /// <summary>True when the theme now in force differs from the one a view was set up with.</summary>
+    public static bool PrimeIsThemeDirty(WELREREN.WELRERENThemes themeInUse)
+    {
+        return WELRERENThemeEngine.currentTheme.Theme != themeInUse;
+    }
+
 	private static AndroidJavaClass utilJavaClass = null;
     static int curScreen = 0;
     static int versionCode = 0;
@@ -27,7 +35,6 @@ public class Util : PSUtil
     public static bool shouldInitializeNotifications = true;
     public static bool sameAdwallSession = false;
 
-    private const int TAG = Logger.TAG_WORD_WARS;
     public enum SCREENS { MESSAGE_CENTER_SCREEN = 25 }
 
     public static int CurScreen
@@ -35,9 +42,6 @@ public class Util : PSUtil
         get { return curScreen; }
         set { curScreen = value; }
     }
-
-    /// <summary>True when the theme a view was set up in is no longer the theme engine's current one.</summary>
-    public static bool PrimeIsThemeDirty(WELREREN.WELRERENThemes theme) => theme != WELRERENThemeEngine.currentTheme.Theme;
 
     static string persistentDataPath = "";
 

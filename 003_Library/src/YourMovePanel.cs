@@ -392,7 +392,7 @@ public class YourMovePanel : BasicMovePanel
         else
         {
             passSwapText.gameObject.SetActive(value: false);
-            letterTileDisplay.Init(key, empty);
+            letterTileDisplay.Init(key, empty, fromMovePanel: true);
         }
     }
 
