@@ -269,7 +269,7 @@ public class BroadcastController : MonoBehaviour
 
 	}
 
-    public void ShowBroadcastScrollPanel(int index = USER_PANEL_INDEX, RectTransform userObject = null)
+    public void ShowBroadcastScrollPanel(int index, RectTransform userObject = null)
     {
         PSScreenManager.ShowPopup<BroadcastPanel>(BroadcastDataManager.BroadcastGamesToShow.Count, userObject, index);
 

@@ -358,7 +358,7 @@ public class ContactManager : MonoBehaviour
     /// Fills up to count contacts in three passes: favourite with photo, then photo only, then
     /// favourite only. Names already in open games or already picked are skipped.
     /// </summary>
-    public List<Contact> GetPriorityContacts(int count = 1)
+    public List<Contact> GetPriorityContacts(int count)
     {
         List<Contact> l = new List<Contact>();
 

@@ -319,7 +319,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
 
                 // Relies on ACE, KING and QUEEN coming first in LB_PLAYER_RANK, so only the top
                 // three get a crown, and only on the current tab.
-                if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL && lbPlayerModel.rank <= LB_PLAYER_RANK.QUEEN)
+                if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.LB_TAB_CURRENT && lbPlayerModel.rank <= LB_PLAYER_RANK.QUEEN)
                 {
                     crownImage.gameObject.SetActive(true);
                     crownImage.sprite = playerColorMaps[i].crownSprite;
@@ -342,7 +342,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
         {
             if (lbPlayerModel.rank == playerColorMaps[i].playerRank)
             {
-                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL &&
+                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.LB_TAB_CURRENT &&
                     lbPlayerModel.rank != LB_PLAYER_RANK.JACK && lbPlayerModel.reward > REWARD_RANGE_LOWER_LIMIT &&
                     LeaderboardDataManager.CurrentLeaderboard != null)
                 {
@@ -372,7 +372,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
             // sprite is shown again for the matching rank. The number text is left as set earlier.
             if (LeaderboardScreen.showAlertBox && LeaderboardDataManager.CurrentLeaderboard != null && LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE && String.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
             {
-                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL &&
+                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.LB_TAB_CURRENT &&
                     lbPlayerModel.rank == playerColorMaps[i].playerRank &&
                     lbPlayerModel.rank != LB_PLAYER_RANK.JACK &&
                     lbPlayerModel.reward > REWARD_RANGE_LOWER_LIMIT)
@@ -394,7 +394,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
     /// </summary>
     private void SetClaimButton()
     {
-        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL &&
+        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.LB_TAB_CURRENT &&
             lbPlayerModel.rank != LB_PLAYER_RANK.JACK &&
             lbPlayerModel.reward > REWARD_RANGE_LOWER_LIMIT &&
             !Game.LeaderboardRewardClaimed &&
@@ -423,7 +423,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
     {
         // The score lock shows on the current tab once the leaderboard has ended and the player
         // still has a bucket.
-        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL &&
+        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.LB_TAB_CURRENT &&
             LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE &&
             !String.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
         {
@@ -730,7 +730,7 @@ public class LeaderboardPlayerPanel : MonoBehaviour
         // If the row is destroyed while the own reward is still unclaimed after the leaderboard
         // ended, the reward is granted here without the coin animation, so leaving the screen does
         // not lose it.
-        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL &&
+        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.LB_TAB_CURRENT &&
             lbPlayerModel.rank != LB_PLAYER_RANK.JACK &&
             !Game.LeaderboardRewardClaimed &&
             LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE &&

@@ -246,7 +246,7 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
                 rankImage.sprite = playerColorMaps[i].rankSprite.GetAsset();
                 // The crown is shown only on the current tab and for ranks up to THIRD, which
                 // relies on the LB_PLAYER_RANK enum ordering the top three first.
-                if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL && lbPlayerModel.rank <= LB_PLAYER_RANK.THIRD)
+                if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT && lbPlayerModel.rank <= LB_PLAYER_RANK.THIRD)
                 {
                     crownImage.gameObject.SetActive(true);
                     crownImage.sprite = playerColorMaps[i].crownSprite.GetAsset();
@@ -271,7 +271,7 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
         {
             if (lbPlayerModel.rank == playerColorMaps[i].playerRank)
             {
-                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL &&
+                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT &&
                                       lbPlayerModel.rank != LB_PLAYER_RANK.JACK && (lbPlayerModel.coinReward > 0 || lbPlayerModel.xpReward > 0) &&
                                       LeaderboardDataManager.CurrentLeaderboard != null)
                 {
@@ -340,7 +340,7 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
                                                 LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE && 
                                                 string.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
             {
-                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL && 
+                if (!isStickyPanel && lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT && 
                                       lbPlayerModel.rank == playerColorMaps[i].playerRank && 
                                       lbPlayerModel.rank != LB_PLAYER_RANK.JACK &&
                                       (lbPlayerModel.coinReward > 0 || lbPlayerModel.xpReward > 0))
@@ -407,7 +407,7 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
     private void SetClaimButton()
     {
         // CurrentLeaderboard is read without a null check here, unlike in the reward block.
-        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL && lbPlayerModel.rank != LB_PLAYER_RANK.JACK 
+        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT && lbPlayerModel.rank != LB_PLAYER_RANK.JACK 
             && lbPlayerModel.coinReward > 0 && !Game.LeaderboardRewardClaimed
             && LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE && lbPlayerModel.refId == UserWrapper.RefId
             && !isStickyPanel && !string.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
@@ -430,7 +430,7 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
 
     private void SetLockIcon()
     {
-        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL && 
+        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT && 
             LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE &&
             !string.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
         {
@@ -621,7 +621,7 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
         if (LeaderboardDataManager.CurrentLeaderboard == null)
             return;
 
-        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.GENERAL && lbPlayerModel.rank != LB_PLAYER_RANK.JACK
+        if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT && lbPlayerModel.rank != LB_PLAYER_RANK.JACK
             && !Game.LeaderboardRewardClaimed && LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE
             && lbPlayerModel.refId == UserWrapper.SyncId && !isStickyPanel && !string.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
         {

@@ -290,12 +290,6 @@ public class LoadImage : MonoBehaviour
         ImageRunner(coroutine);
     }
 
-    /// <summary>The same for a legacy UI Text initial, loaded at once through LoadUserPhotoDirectly.</summary>
-    public void LoadLocalImage(Image playerImage, Text nameLetter, string refId, string fbId, string name, string fbUrl = "")
-    {
-        LoadUserPhotoDirectly(playerImage, nameLetter, refId, fbId, name, fbUrl);
-    }
-
 
     private void ImageRunner(IEnumerator coroutine)
     {
@@ -1211,7 +1205,7 @@ public class LoadImage : MonoBehaviour
     /// download directly, so it can overlap queued loads. An empty tempId means the result is not
     /// cached.
     /// </summary>
-    public void LoadUserPhotoDirectly(Image playerImage, Text nameLetter, string refId, string fbId, string name, string fbUrl = "")
+    public void LoadUserPhotoDirectly(Image playerImage, Text nameLetter, string refId, string fbId, string name)
     {
         if (playerImage == null || nameLetter == null)
         {
@@ -1295,7 +1289,7 @@ public class LoadImage : MonoBehaviour
         }
         else
         {
-            StartCoroutine(LoadUrlImage(playerImage, nameLetter, refId, fbId, "", name, fbUrl, profilePicId));
+            StartCoroutine(LoadUrlImage(playerImage, nameLetter, refId, fbId, "", name, "", profilePicId));
         }
     }
 

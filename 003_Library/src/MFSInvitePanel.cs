@@ -10,7 +10,7 @@ public class MFSInvitePanel : MonoBehaviour
 		this.fbUrl = "";
 		this.fbId = obj.FbId;
 		this.playerName.text = obj.Name;
-		LoadImage.instance.LoadLocalImage(this.playerImage, this.nameLetter, this.refId, this.fbId, this.pName, this.fbUrl);
+		LoadImage.instance.LoadLocalImage(this.playerImage, this.nameLetter, this.refId, this.fbId, this.pName, this.fbUrl, null, true, 0, null, 0);
 		// Old listeners are removed first because pooled rows are initialised again, and stacked
 		// listeners would report one tap several times.
 		this.checkBoxButton.onClick.RemoveAllListeners();

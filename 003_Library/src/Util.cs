@@ -35,8 +35,6 @@ public class Util : PSUtil
     public static bool shouldInitializeNotifications = true;
     public static bool sameAdwallSession = false;
 
-    public enum SCREENS { MESSAGE_CENTER_SCREEN = 25 }
-
     public static int CurScreen
     {
         get { return curScreen; }
@@ -1987,7 +1985,7 @@ public class Util : PSUtil
         return players[0];
     }
 
-    public static void EnableUserInputs(bool enable = true)
+    public static void EnableUserInputs(bool enable)
     {
         if (UIController.instance != null)
         {
@@ -2731,7 +2729,7 @@ public class Util : PSUtil
     }
 
     // Cuts the string down to the given length
-    public static string MinifyStringByLength(string responseLog, int len = 50)
+    public static string MinifyStringByLength(string responseLog, int len)
     {
         if (string.IsNullOrEmpty(responseLog))
         {
