@@ -660,9 +660,9 @@ public class ChatScreen : PopupScreen
         // Pages run from the oldest entries: index 0 takes the first 20, the first "show more"
         // click takes 10 starting at 20, and the next click takes 10 starting at 30. Each page is
         // prepended because MakeChatMessage defaults to insertAtBeginning.
-        List<KeyValuePair<string, Message>> temp = chatObj.MsgList.ToList().GetRange(index, size);
+        List<KeyValuePair<long, Message>> temp = chatObj.MsgList.ToList().GetRange(index, size);
 
-        foreach (KeyValuePair<string, Message> entry in temp)
+        foreach (KeyValuePair<long, Message> entry in temp)
         {
             MakeChatMessage(entry.Value);
         }

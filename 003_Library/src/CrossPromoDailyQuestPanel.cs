@@ -89,7 +89,7 @@ public class CrossPromoDailyQuestPanel : MonoBehaviour
 
         PSPNSkAdNetwork.FetchAdSignatureDelayed(Quests.GetGameIdFromPSPNQuestId(_questData.Id), PSConstants.SKADNETWORK_CAMPAIGNS.QUEST_CENTER);
 
-        Quests.HitAdjustTracking((int)AdjustEvent.QuestCenterShown, _questData.Id);
+        Quests.HitAdjustTracking(Quests.SOURCE_ID_QUEST_CENTER, _questData.Id);
     }
 
     private void SetupProgressBar()

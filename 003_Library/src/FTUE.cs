@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using System.Collections;

@@ -224,7 +224,7 @@ public class LeaderboardScroll : MonoBehaviour
             {
                 realPlayersList = new List<KeyValuePair<string, int>>(LeaderboardDataManager.GetSortedLeaderboardList());
             }
-            listToUse = realPlayersList.GetRange<KeyValuePair<string, int>>(posToBegin);
+            listToUse = new List<KeyValuePair<string, int>>(PSUtil.GetRange(realPlayersList, posToBegin));
         }
         else if (state == LeaderboardScreen.TAB_STATE.FRIENDS)
         {
@@ -232,7 +232,7 @@ public class LeaderboardScroll : MonoBehaviour
             {
                 allfriendsList = new List<KeyValuePair<string, int>>(LeaderboardDataManager.GetSortedLeaderboardFriendsList(MAX_NO_OF_FRIENDS_TO_SHOW, !friendsIsEmpty));
             }
-            listToUse = allfriendsList.GetRange<KeyValuePair<string, int>>(posToBegin);
+            listToUse = new List<KeyValuePair<string, int>>(PSUtil.GetRange(allfriendsList, posToBegin));
         }
         else
         {

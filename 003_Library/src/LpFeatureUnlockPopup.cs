@@ -315,7 +315,7 @@ public class LpFeatureUnlockPopup : PopupScreen
                 if (UIController.ymList.Count != 0)
                 {
                     MultiPlayerGame multiPlayerGame = UIController.ymList[0] as MultiPlayerGame;
-                    UIController.instance.ContinueGame(multiPlayerGame as Game);
+                    UIController.instance.ContinueGame(multiPlayerGame);
                 }
                 else
                 {

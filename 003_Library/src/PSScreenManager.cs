@@ -149,7 +149,7 @@ public class PSScreenManager : MonoBehaviour
             {
                 // Loads only while the cached object is missing, so the lookups are filled once
                 // per load and not on every access.
-                _dictionaryScriptableObjectInternal = (WellaLor.ScreenManagerDictionaryScriptableObject)WarsAssetLoader.LoadAsset(_dictionaryScriptableObjectInternal, WellaLor.AssetLoader.AssetTypes.ASSET_TYPE_SCRIPTABLEOBJECT, SCREEN_MANAGER_DICTIONARY_FILENAME, "contentassetbundle");
+                _dictionaryScriptableObjectInternal = (WellaLor.ScreenManagerDictionaryScriptableObject)WarsAssetLoader.LoadAsset(_dictionaryScriptableObjectInternal, AssetLoader.AssetTypes.ASSET_TYPE_SCRIPTABLEOBJECT, SCREEN_MANAGER_DICTIONARY_FILENAME, "contentassetbundle");
 
                 if (_dictionaryScriptableObjectInternal != null)
                 {
@@ -327,7 +327,7 @@ public class PSScreenManager : MonoBehaviour
                 {
                     // Screens load from the bundle label mapped to their type; ASSET_BUNDLE_NAME
                     // only appears in the error message.
-                    screenPrefab = (GameObject)WarsAssetLoader.LoadAsset(screenPrefab, WellaLor.AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, screenTypesDictionary[baseScreenType.AssemblyQualifiedName], screenToAssetBundlesMapping[baseScreenType.AssemblyQualifiedName]);
+                    screenPrefab = (GameObject)WarsAssetLoader.LoadAsset(screenPrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, screenTypesDictionary[baseScreenType.AssemblyQualifiedName], screenToAssetBundlesMapping[baseScreenType.AssemblyQualifiedName]);
 
                     if (screenPrefab == null)
                     {
@@ -560,7 +560,7 @@ public class PSScreenManager : MonoBehaviour
             {
                 // Unlike screens, popups always load from ASSET_BUNDLE_NAME, not from the per-type
                 // label mapping.
-                screenPrefab = (GameObject)WarsAssetLoader.LoadAsset(screenPrefab, WellaLor.AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, screenTypesDictionary[popupScreenType.AssemblyQualifiedName], ASSET_BUNDLE_NAME);
+                screenPrefab = (GameObject)WarsAssetLoader.LoadAsset(screenPrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, screenTypesDictionary[popupScreenType.AssemblyQualifiedName], ASSET_BUNDLE_NAME);
                 if (screenPrefab == null)
                     Debug.LogError("Prefab not in .." + ASSET_BUNDLE_NAME);
             }
@@ -622,8 +622,8 @@ public class PSScreenManager : MonoBehaviour
                     {
                         GameObject tempObject = screenBase.gameObject;
                         tempObject.transform.SetParent(GetTopMostBaseScreen().transform);
-                        tempObject.transform.localScale = WellaLor.Constants.VECTOR3_ONE;
-                        tempObject.GetComponent<RectTransform>().anchoredPosition = WellaLor.Constants.VECTOR3_ZERO;
+                        tempObject.transform.localScale = Constants.VECTOR3_ONE;
+                        tempObject.GetComponent<RectTransform>().anchoredPosition = Constants.VECTOR3_ZERO;
                     }
                     else
                     {

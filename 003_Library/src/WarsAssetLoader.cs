@@ -214,6 +214,11 @@ public class WarsAssetLoader : AssetLoader {
         Logger.Log(-1, "Dictionary Loading complete");
     }
 
+    /// <summary>LoadAsset typed as the field it fills; an asset of another type reads as null.</summary>
+    public static T LoadAsset<T>(T obj, AssetLoader.AssetTypes assetType, string assetName, string assetBundleName = null) where T : UnityEngine.Object {
+        return LoadAsset((UnityEngine.Object)obj, assetType, assetName, assetBundleName) as T;
+    }
+
     public static UnityEngine.Object LoadAsset(UnityEngine.Object obj, AssetLoader.AssetTypes assetType, string assetName, string assetBundleName = null) {
 
         AssetBundle assetBundle = null;
