@@ -111,9 +111,9 @@ public class ProfileScreenV3 : ProfileScreenV2
         // event and touch a dead jewel object.
         GameEvents.OnThemeInventorySeen += DisableInventoryJewel;
 
-        defaultImage.sprite = WarsAssetLoader.LoadAsset(defaultImage.sprite, AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "Cataleya_Card", "themesv2");
-        vintageImage.sprite = WarsAssetLoader.LoadAsset(vintageImage.sprite, AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "Classic_card", "themesv2");
-        xmasImage.sprite = WarsAssetLoader.LoadAsset(xmasImage.sprite, AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "Christmas_Card", "themesv2");
+        defaultImage.sprite = WarsAssetLoader.LoadAsset<Sprite>(defaultImage.sprite, AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "Cataleya_Card", "themesv2");
+        vintageImage.sprite = WarsAssetLoader.LoadAsset<Sprite>(vintageImage.sprite, AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "Classic_card", "themesv2");
+        xmasImage.sprite = WarsAssetLoader.LoadAsset<Sprite>(xmasImage.sprite, AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, "Christmas_Card", "themesv2");
         
         base.Awake();
     }

@@ -88,7 +88,7 @@ public class StoreScreenIAPPanel : MonoBehaviour
     {
         // Packs past the sixth reuse the sixth sprite, e.g. bundle index 9 loads "Coin stack 6".
         string assetName = IAP_BUNDLE_SPRITE_PREFIX + (Mathf.Min(_bundleIndex, 6));
-        coinsImage.sprite = WarsAssetLoader.LoadAsset(coinsImage.sprite,
+        coinsImage.sprite = WarsAssetLoader.LoadAsset<Sprite>(coinsImage.sprite,
             AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, assetName, "popupassetbundle");
         // Each stack sprite gets its own offset and scale. These branches use the uncapped index,
         // so index 7 gets its own offset, and indexes above 7 keep the prefab's transform.

@@ -78,7 +78,7 @@ public class StoreV3IAPCard : MonoBehaviour
 
         string spriteName = IAP_BUNDLE_SPRITE_PREFIX + _bundleIndex;
         
-        coinsImage.sprite = WarsAssetLoader.LoadAsset(
+        coinsImage.sprite = WarsAssetLoader.LoadAsset<Sprite>(
             coinsImage.sprite,
             AssetLoader.AssetTypes.ASSET_TYPE_SPRITE,
             spriteName,

@@ -215,8 +215,8 @@ public class WarsAssetLoader : AssetLoader {
     }
 
     /// <summary>LoadAsset typed as the field it fills; an asset of another type reads as null.</summary>
-    public static T LoadAsset<T>(T obj, AssetLoader.AssetTypes assetType, string assetName, string assetBundleName = null) where T : UnityEngine.Object {
-        return LoadAsset((UnityEngine.Object)obj, assetType, assetName, assetBundleName) as T;
+    public static T LoadAsset<T>(UnityEngine.Object obj, AssetLoader.AssetTypes assetType, string assetName, string assetBundleName = null) where T : UnityEngine.Object {
+        return LoadAsset(obj, assetType, assetName, assetBundleName) as T;
     }
 
     public static UnityEngine.Object LoadAsset(UnityEngine.Object obj, AssetLoader.AssetTypes assetType, string assetName, string assetBundleName = null) {

@@ -18,7 +18,7 @@ namespace WELREREN
             GameObject prefab = null;
             if (!string.IsNullOrEmpty(assetName))
             {
-                prefab = WarsAssetLoader.LoadAsset(prefab, AssetLoader.AssetTypes.ASSET_TYPE_THEMED_PREFAB, assetName,
+                prefab = WarsAssetLoader.LoadAsset<GameObject>(prefab, AssetLoader.AssetTypes.ASSET_TYPE_THEMED_PREFAB, assetName,
                     null);
             }
 
