@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class IosIDFAV2
@@ -490,25 +491,41 @@ public class IosIDFAV2
 
     /// <summary>The player's variant of the ATT flow experiment.</summary>
     public static int Variant => Experiments.IosIDFA;
-    /// <summary>Runtime settings of the player's variant, and of variants 1 and 3, from "ios_idfa_v&lt;n&gt;" (':'-separated).</summary>
-    public static IdfaRuntimeData VarData => RuntimeDataFor(Variant);
-    public static IdfaRuntimeData Var1Data => RuntimeDataFor(1);
-    public static IdfaRuntimeData Var3Data => RuntimeDataFor(3);
-    private static IdfaRuntimeData RuntimeDataFor(int variant) =>
-        new IdfaRuntimeData(RuntimeWrapper.GetRuntimeString("ios_idfa_v" + variant).Split(':'));
+    public static IdfaRuntimeData VarData => GetVarData(Variant);
+    public static IdfaRuntimeData Var1Data => GetVarData(1);
+    public static IdfaRuntimeData Var3Data => GetVarData(3);
+
+    private static readonly Dictionary<int, IdfaRuntimeData> _varData = new Dictionary<int, IdfaRuntimeData>();
 
     /// <summary>
-    /// Opens the system tracking prompt. The answer becomes CurrentAttStatus, is tracked with the variant and the
-    /// popup that led to it, and is passed on to the ad network.
+    /// Runtime.IdfaAttV2 holds one row per setting with one entry per variant (as IosIdfaV3 reads it), so a
+    /// variant's settings are column variant - 1. Built once per variant.
     /// </summary>
-    public static void ShowNativePopup2(int variant, bool fromVar1Popup, bool fromPseudoNative, bool fromVar2Popup = false, bool fromVar3Popup = false)
+    private static IdfaRuntimeData GetVarData(int variant)
     {
-        string source = fromPseudoNative ? "pseudo_native" : fromVar1Popup ? "var1" : fromVar2Popup ? "var2" : fromVar3Popup ? "var3" : "";
-        com.adjust.sdk.Adjust.requestTrackingAuthorizationWithCompletionHandler(status =>
+        if (!_varData.TryGetValue(variant, out var data))
+            _varData[variant] = data = new IdfaRuntimeData(Runtime.IdfaAttV2.Where(row => variant > 0 && row.Count >= variant).Select(row => row[variant - 1]).ToList());
+        return data;
+    }
+
+    /// <summary>
+    /// Opens the second pseudo-native popup with the variant's texts; the flags tell which answer led here.
+    /// </summary>
+    public static void ShowNativePopup2(int playerVariant, bool fromYesOnFirstNative, bool fromNoOnFirstNative, bool fromYesOnInGameVar2 = false, bool fromYesOnInGameVar3 = false)
+    {
+        var texts = GetVarData(playerVariant).PseudoNative2TextDict;
+        PSScreenManager.ShowPopup<IosIDFAV2PseudoNativePopup>(new IosIDFAV2PseudoNativePopup.IosIDFAV2PseudoNativePopupData
         {
-            CurrentAttStatus = (AttStatus)status;
-            Track.TrackCounter("ios14_idfa", "native_popup", AttStatusToTrackC(CurrentAttStatus), variant.ToString(), source);
-            UpdateAttStatusToFan();
+            PlayerVariant = playerVariant,
+            PopupNumber = 2,
+            TitleText = texts["title"],
+            SubtitleText = texts["subtitle"],
+            YesCtaText = texts["yes"],
+            NoCtaText = texts["no"],
+            FromYesOnFirstNative = fromYesOnFirstNative,
+            FromNoOnFirstNative = fromNoOnFirstNative,
+            FromYesOnInGameVar2 = fromYesOnInGameVar2,
+            FromYesOnInGameVar3 = fromYesOnInGameVar3
         });
     }
 
