@@ -192,11 +192,17 @@ public partial class UIController : MonoBehaviour
     }
 
     /// <summary>
-    /// Called when a finished game's result is first shown: the game is filed with the completed games.
+    /// Called as a finished game's result is marked seen (its Results turns true right after): the game leaves the
+    /// results list for the completed list.
     /// </summary>
     public void UpdateGameData(MultiPlayerGame mpGameObj)
     {
         UpdateGameAsCompleted(mpGameObj, true, false, false);
+        grList.Remove(mpGameObj);
+        if (!cmpList.Contains(mpGameObj))
+        {
+            cmpList.Add(mpGameObj);
+        }
         saveForCompletedGames = true;
     }
 
