@@ -23,7 +23,7 @@ public class Requirements
         typeof(DailyLoginPopup),
         typeof(DailyQuestsGameboardPopupVar1),
         typeof(FbLoginPopup),
-        typeof(LeaderboardIntroPopupGameboard),
+        typeof(LeaderboardIntroPopupGameboardV2),
         typeof(LeaderboardBerserkOverPopup),
         typeof(MysteryBoxDescPopup),
         typeof(MysteryBoxIntroPopup),
@@ -427,7 +427,7 @@ public class Requirements
                 {
                     typeof(MiniPowerUpCard), new PopupConfigData
                     {
-                        requirements = () => GameController.turnPlayedOnGameboard && GameController.IsCurrentGameInProgress && Economy.TotalCash >= PowerupDataManager.GetPowerupPurchaseValue ((PowerupType)GameController.powerupType) && !Game.MiniPowerupCardSeen && GameController.WillShowMiniPowerUpCardPopup(),
+                        requirements = () => GameController.turnPlayedOnGameboard && GameController.IsCurrentGameInProgress && Economy.TotalCash >= PowerupDataManager.GetPowerupPurchaseValue ((PowerupTypes)GameController.powerupType) && !Game.MiniPowerupCardSeen && GameController.WillShowMiniPowerUpCardPopup(),
                         priority = () => 38,
                         initParameters = () => { return new object[] { GameController.powerupType }; },
                     }
