@@ -86,7 +86,7 @@ namespace com.adjust.sdk
         /// <summary>-1: this platform has no app-tracking permission.</summary>
         public static int getAppTrackingAuthorizationStatus() => -1;
 
-        public static void requestTrackingAuthorizationWithCompletionHandler(Action<int> statusCallback) =>
+        public static void requestTrackingAuthorizationWithCompletionHandler(Action<int> statusCallback, string sceneName = "Adjust") =>
             statusCallback?.Invoke(getAppTrackingAuthorizationStatus());
     }
 }

@@ -86,6 +86,12 @@ namespace Facebook.Unity
             callback?.Invoke(Result.Cancel());
         }
 
+        public static void AppRequest(string message, IEnumerable<string> to, string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            Console.WriteLine("[Facebook] app request \"" + title + "\" to " + string.Join(",", to) + ": cancelled");
+            callback?.Invoke(Result.Cancel());
+        }
+
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
             Console.WriteLine("[Facebook] share " + contentURL + ": cancelled");

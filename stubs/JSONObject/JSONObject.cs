@@ -94,6 +94,16 @@ public class JSONObject
     public bool IsNull { get { return kind == Kind.NULL; } }
     public int Count { get { return list == null ? -1 : list.Count; } }
 
+    // A form with one field per key: strings as they are, other values as printed JSON.
+    public static explicit operator UnityEngine.WWWForm(JSONObject o)
+    {
+        var form = new UnityEngine.WWWForm();
+        if (o != null && o.kind == Kind.OBJECT)
+            for (int k = 0; k < o.keys.Count; k++)
+                form.AddField(o.keys[k], o.list[k].kind == Kind.STRING ? o.list[k].s : o.list[k].Print(false));
+        return form;
+    }
+
     // Present is true, except a JSON false, which callers also cast to read its value.
     public static implicit operator bool(JSONObject o)
     {

@@ -80,9 +80,12 @@ namespace UnityEngine
         readonly HashSet<string> triggers = new HashSet<string>();
         public static int StringToHash(string name) => name.GetHashCode();
         public void SetBool(string name, bool value) => bools[name] = value;
+        public void SetBool(int id, bool value) => bools[id.ToString()] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void SetTrigger(string name) => triggers.Add(name);
+        public void SetTrigger(int id) => triggers.Add(id.ToString());
         public void ResetTrigger(string name) => triggers.Remove(name);
+        public void ResetTrigger(int id) => triggers.Remove(id.ToString());
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
 
@@ -139,12 +142,22 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public MinMaxGradient startColor { get => ps.startColor; set => ps.startColor = value; }
+            public float duration => ps.duration;
         }
         MinMaxGradient startColor = new MinMaxGradient(Color.white);
+        float duration = 5f;
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Stop() => Stop(true);
+        public void Stop(bool withChildren) { isPlaying = false; if (withChildren) foreach (var child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false); }
+        // Nothing is drawn, so emitted particles have nowhere to go.
+        public void Emit(int count) { }
+    }
+
+    public sealed class TextMesh : Component
+    {
+        public string text { get; set; }
     }
 
     public sealed class Rigidbody2D : Component
@@ -154,6 +167,7 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour { }
     public sealed class BoxCollider2D : Collider2D { }
+    public sealed class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
     public sealed class EdgeCollider2D : Collider2D
     {
         public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };

@@ -109,6 +109,8 @@ namespace UnityEngine.Networking
     // Art is not decoded: the texture is a blank placeholder that keeps the downloaded bytes.
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
+        public DownloadHandlerTexture() { }
+        public DownloadHandlerTexture(bool readable) { }
         public Texture2D texture { get; } = new Texture2D(2, 2);
         internal override void Receive(byte[] body) { base.Receive(body); texture.LoadImage(body); }
     }
