@@ -1017,7 +1017,7 @@ public class LocalNotification
 	}
 	
 	public static void ScheduleBroadcastCooldownNotif(){
-		Logger.Log(LogType.Debug,"Cooldown notif scheduled for broadcast");
+		Logger.Log(Logger.TAG_BROADCAST,"Cooldown notif scheduled for broadcast");
 		// Id -18 is cancelled and its record removed first, so only one is pending.
 		CancelNotification(-18); // in case somehow already scheduled , to prevent duplicate notifs
 		LocalNotifHandler.instance.RemoveEntryFromNotifInfo(-18);
