@@ -1,0 +1,23 @@
+using UnityEngine;
+using Xunit;
+
+public class Part1AdNetworkTests : GameTest
+{
+	[Theory]
+	[InlineData(6, 1, 0L, true)]       // past the unlock turn, banner experiment on, no ad-free days
+	[InlineData(5, 1, 0L, false)]      // the unlock turn itself is not past it
+	[InlineData(6, 0, 0L, false)]      // banner experiment off
+	[InlineData(6, 1, 100L, false)]    // ad-free days still running
+	public void BannerShowsOnlyPastUnlockTurnWithExperimentAndNoAdFreeDays(int turns, int experiment, long adFreeDaysLeft, bool shown)
+	{
+		Part1World.Scene();
+		Part1World.ServerTime(1_700_000_000);
+		Part1World.Runtime("ad_unlock,5:8");
+		Part1World.Experiment("ads_banner_new", experiment);
+		Game.TotalTurnCount = turns;
+		Game.AdFreeDaysEndTimestamp = Game.ServerTime + adFreeDaysLeft;
+		var ads = Part1World.Add<AdNetwork>();
+
+		Assert.Equal(shown, ads.CanShowBannerAd());
+	}
+}

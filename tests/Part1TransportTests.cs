@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+public class Part1TransportTests : GameTest
+{
+	/// <summary>A game server on this machine: decrypts the game's request and answers with the reply built from it, encrypted.</summary>
+	sealed class Server : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		public readonly string Url;
+		public JSONObject Request;
+
+		public Server(Func<JSONObject, string> answer)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Url = "http://127.0.0.1:" + port + "/";
+			listener.Prefixes.Add(Url);
+			listener.Start();
+			Task.Run(() =>
+			{
+				var ctx = listener.GetContext();
+				string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+				var form = System.Web.HttpUtility.ParseQueryString(body);
+				long ts = long.Parse(form["ts"]);
+				Request = new JSONObject(EncryptionUtil.DecryptData(Convert.FromBase64String(form["msg"]), ts));
+				byte[] reply = Encoding.UTF8.GetBytes(Convert.ToBase64String(EncryptionUtil.Encrypt(answer(Request), ts)));
+				ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+				ctx.Response.Close();
+			});
+		}
+
+		public void Dispose() => listener.Close();
+	}
+
+	[Fact]
+	public void EncryptedRequestReachesServerAndReplyIsRoutedToItsController()
+	{
+		Part1World.ServerTime(1_700_000_000);
+		var conn = Part1World.Add<ConnectionWrapper>();
+		var d = new JSONObject();
+		d.AddField("runtime", "{\\\"r\\\":\\\"p1_transport,ok\\\"}");
+		d.AddField("lastSync", "1700000500");
+		using var server = new Server(req => Part1World.Reply(req.GetField("c").str, "sync", d));
+
+		conn.SendRequest(server.Url, "getRuntime", "runtime", new JSONObject());
+		Part1World.RunUntil(() => RuntimeWrapper.GetRuntimeString("p1_transport") != "");
+
+		Assert.Equal("getRuntime", server.Request.GetField("a").str);
+		Assert.Equal("runtime", server.Request.GetField("c").str);
+		Assert.Equal("ok", RuntimeWrapper.GetRuntimeString("p1_transport"));
+		Assert.Equal(1_700_000_500, Game.ServerTime);
+	}
+
+	[Fact]
+	public void FailedInventoryReadStillReachesInventory()
+	{
+		var conn = Part1World.Add<ConnectionWrapper>();
+		var fetched = typeof(Inventory).GetField("inventoryFetched", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		fetched.SetValue(null, false);
+
+		// The Android bridge hands the reply over as a JSON string nested inside the bridge's JSON.
+		var wrapped = new JSONObject();
+		wrapped.AddField("response", Part1World.Reply("inventory", "getInventory", new JSONObject(), success: false).Replace("\"", "\\\""));
+		conn.HandleResultFromAndroid(wrapped.Print(false));
+
+		Assert.True((bool)fetched.GetValue(null));
+	}
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// What the scene and the server give the game before a part-1 job runs: scene objects built as a scene
+/// would hold them, runtime settings and experiments as their server replies set them, the server clock.
+/// </summary>
+static class Part1World
+{
+	/// <summary>Runtime settings through the game's own runtime sync reply ("key,value" entries).</summary>
+	public static void Runtime(params string[] entries)
+	{
+		RuntimeWrapper.GetRuntimeString("");
+		var inner = new JSONObject();
+		inner.AddField("r", string.Join(";", entries));
+		var d = new JSONObject();
+		d.AddField("runtime", Escaped(inner));
+		d.AddField("lastSync", Game.ServerTime.ToString());
+		RuntimeWrapper.RespHandler(Reply("runtime", "sync", d));
+	}
+
+	/// <summary>Puts the user in an experiment's variant, as a synced allocation leaves it in the experiment map.</summary>
+	public static void Experiment(string name, int variant)
+	{
+		ExperimentWrapper.GetChosenVariant(name);
+		var map = (Dictionary<string, Experiment>)typeof(ExperimentWrapper).GetField("_experimentsMap", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		var exp = new Experiment { ExpName = name, Version = -1 };
+		exp.assignVariant(variant);
+		map[name] = exp;
+	}
+
+	/// <summary>The scene singletons the game reads through their instance fields and no code creates.</summary>
+	public static void Scene()
+	{
+		Add<ResponseTimeTraining>();
+		Add<LocalNotifHandler>();
+	}
+
+	/// <summary>Runs frames until the condition holds, giving real work (HTTP) real time, at most five seconds.</summary>
+	public static void RunUntil(Func<bool> done)
+	{
+		var watch = System.Diagnostics.Stopwatch.StartNew();
+		while (!done() && watch.ElapsedMilliseconds < 5000)
+		{
+			FrameLoop.RunFrame();
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>A fresh server clock (the scene's TimeManager) set to the given time.</summary>
+	public static void ServerTime(long time)
+	{
+		new GameObject("TimeManager").AddComponent<TimeManager>();
+		Game.ServerTime = time;
+	}
+
+	/// <summary>A JSON text inside a string field, escaped as the server sends it (the game strips the backslashes).</summary>
+	public static string Escaped(JSONObject inner) => inner.Print(false).Replace("\"", "\\\"");
+
+	public static string Reply(string controller, string action, JSONObject d, bool success = true)
+	{
+		var j = new JSONObject();
+		j.AddField("s", success);
+		j.AddField("c", controller);
+		j.AddField("a", action);
+		j.AddField("d", d);
+		return j.Print(false);
+	}
+
+	/// <summary>A component on a new active object, its serialized fields filled as the scene file does.</summary>
+	public static T Add<T>(GameObject parent = null, string name = null) where T : Component
+	{
+		var go = new GameObject(name ?? typeof(T).Name);
+		if (parent != null) go.transform.SetParent(parent.transform, false);
+		return go.AddComponent<T>();
+	}
+
+	public static void Set(object target, string field, object value)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	public static object Get(object target, string field)
+	{
+		for (var t = target as Type ?? target.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null) return f.GetValue(target is Type ? null : target);
+		}
+		throw new MissingFieldException(target.ToString(), field);
+	}
+
+	public static object Call(object target, string method, params object[] args)
+	{
+		var t = target as Type ?? target.GetType();
+		for (; t != null; t = t.BaseType)
+		{
+			var m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (m != null) return m.Invoke(target is Type ? null : target, args);
+		}
+		throw new MissingMethodException(target.ToString(), method);
+	}
+}
