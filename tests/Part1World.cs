@@ -38,6 +38,34 @@ static class Part1World
 		Add<LocalNotifHandler>();
 	}
 
+	/// <summary>An asset bundle in StreamingAssets (a folder) holding the named prefabs, built empty.</summary>
+	public static void Bundle(string bundle, params string[] prefabs)
+	{
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, bundle));
+		foreach (var prefab in prefabs) AssetBundle.RegisterPrefab(prefab, go => { });
+	}
+
+	/// <summary>The login scene's UIController with the objects the scene wires into it (as the host builds it).</summary>
+	public static UIController UI()
+	{
+		Scene();
+		Bundle("login", "WelcomeScreen");
+		var go = new GameObject("UIController");
+		go.SetActive(false);
+		var ui = go.AddComponent<UIController>();
+		ui.mainCamera = new GameObject("Main Camera");
+		ui.mainCanvas = new GameObject("Canvas", typeof(RectTransform));
+		ui.animatingCanvas = new GameObject("AnimatingCanvas", typeof(RectTransform));
+		ui.eventSystem = new GameObject("EventSystem");
+		ui.homeCanvas = Add<RectTransform>(ui.mainCanvas, "HomeCanvas").gameObject;
+		ui.loadingIconScreen = Add<RectTransform>(ui.mainCanvas, "LoadingIconScreen").gameObject;
+		ui.loadingAnimationPanel = Add<RectTransform>(ui.mainCanvas, "LoadingAnimationPanel").gameObject;
+		ui.notifPanel = Add<RectTransform>(ui.mainCanvas, "NotifPanel").gameObject;
+		ui.notifPanelComp = ui.notifPanel.AddComponent<NotifPanel>();
+		go.SetActive(true);
+		return ui;
+	}
+
 	/// <summary>Runs frames until the condition holds, giving real work (HTTP) real time, at most five seconds.</summary>
 	public static void RunUntil(Func<bool> done)
 	{

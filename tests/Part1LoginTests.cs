@@ -1,0 +1,72 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using WELREREN;
+using Xunit;
+
+public class Part1LoginTests : GameTest
+{
+	static AnonymousLogin GuestScreen()
+	{
+		Part1World.UI();
+		var screen = Part1World.Add<AnonymousLogin>();
+		screen.inputfield = Part1World.Add<WELRERENInputField>(screen.gameObject, "NameInput");
+		screen.inputfield.gameObject.AddComponent<Image>();
+		screen.warningText = Part1World.Add<TextMeshProUGUI>(screen.gameObject, "Warning");
+		screen.alertBox = Part1World.Add<Image>(screen.gameObject, "AlertBox").gameObject;
+		screen.alertImage = Part1World.Add<Image>(screen.alertBox, "AlertImage");
+		return screen;
+	}
+
+	[Theory]
+	[InlineData("you idiot", "Invalid Word")]
+	[InlineData("Bob$", "Special characters are not allowed")]
+	public void GuestNameIsRefusedWithItsReason(string name, string warning)
+	{
+		var screen = GuestScreen();
+		string before = Game.Name;
+		screen.inputfield.text = name;
+
+		screen.Login();
+
+		Assert.Equal(warning, screen.warningText.text);
+		Assert.True(screen.alertBox.activeSelf);
+		Assert.Equal(before, Game.Name);
+		Assert.False(PlayerPrefs.HasKey("FIRST_LAUNCH"));
+	}
+
+	[Fact]
+	public void ValidGuestNameBecomesProfileNameAndMarksFirstLaunch()
+	{
+		var screen = GuestScreen();
+
+		Assert.True(screen.AuthenticateAnonymous("  Alice Smith "));
+
+		Assert.Equal("Alice Smith", Game.Name);
+		Assert.Equal(1, PlayerPrefs.GetInt("FIRST_LAUNCH"));
+	}
+
+	[Fact]
+	public void AppleSignInAsksTheNativeSignInAndLeavesPlayerSignedOut()
+	{
+		var ui = Part1World.UI();
+		Part1World.Add<AppleSignIn>();
+		FirebaseAuthManager.Init();
+		string appleId = UserWrapper.AppleId;
+		try
+		{
+			AppleSignIn.AttemptAppleSignIn();
+			Part1World.RunUntil(() => Part1World.Get(typeof(AppleSignIn), "s_LoginCompletedCallback") != null);
+
+			// The credential check got no answer within 1.5 s, so the native sign-in was asked for; it answers nobody.
+			Assert.NotNull(Part1World.Get(typeof(AppleSignIn), "s_LoginCompletedCallback"));
+			Assert.Equal(appleId, UserWrapper.AppleId);
+			Assert.False(AppleSignIn.AppleIdConnected);
+		}
+		finally
+		{
+			typeof(AppleSignIn).GetField("s_LoginCompletedCallback", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			typeof(AppleSignIn).GetField("s_CredentialStateCallback", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		}
+	}
+}
