@@ -9,6 +9,18 @@ using UnityEngine;
 /// </summary>
 static class Part1World
 {
+	/// <summary>
+	/// Server settings are read once per process: unless a run sets them, they point at a closed port on this
+	/// machine, so a job that syncs in passing sends nothing beyond it.
+	/// </summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void PointServersAtThisMachine()
+	{
+		foreach (var setting in new[] { "GAME_SERVER_URL", "GAME_SERVER_UPLOAD_URL", "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST", "CONFIG_SERVER", "TRACKING_SERVER", "ADJUST_URL", "ADJUST_IMPRESSION_URL" })
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(setting)))
+				Environment.SetEnvironmentVariable(setting, "http://127.0.0.1:9/" + setting.ToLowerInvariant());
+	}
+
 	/// <summary>Runtime settings through the game's own runtime sync reply ("key,value" entries).</summary>
 	public static void Runtime(params string[] entries)
 	{
@@ -36,19 +48,51 @@ static class Part1World
 	{
 		Add<ResponseTimeTraining>();
 		Add<LocalNotifHandler>();
+		Add<LoadImage>();
+		Add<ConnectionWrapper>();
 	}
 
 	/// <summary>An asset bundle in StreamingAssets (a folder) holding the named prefabs, built empty.</summary>
 	public static void Bundle(string bundle, params string[] prefabs)
 	{
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles?.Clear();
 		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, bundle));
 		foreach (var prefab in prefabs) AssetBundle.RegisterPrefab(prefab, go => { });
+	}
+
+	/// <summary>The profile fields a loaded profile always holds (bingo counters, blocked lists).</summary>
+	public static void Profile()
+	{
+		var flags = BindingFlags.NonPublic | BindingFlags.Static;
+		typeof(Game).GetField("wowMomentsStr", flags).SetValue(null, "0$0$0$0");
+		typeof(Game).GetField("blockedRefids", flags).SetValue(null, new HashSet<string>());
+		Game.BlockedByRefids = new HashSet<string>();
+	}
+
+	/// <summary>The content bundle's word list (with its prefixes, explicit words and appended words) loaded as the game loads it.</summary>
+	public static void Dictionary(params string[] words)
+	{
+		// The bundle cache lives as long as the process; this test's bundles are read afresh.
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles?.Clear();
+		string folder = System.IO.Path.Combine(Application.streamingAssetsPath, WarsAssetLoader.CONTENT_ASSET_BUNDLE);
+		System.IO.Directory.CreateDirectory(folder);
+		var prefixes = new HashSet<string>();
+		foreach (var w in words) for (int i = 1; i <= w.Length; i++) prefixes.Add(w.Substring(0, i));
+		string List(IEnumerable<string> items) => "[" + string.Join(",", System.Linq.Enumerable.Select(items, x => "\"" + x + "\"")) + "]";
+		string scores = "[" + string.Join(",", System.Linq.Enumerable.Repeat("100", words.Length)) + "]";
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "dictionary.asset"), "{\"m_Script\":\"DictionaryScriptableObject\",\"words\":" + List(words) + ",\"scores\":" + scores + "}");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "dictionaryAppend.asset"), "{\"m_Script\":\"DictionaryScriptableObject\",\"words\":[],\"scores\":[]}");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "prefixes.asset"), "{\"m_Script\":\"StringListScriptableObject\",\"arr\":" + List(prefixes) + "}");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "explicitWords.asset"), "{\"m_Script\":\"StringListScriptableObject\",\"arr\":[\"damn\"]}");
+		var loader = Add<WarsAssetLoader>();
+		WordListManager.LoadWordDictionaryNew(loader.DictionaryScriptableObject);
 	}
 
 	/// <summary>The login scene's UIController with the objects the scene wires into it (as the host builds it).</summary>
 	public static UIController UI()
 	{
 		Scene();
+		Profile();
 		Bundle("login", "WelcomeScreen");
 		var go = new GameObject("UIController");
 		go.SetActive(false);
