@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Part1BotMoveTests : GameTest
+public class Part1BotMoveTests : Part1Test
 {
 	static MultiPlayerGame NewGame(string botRack)
 	{

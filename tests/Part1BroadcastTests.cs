@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Part1BroadcastTests : GameTest
+public class Part1BroadcastTests : Part1Test
 {
 	static JSONObject Challenge(string id, string player, int created)
 	{

@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-public class Part1CelebrationTests : GameTest
+public class Part1CelebrationTests : Part1Test
 {
 	static BingoDataController Bingo(out TMP_Text heading)
 	{

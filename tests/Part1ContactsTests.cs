@@ -3,14 +3,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Part1ContactsTests : GameTest
+public class Part1ContactsTests : Part1Test
 {
 	[Fact]
 	public void ContactFileIsParsedAndSearchedByNamePrefix()
 	{
 		var contacts = Part1World.Add<ContactManager>();
 		contacts.filename = Path.Combine(Application.persistentDataPath, "contacts.txt");
-		Directory.CreateDirectory(Application.persistentDataPath);
 		// The file the platform writes: phone::name::favourite, records split by ";;".
 		File.WriteAllText(contacts.filename, "+100::Anna::1;;+200::bob::0;;broken;;+300::Andy::0::extra;;+400::ANDREW::0");
 

@@ -1,7 +1,7 @@
 using System.Reflection;
 using Xunit;
 
-public class Part1DailyLoginRewardsTests : GameTest
+public class Part1DailyLoginRewardsTests : Part1Test
 {
 	const long Day = 86400;
 	const long Today = 1_700_049_600; // a server time at midday (UTC)

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1LoginTests : GameTest
+public class Part1LoginTests : Part1Test
 {
 	static AnonymousLogin GuestScreen()
 	{

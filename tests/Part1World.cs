@@ -4,6 +4,20 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
+/// Part-1 tests: a fresh frame loop and player folders (GameTest), and the game's per-process file caches
+/// pointed at this test's folders, as a fresh start of the game would find them.
+/// </summary>
+public abstract class Part1Test : GameTest
+{
+	protected Part1Test()
+	{
+		typeof(Util).GetField("persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles?.Clear();
+		System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+	}
+}
+
+/// <summary>
 /// What the scene and the server give the game before a part-1 job runs: scene objects built as a scene
 /// would hold them, runtime settings and experiments as their server replies set them, the server clock.
 /// </summary>
@@ -55,7 +69,6 @@ static class Part1World
 	/// <summary>An asset bundle in StreamingAssets (a folder) holding the named prefabs, built empty.</summary>
 	public static void Bundle(string bundle, params string[] prefabs)
 	{
-		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles?.Clear();
 		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, bundle));
 		foreach (var prefab in prefabs) AssetBundle.RegisterPrefab(prefab, go => { });
 	}
@@ -72,8 +85,6 @@ static class Part1World
 	/// <summary>The content bundle's word list (with its prefixes, explicit words and appended words) loaded as the game loads it.</summary>
 	public static void Dictionary(params string[] words)
 	{
-		// The bundle cache lives as long as the process; this test's bundles are read afresh.
-		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles?.Clear();
 		string folder = System.IO.Path.Combine(Application.streamingAssetsPath, WarsAssetLoader.CONTENT_ASSET_BUNDLE);
 		System.IO.Directory.CreateDirectory(folder);
 		var prefixes = new HashSet<string>();

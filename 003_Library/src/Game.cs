@@ -1508,7 +1508,7 @@ public static partial class Game {
         }
     }
 
-    private static Dictionary<string, long> lastMessageNotif;
+    private static Dictionary<string, long> lastMessageNotif = new Dictionary<string, long>();
 
     private static bool isPayer;
 
