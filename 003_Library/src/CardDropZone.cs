@@ -32,14 +32,14 @@ public class CardDropZone : MonoBehaviour, IDropHandler
 				card.GetComponent<CanvasGroup> ().DOFade (0, 0.5f);
 				SoundController.data.SuperSwap();
 				card.inUse = true;
-				PowerupManager.instance.SuperSwapPowerupApplied ();
+				GameController.data.EnableSuperSwap ();
 				break;
 			case PowerUpCard.PowerUpType.WordRadar:
 				// Word Radar resets itself when its fade ends; Super Swap stays in use until reset
 				// from elsewhere.
 				Track.TrackCounter("game", GameController.currentGame.GameId, "powerup_use", card.powerUpType.ToString(), "", "", "", "", "");				SoundController.data.WordRadar();
 				card.GetComponent<CanvasGroup> ().DOFade (0, 0.5f).OnComplete(()=>card.ResetPowerUpCardDeactivated());
-				PowerupManager.instance.WordRadarPowerupApplied ();
+				GameController.data.WordRadarSelected ();
                 break;
 			}
 		}

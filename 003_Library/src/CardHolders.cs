@@ -5,6 +5,7 @@ using frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
 using frame8.ScrollRectItemsAdapter.Util;
 using UnityEngine;
 using UnityEngine.UI;
+using TMPro;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -78,11 +79,11 @@ public class CardHolder : BaseItemViewsHolder
     public Text oppAvgGameScore;
     public Text oppWinPercentage;
     public Text oppLossPercentage;
-    public Text oppNameLetterBig;
-    public Text oppNameLetterSmall;
+    public TMP_Text oppNameLetterBig;
+    public TMP_Text oppNameLetterSmall;
     public Text userAvgWordScore;
     public Text userAvgGameScore;
-    public Text userNameLetter;
+    public TMP_Text userNameLetter;
 
 
     public Image oppImageBig;
@@ -95,7 +96,7 @@ public class CardHolder : BaseItemViewsHolder
     public GameObject onlineIcon;
     public Image mutualFriendImage;
     public Text mutualFriendName;
-    public Text mutualFriendNameLetter;
+    public TMP_Text mutualFriendNameLetter;
 
     public Transform contactScreen;
     public Transform contactPermission;

@@ -98,6 +98,7 @@ public class Experiments
 	public static int Powerups => GetExperimentVariant("powerups");
 	public static int ContactsSurfacing => GetExperimentVariant("contacts_surfacing");
 	public static int NonAppUserInvite => GetExperimentVariant("non_app_user_invite");
+	public static int HomeScreenInvite => GetExperimentVariant("home_screen_invite");
 
 	/// <summary>Variant 0 of the subscriptions and vintage-theme experiments: the feature is off.</summary>
 	public static class SubscriptionsState { public const int Off = 0; }

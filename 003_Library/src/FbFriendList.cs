@@ -89,7 +89,7 @@ public class FbFriendList : MonoBehaviour
         {
             if (this.friendListPrefab == null)
             {
-                this.friendListPrefab = (GameObject)AssetLoader.LoadAsset(this.friendListPrefab, AssetLoader.AssetType.PREFAB, "FbFriendPanel2", null);
+                this.friendListPrefab = (GameObject)WarsAssetLoader.LoadAsset(this.friendListPrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "FbFriendPanel2", null);
             }
             return this.friendListPrefab;
         }
@@ -100,7 +100,7 @@ public class FbFriendList : MonoBehaviour
         {
             if (this.findFriendsPanel == null)
             {
-                this.findFriendsPanel = (GameObject)AssetLoader.LoadAsset(this.findFriendsPanel, AssetLoader.AssetType.PREFAB, "FriendScreenFbPanel", null);
+                this.findFriendsPanel = (GameObject)WarsAssetLoader.LoadAsset(this.findFriendsPanel, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "FriendScreenFbPanel", null);
             }
             return this.findFriendsPanel;
         }
@@ -111,7 +111,7 @@ public class FbFriendList : MonoBehaviour
         {
             if (this.guestInvitePrefab == null)
             {
-                this.guestInvitePrefab = (GameObject)AssetLoader.LoadAsset(this.guestInvitePrefab, AssetLoader.AssetType.PREFAB, "GuestInvitePanel", null);
+                this.guestInvitePrefab = (GameObject)WarsAssetLoader.LoadAsset(this.guestInvitePrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "GuestInvitePanel", null);
             }
             return this.guestInvitePrefab;
         }
@@ -123,7 +123,7 @@ public class FbFriendList : MonoBehaviour
         {
             if (this.randomOpponentPanel == null)
             {
-                this.randomOpponentPanel = (GameObject)AssetLoader.LoadAsset(this.randomOpponentPanel, AssetLoader.AssetType.PREFAB, "FriendScreenRandomOppPanel", null);
+                this.randomOpponentPanel = (GameObject)WarsAssetLoader.LoadAsset(this.randomOpponentPanel, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "FriendScreenRandomOppPanel", null);
             }
             return this.randomOpponentPanel;
         }
@@ -201,7 +201,7 @@ public class FbFriendList : MonoBehaviour
         obj.Add("rList", Friend2.serialize_str(recommendedPlayersList));
         obj.Add("rListTime", lastRecommendPopulate);
         obj.Add("lInvitableStart", lastInvitableStart);
-        obj.Add("mList", MutualFriend.serialize_str(mutualPlayerList));
+        obj.Add("mList", MutualFriend.SerializeToStringList(mutualPlayerList));
         obj.Add("mListTime", lastMutualPopulate);
 
         Util.WriteToFile(FILENAME, obj);
@@ -233,7 +233,7 @@ public class FbFriendList : MonoBehaviour
 
             if (d.ContainsKey("mList"))
             {
-                this.mutualPlayerList = MutualFriend.deSerialise((List<string>)d["mList"]);
+                this.mutualPlayerList = MutualFriend.DeserializeToMutualFriendList((List<string>)d["mList"]);
             }
             if (d.ContainsKey("mListTime"))
             {
@@ -287,9 +287,9 @@ public class FbFriendList : MonoBehaviour
         {
             UIController.instance.HideUserNameScreen();
         }
-        if (UIController.instance.questDescPopup != null && UIController.instance.questDescPopup.activeSelf)
+        if (QuestDescription.instance != null && QuestDescription.instance.gameObject.activeSelf)
         {
-            UIController.instance.questDescPopup.GetComponent<QuestDescription>().DismissQuestDescPopup();
+            QuestDescription.instance.DismissQuestDescPopup();
         }
         if (ProfileCard.uiControllerInstance != null && ProfileCard.uiControllerCard.activeSelf)
         {
@@ -336,7 +336,7 @@ public class FbFriendList : MonoBehaviour
         activePlayersList.Clear();
         foreach (Friend2 player in Friends.playingFriends)
         {
-            ProfileData pd = ProfileManager.instance.getProfileData(player.RefId, false, false, null);
+            ProfileData pd = ProfileManager.GetProfileData(player.RefId) ?? new ProfileData(player.RefId);
             // Entries with an empty name, blocked players and players already listed are skipped.
             if (refIdSet.Contains(player.RefId) || player.Name == "" || Game.BlockUserSurfacing(player.RefId))
             {
@@ -374,7 +374,7 @@ public class FbFriendList : MonoBehaviour
             // No check on the TryGetValue result; the keys come from the same dictionary, so the
             // lookup finds each one.
             Friends.inGameFriends.TryGetValue(refId, out player);
-            ProfileData pd = ProfileManager.instance.getProfileData(player.RefId, false, false, null);
+            ProfileData pd = ProfileManager.GetProfileData(player.RefId) ?? new ProfileData(player.RefId);
             // Friends with no sync in the past 604800 seconds (7 days) are dropped.
             if (Util.GetCurrentTimestamp() - pd.LastSync > 604800)
             {
@@ -620,7 +620,7 @@ public class FbFriendList : MonoBehaviour
                     ma--;
                     refIdSet.Add(twuu.RefId);
                     playerNameSet.Add(twuu.Name);
-                    tempList.Add((new Library.FriendListInfo(Friends.psSuggestedFriends[startIndex].Name, Friends.psSuggestedFriends[startIndex].FbId, Friends.psSuggestedFriends[startIndex].RefId)).getDummyFriend2());
+                    tempList.Add((new Library.FriendListInfo(Friends.psSuggestedFriends[startIndex].Name, Friends.psSuggestedFriends[startIndex].FbId, Friends.psSuggestedFriends[startIndex].RefId)).GetDummyFriend());
                 }
                 startIndex++;
                 i++;
@@ -657,7 +657,7 @@ public class FbFriendList : MonoBehaviour
                     ma--;
                     refIdSet.Add(curRefId);
                     playerNameSet.Add(serverPlayers[startIndex].GetField("n").str);
-                    tempList.Add((new Library.FriendListInfo(serverPlayers[startIndex].GetField("n").str, serverPlayers[startIndex].GetField("fb").str, serverPlayers[startIndex].GetField("r").str)).getDummyFriend2());
+                    tempList.Add((new Library.FriendListInfo(serverPlayers[startIndex].GetField("n").str, serverPlayers[startIndex].GetField("fb").str, serverPlayers[startIndex].GetField("r").str)).GetDummyFriend());
                 }
                 i++;
                 startIndex++;
@@ -681,7 +681,7 @@ public class FbFriendList : MonoBehaviour
         {
             refIdSet.Add(c.name);
             playerNameSet.Add(c.name);
-            tempList.Add((new Library.FriendListInfo(c.name, c.phoneNo, "cna").getDummyFriend2()));
+            tempList.Add((new Library.FriendListInfo(c.name, c.phoneNo, "cna").GetDummyFriend()));
         }
 
 
@@ -704,7 +704,7 @@ public class FbFriendList : MonoBehaviour
         }
         else
         {
-            List<Friend2> purge = new List<Friend2>();
+            List<MutualFriend> purge = new List<MutualFriend>();
             foreach (MutualFriend player in mutualPlayerList)
             {
                 if (UIController.instance.openGameRidMap.Contains(player.RefId) || Game.BlockUserSurfacing(player.RefId))
@@ -712,7 +712,7 @@ public class FbFriendList : MonoBehaviour
                     purge.Add(player);
                 }
             }
-            foreach (Friend2 p in purge)
+            foreach (MutualFriend p in purge)
             {
                 mutualPlayerList.Remove((MutualFriend) p);
             }
@@ -729,11 +729,11 @@ public class FbFriendList : MonoBehaviour
         while (i < Friends.psMutualFriends.Count && mc > 0)
         {
             MutualFriend twuu = Friends.psMutualFriends[startIndex];
-            ProfileData pdTwuu = ProfileManager.instance.getProfileData(twuu.RefId, false, false, null);
+            ProfileData pdTwuu = ProfileManager.GetProfileData(twuu.RefId) ?? new ProfileData(twuu.RefId);
             int openGames = pdTwuu.NonPlayingOpenGames;
             // Candidates must have played within 7 days, must not start with "ww_", and must have
             // at most 2 open games with non-playing players.
-            if (twuu.RefId == User.RefId || refIdSet.Contains(twuu.RefId) || twuu.Name == "" || UIController.instance.openGameRidMap.Contains(twuu.RefId) || playerNameSet.Contains(twuu.Name) || !Util.hasPlayedInLastXDays(twuu, 7) || twuu.RefId == User.RefId || twuu.Name == "" || twuu.Name.StartsWith("ww_") || openGames > 2 || Game.BlockUserSurfacing(twuu.RefId))
+            if (twuu.RefId == User.RefId || refIdSet.Contains(twuu.RefId) || twuu.Name == "" || UIController.instance.openGameRidMap.Contains(twuu.RefId) || playerNameSet.Contains(twuu.Name) || !Util.hasPlayedInLastXDays(twuu.RefId, 7) || twuu.RefId == User.RefId || twuu.Name == "" || twuu.Name.StartsWith("ww_") || openGames > 2 || Game.BlockUserSurfacing(twuu.RefId))
             {
             }
             else
@@ -741,7 +741,7 @@ public class FbFriendList : MonoBehaviour
                 mc--;
                 refIdSet.Add(twuu.RefId);
                 playerNameSet.Add(twuu.Name);
-                mutualPlayerList.Add((new Library.FriendListInfo(Friends.psMutualFriends[startIndex].Name, Friends.psMutualFriends[startIndex].FbId, Friends.psMutualFriends[startIndex].RefId)).getMutualObj());
+                mutualPlayerList.Add((new Library.FriendListInfo(Friends.psMutualFriends[startIndex].Name, Friends.psMutualFriends[startIndex].FbId, Friends.psMutualFriends[startIndex].RefId)).GetMutualObj());
             }
             startIndex++;
             i++;
@@ -857,9 +857,9 @@ public class FbFriendList : MonoBehaviour
                 if (refIdPanelMap.ContainsKey(tempFriend.RefId))
                 {
                     fbFriendPanelComponent = refIdPanelMap[tempFriend.RefId].GetComponent<FbFriendPanel>();
-                    if (fbFriendPanelComponent.panelType != 2)
+                    if (fbFriendPanelComponent.panelType != FriendPanel.Type.Online)
                     {
-                        fbFriendPanelComponent.reformPanel(2, tempFriend);
+                        fbFriendPanelComponent.reformPanel(FriendPanel.Type.Online, tempFriend);
                     }
 
                 }
@@ -878,7 +878,7 @@ public class FbFriendList : MonoBehaviour
                 }
                 if (newPrefabLoaded)
                 {
-                    fbFriendPanelComponent.init(tempFriend, fbFriendType, 2, Hide);
+                    fbFriendPanelComponent.init(tempFriend, fbFriendType, FriendPanel.Type.Online);
                 }
                 fbFriendPanelComponent.gameObject.SetActive(true);
                 fbFriendPanelComponent.partitionLine.SetActive(true);
@@ -923,7 +923,7 @@ public class FbFriendList : MonoBehaviour
             // lastPlayed is refreshed from the profile's LastSync just before sorting.
             foreach (Friend2 p in activePlayersList)
             {
-                ProfileData pd = ProfileManager.instance.getProfileData(p.RefId, false, false, null);
+                ProfileData pd = ProfileManager.GetProfileData(p.RefId) ?? new ProfileData(p.RefId);
                 p.lastPlayed = pd.LastSync;
             }
 
@@ -936,9 +936,9 @@ public class FbFriendList : MonoBehaviour
                 if (refIdPanelMap.ContainsKey(tempFriend.RefId))
                 {
                     fbFriendPanelComponent = refIdPanelMap[tempFriend.RefId].GetComponent<FbFriendPanel>();
-                    if (fbFriendPanelComponent.panelType != 3)
+                    if (fbFriendPanelComponent.panelType != FriendPanel.Type.Active)
                     {
-                        fbFriendPanelComponent.reformPanel(3, tempFriend);
+                        fbFriendPanelComponent.reformPanel(FriendPanel.Type.Active, tempFriend);
                     }
 
                 }
@@ -957,7 +957,7 @@ public class FbFriendList : MonoBehaviour
                 }
                 if (newPrefabLoaded)
                 {
-                    fbFriendPanelComponent.init(tempFriend, fbFriendType, 3, Hide);
+                    fbFriendPanelComponent.init(tempFriend, fbFriendType, FriendPanel.Type.Active);
                 }
                 fbFriendPanelComponent.gameObject.SetActive(true);
                 fbFriendPanelComponent.partitionLine.SetActive(true);
@@ -982,7 +982,6 @@ public class FbFriendList : MonoBehaviour
             {
                 string refId = mutualPlayerList[i].RefId;
                 string nam = mutualPlayerList[i].Name;
-                string eml = mutualPlayerList[i].Email;
                 string fbId = mutualPlayerList[i].FbId;
 
                 if (refIdPanelMap.ContainsKey(refId))
@@ -992,7 +991,7 @@ public class FbFriendList : MonoBehaviour
                 else
                 {
                     fbFriendPanelComponent = Instantiate(FriendListPrefab, friendListContainer.transform).GetComponent<FbFriendPanel>();
-                    fbFriendPanelComponent.init(mutualPlayerList[i], "", 4, Hide);
+                    fbFriendPanelComponent.init(new Library.PlayerInfo(nam, fbId, refId), "", FriendPanel.Type.Mutual);
                     refIdPanelMap.Add(refId, fbFriendPanelComponent.gameObject);
                 }
 
@@ -1056,7 +1055,7 @@ public class FbFriendList : MonoBehaviour
                 else
                 {
                     fbFriendPanelComponent = Instantiate(FriendListPrefab, friendListContainer.transform).GetComponent<FbFriendPanel>();
-                    fbFriendPanelComponent.init(p, null, typeOfPanel, Hide);
+                    fbFriendPanelComponent.init(p, null, (FriendPanel.Type)typeOfPanel);
                     refIdPanelMap.Add(refId, fbFriendPanelComponent.gameObject);
                 }
 
@@ -1245,7 +1244,7 @@ public class FbFriendList : MonoBehaviour
 
     private string GetMutualFriendName(string refId)
     {
-        ProfileData pd = ProfileManager.instance.getProfileData(refId, false, false, null);
+        ProfileData pd = ProfileManager.GetProfileData(refId) ?? new ProfileData(refId);
         return pd.Name;
     }
 
@@ -1284,8 +1283,8 @@ public class FbFriendList : MonoBehaviour
             // each show would stack another click handler.
             guestInvitePanel.transform.GetChild(3).GetComponent<Button>().onClick.RemoveAllListeners();
             guestInvitePanel.GetComponent<Button>().onClick.RemoveAllListeners();
-            guestInvitePanel.transform.GetChild(3).GetComponent<Button>().onClick.AddListener(() => UIController.instance.InvitePanelClicked());
-            guestInvitePanel.GetComponent<Button>().onClick.AddListener(() => UIController.instance.InvitePanelClicked());
+            guestInvitePanel.transform.GetChild(3).GetComponent<Button>().onClick.AddListener(() => InviteFriends());
+            guestInvitePanel.GetComponent<Button>().onClick.AddListener(() => InviteFriends());
         }
     }
 

@@ -104,11 +104,11 @@ public class Friend2
 	public void load (Friend obj)
 	{
 		name = obj.Name;
-		email = obj.Email;
+		email = "";
 		refId = obj.RefId;
 		fbId = obj.FbId;
-		token = obj.Token;
-		url = obj.Url;
+		token = "";
+		url = "";
 		lastPlayed = -1;
 	}
 
@@ -242,6 +242,22 @@ public class Friend2
 			list.Add (_t);
 		}
 		return list;
+	}
+
+	/// <summary>
+	/// Hands a Friend2 to the panels and game starts that take a player info, and takes a Friend
+	/// (FriendListInfo.GetDummyFriend) in as a Friend2.
+	/// </summary>
+	public static implicit operator PlayerInfo (Friend2 f)
+	{
+		return new PlayerInfo (f.Name, f.FbId, f.RefId);
+	}
+
+	public static implicit operator Friend2 (Friend f)
+	{
+		Friend2 _t = new Friend2 ();
+		_t.load (f);
+		return _t;
 	}
 
 	public static List<Friend2> deSerialise (List<Friend> arr)

@@ -201,7 +201,7 @@ public static class Friends
             return;
         }
 
-        var opponentInfo = mpGame.getOpponentInfo();
+        var opponentInfo = mpGame.GetOpponentInfo();
         var opponentRefId = mpGame.GetOpponentRefId();
         bool externGame = false;
         // If the opponent is already a Facebook-playing friend, only its lastPlayed moves forward
@@ -238,7 +238,7 @@ public static class Friends
         }    
         if (mpGame.TurnCount >= 2) {
             inGameFriends.Add (opponentRefId, newFriend);
-            ProfileManager.instance.AddInGameFriendToProfileManager (newFriend);
+            ProfileManager.UpdateFriendType(newFriend.RefId, FriendType.InGameFriend);
         }
         dirtyBit = true;
     }
@@ -348,7 +348,6 @@ public static class Friends
                 }
                 else
                 {
-					User.SetUserCategory();
 					syncPsFriends(true);
                     dirtyBit = true;
                 }
@@ -513,11 +512,11 @@ public static class Friends
                     }
                 }
                 if (refidSet.Count > 0) {
-                    ProfileManager.instance.SyncProfilesForRefids(refidSet);
-                    ProfileManager.instance.SyncAllPlayerProfiles(true);
+                    ProfileManager.SendMultipleProfilesSyncRequests(refidSet);
+                    ProfileManager.SyncFullProfiles(true);
                 }
 
-                Game.NotifyPlayingFriends(playingFriends);
+                Game.NotifyPlayingFriends(playingFriends.ConvertAll(f => f.FbId));
                 checkAndSyncPSFriendsStatus();
 
                 dirtyBit = true;
@@ -592,8 +591,8 @@ public static class Friends
                 }
             }
             if (refidSet.Count > 0) {
-                ProfileManager.instance.SyncProfilesForRefids(refidSet);
-                ProfileManager.instance.SyncAllPlayerProfiles(true);
+                ProfileManager.SendMultipleProfilesSyncRequests(refidSet);
+                ProfileManager.SyncFullProfiles(true);
             }
             lastSyncMutual = Util.GetCurrentTimestamp ();
             if(MutualFriendComplete != null)
@@ -647,7 +646,7 @@ public static class Friends
             // This runs for every friend, including ones with no ref id, and replaces lastPlayed
             // with the profile's LastSync. That overrides the value copied from the in-game entry
             // just above.
-            var pd = ProfileManager.instance.getProfileData(fb.RefId);
+            var pd = ProfileManager.GetProfileData(fb.RefId) ?? new ProfileData(fb.RefId);
             fb.lastPlayed = pd.LastSync;
         }
     }
@@ -674,7 +673,7 @@ public static class Friends
             data.Add("playingFriends", Util.ConvertStringListToString(Friend2.serialize_str(playingFriends), "[*]"));
         }
         data.Add("invitableFriends",string.Empty);
-        data.Add("mutual", Util.ConvertStringListToString(MutualFriend.serialize_str(psMutualFriends), "[*]"));
+        data.Add("mutual", Util.ConvertStringListToString(MutualFriend.SerializeToStringList(psMutualFriends), "[*]"));
         data.Add("pssuggested", Util.ConvertStringListToString(Friend2.serialize_str(psSuggestedFriends), "[*]"));
         data.Add("igf",Util.ConvertStringListToString(Friend2.serialize_str(inGameFriends),"[*]"));
         data.Add("lastSync", Convert.ToString(lastSync));
@@ -725,7 +724,7 @@ public static class Friends
             lastPlayingFriend = Convert.ToInt64(data["lspf"]);
 
 
-            psMutualFriends = MutualFriend.deSerialise(Util.ConvertStringToStringList(data["mutual"], "[*]"));
+            psMutualFriends = MutualFriend.DeserializeToMutualFriendList(Util.ConvertStringToStringList(data["mutual"], "[*]"));
             psSuggestedFriends = Friend2.deSerialise(Util.ConvertStringToStringList(data["pssuggested"], "[*]"));
 
             inGameFriends = Friend2.deSerialize_map(Util.ConvertStringToStringList(data["igf"], "[*]"));
@@ -808,7 +807,7 @@ public static class Friends
                         // Every friend whose lastPlayed changed is appended to psSuggestedFriends
                         // without a duplicate check.
                         psSuggestedFriends.Add(fr);
-                        ProfileManager.instance.consumeProfileInfo(fr);
+                        ProfileManager.UpdateLastSyncForUser(fr.RefId, fr.lastPlayed, false, fr.Name);
                     }
                 }
             }

@@ -99,7 +99,7 @@ public class FriendsScreenV2 : MonoBehaviour {
             if (friendPanelPrefab == null)
             {
                 // Loaded from the bundle on first access and cached, so later reads cost nothing.
-                friendPanelPrefab = (GameObject)AssetLoader.LoadAsset(friendPanelPrefab, AssetStorageType.INTERNAL, "FriendPanelV2", "screenv2bundle");
+                friendPanelPrefab = (GameObject)WarsAssetLoader.LoadAsset(friendPanelPrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "FriendPanelV2", "screenv2bundle");
             }
 
             return friendPanelPrefab;
@@ -112,7 +112,7 @@ public class FriendsScreenV2 : MonoBehaviour {
         {
             if (bestMatchPanelPrefab == null)
             {
-                bestMatchPanelPrefab = (GameObject)AssetLoader.LoadAsset(bestMatchPanelPrefab, AssetStorageType.INTERNAL, "BestMatchPanelPotraitV2", "screenv2bundle");
+                bestMatchPanelPrefab = (GameObject)WarsAssetLoader.LoadAsset(bestMatchPanelPrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "BestMatchPanelPotraitV2", "screenv2bundle");
             }
 
             return bestMatchPanelPrefab;
@@ -126,7 +126,7 @@ public class FriendsScreenV2 : MonoBehaviour {
         {
             if (messageCenterPanelPrefab == null)
             {
-                messageCenterPanelPrefab = (GameObject)AssetLoader.LoadAsset(messageCenterPanelPrefab, AssetStorageType.INTERNAL, "MessageCenterPanel", "screenv2bundle");
+                messageCenterPanelPrefab = (GameObject)WarsAssetLoader.LoadAsset(messageCenterPanelPrefab, AssetLoader.AssetTypes.ASSET_TYPE_GAMEOBJECT, "MessageCenterPanel", "screenv2bundle");
             }
 
             return messageCenterPanelPrefab;
@@ -188,7 +188,7 @@ public class FriendsScreenV2 : MonoBehaviour {
         map.Add("rListTime", lastRecommendPopulate);
         map.Add("lInvitableStart", lastInvitableStart);
 
-        map.Add("mList", MutualFriend.serialize_str(mutualPlayerList));
+        map.Add("mList", MutualFriend.SerializeToStringList(mutualPlayerList));
         map.Add("mListTime", lastMutualPopulate);
         Util.WriteToFile(FILENAME, map);
 
@@ -222,7 +222,7 @@ public class FriendsScreenV2 : MonoBehaviour {
 
             if (map.ContainsKey("mList"))
             {
-                mutualPlayerList = MutualFriend.deSerialise(
+                mutualPlayerList = MutualFriend.DeserializeToMutualFriendList(
                                                         (List<string>)map["mList"]
                                                         );
             }
@@ -247,7 +247,7 @@ public class FriendsScreenV2 : MonoBehaviour {
         // SearchUsername.
         NativeEditBox.OnSubmit = null; //remove all the Native edit boxes related subscriptions
         NativeEditBox.OnSubmit += SearchUsername;
-        UIController.instance.ShowOrHideFriendsTabNotifDot(false);
+        BottomButtonPanel.ShowOrHideFriendsTabNotifDot(false);
 
         PostShow();
     }
@@ -293,14 +293,10 @@ public class FriendsScreenV2 : MonoBehaviour {
             UIController.instance.HideUserNameScreen();
         }
 
-        if (UIController.instance.questDescPopup != null &&
-            UIController.instance.questDescPopup.activeSelf)
+        if (QuestDescription.instance != null &&
+            QuestDescription.instance.gameObject.activeSelf)
         {
-            UIController
-                .instance
-                .questDescPopup
-                .GetComponent<QuestDescription>()
-                .DismissQuestDescPopup();
+            QuestDescription.instance.DismissQuestDescPopup();
         }
 
         if (ProfileCard.uiControllerInstance != null && ProfileCard.uiControllerCard.activeSelf)
@@ -374,7 +370,7 @@ public class FriendsScreenV2 : MonoBehaviour {
         foreach (Friend2 friend2 in Friends.playingFriends)
         {
             // Also skips entries with an empty name, entries already listed, and blocked users.
-            profileData = ProfileManager.instance.getProfileData(friend2.RefId, false, false, null);
+            profileData = ProfileManager.GetProfileData(friend2.RefId) ?? new ProfileData(friend2.RefId);
             if (refIdSet.Contains(friend2.RefId) || 
                 friend2.Name == "" ||
                 Game.BlockUserSurfacing(friend2.RefId)) //don't have name or is already added or has profanity in name
@@ -413,7 +409,7 @@ public class FriendsScreenV2 : MonoBehaviour {
             Friend2 friend2 = null;
             Friends.inGameFriends.TryGetValue(key, out friend2);
 
-            ProfileData profile = ProfileManager.instance.getProfileData(friend2.RefId, false, false, null);
+            ProfileData profile = ProfileManager.GetProfileData(friend2.RefId) ?? new ProfileData(friend2.RefId);
             // 7 * 24 * 3600 = 604800 seconds. Friends last synced more than seven days ago are
             // left out.
             if (Util.GetCurrentTimestamp() - profile.LastSync > 7 * 24 * 3600)
@@ -644,7 +640,7 @@ public class FriendsScreenV2 : MonoBehaviour {
                     recomm.Add(
                             new Library.FriendListInfo(Friends.psSuggestedFriends[idx].Name,
                                 Friends.psSuggestedFriends[idx].FbId,
-                                Friends.psSuggestedFriends[idx].RefId).getDummyFriend2()
+                                Friends.psSuggestedFriends[idx].RefId).GetDummyFriend()
                             );
                 }
                 idx++;
@@ -693,7 +689,7 @@ public class FriendsScreenV2 : MonoBehaviour {
                         new Library.FriendListInfo(
                             onlineLanleLixPlayers[idx].GetField("n").str,
                             onlineLanleLixPlayers[idx].GetField("fb").str,
-                            onlineLanleLixPlayers[idx].GetField("r").str).getDummyFriend2()
+                            onlineLanleLixPlayers[idx].GetField("r").str).GetDummyFriend()
                         );
                 }
                 idx++;
@@ -734,15 +730,13 @@ public class FriendsScreenV2 : MonoBehaviour {
         else
         {
             //find users which are already in grid and remove them
-            List<Friend2> friendRemovalList = new List<Friend2>();
+            List<MutualFriend> friendRemovalList = new List<MutualFriend>();
             foreach (MutualFriend mf in mutualPlayerList)
             {
                 if (UIController.instance.openGameRidMap.Contains(mf.RefId) ||
                     Game.BlockUserSurfacing(mf.RefId))
                 {
-                    // The removal list is typed as Friend2, and entries are cast back to
-                    // MutualFriend when removed.
-                    friendRemovalList.Add((Friend2)mf);
+                    friendRemovalList.Add(mf);
                 }
             }
             foreach (MutualFriend obj in friendRemovalList)
@@ -764,7 +758,7 @@ public class FriendsScreenV2 : MonoBehaviour {
         {
             //first, we have mutual friends
             MutualFriend musFriend = Friends.psMutualFriends[idx];
-            ProfileData profileData = ProfileManager.instance.getProfileData(musFriend.RefId, false, false, null);
+            ProfileData profileData = ProfileManager.GetProfileData(musFriend.RefId) ?? new ProfileData(musFriend.RefId);
             int nonPlayingLatestOpenGames = profileData.NonPlayingOpenGames;
             
             // Also excludes names starting with "ww_", players who have not played in the last 7
@@ -774,7 +768,7 @@ public class FriendsScreenV2 : MonoBehaviour {
                 musFriend.Name == "" ||
                 UIController.instance.openGameRidMap.Contains(musFriend.RefId) ||
                 playerNameSet.Contains(musFriend.Name) ||
-                !Util.hasPlayedInLastXDays(musFriend, 7) ||
+                !Util.hasPlayedInLastXDays(musFriend.RefId, 7) ||
                 musFriend.RefId == User.RefId ||
                 musFriend.Name == "" ||
                 musFriend.Name.StartsWith("ww_") ||
@@ -794,7 +788,7 @@ public class FriendsScreenV2 : MonoBehaviour {
                 playerNameSet.Add(musFriend.Name);
                 mutualPlayerList.Add(new Library.FriendListInfo(Friends.psMutualFriends[idx].Name,
                         Friends.psMutualFriends[idx].FbId,
-                        Friends.psMutualFriends[idx].RefId).getMutualObj());
+                        Friends.psMutualFriends[idx].RefId).GetMutualObj());
             }
             idx++;
             cnt++;
@@ -865,7 +859,7 @@ public class FriendsScreenV2 : MonoBehaviour {
 
         invitePanel.GetComponent<Button>().onClick.RemoveAllListeners();
         invitePanel.GetComponent<Button>().onClick.AddListener(() =>
-                                            UIController.instance.InvitePanelClicked());
+                                            InviteFriends());
         randomPanel.transform.SetAsLastSibling();
         emptyPanel.transform.SetAsLastSibling();
 
@@ -913,7 +907,7 @@ public class FriendsScreenV2 : MonoBehaviour {
 
     void ShowMessageCenter()
     {        
-        UIController.instance.ShowMessageCenter();
+        UIController.instance.ShowMessageCenter(Util.CurScreen, "friends");
     }
 
     private void ShowOnlineFriendsPanel()
@@ -932,9 +926,9 @@ public class FriendsScreenV2 : MonoBehaviour {
                     fbFriendPanel = refIdPanelActiveMap[friend.RefId].GetComponent<FbFriendPanel>();
                     // Panel type 2 is online and 3 is recently active. A reused panel whose type
                     // differs is rebuilt in place.
-                    if (fbFriendPanel.panelType != 2)
+                    if (fbFriendPanel.panelType != FriendPanel.Type.Online)
                     {
-                        fbFriendPanel.reformPanel(2, friend);
+                        fbFriendPanel.reformPanel(FriendPanel.Type.Online, friend);
                     }
                 }
                 else
@@ -954,7 +948,7 @@ public class FriendsScreenV2 : MonoBehaviour {
                 // setup.
                 if (instantiated)
                 {
-                    fbFriendPanel.init(friend, friendType, 2, new FbFriendPanel.voidFunction(Hide));
+                    fbFriendPanel.init(friend, friendType, FriendPanel.Type.Online);
                 }
                 fbFriendPanel.gameObject.SetActive(true);
                 fbFriendPanel.partitionLine.SetActive(true);
@@ -977,7 +971,7 @@ public class FriendsScreenV2 : MonoBehaviour {
             ProfileData profileData;
             foreach(Friend2 friend in activePlayersList)
             {
-                profileData = ProfileManager.instance.getProfileData(friend.RefId, false, false, null);
+                profileData = ProfileManager.GetProfileData(friend.RefId) ?? new ProfileData(friend.RefId);
                 friend.lastPlayed = profileData.LastSync;
             }
             // Sorted by LastSync, most recent first, after copying that value into lastPlayed.
@@ -991,9 +985,9 @@ public class FriendsScreenV2 : MonoBehaviour {
                 if (refIdPanelActiveMap.ContainsKey(friend.RefId))
                 {
                     fbFriendPanel = refIdPanelActiveMap[friend.RefId].GetComponent<FbFriendPanel>();
-                    if (fbFriendPanel.panelType != 3)
+                    if (fbFriendPanel.panelType != FriendPanel.Type.Active)
                     {
-                        fbFriendPanel.reformPanel(3, friend);
+                        fbFriendPanel.reformPanel(FriendPanel.Type.Active, friend);
                     }
                 }
                 else
@@ -1011,7 +1005,7 @@ public class FriendsScreenV2 : MonoBehaviour {
 
                 if (instantiated)
                 {
-                    fbFriendPanel.init(friend, friendType, 3, new FbFriendPanel.voidFunction(Hide));
+                    fbFriendPanel.init(friend, friendType, FriendPanel.Type.Active);
                 }
                 fbFriendPanel.gameObject.SetActive(true);
                 fbFriendPanel.partitionLine.SetActive(true);
@@ -1033,7 +1027,6 @@ public class FriendsScreenV2 : MonoBehaviour {
             {
                 string refId = mutualPlayerList[i].RefId;
                 string name = mutualPlayerList[i].Name;
-                string email = mutualPlayerList[i].Email;
                 string fbId = mutualPlayerList[i].FbId;
 
                 if (refIdPanelRecommMap.ContainsKey(refId))
@@ -1043,14 +1036,14 @@ public class FriendsScreenV2 : MonoBehaviour {
                 else
                 {
                     bmPanel = Instantiate(BestMatchPanelPrefab, recommFriendsListContainer.transform).GetComponent<BestMatchPanel>();
-                    bmPanel.Info = new Library.FriendListInfo(name, fbId, refId);
+                    bmPanel.Info = new Library.PlayerInfo(name, fbId, refId);
                     bmPanel.init(true);
                     bmPanel.subText.text = "Mutual friend";
                     MutualFriend mf = mutualPlayerList[i];
                     // refId, name and mf are copied into locals so the closure captures this
                     // iteration's values.
                     bmPanel.GetComponent<Button>().onClick.AddListener(() => ShowProfileStats(refId, name, () =>
-                    UIController.instance.CreateNewGameWithFbFriend(mf, "mutual", "friend_screen")));
+                    UIController.instance.CreateNewGameWithFbFriend(new Library.PlayerInfo(name, fbId, refId), "mutual", "friend_screen")));
                     refIdPanelRecommMap.Add(refId, bmPanel.gameObject);
                 }
                 bmPanel.gameObject.SetActive(true);
@@ -1081,7 +1074,7 @@ public class FriendsScreenV2 : MonoBehaviour {
                 else
                 {
                     bmPanel = Instantiate(BestMatchPanelPrefab, recommFriendsListContainer.transform).GetComponent<BestMatchPanel>();
-                    bmPanel.Info = new Library.FriendListInfo(obj.Name, obj.FbId, obj.RefId);
+                    bmPanel.Info = new Library.PlayerInfo(obj.Name, obj.FbId, obj.RefId);
                     bmPanel.init(true);
                     bmPanel.GetComponent<Button>().onClick.AddListener(() => ShowProfileStats(obj.RefId, obj.Name, () =>
                     UIController.instance.CreateNewGameWithFbFriend(obj, "recommended", "friend_screen")));
@@ -1361,8 +1354,8 @@ public class FriendsScreenV2 : MonoBehaviour {
             eventparams.Add("success", "1");
         }
         
-        Game.UpdateWeeklyQuestTaskProgress((int)Task.TASK_ENUM.INVITE, null);
-        Game.UpdateWeeklyQuestTaskProgress((int)Task.TASK_ENUM.INVITE_FRIENDS, null);
+        Game.UpdateWeeklyQuestTaskProgress((int)WeeklyQuestTask.INVITE, null);
+        Game.UpdateWeeklyQuestTaskProgress(TaskDescriptions.INVITE_FRNDS, null);
         // Reset after both quest updates have been requested.
         Game.QuestUpdateInProgress = false;
         Answers.LogCustom("challenge_initiate", eventparams);
@@ -1520,19 +1513,16 @@ public class FriendsScreenV2 : MonoBehaviour {
     public void ShowProfileStats(string refId, string oppName, UnityAction playFunction = null)
     {
         SoundController.data.playTap();
-        // The profile card is created once on the animating canvas and afterwards only
-        // re-activated.
+        // The profile card popup is created once and afterwards only re-activated.
         if (ProfileCard.uiControllerInstance == null)
         {
-            GameObject go = null;
-            go = UIController.instance.ProfileCardPrefabGetterV2;
-            ProfileCard.uiControllerCard = Instantiate(go, UIController.instance.animatingCanvas.transform);
+            ProfileCard.uiControllerCard = PSScreenManager.ShowPopupImmediate<ProfileCard>(false).gameObject;
             ProfileCard.uiControllerCard.transform.SetAsLastSibling();
         } else {
             ProfileCard.uiControllerCard.SetActive(true);
         }
 
-        ProfileData profileData = ProfileManager.instance.getProfileData(refId, false);
+        ProfileData profileData = ProfileManager.GetProfileData(refId, false) ?? new ProfileData(refId);
         ProfileCard.uiControllerInstance.Show(profileData, "friend_screen", 0, playFunction, oppName);
     }
 
@@ -1540,7 +1530,7 @@ public class FriendsScreenV2 : MonoBehaviour {
     {
         UIController.instance.HideKeyboard();
         SoundController.data.playTap();
-        UIController.instance.CreateNewGameWithContact(contactToShow, "recommended", "friend_screen", "contacts", UIController.instance.HideFriendsScreen);
+        UIController.instance.CreateNewGameWithContact(contactToShow, "recommended", "friend_screen", "contacts", Hide);
     }
     
     public static bool showMessageCenterNotifDot = false;

@@ -46,7 +46,7 @@ public class ManageBlockedListPopup : MonoBehaviour
             // called below.
             if (instance == null)
             {
-                screen = Instantiate(ChatScreen.instance.ManageBlockedListPrefab, GameController.data.chatCanvas.transform);
+                screen = Instantiate(ChatScreen.instance.manageBlockedListPrefab, GameController.data.chatCanvas.transform);
             }
 
             screen.SetActive(true);
@@ -109,7 +109,7 @@ public class ManageBlockedListPopup : MonoBehaviour
 
         foreach(KeyValuePair<string,string> item in blockedList)
         {
-            panelsList[panelIndex].init(item.Key, item.Value);
+            panelsList[panelIndex].Init(ProfileManager.GetProfileData(item.Key, true) ?? new ProfileData(item.Key));
             panelIndex++;
         }
     }

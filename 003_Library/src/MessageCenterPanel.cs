@@ -56,12 +56,12 @@ public class MessageCenterPanel : MonoBehaviour
 
     void OnEnable()
     {
-        UIController.instance.ShowOrHideMsgCenterPanelNotifDot(false);
+        FriendsScreen.RaiseOnToggleMessagePanelNotif(false);
     }
 
     public void Show()
     {
-        if (AdNetwork.instance.topAdBanner.activeSelf)
+        if (AdNetwork.instance.topAdBannerBG.activeSelf)
         {
             Util.SetScreenOffSet(gameObject, false);
         }
@@ -124,7 +124,7 @@ public class MessageCenterPanel : MonoBehaviour
             // so it shows up in the help list below and can be answered like any other.
             var token = new MessageCenterToken(-1, fromRefId, User.RefId, 0, false, Game.ServerTime);
             MessageCenterDataManager.AddToTokensList(token, true);
-            LocalNotification.ScheduleBotMsgCenterRequestRepeatingNotif(Game.ServerTime);
+            LocalNotification.ScheduleBotMsgCenterRequestRepeatingNotif();
         }
         MessageCenterDataManager.UpdateTokensList();
         List<MessageCenterToken> msgCenterTokensList = MessageCenterDataManager.MsgCenterTokensList;
@@ -243,7 +243,7 @@ public class MessageCenterPanel : MonoBehaviour
 
     public void OnChildRemoved(MessageCenterUserItem userItem)
     {
-        if (userItem.type == MessageCenterPanel.SectionType.ClaimSection)
+        if (userItem.type == MessageCenter.SectionType.ClaimSection)
         {
             // The count is checked before the item is removed. A count of 1 means this is the last
             // row, so the whole section collapses.
@@ -256,7 +256,7 @@ public class MessageCenterPanel : MonoBehaviour
             ClaimTokenClick(userItem);
             claimTokenUserObjects.Remove(userItem);
         }
-        else if (userItem.type == MessageCenterPanel.SectionType.HelpSection)
+        else if (userItem.type == MessageCenter.SectionType.HelpSection)
         {
             if (helpTokenUserObjects.Count <= 1)
             {
@@ -380,7 +380,7 @@ public class MessageCenterPanel : MonoBehaviour
 
                 claimTokenUserObjects.Add(claimItem);
                 claimItem.tokenData = claimTokensList[i];
-                claimItem.SetupLayout(SectionType.ClaimSection);
+                claimItem.SetupLayout(MessageCenter.SectionType.ClaimSection, ProfileManager.GetProfileData(claimTokensList[i].SenderRefId) ?? new ProfileData(claimTokensList[i].SenderRefId));
                 claimItem.transform.SetAsLastSibling();
 
                 if (i == claimTokensList.Count - 1)
@@ -408,7 +408,7 @@ public class MessageCenterPanel : MonoBehaviour
 
                 helpTokenUserObjects.Add(helpItem);
                 helpItem.tokenData = helpTokensList[i];
-                helpItem.SetupLayout(SectionType.HelpSection);
+                helpItem.SetupLayout(MessageCenter.SectionType.HelpSection, ProfileManager.GetProfileData(helpTokensList[i].SenderRefId) ?? new ProfileData(helpTokensList[i].SenderRefId));
                 helpItem.transform.SetAsLastSibling();
 
                 if (i == helpTokensList.Count - 1)
@@ -475,7 +475,7 @@ public class MessageCenterPanel : MonoBehaviour
         MessageCenterUserItem askItem = Instantiate(askFriendItemPrefab, askFriendsSection.parent).GetComponent<MessageCenterUserItem>();
         friendsUserObjects.Add(askItem);
         askItem.refid = friend.RefId;
-        askItem.SetupLayout(SectionType.AskSection);
+        askItem.SetupLayout(MessageCenter.SectionType.AskSection, ProfileManager.GetProfileData(friend.RefId) ?? new ProfileData(friend.RefId));
         askItem.transform.SetAsLastSibling();
         return askItem;
     }

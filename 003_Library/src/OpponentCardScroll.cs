@@ -119,7 +119,7 @@ public class OpponentCardScroll : SRIA<BestMatchScrollParams, CardHolder>
         // The contact card shows only with the BestMatchContacts experiment set to 1. With
         // permission it offers a suggested contact or View Contacts. Without permission it offers
         // Get Started.
-        if (Util.CheckIfContactPermissionGranted() && Experiments.BestMatchContacts == 1)
+        if (Util.CheckIfContactPermissionGranted() && Experiments.ContactsSurfacing == 1)
         {
             if (newOrRecycled.ItemIndex == ContactManager.instance.contactIndex)
             {
@@ -150,7 +150,7 @@ public class OpponentCardScroll : SRIA<BestMatchScrollParams, CardHolder>
                 return;
             }
         }
-        else if(newOrRecycled.ItemIndex == ContactManager.instance.contactIndex && Experiments.BestMatchContacts == 1)
+        else if(newOrRecycled.ItemIndex == ContactManager.instance.contactIndex && Experiments.ContactsSurfacing == 1)
         {
             root.GetComponent<BMProfileCard>().init("cna", newOrRecycled.ItemIndex);
 
@@ -202,7 +202,7 @@ public class OpponentCardScroll : SRIA<BestMatchScrollParams, CardHolder>
             if (mFriend != null)
             {
                 showWinLoss = false;
-                var pdata = ProfileManager.instance.getProfileData(mFriend.MutualRefId);
+                var pdata = ProfileManager.GetProfileData(mFriend.MutualRefId) ?? new ProfileData(mFriend.MutualRefId);
                 if (string.IsNullOrEmpty(pdata.Name))
                 {
                     showWinLoss = true;
@@ -253,15 +253,15 @@ public class OpponentCardScroll : SRIA<BestMatchScrollParams, CardHolder>
         LoadImage.instance.LoadLocalImage(newOrRecycled.oppImageSmall, newOrRecycled.oppNameLetterSmall, bestMatchObj.oppRefId, bestMatchObj.oppFbId, bestMatchObj.oppName, "", null, true, 4, newOrRecycled.root.gameObject);
         LoadImage.instance.LoadLocalImage(newOrRecycled.userImageSmall, newOrRecycled.userNameLetter, User.RefId, User.FbId, Game.Name, "", null, true, 4, newOrRecycled.root.gameObject);
 
-        // Setting FriendListInfoModal to PlayButton
-        var fObj = new FriendListInfo(bestMatchObj.oppName, bestMatchObj.oppFbId, bestMatchObj.oppRefId);
+        // Setting PlayerInfo to PlayButton
+        var fObj = new PlayerInfo(bestMatchObj.oppName, bestMatchObj.oppFbId, bestMatchObj.oppRefId);
 
         newOrRecycled.playButton.onClick.RemoveAllListeners();
         // Captured by the lambda, so ItemIndex is read at tap time, not at bind time.
         newOrRecycled.playButton.onClick.AddListener(() => PlayClicked(fObj, newOrRecycled.ItemIndex));
     }
 
-    public void PlayClicked(FriendListInfo bObj, int itemIndex = -1)
+    public void PlayClicked(PlayerInfo bObj, int itemIndex = -1)
     {
         UIController.instance.HideKeyboard();
         string screenName = "create";
@@ -336,7 +336,7 @@ public class OpponentCardModel
     {
         get
         {
-            ProfileData profileData = ProfileManager.instance.getProfileData(oppRefId);
+            ProfileData profileData = ProfileManager.GetProfileData(oppRefId) ?? new ProfileData(oppRefId);
             return profileData;
         }
     }

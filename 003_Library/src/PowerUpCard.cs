@@ -235,7 +235,7 @@ public class PowerUpCard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
         if (PowerupManager.instance.FTUE.gameObject.activeSelf)
         {
-            PowerupManager.instance.HideInteractableFTUE();
+            PowerupManager.instance.HidePowerUpFTUE();
         }
 
 		if (!deactivate)
@@ -320,7 +320,7 @@ public class PowerUpCard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 
         if (PowerupManager.instance.BoardPanel.activeSelf){
             PowerupManager.instance.BoardPanel.SetActive(false);
-            PowerupManager.instance.HideFTUE();
+            PowerupManager.instance.HidePowerUpFTUE();
         }
 
         // Every release returns the card to its slot; card picking stays disabled until that 0.5 s
@@ -346,7 +346,7 @@ public class PowerUpCard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 	{
         Track.TrackCounter("game", GameController.currentGame.GameId, "powerup_tap", powerUpType.ToString(), "", "", "", "", "");
         GameController.data.GameboardActionPerformed(13);
-        SoundController.data.PowerupCardTouch();
+        SoundController.data.playTap();
         // The tutorial starts only when both power-up stocks are non-zero; Super Swap skips it
         // when the tile bag is empty.
         if (PowerupManager.instance.FTUETrigger && !PowerupManager.instance.initialtap && Game.PowerupSuperSwapCount != 0 && Game.PowerupWordRadarCount != 0)
@@ -381,7 +381,7 @@ public class PowerUpCard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
                     PowerupManager.instance.powerupCardTweenInProgress = false;
                 });       
             }
-            PowerupManager.instance.DisableCardinteractable(cardId);
+            PowerupManager.instance.DisableCardPick(cardId);
 		}
     }
 
@@ -478,7 +478,7 @@ public class PowerUpCard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
                     }
                     else if(Game.PowerupSuperSwapCount == 0)
                     {
-                        PowerupManager.instance.ShowPowerupRefillTimer(1);
+                        PowerupManager.instance.ShowSuperSwapContextualPopup();
                     }
                     else if(GameController.currentGame.LastPlayedBy == User.RefId)
                     {
@@ -509,7 +509,7 @@ public class PowerUpCard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
                     }
                     else if(Game.PowerupWordRadarCount == 0)
                     {
-                        PowerupManager.instance.ShowPowerupRefillTimer(0);
+                        PowerupManager.instance.ShowWordRadarContextualPopup();
                     }
                     else if(GameController.currentGame.LastPlayedBy == User.RefId)
                     {

@@ -334,6 +334,49 @@ public class PowerupManager : MonoBehaviour
     }
 
     public void HidePowerUpFTUE() {
+        // The drag-card tutorial (PowerUpCard); there is nothing to hide where it is not set up.
+        if (FTUE == null) {
+            return;
+        }
+        FTUE.SetActive(false);
+        FTUECardGhost.SetActive(false);
+        ftueActive = false;
+    }
+
+    /// <summary>
+    /// Drag-card power-ups (PowerUpCard, CardDropZone). A card's id is its index in
+    /// powerupCardsList: Word Radar 0, Super Swap 1.
+    /// </summary>
+    public GameObject BoardPanel, FTUE, FTUECardGhost, cardDropZone;
+    public List<PowerUpCard> powerupCardsList = new List<PowerUpCard>();
+    public bool FTUETrigger, initialtap, ftueActive, powerupCardTweenInProgress;
+
+    public void ShowFTUE(PowerUpCard.PowerUpType type) {
+        PowerUpCard card = powerupCardsList[type == PowerUpCard.PowerUpType.SuperSwap ? 1 : 0];
+        // The tap that opens the tutorial is swallowed through initialtap; it shows once.
+        FTUETrigger = false;
+        initialtap = ftueActive = true;
+        BoardPanel.SetActive(true);
+        FTUE.SetActive(true);
+        FTUECardGhost.transform.position = card.cardPos.position;
+        FTUECardGhost.SetActive(true);
+        card.LiftCard();
+    }
+
+    public void DisableCardPick(int cardId) {
+        for (int i = 0; i < powerupCardsList.Count; i++) {
+            if (i != cardId) {
+                powerupCardsList[i].CannotBeInteractable();
+            }
+        }
+    }
+
+    public void EnableCardPick() {
+        foreach (PowerUpCard card in powerupCardsList) {
+            if (!card.inUse) {
+                card.GetComponent<CanvasGroup>().blocksRaycasts = true;
+            }
+        }
     }
 
     public void SuperSwapPowerupTapped() {   

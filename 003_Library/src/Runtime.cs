@@ -95,6 +95,7 @@ public class Runtime
     static double askFriendsRequestCooldown = 24;
     static double askFriendsClaimCooldown = 4;
     static int askFriendsTokenCountTarget = 10;
+    static int askFriendsPowerupMaxCap = 3;
     static List<int> askFriendsWordStrengthProbabilities = new List<int>();
 
     static int gameCompleteCoinReward = 5;
@@ -1277,6 +1278,18 @@ public class Runtime
             }
 
             return askFriendsTokenCountTarget;
+        }
+    }
+
+    /// <summary>
+    /// Word Reveal count at which the message center stops offering claims; remote key "afpmc".
+    /// </summary>
+    public static int AskFriendsPowerupMaxCap
+    {
+        get
+        {
+            string value = RuntimeWrapper.GetRuntimeString("afpmc");
+            return value.Equals("") ? askFriendsPowerupMaxCap : Convert.ToInt32(value);
         }
     }
 
