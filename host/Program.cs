@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZallaVan;
 
-static class Program
+public static class Program
 {
     static int Main(string[] args)
     {
@@ -17,14 +17,20 @@ static class Program
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH")))
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 
-        AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go));
-        AssetBundle.RegisterPrefab("FbLoginScreen", BuildFbLoginScreen);
-        UnityEngine.SceneManagement.SceneManager.Register("Splash", 0, BuildSplash);
-        UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, BuildLoginScene);
+        RegisterScenes();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         int ran = FrameLoop.Run(frames);
         Console.WriteLine("Host: " + ran + " frames run" + (FrameLoop.HasQuit ? ", the game quit." : "."));
         return 0;
+    }
+
+    // The builders of the game's scenes and of the prefabs the start loads, as the player's build holds them.
+    public static void RegisterScenes()
+    {
+        AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go));
+        AssetBundle.RegisterPrefab("FbLoginScreen", BuildFbLoginScreen);
+        UnityEngine.SceneManagement.SceneManager.Register("Splash", 0, BuildSplash);
+        UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, BuildLoginScene);
     }
 
     // Scene 0: the splash. Scene loads LoginScene once the splash panel reports its animation complete;
@@ -72,6 +78,7 @@ static class Program
         Single<FirebaseDB>();
         Single<AdjustWrapper>();
         var adNetwork = Single<AdNetwork>().GetComponent<AdNetwork>();
+        adNetwork.topAdBannerBG = Child("TopAdBannerBG", mainCanvas, false);
         Set(adNetwork, "_scripatableObject", new AssetBundleReference<AdNetworkConfigScripatableObject> { BundleName = WarsAssetLoader.CONTENT_ASSET_BUNDLE, AssetName = "AdNetworkConfig" });
         var sound = Single<SoundController>().GetComponent<SoundController>();
         sound.soundSource = Add<AudioSource>(sound.gameObject);
@@ -88,7 +95,11 @@ static class Program
         Single<ActionSequenceManager>();
         Single<Managers>();
 
-        var screens = Single<ScreenManager>().GetComponent<ScreenManager>();
+        // The screen manager is a UI object: its Start moves it under the main canvas, and banners offset its rect.
+        var screensObject = Root("ScreenManager");
+        screensObject.AddComponent<RectTransform>();
+        var screens = Add<ScreenManager>(screensObject);
+        roots.Add(screensObject);
         Set(screens, "popupCanvas", popupCanvas.transform);
         Set(screens, "tweenedCanvas", tweenedCanvas.transform);
         Set(screens, "unstrechedtweenedCanvas", unstretchedTweenedCanvas.transform);

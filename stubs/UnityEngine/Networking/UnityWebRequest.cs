@@ -101,8 +101,9 @@ namespace UnityEngine.Networking
 
     public class DownloadHandler
     {
-        public byte[] data { get; private set; }
-        public string text => data == null ? null : Encoding.UTF8.GetString(data);
+        // A request that received nothing (a failed one) answers no bytes and an empty text, as Unity's buffer does.
+        public byte[] data { get; private set; } = new byte[0];
+        public string text => Encoding.UTF8.GetString(data);
         internal virtual void Receive(byte[] body) => data = body;
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
