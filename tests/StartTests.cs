@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// The start as the player runs it: the host's scenes (the splash, then LoginScene), the scene's controllers,
+/// and a new player's first screen, with the game's data from the host's StreamingAssets.
+/// </summary>
+public class StartTests : GameTest
+{
+	// The servers the start calls are read once (static readonly): point the unset ones at a closed port here.
+	[ModuleInitializer]
+	internal static void PointStartServersHere()
+	{
+		var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string here = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		foreach (var name in new[] { "GAME_SERVER_URL", "GAME_SERVER_UPLOAD_URL", "ADJUST_URL", "ADJUST_IMPRESSION_URL", "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST", "CONFIG_SERVER", "TRACKING_SERVER" })
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name)))
+				Environment.SetEnvironmentVariable(name, here + name.ToLowerInvariant());
+	}
+
+	// Loads the host's scene 0 with the host's data and runs frames until done.
+	static string RunStart(Func<bool> done)
+	{
+		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
+		Program.RegisterScenes();
+		SceneManager.LoadScene(0);
+		return RunFrames(done);
+	}
+
+	// Runs frames until done (at most 5 s, as replies come in on their own time) and answers every exception logged.
+	static string RunFrames(Func<bool> done)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		var console = Console.Out;
+		var filter = Debug.unityLogger.filterLogType;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 5);
+		}
+		finally
+		{
+			Console.SetOut(console);
+			Debug.unityLogger.filterLogType = filter;
+		}
+		int at = log.ToString().IndexOf("[Exception]", StringComparison.Ordinal);
+		return at < 0 ? "" : log.ToString().Substring(at);
+	}
+
+	// The game starts once a process, as the player does (its managers fill static tables on Start), so one run
+	// checks both the first screen and the start's error path: no server can be reached here, and each request
+	// that fails (the clock, the new player's login) brings the player back to the login screen.
+	[Fact]
+	public void NewPlayerReachesTheLoginScreenAndIsBroughtBackWhenTheServerCannotBeReached()
+	{
+		int loginShown = 0;
+		GameEvents.OnScreenChangedDelegate count = args => { if (PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin))) loginShown++; };
+		GameEvents.OnScreenChanged += count;
+		string exceptions;
+		try
+		{
+			exceptions = RunStart(() => UIController.instance != null && UIController.instance.AppLoaded && loginShown >= 1);
+			Assert.True(exceptions == "", exceptions);
+			Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
+			Assert.NotNull(UIController.instance);
+			Assert.True(UIController.instance.AppLoaded);
+			Assert.False(UIController.isOldUser);
+			Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+			Assert.True(UnityEngine.Object.FindObjectOfType<FbLogin>().gameObject.activeInHierarchy);
+
+			exceptions = RunFrames(() => loginShown >= 2);
+		}
+		finally { GameEvents.OnScreenChanged -= count; }
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(loginShown >= 2, "the login screen was shown " + loginShown + " time(s)");
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+	}
+}
