@@ -17,6 +17,12 @@ public static class Program
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH")))
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 
+        // The game's servers run on this machine: each server setting left unset points at one local server (SERVER_ROOT).
+        string server = Environment.GetEnvironmentVariable("SERVER_ROOT") ?? "http://localhost:8080/";
+        foreach (var (name, path) in new[] { ("GAME_SERVER_URL", ""), ("GAME_SERVER_UPLOAD_URL", "upload"), ("ADJUST_URL", "adjust/"), ("ADJUST_IMPRESSION_URL", "adjust/impression/"),
+            ("LOGIN_SERVER_LOGIN", "login"), ("LOGIN_SERVER_REST", "rest"), ("CONFIG_SERVER", "misc_web_server/configs"), ("TRACKING_SERVER", "track") })
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name))) Environment.SetEnvironmentVariable(name, server + path);
+
         RegisterScenes();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         int ran = FrameLoop.Run(frames);
