@@ -64,6 +64,18 @@ static class Part1World
 		Add<LocalNotifHandler>();
 		Add<LoadImage>();
 		Add<ConnectionWrapper>();
+		Add<AnimationManager>();
+		var sound = new GameObject("SoundController");
+		sound.SetActive(false);
+		var sc = sound.AddComponent<SoundController>();
+		sc.soundSource = sound.AddComponent<AudioSource>();
+		sc.soundSourceBackground = sound.AddComponent<AudioSource>();
+		// Each clip reference names its clip in the sounds bundle (the clips themselves are art the stand-in does not carry).
+		Bundle("sounds");
+		foreach (var f in typeof(SoundController).GetFields())
+			if (f.FieldType == typeof(ZallaVan.AssetBundleReference<AudioClip>))
+				f.SetValue(sc, new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "sounds", AssetName = f.Name });
+		sound.SetActive(true);
 	}
 
 	/// <summary>An asset bundle in StreamingAssets (a folder) holding the named prefabs, built empty.</summary>
