@@ -167,9 +167,11 @@ static class Part1World
 	/// <summary>A component on a new active object, its serialized fields filled as the scene file does.</summary>
 	public static T Add<T>(GameObject parent = null, string name = null) where T : Component
 	{
-		var go = new GameObject(name ?? typeof(T).Name);
+		// UI components sit on objects with a RectTransform, as in a canvas.
+		bool ui = typeof(T) == typeof(RectTransform) || typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(typeof(T));
+		var go = ui ? new GameObject(name ?? typeof(T).Name, typeof(RectTransform)) : new GameObject(name ?? typeof(T).Name);
 		if (parent != null) go.transform.SetParent(parent.transform, false);
-		return go.AddComponent<T>();
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
 	public static void Set(object target, string field, object value)
