@@ -65,6 +65,7 @@ static class Part1World
 		Add<LoadImage>();
 		Add<ConnectionWrapper>();
 		Add<AnimationManager>();
+		Add<FirebaseDynamicLink>();
 		var sound = new GameObject("SoundController");
 		sound.SetActive(false);
 		var sc = sound.AddComponent<SoundController>();
@@ -129,6 +130,7 @@ static class Part1World
 		ui.loadingAnimationPanel = Add<RectTransform>(ui.mainCanvas, "LoadingAnimationPanel").gameObject;
 		ui.notifPanel = Add<RectTransform>(ui.mainCanvas, "NotifPanel").gameObject;
 		ui.notifPanelComp = ui.notifPanel.AddComponent<NotifPanel>();
+		Wire(ui.notifPanelComp);
 		go.SetActive(true);
 		return ui;
 	}
@@ -172,6 +174,28 @@ static class Part1World
 		var go = ui ? new GameObject(name ?? typeof(T).Name, typeof(RectTransform)) : new GameObject(name ?? typeof(T).Name);
 		if (parent != null) go.transform.SetParent(parent.transform, false);
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Wires a prefab's references as the prefab file would: every empty GameObject field gets a child object and
+	/// every empty field of an engine or UI component type a child carrying that component.
+	/// </summary>
+	public static void Wire(Component target)
+	{
+		for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(target) as UnityEngine.Object != null) continue;
+				var type = f.FieldType == typeof(TMPro.TMP_Text) ? typeof(TMPro.TextMeshProUGUI) : f.FieldType;
+				if (type == typeof(GameObject))
+					f.SetValue(target, Add<RectTransform>(target.gameObject, f.Name).gameObject);
+				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type.Assembly != typeof(UIController).Assembly)
+				{
+					var child = new GameObject(f.Name, typeof(RectTransform));
+					child.transform.SetParent(target.transform, false);
+					f.SetValue(target, child.GetComponent(type) ?? child.AddComponent(type));
+				}
+			}
 	}
 
 	public static void Set(object target, string field, object value)

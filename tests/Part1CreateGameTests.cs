@@ -1,0 +1,51 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using WELREREN;
+using Xunit;
+
+public class Part1CreateGameTests : Part1Test
+{
+	static CreateScreen Screen(UIController ui)
+	{
+		ui.loadingText = Part1World.Add<WELRERENText>(ui.loadingIconScreen, "LoadingText");
+		ui.loadingIconScreen.SetActive(false);
+		var go = new GameObject("CreateScreen", typeof(RectTransform));
+		go.SetActive(false);
+		var screen = go.AddComponent<CreateScreen>();
+		screen.searchInputfield = Part1World.Add<WELRERENInputField>(go, "Search");
+		screen.backButton = new GameObject("Back");
+		screen.backButton.SetActive(false);
+		screen.crossButton = new GameObject("Cross");
+		screen.content = Part1World.Add<RectTransform>(go, "Content");
+		screen.createGamePanel = new GameObject("CreateGamePanel");
+		go.SetActive(true);
+		return screen;
+	}
+
+	[Theory]
+	[InlineData("wordsmith", true)]
+	[InlineData("42smith", false)]     // names starting with digits are not searched
+	public void UsernameSearchWithNoReplyGivesUpAfterFourSeconds(string name, bool searched)
+	{
+		var ui = Part1World.UI();
+		var screen = Screen(ui);
+		screen.searchInputfield.text = name;
+
+		screen.SearchUsername();
+		bool loadingShown = ui.loadingIconScreen.activeSelf;
+		FrameLoop.Run(60 * 3);
+		bool stillWaiting = ui.loadingIconScreen.activeSelf;
+		FrameLoop.Run(60 * 2);
+
+		Assert.Equal(searched, loadingShown);
+		Assert.Equal(searched, stillWaiting);
+		Assert.Equal(searched, screen.backButton.activeSelf);
+		Assert.False(ui.loadingIconScreen.activeSelf);
+		if (searched)
+		{
+			Assert.Equal("", ui.loadingText.text);
+			Assert.Contains("Please try again", ui.notifPanelComp.notifText.text);
+		}
+	}
+}
