@@ -39,8 +39,10 @@ public class BadgeScreen: TweenedScreen
 			{
 				if(questsCompleted[i] == id)
 				{
-					if(badgeListContent.transform.childCount> i)
-						badgeListContent.transform.GetChild(i).GetComponent<Image>().sprite = s;
+					// Slots are filled newest first (see CreateBadgeList), so entry i sits in slot Length-1-i.
+					int slot = questsCompleted.Length - 1 - i;
+					if(badgeListContent.transform.childCount> slot)
+						badgeListContent.transform.GetChild(slot).GetComponent<Image>().sprite = s;
 				}
 			}
 		}
