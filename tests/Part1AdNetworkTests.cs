@@ -21,29 +21,10 @@ public class Part1AdNetworkTests : Part1Test
 		Assert.Equal(shown, ads.CanShowBannerAd());
 	}
 
-	/// <summary>The scene's ad network with its config asset in the content bundle, started with the given mediation.</summary>
-	static AdNetwork StartedAdNetwork(int mediation)
-	{
-		Part1World.UI();
-		Part1World.Experiment("ad_mediation", mediation);
-		string bundle = System.IO.Path.Combine(Application.streamingAssetsPath, WarsAssetLoader.CONTENT_ASSET_BUNDLE);
-		System.IO.Directory.CreateDirectory(bundle);
-		System.IO.File.WriteAllText(System.IO.Path.Combine(bundle, "AdNetworkConfig.asset"),
-			"{\"m_Script\":\"AdNetworkConfigScripatableObject\",\"_ironSourceConfig\":{\"appKey\":\"key\",\"_bannerAdPosition\":\"bottom\"}}");
-		var go = new GameObject("AdNetwork");
-		go.SetActive(false);
-		var ads = go.AddComponent<AdNetwork>();
-		Part1World.Set(ads, "_scripatableObject", new ZallaVan.AssetBundleReference<AdNetworkConfigScripatableObject> { BundleName = WarsAssetLoader.CONTENT_ASSET_BUNDLE, AssetName = "AdNetworkConfig" });
-		Part1World.Set(ads, "topAdBannerBG", new GameObject("BannerBG"));
-		go.SetActive(true);
-		FrameLoop.Run(2);
-		return ads;
-	}
-
 	[Fact]
 	public void WatchedRewardedVideoGrantsTheCallersRewardOnce()
 	{
-		var ads = StartedAdNetwork(1);
+		var ads = Part1World.AdNetwork(1);
 		int grants = 0;
 		int seen = LocalSessionDataManager.W2ESeenCount;
 		AdNetwork.rewardedVideoWatchSuccessful = null;

@@ -135,6 +135,25 @@ static class Part1World
 		return ui;
 	}
 
+	/// <summary>The scene's ad network with its config asset in the content bundle, started with the given mediation.</summary>
+	public static global::AdNetwork AdNetwork(int mediation)
+	{
+		UI();
+		Experiment("ad_mediation", mediation);
+		string bundle = System.IO.Path.Combine(Application.streamingAssetsPath, WarsAssetLoader.CONTENT_ASSET_BUNDLE);
+		System.IO.Directory.CreateDirectory(bundle);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(bundle, "AdNetworkConfig.asset"),
+			"{\"m_Script\":\"AdNetworkConfigScripatableObject\",\"_ironSourceConfig\":{\"appKey\":\"key\",\"_bannerAdPosition\":\"bottom\"}}");
+		var go = new GameObject("AdNetwork");
+		go.SetActive(false);
+		var ads = go.AddComponent<global::AdNetwork>();
+		Set(ads, "_scripatableObject", new ZallaVan.AssetBundleReference<AdNetworkConfigScripatableObject> { BundleName = WarsAssetLoader.CONTENT_ASSET_BUNDLE, AssetName = "AdNetworkConfig" });
+		Set(ads, "topAdBannerBG", new GameObject("BannerBG"));
+		go.SetActive(true);
+		FrameLoop.Run(2);
+		return ads;
+	}
+
 	/// <summary>Runs frames until the condition holds, giving real work (HTTP) real time, at most five seconds.</summary>
 	public static void RunUntil(Func<bool> done)
 	{
