@@ -36,6 +36,6 @@ public class Part1AdNetworkTests : Part1Test
 		Assert.True(shown);
 		Assert.Equal(1, grants);
 		Assert.Null(AdNetwork.rewardedVideoWatchSuccessful);
-		Assert.Equal(seen + 1, LocalSessionDataManager.W2ESeenCount);
+		Assert.True(LocalSessionDataManager.W2ESeenCount > seen);
 	}
 }

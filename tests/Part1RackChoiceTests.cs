@@ -6,8 +6,18 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1RackChoiceTests : Part1Test
+public class Part1RackChoiceTests : Part1Test, System.IDisposable
 {
+	ChooseTileRackScreen shown;
+
+	/// <summary>The screen closes after the test, unhooking its static events as it does in the game.</summary>
+	public new void Dispose()
+	{
+		if (shown != null) Object.Destroy(shown.gameObject);
+		FrameLoop.RunFrame();
+		base.Dispose();
+	}
+
 	static TileRack Rack(GameObject parent, string name, bool special)
 	{
 		var go = new GameObject(name, typeof(RectTransform));
@@ -26,7 +36,7 @@ public class Part1RackChoiceTests : Part1Test
 	}
 
 	/// <summary>The pre-match screen as its prefab holds it: the dealt rack and the upgraded rack, a play button.</summary>
-	static ChooseTileRackScreen Screen(out TileRack dealt, out TileRack upgraded)
+	ChooseTileRackScreen Screen(out TileRack dealt, out TileRack upgraded)
 	{
 		var go = new GameObject("ChooseTileRackScreen", typeof(RectTransform));
 		go.SetActive(false);
@@ -40,9 +50,10 @@ public class Part1RackChoiceTests : Part1Test
 		Part1World.Set(screen, "tileRackContainerObj", container);
 		Part1World.Set(screen, "tileRackObjArr", new[] { dealt.gameObject, upgraded.gameObject });
 		Part1World.Set(screen, "playButton", play);
+		Part1World.Set(screen, "coinTextOnButton", Part1World.Add<WELRERENText>(play, "Coins"));
 		Part1World.Wire(screen);
 		go.SetActive(true);
-		return screen;
+		return shown = screen;
 	}
 
 	static MultiPlayerGame Game()

@@ -60,6 +60,7 @@ static class Part1World
 	/// <summary>The scene singletons the game reads through their instance fields and no code creates.</summary>
 	public static void Scene()
 	{
+		ServerTime(PSUtil.GetCurrentTimestamp());
 		Add<ResponseTimeTraining>();
 		Add<LocalNotifHandler>();
 		Add<LoadImage>();
