@@ -1,0 +1,34 @@
+using Library;
+using System.Collections.Generic;
+using Xunit;
+
+public class SharedHelperTests : GameTest
+{
+	[Fact]
+	public void PlayerListRoundTripsAndKeepsFirstOfDuplicateRefIds()
+	{
+		var list = new Dictionary<string, PlayerInfo>
+		{
+			["a"] = new PlayerInfo("Ann", "fb1", "r1"),
+			["b"] = new PlayerInfo("Bob", "", "r2"),
+		};
+		string text = PlayerInfo.SerializePlayerInfoList(list) + "Copy;fb9;r1[*]";
+
+		var back = PlayerInfo.DeserializePlayerInfoString(text);
+
+		Assert.Equal(new[] { "r1", "r2" }, back.Keys);
+		Assert.Equal("Ann", back["r1"].Name);
+		Assert.Equal("fb1", back["r1"].FbId);
+		Assert.Equal("", back["r2"].FbId);
+	}
+
+	[Fact]
+	public void MoveRoundTripsThroughJson()
+	{
+		var move = new Move { Word = "QUIZ", X = 3, Y = 7, Score = 44, IsAcross = true };
+
+		var back = new Move(new JSONObject(move.GetJsonObj().Print(false)));
+
+		Assert.Equal(("QUIZ", 3, 7, 44, true), (back.Word, back.X, back.Y, back.Score, back.IsAcross));
+	}
+}
