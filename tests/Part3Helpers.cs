@@ -26,3 +26,40 @@ internal static class Part3Fields
 	public static object Get(object target, string name) => Find(target.GetType(), name).GetValue(target);
 	public static object GetStatic(Type type, string name) => Find(type, name).GetValue(null);
 }
+
+/// <summary>Puts the server-sent runtime values and experiment variants in place, and the scene's UIController.</summary>
+internal static class Part3Game
+{
+	public static void Runtime(string key, string value)
+	{
+		Part3Fields.SetStatic(typeof(RuntimeWrapper), "dataLoaded", true);
+		((JSONObject)Part3Fields.GetStatic(typeof(RuntimeWrapper), "runtimeJson")).SetField(key, value);
+	}
+
+	public static void Experiment(string name, int variant)
+	{
+		Part3Fields.SetStatic(typeof(ExperimentWrapper), "expLoaded", true);
+		var map = (System.Collections.Generic.Dictionary<string, Experiment>)Part3Fields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap");
+		map[name] = new Experiment().Set("expName", name).Set("chosenVariant", variant).Set("version", -1);
+	}
+
+	/// <summary>The scene's UIController, not awake (its start-up is the host's job).</summary>
+	public static UIController Controller()
+	{
+		var go = new UnityEngine.GameObject("UIController");
+		go.SetActive(false);
+		var ui = go.AddComponent<UIController>();
+		ui.mlGameList = new System.Collections.Generic.List<MultiPlayerGame>();
+		UIController.instance = ui;
+		return ui;
+	}
+
+	/// <summary>Server clock at the given time; Clear hands back the local clock.</summary>
+	public static void ServerClock(long time)
+	{
+		if (TimeManager.Instance == null) new UnityEngine.GameObject("TimeManager").AddComponent<TimeManager>();
+		Game.ServerTime = time;
+	}
+
+	public static void ClearServerClock() => Part3Fields.SetStatic(typeof(Game), "serverTime", 0L);
+}
