@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class AnalyticsTests : GameTest
+public class AnalyticsTests : Part3Test
 {
 	[Fact]
 	public void RetentionEventGoesOutOnceForTheDaySinceInstall()

@@ -2,7 +2,7 @@ using Library;
 using System.Collections.Generic;
 using Xunit;
 
-public class ChatMessageTests : GameTest
+public class ChatMessageTests : Part3Test
 {
 	[Fact]
 	public void MessageSurvivesEachCodec()

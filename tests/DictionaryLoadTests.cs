@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using ZallaVan;
 
-public class DictionaryLoadTests : GameTest
+public class DictionaryLoadTests : Part3Test
 {
 	private static void WriteAsset(string name, string script, string fields)
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class GameOverDialogTests : GameTest
+public class GameOverDialogTests : Part3Test
 {
 	private static GameOverScrabble MakeDialog()
 	{

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class IntentIntakeTests : GameTest
+public class IntentIntakeTests : Part3Test
 {
 	[Fact]
 	public void NotificationClickTakesSavedLinesFirstThenDeletesFile()

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-public class LeaderboardTests : GameTest, IDisposable
+public class LeaderboardTests : Part3Test, IDisposable
 {
 	private readonly long now = PSUtil.GetCurrentTimestamp();
 
@@ -10,6 +10,7 @@ public class LeaderboardTests : GameTest, IDisposable
 	{
 		UserWrapper.SyncId = "me";
 		Part3Game.Runtime("mtulb", "5");
+		Part3Game.Experiment("player_level_progression", 0);
 		Part3Fields.SetStatic(typeof(Game), "totalTurnCount", 10);
 		Part3Game.Controller();
 		Part3Game.ServerClock(now);

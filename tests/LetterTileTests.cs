@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-public class LetterTileTests : GameTest
+public class LetterTileTests : Part3Test
 {
 	[Fact]
 	public void WordBecomesTilesWithLetterValuesAndScoreBubble()

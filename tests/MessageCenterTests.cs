@@ -1,12 +1,13 @@
 using System.Linq;
 using Xunit;
 
-public class MessageCenterTests : GameTest
+public class MessageCenterTests : Part3Test
 {
 	[Fact]
 	public void FetchedRequestsKeepOnlyFreshUnusedTokensOnce()
 	{
 		MessageCenterDataManager.ClearData();
+		new UnityEngine.GameObject("LoadImage").AddComponent<LoadImage>();
 		long now = PSUtil.GetCurrentTimestamp();
 		string Token(int id, bool used, long created) =>
 			"{\\\"tid\\\":" + id + ",\\\"srid\\\":\\\"f" + id + "\\\",\\\"rrid\\\":\\\"me\\\",\\\"tp\\\":0,\\\"u\\\":" + (used ? "true" : "false") + ",\\\"c\\\":" + created + "}";

@@ -50,7 +50,14 @@ internal static class Part3Game
 		go.SetActive(false);
 		var ui = go.AddComponent<UIController>();
 		ui.mlGameList = new System.Collections.Generic.List<MultiPlayerGame>();
+		ui.compGameList = new System.Collections.Generic.List<MultiPlayerGame>();
+		ui.randomPlayersFromServer = new JSONObject("[]");
+		foreach (var list in new[] { "ymList", "tmList" })
+			if (Part3Fields.GetStatic(typeof(UIController), list) == null)
+				Part3Fields.SetStatic(typeof(UIController), list, new System.Collections.Generic.List<MultiPlayerGame>());
 		UIController.instance = ui;
+		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string>());
+		Part3Fields.SetStatic(typeof(Game), "blockedByRefids", new System.Collections.Generic.HashSet<string>());
 		return ui;
 	}
 
@@ -62,4 +69,17 @@ internal static class Part3Game
 	}
 
 	public static void ClearServerClock() => Part3Fields.SetStatic(typeof(Game), "serverTime", 0L);
+}
+
+/// <summary>
+/// GameTest with the game's cached file folders pointed at this test's folder: the game caches the player folder
+/// once (Util), and the native side's folder (IntentReceiver), as a device never changes them.
+/// </summary>
+public abstract class Part3Test : GameTest
+{
+	protected Part3Test()
+	{
+		Part3Fields.SetStatic(typeof(Util), "persistentDataPath", "");
+		IntentReceiver.internalPath = string.Empty;
+	}
 }

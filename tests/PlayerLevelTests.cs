@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class PlayerLevelTests : GameTest
+public class PlayerLevelTests : Part3Test
 {
 	public PlayerLevelTests()
 	{

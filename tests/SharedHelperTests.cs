@@ -2,7 +2,7 @@ using Library;
 using System.Collections.Generic;
 using Xunit;
 
-public class SharedHelperTests : GameTest
+public class SharedHelperTests : Part3Test
 {
 	[Fact]
 	public void PlayerListRoundTripsAndKeepsFirstOfDuplicateRefIds()

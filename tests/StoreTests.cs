@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-public class StoreTests : GameTest
+public class StoreTests : Part3Test
 {
 	[Fact]
 	public void CoinPackIsGrantedOnlyWhenTheStoreCompletesThePurchase()

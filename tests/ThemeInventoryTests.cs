@@ -3,7 +3,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-public class ThemeInventoryTests : GameTest
+public class ThemeInventoryTests : Part3Test
 {
 	[Fact]
 	public void LoadGivesDefaultThemesThenServerListReplacesThemAndIsSaved()

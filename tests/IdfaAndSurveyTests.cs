@@ -1,0 +1,31 @@
+using Xunit;
+
+public class IdfaAndSurveyTests : Part3Test
+{
+	[Theory]
+	[InlineData(1, false, false)]
+	[InlineData(2, false, true)]
+	[InlineData(4, true, false)]
+	[InlineData(5, false, false)]
+	public void SourceSurveyShowsInsideItsDayRangeUntilSeen(int days, bool seen, bool shown)
+	{
+		Part3Game.Experiment("source_survey", 1);
+		Part3Game.Runtime("source_survey_android", "2:5:0:0:150:Where did you hear of us?^Thanks");
+		Part3Fields.SetStatic(typeof(IosIdfaV3), "sourceSurveyData", null);
+		Part3Fields.SetStatic(typeof(IosIdfaV3), "_gameData", null);
+		Game.IosIdfaV3Data = new IosIdfaV3.IosIdfaV3Data().ToString();
+		Game.DaysSinceInstall = days;
+		IosIdfaV3.GameData.SeenSurvey = seen;
+
+		Assert.Equal(shown, IosIdfaV3.CheckAndShowSourceSurvey());
+	}
+
+	[Fact]
+	public void AttPromptStaysOffOffIos()
+	{
+		Part3Game.Experiment("idfa_attstatus", 1);
+
+		Assert.False(IosIdfaV3.IsEnabled());
+		Assert.False(IosIdfaV3.CheckAndShowPopup());
+	}
+}
