@@ -13,6 +13,7 @@ public class BlockedPlayersTests : Part3Test
 		Part3Game.Controller();
 		new GameObject("LoadImage").AddComponent<LoadImage>();
 		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "a1", "ghost", "c3" });
+		Game.InitializeForBlockedRefids();
 		Game.BlockedRidsSpamOptionMap = new Dictionary<string, int> { ["a1"] = 1 };
 		foreach (var (id, name) in new[] { ("a1", "Ann Lee"), ("c3", "Cid Roe") })
 			ProfileManager.profileMap[id] = new ProfileData(id) { Name = name };

@@ -13,9 +13,10 @@ public class IdfaAndSurveyTests : Part3Test
 		Part3Game.Runtime("source_survey_android", "2:5:0:0:150:Where did you hear of us?^Thanks");
 		Part3Fields.SetStatic(typeof(IosIdfaV3), "sourceSurveyData", null);
 		Part3Fields.SetStatic(typeof(IosIdfaV3), "_gameData", null);
-		Game.IosIdfaV3Data = new IosIdfaV3.IosIdfaV3Data().ToString();
+		Game.IosIdfaV3Data = new IosIdfaV3.IosIdfaV3Data { SeenSurvey = seen }.ToString();
 		Game.DaysSinceInstall = days;
-		IosIdfaV3.GameData.SeenSurvey = seen;
+		// The first read of GameData hands out a blank record and loads the saved one on the next read.
+		_ = IosIdfaV3.GameData;
 
 		Assert.Equal(shown, IosIdfaV3.CheckAndShowSourceSurvey());
 	}

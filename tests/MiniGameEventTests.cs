@@ -1,0 +1,60 @@
+using System;
+using System.Linq;
+using Xunit;
+
+public class MiniGameEventTests : Part3Test, IDisposable
+{
+	public new void Dispose()
+	{
+		Part3Game.ClearServerClock();
+		base.Dispose();
+	}
+
+	[Theory]
+	[InlineData(0, 0, "all", false, true)]
+	[InlineData(1, 0, "all", false, false)]
+	[InlineData(0, 5, "all", false, false)]
+	[InlineData(0, 0, "payer", false, false)]
+	[InlineData(0, 0, "non_payer", true, false)]
+	public void EventIsShownByBuildTurnsAndPayerGroup(int minVersion, int minTurns, string payer, bool isPayer, bool shown)
+	{
+		Part3Fields.SetStatic(typeof(Game), "totalTurnCount", 3);
+		Game.IsPayer = isPayer;
+		long now = PSUtil.GetCurrentTimestamp();
+
+		var ev = new MiniGameEvent(4, "WORD_STRIKE", now - 60, now + 60, 20, 50, minVersion, payer, minTurns);
+
+		Assert.Equal(shown, ev.CanShowEvent());
+		Assert.True(ev.IsLive());
+		Assert.Equal((int)MiniGameType.WORD_STRIKE, ev.MiniGameId);
+	}
+
+	[Fact]
+	public void BotsBelowThePlayerCloseTheirShareOfTheGapEachIntervalAndSurviveSaving()
+	{
+		UserWrapper.SyncId = "me";
+		Part3Game.Controller();
+		Part3Game.Runtime("mini_lb_bot", "0$600$0.5$0.5");
+		long now = PSUtil.GetCurrentTimestamp();
+		Part3Game.ServerClock(now);
+		var data = new MiniGameEventData(4, "bucket-1");
+		data.CreateLeaderboardBotList(10, 20);
+		data.UpdateLeaderboardRealPlayers(new[] { "p1:150", "p2:40" });
+		data.LeaderboardScore = 100;
+		var before = data.LeaderboardBots.ToDictionary(b => b.Key, b => b.Value);
+		Assert.Equal(2, before.Count);
+		Assert.Equal(2, data.GetUserRank());
+
+		data.CheckAndUpdateLeaderboardBotScores();
+		Assert.Equal(before, data.LeaderboardBots);
+		Part3Game.ServerClock(now + 601);
+		data.CheckAndUpdateLeaderboardBotScores();
+
+		foreach (var bot in before) Assert.Equal(bot.Value + (100 - bot.Value) / 2, data.LeaderboardBots[bot.Key]);
+		var saved = new MiniGameEventData();
+		saved.DecodeJsonObject(new JSONObject(data.GetJsonObject().Print(false)));
+		Assert.Equal(data.LeaderboardBots, saved.LeaderboardBots);
+		Assert.Equal(data.LeaderboardRealPlayers, saved.LeaderboardRealPlayers);
+		Assert.Equal(new[] { "p1", "me" }, saved.GetSortedLeaderboardList().Take(2).Select(e => e.Key));
+	}
+}
