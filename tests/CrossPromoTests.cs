@@ -37,3 +37,39 @@ public class CrossPromoTests : Part3Test
 		Assert.Equal(eligible, GameOverXpromo.EligibilitiesForGameOverXpromo());
 	}
 }
+
+public class InstagramPopupTests : Part3Test
+{
+	[Theory]
+	[InlineData(-1, 0, true)]
+	[InlineData(1, 1, false)]
+	[InlineData(2, 1, true)]
+	[InlineData(3, 3, false)]
+	[InlineData(8, 20, true)]
+	public void FollowPopupWaitsOneDayMorePerViewUpToAWeek(int daysAgo, int views, bool shown)
+	{
+		Game.Created = (PSUtil.GetCurrentTimestamp() - 30 * 86400).ToString();
+		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)Part3Fields.GetStatic(typeof(Quests), "questProgressMap");
+		quests.Clear();
+		quests["ig"] = new Quests.QuestCenterParsedQuestData { Id = "ig", QcQuestType = Quests.QuestCenterQuestType.followInstagram };
+		Game.InstagramPopupDataString = daysAgo < 0 ? "" : (PSUtil.GetCurrentTimestamp() - daysAgo * 86400) + ":" + views;
+
+		Assert.Equal(shown, InstagramQuestManager.CanShowPopup());
+	}
+
+	[Fact]
+	public void ViewIsCountedAndBlocksTheRestOfTheDay()
+	{
+		Game.Created = (PSUtil.GetCurrentTimestamp() - 30 * 86400).ToString();
+		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)Part3Fields.GetStatic(typeof(Quests), "questProgressMap");
+		quests.Clear();
+		quests["ig"] = new Quests.QuestCenterParsedQuestData { Id = "ig", QcQuestType = Quests.QuestCenterQuestType.followInstagram };
+		Game.InstagramPopupDataString = (PSUtil.GetCurrentTimestamp() - 5 * 86400) + ":2";
+		Assert.True(InstagramQuestManager.CanShowPopup());
+
+		InstagramQuestManager.SetPopupViewFields();
+
+		Assert.EndsWith(":3", Game.InstagramPopupDataString);
+		Assert.False(InstagramQuestManager.CanShowPopup());
+	}
+}
