@@ -2245,7 +2245,7 @@ public class MpGameList : TweenedScreen
                 for (int j = 0; j < randomListCount; j++)
                 { // any random player
                     newRid = randomList[j].GetField("r").str;
-                    if (!newRid.Equals(newRid) && !visiblePanelRids.Contains(newRid) && !UIController.instance.openGameRidMap.Contains(newRid) && !Game.BlockUserSurfacing(newRid))
+                    if (!nextPlayerRid.Equals(newRid) && !visiblePanelRids.Contains(newRid) && !UIController.instance.openGameRidMap.Contains(newRid) && !Game.BlockUserSurfacing(newRid))
                     {
                         nextPlayer = randomList[j];
                         break;
@@ -2257,7 +2257,7 @@ public class MpGameList : TweenedScreen
                 for (int j = 0; j < randomListCount; j++)
                 { // any random player
                     newRid = randomList[j].GetField("r").str;
-                    if (!newRid.Equals(newRid) && !visiblePanelRids.Contains(newRid) && !UIController.instance.openGameRidMap.Contains(newRid) && !Game.BlockUserSurfacing(newRid))
+                    if (!nextPlayerRid.Equals(newRid) && !visiblePanelRids.Contains(newRid) && !UIController.instance.openGameRidMap.Contains(newRid) && !Game.BlockUserSurfacing(newRid))
                     {
                         nextPlayer = randomList[j];
                         break;
