@@ -13,7 +13,8 @@ public class BlockedPlayersTests : Part3Test
 		Part3Game.Controller();
 		new GameObject("LoadImage").AddComponent<LoadImage>();
 		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "a1", "ghost", "c3" });
-		Game.InitializeForBlockedRefids();
+		// A full profile sync has just run, so the unknown id waits for the next one.
+		Part3Fields.SetStatic(typeof(ProfileManager), "lastSyncTime", PSUtil.GetCurrentTimestamp());
 		Game.BlockedRidsSpamOptionMap = new Dictionary<string, int> { ["a1"] = 1 };
 		foreach (var (id, name) in new[] { ("a1", "Ann Lee"), ("c3", "Cid Roe") })
 			ProfileManager.profileMap[id] = new ProfileData(id) { Name = name };
@@ -37,5 +38,6 @@ public class BlockedPlayersTests : Part3Test
 		Assert.Equal("INAPPROPRIATE PICTURE", rows[0].blockReason.text);
 		Assert.True(rows[0].divider.activeSelf);
 		Assert.False(rows[1].divider.activeSelf);
+		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
 	}
 }

@@ -30,14 +30,19 @@ internal static class Part3Fields
 /// <summary>Puts the server-sent runtime values and experiment variants in place, and the scene's UIController.</summary>
 internal static class Part3Game
 {
+	internal static readonly System.Collections.Generic.List<string> RuntimeKeys = new System.Collections.Generic.List<string>();
+	internal static readonly System.Collections.Generic.List<string> ExperimentNames = new System.Collections.Generic.List<string>();
+
 	public static void Runtime(string key, string value)
 	{
+		RuntimeKeys.Add(key);
 		Part3Fields.SetStatic(typeof(RuntimeWrapper), "dataLoaded", true);
 		((JSONObject)Part3Fields.GetStatic(typeof(RuntimeWrapper), "runtimeJson")).SetField(key, value);
 	}
 
 	public static void Experiment(string name, int variant)
 	{
+		ExperimentNames.Add(name);
 		Part3Fields.SetStatic(typeof(ExperimentWrapper), "expLoaded", true);
 		var map = (System.Collections.Generic.Dictionary<string, Experiment>)Part3Fields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap");
 		map[name] = new Experiment().Set("expName", name).Set("chosenVariant", variant).Set("version", -1);
@@ -75,11 +80,24 @@ internal static class Part3Game
 /// GameTest with the game's cached file folders pointed at this test's folder: the game caches the player folder
 /// once (Util), and the native side's folder (IntentReceiver), as a device never changes them.
 /// </summary>
-public abstract class Part3Test : GameTest
+public abstract class Part3Test : GameTest, IDisposable
 {
 	protected Part3Test()
 	{
 		Part3Fields.SetStatic(typeof(Util), "persistentDataPath", "");
 		IntentReceiver.internalPath = string.Empty;
+	}
+
+	/// <summary>Takes back the runtime values and experiments the test put in place.</summary>
+	public new void Dispose()
+	{
+		var runtime = (JSONObject)Part3Fields.GetStatic(typeof(RuntimeWrapper), "runtimeJson");
+		foreach (var key in Part3Game.RuntimeKeys) runtime.RemoveField(key);
+		var experiments = (System.Collections.Generic.Dictionary<string, Experiment>)Part3Fields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap");
+		foreach (var name in Part3Game.ExperimentNames) experiments.Remove(name);
+		Part3Game.RuntimeKeys.Clear();
+		Part3Game.ExperimentNames.Clear();
+		Part3Fields.SetStatic(typeof(Util), "persistentDataPath", "");
+		base.Dispose();
 	}
 }
