@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,10 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Folder, "persistent"));
 		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Folder, "streaming"));
 		FrameLoop.Reset();
+		// The game caches these for the life of the process, as a device never changes them.
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		typeof(Util).GetField("persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
+		IntentReceiver.internalPath = string.Empty;
 	}
 
 	public void Dispose()
