@@ -38,4 +38,34 @@ public class Part1AdNetworkTests : Part1Test
 		Assert.Null(AdNetwork.rewardedVideoWatchSuccessful);
 		Assert.True(LocalSessionDataManager.W2ESeenCount > seen);
 	}
+
+	[Theory]
+	[InlineData("p1_human", true, true)]     // against a player: after the player's own move
+	[InlineData("p1_human", false, false)]
+	[InlineData("%BOT%", false, true)]       // against the bot: after the bot's move
+	[InlineData("%BOT%", true, false)]
+	public void InterstitialFollowsOnlyTheRightMove(string opponent, bool playerMovedLast, bool shown)
+	{
+		var ads = Part1World.AdNetwork(1);
+		Part1World.Runtime("ad_unlock,0:2");
+		Part1World.Experiment("ads_interstital_new", 1);
+		Game.TotalTurnCount = 50;
+		Game.TurnCountSinceLastAd = 50;
+		Game.TimeOfLastAd = 0;
+		Game.AdFreeDaysEndTimestamp = 0;
+		Part1World.Add<GameController>();
+		var game = new MultiPlayerGame();
+		game.CreateNewGame(opponent, "", "Rival", GRIDTYPE.WxW, false, 0);
+		game.LastPlayedBy = playerMovedLast ? game.Player1RefId : game.Player2RefId;
+		GameController.currentGame = game;
+		try
+		{
+			ads.RequestInterstitial();
+			FrameLoop.Run(60 * 11);
+
+			Assert.Equal(shown, ads.CheckAndShowInterstitialAd());
+			Assert.Equal(shown ? 0 : 50, Game.TurnCountSinceLastAd);
+		}
+		finally { GameController.currentGame = null; }
+	}
 }
