@@ -237,15 +237,4 @@ static class Part1World
 		}
 		throw new MissingFieldException(target.ToString(), field);
 	}
-
-	public static object Call(object target, string method, params object[] args)
-	{
-		var t = target as Type ?? target.GetType();
-		for (; t != null; t = t.BaseType)
-		{
-			var m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (m != null) return m.Invoke(target is Type ? null : target, args);
-		}
-		throw new MissingMethodException(target.ToString(), method);
-	}
 }
