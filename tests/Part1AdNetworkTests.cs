@@ -53,6 +53,7 @@ public class Part1AdNetworkTests : Part1Test
 		Game.TurnCountSinceLastAd = 50;
 		Game.TimeOfLastAd = 0;
 		Game.AdFreeDaysEndTimestamp = 0;
+		LocalSessionDataManager.RuxFlowsEnabled = false;    // not a returning player's ad-free moves
 		Part1World.Add<GameController>();
 		var game = new MultiPlayerGame();
 		game.CreateNewGame(opponent, "", "Rival", GRIDTYPE.WxW, false, 0);

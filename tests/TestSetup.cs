@@ -1,11 +1,29 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
-// The game runs on one frame loop with static state, as in Unity: tests run one at a time.
+// The game runs on one frame loop with static state, as in Unity: tests run one at a time, in a
+// fixed order, so that a run here and a run in CI see the same state.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("OrderedTests", "Tests")]
+[assembly: TestCaseOrderer("OrderedTests", "Tests")]
+
+public class OrderedTests : ITestCollectionOrderer, ITestCaseOrderer
+{
+	public OrderedTests(IMessageSink sink) { }
+
+	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+		=> collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+
+	public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+		=> testCases.OrderBy(t => t.DisplayName, StringComparer.Ordinal);
+}
 
 /// <summary>
 /// Gives each test a fresh frame loop and its own player folders.

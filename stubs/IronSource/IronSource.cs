@@ -80,6 +80,37 @@ public static class IronSourceEvents
 	public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
 	public static event Action<IronSourceError> onRewardedVideoAdLoadFailedEvent;
 
+	// The SDK lives as long as the app: a new frame loop (a test's) starts it afresh.
+	static IronSourceEvents() { UnityEngine.FrameLoop.OnReset += Clear; }
+
+	static void Clear()
+	{
+		onImpressionSuccessEvent = null;
+		onBannerAdLoadedEvent = null;
+		onBannerAdLoadFailedEvent = null;
+		onBannerAdClickedEvent = null;
+		onBannerAdScreenPresentedEvent = null;
+		onBannerAdScreenDismissedEvent = null;
+		onBannerAdLeftApplicationEvent = null;
+		onInterstitialAdReadyEvent = null;
+		onInterstitialAdLoadFailedEvent = null;
+		onInterstitialAdShowSucceededEvent = null;
+		onInterstitialAdShowFailedEvent = null;
+		onInterstitialAdClickedEvent = null;
+		onInterstitialAdOpenedEvent = null;
+		onInterstitialAdClosedEvent = null;
+		onRewardedVideoAdOpenedEvent = null;
+		onRewardedVideoAdClickedEvent = null;
+		onRewardedVideoAdClosedEvent = null;
+		onRewardedVideoAvailabilityChangedEvent = null;
+		onRewardedVideoAdStartedEvent = null;
+		onRewardedVideoAdEndedEvent = null;
+		onRewardedVideoAdRewardedEvent = null;
+		onRewardedVideoAdShowFailedEvent = null;
+		onRewardedVideoAdLoadFailedEvent = null;
+		IronSource.ResetAgent();
+	}
+
 	internal static void BannerLoaded() { onBannerAdLoadedEvent?.Invoke(); }
 	internal static void BannerLoadFailed(IronSourceError error) { onBannerAdLoadFailedEvent?.Invoke(error); }
 
@@ -120,6 +151,7 @@ public class IronSource
 	private const string NETWORK = "ironSource";
 	private static IronSource _agent;
 	public static IronSource Agent => _agent ?? (_agent = new IronSource());
+	internal static void ResetAgent() { _agent = null; }
 
 	private readonly HashSet<string> _initialisedUnits = new HashSet<string>();
 	private string _appKey;

@@ -112,9 +112,10 @@ namespace UnityEngine
             HasQuit = true;
         }
 
-        /// <summary>Drops every object, coroutine, invoke and scene, and resets Time, Random, the log filter, the PlayerPrefs cache and the quit state (between tests).</summary>
+        /// <summary>Destroys every object as an unloaded scene does (OnDisable, OnDestroy), drops every coroutine, invoke and scene, and resets Time, Random, the log filter, the PlayerPrefs cache and the quit state (between tests).</summary>
         public static void Reset()
         {
+            foreach (var go in gameObjects.ToArray()) if (!go.destroyed && go.transform.parent == null) Guard(() => Object.DestroyImmediate(go));
             foreach (var go in gameObjects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             QuitRequested = HasQuit = false;
