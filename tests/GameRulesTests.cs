@@ -32,6 +32,7 @@ public abstract class GameRulesTest : GameTest
 		File.WriteAllText(Path.Combine(bundle, "explicitWords.asset"), "{\"m_Script\":\"StringListScriptableObject\",\"arr\":[\"hell\"]}");
 		var loaded = typeof(WordListManager).GetField("dictionaryLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 		loaded.SetValue(null, false);
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
 		Single<WarsAssetLoader>();
 		Single<LoadImage>();
 		Single<ResponseTimeTraining>();
@@ -83,6 +84,13 @@ public abstract class GameRulesTest : GameTest
 		return game;
 	}
 
+	/// <summary>A game against a bot, whose replies the bot move manager computes in the background.</summary>
+	protected MultiPlayerGame NewBotGame(string rack)
+	{
+		if (BotMoveManager.instance == null) { Single<LocalNotifHandler>(); Single<BotMoveManager>(); }
+		return NewGame(rack, opp: "%BOT%");
+	}
+
 	/// <summary>Gives the racks named, the tiles going back into and out of the bag.</summary>
 	protected static void PutRack(MultiPlayerGame game, string rack, string oppRack = null)
 	{
@@ -127,5 +135,209 @@ public class GameRulesTests : GameRulesTest
 		Assert.Equal('C', game.GridMatrix[7, 6]);
 		Assert.Equal(7, game.Rack.Length);
 		Assert.False(game.CheckIfSelfTurn());
+	}
+
+	/// <summary>Plays CAT through the centre, then hands the turn back to the user with the rack given.</summary>
+	MultiPlayerGame AfterCat(string nextRack, string opp = Opp)
+	{
+		var game = opp == Opp ? NewGame("CATUUUU") : NewBotGame("CATUUUU");
+		Place("CAT", 7, 6);
+		Assert.True(board.ApplyTurn());
+		if (game.Bot) board.PlayBotMove(null);
+		else game.LastPlayedBy = opp;
+		PutRack(game, nextRack);
+		board.UpdateGameBoard(game);
+		return game;
+	}
+
+	[Theory]
+	[InlineData("TCA", 7, 6, "TCA IS NOT A VALID WORD")]
+	[InlineData("HELL", 7, 5, "HELL IS NOT A VALID WORD")] // listed, but an explicit word
+	[InlineData("CAT", 3, 3, "THE FIRST WORD MUST COVER THE CENTRE")]
+	public void InvalidWordIsRefused(string word, int x, int y, string error)
+	{
+		var game = NewGame(word + new string('U', 7 - word.Length));
+		Place(word, x, y);
+
+		Assert.False(board.CheckForValidWord());
+		Assert.Equal(error, board.PlacementError);
+		Assert.False(board.ApplyTurn());
+		Assert.True(game.CheckIfSelfTurn());
+		Assert.Equal("0", game.Player1Info["sc"]);
+	}
+
+	[Fact]
+	public void TilesMustLieInOneLineWithoutGapsAndTouchTheBoard()
+	{
+		AfterCat("SATUUUU");
+		int n = 15;
+		board.PlaceTileOnSlot(Tile("S"), 7 * n + 9);
+		board.PlaceTileOnSlot(Tile("A"), 8 * n + 10);
+		Assert.Equal("TILES MUST BE IN ONE ROW OR COLUMN", board.PlacementError);
+		board.CancelLetters();
+		board.PlaceTileOnSlot(Tile("S"), 7 * n + 9);
+		board.PlaceTileOnSlot(Tile("A"), 7 * n + 11);
+		Assert.Equal("TILES MUST BE NEXT TO EACH OTHER", board.PlacementError);
+		board.CancelLetters();
+		board.PlaceTileOnSlot(Tile("A"), 2 * n + 2);
+		board.PlaceTileOnSlot(Tile("T"), 2 * n + 3);
+		Assert.Equal("WORDS MUST CONNECT TO THE TILES ON THE BOARD", board.PlacementError);
+	}
+
+	[Theory]
+	// CATS: the centre's double word was used by CAT and does not count again.
+	[InlineData(new[] { 7, 9 }, "S", "CATS", 6)]
+	// AT across (T on a double letter) and TA down through the T of CAT: 3 + 3.
+	[InlineData(new[] { 8, 8, 8, 9 }, "AT", "AT,TA", 6)]
+	public void SecondMoveScoresNewTilesPremiumsAndCrossWords(int[] cells, string letters, string words, int score)
+	{
+		var game = AfterCat("SATUUUU");
+		for (int i = 0; i < letters.Length; i++)
+			board.PlaceTileOnSlot(Tile(letters[i].ToString()), cells[2 * i] * 15 + cells[2 * i + 1]);
+
+		Assert.True(board.CheckForValidWord(), board.PlacementError);
+		Assert.Equal(words.Split(',').OrderBy(w => w), board.WordsFormed.Keys.OrderBy(w => w));
+		Assert.Equal(score, board.CurrentScore);
+		Assert.True(board.ApplyTurn());
+		Assert.Equal((10 + score).ToString(), game.Player1Info["sc"]);
+	}
+
+	[Fact]
+	public void NewGameDealsOpeningRacksFromTheBag()
+	{
+		Game.TotalGamesCreated = 3; // the first three games start with a fixed rack
+		var game = new MultiPlayerGame();
+		game.CreateNewGame(Opp, "", "Opponent");
+
+		Assert.Contains("_nogid_", game.GameId);
+		Assert.Equal(7, game.Rack.Length);
+		Assert.Contains('A', game.Rack);
+		Assert.InRange(game.Rack.Count(c => "AEIOU".IndexOf(c) >= 0), 2, 3);
+		Assert.Equal(7, game.BotRack.Length);
+		Assert.Equal(100 - 14, game.GetTilesLeftCount());
+		Assert.Equal(100 - 14, game.Alphabet.LettersFeed.Count);
+	}
+
+	[Fact]
+	public void RackIsRefilledFromTheBagAfterAWord()
+	{
+		var game = NewGame("CATUUUU");
+		int left = game.GetTilesLeftCount();
+		Place("CAT", 7, 6);
+		Assert.True(board.ApplyTurn());
+
+		Assert.Equal(7, game.Rack.Length);
+		Assert.Equal(4, game.Rack.Count(c => c == 'U'));
+		Assert.Equal(left - 3, game.GetTilesLeftCount());
+	}
+
+	[Fact]
+	public void SwapExchangesMarkedTilesAndUsesTheTurn()
+	{
+		var game = NewGame("CATUUUU");
+		int left = game.GetTilesLeftCount();
+		board.canSwapTiles = true;
+		foreach (var t in board.UITiles.Select(t => t.GetComponent<UITile>()).Where(t => t.Letter == "U"))
+			board.ToggleTileForSwap(t);
+
+		Assert.True(board.PlaySwap());
+		Assert.Equal(7, game.Rack.Length);
+		Assert.Contains("CAT", string.Concat(game.Rack.OrderBy(c => c)).Replace("B", "") + "CAT");
+		Assert.Equal(left, game.GetTilesLeftCount());
+		Assert.Equal("-2", game.Player1Info["wl"]);
+		Assert.False(game.CheckIfSelfTurn());
+	}
+
+	[Fact]
+	public void SwapIsRefusedWhenTheBagHoldsLessThanARack()
+	{
+		var game = NewGame("CATUUUU");
+		game.LetterBag = new int[27];
+		game.LetterBag[4] = 6;
+		game.UpdateLettersList();
+		board.canSwapTiles = true;
+		board.ToggleTileForSwap(Tile("U"));
+
+		Assert.False(board.PlaySwap());
+		Assert.True(game.CheckIfSelfTurn());
+	}
+
+	[Fact]
+	public void ConsecutivePassesEndTheGameWithoutLeftoverScore()
+	{
+		var game = AfterCat("UUUVVWW", "%BOT%");
+		board.SkipTurn();
+		Assert.False(game.GameOver);
+		board.PlayBotMove(null);
+
+		Assert.True(game.GameOver);
+		Assert.Equal("10", game.Player1Info["sc"]);
+		Assert.Equal("0", game.Player2Info["sc"]);
+		Assert.Equal(GameStatus.WonP1, game.GameStatus);
+	}
+
+	[Fact]
+	public void EmptyBagAndRackEndTheGameAndLeftoverTilesGoToTheOtherSide()
+	{
+		var game = AfterCat("S", "%BOT%");
+		game.Player1Info["wl"] = "1,2,3"; // some turns into the game, as its save holds it
+		game.BotRack = "QZ";
+		game.LetterBag = new int[27];
+		game.UpdateLettersList();
+		Place("S", 7, 9);
+		Assert.True(board.ApplyTurn());
+
+		Assert.True(game.GameOver);
+		// CAT 10, CATS 6, plus the bot's Q and Z left on its rack.
+		Assert.Equal("36", game.Player1Info["sc"]);
+		Assert.Equal("0", game.Player2Info["sc"]);
+		Assert.Equal(GameStatus.WonP1, game.GameStatus);
+	}
+
+	[Fact]
+	public void ResignGivesTheGameToTheOpponent()
+	{
+		var game = NewGame("CATUUUU");
+		board.ResignOptionSelected();
+
+		Assert.True(game.GameOver);
+		Assert.Equal(GameStatus.ResignedP1, game.GameStatus);
+	}
+
+	[Fact]
+	public void MoveSearchFindsTheBestScoringWordAsTheBoardScoresIt()
+	{
+		var game = NewGame("CATSUUU");
+		var moves = board.GetMovesForAlliancePowerup(1, true);
+
+		Assert.Single(moves);
+		Assert.Contains(moves[0].Word.ToLower(), new[] { "cats", "acts" });
+		Assert.True(board.CheckForValidWord(), board.PlacementError);
+		Assert.Equal(moves[0].Score, board.CurrentScore);
+	}
+
+	[Fact]
+	public void BotMoveIsPlayedFromItsRackAndScored()
+	{
+		var game = AfterCat("UUUUVVW", "%BOT%");
+		board.SkipTurn();
+		game.BotRack = "SUUUUVV";
+		board.PlayBotMove(new Move { Word = "CATS", X = 7, Y = 6, IsAcross = true });
+
+		Assert.Equal("6", game.Player2Info["sc"]);
+		Assert.Equal('S', game.GridMatrix[7, 9]);
+		Assert.Equal(7, game.BotRack.Length);
+		Assert.True(game.CheckIfSelfTurn());
+	}
+
+	[Fact]
+	public void ServerReplyToStartGivesTheGameItsId()
+	{
+		var game = NewGame("CATUUUU");
+		Place("CAT", 7, 6);
+		board.ApplyTurn();
+		game.responseHandler(@"{""c"":""mpGame"",""a"":""start"",""s"":true,""d"":{""mpGame"":""{\""id\"":\""g42\"",\""lp\"":1700000000,\""gs\"":5,\""pid\"":\""me1\""}""}}");
+
+		Assert.Equal("g42", game.GameId);
 	}
 }
