@@ -33,6 +33,7 @@ public abstract class GameRulesTest : GameTest
 		var loaded = typeof(WordListManager).GetField("dictionaryLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 		loaded.SetValue(null, false);
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Single<WarsAssetLoader>();
 		Single<LoadImage>();
 		Single<ResponseTimeTraining>();
