@@ -14,8 +14,8 @@ public class NativeCallbackManager : MonoBehaviour
     private static List<string> pendingActions;
 
     private static string GetMethodNameFromCallback(string data) {
-        var writeableCallBackInfo = new WriteableCallBackInfo(data); ;
-        return writeableCallBackInfo.methodName;
+        string name = data.Split(':')[0];
+        return name.Substring(name.LastIndexOf('.') + 1);
 
     }
     
