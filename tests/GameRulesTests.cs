@@ -341,4 +341,20 @@ public class GameRulesTests : GameRulesTest
 
 		Assert.Equal("g42", game.GameId);
 	}
+
+	[Theory]
+	// A new game (turn 0) is forfeited after 3 days without a move; the side to move loses.
+	[InlineData(2, false, 0)]
+	[InlineData(4, true, GameStatus.ResultTimedOutP1)]
+	public void IdleGameIsForfeitedByTheSideToMove(int daysIdle, bool forfeits, int status)
+	{
+		var game = NewGame("CATUUUU");
+		game.LastPlayed = PSUtil.GetCurrentTimestamp() - daysIdle * 86400L;
+
+		Assert.Equal(forfeits, game.CheckIfGameShouldForfeit());
+		if (!forfeits) return;
+		game.ForfeitGame();
+		Assert.True(game.GameOver);
+		Assert.Equal(status, game.GameStatus);
+	}
 }
