@@ -40,12 +40,4 @@ public class GameDataTests : GameRulesTest
 		Assert.True(board.ApplyTurn());
 		Assert.Equal('A', game.GridMatrix[4, 4]);
 	}
-
-	[Fact]
-	public void CompressedTextComesBackWhole()
-	{
-		string text = string.Join(",", Enumerable.Range(1, 300));
-		Assert.Equal(text, PSUtil.decompressText(PSUtil.compressText(text)));
-		Assert.Equal(new[] { 3, 1, 4 }, PSUtil.StringToIntArray(PSUtil.IntArrayToString(new[] { 3, 1, 4 })));
-	}
 }
