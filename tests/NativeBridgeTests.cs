@@ -39,6 +39,9 @@ public class NativeBridgeTests : GameTest
 
 public class SaveFrameworkTests : GameTest
 {
+	// Util keeps the player folder it first saw, as for a whole run of the game.
+	public SaveFrameworkTests() => typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
+
 	[Fact]
 	public void RegisteredManagersAreSavedToTheirFileWhenTheyAsk()
 	{
