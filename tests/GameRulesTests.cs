@@ -357,4 +357,47 @@ public class GameRulesTests : GameRulesTest
 		Assert.True(game.GameOver);
 		Assert.Equal(status, game.GameStatus);
 	}
+
+	[Fact]
+	public void OpponentMoveFromTheServerIsLoadedAndAnOlderCopyIgnored()
+	{
+		var game = NewGame("CATUUUU");
+		Place("CAT", 7, 6);
+		board.ApplyTurn();
+		game.DecodeGrid(true);
+		game.UpdateGrid(7, 9, 'S');
+		game.UpdateOriginalGrid();
+		game.EncodeGrid();
+		string grid = game.Grid;
+		game.UpdateGrid(7, 9, '?');
+		game.UpdateOriginalGrid();
+		game.EncodeGrid();
+		JSONObject Meta(string name, int score, string wl, string rack)
+		{
+			var m = new JSONObject();
+			m.AddField("nm", name); m.AddField("fid", ""); m.AddField("sc", score); m.AddField("wl", wl); m.AddField("sl", wl == "" ? "" : score.ToString());
+			m.AddField("wi", ""); m.AddField("ver", 10); m.AddField("rc", rack); m.AddField("rs", false);
+			return m;
+		}
+		JSONObject Copy(long lp)
+		{
+			var g = new JSONObject();
+			g.AddField("id", "g7"); g.AddField("b", false); g.AddField("go", false); g.AddField("lp", lp); g.AddField("tc", 2);
+			g.AddField("lpb", Opp); g.AddField("pid", Me); g.AddField("oid", Opp); g.AddField("gr", grid); g.AddField("gs", 5);
+			g.AddField("ni", ""); g.AddField("lb", PSUtil.IntArrayToString(game.LetterBag));
+			g.AddField("pm", Meta("Me", 10, "1", game.Rack)); g.AddField("opm", Meta("Opponent", 6, "2", "EEEEEEE"));
+			return g;
+		}
+
+		Assert.False(game.LoadGameObjServer(Copy(game.LastPlayed - 100)));
+		Assert.Equal('?', game.GridMatrix[7, 9]);
+		Assert.True(game.LoadGameObjServer(Copy(game.LastPlayed + 100)));
+
+		Assert.Equal("g7", game.GameId);
+		Assert.Equal('S', game.GridMatrix[7, 9]);
+		Assert.Equal("6", game.Player2Info["sc"]);
+		Assert.True(game.CheckIfSelfTurn());
+		board.UpdateGameBoard(game);
+		Assert.True(board.IsBoardSlotCompleted(7 * 15 + 9));
+	}
 }
