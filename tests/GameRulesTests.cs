@@ -8,7 +8,7 @@ using Xunit;
 /// The board as the game joins it: the dictionary loaded by WarsAssetLoader from its content bundle,
 /// a signed-in user, a game created by MultiPlayerGame.CreateNewGame and shown by GameController.
 /// </summary>
-public abstract class GameRulesTest : GameTest
+public abstract class GameRulesTest : GameTest, System.IDisposable
 {
 	protected const string Me = "me1", Opp = "opp1";
 	protected static readonly string[] Words = { "cat", "cats", "at", "act", "acts", "ta", "sat", "as", "tea", "eat", "ate", "tat", "hell", "quiz", "qi", "za", "ax" };
@@ -33,7 +33,7 @@ public abstract class GameRulesTest : GameTest
 		var loaded = typeof(WordListManager).GetField("dictionaryLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 		loaded.SetValue(null, false);
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
-		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, "");
 		Single<WarsAssetLoader>();
 		Single<LoadImage>();
 		Single<ResponseTimeTraining>();
@@ -44,6 +44,16 @@ public abstract class GameRulesTest : GameTest
 		for (int i = 0; i < 500 && !(bool)loaded.GetValue(null); i++) System.Threading.Thread.Sleep(10);
 		FrameLoop.Run(5);
 		Assert.True(WordListManager.CheckIfWordPlayable("cat"));
+	}
+
+	/// <summary>Leaves no signed-in user, loaded data or cached bundle of this test's folders to the next test.</summary>
+	public new void Dispose()
+	{
+		base.Dispose();
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
+		UserWrapper.SyncId = "";
+		Game.Reset();
 	}
 
 	/// <summary>A scene-level singleton as the scene holds it: serialized fields empty, not null.</summary>
@@ -334,6 +344,7 @@ public class GameRulesTests : GameRulesTest
 	[Fact]
 	public void ServerReplyToStartGivesTheGameItsId()
 	{
+		FirebaseDB.InitializeDBRefs(); // as once Firebase has started
 		var game = NewGame("CATUUUU");
 		Place("CAT", 7, 6);
 		board.ApplyTurn();

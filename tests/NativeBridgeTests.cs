@@ -3,6 +3,9 @@ using Xunit;
 
 public class NativeBridgeTests : GameTest
 {
+	// The bridge starts once a run: a fresh one has not started yet.
+	public NativeBridgeTests() => typeof(NativeCallbackManager).GetField("_isInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+
 	[Fact]
 	public void ConsentFromNativeStorageWaitsForTheAdSdkThenIsRaised()
 	{
