@@ -18,10 +18,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	{
 		UserWrapper.SyncId = Me;
 		Game.Reset();
-		// What a signed-in user's loaded data holds.
-		foreach (var f in typeof(Game).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
-			if (!f.IsInitOnly && !f.IsLiteral && f.GetValue(null) == null && f.FieldType.IsGenericType && f.FieldType.Namespace == "System.Collections.Generic")
-				f.SetValue(null, System.Activator.CreateInstance(f.FieldType));
+		FillLoadedUserData();
 		string bundle = Path.Combine(Application.streamingAssetsPath, WarsAssetLoader.CONTENT_ASSET_BUNDLE);
 		Directory.CreateDirectory(bundle);
 		string Quote(IEnumerable<string> s) => string.Join(",", s.Select(w => "\"" + w + "\""));
@@ -46,14 +43,22 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		Assert.True(WordListManager.CheckIfWordPlayable("cat"));
 	}
 
-	/// <summary>Leaves no signed-in user, loaded data or cached bundle of this test's folders to the next test.</summary>
+	/// <summary>Leaves no signed-in user or cached bundle of this test's folders to the next test.</summary>
 	public new void Dispose()
 	{
 		base.Dispose();
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
 		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
 		UserWrapper.SyncId = "";
-		Game.Reset();
+		FillLoadedUserData();
+	}
+
+	/// <summary>What a signed-in user's loaded data holds: its lists and maps, empty.</summary>
+	static void FillLoadedUserData()
+	{
+		foreach (var f in typeof(Game).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+			if (!f.IsInitOnly && !f.IsLiteral && f.GetValue(null) == null && f.FieldType.IsGenericType && f.FieldType.Namespace == "System.Collections.Generic")
+				f.SetValue(null, System.Activator.CreateInstance(f.FieldType));
 	}
 
 	/// <summary>A scene-level singleton as the scene holds it: serialized fields empty, not null.</summary>
@@ -73,7 +78,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		for (var t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
 			foreach (var f in t.GetFields(Fields))
 			{
-				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(target) != null) continue;
+				if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || (f.Attributes & System.Reflection.FieldAttributes.NotSerialized) != 0 || f.GetValue(target) != null) continue;
 				var ft = f.FieldType;
 				object value = ft == typeof(string) ? ""
 					: ft.IsArray ? System.Array.CreateInstance(ft.GetElementType(), 0)

@@ -5,6 +5,8 @@ public class ProgressionTests : GameTest
 	[Fact]
 	public void LevelHintShowsWhileEnoughPointsAreNeededAndWaitsItsMovesAfterAReset()
 	{
+		// A fresh run: no reset of the move count yet.
+		typeof(PlayerLevelProgressionNotif).GetField("showNotifAfterOneMove", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		LevelProgressionManager.CurrentLevel = 3;
 		LevelProgressionManager.NextLevelTarget = 100;
 		int margin = PlayerLevelProgressionNotif.NotifXp, moves = PlayerLevelProgressionNotif.NotifMoveCount[1];
