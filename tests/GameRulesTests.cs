@@ -284,7 +284,10 @@ public class GameRulesTests : GameRulesTest
 		var game = AfterCat("UUUVVWW", "%BOT%");
 		board.SkipTurn();
 		Assert.False(game.GameOver);
+		string header = null;
+		GameBoardTopHUD.OnLastPlayedWordChanged += (text, thinking) => header = text;
 		board.PlayBotMove(null);
+		Assert.Equal("YOU WON!", header); // the result shown once the game is over
 
 		Assert.True(game.GameOver);
 		Assert.Equal("10", game.Player1Info["sc"]);
@@ -338,8 +341,11 @@ public class GameRulesTests : GameRulesTest
 		var game = AfterCat("UUUUVVW", "%BOT%");
 		board.SkipTurn();
 		game.BotRack = "SUUUUVV";
+		string header = null;
+		GameBoardTopHUD.OnLastPlayedWordChanged += (text, thinking) => header = text;
 		board.PlayBotMove(new Move { Word = "CATS", X = 7, Y = 6, IsAcross = true });
 
+		Assert.EndsWith(" played CATS for 6", header);
 		Assert.Equal("6", game.Player2Info["sc"]);
 		Assert.Equal('S', game.GridMatrix[7, 9]);
 		Assert.Equal(7, game.BotRack.Length);
