@@ -20,7 +20,9 @@ public static class Program
         // The game's servers run on this machine: each server setting left unset points at one local server (SERVER_ROOT).
         string server = Environment.GetEnvironmentVariable("SERVER_ROOT") ?? "http://localhost:8080/";
         foreach (var (name, path) in new[] { ("GAME_SERVER_URL", ""), ("GAME_SERVER_UPLOAD_URL", "upload"), ("ADJUST_URL", "adjust/"), ("ADJUST_IMPRESSION_URL", "adjust/impression/"),
-            ("LOGIN_SERVER_LOGIN", "login"), ("LOGIN_SERVER_REST", "rest"), ("CONFIG_SERVER", "misc_web_server/configs"), ("TRACKING_SERVER", "track") })
+            ("LOGIN_SERVER_LOGIN", "login"), ("LOGIN_SERVER_REST", "rest"), ("CONFIG_SERVER", "misc_web_server/configs"), ("TRACKING_SERVER", "track"),
+            ("ASSETS_SERVER", ""), ("CDN_SERVER", ""), ("QUESTS_SERVER", ""), ("QUESTS_CDN_SERVER", ""), ("ONLINE_DICTIONARY_SERVER", ""), ("DICTIONARY_SERVER", ""), ("IMAGES_SERVER", ""), ("VERSUS_STATS_SERVER", ""),
+            ("PIPELINE_SERVER", "pipeline"), ("API_SERVER", "api/rest"), ("FRIENDS_SYNC_SERVER", "friends/rest"), ("UPLOADS_SERVER", "uploads/upload"), ("AD_SIGNATURE_SERVER", "skads/sign") })
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name))) Environment.SetEnvironmentVariable(name, server + path);
 
         RegisterScenes();

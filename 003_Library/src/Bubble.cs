@@ -444,7 +444,7 @@ public class Bubble : PopupScreen
         Sprite cachedIcon = QuestCenterScreen.GetIconForGame(gameIconName);
         if(cachedIcon == null)
         {
-            string url = "https://cdn.example/misc_web_server/quests/images/icons/"+gameIconName;
+            string url = Constants.Setting("CDN_SERVER", "https://cdn.example/") + "misc_web_server/quests/images/icons/"+gameIconName;
             WWW www = new WWW(url);
             Texture2D tex = new Texture2D(128, 128, TextureFormat.RGB565, false);
             yield return www;
@@ -472,7 +472,7 @@ public class Bubble : PopupScreen
         Sprite cachedIcon = BubblePopDataManager.GetCreativeForGame(creativeName);
         if(cachedIcon == null)
         {
-            string url = "https://cdn.example/misc_web_server/quests/images/bubblePop/creatives/"+creativeName;
+            string url = Constants.Setting("CDN_SERVER", "https://cdn.example/") + "misc_web_server/quests/images/bubblePop/creatives/"+creativeName;
             WWW www = new WWW(url);
             Texture2D tex = new Texture2D(883, 484, TextureFormat.RGB565, false);
             yield return www;

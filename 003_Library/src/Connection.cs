@@ -397,7 +397,7 @@ public class Connection : MonoBehaviour
         form.AddBinaryData("upload", Encoding.ASCII.GetBytes(content));
         form.AddField("folder", foldername);
         form.AddField("filename", filename);
-        var w = new WWW("https://uploads.example:13010/upload", form);
+        var w = new WWW(Constants.Setting("UPLOADS_SERVER", "https://uploads.example:13010/upload"), form);
         yield return w;
         if (w.error != null)
         {
@@ -425,7 +425,7 @@ public class Connection : MonoBehaviour
         filename += ".jpg";
         myform.AddField("filename", filename);
         myform.AddField("folder", "gssc");
-        var w = new WWW ("https://uploads.example:13010/upload", myform);
+        var w = new WWW (Constants.Setting("UPLOADS_SERVER", "https://uploads.example:13010/upload"), myform);
 		yield return w;
 		if (w.error != null) {
 			Debug.LogError (w.error);

@@ -9,7 +9,7 @@ using WELREREN;
 /// </summary>
 public static class Constants
 {
-    static string Setting(string name, string fallback)
+    public static string Setting(string name, string fallback)
     {
         string value = Environment.GetEnvironmentVariable(name);
         return string.IsNullOrEmpty(value) ? fallback : value;

@@ -163,7 +163,7 @@ public class CrossPromoDailyQuestPanel : MonoBehaviour
         // panels reuse the sprite.
         if(cachedIcon == null)
         {
-            String url = "https://assets.example/misc_web_server/quests/images/icons/" + gameIcon;
+            String url = Constants.Setting("ASSETS_SERVER", "https://assets.example/") + "misc_web_server/quests/images/icons/" + gameIcon;
             WWW www = new WWW(url);
             Texture2D tex = new Texture2D(128, 128, TextureFormat.RGB565, false);
             yield return www;

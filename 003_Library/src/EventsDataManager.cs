@@ -186,7 +186,7 @@ public class EventsDataManager
             return;
         }
 
-        System.String url = "https://config-host.example/misc_web_server/configs/staging/events/10/YOUR_CONFIG_ID/config.json";
+        System.String url = PSConstants.CONFIG_SERVER + "/staging/events/10/YOUR_CONFIG_ID/config.json";
         JSONObject extraData = new JSONObject();
         extraData.AddField("fileName", FILE_EVENTS_CONFIG);
         ConnectionWrapper.Conn.DownloadFile(url, "events", "fetch", extraData.Print(false));

@@ -94,7 +94,7 @@ public static class Friends
 		json.AddField("fbAccessToken", User.FbAccessToken);
 		json.AddField("force",force.ToString());
 		
-        ConnectionWrapper.Conn.SendRequest("https://api.example:9001/rest", "sync2", "psfriends", json);
+        ConnectionWrapper.Conn.SendRequest(Constants.Setting("FRIENDS_SYNC_SERVER", "https://api.example:9001/rest"), "sync2", "psfriends", json);
 	}
 	
 	public static void GetPSSuggestedFriends()
@@ -130,7 +130,7 @@ public static class Friends
 		msg.AddField("c", "friend");
 		msg.AddField("a", "getPSSF");
 
-        ConnectionWrapper.Conn.SendRequest("https://api.example:13010/rest", msg);
+        ConnectionWrapper.Conn.SendRequest(Constants.Setting("API_SERVER", "https://api.example:13010/rest"), msg);
 	}
 
     /// <summary>
@@ -188,7 +188,7 @@ public static class Friends
 		msg.AddField("c", "friend");
 		msg.AddField("a", "mutualFriend");
 
-        ConnectionWrapper.Conn.SendRequest("https://api.example:13010/rest", msg);
+        ConnectionWrapper.Conn.SendRequest(Constants.Setting("API_SERVER", "https://api.example:13010/rest"), msg);
     }
 
     /// <summary>
@@ -763,7 +763,7 @@ public static class Friends
             if (refids != null) {
                 var d = new JSONObject();
                 d.AddField("refids", refids);
-                ConnectionWrapper.Conn.SendRequest("https://api.example:13010/rest", "getPlayerStatus2", "game", d);
+                ConnectionWrapper.Conn.SendRequest(Constants.Setting("API_SERVER", "https://api.example:13010/rest"), "getPlayerStatus2", "game", d);
             }
         }
     }

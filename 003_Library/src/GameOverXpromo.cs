@@ -420,7 +420,7 @@ public class GameOverXpromo : MonoBehaviour
         
         if (cachedIcon == null)
         {
-            string url = "https://assets.example/misc_web_server/quests/images/icons/" + gameIcon;
+            string url = Constants.Setting("ASSETS_SERVER", "https://assets.example/") + "misc_web_server/quests/images/icons/" + gameIcon;
             WWW www = new WWW(url);
             Texture2D tex = new Texture2D(128, 128, TextureFormat.RGB565, false);
             yield return www;

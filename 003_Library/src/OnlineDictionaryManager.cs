@@ -12,7 +12,7 @@ public class OnlineDictionaryManager {
 
     private const string DICTIONARY_FILE = ".onlineDictionaryData.txt";
 
-    private const string DICTIONARY_URL = "https://words.example/misc_web_server/dictionary/";
+    private static readonly string DICTIONARY_URL = Constants.Setting("ONLINE_DICTIONARY_SERVER", "https://words.example/") + "misc_web_server/dictionary/";
     private static Dictionary<string, string> dictionary = new Dictionary<string, string>();
     private static bool localDataLoaded = false;
     private static bool dirtyBit = false;

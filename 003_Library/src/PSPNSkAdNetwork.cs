@@ -8,7 +8,7 @@ using UnityEngine.Networking;
 public static class PSPNSkAdNetwork
 {
     public const string EXP_PSPN_SKADNETWORK = "pspnSKAdNetwork";
-    public const string AD_SIGNATURE_STAGING_LINK = "https://staging.backend.example/skads/sign";
+    public static readonly string AD_SIGNATURE_STAGING_LINK = Constants.Setting("AD_SIGNATURE_SERVER", "https://staging.backend.example/skads/sign");
     public const string AD_SIGNATURE_PROD_LINK = "https://prod.backend.example/skads/sign";
     public const int SKADNETWORK_DEFAULT_CAMPAIGN = 99;
 

@@ -34,7 +34,7 @@ public class ProfileV2CrossPromo : MonoBehaviour
 
         if (cachedIcon == null)
         {
-            string url = "https://cdn.example/misc_web_server/quests/images/icons/" + gameIcon;
+            string url = Constants.Setting("CDN_SERVER", "https://cdn.example/") + "misc_web_server/quests/images/icons/" + gameIcon;
             WWW www = new WWW(url);
             // 128x128 is only a starting size; LoadImageIntoTexture resizes the texture to fit the
             // downloaded image.

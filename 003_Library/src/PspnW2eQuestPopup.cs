@@ -687,7 +687,7 @@ public class PspnW2eQuestPopup : PopupScreen
         Sprite cachedIcon = QuestCenterScreen.GetIconForGame(gameIcon);
         if (cachedIcon == null)
         {
-            string url = "https://quests-cdn.example/misc_web_server/quests/images/icons/" + gameIcon;
+            string url = Constants.Setting("QUESTS_CDN_SERVER", "https://quests-cdn.example/") + "misc_web_server/quests/images/icons/" + gameIcon;
             WWW www = new WWW(url);
             Texture2D tex = new Texture2D(128, 128, TextureFormat.RGB565, false);
             yield return www;

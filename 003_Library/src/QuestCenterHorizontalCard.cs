@@ -594,7 +594,7 @@ public class QuestCenterHorizontalCard : QuestCenterCard
 		var cachedIcon = QuestCenterScreen.GetIconForGame(gameIcon);
 		if(cachedIcon == null)
 		{
-			string url = "https://quests.example/misc_web_server/quests/images/icons/" + gameIcon;
+			string url = Constants.Setting("QUESTS_SERVER", "https://quests.example/") + "misc_web_server/quests/images/icons/" + gameIcon;
 			WWW www = new WWW(url);
 			Texture2D tex = new Texture2D(128, 128, TextureFormat.RGB565, false);
 

@@ -51,7 +51,7 @@ public class QuestsWrapper
     #region Base URLs
     private const string QUESTS_BASE_URL_PROD = "https://quests-prod.example/misc_web_server/quests/";
     private const string QUESTS_BASE_URL_STAGING = "https://quests.example/misc_web_server/quests/";
-    private const string QUESTS_BASE_URL = "https://quests.example/misc_web_server/quests/";
+    private static readonly string QUESTS_BASE_URL = Constants.Setting("QUESTS_SERVER", "https://quests.example/") + "misc_web_server/quests/";
 	#endregion
 
 	protected static Dictionary<string, List<string>> crossGameRelatedQuests = new Dictionary<string, List<string>>();

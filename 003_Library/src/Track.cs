@@ -828,6 +828,6 @@ public class Track : MonoBehaviour
         json.AddField("a", "sync");
 
         ConnectionWrapper conn = ConnectionWrapper.Conn;
-        conn.SendRequest("https://pipeline-host.example:13000/pipeline", json, null, true);
+        conn.SendRequest(Constants.Setting("PIPELINE_SERVER", "https://pipeline-host.example:13000/pipeline"), json, null, true);
     }
 }

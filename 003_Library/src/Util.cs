@@ -1212,7 +1212,7 @@ public class Util : PSUtil
 
     public static string getWordWarsImageUrl(string filename)
     {
-        return "https://wars.wordgame.example/tmp/" + filename;
+        return Constants.Setting("IMAGES_SERVER", "https://wars.wordgame.example/") + "tmp/" + filename;
     }
 
     public static string getGameBoardScreenShotURL(string filename)

@@ -231,7 +231,7 @@ public static class VersusStatManager {
 
         versusStatFetchInProgress = true;
         lastStatDownloadStart = PSUtil.GetCurrentTimestamp();
-        var url = "https://s3-us-west-2.amazonaws.com/ps-wordwars/vs_st/" + UserWrapper.SyncId + ".txt";
+        var url = Constants.Setting("VERSUS_STATS_SERVER", "https://s3-us-west-2.amazonaws.com/") + "ps-wordwars/vs_st/" + UserWrapper.SyncId + ".txt";
         ConnectionWrapper conn = ConnectionWrapper.Conn;
         conn.downloadNormalFile(url, "", DownloadVersusStatsCallback, VersusStatsFailureCallback);
     }

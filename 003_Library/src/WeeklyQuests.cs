@@ -206,7 +206,7 @@ public class WeeklyQuests : MonoBehaviour
         {
             return;
         }
-        string questBundleUrl = "http://quests.example/misc_web_server/wordwars/weeklyquests/staging/v" + Runtime.QuestBundleVersion + "/" + FILE_QUEST_INFO;
+        string questBundleUrl = Constants.Setting("QUESTS_SERVER", "http://quests.example/") + "misc_web_server/wordwars/weeklyquests/staging/v" + Runtime.QuestBundleVersion + "/" + FILE_QUEST_INFO;
         JSONObject data = new JSONObject();
         data.AddField("fileName", FILE_QUEST_INFO);
 
@@ -618,7 +618,7 @@ public class WeeklyQuests : MonoBehaviour
     public void DownloadBadgeForQuest(string id)
     {
         // badgeMap must already hold id; otherwise the indexer throws KeyNotFoundException.
-        string url = "http://quests.example/misc_web_server/wordwars/weeklyquests/badges/" + badgeMap[id];
+        string url = Constants.Setting("QUESTS_SERVER", "http://quests.example/") + "misc_web_server/wordwars/weeklyquests/badges/" + badgeMap[id];
         JSONObject obj = new JSONObject();
         obj.AddField("badgeId", id);
         obj.AddField("type", "badge");

@@ -303,7 +303,7 @@ public static class WordListManager
 			return;
 		}
 		lastServerSyncStart = currentTimestamp;
-		string url = "http://dictionary-files.example/misc_web_server/wordwars/dictionary/staging/v" + Runtime.DictionaryVersionOnServer.ToString() + "/dictionary.txt";
+		string url = Constants.Setting("DICTIONARY_SERVER", "http://dictionary-files.example/") + "misc_web_server/wordwars/dictionary/staging/v" + Runtime.DictionaryVersionOnServer.ToString() + "/dictionary.txt";
 		JSONObject jSONObject = new JSONObject();
 		jSONObject.AddField("fileName", "dictionary.txt");
 		ConnectionWrapper.Conn.DownloadFile(url, "dictionary", "fetch", jSONObject.Print(false));

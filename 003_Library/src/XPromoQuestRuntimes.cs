@@ -7,7 +7,7 @@ public class XPromoQuestRuntimes
     private static JSONObject questRuntimes = new JSONObject();
     private const string QUESTS_RUNTIME_STAGING_LINK = "https://config-host.example/misc_web_server/configs/staging/runtimes/quests/current/config.json";
     private const string QUESTS_RUNTIME_PRODUCTION_LINK = "https://config-host.example/misc_web_server/configs/prod/runtimes/quests/current/config.json";
-    private const string QUESTS_RUNTIME_URL = "https://config-host.example/misc_web_server/configs/staging/runtimes/quests/current/config.json";
+    private static readonly string QUESTS_RUNTIME_URL = PSConstants.CONFIG_SERVER + "/staging/runtimes/quests/current/config.json";
 
 #region public methods
 

@@ -277,7 +277,7 @@ public class XpromoYourMovePanel : MonoBehaviour
         Sprite cachedIcon = QuestCenterScreen.GetIconForGame(gameIcon);
         if (cachedIcon == null)
         {
-            string url = "https://cdn.example/misc_web_server/quests/images/icons/" + gameIcon;
+            string url = Constants.Setting("CDN_SERVER", "https://cdn.example/") + "misc_web_server/quests/images/icons/" + gameIcon;
             WWW www = new WWW(url);
             // The 128x128 size is a placeholder; LoadImageIntoTexture resizes it to the downloaded
             // image.
