@@ -23,18 +23,6 @@ public abstract class Part1Test : GameTest
 /// </summary>
 static class Part1World
 {
-	/// <summary>
-	/// Server settings are read once per process: unless a run sets them, they point at a closed port on this
-	/// machine, so a job that syncs in passing sends nothing beyond it.
-	/// </summary>
-	[System.Runtime.CompilerServices.ModuleInitializer]
-	internal static void PointServersAtThisMachine()
-	{
-		foreach (var setting in new[] { "GAME_SERVER_URL", "GAME_SERVER_UPLOAD_URL", "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST", "CONFIG_SERVER", "TRACKING_SERVER", "ADJUST_URL", "ADJUST_IMPRESSION_URL" })
-			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(setting)))
-				Environment.SetEnvironmentVariable(setting, "http://127.0.0.1:9/" + setting.ToLowerInvariant());
-	}
-
 	/// <summary>Runtime settings through the game's own runtime sync reply ("key,value" entries).</summary>
 	public static void Runtime(params string[] entries)
 	{

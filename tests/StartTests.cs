@@ -12,19 +12,6 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTest
 {
-	// The servers the start calls are read once (static readonly): point the unset ones at a closed port here.
-	[ModuleInitializer]
-	internal static void PointStartServersHere()
-	{
-		var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		string here = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
-		foreach (var name in new[] { "GAME_SERVER_URL", "GAME_SERVER_UPLOAD_URL", "ADJUST_URL", "ADJUST_IMPRESSION_URL", "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST", "CONFIG_SERVER", "TRACKING_SERVER" })
-			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name)))
-				Environment.SetEnvironmentVariable(name, here + name.ToLowerInvariant());
-	}
-
 	// Loads the host's scene 0 with the host's data and runs frames until done.
 	static string RunStart(Func<bool> done)
 	{

@@ -25,6 +25,24 @@ public class OrderedTests : ITestCollectionOrderer, ITestCaseOrderer
 		=> testCases.OrderBy(t => t.DisplayName, StringComparer.Ordinal);
 }
 
+static class TestServers
+{
+	/// <summary>
+	/// Server settings are read once per process: unless a run sets them, they point at a closed port on this
+	/// machine, so a job that syncs in passing sends nothing beyond it.
+	/// </summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void PointServersAtThisMachine()
+	{
+		foreach (var setting in new[] { "GAME_SERVER_URL", "GAME_SERVER_UPLOAD_URL", "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST",
+			"CONFIG_SERVER", "TRACKING_SERVER", "ADJUST_URL", "ADJUST_IMPRESSION_URL", "CDN_SERVER", "ASSETS_SERVER",
+			"QUESTS_CDN_SERVER", "QUESTS_SERVER", "ONLINE_DICTIONARY_SERVER", "DICTIONARY_SERVER", "IMAGES_SERVER",
+			"VERSUS_STATS_SERVER", "PIPELINE_SERVER", "API_SERVER", "FRIENDS_SYNC_SERVER", "UPLOADS_SERVER", "AD_SIGNATURE_SERVER" })
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(setting)))
+				Environment.SetEnvironmentVariable(setting, "http://127.0.0.1:9/" + setting.ToLowerInvariant() + "/");
+	}
+}
+
 /// <summary>
 /// Gives each test a fresh frame loop and its own player folders.
 /// </summary>
