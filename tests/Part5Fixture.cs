@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>Shared setup for the part-5 tests: remote config through the game's own sync reply, scene singletons.</summary>
+public static class Part5Fixture
+{
+	/// <summary>Feeds a successful runtime sync reply ("key,value;...") to the handler the transport routes it to.</summary>
+	public static void SyncRuntimes(string pairs, long serverTime = 0)
+	{
+		Clock();
+		string inner = "{\"r\":\"" + pairs + "\"}";
+		string reply = "{\"a\":\"sync\",\"s\":true,\"d\":{\"runtime\":\"" + inner.Replace("\"", "\\\"") + "\",\"lastSync\":\"" +
+			(serverTime == 0 ? PSUtil.GetCurrentTimestamp() : serverTime) + "\"}}";
+		RuntimeWrapper.RespHandler(reply);
+	}
+
+	/// <summary>The scene's UIController as the game reads it through instance, with the network up; its Awake
+	/// (the whole login start) is not run: issue 13's tests cover that.</summary>
+	public static UIController UIController()
+	{
+		var go = new GameObject("UIController");
+		go.SetActive(false);
+		var ui = go.AddComponent<UIController>();
+		ui.networkAvailable = true;
+		ui.mlGameList = new List<MultiPlayerGame>();
+		global::UIController.instance = ui;
+		return ui;
+	}
+
+	public static void SetStatic(Type type, string field, object value) =>
+		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, value);
+
+	public static void SetField(object target, string field, object value) =>
+		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
+
+	public static object GetField(object target, string field) =>
+		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+
+	/// <summary>Sets the player's move count without the setter's milestone work (best-match rebuild needs the login scene).</summary>
+	public static void SetTotalTurnCount(int turns) => SetStatic(typeof(Game), "totalTurnCount", turns);
+
+	/// <summary>The scene's TimeManager, which holds the server clock, synced to now.</summary>
+	public static void Clock()
+	{
+		if (TimeManager.Instance != null) return;
+		new GameObject("TimeManager").AddComponent<TimeManager>();
+		Game.ServerTime = Now;
+	}
+
+	/// <summary>Util keeps the save folder it first read; each test has its own, so point Util at this test's.</summary>
+	public static void FreshSaves() => SetStatic(typeof(Util), "persistentDataPath", null);
+
+	public static long Now => PSUtil.GetCurrentTimestamp();
+}
