@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+public class FindOpponentTests : GameTest
+{
+	// refid:name:picture:last active:t:nopg, then (full profiles) elo:case:display:score:games:expected:ngp:avatar.
+	private const string Players =
+		"me:Me:pic0:100:0:0," +
+		"p1:Ann:pic1:100:0:0," +
+		"p2:Bob::100:0:0," +
+		"p3:::100:0:0," +
+		"p4:Cid:pic4:100:0:1:1200:2:3:500:7:250:3:av4";
+
+	private static UIController Scene()
+	{
+		Part5Fixture.FreshSaves();
+		UserWrapper.SyncId = "me";
+		Part5Fixture.SetTotalTurnCount(30);
+		FriendsDataManager.fbPlayingFriends.Clear();
+		FriendsDataManager.psMutualFriends.Clear();
+		GameEvents.OnRealPlayersFetched = null;
+		// As loaded with the player's data: nobody blocked.
+		Part5Fixture.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
+		Part5Fixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string>());
+		return Part5Fixture.UIController();
+	}
+
+	[Fact]
+	public void DownloadedPlayersFillTheBestMatchList()
+	{
+		var ui = Scene();
+		bool created = false;
+		RandomPlayersDataManager.BestMatchListCreated = () => created = true;
+
+		RandomPlayersDataManager.DecodeRandomPlayers(Players);
+
+		var refids = BestMatchScroll.BestMatchList.Select(p => p.GetField("r").str).ToList();
+		Assert.True(created);
+		Assert.Equal(refids.Count, refids.Distinct().Count());
+		Assert.Contains("p1", refids);
+		Assert.Contains("p2", refids);
+		Assert.Contains("p4", refids);
+		Assert.DoesNotContain("me", refids);   // never oneself
+		Assert.DoesNotContain("p3", refids);   // neither name nor picture
+		Assert.Equal(new[] { "p1", "p2", "p3", "p4" }, ui.randomPlayerRefids.OrderBy(r => r));
+		// A full entry also becomes a profile.
+		Assert.Equal("Cid", ProfileManager.profileMap["p4"].Name);
+	}
+
+	[Fact]
+	public void PlayersWithOpenGamesOrBlocksAreNotSuggestedAndTheListIsKeptForTheNextStart()
+	{
+		var ui = Scene();
+		ui.openGameRidMap.Add("p1");
+		Part5Fixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string> { "p4" });
+		RandomPlayersDataManager.DecodeRandomPlayers(Players);
+		var suggested = BestMatchScroll.BestMatchList.Select(p => p.GetField("r").str).ToList();
+		Assert.DoesNotContain("p1", suggested);
+		Assert.DoesNotContain("p4", suggested);
+		Assert.Contains("p2", suggested);
+
+		ui.randomPlayersFromServer = null;
+		RandomPlayersDataManager.LoadRandomPlayersFromLocal();
+
+		Assert.Equal(new[] { "p1", "p2", "p3", "p4" }, ui.randomPlayersFromServer.list.Select(p => p.GetField("r").str).OrderBy(r => r));
+	}
+}
