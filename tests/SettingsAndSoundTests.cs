@@ -1,0 +1,94 @@
+using UnityEngine;
+using UnityEngine.U2D;
+using UnityEngine.UI;
+using WELREREN;
+using Xunit;
+
+public class SettingsAndSoundTests : GameTest
+{
+	private static SoundController Sound()
+	{
+		var go = new GameObject("SoundController");
+		go.SetActive(false);
+		var sound = go.AddComponent<SoundController>();
+		sound.soundSource = go.AddComponent<AudioSource>();
+		sound.soundSourceBackground = go.AddComponent<AudioSource>();
+		sound.soundSourceBackground.clip = new AudioClip();
+		// The clips' bundle as shipped (the stand-in's art is a placeholder).
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, "sounds"));
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.streamingAssetsPath, "sounds", "tap.wav"), "");
+		sound.tap = new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "sounds", AssetName = "tap" };
+		go.SetActive(true);
+		return sound;
+	}
+
+	// The settings popup's sound row as laid out in its prefab: an icon and a toggle switch with a knob.
+	private static SettingsPanel Settings()
+	{
+		WarsAssetLoader.mainAtlas = new SpriteAtlas();
+		var settings = new GameObject("SettingsPanel").AddComponent<SettingsPanel>();
+		settings.soundSprite = new GameObject("SoundIcon").AddComponent<Image>();
+		var toggle = new GameObject("SoundToggle");
+		toggle.AddComponent<WELRERENGradient>();
+		var knob = new GameObject("Knob").AddComponent<RectTransform>();
+		knob.gameObject.AddComponent<WELRERENGradient>();
+		knob.SetParent(toggle.transform);
+		settings.soundToggle = toggle.AddComponent<WELRERENToggleSwitch>();
+		settings.soundToggle.knob = knob;
+		settings.soundToggle.transitionTime = 0.2f;
+		settings.soundToggle.OnTrue = new UnityEngine.Events.UnityEvent();
+		settings.soundToggle.OnFalse = new UnityEngine.Events.UnityEvent();
+		return settings;
+	}
+
+	[Fact]
+	public void SoundButtonTurnsSoundOffAndBackOn()
+	{
+		var sound = Sound();
+		var settings = Settings();
+		int changed = 0;
+		SoundController.soundStateChanged = () => changed++;
+		Assert.False(sound.soundSource.mute);
+
+		settings.SoundButtonClicked();
+		FrameLoop.Run(40);
+		Assert.Equal(0, PlayerPrefs.GetInt("SOUND"));
+		Assert.True(sound.soundSource.mute);
+		Assert.False(settings.soundToggle.state);
+
+		settings.SoundButtonClicked();
+		FrameLoop.Run(40);
+		Assert.Equal(1, PlayerPrefs.GetInt("SOUND"));
+		Assert.False(sound.soundSource.mute);
+		Assert.True(settings.soundToggle.state);
+		Assert.Equal(1, changed);
+	}
+
+	[Theory]
+	[InlineData(false, 1)]   // first launch: sound on, saved
+	[InlineData(true, 0)]    // the player turned it off before: stays off
+	public void SoundStartsInTheSavedState(bool savedOff, int expected)
+	{
+		if (savedOff) PlayerPrefs.SetInt("SOUND", 0);
+
+		var sound = Sound();
+		sound.PlayBackgroundMusic();
+
+		Assert.Equal(expected, PlayerPrefs.GetInt("SOUND"));
+		Assert.Equal(expected == 0, sound.soundSource.mute);
+		// Background music never starts while sound is off.
+		Assert.Equal(expected == 1, sound.soundSourceBackground.isPlaying);
+	}
+
+	[Fact]
+	public void TurningSoundOffStopsTheMusic()
+	{
+		var sound = Sound();
+		sound.PlayBackgroundMusic();
+		Assert.True(sound.soundSourceBackground.isPlaying);
+
+		sound.ChangeSoundState(0);
+
+		Assert.False(sound.soundSourceBackground.isPlaying);
+	}
+}
