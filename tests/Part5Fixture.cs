@@ -53,4 +53,21 @@ public static class Part5Fixture
 	public static void FreshSaves() => SetStatic(typeof(Util), "persistentDataPath", null);
 
 	public static long Now => PSUtil.GetCurrentTimestamp();
+
+	/// <summary>The scene's SoundController with its two sources and the tap clip from the shipped sounds bundle.</summary>
+	public static SoundController Sound()
+	{
+		var go = new GameObject("SoundController");
+		go.SetActive(false);
+		var sound = go.AddComponent<SoundController>();
+		sound.soundSource = go.AddComponent<AudioSource>();
+		sound.soundSourceBackground = go.AddComponent<AudioSource>();
+		sound.soundSourceBackground.clip = new AudioClip();
+		// The clips' bundle as shipped (the stand-in's art is a placeholder).
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, "sounds"));
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.streamingAssetsPath, "sounds", "tap.wav"), "");
+		sound.tap = new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "sounds", AssetName = "tap" };
+		go.SetActive(true);
+		return sound;
+	}
 }

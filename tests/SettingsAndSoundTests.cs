@@ -6,22 +6,6 @@ using Xunit;
 
 public class SettingsAndSoundTests : GameTest
 {
-	private static SoundController Sound()
-	{
-		var go = new GameObject("SoundController");
-		go.SetActive(false);
-		var sound = go.AddComponent<SoundController>();
-		sound.soundSource = go.AddComponent<AudioSource>();
-		sound.soundSourceBackground = go.AddComponent<AudioSource>();
-		sound.soundSourceBackground.clip = new AudioClip();
-		// The clips' bundle as shipped (the stand-in's art is a placeholder).
-		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, "sounds"));
-		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.streamingAssetsPath, "sounds", "tap.wav"), "");
-		sound.tap = new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "sounds", AssetName = "tap" };
-		go.SetActive(true);
-		return sound;
-	}
-
 	// The settings popup's sound row as laid out in its prefab: an icon and a toggle switch with a knob.
 	private static SettingsPanel Settings()
 	{
@@ -44,7 +28,7 @@ public class SettingsAndSoundTests : GameTest
 	[Fact]
 	public void SoundButtonTurnsSoundOffAndBackOn()
 	{
-		var sound = Sound();
+		var sound = Part5Fixture.Sound();
 		var settings = Settings();
 		int changed = 0;
 		SoundController.soundStateChanged = () => changed++;
@@ -71,7 +55,7 @@ public class SettingsAndSoundTests : GameTest
 	{
 		if (savedOff) PlayerPrefs.SetInt("SOUND", 0);
 
-		var sound = Sound();
+		var sound = Part5Fixture.Sound();
 		sound.PlayBackgroundMusic();
 
 		Assert.Equal(expected, PlayerPrefs.GetInt("SOUND"));
@@ -83,7 +67,7 @@ public class SettingsAndSoundTests : GameTest
 	[Fact]
 	public void TurningSoundOffStopsTheMusic()
 	{
-		var sound = Sound();
+		var sound = Part5Fixture.Sound();
 		sound.PlayBackgroundMusic();
 		Assert.True(sound.soundSourceBackground.isPlaying);
 
