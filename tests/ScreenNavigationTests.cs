@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using UnityEngine;
+using WellaLor;
+using Xunit;
+
+public class ScreenNavigationTests : GameTest
+{
+	private const string Bundle = "navscreens";
+
+	private static void Prefab<T>(Action<GameObject> more = null) where T : Component
+	{
+		AssetBundle.RegisterPrefab(typeof(T).Name, go => { go.AddComponent<RectTransform>(); go.AddComponent<T>(); more?.Invoke(go); });
+	}
+
+	// The login scene's screen manager with its canvases, and the screens' dictionary and prefabs as the bundles ship them.
+	private static ScreenManager Scene()
+	{
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		PSScreenManager.ScreenHistory.Clear();
+		string content = Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
+		Directory.CreateDirectory(content);
+		Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, Bundle));
+		Type[] screens = { typeof(AllFriendsScreen), typeof(HomeScreenInfo) };
+		string Quote(string s) => "\"" + s + "\"";
+		File.WriteAllText(Path.Combine(content, "screenManagerDictionary.asset"),
+			"{\"m_Script\":\"WellaLor.ScreenManagerDictionaryScriptableObject\",\"keys\":[" +
+			string.Join(",", Array.ConvertAll(screens, t => Quote(t.AssemblyQualifiedName))) + "],\"values\":[" +
+			string.Join(",", Array.ConvertAll(screens, t => Quote(t.Name))) + "],\"labels\":[" +
+			string.Join(",", Array.ConvertAll(screens, t => Quote(Bundle))) + "]}");
+		Prefab<AllFriendsScreen>();
+		Prefab<HomeScreenInfo>();
+
+		var ui = Part5Fixture.UIController();
+		ui.mainCanvas = new GameObject("Canvas");
+		var ads = new GameObject("AdNetwork");
+		ads.SetActive(false);
+		AdNetwork.instance = ads.AddComponent<AdNetwork>();
+		Part5Fixture.Sound();
+
+		var go = new GameObject("ScreenManager");
+		go.SetActive(false);
+		var manager = go.AddComponent<ScreenManager>();
+		foreach (var canvas in new[] { "popupCanvas", "tweenedCanvas", "unstrechedtweenedCanvas" })
+			typeof(PSScreenManager).GetField(canvas, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(manager, new GameObject(canvas).AddComponent<RectTransform>());
+		go.SetActive(true);
+		FrameLoop.RunFrame();
+		return manager;
+	}
+
+	[Fact]
+	public void ScreensOpenFromTheBundleAndBackReturnsToThePreviousOne()
+	{
+		var manager = Scene();
+
+		var friends = PSScreenManager.ShowScreen<AllFriendsScreen>("friends");
+		Assert.NotNull(friends);
+		Assert.Same(friends, manager.Focus);
+		Assert.Same(manager.UnstrechtedCanvas, friends.transform.parent);
+
+		var search = PSScreenManager.ShowScreen<AllFriendsScreen>("search");
+		FrameLoop.RunFrame();
+		Assert.True(friends == null);   // the screen it replaced is closed
+		Assert.Equal(new object[] { "friends" }, PSScreenManager.ScreenHistory[0].Parameters);
+		Assert.Equal(new object[] { "search" }, PSScreenManager.ScreenHistory[1].Parameters);
+
+		PSScreenManager.ClosePopupsAndBackOnFocus();
+		FrameLoop.RunFrame();
+
+		Assert.True(search == null);
+		Assert.NotNull(manager.Focus);
+		Assert.Single(PSScreenManager.ScreenHistory);
+		Assert.Equal(new object[] { "friends" }, PSScreenManager.ScreenHistory[0].Parameters);
+	}
+
+	[Fact]
+	public void ReopeningAScreenMovesItToTheTopOfTheHistory()
+	{
+		Scene();
+		PSScreenManager.ShowScreen<AllFriendsScreen>("friends");
+		PSScreenManager.ShowScreen<AllFriendsScreen>("search");
+
+		PSScreenManager.ShowScreen<AllFriendsScreen>("friends");
+
+		Assert.Equal(2, PSScreenManager.ScreenHistory.Count);
+		Assert.Equal(new object[] { "search" }, PSScreenManager.ScreenHistory[0].Parameters);
+		Assert.Equal(new object[] { "friends" }, PSScreenManager.ScreenHistory[1].Parameters);
+	}
+
+	[Fact]
+	public void PopupOpensOverTheFocusedScreenAndClosesWithIt()
+	{
+		var manager = Scene();
+		var friends = PSScreenManager.ShowScreen<AllFriendsScreen>();
+
+		var info = PSScreenManager.ShowPopup<HomeScreenInfo>();
+
+		Assert.NotNull(info);
+		Assert.Same(manager.PopupCanvas, info.transform.parent);
+		Assert.Same(friends, info.ParentScreen);
+		Assert.Same(info, PSScreenManager.GetTopMostBaseScreen());
+		Assert.True(manager.IsAnyPopupVisibleOnCurrentScreen());
+
+		PSScreenManager.ShowScreen<AllFriendsScreen>("search");
+		FrameLoop.RunFrame();
+
+		Assert.True(info == null);
+		Assert.False(manager.IsAnyPopupVisibleOnCurrentScreen());
+	}
+
+	[Fact]
+	public void APopupIsRefusedWithoutAScreenInFocus()
+	{
+		Scene();
+
+		Assert.Null(PSScreenManager.ShowPopup<HomeScreenInfo>());
+	}
+}
