@@ -52,6 +52,35 @@ public static class Part5Fixture
 	/// <summary>Util keeps the save folder it first read; each test has its own, so point Util at this test's.</summary>
 	public static void FreshSaves() => SetStatic(typeof(Util), "persistentDataPath", null);
 
+	/// <summary>The shipped asset bundles (folders under streaming assets), loaded afresh from this test's folder.</summary>
+	public static void Bundles(params string[] names)
+	{
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		foreach (var name in names) System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, name));
+	}
+
+	/// <summary>The toaster prefab from the shipped "common" bundle and the canvas it shows on (Toaster.instance is the last shown).</summary>
+	public static void Toasters(UIController ui)
+	{
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, "common"));
+		AssetBundle.RegisterPrefab("Toaster", go =>
+		{
+			var toaster = go.AddComponent<Toaster>();
+			go.AddComponent<CanvasGroup>();
+			toaster.toasterText = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
+			toaster.toasterText.transform.SetParent(go.transform);
+			foreach (var kind in new[] { "success", "error", "warning", "info" })
+			{
+				var child = new GameObject(kind);
+				child.SetActive(false);
+				child.transform.SetParent(go.transform);
+				typeof(Toaster).GetField(kind).SetValue(toaster, child);
+			}
+		});
+		ui.animatingCanvas = new GameObject("AnimatingCanvas");
+		Toaster.instance = null;
+	}
+
 	public static long Now => PSUtil.GetCurrentTimestamp();
 
 	/// <summary>The scene's SoundController with its two sources and the tap clip from the shipped sounds bundle.</summary>

@@ -16,11 +16,9 @@ public class ScreenNavigationTests : GameTest
 	// The login scene's screen manager with its canvases, and the screens' dictionary and prefabs as the bundles ship them.
 	private static ScreenManager Scene()
 	{
-		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		Part5Fixture.Bundles("contentassetbundle", Bundle);
 		PSScreenManager.ScreenHistory.Clear();
 		string content = Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
-		Directory.CreateDirectory(content);
-		Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, Bundle));
 		Type[] screens = { typeof(AllFriendsScreen), typeof(HomeScreenInfo) };
 		string Quote(string s) => "\"" + s + "\"";
 		File.WriteAllText(Path.Combine(content, "screenManagerDictionary.asset"),
