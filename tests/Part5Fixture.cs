@@ -100,3 +100,14 @@ public static class Part5Fixture
 		return sound;
 	}
 }
+
+/// <summary>Tests that load the shipped bundles from their own folder: the loader's bundle cache is dropped afterwards,
+/// so later tests do not read bundles from this test's deleted folder.</summary>
+public abstract class Part5BundleTest : GameTest, System.IDisposable
+{
+	public new void Dispose()
+	{
+		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		base.Dispose();
+	}
+}

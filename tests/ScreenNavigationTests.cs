@@ -4,7 +4,7 @@ using UnityEngine;
 using WellaLor;
 using Xunit;
 
-public class ScreenNavigationTests : GameTest
+public class ScreenNavigationTests : Part5BundleTest
 {
 	private const string Bundle = "navscreens";
 
@@ -34,6 +34,7 @@ public class ScreenNavigationTests : GameTest
 		var ads = new GameObject("AdNetwork");
 		ads.SetActive(false);
 		AdNetwork.instance = ads.AddComponent<AdNetwork>();
+		AdNetwork.isSdkInitialised = false;   // the ads SDK is not up yet: no banner work
 		Part5Fixture.Sound();
 
 		var go = new GameObject("ScreenManager");
