@@ -108,6 +108,9 @@ public abstract class Part5BundleTest : GameTest, System.IDisposable
 	public new void Dispose()
 	{
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
+		CleanUp();
 		base.Dispose();
 	}
+
+	protected virtual void CleanUp() { }
 }

@@ -19,7 +19,7 @@ public class ScreenNavigationTests : Part5BundleTest
 		Part5Fixture.Bundles("contentassetbundle", Bundle);
 		PSScreenManager.ScreenHistory.Clear();
 		string content = Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
-		Type[] screens = { typeof(AllFriendsScreen), typeof(HomeScreenInfo) };
+		Type[] screens = { typeof(AllFriendsScreen), typeof(HomeScreenInfo), typeof(D0ftueNextMoveIntro) };
 		string Quote(string s) => "\"" + s + "\"";
 		File.WriteAllText(Path.Combine(content, "screenManagerDictionary.asset"),
 			"{\"m_Script\":\"WellaLor.ScreenManagerDictionaryScriptableObject\",\"keys\":[" +
@@ -28,6 +28,7 @@ public class ScreenNavigationTests : Part5BundleTest
 			string.Join(",", Array.ConvertAll(screens, t => Quote(Bundle))) + "]}");
 		Prefab<AllFriendsScreen>();
 		Prefab<HomeScreenInfo>();
+		Prefab<D0ftueNextMoveIntro>();
 
 		var ui = Part5Fixture.UIController();
 		ui.mainCanvas = new GameObject("Canvas");
@@ -114,5 +115,36 @@ public class ScreenNavigationTests : Part5BundleTest
 		Scene();
 
 		Assert.Null(PSScreenManager.ShowPopup<HomeScreenInfo>());
+	}
+
+	[Fact]
+	public void TutorialActionShowsItsPopupAndLaterHidesIt()
+	{
+		var manager = Scene();
+		PSScreenManager.ShowScreen<AllFriendsScreen>();
+		var sequencesGo = new GameObject("ActionSequenceManager");
+		sequencesGo.SetActive(false);
+		ActionSequenceManager.instance = sequencesGo.AddComponent<ActionSequenceManager>();
+		var runner = new GameObject("GameActionsExecutor").AddComponent<GameActionExecutor>();
+
+		var show = ScriptableObject.CreateInstance<ShowPopupScreenAction>();
+		show.param1 = ShowPopupScreenAction.D0FTUE_NEXT_MOVE_POPUP;
+		show.param2 = ShowPopupScreenAction.SHOW;
+		bool done = false;
+		show.GameActionCompleted += () => done = true;
+		runner.StartCoroutine(show.GameActionLogicEnumerator());
+
+		Assert.True(done);
+		var popup = Assert.IsType<D0ftueNextMoveIntro>(ActionSequenceManager.instance.CurrentlyShownPopupScreen);
+		Assert.Same(popup, PSScreenManager.GetTopMostBaseScreen());
+
+		var hide = ScriptableObject.CreateInstance<ShowPopupScreenAction>();
+		hide.param1 = ShowPopupScreenAction.D0FTUE_NEXT_MOVE_POPUP;
+		hide.param2 = "hide";
+		runner.StartCoroutine(hide.GameActionLogicEnumerator());
+		FrameLoop.RunFrame();
+
+		Assert.True(popup == null);
+		Assert.False(manager.IsAnyPopupVisibleOnCurrentScreen());
 	}
 }

@@ -32,6 +32,15 @@ public class StoreV3Tests : Part5BundleTest
 		return panelButton;
 	}
 
+	// The store manager fills its static package lists once a process, as the player starts it once:
+	// drop them so a later test's store manager starts as in a new process.
+	protected override void CleanUp()
+	{
+		foreach (var list in new[] { "coinPackagesV2", "coinPackagesV3", "miniStoreCoinIds", "bubblePopIapIds", "subscriptionPackages" })
+			((System.Collections.IDictionary)typeof(IAPManager).GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+		Part5Fixture.SetStatic(typeof(IAPManager), "m_StoreController", null);
+	}
+
 	[Fact]
 	public void CoinPackIsGrantedOnlyOnceTheStoreCompletesThePayment()
 	{
