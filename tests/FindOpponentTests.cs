@@ -65,4 +65,36 @@ public class FindOpponentTests : GameTest
 
 		Assert.Equal(new[] { "p1", "p2", "p3", "p4" }, ui.randomPlayersFromServer.list.Select(p => p.GetField("r").str).OrderBy(r => r));
 	}
+
+	[Theory]
+	[InlineData(4 * 86400, true)]   // away over three days: welcome back
+	[InlineData(2 * 86400, false)]
+	public void WelcomeBackAfterThreeDaysAway(long away, bool welcomed)
+	{
+		ReturningPlayer.instance = null;
+		Game.LastLaunchTime = Part5Fixture.Now - away;
+
+		Assert.Equal(welcomed, ReturningPlayer.CheckForReturningPlayer());
+	}
+
+	// After a turn on the board against a real opponent, offer to start more games.
+	[Theory]
+	[InlineData("opp", 4, false, 0, true)]
+	[InlineData("opp", 3, false, 0, false)]    // too early
+	[InlineData("%BOT%", 6, false, 0, false)]  // a bot game
+	[InlineData("opp", 6, true, 0, false)]     // in cooldown
+	[InlineData("opp", 6, false, 1, false)]    // a game is waiting for the player's move
+	public void StartMoreGamesOffer(string opponent, int turns, bool cooldown, int gamesWaiting, bool offered)
+	{
+		Scene();
+		UIController.ymList = new List<MultiPlayerGame>();
+		for (int i = 0; i < gamesWaiting; i++) UIController.ymList.Add(new MultiPlayerGame());
+		GameController.currentGame = new MultiPlayerGame { Player1RefId = "me", Player2RefId = opponent };
+		GameController.IsStartMoreGamesPopupInCd = cooldown;
+		Part5Fixture.SetTotalTurnCount(turns);
+		Game.Created = (Part5Fixture.Now - 5 * 86400).ToString();   // installed days ago: no install-day offer
+
+		Assert.Equal(offered, StartMoreGames.CanShowStartMoreGamesPopup());
+		GameController.currentGame = null;
+	}
 }
