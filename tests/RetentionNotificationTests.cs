@@ -75,4 +75,22 @@ public class RetentionNotificationTests : GameTest
 
 		Assert.Equal(flagKept, PlayerPrefs.HasKey("CHECK_D1_NON_RETURNER"));
 	}
+
+	[Fact]
+	public void InstallDayPlayersGetABotGameNotificationForElevenTomorrow()
+	{
+		var ui = NewPlayer(100);
+		PlayerPrefs.SetInt("CHECK_D1_NON_RETURNER", 1);
+		var handler = LocalNotifHandler.instance;
+		var stored = (List<KeyValuePair<string, string>>)Part5Fixture.GetField(handler, "localNotifInfo");
+		stored.Clear();
+
+		Segmentation.CheckAndScheduleD1NonReturnerNotif();
+
+		var entry = Assert.Single(stored);
+		Assert.Contains("MP_BOT_GAME_START", entry.Value);
+		long due = Part5Fixture.Now + (long)(System.DateTime.Now.Date.AddDays(1).AddHours(11) - System.DateTime.Now).TotalSeconds;
+		Assert.InRange(long.Parse(entry.Key), due - 2, due + 2);
+		Assert.True(PlayerPrefs.HasKey("CHECK_D1_NON_RETURNER"));
+	}
 }
