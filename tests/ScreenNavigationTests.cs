@@ -19,7 +19,7 @@ public class ScreenNavigationTests : Part5BundleTest
 		Part5Fixture.Bundles("contentassetbundle", Bundle);
 		PSScreenManager.ScreenHistory.Clear();
 		string content = Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
-		Type[] screens = { typeof(AllFriendsScreen), typeof(HomeScreenInfo), typeof(D0ftueNextMoveIntro) };
+		Type[] screens = { typeof(AllFriendsScreen), typeof(HomeScreenInfo), typeof(D0ftueNextMoveIntro), typeof(IosIdfaEmptyPopup) };
 		string Quote(string s) => "\"" + s + "\"";
 		File.WriteAllText(Path.Combine(content, "screenManagerDictionary.asset"),
 			"{\"m_Script\":\"WellaLor.ScreenManagerDictionaryScriptableObject\",\"keys\":[" +
@@ -29,6 +29,7 @@ public class ScreenNavigationTests : Part5BundleTest
 		Prefab<AllFriendsScreen>();
 		Prefab<HomeScreenInfo>();
 		Prefab<D0ftueNextMoveIntro>();
+		Prefab<IosIdfaEmptyPopup>();
 
 		var ui = Part5Fixture.UIController();
 		ui.mainCanvas = new GameObject("Canvas");
@@ -146,5 +147,44 @@ public class ScreenNavigationTests : Part5BundleTest
 
 		Assert.True(popup == null);
 		Assert.False(manager.IsAnyPopupVisibleOnCurrentScreen());
+	}
+
+	[Fact]
+	public void QueuedPopupsShowOneAtATimeInOrder()
+	{
+		var manager = Scene();
+		var screen = PSScreenManager.ShowScreen<AllFriendsScreen>();
+		PopupScreen Kind<T>() where T : PopupScreen { var go = new GameObject(typeof(T).Name); go.SetActive(false); return go.AddComponent<T>(); }
+
+		screen.AddPopupInQueue(Kind<HomeScreenInfo>(), null, true, false);
+		screen.AddPopupInQueue(Kind<D0ftueNextMoveIntro>(), null, true, true);
+		var first = Assert.Single(screen.Popups);
+		Assert.IsType<HomeScreenInfo>(first);
+
+		first.CheckHide();
+		FrameLoop.RunFrame();
+
+		var second = Assert.Single(screen.Popups);
+		Assert.IsType<D0ftueNextMoveIntro>(second);
+		second.CheckHide();
+		FrameLoop.RunFrame();
+		Assert.Empty(screen.Popups);
+	}
+
+	[Theory]
+	[InlineData(true, typeof(HomeScreenInfo))]      // a cooldown popup was just seen: the listed one is dropped
+	[InlineData(false, typeof(IosIdfaEmptyPopup))]  // cooldown over: it shows
+	public void QueuedPopupUnderTheGlobalCooldownIsDroppedWhileItRuns(bool cooling, Type shown)
+	{
+		Scene();
+		var screen = PSScreenManager.ShowScreen<AllFriendsScreen>();
+		PopupScreen Kind<T>() where T : PopupScreen { var go = new GameObject(typeof(T).Name); go.SetActive(false); return go.AddComponent<T>(); }
+		PSScreenManager.lastPopupSeenAt = cooling ? Part5Fixture.Now : 0;
+
+		screen.AddPopupInQueue(Kind<IosIdfaEmptyPopup>(), null, true, false);
+		screen.AddPopupInQueue(Kind<HomeScreenInfo>(), null, true, true);
+
+		Assert.IsType(shown, Assert.Single(screen.Popups));
+		PSScreenManager.lastPopupSeenAt = 0;
 	}
 }
