@@ -75,4 +75,29 @@ public class SettingsAndSoundTests : Part5BundleTest
 
 		Assert.False(sound.soundSourceBackground.isPlaying);
 	}
+
+	[Fact]
+	public void SocialLoginOffersTheServicesNotConnectedAndClosesForASignIn()
+	{
+		Part5Fixture.UIController();
+		Part5Fixture.Sound();
+		new GameObject("AnimationManager").AddComponent<AnimationManager>();
+		var popup = new GameObject("SocialLoginsPopup").AddComponent<SocialLoginsPopup>();
+		Part5Fixture.SetField(popup, "panel", new GameObject("Panel").AddComponent<RectTransform>());
+		Part5Fixture.SetField(popup, "blackOverlay", new GameObject("Overlay").AddComponent<Image>());
+		foreach (var part in new[] { "appleButton", "googleButton", "fbButton", "appleConnected", "googleConnected", "fbConnected" })
+			Part5Fixture.SetField(popup, part, new GameObject(part));
+		GameObject Part(string name) => (GameObject)Part5Fixture.GetField(popup, name);
+
+		popup.Initialize();
+		Assert.True(Part("fbButton").activeSelf);
+		Assert.True(Part("googleButton").activeSelf);
+		Assert.False(Part("fbConnected").activeSelf || Part("googleConnected").activeSelf);
+		Assert.False(Part("appleButton").activeSelf);   // Apple sign-in only on Apple devices
+
+		popup.GoogleConnect();
+		FrameLoop.Run(30);
+
+		Assert.True(popup == null);   // the popup closes for the sign-in
+	}
 }
