@@ -101,9 +101,9 @@ public static class Part5Fixture
 	}
 }
 
-/// <summary>Tests that load the shipped bundles from their own folder: the loader's bundle cache is dropped afterwards,
-/// so later tests do not read bundles from this test's deleted folder.</summary>
-public abstract class Part5BundleTest : GameTest, System.IDisposable
+/// <summary>Part-5 tests that leave process-wide state behind: the asset loader's bundle cache (pointing at this
+/// test's deleted folder) is dropped afterwards, and CleanUp drops whatever else the test set.</summary>
+public abstract class Part5Test : GameTest, System.IDisposable
 {
 	public new void Dispose()
 	{

@@ -4,7 +4,7 @@ using UnityEngine;
 using WellaLor;
 using Xunit;
 
-public class ScreenNavigationTests : Part5BundleTest
+public class ScreenNavigationTests : Part5Test
 {
 	private const string Bundle = "navscreens";
 

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class SettingsAndSoundTests : Part5BundleTest
+public class SettingsAndSoundTests : Part5Test
 {
 	// The settings popup's sound row as laid out in its prefab: an icon and a toggle switch with a knob.
 	private static SettingsPanel Settings()

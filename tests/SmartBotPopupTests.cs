@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class SmartBotPopupTests : Part5BundleTest
+public class SmartBotPopupTests : Part5Test
 {
 	// The sleeping-bot popup as its prefab lays it out, over a scene whose ads SDK has no video to show.
 	private static (SmartBotAnimationPopup popup, Timer timer, UIController ui) SleepingBot()

@@ -4,8 +4,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class SplashSceneTests : GameTest
+public class SplashSceneTests : Part5Test
 {
+	// The splash scene's handler stays subscribed to the static completion event: drop it with the scene.
+	protected override void CleanUp() => Scene.animationComplete = null;
+
 	// Builds the splash scene as it is laid out: Scene on the root, a tips text, a hidden splash panel.
 	private static Scene BuildSplash(bool staticSplash)
 	{

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class StoreV3Tests : Part5BundleTest
+public class StoreV3Tests : Part5Test
 {
 	// A coin-pack card of the store screen as its prefab lays it out, with the scene's loading overlay.
 	private static Button CoinPackCard(int coins)

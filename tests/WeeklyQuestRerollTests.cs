@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class WeeklyQuestRerollTests : Part5BundleTest
+public class WeeklyQuestRerollTests : Part5Test
 {
 	// The re-roll popup as its prefab lays it out, for this week's quest whose first task has an alternate.
 	private static RerollPopup Reroll(int coins)

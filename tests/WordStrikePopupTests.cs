@@ -2,7 +2,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-public class WordStrikePopupTests : Part5BundleTest
+public class WordStrikePopupTests : Part5Test
 {
 	// The confirm popup as its prefab lays it out, over a running Word Strike game.
 	private static ResignPopUp Popup()
