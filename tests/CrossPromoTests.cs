@@ -1,0 +1,75 @@
+using Xunit;
+
+public class CrossPromoTests : Part3Test
+{
+	[Fact]
+	public void GameOverPromoNeedsEnoughGamesThenKeepsItsDailyCap()
+	{
+		LocalSessionDataManager.LoadLocalData();
+		Part3Game.Experiment("pspn_game_over", 1);
+		Part3Game.Runtime("pspn_game_over_var1", "-1:-1:2:-1:-1:2:-1:-1:-1:1:1:50");
+
+		LocalSessionDataManager.GameCompleteCountSinceLastXpromoView = 1;
+		Assert.False(GameOverXpromo.TriggersForGameOverXpromo());
+		LocalSessionDataManager.GameCompleteCountSinceLastXpromoView = 2;
+		Assert.True(GameOverXpromo.TriggersForGameOverXpromo());
+		Assert.True(GameOverXpromo.EligibilitiesForGameOverXpromo());
+
+		LocalSessionDataManager.UpdateDataAfterGameOverXpromoView();
+		LocalSessionDataManager.GameCompleteCountSinceLastXpromoView = 1;
+		Assert.False(GameOverXpromo.EligibilitiesForGameOverXpromo());
+		LocalSessionDataManager.GameCompleteCountSinceLastXpromoView = 2;
+		Assert.True(GameOverXpromo.TriggersForGameOverXpromo());
+		Assert.False(GameOverXpromo.EligibilitiesForGameOverXpromo());
+		Assert.Equal(50, GameOverXpromo.RewardValueForGameOverXpromo);
+	}
+
+	[Theory]
+	[InlineData(false, true)]
+	[InlineData(true, false)]
+	public void PromoIsLimitedToTheConfiguredPayerGroup(bool isPayer, bool eligible)
+	{
+		LocalSessionDataManager.LoadLocalData();
+		Game.IsPayer = isPayer;
+		Part3Game.Experiment("pspn_game_over", 2);
+		Part3Game.Runtime("pspn_game_over_var2", "-1:-1:1:-1:-1:0:-1:-1:-1:-1:-1:50");
+
+		Assert.Equal(eligible, GameOverXpromo.EligibilitiesForGameOverXpromo());
+	}
+}
+
+public class InstagramPopupTests : Part3Test
+{
+	[Theory]
+	[InlineData(-1, 0, true)]
+	[InlineData(1, 1, false)]
+	[InlineData(2, 1, true)]
+	[InlineData(3, 3, false)]
+	[InlineData(8, 20, true)]
+	public void FollowPopupWaitsOneDayMorePerViewUpToAWeek(int daysAgo, int views, bool shown)
+	{
+		Game.Created = (PSUtil.GetCurrentTimestamp() - 30 * 86400).ToString();
+		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)Part3Fields.GetStatic(typeof(Quests), "questProgressMap");
+		quests.Clear();
+		quests["ig"] = new Quests.QuestCenterParsedQuestData { Id = "ig", QcQuestType = Quests.QuestCenterQuestType.followInstagram };
+		Game.InstagramPopupDataString = daysAgo < 0 ? "" : (PSUtil.GetCurrentTimestamp() - daysAgo * 86400) + ":" + views;
+
+		Assert.Equal(shown, InstagramQuestManager.CanShowPopup());
+	}
+
+	[Fact]
+	public void ViewIsCountedAndBlocksTheRestOfTheDay()
+	{
+		Game.Created = (PSUtil.GetCurrentTimestamp() - 30 * 86400).ToString();
+		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)Part3Fields.GetStatic(typeof(Quests), "questProgressMap");
+		quests.Clear();
+		quests["ig"] = new Quests.QuestCenterParsedQuestData { Id = "ig", QcQuestType = Quests.QuestCenterQuestType.followInstagram };
+		Game.InstagramPopupDataString = (PSUtil.GetCurrentTimestamp() - 5 * 86400) + ":2";
+		Assert.True(InstagramQuestManager.CanShowPopup());
+
+		InstagramQuestManager.SetPopupViewFields();
+
+		Assert.EndsWith(":3", Game.InstagramPopupDataString);
+		Assert.False(InstagramQuestManager.CanShowPopup());
+	}
+}
