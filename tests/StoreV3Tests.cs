@@ -82,4 +82,63 @@ public class StoreV3Tests : Part5Test
 
 		Assert.Equal(canClaim, StoreV3FreeRewardCard.CanWatchRewardedVideoForPowerups());
 	}
+
+	// A power-up card of the store screen with the power-up counters above it, as the prefab lays them out.
+	private static StoreScreenV3Card PowerupCard(PowerupTypes type)
+	{
+		Part5Fixture.Bundles("popupassetbundle", "common");
+		var ui = Part5Fixture.UIController();
+		Part5Fixture.Toasters(ui);
+		Part5Fixture.Sound();
+		var countersGo = new GameObject("PowerupsContainer");
+		countersGo.SetActive(false);
+		var counters = countersGo.AddComponent<PowerupsContainer>();
+		foreach (var pos in new[] { "wordRadarPowerup", "superSwapPowerup", "alliancePowerUp" })
+		{
+			var go = new GameObject(pos);
+			go.AddComponent<RectTransform>();
+			Part5Fixture.SetField(counters, pos, go);
+		}
+		var card = new GameObject("StoreScreenV3Card").AddComponent<StoreScreenV3Card>();
+		card.panelAction = new GameObject("Panel").AddComponent<Button>();
+		card.action = new GameObject("Buy").AddComponent<Button>();
+		card.actionText = new GameObject("Price").AddComponent<WELRERENText>();
+		card.art = new GameObject("Art").AddComponent<WELRERENImage>();
+		card.title = new GameObject("Title").AddComponent<WELRERENText>();
+		card.info = new GameObject("Info").AddComponent<WELRERENText>();
+		var store = new GameObject("StoreScreenV3");
+		store.SetActive(false);
+		card.Init(type, store.AddComponent<StoreScreenV3>(), counters);
+		return card;
+	}
+
+	[Fact]
+	public void PowerUpsAreBoughtWithCoinsAtTheShownPrice()
+	{
+		var card = PowerupCard(PowerupTypes.WordRadar);
+		int price = int.Parse(card.actionText.text);
+		Economy.AddCash(price + 5 - Economy.TotalCash);
+		int radars = Game.PowerupWordRadarCount;
+		Assert.Equal("Word Radar", card.title.text);
+
+		card.action.onClick.Invoke();
+
+		Assert.Equal(5, Economy.TotalCash);
+		Assert.Equal(radars + 3, Game.PowerupWordRadarCount);
+	}
+
+	[Fact]
+	public void PowerUpsNeedEnoughCoins()
+	{
+		var card = PowerupCard(PowerupTypes.SuperSwap);
+		int price = int.Parse(card.actionText.text);
+		Economy.AddCash(price - 1 - Economy.TotalCash);
+		int swaps = Game.PowerupSuperSwapCount;
+
+		card.panelAction.onClick.Invoke();
+
+		Assert.Equal(price - 1, Economy.TotalCash);
+		Assert.Equal(swaps, Game.PowerupSuperSwapCount);
+		Assert.StartsWith("Insufficient coins", Toaster.instance.toasterText.text);
+	}
 }
