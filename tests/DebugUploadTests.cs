@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-public class DebugUploadTests : GameTest
+public class DebugUploadTests : Part5Test
 {
 	// Constants reads the upload address once, so it points at this machine before any test touches Constants.
 	private static string uploadUrl;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-public class FindOpponentTests : GameTest
+public class FindOpponentTests : Part5Test
 {
 	// refid:name:picture:last active:t:nopg, then (full profiles) elo:case:display:score:games:expected:ngp:avatar.
 	private const string Players =

@@ -4,7 +4,7 @@ using Xunit;
 using States = StateMachine.MiniGameStateMachineManager.GameStates;
 using Events = StateMachine.MiniGameStateMachineManager.Events;
 
-public class MiniGameStateMachineTests : GameTest
+public class MiniGameStateMachineTests : Part5Test
 {
 	[Fact]
 	public void NewGameStartsOnThePlayersTurnAndTurnsPassBetweenPlayerAndBot()

@@ -20,6 +20,9 @@ public static class Part5Fixture
 	/// (the whole login start) is not run: issue 13's tests cover that.</summary>
 	public static UIController UIController()
 	{
+		// A fresh scene: only its own objects listen for economy refreshes, not those of scenes torn down before.
+		GameEvents.OnQuickRefreshEconomy = null;
+		GameEvents.OnRefreshEconomyWithAnim = null;
 		var go = new GameObject("UIController");
 		go.SetActive(false);
 		var ui = go.AddComponent<UIController>();
@@ -101,14 +104,30 @@ public static class Part5Fixture
 	}
 }
 
-/// <summary>Part-5 tests that leave process-wide state behind: the asset loader's bundle cache (pointing at this
-/// test's deleted folder) is dropped afterwards, and CleanUp drops whatever else the test set.</summary>
+/// <summary>Part-5 tests: the game keeps much of its state in statics for the whole process, so the values these
+/// tests change that other areas read are put back afterwards, and the asset loader's bundle cache (pointing at
+/// this test's deleted folder) is dropped. CleanUp drops whatever else a test set.</summary>
 public abstract class Part5Test : GameTest, System.IDisposable
 {
+	private readonly bool adsUp = AdNetwork.isSdkInitialised;
+	private readonly long freePowerupAt = Game.LastPowerupRewardVideoWatchTime;
+	private readonly WeeklyQuest weeklyQuest = WeeklyQuests.CurrentQuest;
+	private readonly int cash = Economy.TotalCash;
+	private readonly int turns = Game.TotalTurnCount;
+	private readonly bool payer = Game.IsPayer;
+	private readonly string syncId = UserWrapper.SyncId;
+
 	public new void Dispose()
 	{
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
 		CleanUp();
+		AdNetwork.isSdkInitialised = adsUp;
+		Game.LastPowerupRewardVideoWatchTime = freePowerupAt;
+		WeeklyQuests.CurrentQuest = weeklyQuest;
+		Economy.AddCash(cash - Economy.TotalCash);
+		Part5Fixture.SetTotalTurnCount(turns);
+		Game.IsPayer = payer;
+		UserWrapper.SyncId = syncId;
 		base.Dispose();
 	}
 

@@ -1,6 +1,6 @@
 using Xunit;
 
-public class PopupRulesTests : GameTest
+public class PopupRulesTests : Part5Test
 {
 	// Notification-permission prompt: seenAtTurn/seenAgo 0 mean never seen; installedAgo is seconds since first launch.
 	[Theory]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Quests;
 
-public class QuestCenterTests : GameTest
+public class QuestCenterTests : Part5Test
 {
 	// The saved quest state and quest configs as a previous session left them (dollar value 10).
 	private static void SavedQuests(string currentQuests, string inGameProgress = "{}")

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class RateAppTests : GameTest
+public class RateAppTests : Part5Test
 {
 	private const long Day = 86400;
 

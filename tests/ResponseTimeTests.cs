@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class ResponseTimeTests : GameTest
+public class ResponseTimeTests : Part5Test
 {
 	// Bronze 3, silver 6, gold 9, bonus 12 points; penalties bronze 1, silver 2, gold 3, forfeit 5, bonus 4.
 	private static ResponseTimeTraining StartTraining(int total, int daily)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class RetentionNotificationTests : GameTest
+public class RetentionNotificationTests : Part5Test
 {
 	private static UIController NewPlayer(long installedAgo)
 	{

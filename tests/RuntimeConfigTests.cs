@@ -1,6 +1,6 @@
 using Xunit;
 
-public class RuntimeConfigTests : GameTest
+public class RuntimeConfigTests : Part5Test
 {
 	[Fact]
 	public void SyncReplyStoresRuntimesSavesThemAndRaisesLoaded()

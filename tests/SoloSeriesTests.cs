@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class SoloSeriesTests : GameTest
+public class SoloSeriesTests : Part5Test
 {
 	private static SoloPlayManagerData FreshSeries(int experiment, int level)
 	{
@@ -43,6 +43,7 @@ public class SoloSeriesTests : GameTest
 		SoloPlayManager.WonGame();
 
 		Assert.Equal(completed, SoloPlayManager.IsSoloPlaySeriesCompleted);
+		FrameLoop.Run(60 * 9);   // let the delayed level reward land within this test
 	}
 
 	[Fact]

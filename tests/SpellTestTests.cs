@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class SpellTestTests : GameTest
+public class SpellTestTests : Part5Test
 {
 	// ad_mini: show-all:gaps:puzzles per round:seconds:auto-popup:quest rewards:campaigns:creatives:networks:expiry hours.
 	private static void FreshSpellTest(string runtime)

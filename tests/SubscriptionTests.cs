@@ -1,6 +1,6 @@
 using Xunit;
 
-public class SubscriptionTests : GameTest
+public class SubscriptionTests : Part5Test
 {
 	[Fact]
 	public void SubscriberStateIsSavedAndLoadedAtStart()

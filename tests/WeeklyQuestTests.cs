@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-public class WeeklyQuestTests : GameTest
+public class WeeklyQuestTests : Part5Test
 {
 	private static long ThisWeek() => Util.GetCurWeekMondayTimestamp(new DateTime(1970, 1, 1).AddSeconds(Game.ServerTime));
 
