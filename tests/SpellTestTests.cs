@@ -52,6 +52,7 @@ public class SpellTestTests : Part5Test
 	public void ExpiredRoundCountsAMissAndTwoMissesEndTheOffer()
 	{
 		FreshSpellTest("1:2$5:3:40:3:0::::36");
+		Part5Fixture.SetTotalTurnCount(10);   // a new player, under the classic-game move limit
 		Part5Fixture.Clock();
 		Game.ServerTime = Part5Fixture.Now;
 		var data = SpellTestManager.ManagerData;
