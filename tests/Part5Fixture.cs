@@ -116,6 +116,10 @@ public abstract class Part5Test : GameTest, System.IDisposable
 	private readonly int turns = Game.TotalTurnCount;
 	private readonly bool payer = Game.IsPayer;
 	private readonly string syncId = UserWrapper.SyncId;
+	private readonly long lastLaunch = Game.LastLaunchTime;
+	private readonly string created = Game.Created;
+	private readonly bool subscriber = Game.IsSubscriber;
+	private readonly bool ruxFlows = LocalSessionDataManager.RuxFlowsEnabled;
 
 	public new void Dispose()
 	{
@@ -128,6 +132,10 @@ public abstract class Part5Test : GameTest, System.IDisposable
 		Part5Fixture.SetTotalTurnCount(turns);
 		Game.IsPayer = payer;
 		UserWrapper.SyncId = syncId;
+		Game.LastLaunchTime = lastLaunch;
+		Game.Created = created;
+		Game.IsSubscriber = subscriber;
+		LocalSessionDataManager.RuxFlowsEnabled = ruxFlows;
 		base.Dispose();
 	}
 
