@@ -43,6 +43,7 @@ public static partial class Game {
 
     /// <summary>Loads the locally saved game data of the current user. False when there is none for this user.</summary>
     public static bool LoadGameData() {
+        CreateEmptyCollections();
         string text = Util.LoadTextFromFile(GAME_DATA_FILENAME, true);
         if (string.IsNullOrEmpty(text)) {
             return false;
@@ -76,6 +77,16 @@ public static partial class Game {
         }
         // Runs the field initialisers again.
         typeof(Game).TypeInitializer.Invoke(null, null);
+        CreateEmptyCollections();
+    }
+
+    /// <summary>A new player's stored texts, lists, sets and maps start empty, not null.</summary>
+    static void CreateEmptyCollections() {
+        foreach (var f in SavedFields()) {
+            if (f.GetValue(null) == null) {
+                f.SetValue(null, f.FieldType == typeof(string) ? "" : Activator.CreateInstance(f.FieldType));
+            }
+        }
     }
 
     public static void ResetProfileParameters() {

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game server on this machine: answers the game's encrypted POSTs (msg=&amp;ts=&amp;e=2) with a
+/// reply the test writes, encrypted with the same key, and keeps the decrypted requests.
+/// </summary>
+public sealed class ProfileTestServer : IDisposable
+{
+	// Constants reads GAME_SERVER_URL once: point it at this machine before any test touches it.
+	[ModuleInitializer]
+	internal static void PointGameServerHere()
+	{
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+		{
+			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/");
+		}
+	}
+
+	private readonly HttpListener listener = new HttpListener();
+	private readonly Func<JSONObject, string> answer;
+	public readonly List<JSONObject> Requests = new List<JSONObject>();
+
+	public ProfileTestServer(Func<JSONObject, string> answer)
+	{
+		this.answer = answer;
+		listener.Prefixes.Add(Constants.GAME_SERVER);
+		listener.Start();
+		new Thread(Serve) { IsBackground = true }.Start();
+	}
+
+	private void Serve()
+	{
+		while (listener.IsListening)
+		{
+			HttpListenerContext ctx;
+			try { ctx = listener.GetContext(); } catch (Exception) { return; }
+			string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+			var form = System.Web.HttpUtility.ParseQueryString(body);
+			long ts = long.Parse(form["ts"]);
+			var request = new JSONObject(EncryptionUtil.DecryptData(Convert.FromBase64String(form["msg"]), ts));
+			lock (Requests) Requests.Add(request);
+			byte[] reply = Encoding.UTF8.GetBytes(Convert.ToBase64String(EncryptionUtil.Encrypt(answer(request), ts)));
+			ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+			ctx.Response.Close();
+		}
+	}
+
+	public void Dispose()
+	{
+		listener.Close();
+	}
+}
+
+public class GameProfileTests : GameTest
+{
+	private const string RefId = "profile-user";
+
+	public GameProfileTests()
+	{
+		UserWrapper.SyncId = RefId;
+		Game.syncInProgress = false;
+		Part2Kit.ProfileScene();
+		// At start the game loads the saved profile; a new player has none.
+		Assert.False(Game.LoadGameData());
+	}
+
+	/// <summary>The sync reply's "d" as the server writes it: the stored profile as an escaped JSON string.</summary>
+	internal static string SyncReply(string refid, bool syncAhead, string gameFields)
+	{
+		string game = "{\"refid\":\"" + refid + "\",\"c\":1600000000,\"ls\":1700000000,\"nm\":\"Server Name\"" + gameFields + "}";
+		return "{\"s\":true,\"c\":\"game\",\"a\":\"sync\",\"d\":{\"syncAhead\":\"" + (syncAhead ? "true" : "false") +
+			"\",\"game\":\"" + game.Replace("\"", "\\\"") + "\"}}";
+	}
+
+	private const string Stats = ",\"tws\":900,\"twp\":60,\"hs\":320,\"dgc\":1,\"lgc\":4,\"wgc\":7,\"tcgc\":12,\"stcg\":2400," +
+		"\"pp\":3,\"ttc\":150,\"bw\":0,\"bws\":0,\"lwi\":0,\"lwl\":0,\"lws\":0,\"csh\":110";
+
+	[Fact]
+	public void SaveGoesToServerAndItsSyncReplyRestoresTheProfile()
+	{
+		var conn = new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();
+		conn.nativeSwitch = false;
+		Economy.Load(new JSONObject("{\"csh\":\"100\",\"cshi\":\"30\",\"cshd\":\"10\",\"cshit\":\"0\",\"cshdt\":\"0\"}"));
+		Game.TotalTurnCount = 5;
+		using (var server = new ProfileTestServer(req => SyncReply(RefId, true, Stats)))
+		{
+			Game.syncToServer(true);
+			Assert.True(Part2Kit.RunUntil(() => !Game.syncInProgress));
+
+			JSONObject sent = server.Requests[0];
+			Assert.Equal("game", sent.GetField("c").str);
+			Assert.Equal("save", sent.GetField("a").str);
+			Assert.Equal("5", sent.GetField("d").GetField("ttc").str);
+			Assert.Equal("100", sent.GetField("d").GetField("csh").str);
+		}
+
+		Assert.False(Game.syncInProgress);
+		Assert.Equal("Server Name", Game.Name);
+		Assert.Equal(150, Game.TotalTurnCount);
+		Assert.Equal(320, Game.HighestScore);
+		Assert.Equal(7, Game.WinValue);
+		// The client's 100 + 30 - 10 beats the server's 110, and the pending changes are folded in.
+		Assert.Equal(120, Economy.Cash);
+		Assert.Equal(120, Economy.TotalCash);
+		Assert.Equal(1700000000, TimeManager.ServerTime);
+	}
+
+	[Fact]
+	public void SyncReplyForAnotherAccountIsRejected()
+	{
+		Game.TotalTurnCount = 5;
+		Game.syncInProgress = true;
+
+		Game.responseHandler(SyncReply("someone-else", true, Stats));
+
+		Assert.False(Game.syncInProgress);
+		Assert.Equal(5, Game.TotalTurnCount);
+	}
+
+	[Fact]
+	public void PullSyncKeepsLocalStats()
+	{
+		Game.TotalTurnCount = 5;
+
+		Game.responseHandler(SyncReply(RefId, false, Stats));
+
+		Assert.Equal("Server Name", Game.Name);
+		Assert.Equal(5, Game.TotalTurnCount);
+	}
+
+	[Fact]
+	public void DeclinesAboveTheBenchmarkStartTheCooldown()
+	{
+		Game.HistoricalAcceptRejectList.Clear();
+		var coolDown = typeof(Game).GetField("coolDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		coolDown.SetValue(null, false);
+		Game.RecordAccept();
+		for (int i = 0; i < 7; i++) Game.RecordDecline();
+		Assert.False((bool)coolDown.GetValue(null));
+
+		// The history keeps the last nine answers; the share is out of ten.
+		for (int i = 0; i < 5; i++) Game.RecordDecline();
+		Assert.Equal(9, Game.HistoricalAcceptRejectList.Count);
+		Assert.Equal(0.9f, Game.GetDeclinePercentage(), 3);
+		Assert.True((bool)coolDown.GetValue(null));
+		coolDown.SetValue(null, false);
+	}
+}
