@@ -13,8 +13,7 @@ public class ExperimentTests : GameTest
 		ExperimentWrapper.Reset();
 		Part2Kit.UseThisTestsFolder();
 		new GameObject("WeeklyQuests").AddComponent<WeeklyQuests>();
-		// Requests the handler sends go to the native bridge, which is silent off Android.
-		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>().nativeSwitch = true;
+		Part2Kit.SilentConnection();
 	}
 
 	private static void ForgetExperiments()

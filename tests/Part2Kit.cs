@@ -24,6 +24,14 @@ public static class Part2Kit
 		return until();
 	}
 
+	/// <summary>The scene's connection, its requests handed to the native bridge, which is silent off Android.</summary>
+	public static ConnectionWrapper SilentConnection()
+	{
+		var conn = new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();
+		conn.nativeSwitch = true;
+		return conn;
+	}
+
 	/// <summary>Scene singletons the profile code reads through their instance.</summary>
 	public static void ProfileScene()
 	{
