@@ -32,6 +32,41 @@ public static class Part2Kit
 		return conn;
 	}
 
+	/// <summary>
+	/// The word list as the game loads it from its content bundle: these words (score 120 each) and
+	/// all their prefixes, no explicit words.
+	/// </summary>
+	public static void Dictionary(params string[] words)
+	{
+		var holder = new GameObject("WarsAssetLoader");
+		holder.SetActive(false);
+		var loader = holder.AddComponent<WarsAssetLoader>();
+		WarsAssetLoader.instance = loader;
+		var prefixes = new System.Collections.Generic.HashSet<string>();
+		foreach (string w in words)
+			for (int i = 1; i <= w.Length; i++) prefixes.Add(w.Substring(0, i));
+		var prefixList = ScriptableObject.CreateInstance<StringListScriptableObject>();
+		prefixList.arr = new System.Collections.Generic.List<string>(prefixes).ToArray();
+		var explicitList = ScriptableObject.CreateInstance<StringListScriptableObject>();
+		explicitList.arr = new string[0];
+		typeof(WarsAssetLoader).GetField("prefixScriptableObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(loader, prefixList);
+		typeof(WarsAssetLoader).GetField("explicitWordsScriptableObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(loader, explicitList);
+		var dictionary = ScriptableObject.CreateInstance<DictionaryScriptableObject>();
+		dictionary.words = words;
+		dictionary.scores = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(120, words.Length));
+		WordListManager.LoadWordDictionaryNew(dictionary);
+	}
+
+	/// <summary>The scene's sound player, its tap sound in a bundle under streaming assets.</summary>
+	public static SoundController Sound()
+	{
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, "part2sounds"));
+		var sound = new GameObject("SoundController").AddComponent<SoundController>();
+		sound.soundSource = sound.gameObject.AddComponent<AudioSource>();
+		sound.tap = new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "part2sounds", AssetName = "tap" };
+		return sound;
+	}
+
 	/// <summary>Scene singletons the profile code reads through their instance.</summary>
 	public static void ProfileScene()
 	{

@@ -336,8 +336,16 @@ public partial class GameController
         CheckAndComputePossibleMoves();
     }
 
+    /// <summary>
+    /// The super swap popup closes: confirmed, the rack is exchanged and the game records it.
+    /// </summary>
     public void DisableSuperSwap(bool swapApplied)
     {
+        if (swapApplied && IsUsersTurn())
+        {
+            ApplySuperSwap();
+            currentGame.PlaySuperSwap();
+        }
         canSwapTiles = false;
         paused = false;
         RefreshHuds();

@@ -1,0 +1,156 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class BoardPopupTests : GameTest
+{
+	private readonly GameController board;
+	private readonly MultiPlayerGame game;
+
+	public BoardPopupTests()
+	{
+		Part2Kit.ProfileScene();
+		UserWrapper.SyncId = "me";
+		Game.LoadGameData();
+		Part2Kit.SilentConnection();
+		Part2Kit.Dictionary("cat", "act", "at", "ta", "tea", "eat", "ate", "rat", "tar", "art");
+		Part2Kit.Sound();
+		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
+		new GameObject("LoadImage").AddComponent<LoadImage>();
+		new GameObject("AnimationManager").AddComponent<AnimationManager>();
+		var hud = new GameObject("GameBoardBottomHUD").AddComponent<GameBoardBottomHUD>();
+		hud.swapConfirmationPanel = new GameObject("swapConfirmationPanel").AddComponent<RectTransform>();
+		hud.swapConfirmationPanel.gameObject.AddComponent<CanvasGroup>();
+		hud.swap = new GameObject("swap").AddComponent<Button>();
+		hud.superSwap = new GameObject("superSwap").AddComponent<Button>();
+
+		board = new GameObject("GameController").AddComponent<GameController>();
+		board.letterTileCanvas = new GameObject("letterTileCanvas");
+		game = new MultiPlayerGame();
+		game.CreateNewGame("opp", "", "Opponent");
+		GameController.currentGame = game;
+		board.UpdateGameBoard(game);
+	}
+
+	/// <summary>A popup prefab as the board scene holds it: inactive, its panel and background set.</summary>
+	private static GameObject Prefab<T>() where T : Component
+	{
+		var go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		var popup = go.AddComponent<T>();
+		var panel = new GameObject("panel").AddComponent<RectTransform>();
+		panel.transform.SetParent(go.transform);
+		var background = new GameObject("background").AddComponent<Image>();
+		background.transform.SetParent(go.transform);
+		typeof(T).GetField("panel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, panel);
+		typeof(T).GetField("popupBackground", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, background);
+		return go;
+	}
+
+	[Fact]
+	public void PassPopupPassesTheTurn()
+	{
+		board.passPopupPrefab = Prefab<GameBoardPassPopup>();
+		board.PassButtonClicked();
+		var popup = Object.FindObjectOfType<GameBoardPassPopup>();
+		Assert.True(board.paused);
+
+		popup.PassButtonClicked();
+		FrameLoop.Run(120);
+
+		Assert.False(game.CheckIfSelfTurn());
+		Assert.False(board.paused);
+		Assert.False(popup);
+	}
+
+	[Fact]
+	public void ClosingThePassPopupKeepsTheTurn()
+	{
+		board.passPopupPrefab = Prefab<GameBoardPassPopup>();
+		board.PassButtonClicked();
+		var popup = Object.FindObjectOfType<GameBoardPassPopup>();
+
+		popup.CloseButtonClicked();
+		FrameLoop.Run(120);
+
+		Assert.True(game.CheckIfSelfTurn());
+		Assert.False(board.paused);
+		Assert.False(popup);
+	}
+
+	[Fact]
+	public void ResignPopupEndsTheGameForTheOpponent()
+	{
+		board.resignPopupPrefab = Prefab<GameBoardResignGamePopup>();
+		board.ResignButtonClicked();
+		var popup = Object.FindObjectOfType<GameBoardResignGamePopup>();
+
+		popup.ResignButtonClicked();
+		FrameLoop.Run(120);
+
+		Assert.True(game.GameOver);
+		Assert.Equal(GameStatus.ResignedP1, game.GameStatus);
+	}
+
+	[Fact]
+	public void ConfirmationDialogAsksBeforePassingAndCancelKeepsTheTurn()
+	{
+		var prefab = new GameObject("GameBoardConfirmationDialog");
+		prefab.SetActive(false);
+		var dialog = prefab.AddComponent<GameBoardConfirmationDialog>();
+		dialog.confirmationDialogText = new GameObject("text").AddComponent<TMPro.TextMeshProUGUI>();
+		dialog.panel = new GameObject("panel");
+		dialog.panel.AddComponent<RectTransform>();
+		dialog.blackOverlay = new GameObject("overlay").AddComponent<Image>();
+		board.confirmationDialogPrefab = prefab;
+
+		board.PassButtonClicked();
+		var shown = Object.FindObjectOfType<GameBoardConfirmationDialog>();
+		Assert.Equal("Would you like to pass your turn?", shown.confirmationDialogText.text);
+		shown.CancelButtonClicked();
+		FrameLoop.Run(120);
+		Assert.True(game.CheckIfSelfTurn());
+		Assert.False(board.paused);
+
+		board.PassButtonClicked();
+		Object.FindObjectOfType<GameBoardConfirmationDialog>().YesButtonClicked();
+		FrameLoop.Run(120);
+		Assert.False(game.CheckIfSelfTurn());
+	}
+
+	[Fact]
+	public void SuperSwapPopupConfirmedGivesANewRackAndKeepsTheTurn()
+	{
+		board.superSwapPrefab = Prefab<GameBoardSuperSwapPopup>();
+		board.superSwapPrefab.GetComponent<GameBoardSuperSwapPopup>().superSwapDottedLines = new GameObject[0];
+		string rack = game.Rack;
+		GameBoardBottomHUD.RaiseOnSuperSwapClicked(game.GameId);
+		var popup = Object.FindObjectOfType<GameBoardSuperSwapPopup>();
+		FrameLoop.Run(60);
+		Assert.True(board.canSwapTiles);
+
+		popup.CloseSuperSwap(true);
+		FrameLoop.Run(120);
+
+		Assert.NotEqual(rack, game.Rack);
+		Assert.Equal(game.TurnCount, game.PowerupSuperSwapTurn);
+		Assert.True(game.CheckIfSelfTurn());
+		Assert.False(board.paused);
+		Assert.False(popup.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void SuperSwapPopupClosedKeepsTheRack()
+	{
+		board.superSwapPrefab = Prefab<GameBoardSuperSwapPopup>();
+		string rack = game.Rack;
+		GameBoardBottomHUD.RaiseOnSuperSwapClicked(game.GameId);
+		FrameLoop.Run(60);
+		Object.FindObjectOfType<GameBoardSuperSwapPopup>().CloseButtonClicked();
+		FrameLoop.Run(120);
+
+		Assert.Equal(rack, game.Rack);
+		Assert.False(board.canSwapTiles);
+	}
+}
