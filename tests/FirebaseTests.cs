@@ -1,0 +1,81 @@
+using Firebase.Crashlytics;
+using UnityEngine;
+using Xunit;
+
+public class FirebaseTests : GameTest
+{
+	public FirebaseTests()
+	{
+		Part2Kit.ProfileScene();
+		UserWrapper.SyncId = "fb-user";
+		Part2Kit.SilentConnection();
+	}
+
+	[Fact]
+	public void BootstrapStartsFirebaseCrashLoggingAndSignIn()
+	{
+		FirebaseDynamicLink.firebaseInitialized = false;
+		lock (Crashlytics.Records) Crashlytics.Records.Clear();
+		FirebaseCrashlyticsManager.Log("before firebase");
+
+		new GameObject("LocalNotifHandler").AddComponent<LocalNotifHandler>();
+		new GameObject("FirebaseNotificationInitializer").AddComponent<FirebaseNotificationInitializer>();
+		new GameObject("FirebaseDynamicLink").AddComponent<FirebaseDynamicLink>();
+		Assert.True(Part2Kit.RunUntil(() => FirebaseDynamicLink.firebaseInitialized));
+		FrameLoop.RunFrame();
+
+		lock (Crashlytics.Records)
+		{
+			Assert.DoesNotContain(Crashlytics.Records, r => r.Contains("before firebase"));
+			Assert.Contains(Crashlytics.Records, r => r.Contains("Firebase init success"));
+		}
+		Assert.Equal("fb-user", Crashlytics.UserId);
+		Assert.NotNull(FirebaseAuthManager.Auth);
+
+		bool signedIn = false;
+		FirebaseAuthManager.AnonymousSignin(() => signedIn = true);
+		Assert.True(Part2Kit.RunUntil(() => signedIn));
+		Assert.NotNull(FirebaseAuthManager.Auth.CurrentUser);
+	}
+
+	[Theory]
+	[InlineData("https://l.example/?data=gna:g1_x:ref", FirebaseDynamicLink.LINK_TYPE_NON_APP_INVITE)]
+	[InlineData("https://l.example/?data=gfna:g1_x:ref", FirebaseDynamicLink.LINK_TYPE_FRIEND_NON_APP_INVITE)]
+	[InlineData("https://l.example/?data=gcna:g1_x:ref", FirebaseDynamicLink.LINK_TYPE_CONTACT_NON_APP_INVITE)]
+	[InlineData("https://l.example/?data=gbna:g1_x:ref", FirebaseDynamicLink.LINK_TYPE_BROADCAST_GAME)]
+	[InlineData("https://l.example/?data=a:b:ref:6&tracker=x", FirebaseDynamicLink.LINK_TYPE_SHARE_DICTIONARY)]
+	[InlineData("https://l.example/?data=a:b:ref:9", FirebaseDynamicLink.LINK_TYPE_MINI_9_GAME)]
+	[InlineData("https://l.example/?data=a:b:ref:4", FirebaseDynamicLink.LINK_TYPE_DEFAULT)]
+	[InlineData("https://l.example/?data=a:b", FirebaseDynamicLink.LINK_TYPE_DEFAULT)]
+	public void LinkTypeComesFromItsData(string link, int type)
+	{
+		Assert.Equal(type, FirebaseDynamicLink.getLinkType(link));
+	}
+
+	[Fact]
+	public void LinkFromIntentIsHeldUntilTheGameIsReady()
+	{
+		var links = new GameObject("FirebaseDynamicLink").AddComponent<FirebaseDynamicLink>();
+		FirebaseDynamicLink.LinkReceived = false;
+		FirebaseDynamicLink.receivedUrl = "";
+		int calls = 0;
+		FirebaseDynamicLink.voidFunction onLink = () => calls++;
+		FirebaseDynamicLink.linkCallback += onLink;
+		try
+		{
+			links.HandleDynamicLinkReceivedManually("a:b");
+			Assert.Equal(0, calls);
+			Assert.False(FirebaseDynamicLink.LinkReceived);
+
+			links.HandleDynamicLinkReceivedManually("a:b:inviter:5");
+			Assert.Equal(1, calls);
+			Assert.True(FirebaseDynamicLink.LinkReceived);
+			Assert.Equal("=a:b:inviter:5", FirebaseDynamicLink.receivedUrl);
+		}
+		finally
+		{
+			FirebaseDynamicLink.linkCallback -= onLink;
+			FirebaseDynamicLink.LinkReceived = false;
+		}
+	}
+}
