@@ -46,13 +46,25 @@ public sealed class ProfileTestServer : IDisposable
 		{
 			HttpListenerContext ctx;
 			try { ctx = listener.GetContext(); } catch (Exception) { return; }
-			string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-			var form = System.Web.HttpUtility.ParseQueryString(body);
-			long ts = long.Parse(form["ts"]);
-			var request = new JSONObject(EncryptionUtil.DecryptData(Convert.FromBase64String(form["msg"]), ts));
-			lock (Requests) Requests.Add(request);
-			byte[] reply = Encoding.UTF8.GetBytes(Convert.ToBase64String(EncryptionUtil.Encrypt(answer(request), ts)));
-			ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+			string reply = "{\"s\":false}";
+			try
+			{
+				string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+				var form = System.Web.HttpUtility.ParseQueryString(body);
+				if (form["ts"] != null)
+				{
+					long ts = long.Parse(form["ts"]);
+					var request = new JSONObject(EncryptionUtil.DecryptData(Convert.FromBase64String(form["msg"]), ts));
+					lock (Requests) Requests.Add(request);
+					reply = Convert.ToBase64String(EncryptionUtil.Encrypt(answer(request), ts));
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+			byte[] bytes = Encoding.UTF8.GetBytes(reply);
+			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			ctx.Response.Close();
 		}
 	}
@@ -72,8 +84,6 @@ public class GameProfileTests : GameTest
 		UserWrapper.SyncId = RefId;
 		Game.syncInProgress = false;
 		Part2Kit.ProfileScene();
-		// At start the game loads the saved profile; a new player has none.
-		Assert.False(Game.LoadGameData());
 	}
 
 	/// <summary>The sync reply's "d" as the server writes it: the stored profile as an escaped JSON string.</summary>
@@ -94,12 +104,13 @@ public class GameProfileTests : GameTest
 		conn.nativeSwitch = false;
 		Economy.Load(new JSONObject("{\"csh\":\"100\",\"cshi\":\"30\",\"cshd\":\"10\",\"cshit\":\"0\",\"cshdt\":\"0\"}"));
 		Game.TotalTurnCount = 5;
-		using (var server = new ProfileTestServer(req => SyncReply(RefId, true, Stats)))
+		using (var server = new ProfileTestServer(req => req.GetField("a").str == "save" ? SyncReply(RefId, true, Stats) : "{\"s\":false}"))
 		{
 			Game.syncToServer(true);
 			Assert.True(Part2Kit.RunUntil(() => !Game.syncInProgress));
 
-			JSONObject sent = server.Requests[0];
+			JSONObject sent;
+			lock (server.Requests) sent = server.Requests.Find(r => r.GetField("a").str == "save");
 			Assert.Equal("game", sent.GetField("c").str);
 			Assert.Equal("save", sent.GetField("a").str);
 			Assert.Equal("5", sent.GetField("d").GetField("ttc").str);

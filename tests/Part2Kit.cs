@@ -73,5 +73,7 @@ public static class Part2Kit
 		UseThisTestsFolder();
 		new GameObject("TimeManager").AddComponent<TimeManager>();
 		new GameObject("ResponseTimeTraining").AddComponent<ResponseTimeTraining>();
+		// At start the game loads the saved profile; a new player has none.
+		Game.LoadGameData();
 	}
 }

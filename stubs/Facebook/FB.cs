@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): FB.Init completes, nobody is logged in,
-// a login or dialog answers cancelled and a Graph call answers an error. Callbacks run at once.
+// a login or dialog answers cancelled and a Graph call answers an error. Callbacks run at once, except
+// the login dialog's, which answers on the next frame as the user closes it.
 using System;
 using System.Collections.Generic;
 
@@ -69,7 +70,9 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             Console.WriteLine("[Facebook] login: cancelled");
-            callback?.Invoke(Result.Cancel());
+            Action answer = null;
+            answer = () => { UnityEngine.FrameLoop.OnTweenStep -= answer; callback?.Invoke(Result.Cancel()); };
+            UnityEngine.FrameLoop.OnTweenStep += answer;
         }
 
         public static void LogOut() => Console.WriteLine("[Facebook] log out");
