@@ -35,7 +35,7 @@ public sealed class ProfileTestServer : IDisposable
 	public ProfileTestServer(Func<JSONObject, string> answer)
 	{
 		this.answer = answer;
-		listener.Prefixes.Add(Constants.GAME_SERVER);
+		listener.Prefixes.Add(Constants.GAME_SERVER.EndsWith("/") ? Constants.GAME_SERVER : Constants.GAME_SERVER + "/");
 		listener.Start();
 		new Thread(Serve) { IsBackground = true }.Start();
 	}

@@ -34,7 +34,7 @@ public static class Part2Kit
 
 	/// <summary>
 	/// The word list as the game loads it from its content bundle: these words (score 120 each) and
-	/// all their prefixes, no explicit words.
+	/// all their prefixes, no explicit or extra words.
 	/// </summary>
 	public static void Dictionary(params string[] words)
 	{
@@ -51,6 +51,10 @@ public static class Part2Kit
 		explicitList.arr = new string[0];
 		typeof(WarsAssetLoader).GetField("prefixScriptableObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(loader, prefixList);
 		typeof(WarsAssetLoader).GetField("explicitWordsScriptableObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(loader, explicitList);
+		var noExtraWords = ScriptableObject.CreateInstance<DictionaryScriptableObject>();
+		noExtraWords.words = new string[0];
+		noExtraWords.scores = new int[0];
+		typeof(WarsAssetLoader).GetField("dictionaryAppendScriptableObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(loader, noExtraWords);
 		var dictionary = ScriptableObject.CreateInstance<DictionaryScriptableObject>();
 		dictionary.words = words;
 		dictionary.scores = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(120, words.Length));
