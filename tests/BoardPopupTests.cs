@@ -153,4 +153,64 @@ public class BoardPopupTests : GameTest
 		Assert.Equal(rack, game.Rack);
 		Assert.False(board.canSwapTiles);
 	}
+
+	[Fact]
+	public void BlankTileTakesTheLetterPickedForIt()
+	{
+		board.selectJokerPrefab = new GameObject("GameBoardSelectJoker");
+		board.selectJokerPrefab.SetActive(false);
+		var prefab = board.selectJokerPrefab.AddComponent<GameBoardSelectJoker>();
+		prefab.panel = new GameObject("panel").AddComponent<RectTransform>();
+		prefab.blackOverlay = new GameObject("overlay").AddComponent<Image>();
+		game.Rack = "*ATERSN";
+		board.UpdateGameBoard(game);
+		int centre = game.GridDim / 2 * game.GridDim + game.GridDim / 2;
+		var blank = board.UITiles[0].GetComponent<UITile>();
+
+		board.PlaceTileOnSlot(blank, centre);
+		Assert.True(board.paused);
+		Assert.True(board.IsGameBoardSelectJokerLetterEnabled());
+		GameBoardSelectJoker.instance.ApplyJokerTile("C");
+		FrameLoop.Run(60);
+
+		BoardTile tile = blank.boardTile;
+		Assert.Equal("C", tile.letter);
+		Assert.True(tile.isJoker);
+		Assert.False(board.paused);
+		Assert.True(board.CheckIfAnyTilePlacedOnGameboard());
+		Assert.False(board.IsGameBoardSelectJokerLetterEnabled());
+	}
+
+	[Fact]
+	public void LetterBagViewerShowsWhatIsLeftAndDimsUsedUpLetters()
+	{
+		var prefab = new GameObject("GameBoardLetterBagViewer");
+		prefab.SetActive(false);
+		var viewer = prefab.AddComponent<GameBoardLetterBagViewer>();
+		int letters = game.LetterBag.Length;
+		var texts = new WELREREN.WELRERENText[letters];
+		var groups = new CanvasGroup[letters];
+		for (int i = 0; i < letters; i++)
+		{
+			texts[i] = new GameObject("left" + i).AddComponent<WELREREN.WELRERENText>();
+			groups[i] = new GameObject("tile" + i).AddComponent<CanvasGroup>();
+		}
+		typeof(GameBoardLetterBagViewer).GetField("letterTilesLeft", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(viewer, texts);
+		typeof(GameBoardLetterBagViewer).GetField("tileContainerCanvasGroup", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(viewer, groups);
+		viewer.panel = new GameObject("panel");
+		viewer.panel.AddComponent<RectTransform>();
+		viewer.blackOverlay = new GameObject("overlay").AddComponent<Image>();
+		board.letterBagViewerPrefab = prefab;
+		game.LetterBag[letters - 2] = 0;
+
+		board.ViewTileBagClicked();
+
+		Assert.Equal(0.25f, groups[letters - 2].alpha);
+		for (int i = 0; i < letters; i++)
+		{
+			Assert.Equal(game.LetterBag[i].ToString(), texts[i].text);
+			Assert.Equal(game.LetterBag[i] == 0 ? 0.25f : 1f, groups[i].alpha);
+		}
+		Assert.True(board.IsGameBoardLetterBagViewerEnabled());
+	}
 }

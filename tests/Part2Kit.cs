@@ -61,13 +61,15 @@ public static class Part2Kit
 		WordListManager.LoadWordDictionaryNew(dictionary);
 	}
 
-	/// <summary>The scene's sound player, its tap sound in a bundle under streaming assets.</summary>
+	/// <summary>The scene's sound player, its tap and panel sounds in a bundle under streaming assets.</summary>
 	public static SoundController Sound()
 	{
 		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.streamingAssetsPath, "part2sounds"));
 		var sound = new GameObject("SoundController").AddComponent<SoundController>();
 		sound.soundSource = sound.gameObject.AddComponent<AudioSource>();
 		sound.tap = new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "part2sounds", AssetName = "tap" };
+		sound.moreOpen = new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "part2sounds", AssetName = "moreOpen" };
+		sound.moreClose = new ZallaVan.AssetBundleReference<AudioClip> { BundleName = "part2sounds", AssetName = "moreClose" };
 		return sound;
 	}
 
