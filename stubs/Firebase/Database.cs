@@ -111,7 +111,7 @@ namespace Firebase.Database
                 case string _: case bool _: return value;
                 case JToken token: return Normalize(token.Type == JTokenType.Null ? null : token is JValue v ? v.Value : token is JArray a ? (object)a.ToList() : ((JObject)token).Properties().ToDictionary(e => e.Name, e => (object)e.Value), now);
                 case IDictionary dict:
-                    if (dict.Count == 1 && dict.Contains(".sv") && Equals(dict[".sv"], "timestamp")) return now;
+                    if (dict.Count == 1 && dict.Contains(".sv") && Equals(dict[".sv"] is JValue sv ? sv.Value : dict[".sv"], "timestamp")) return now;
                     var node = new Dictionary<string, object>();
                     foreach (DictionaryEntry e in dict)
                     {
