@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class EventsDataTests : GameTest
@@ -11,5 +12,51 @@ public class EventsDataTests : GameTest
 	public void RankRewardsFollowTheWordStrikeTable(int rank, int coins)
 	{
 		Assert.Equal(coins, EventsDataManager.GetRewardValue(rank));
+	}
+}
+
+public class EventsAllocationTests : GameTest
+{
+	private readonly long now = PSUtil.GetCurrentTimestamp();
+
+	public EventsAllocationTests()
+	{
+		Part2Kit.ProfileScene();
+		UserWrapper.SyncId = "me";
+		Part2Kit.SilentConnection();
+		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
+		TimeManager.CheckAndUpdateTime(now);
+		Game.TotalTurnCount = 50;
+		EventsDataManager.ResetEventsData();
+		EventsDataManager.EventsMap.Clear();
+	}
+
+	private string Row(int id, string game, long start, long end)
+	{
+		return "[" + id + ",\"" + game + "\"," + start + "," + end + ",20,50,0,\"all\",0]";
+	}
+
+	[Fact]
+	public void DownloadedConfigGivesLiveEventsAndAScoreGetsALeaderboardBucket()
+	{
+		EventsDataManager.HandleDownloadedData("{\"version\":3,\"generatedTs\":1,\"schema\":[\"eventId\",\"mini_game\",\"st\",\"et\",\"pcount\",\"bot_perc\",\"min_build\",\"pay\",\"ttc\"]," +
+			"\"config\":[" + Row(7, "WORD_STRIKE", now - 3600, now + 3600) + "," + Row(8, "WORD_STRIKE", now - 7200, now - 3600) + "," +
+			Row(9, "NO_SUCH_GAME", now - 3600, now + 3600) + "]}");
+
+		Assert.Equal(new[] { 7 }, EventsDataManager.GetLiveEvents().ToArray());
+		Assert.True(EventsDataManager.EventsMap.ContainsKey(8));
+		Assert.False(EventsDataManager.EventsMap.ContainsKey(9));
+		Assert.False(string.IsNullOrEmpty(Util.LoadTextFromFile("eventConfig.cfg", true)));
+
+		EventsDataManager.UpdateUserLeaderboardScoreForEvent(7, 40);
+		var data = EventsDataManager.EventDataMap[7];
+		Assert.Equal(40, data.LeaderboardScore);
+		Assert.Equal(10, data.LeaderboardBots.Count);
+		Assert.Equal("", data.LeaderboardBucketId);
+
+		EventsDataManager.ResponseHandler("{\"s\":true,\"c\":\"mgEvents\",\"a\":\"allocateMgEvent\",\"d\":{\"bucketId\":\"wseb_1_7\"}}");
+
+		Assert.Equal("wseb_1_7", data.LeaderboardBucketId);
+		Assert.Equal(40, data.LeaderboardScore);
 	}
 }

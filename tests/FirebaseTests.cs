@@ -78,4 +78,18 @@ public class FirebaseTests : GameTest
 			FirebaseDynamicLink.LinkReceived = false;
 		}
 	}
+
+	[Fact]
+	public void RemoteConfigSetsThePredictionDefaultsAndFetchesOnceFirebaseIsUp()
+	{
+		FirebaseDynamicLink.firebaseInitialized = true;
+		FirebaseRemoteConfig.lastFetched = -1;
+
+		FirebaseRemoteConfig.sync();
+		Assert.True(Part2Kit.RunUntil(() => FirebaseRemoteConfig.lastFetched > 0));
+
+		var config = Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance;
+		Assert.Equal("0", config.GetValue(FirebasePredictions.d10PlusKey).StringValue);
+		Assert.Equal("0", config.GetValue(FirebasePredictions.d3PlusKey).StringValue);
+	}
 }
