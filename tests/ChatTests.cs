@@ -1,0 +1,81 @@
+using Firebase.Database;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ChatTests : GameTest
+{
+	public ChatTests()
+	{
+		Part2Kit.ProfileScene();
+		UserWrapper.SyncId = "me";
+		Part2Kit.SilentConnection();
+		new GameObject("LoadImage").AddComponent<LoadImage>();
+		Chat.setDatabaseRef(FirebaseDatabase.DefaultInstance.RootReference);
+	}
+
+	private static List<DataSnapshot> Inbox(string refid)
+	{
+		var node = FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/" + refid).GetValueAsync().Result;
+		return node.Exists ? node.Children.ToList() : new List<DataSnapshot>();
+	}
+
+	[Fact]
+	public void MessageGoesToTheOpponentsInboxAndIsKeptLocally()
+	{
+		var chat = new Chat("chat-opp");
+		chat.addChatMessage(new Message("me", "good move", 1700000123));
+
+		Assert.Equal("good move", chat.MsgList[1700000123].msg);
+		var inbox = Inbox("chat-opp");
+		Assert.Single(inbox);
+		Assert.True(System.Convert.ToInt64(inbox[0].Child("st").Value) > 0);
+		// The opponent's client rebuilds the message from its minimal form.
+		Message received = Message.decodeAndConstructMessage((string)inbox[0].Child("encoded").Value);
+		Assert.Equal("good move", received.msg);
+		Assert.Equal("me", received.refId);
+		Assert.Equal(1700000123, received.Ts);
+		Assert.Equal(chat.ChatId, received.ChatId);
+
+		var reloaded = new Chat("chat-opp");
+		Assert.True(reloaded.Load());
+		Assert.Equal("good move", reloaded.MsgList[1700000123].msg);
+	}
+
+	[Fact]
+	public void BlockedOrBotChatsAreKeptLocallyOnly()
+	{
+		Game.BlockedByRefids = new HashSet<string> { "chat-blocker" };
+		try
+		{
+			var blocked = new Chat("chat-blocker");
+			blocked.addChatMessage(new Message("me", "hi", 1700000200));
+			var bot = new Chat("%BOT%");
+			bot.addChatMessage(new Message("me", "hi bot", 1700000300));
+
+			Assert.Empty(Inbox("chat-blocker"));
+			Assert.Empty(Inbox("%BOT%"));
+			Assert.True(blocked.MsgList.ContainsKey(1700000200));
+			Assert.True(bot.MsgList.ContainsKey(1700000300));
+		}
+		finally
+		{
+			Game.BlockedByRefids = new HashSet<string>();
+		}
+	}
+
+	[Theory]
+	[InlineData("me_opp%hi there%me%1700000001", "me_opp", "hi there", "me", 1700000001L)]
+	[InlineData("x%a%b%text%uid%99", "%a%b", "text", "uid", 99L)]
+	[InlineData("x%a%b%text%x%c%d%42", "%a%b", "text", "%c%d", 42L)]
+	public void MinimalMessageIsReadBackWhateverTheIdsHold(string encoded, string chatId, string text, string sender, long ts)
+	{
+		Message m = Message.decodeAndConstructMessage(encoded);
+
+		Assert.Equal(chatId, m.ChatId);
+		Assert.Equal(text, m.msg);
+		Assert.Equal(sender, m.refId);
+		Assert.Equal(ts, m.Ts);
+	}
+}
