@@ -80,12 +80,15 @@ public static partial class Game {
         CreateEmptyCollections();
     }
 
-    /// <summary>A new player's stored texts, lists, sets and maps start empty, not null.</summary>
+    /// <summary>A new player's stored texts, and all lists, sets and maps (the session's nudges too), start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
             if (f.GetValue(null) == null) {
                 f.SetValue(null, f.FieldType == typeof(string) ? "" : Activator.CreateInstance(f.FieldType));
             }
+        }
+        if (nudgedPlayers == null) {
+            nudgedPlayers = new HashSet<string>();
         }
     }
 
