@@ -49,6 +49,7 @@ public class ExpiringGamesTests : GameTest
 	public void NudgeAllPushesEachOpponentOnceAndThenWaits()
 	{
 		UIController.tmList.Clear();
+		Game.nudgedPlayers.Clear();
 		TheirMove("slow1");
 		TheirMove("slow2");
 		TheirMove("%BOT%");
