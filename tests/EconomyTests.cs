@@ -1,8 +1,14 @@
 using UnityEngine;
 using Xunit;
 
-public class EconomyTests : GameTest
+public class EconomyTests : GameTest, System.IDisposable
 {
+	void System.IDisposable.Dispose()
+	{
+		Part2Kit.ForgetServerTime();
+		Dispose();
+	}
+
 	public EconomyTests()
 	{
 		Game.syncInProgress = false;

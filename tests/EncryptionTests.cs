@@ -2,8 +2,14 @@ using System;
 using UnityEngine;
 using Xunit;
 
-public class EncryptionTests : GameTest
+public class EncryptionTests : GameTest, System.IDisposable
 {
+	void System.IDisposable.Dispose()
+	{
+		Part2Kit.ForgetServerTime();
+		Dispose();
+	}
+
 	private static string BridgeReply(string reply, long encryptedWith, long deliveredWith)
 	{
 		var obj = new JSONObject();

@@ -84,6 +84,8 @@ public class FirebaseTests : GameTest
 	{
 		FirebaseDynamicLink.firebaseInitialized = true;
 		FirebaseRemoteConfig.lastFetched = -1;
+		// As at a fresh start: no defaults set yet.
+		typeof(FirebaseRemoteConfig).GetField("setDefaultValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 
 		FirebaseRemoteConfig.sync();
 		Assert.True(Part2Kit.RunUntil(() => FirebaseRemoteConfig.lastFetched > 0));

@@ -75,8 +75,14 @@ public sealed class ProfileTestServer : IDisposable
 	}
 }
 
-public class GameProfileTests : GameTest
+public class GameProfileTests : GameTest, System.IDisposable
 {
+	void System.IDisposable.Dispose()
+	{
+		Part2Kit.ForgetServerTime();
+		Dispose();
+	}
+
 	private const string RefId = "profile-user";
 
 	public GameProfileTests()

@@ -73,6 +73,12 @@ public static class Part2Kit
 		return sound;
 	}
 
+	/// <summary>As before the first server reply: the game's clock is the device's again (for the tests after).</summary>
+	public static void ForgetServerTime()
+	{
+		Game.ServerTime = 0;
+	}
+
 	/// <summary>Scene singletons the profile code reads through their instance.</summary>
 	public static void ProfileScene()
 	{
