@@ -80,16 +80,16 @@ public static partial class Game {
         CreateEmptyCollections();
     }
 
-    /// <summary>A new player's stored texts, and all lists, sets and maps (the session's nudges too), start empty, not null.</summary>
+    /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
-            if (f.GetValue(null) == null) {
-                f.SetValue(null, f.FieldType == typeof(string) ? "" : Activator.CreateInstance(f.FieldType));
+            if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
+                f.SetValue(null, Activator.CreateInstance(f.FieldType));
             }
         }
-        if (nudgedPlayers == null) {
-            nudgedPlayers = new HashSet<string>();
-        }
+        nudgedPlayers = nudgedPlayers ?? new HashSet<string>();
+        name = name ?? ""; firstName = firstName ?? ""; lastName = lastName ?? ""; username = username ?? ""; email = email ?? "";
+        phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
     }
 
     public static void ResetProfileParameters() {
