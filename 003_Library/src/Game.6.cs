@@ -43,6 +43,7 @@ public static partial class Game {
 
     /// <summary>Loads the locally saved game data of the current user. False when there is none for this user.</summary>
     public static bool LoadGameData() {
+        CreateEmptyCollections();
         string text = Util.LoadTextFromFile(GAME_DATA_FILENAME, true);
         if (string.IsNullOrEmpty(text)) {
             return false;
@@ -76,6 +77,19 @@ public static partial class Game {
         }
         // Runs the field initialisers again.
         typeof(Game).TypeInitializer.Invoke(null, null);
+        CreateEmptyCollections();
+    }
+
+    /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>
+    static void CreateEmptyCollections() {
+        foreach (var f in SavedFields()) {
+            if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
+                f.SetValue(null, Activator.CreateInstance(f.FieldType));
+            }
+        }
+        nudgedPlayers = nudgedPlayers ?? new HashSet<string>();
+        name = name ?? ""; firstName = firstName ?? ""; lastName = lastName ?? ""; username = username ?? ""; email = email ?? "";
+        phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
     }
 
     public static void ResetProfileParameters() {
