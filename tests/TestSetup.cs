@@ -34,8 +34,9 @@ static class TestServers
 	[System.Runtime.CompilerServices.ModuleInitializer]
 	internal static void PointServersAtThisMachine()
 	{
-		// GAME_SERVER_UPLOAD_URL is pointed at the upload test's own listener (DebugUploadTests).
-		foreach (var setting in new[] { "GAME_SERVER_URL", "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST",
+		// GAME_SERVER_URL and GAME_SERVER_UPLOAD_URL point at the listeners of the tests that play the server
+		// (GameProfileTests, DebugUploadTests).
+		foreach (var setting in new[] { "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST",
 			"CONFIG_SERVER", "TRACKING_SERVER", "ADJUST_URL", "ADJUST_IMPRESSION_URL", "CDN_SERVER", "ASSETS_SERVER",
 			"QUESTS_CDN_SERVER", "QUESTS_SERVER", "ONLINE_DICTIONARY_SERVER", "DICTIONARY_SERVER", "IMAGES_SERVER",
 			"VERSUS_STATS_SERVER", "PIPELINE_SERVER", "API_SERVER", "FRIENDS_SYNC_SERVER", "UPLOADS_SERVER", "AD_SIGNATURE_SERVER" })
