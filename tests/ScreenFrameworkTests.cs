@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using WellaLor;
+using Xunit;
+using ZallaVan;
+
+// Screens and popups as the prefabs of the screen bundle would hold them.
+public class ScreenFrameworkListScreen : TweenedScreen
+{
+	public int shown;
+	public override void Show() { shown++; base.Show(); }
+}
+public class ScreenFrameworkOtherScreen : TweenedScreen { }
+public class ScreenFrameworkPopupA : PopupScreen { }
+public class ScreenFrameworkPopupB : PopupScreen { }
+
+public class ScreenFrameworkTests : GameTest
+{
+	private static readonly Type[] Screens = { typeof(ScreenFrameworkListScreen), typeof(ScreenFrameworkOtherScreen), typeof(ScreenFrameworkPopupA), typeof(ScreenFrameworkPopupB) };
+
+	// The scene's screen manager over a screen dictionary that maps each type to its prefab in the "screens" bundle.
+	private static ScreenManager StartScreenManager()
+	{
+		ObsaRioAssetLoader.Instance._assetBundles = null;
+		PSScreenManager.ScreenHistory = null;
+		var content = Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
+		Directory.CreateDirectory(content);
+		Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "screens"));
+		var names = Screens.Select(t => "Prefab" + t.Name).ToList();
+		File.WriteAllText(Path.Combine(content, "screenManagerDictionary.asset"), Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, object>
+		{
+			["m_Script"] = "WellaLor.ScreenManagerDictionaryScriptableObject",
+			["keys"] = Screens.Select(t => t.AssemblyQualifiedName),
+			["values"] = names,
+			["labels"] = Screens.Select(t => "screens"),
+		}));
+		for (int i = 0; i < Screens.Length; i++)
+		{
+			var type = Screens[i];
+			AssetBundle.RegisterPrefab(names[i], go => { go.AddComponent<RectTransform>(); go.AddComponent(type); });
+		}
+		// The scene objects the screen manager refreshes on every screen: the ad network (banner) and the sound controller (music).
+		new GameObject("AdNetwork").AddComponent<AdNetwork>();
+		var sound = new GameObject("SoundController");
+		sound.SetActive(false);
+		var controller = sound.AddComponent<SoundController>();
+		controller.soundSource = sound.AddComponent<AudioSource>();
+		controller.soundSourceBackground = sound.AddComponent<AudioSource>();
+		sound.SetActive(true);
+		return new GameObject("ScreenManager").AddComponent<ScreenManager>();
+	}
+
+	[Fact]
+	public void ScreenOpensThroughScreenManagerAndCloses()
+	{
+		StartScreenManager();
+		var opened = new List<Type>();
+		PSScreenManager.OnScreenManagerScreenOpened = t => opened.Add(t);
+
+		var screen = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+
+		Assert.Equal(1, screen.shown);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));
+		Assert.Equal(new[] { typeof(ScreenFrameworkListScreen) }, opened);
+
+		PSScreenManager.CloseActionOnFocus();
+		FrameLoop.RunFrame();
+		Assert.True(screen == null);
+	}
+
+	[Fact]
+	public void ShowingAnotherScreenClosesTheFocusAndBackReturnsToIt()
+	{
+		StartScreenManager();
+		var list = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		var other = PSScreenManager.ShowScreen<ScreenFrameworkOtherScreen>();
+		FrameLoop.RunFrame();
+		Assert.True(list == null);
+
+		PSScreenManager.BackActionOnFocus();
+		FrameLoop.RunFrame();
+
+		Assert.True(other == null);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));
+		Assert.Single(PSScreenManager.ScreenHistory);
+	}
+
+	[Fact]
+	public void PopupOpensOverScreenAndBackClosesItFirst()
+	{
+		StartScreenManager();
+		var screen = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		int closed = 0;
+		screen.PopupClosedAction = () => closed++;
+
+		var popup = PSScreenManager.ShowPopup<ScreenFrameworkPopupA>();
+		Assert.Same(screen, popup.ParentScreen);
+		Assert.Same(popup, PSScreenManager.GetTopMostBaseScreen());
+		Assert.True(PSScreenManager.IsScreenAlive(typeof(ScreenFrameworkPopupA)));
+
+		PSScreenManager.BackActionOnFocus();
+		FrameLoop.RunFrame();
+
+		Assert.True(popup == null);
+		Assert.Empty(screen.Popups);
+		Assert.Equal(1, closed);
+		Assert.True(screen != null);
+	}
+
+	[Fact]
+	public void QueuedPopupsShowByPriorityOneAtATimeSkippingUnmetRequirements()
+	{
+		StartScreenManager();
+		var configs = new Dictionary<Type, PopupConfigData>
+		{
+			[typeof(ScreenFrameworkPopupB)] = new PopupConfigData { requirements = () => true, priority = () => 5 },
+			[typeof(ScreenFrameworkPopupA)] = new PopupConfigData { requirements = () => true, priority = () => 1 },
+			[typeof(ScreenFrameworkOtherScreen)] = new PopupConfigData { requirements = () => false, priority = () => 0 },
+		};
+		Requirements.PopupConfigsMap[typeof(ScreenFrameworkListScreen)] = configs;
+		try
+		{
+			var screen = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+			screen.CheckAndQueuePopups();
+
+			var first = Assert.Single(screen.Popups);
+			Assert.IsType<ScreenFrameworkPopupA>(first);
+			first.CheckHide();
+
+			Assert.IsType<ScreenFrameworkPopupB>(Assert.Single(screen.Popups));
+		}
+		finally
+		{
+			Requirements.PopupConfigsMap.Remove(typeof(ScreenFrameworkListScreen));
+		}
+	}
+
+	[Fact]
+	public void PopupWithAlternateCallbackRunsTheCallbackInstead()
+	{
+		StartScreenManager();
+		bool called = false;
+		Requirements.PopupConfigsMap[typeof(ScreenFrameworkListScreen)] = new Dictionary<Type, PopupConfigData>
+		{
+			[typeof(ScreenFrameworkPopupA)] = new PopupConfigData { requirements = () => true, priority = () => 1, alternateCallback = () => called = true },
+		};
+		try
+		{
+			var screen = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+			screen.CheckAndQueuePopups();
+
+			Assert.True(called);
+			Assert.Empty(screen.Popups);
+		}
+		finally
+		{
+			Requirements.PopupConfigsMap.Remove(typeof(ScreenFrameworkListScreen));
+		}
+	}
+}
