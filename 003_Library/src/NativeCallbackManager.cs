@@ -14,8 +14,8 @@ public class NativeCallbackManager : MonoBehaviour
     private static List<string> pendingActions;
 
     private static string GetMethodNameFromCallback(string data) {
-        var writeableCallBackInfo = new WriteableCallBackInfo(data); ;
-        return writeableCallBackInfo.methodName;
+        // Pending entries are "method:arguments", without the stored id the WriteableCallBackInfo form has.
+        return data.Split(':')[0];
 
     }
     
