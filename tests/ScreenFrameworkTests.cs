@@ -21,37 +21,7 @@ public class ScreenFrameworkTests : GameTest
 {
 	private static readonly Type[] Screens = { typeof(ScreenFrameworkListScreen), typeof(ScreenFrameworkOtherScreen), typeof(ScreenFrameworkPopupA), typeof(ScreenFrameworkPopupB) };
 
-	// The scene's screen manager over a screen dictionary that maps each type to its prefab in the "screens" bundle.
-	private static ScreenManager StartScreenManager()
-	{
-		ObsaRioAssetLoader.Instance._assetBundles = null;
-		PSScreenManager.ScreenHistory = null;
-		var content = Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
-		Directory.CreateDirectory(content);
-		Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "screens"));
-		var names = Screens.Select(t => "Prefab" + t.Name).ToList();
-		File.WriteAllText(Path.Combine(content, "screenManagerDictionary.asset"), Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, object>
-		{
-			["m_Script"] = "WellaLor.ScreenManagerDictionaryScriptableObject",
-			["keys"] = Screens.Select(t => t.AssemblyQualifiedName),
-			["values"] = names,
-			["labels"] = Screens.Select(t => "screens"),
-		}));
-		for (int i = 0; i < Screens.Length; i++)
-		{
-			var type = Screens[i];
-			AssetBundle.RegisterPrefab(names[i], go => { go.AddComponent<RectTransform>(); go.AddComponent(type); });
-		}
-		// The scene objects the screen manager refreshes on every screen: the ad network (banner) and the sound controller (music).
-		new GameObject("AdNetwork").AddComponent<AdNetwork>();
-		var sound = new GameObject("SoundController");
-		sound.SetActive(false);
-		var controller = sound.AddComponent<SoundController>();
-		controller.soundSource = sound.AddComponent<AudioSource>();
-		controller.soundSourceBackground = sound.AddComponent<AudioSource>();
-		sound.SetActive(true);
-		return new GameObject("ScreenManager").AddComponent<ScreenManager>();
-	}
+	private static ScreenManager StartScreenManager() => AppShellTestScene.StartScreenManager(Screens);
 
 	[Fact]
 	public void ScreenOpensThroughScreenManagerAndCloses()
