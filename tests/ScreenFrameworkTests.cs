@@ -130,4 +130,21 @@ public class ScreenFrameworkTests : GameTest
 			Requirements.PopupConfigsMap.Remove(typeof(ScreenFrameworkListScreen));
 		}
 	}
+
+	[Fact]
+	public void WorkQueuedForStartRunsOnTheManagersFirstTickNewestFirst()
+	{
+		var ui = AppShellTestScene.SleepingController();
+		UIController.instance = ui;
+		var manager = StartScreenManager();
+		var ran = new List<string>();
+		PSScreenManager.DoOnStart(() => ran.Add("home list"));
+		PSScreenManager.DoOnStart(() => ran.Add("login check"));
+
+		FrameLoop.RunFrame();
+
+		Assert.Equal(new[] { "login check", "home list" }, ran);
+		Assert.Same(ui.mainCanvas.transform, manager.transform.parent);
+		UIController.instance = null;
+	}
 }
