@@ -24,4 +24,32 @@ public class GameListTests : GameTest
 
 		Assert.Equal(order, string.Join(",", games.Select(g => g.GameId)));
 	}
+
+	[Fact]
+	public void OpenGamesSplitIntoYourMoveAndTheirMoveByWhoPlayedLast()
+	{
+		new GameObject("TimeManager").AddComponent<TimeManager>();
+		Game.ServerTime = Now;
+		new GameObject("LocalNotifHandler").AddComponent<LocalNotifHandler>();
+		UserWrapper.SyncId = "me";
+		MultiPlayerGame Open(string id, string opponent, string lastBy)
+		{
+			var game = Played(id, 3600);
+			game.Player1RefId = "me";
+			game.Player2RefId = opponent;
+			game.LastPlayedBy = lastBy;
+			game.TurnCount = 4;
+			return game;
+		}
+		var ui = AppShellTestScene.SleepingController();
+		UIController.ymList = new List<MultiPlayerGame>();
+		UIController.tmList = new List<MultiPlayerGame>();
+		ui.mlGameList = new List<MultiPlayerGame> { Open("g1", "ann", "me"), Open("g2", "bob", "bob"), Open("g2", "bob", "bob"), Open("g3", "cy", "cy") };
+
+		ui.MakeYmTmLists();
+
+		Assert.Equal(new[] { "g1" }, UIController.tmList.Select(g => g.GameId));
+		Assert.Equal(new[] { "g2", "g3" }, UIController.ymList.Select(g => g.GameId).OrderBy(g => g));
+		Assert.Subset(ui.openGameRidMap, new HashSet<string> { "ann", "bob", "cy" });
+	}
 }
