@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class AccountDeletionTests : GameTest
+public class AccountDeletionTests : AppShellTest
 {
 	private static void LockPopupPrefab(System.Type type, GameObject go)
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class FtueActionStepTests : GameTest
+public class FtueActionStepTests : AppShellTest
 {
 	private static GameActionSequence Sequence(List<string> done, params GameAction[] actions)
 	{

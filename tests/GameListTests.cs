@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class GameListTests : GameTest
+public class GameListTests : AppShellTest
 {
 	private const long Now = 1_700_000_000;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class GameStatusTextTests : GameTest
+public class GameStatusTextTests : AppShellTest
 {
 	private static MultiPlayerGame Game(bool meFirst, int status = 5, string lastBy = "them", string lastWord = "", bool over = false, int turns = 4)
 	{

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class HeadToHeadStatsTests : GameTest
+public class HeadToHeadStatsTests : AppShellTest
 {
 	public HeadToHeadStatsTests()
 	{

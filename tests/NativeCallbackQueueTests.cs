@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class NativeCallbackQueueTests : GameTest
+public class NativeCallbackQueueTests : AppShellTest
 {
 	private readonly List<string> consents = new List<string>();
 
@@ -35,5 +35,10 @@ public class NativeCallbackQueueTests : GameTest
 		FrameLoop.Run(5);
 
 		Assert.Equal(new[] { "False/eu" }, consents);
+	}
+
+	protected override void PutBack()
+	{
+		GameEvents.OnUserConsentUpdated = null;
 	}
 }

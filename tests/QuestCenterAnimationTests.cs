@@ -1,6 +1,6 @@
 using Xunit;
 
-public class QuestCenterAnimationTests : GameTest
+public class QuestCenterAnimationTests : AppShellTest
 {
 	// What the bottom panel and the board icon ask before shaking the quest-center button.
 	private static bool Surfaces() => TriggerQuestCenterAnimation.CheckTriggers() && TriggerQuestCenterAnimation.CheckEligibility() && TriggerQuestCenterAnimation.Surfacing();

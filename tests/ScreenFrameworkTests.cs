@@ -17,7 +17,7 @@ public class ScreenFrameworkOtherScreen : TweenedScreen { }
 public class ScreenFrameworkPopupA : PopupScreen { }
 public class ScreenFrameworkPopupB : PopupScreen { }
 
-public class ScreenFrameworkTests : GameTest
+public class ScreenFrameworkTests : AppShellTest
 {
 	private static readonly Type[] Screens = { typeof(ScreenFrameworkListScreen), typeof(ScreenFrameworkOtherScreen), typeof(ScreenFrameworkPopupA), typeof(ScreenFrameworkPopupB) };
 
@@ -145,6 +145,12 @@ public class ScreenFrameworkTests : GameTest
 
 		Assert.Equal(new[] { "login check", "home list" }, ran);
 		Assert.Same(ui.mainCanvas.transform, manager.transform.parent);
+		UIController.instance = null;
+	}
+
+	protected override void PutBack()
+	{
+		PSScreenManager.OnScreenManagerScreenOpened = null;
 		UIController.instance = null;
 	}
 }

@@ -1,6 +1,6 @@
 using Xunit;
 
-public class SubscriptionTests : GameTest
+public class SubscriptionTests : AppShellTest
 {
 	public SubscriptionTests()
 	{
@@ -36,5 +36,11 @@ public class SubscriptionTests : GameTest
 
 		Assert.Equal(0, Saved().GetField("rc").i);
 		Assert.Equal(3, Saved().GetField("trc").i);
+	}
+
+	protected override void PutBack()
+	{
+		foreach (var field in new[] { "activeOnServer", "activeOnClient" }) typeof(Subscriptions).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		typeof(Subscriptions).GetField("subscriptionId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
 	}
 }

@@ -6,7 +6,7 @@ using WELREREN;
 using Xunit;
 using ZallaVan;
 
-public class ThemeTests : GameTest
+public class ThemeTests : AppShellTest
 {
 	public ThemeTests()
 	{
@@ -63,5 +63,12 @@ public class ThemeTests : GameTest
 		FrameLoop.Run(60 * 2 + 5);
 
 		Assert.Equal(WELRERENThemes.ThemeWWCurrent, WELRERENThemeEngine.currentTheme.Theme);
+	}
+
+	protected override void PutBack()
+	{
+		WELRERENThemeEngine.themeChanged = null;
+		WELRERENThemeEngine.currentTheme = WELRERENTheme.ThemeWWCurrent;
+		WELRERENThemeEngine.themedActions.Clear();
 	}
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class TimeManagerTests : GameTest
+public class TimeManagerTests : AppShellTest
 {
 	[Fact]
 	public void ServerTimeTakesForwardJumpsAndTicksEachSecond()

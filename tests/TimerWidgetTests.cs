@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class TimerWidgetTests : GameTest
+public class TimerWidgetTests : AppShellTest
 {
 	private static Timer Countdown(double seconds, TimerFormat format = TimerFormat.HMS)
 	{

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class ToasterTests : GameTest
+public class ToasterTests : AppShellTest
 {
 	// The "Toaster" prefab of the common bundle: a fading panel with one icon per kind of message.
 	private static void ToasterPrefab()

@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class TrackingTests : GameTest
+public class TrackingTests : AppShellTest
 {
 	public TrackingTests()
 	{

@@ -2,7 +2,7 @@ using Library;
 using UnityEngine;
 using Xunit;
 
-public class UserDataTests : GameTest
+public class UserDataTests : AppShellTest
 {
 	public UserDataTests()
 	{
@@ -38,5 +38,11 @@ public class UserDataTests : GameTest
 		Assert.False(UserWrapper.LoadUserData());
 		Assert.Matches("^[0-9A-Za-z]+-[0-9A-Za-z]+$", UserWrapper.TrackingId);
 		Assert.Equal(UserWrapper.TrackingId, PlayerPrefs.GetString("PREF_TRACKING_ID"));
+	}
+
+	protected override void PutBack()
+	{
+		UserWrapper.Name = "";
+		PrivacyPolicy.ApplicablePrivacyLaw = "";
 	}
 }

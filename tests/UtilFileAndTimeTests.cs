@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class UtilFileAndTimeTests : GameTest
+public class UtilFileAndTimeTests : AppShellTest
 {
 	public UtilFileAndTimeTests() { AppShellTestScene.FreshFolders(); }
 

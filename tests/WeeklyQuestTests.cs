@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class WeeklyQuestTests : GameTest
+public class WeeklyQuestTests : AppShellTest
 {
 	[Fact]
 	public void NineFieldQuestTakesSubQuestsFromDetailsSkippingUnsolvableAlternatesAndRoundTrips()

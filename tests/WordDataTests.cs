@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.IO;
 using Xunit;
 
-public class WordDataTests : GameTest
+public class WordDataTests : AppShellTest
 {
 	// The word assets of the content bundle, as the bundle build writes them.
 	private static void ContentBundle()

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-public class WordOfTheDayTests : GameTest
+public class WordOfTheDayTests : AppShellTest
 {
 	private static string Day(int offset) => DateTime.Now.AddDays(offset).ToString("yyyy-MM-dd");
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-public class WordStrikeRulesTests : GameTest
+public class WordStrikeRulesTests : AppShellTest
 {
 	private static readonly ScoreMultiplier N = ScoreMultiplier.NONE;
 

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class WordStrikeSessionTests : GameTest
+public class WordStrikeSessionTests : AppShellTest
 {
 	private const int EventId = 9071;
 
