@@ -1,3 +1,4 @@
+using UnityEngine;
 using System.Linq;
 using Xunit;
 
@@ -31,4 +32,31 @@ public class WeeklyQuestTests : AppShellTest
 		Assert.Equal("Send invite to 2 friends", quest.Quests[1].GetReadableInfo());
 		Assert.False(quest.isAlternateQuestAvailable(0));
 	}
+}
+
+public class WeeklyQuestDownloadTests : AppShellTest
+{
+	[Fact]
+	public void DownloadedQuestFileMakesTheQuestRunningNowCurrentWithTheCohortsTasks()
+	{
+		PlayerPrefs.SetInt("BGQ_COMPLETE", 1);
+		// The player's game data: no weekly moves or points recorded yet.
+		WeeklyTotals("");
+		long now = PSUtil.GetCurrentTimestamp();
+		var quests = new GameObject("WeeklyQuests").AddComponent<WeeklyQuests>();
+
+		quests.HandleDownloadedQuestData("header\n--QUEST_INFO--\n7:3$5,4$2,6$1:" + (now - 100) + ":" + (now + 100) + ":q7.png:Play more;8:3$1:" + (now + 200) + ":" + (now + 300) + ":q8.png:Later;");
+
+		Assert.Equal(7, WeeklyQuests.CurrentQuest.Id);
+		Assert.Equal("3$5", WeeklyQuests.CurrentQuest.QuestInfo);
+		Assert.Equal(8, WeeklyQuests.GetQuestForId(8).Id);
+	}
+
+	private static void WeeklyTotals(string value)
+	{
+		foreach (var field in new[] { "weeklyTotalMovesPlayed", "weeklyTotalPointsScored" })
+			typeof(Game).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
+	}
+
+	protected override void PutBack() => WeeklyTotals(null);
 }
