@@ -1,3 +1,4 @@
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -31,5 +32,32 @@ public class WordStrikeRulesTests : AppShellTest
 			Assert.All(row.Take(5), c => Assert.True(c == N || c == ScoreMultiplier.DL || c == ScoreMultiplier.TL));
 			Assert.All(row.Skip(5), c => Assert.True(c == N || c == ScoreMultiplier.DW || c == ScoreMultiplier.TW));
 		}
+	}
+}
+
+public class WordStrikeBotMoveTests : AppShellTest
+{
+	[Theory]
+	[InlineData(10, "bats|crab")]      // level 1 band: 60% to 100% of the player's word
+	[InlineData(4, "tab")]             // nothing in the band: the cheapest word above it
+	[InlineData(100, "at|tab|bats|crab|braces")]  // nothing in or above the band: any word
+	public void BotPlaysAWordScoredWithinItsLevelBandOfThePlayersWord(int playerScore, string allowed)
+	{
+		File.WriteAllText(Path.Combine(AppShellTestScene.Bundle("contentassetbundle"), "WordStrikeWordListScriptableObject.asset"),
+			"{\"m_Script\":\"WordStrikeWordListScriptableObject\",\"words\":[\"at\",\"tab\",\"bats\",\"crab\",\"braces\",\"zoo\"],\"scores\":[1,1,1,1,1,1]}");
+		new UnityEngine.GameObject("WordStrikeManager").AddComponent<WordStrikeManager>();
+		var plain = new List<ScoreMultiplier> { 0, 0, 0, 0, 0, 0, 0 };
+		var game = new WordStrike
+		{
+			GridData = new Dictionary<int, List<ScoreMultiplier>> { [0] = plain, [1] = plain, [2] = plain, [3] = plain },
+			CurrRound = 1,
+			BotRack = "TABSCRE",
+			PlayerMoves = new Dictionary<int, WordStrikeMove> { [0] = new WordStrikeMove(WordStrikeMoveType.WORD, playerScore, "x", 0) },
+		};
+
+		game.GenerateBotMoves(null, new System.ComponentModel.DoWorkEventArgs(null));
+		var move = game.GetMoveToPlay();
+
+		Assert.Contains(move.WordPlayed, allowed.Split('|'));
 	}
 }
