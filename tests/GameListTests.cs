@@ -5,7 +5,7 @@ using Xunit;
 
 public class GameListTests : AppShellTest
 {
-	private const long Now = 1_700_000_000;
+	private static readonly long Now = PSUtil.GetCurrentTimestamp();
 
 	private static MultiPlayerGame Played(string id, long secondsAgo) => new MultiPlayerGame { GameId = id, LastPlayed = Now - secondsAgo };
 

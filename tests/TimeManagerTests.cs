@@ -7,25 +7,26 @@ public class TimeManagerTests : AppShellTest
 	public void ServerTimeTakesForwardJumpsAndTicksEachSecond()
 	{
 		new GameObject("TimeManager").AddComponent<TimeManager>();
+		long start = PSUtil.GetCurrentTimestamp();
 
-		TimeManager.CheckAndUpdateTime(1000);
+		TimeManager.CheckAndUpdateTime(start);
 		FrameLoop.Run(60 * 3 + 1);
-		Assert.Equal(1003, TimeManager.ServerTime);
+		Assert.Equal(start + 3, TimeManager.ServerTime);
 		Assert.True(TimeManager.Instance.timeFetched);
 
-		TimeManager.CheckAndUpdateTime(1005);
-		Assert.Equal(1003, TimeManager.ServerTime);
-		TimeManager.CheckAndUpdateTime(900);
-		Assert.Equal(1003, TimeManager.ServerTime);
-		TimeManager.CheckAndUpdateTime(1008);
-		Assert.Equal(1008, TimeManager.ServerTime);
+		TimeManager.CheckAndUpdateTime(start + 5);
+		Assert.Equal(start + 3, TimeManager.ServerTime);
+		TimeManager.CheckAndUpdateTime(start - 100);
+		Assert.Equal(start + 3, TimeManager.ServerTime);
+		TimeManager.CheckAndUpdateTime(start + 8);
+		Assert.Equal(start + 8, TimeManager.ServerTime);
 	}
 
 	[Fact]
 	public void PauseMarksTimeAsStale()
 	{
 		var clock = new GameObject("TimeManager").AddComponent<TimeManager>();
-		TimeManager.CheckAndUpdateTime(1000);
+		TimeManager.CheckAndUpdateTime(PSUtil.GetCurrentTimestamp());
 
 		FrameLoop.SendPause(true);
 

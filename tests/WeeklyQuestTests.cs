@@ -36,9 +36,12 @@ public class WeeklyQuestTests : AppShellTest
 
 public class WeeklyQuestDownloadTests : AppShellTest
 {
-	[Fact]
-	public void DownloadedQuestFileMakesTheQuestRunningNowCurrentWithTheCohortsTasks()
+	[Theory]
+	[InlineData(0, "3$5")]
+	[InlineData(10, "6$1")]
+	public void DownloadedQuestFileMakesTheQuestRunningNowCurrentWithTheCohortsTasks(int daysSinceInstall, string tasks)
 	{
+		Game.DaysSinceInstall = daysSinceInstall;
 		PlayerPrefs.SetInt("BGQ_COMPLETE", 1);
 		// The player's game data: no weekly moves or points recorded yet.
 		WeeklyTotals("");
@@ -48,7 +51,7 @@ public class WeeklyQuestDownloadTests : AppShellTest
 		quests.HandleDownloadedQuestData("header\n--QUEST_INFO--\n7:3$5,4$2,6$1:" + (now - 100) + ":" + (now + 100) + ":q7.png:Play more;8:3$1:" + (now + 200) + ":" + (now + 300) + ":q8.png:Later;");
 
 		Assert.Equal(7, WeeklyQuests.CurrentQuest.Id);
-		Assert.Equal("3$5", WeeklyQuests.CurrentQuest.QuestInfo);
+		Assert.Equal(tasks, WeeklyQuests.CurrentQuest.QuestInfo);
 		Assert.Equal(8, WeeklyQuests.GetQuestForId(8).Id);
 	}
 
@@ -58,5 +61,9 @@ public class WeeklyQuestDownloadTests : AppShellTest
 			typeof(Game).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
 	}
 
-	protected override void PutBack() => WeeklyTotals(null);
+	protected override void PutBack()
+	{
+		WeeklyTotals(null);
+		Game.DaysSinceInstall = -1;
+	}
 }
