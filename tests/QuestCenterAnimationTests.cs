@@ -14,9 +14,9 @@ public class QuestCenterAnimationTests : AppShellTest
 	}
 
 	[Fact]
-	public void LowBalanceShakesTheButtonOnceThenCooldownHoldsItBack()
+	public void BalanceAtTriggerShakesTheButtonOnceThenCooldownHoldsItBack()
 	{
-		AppShellRuntime.Set(("pspn_quest_center_anim", "1000:1000:2:1000:1000:1000$1000:1000:1000:1000:1000:60:3:3:500"));
+		AppShellRuntime.Set(("pspn_quest_center_anim", "1000:1000:2:1000:1000:1000$1000:1000:1000:1000:1000:60:3:3:" + int.MaxValue));
 		TriggerQuestCenterAnimation.UpdateDataQuestCenter();
 
 		TriggerQuestCenterAnimation.OnEconomyRefresh();

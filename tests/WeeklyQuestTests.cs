@@ -65,5 +65,7 @@ public class WeeklyQuestDownloadTests : AppShellTest
 	{
 		WeeklyTotals(null);
 		Game.DaysSinceInstall = -1;
+		WeeklyQuests.CurrentQuest = null;
+		Game.CurrentQuestInfo = null;
 	}
 }
