@@ -26,13 +26,18 @@ public class NativeCallbackQueueTests : AppShellTest
 	}
 
 	[Fact]
-	public void CallbacksStoredBeforeStartRunOnceStarted()
+	public void CallbacksStoredBeforeStartRunOnceStartedAndConsentWaitsForTheAdSdk()
 	{
+		AdNetwork.isSdkInitialised = false;
 		var manager = new GameObject("NativeCallbackManager").AddComponent<NativeCallbackManager>();
 		manager.ParseInfoFromStorageAndExecuteCallBacks("NativeCallbackManager.UpdateUserConsent:false$eu:3");
+
+		FrameLoop.Run(60);
 		Assert.Empty(consents);
 
-		FrameLoop.Run(5);
+		AdNetwork.isSdkInitialised = true;
+		FrameLoop.Run(60);
+		AdNetwork.isSdkInitialised = false;
 
 		Assert.Equal(new[] { "False/eu" }, consents);
 	}

@@ -14,8 +14,8 @@ public class NativeCallbackManager : MonoBehaviour
     private static List<string> pendingActions;
 
     private static string GetMethodNameFromCallback(string data) {
-        // Pending entries are "method:arguments", without the stored id the WriteableCallBackInfo form has.
-        return data.Split(':')[0];
+        string name = data.Split(':')[0];
+        return name.Substring(name.LastIndexOf('.') + 1);
 
     }
     
