@@ -64,8 +64,12 @@ public sealed class ProfileTestServer : IDisposable
 				Debug.LogException(e);
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(reply);
-			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			ctx.Response.Close();
+			try
+			{
+				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				ctx.Response.Close();
+			}
+			catch (ObjectDisposedException) { return; }   // the test ended and closed the listener
 		}
 	}
 
