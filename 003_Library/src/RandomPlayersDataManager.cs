@@ -396,7 +396,7 @@ public class RandomPlayersDataManager {
                 List<int> blackList = new List<int>();
 
                 data = Constants.GET_BOT_INFO(t);
-                while (t != -1 && (data["refid"] != "%BOT%" ||
+                while (t != -1 && (data["refid"] == "%BOT%" ||
                                    t == 56 || selectedRandomIndexes.Contains(t) || Game.BlockUserSurfacing(data["refid"]))) {
                     t = Util.RandomIntExcept(56, blackList);
 
