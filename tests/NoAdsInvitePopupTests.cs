@@ -1,0 +1,65 @@
+using UnityEngine;
+using WELREREN;
+using Xunit;
+
+// Survey part 4, job 28: the popup that offers ad-free days for an invite, shown from the board's
+// popup table when the ad count is reached and its cooldown has passed.
+public class NoAdsInvitePopupTests : AppShellTest
+{
+	private readonly bool payer = Game.IsPayer, subscriber = Game.IsSubscriber;
+	private readonly long dau = Game.DauDays;
+
+	protected override void PutBack()
+	{
+		Game.IsPayer = payer;
+		Game.IsSubscriber = subscriber;
+		Game.DauDays = dau;
+		LocalSessionDataManager.LastSeenNoAdsOnInvitePopupDayNo = 0;
+		LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup = 0;
+	}
+
+	private static void Prefab(System.Type type, GameObject go)
+	{
+		if (type != typeof(NoAdsOnInvitePopup)) return;
+		var popup = go.GetComponent<NoAdsOnInvitePopup>();
+		AppShellTestScene.Set(popup, "panel", AppShellTestScene.Child(go, "Panel"));
+		AppShellTestScene.Set(popup, "dayText", AppShellTestScene.Child(go, "Days").AddComponent<WELRERENText>());
+		AppShellTestScene.Set(popup, "getPositionY", AppShellTestScene.Child(go, "Y"));
+	}
+
+	[Theory]
+	[InlineData(false, 6)]   // closing: the cooldown grows by a day (from 5)
+	[InlineData(true, 3)]    // inviting, even offline: the cooldown is set back to 3 days
+	public void ShowingThePopupRestartsTheAdCountAndItsButtonsSetTheCooldown(bool invite, int cooldownDays)
+	{
+		AppShellRuntime.Set(("pii", "4"), ("nadc", "5"));
+		typeof(LocalSessionDataManager).GetField("cooldownInDays", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 5L);
+		Game.IsPayer = false;
+		Game.IsSubscriber = false;
+		Game.DauDays = 20;
+		LocalSessionDataManager.LastSeenNoAdsOnInvitePopupDayNo = 0;
+		LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup = 4;
+		Assert.True(LocalSessionDataManager.CanShowNoAdsInvitePopup());
+		AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), typeof(NoAdsOnInvitePopup) }, Prefab);
+		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		Part5Fixture.UIController().networkAvailable = false;
+		Part5Fixture.Sound();
+
+		var popup = PSScreenManager.ShowPopup<NoAdsOnInvitePopup>();
+		FrameLoop.Run(30);
+
+		Assert.Equal("For 5 days", ((WELRERENText)Part5Fixture.GetField(popup, "dayText")).text);
+		Assert.Equal(20, LocalSessionDataManager.LastSeenNoAdsOnInvitePopupDayNo);
+		Assert.Equal(0, LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup);
+		if (invite) popup.InviteNowClicked(); else popup.CloseButtonClicked();
+		FrameLoop.Run(90);
+
+		LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup = 4;
+		Game.DauDays = 20 + cooldownDays - 1;
+		Assert.False(LocalSessionDataManager.CanShowNoAdsInvitePopup());
+		Game.DauDays = 20 + cooldownDays;
+		Assert.True(LocalSessionDataManager.CanShowNoAdsInvitePopup());
+		Game.IsPayer = true;
+		Assert.False(LocalSessionDataManager.CanShowNoAdsInvitePopup());
+	}
+}
