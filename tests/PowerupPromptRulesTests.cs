@@ -1,0 +1,46 @@
+using Xunit;
+
+// Survey part 4, job 23: power-up prompts the player keeps closing without a tap move the player
+// to a lower prompt frequency, a tap restarts the count, and the state is kept in its file.
+public class PowerupPromptRulesTests : Part5Test, System.IDisposable
+{
+	private static void Forget()
+	{
+		Part3Fields.SetStatic(typeof(PowerupPromptsManager), "_gameData", null);
+		Part3Fields.SetStatic(typeof(PowerupPromptsManager), "PromptsData", string.Empty);
+	}
+
+	public new void Dispose() { Forget(); base.Dispose(); }
+
+	private static void ShowAndClose(int times, bool tapped = false)
+	{
+		for (int i = 0; i < times; i++)
+		{
+			PowerupPromptsManager.UpdateDataAfterPromptView(PowerupPromptType.lessThan7TilesLeft);
+			PowerupPromptsManager.UpdateDataAfterPromptClosed(tapped);
+		}
+	}
+
+	[Fact]
+	public void TenUntappedPromptsInARowLowerTheFrequencyAndTheBucketIsSaved()
+	{
+		Forget();
+		Part5Fixture.SetTotalTurnCount(100);
+		var data = PowerupPromptsManager.GameData;
+		Assert.Equal(PowerupPromptsManager.PROMPT_FREQUENCY_BUCKET.HIGH_FREQUENCY, data.CurrentPromptBucket);
+
+		ShowAndClose(9);
+		ShowAndClose(1, tapped: true);
+		ShowAndClose(9);
+		Assert.Equal(PowerupPromptsManager.PROMPT_FREQUENCY_BUCKET.HIGH_FREQUENCY, data.CurrentPromptBucket);
+		Assert.Equal(100, data.TurnCountOfLastTextPrompt);
+		ShowAndClose(1);
+
+		Assert.Equal(PowerupPromptsManager.PROMPT_FREQUENCY_BUCKET.LOW_FREQUENCY, data.CurrentPromptBucket);
+		Assert.Equal(-1, data.TurnCountOfFirstPromptInCurrentBucket);
+		PowerupPromptsManager.Save();
+		Forget();
+		PowerupPromptsManager.Load();
+		Assert.Equal(PowerupPromptsManager.PROMPT_FREQUENCY_BUCKET.LOW_FREQUENCY, PowerupPromptsManager.GameData.CurrentPromptBucket);
+	}
+}
