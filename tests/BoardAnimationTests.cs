@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Survey part 4, job 29: the board's play-button animation after a move shrinks the fill, shows
+// the tick, and gives the button back only when the whole sequence has run.
+public class BoardAnimationTests : Part1Test
+{
+	[Fact]
+	public void PlayButtonIsBlockedWhileItsTickAnimationRunsAndRestoredAfter()
+	{
+		var hud = Part1World.Add<GameBoardBottomHUD>(null, "GameBoardBottomHUD");
+		Part1World.Wire(hud);
+		var go = new GameObject("PlayButton", typeof(RectTransform));
+		go.SetActive(false);
+		var button = go.AddComponent<PlayButton>();
+		Part1World.Wire(button);
+		button.fill.gameObject.AddComponent<Image>();
+		button.tick.gameObject.AddComponent<Image>();
+		button.fill.sizeDelta = new Vector2(302, 128);
+		go.SetActive(true);
+
+		button.PlayGenericButtonAnimation();
+		FrameLoop.Run(15);
+
+		Assert.False(button.playButton.interactable);
+		Assert.True(button.animationInProgress);
+		Assert.True(button.fill.sizeDelta.x < 302);
+		FrameLoop.Run(60);
+
+		Assert.True(button.playButton.interactable);
+		Assert.False(button.animationInProgress);
+		Assert.Equal(302f, button.fill.sizeDelta.x, 1);
+		Assert.Equal(1f, button.tick.GetComponent<Image>().fillAmount);
+		Assert.Equal("PLAY", hud.playButtonTextEnabled.text);
+	}
+}
