@@ -9,6 +9,8 @@ public class BubblePopTests : Part3Test, System.IDisposable
 	{
 		Game.DaysSinceInstall = -1;   // computed again from the install date
 		Bubble.index = -1;
+		Quests.AdWallQuests.Clear();
+		Part3Fields.SetStatic(typeof(QuestsWrapper), "crossGameProgress", new JSONObject());
 		base.Dispose();
 	}
 
@@ -69,5 +71,24 @@ public class BubblePopTests : Part3Test, System.IDisposable
 		BubbleSettings("60$-1$-1$-1");
 		Part3Game.Experiment("pspn_bubble_pop", 0);   // not in the experiment
 		Assert.False(BubblePopDataManager.CanShowBubblePopAnimation(BubblePopDataManager.BubblePopTrigger.Coin));
+	}
+
+	[Theory]
+	[InlineData(null, true)]   // install quest not started: the stand-in's platform reports the game not installed
+	[InlineData("3", false)]   // install quest already claimed
+	public void XpromoBubbleOffersAnAdWallGameWhoseInstallQuestIsOpen(string questStatus, bool shown)
+	{
+		BubbleSettings("-1$-1$60$-1");
+		Game.DaysSinceInstall = 1;
+		// The quest center's ad-wall install quests (bucket 121) by priority; game 10 is this game itself.
+		Quests.AdWallQuests[1] = new QuestConfigData { Id = "x10", GameHost = 10, Creatives = "bubblePop_creative:c10.png" };
+		Quests.AdWallQuests[2] = new QuestConfigData { Id = "x9", GameHost = 9, Creatives = "bubblePop_creative:c9.png" };
+		var progress = new JSONObject();
+		if (questStatus != null) progress.SetField("x9", new JSONObject("{\"status\":\"" + questStatus + "\"}"));
+		Part3Fields.SetStatic(typeof(QuestsWrapper), "crossGameProgress", progress);
+
+		Assert.Equal(shown, BubblePopDataManager.CanShowBubblePopAnimation(BubblePopDataManager.BubblePopTrigger.XPromo));
+		Assert.Equal(shown ? 9 : -1, BubblePopDataManager.gameIdToShow);
+		if (shown) Assert.Equal("c9.png", BubblePopDataManager.gameCreativeName);
 	}
 }
