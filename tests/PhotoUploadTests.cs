@@ -1,0 +1,60 @@
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+// Job 9: the profile photo upload (UIController.uploadPhotoToServer, then UploadPhoto).
+public class PhotoUploadTests : Part1Test
+{
+	[Fact]
+	public void PickedPhotoIsPostedUnderTheNextPictureNameAndBecomesTheProfilePicture()
+	{
+		var ui = Part1World.UI();
+		UserWrapper.SyncId = "u42";
+		Game.LoadGameData();
+		Game.ProfilePic = 3;
+		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "picked.jpg"), Encoding.ASCII.GetBytes("JPEGDATA"));
+		using var listener = new HttpListener();
+		listener.Prefixes.Add(Constants.GAME_SERVER_UPLOAD);
+		listener.Start();
+		string body = null;
+		var served = Task.Run(() =>
+		{
+			var ctx = listener.GetContext();
+			body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+			ctx.Response.Close();
+		});
+		try
+		{
+			ui.uploadPhotoToServer("picked.jpg");
+			Part1World.RunUntil(() => !Game.uploadPhotoInProgress);
+
+			Assert.True(served.IsCompleted);
+			Assert.Contains("JPEGDATA", body);
+			Assert.Contains("u42_4.jpg", body);
+			Assert.Contains("u42_3.jpg", body);
+			Assert.Equal(4, Game.ProfilePic);
+			Assert.Equal("picked.jpg", Game.LocalProfilePicPath);
+			Assert.False(Game.UploadPhoto);
+		}
+		finally { UserWrapper.SyncId = ""; Game.ProfilePic = 0; Game.LocalProfilePicPath = ""; }
+	}
+
+	[Fact]
+	public void MissingPhotoClearsTheUploadFlagsSoALaterUploadCanStart()
+	{
+		var ui = Part1World.UI();
+		UserWrapper.SyncId = "u42";
+		try
+		{
+			ui.uploadPhotoToServer("gone.jpg");
+			FrameLoop.Run(2);
+
+			Assert.False(Game.uploadPhotoInProgress);
+			Assert.False(Game.UploadPhoto);
+		}
+		finally { UserWrapper.SyncId = ""; }
+	}
+}
