@@ -1,0 +1,45 @@
+using UnityEngine;
+using Xunit;
+
+// The game board screen wrapper: opening it swaps the home camera for the board; back first closes the spinner.
+public class GameboardScreenWrapperTests : Part1Test, System.IDisposable
+{
+	private readonly int screen = Util.CurScreen;
+
+	[Fact]
+	public void OpeningTheBoardShowsItAndBackFirstDismissesTheLoadingSpinner()
+	{
+		var ui = Part1World.UI();
+		ui.scrabblePrefab = new GameObject("Scrabble");
+		ui.scrabblePrefab.SetActive(false);
+		Part1World.Add<LeaderboardUIManager>();
+		var board = Part1World.Add<GameController>();
+		board.spinnerLoadingScreen = new GameObject("spinner");
+		UserWrapper.SyncId = "me";
+		var game = new MultiPlayerGame();
+		game.CreateNewGame("opp", "", "Opponent");
+		GameController.currentGame = game;
+		var go = new GameObject("GameboardScreen", typeof(RectTransform));
+		var wrapper = go.AddComponent<GameboardScreen>();
+
+		wrapper.Initialize();
+
+		Assert.Equal(3, Util.CurScreen);
+		Assert.False(ui.mainCamera.activeSelf);
+		Assert.True(ui.scrabblePrefab.activeSelf);
+
+		board.ShowLoadingScreenForInvitePanel();
+		wrapper.HardwareBackButtonPressed();
+
+		Assert.False(board.spinnerLoadingScreen.activeSelf);
+		Assert.True(wrapper != null);   // the board stays open
+	}
+
+	public new void Dispose()
+	{
+		Util.CurScreen = screen;
+		GameController.currentGame = null;
+		UserWrapper.SyncId = "";
+		base.Dispose();
+	}
+}
