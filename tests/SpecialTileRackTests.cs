@@ -72,7 +72,7 @@ public class SpecialTileRackTests : AppShellTest
 		FrameLoop.Run(30);
 
 		Assert.Equal(100, Economy.TotalCash);
-		Assert.Equal("RETAINS", game.Rack);
+		Assert.Contains(game.Rack, ScriptableObject.CreateInstance<W2ETileRackScriptableObject>().W2E_TILE_RACKS);
 		Assert.Equal(bagBefore, game.Alphabet.LettersFeed.Count);
 	}
 }

@@ -194,27 +194,33 @@ public partial class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// The special rack a player may take instead of the dealt one: the first of the listed racks
-    /// whose tiles are all in the bag or on the current rack. Key: its index; value: the rack and
-    /// the text shown with it.
+    /// The special rack a player may take instead of the dealt one: from a random place in the
+    /// rack asset's list, the first rack whose tiles are all in the bag or on the current rack.
+    /// Key: its index; value: the rack and the hint shown with it (texts at the same index).
     /// </summary>
     public static KeyValuePair<int, KeyValuePair<string, string>> GetSpecialTileRack(MultiPlayerGame game)
     {
-        string[] racks = { "RETAINS", "SATIRE*", "STONIER", "ORATES*", "LATRINE" };
+        if (specialRacks == null)
+            specialRacks = ScriptableObject.CreateInstance<W2ETileRackScriptableObject>();
+        string[] racks = specialRacks.W2E_TILE_RACKS;
         List<string> available = new List<string>(game.Alphabet.LettersFeed);
         foreach (char c in game.Rack)
             available.Add(c.ToString());
-        for (int i = 0; i < racks.Length; i++)
+        int start = UnityEngine.Random.Range(0, racks.Length);
+        for (int n = 0; n < racks.Length; n++)
         {
+            int i = (start + n) % racks.Length;
             List<string> pool = new List<string>(available);
             bool fits = true;
             foreach (char c in racks[i])
                 fits &= pool.Remove(c.ToString());
             if (fits)
-                return new KeyValuePair<int, KeyValuePair<string, string>>(i, new KeyValuePair<string, string>(racks[i], "A rack ready for a 7-letter word: " + racks[i].Replace("*", "?")));
+                return new KeyValuePair<int, KeyValuePair<string, string>>(i, new KeyValuePair<string, string>(racks[i], specialRacks.texts[i]));
         }
         return new KeyValuePair<int, KeyValuePair<string, string>>(-1, new KeyValuePair<string, string>(game.Rack, "Your current rack"));
     }
+
+    private static W2ETileRackScriptableObject specialRacks;
 
     public static void BlockUser(string refId, Transform parent)
     {
