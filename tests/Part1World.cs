@@ -97,7 +97,13 @@ static class Part1World
 		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "dictionaryAppend.asset"), "{\"m_Script\":\"DictionaryScriptableObject\",\"words\":[],\"scores\":[]}");
 		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "prefixes.asset"), "{\"m_Script\":\"StringListScriptableObject\",\"arr\":" + List(prefixes) + "}");
 		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "explicitWords.asset"), "{\"m_Script\":\"StringListScriptableObject\",\"arr\":[\"damn\"]}");
+		// The loader wakes with a background load of the dictionary: let it finish before the test reads the words.
+		var loaded = typeof(WordListManager).GetField("dictionaryLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		loaded.SetValue(null, false);
 		var loader = Add<WarsAssetLoader>();
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!(bool)loaded.GetValue(null) && clock.ElapsedMilliseconds < 3000) System.Threading.Thread.Sleep(2);
+		System.Threading.Thread.Sleep(20);
 		WordListManager.LoadWordDictionaryNew(loader.DictionaryScriptableObject);
 	}
 

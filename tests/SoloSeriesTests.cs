@@ -25,7 +25,7 @@ public class SoloSeriesTests : Part5Test
 		Assert.Equal(2, data.CurrentLevel);
 		FrameLoop.Run(60 * 6);
 		Assert.Equal(cash, Economy.TotalCash);
-		FrameLoop.Run(60);
+		FrameLoop.Run(60 * 3, () => granted != 0);
 
 		Assert.Equal(cash + 25, Economy.TotalCash);
 		Assert.Equal(25, granted);

@@ -62,6 +62,11 @@ public abstract class GameTest : IDisposable
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
 		typeof(Util).GetField("persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 		IntentReceiver.internalPath = string.Empty;
+		// A worker thread left over from an earlier test may have made the dispatcher during the reset.
+		var dispatcher = typeof(commonInfra.Unity.PSThreadDispatcher);
+		dispatcher.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		var pending = (System.Collections.Generic.Queue<Action>)dispatcher.GetField("pending", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		lock (pending) pending.Clear();
 	}
 
 	public void Dispose()

@@ -23,8 +23,12 @@ public class WordDataTests : AppShellTest
 		typeof(WordListManager).GetField("prefixes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		new UnityEngine.GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>();
 		var clock = Stopwatch.StartNew();
-		while (!Loaded() && clock.ElapsedMilliseconds < 3000) System.Threading.Thread.Sleep(5);
-		UnityEngine.FrameLoop.Run(3);
+		// The extras are queued for the main thread once the worker is done: run frames until they are in.
+		while (!(Loaded() && WordListManager.GetWordId("wifi") > 0) && clock.ElapsedMilliseconds < 3000)
+		{
+			UnityEngine.FrameLoop.RunFrame();
+			System.Threading.Thread.Sleep(5);
+		}
 	}
 
 	private static bool Loaded()
