@@ -33,8 +33,6 @@ public partial class GameController : MonoBehaviour
     }
 
     public const int RACK_SIZE = 7;
-    // Using all seven tiles in one move.
-    public const int BINGO_BONUS = 50;
     private const float BOT_THINK_TIME = 1.5f;
 
     #region Scene references
