@@ -167,9 +167,9 @@ public class GameRulesTests : GameRulesTest
 	}
 
 	[Theory]
-	[InlineData("TCA", 7, 6, "TCA IS NOT A VALID WORD")]
-	[InlineData("HELL", 7, 5, "HELL IS NOT A VALID WORD")] // listed, but an explicit word
-	[InlineData("CAT", 3, 3, "THE FIRST WORD MUST COVER THE CENTRE")]
+	[InlineData("TCA", 7, 6, "INCORRECT WORDS: TCA")]
+	[InlineData("HELL", 7, 5, "INCORRECT WORDS: HELL")] // listed, but an explicit word
+	[InlineData("CAT", 3, 3, "FIRST WORD SHOULD INTERSECT CENTER TILE!")]
 	public void InvalidWordIsRefused(string word, int x, int y, string error)
 	{
 		var game = NewGame(word + new string('U', 7 - word.Length));
@@ -189,15 +189,15 @@ public class GameRulesTests : GameRulesTest
 		int n = 15;
 		board.PlaceTileOnSlot(Tile("S"), 7 * n + 9);
 		board.PlaceTileOnSlot(Tile("A"), 8 * n + 10);
-		Assert.Equal("TILES MUST BE IN ONE ROW OR COLUMN", board.PlacementError);
+		Assert.Equal("TILES SHOULD BE IN 1 LINE!", board.PlacementError);
 		board.CancelLetters();
 		board.PlaceTileOnSlot(Tile("S"), 7 * n + 9);
 		board.PlaceTileOnSlot(Tile("A"), 7 * n + 11);
-		Assert.Equal("TILES MUST BE NEXT TO EACH OTHER", board.PlacementError);
+		Assert.Equal("TILES SHOULD NOT HAVE SPACES!", board.PlacementError);
 		board.CancelLetters();
 		board.PlaceTileOnSlot(Tile("A"), 2 * n + 2);
 		board.PlaceTileOnSlot(Tile("T"), 2 * n + 3);
-		Assert.Equal("WORDS MUST CONNECT TO THE TILES ON THE BOARD", board.PlacementError);
+		Assert.Equal("NO CONNECTION WITH OLD TILES!", board.PlacementError);
 	}
 
 	[Theory]

@@ -292,7 +292,7 @@ public partial class GameController
         foreach (FormedWord w in words)
             WordsFormed[w.Word] = WordsFormed.ContainsKey(w.Word) ? WordsFormed[w.Word] + w.Score : w.Score;
         if (error == null && invalid.Count > 0)
-            error = (invalid.Count == 1 ? invalid[0] + " IS NOT A VALID WORD" : string.Join(", ", invalid.ToArray()) + " ARE NOT VALID WORDS");
+            error = Library.Strings.ERROR_TEXT_INCORRECT_WORDS + string.Join(", ", invalid.ToArray());
         PlacementError = error ?? "";
         IsPlacementValid = error == null;
         if (IsPlacementValid)
@@ -337,12 +337,12 @@ public partial class GameController
         List<int> ys = placed.Keys.Select(id => id % n).Distinct().ToList();
         if (placed.Count == 0)
         {
-            error = "PLACE YOUR TILES ON THE BOARD";
+            error = Library.Strings.ERROR_TEXT_PLACE_TILES_FIRST;
             return 0;
         }
         if (xs.Count > 1 && ys.Count > 1)
         {
-            error = "TILES MUST BE IN ONE ROW OR COLUMN";
+            error = Library.Strings.ERROR_TEXT_TILES_ONE_LINE;
             return 0;
         }
         bool across = xs.Count == 1 && (ys.Count > 1 || (ys[0] > 0 && grid[xs[0], ys[0] - 1] != '?') || (ys[0] < n - 1 && grid[xs[0], ys[0] + 1] != '?'));
@@ -352,7 +352,7 @@ public partial class GameController
         {
             if ((across ? at(xs[0], i) : at(i, ys[0])) == '?')
             {
-                error = "TILES MUST BE NEXT TO EACH OTHER";
+                error = Library.Strings.ERROR_TEXT_TILES_NO_SPACE;
                 return 0;
             }
         }
@@ -360,7 +360,7 @@ public partial class GameController
         bool firstMove = grid[mid, mid] == '?';
         if (firstMove && !placed.ContainsKey(mid * n + mid))
         {
-            error = "THE FIRST WORD MUST COVER THE CENTRE";
+            error = Library.Strings.ERROR_TEXT_CENTER_TILE;
             return 0;
         }
         bool connected = firstMove;
@@ -372,7 +372,7 @@ public partial class GameController
         }
         if (!connected)
         {
-            error = "WORDS MUST CONNECT TO THE TILES ON THE BOARD";
+            error = Library.Strings.ERROR_TEXT_NO_CONNECT_OLD_TILES;
             return 0;
         }
 
@@ -412,7 +412,7 @@ public partial class GameController
                 invalid.Add(word);
         }
         if (words.Count == 0)
-            error = "A WORD NEEDS AT LEAST TWO LETTERS";
+            error = Library.Strings.ERROR_TEXT_INVALID_WORD;
         return total;
     }
 

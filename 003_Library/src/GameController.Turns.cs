@@ -29,7 +29,7 @@ public partial class GameController
         {
             CancelLetters();
             tileKilled = true;
-            ShowErrorAlert("IT'S NOT YOUR TURN!");
+            ShowErrorAlert(Library.Strings.ERROR_TEXT_NOT_YOUR_TURN);
             return;
         }
         if (!CheckForValidWord())
@@ -181,7 +181,7 @@ public partial class GameController
     {
         if (!IsUsersTurn())
         {
-            ShowErrorAlert("IT'S NOT YOUR TURN!");
+            ShowErrorAlert(Library.Strings.ERROR_TEXT_NOT_YOUR_TURN);
             return;
         }
         GameBoardPassPopup popup = Open<GameBoardPassPopup>(passPopupPrefab, letterTileCanvas);
