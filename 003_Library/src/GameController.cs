@@ -222,8 +222,7 @@ public partial class GameController : MonoBehaviour
 
     public static void BlockUser(string refId, Transform parent)
     {
-        if (!Game.BlockedRefids.Contains(refId))
-            Game.BlockedRefids.Add(refId);
+        Game.AddBlockedRefid(refId);
         if (data != null)
             data.updateIngameUnreadCount(refId);
     }
