@@ -4,7 +4,7 @@ using UnityEngine;
 using WELREREN;
 
 /// <summary>
-/// The board camera: fits the board to the screen and zooms in on a cell and back out.
+/// The board camera: zooms in on a cell and back out to its default view.
 /// </summary>
 public class CameraScale : MonoBehaviour
 {

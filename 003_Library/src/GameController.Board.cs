@@ -6,8 +6,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The board's rules: placing and recalling tiles, checking and scoring a placement, and playing
-/// word, swap, pass and resign turns and the bots' moves into the game.
+/// The board's rules: placing and recalling tiles, and checking and scoring a placement.
 /// </summary>
 public partial class GameController
 {
