@@ -51,6 +51,8 @@ public class CameraScale : MonoBehaviour
         zoomed = true;
         transform.DOMove(new Vector3(focus.x, focus.y, defaultPosition.z), ZOOM_TIME);
         _camera.orthographicSize = defaultSize * ZOOM_FACTOR;
+        if (PowerupManager.instance != null)
+            PowerupManager.instance.ZoomIn();
     }
 
     public void ZoomOut()
@@ -60,5 +62,7 @@ public class CameraScale : MonoBehaviour
         zoomed = false;
         transform.DOMove(defaultPosition, ZOOM_TIME);
         _camera.orthographicSize = defaultSize;
+        if (PowerupManager.instance != null)
+            PowerupManager.instance.ZoomOut();
     }
 }
