@@ -4,7 +4,7 @@ using UnityEngine;
 using WELREREN;
 
 /// <summary>
-/// The board camera: fits the board to the screen and zooms in on a cell and back out.
+/// The board camera: zooms in on a cell and back out to its default view.
 /// </summary>
 public class CameraScale : MonoBehaviour
 {
@@ -51,6 +51,8 @@ public class CameraScale : MonoBehaviour
         zoomed = true;
         transform.DOMove(new Vector3(focus.x, focus.y, defaultPosition.z), ZOOM_TIME);
         _camera.orthographicSize = defaultSize * ZOOM_FACTOR;
+        if (PowerupManager.instance != null)
+            PowerupManager.instance.ZoomIn();
     }
 
     public void ZoomOut()
@@ -60,5 +62,7 @@ public class CameraScale : MonoBehaviour
         zoomed = false;
         transform.DOMove(defaultPosition, ZOOM_TIME);
         _camera.orthographicSize = defaultSize;
+        if (PowerupManager.instance != null)
+            PowerupManager.instance.ZoomOut();
     }
 }

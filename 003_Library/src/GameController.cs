@@ -33,8 +33,6 @@ public partial class GameController : MonoBehaviour
     }
 
     public const int RACK_SIZE = 7;
-    // Using all seven tiles in one move.
-    public const int BINGO_BONUS = 50;
     private const float BOT_THINK_TIME = 1.5f;
 
     #region Scene references
@@ -224,8 +222,7 @@ public partial class GameController : MonoBehaviour
 
     public static void BlockUser(string refId, Transform parent)
     {
-        if (!Game.BlockedRefids.Contains(refId))
-            Game.BlockedRefids.Add(refId);
+        Game.AddBlockedRefid(refId);
         if (data != null)
             data.updateIngameUnreadCount(refId);
     }
