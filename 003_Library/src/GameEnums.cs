@@ -124,14 +124,6 @@ public static class QuestType
         JOIN_BROADCAST = 21, FREEZE = 23;
 }
 
-/// <summary>Only named by QuestsWrapper's using aliases.</summary>
-public static class QuestParam
-{
-    public enum Direction { }
-    public enum Shape { }
-    public enum TdlsDir { }
-}
-
 public enum MediationType { Mopub, Ironsource }
 
 public enum WowMomentsTypes { }
@@ -165,8 +157,6 @@ public enum ShareType { BINGO }
 public enum WordStrikeGraphRewardValues { RANK_ONE, RANK_TWO, RANK_THREE }
 
 public enum FtueHomeScreenExperiment { Game = 1 }
-
-public enum AssetStorageType { INTERNAL }
 
 /// <summary>Where a dynamic link is made; numbered after FirebaseDynamicLink's LINK_TYPE_* values, which share the parameter.</summary>
 public enum DynamicLinkAPI { QuickInviteButton = 10, FriendsScreenGameCardsRematchClicked, ChallengeUsingWords, QuestCenterGameRematchClicked, DearMessage }
