@@ -395,7 +395,7 @@ public static partial class Game {
 
     /// <summary>
     /// Search results: players joined by ',', each "refid:name:fbid:lastActive". The profiles go to the screen that
-    /// asked (create or friends screen).
+    /// asked (create screen or a friends screen).
     /// </summary>
     static void DecodeUserData(string users) {
         userSearchInProgress = false;
@@ -411,6 +411,9 @@ public static partial class Game {
         }
         CreateScreen.onsuccessfullUsernameFetch?.Invoke(results);
         FriendsScreen.onsuccessfullUsernameFetch?.Invoke(results);
+        FriendsScreenV2.onsuccessfullUsernameFetch?.Invoke(results);
+        FriendsScreenOld.onsuccessfullUsernameFetch?.Invoke(results);
+        FbFriendList.onsuccessfullUsernameFetch?.Invoke(results);
     }
 
     public static void SearchForLoginData(string syncId) {
