@@ -40,8 +40,8 @@ public static class LeaderboardDataManager
     public static Leaderboard CurrentLeaderboard { get; private set; }
     public static long LastLeaderboardScreenOpened { get; set; }
     public static int RankAnimationStartTrackingTurn { get; set; }
-    /// <summary>Set while a booster was used on the current turn.</summary>
-    public static bool BoosterUsed { get; set; }
+    /// <summary>True while the points of a single-use booster bought on this turn (bingo popup) wait to be added.</summary>
+    public static bool BoosterUsed => GameboardLbScore.LbBoostedScoreValue > 0;
     /// <summary>The position before the last change of CurPlayerPos.</summary>
     public static int LastPlayerPos { get; private set; }
     public static int CurPlayerPos
