@@ -10,7 +10,7 @@ public partial class UIController : MonoBehaviour
     public const int CREATE_SCREEN_ID = 4;
     public const int PROFILE_SCREEN_ID = 5;
     public const int FRIEND_SCREEN_ID = 7;
-    public const int CONTACT_DIALOG_SCREEN_ID = 24;
+    public const int CONTACT_DIALOG_SCREEN_ID = 21;
     public const int LEADERBOARD_SCREEN_ID = 30;
     public const int SHOP_PANEL_ID = 32;
 
