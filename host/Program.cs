@@ -3,10 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using ZallaVan;
+using static Prefabs;
 
 public static class Program
 {
@@ -35,8 +34,8 @@ public static class Program
     // The builders of the game's scenes and of the prefabs the start loads, as the player's build holds them.
     public static void RegisterScenes()
     {
+        Prefabs.Register();
         AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go));
-        AssetBundle.RegisterPrefab("FbLoginScreen", BuildFbLoginScreen);
         UnityEngine.SceneManagement.SceneManager.Register("Splash", 0, BuildSplash);
         UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, BuildLoginScene);
     }
@@ -101,6 +100,9 @@ public static class Program
         Single<BroadcastController>();
         Single<ResponseTimeTraining>();
         Single<ActionSequenceManager>();
+        Single<AppleSignIn>();
+        var ftue = Single<FTUE>();
+        Prefabs.Blank(ftue, typeof(FTUE));
         Single<Managers>();
 
         // The screen manager is a UI object: its Start moves it under the main canvas, and banners offset its rect.
@@ -112,6 +114,9 @@ public static class Program
         Set(screens, "tweenedCanvas", tweenedCanvas.transform);
         Set(screens, "unstrechedtweenedCanvas", unstretchedTweenedCanvas.transform);
         Set(screens, "unstrechedPopupCanvas", unstretchedPopupCanvas.transform);
+        var background = Child("FullScreenBackground", mainCanvas, false);
+        Set(screens, "FullScreenBackground", Add<WELREREN.WELRERENImage>(background));
+        Set(screens, "FullScreenBackgroundGradient", Add<WELREREN.WELRERENGradient>(background));
 
         var ui = Single<UIController>().GetComponent<UIController>();
         ui.mainCamera = camera;
@@ -122,43 +127,10 @@ public static class Program
         ui.loadingIconScreen = Child("LoadingIconScreen", mainCanvas, false);
         ui.loadingAnimationPanel = Child("LoadingAnimationPanel", mainCanvas, false);
         ui.notifPanel = Child("NotifPanel", mainCanvas);
-        ui.notifPanelComp = Add<NotifPanel>(ui.notifPanel);
+        ui.notifPanelComp = (NotifPanel)Prefabs.Blank(ui.notifPanel, typeof(NotifPanel));
+        ui.loadingText = Add<WELREREN.WELRERENText>(Child("LoadingText", ui.loadingIconScreen));
 
         foreach (var go in roots) go.SetActive(true);
-    }
-
-    // The prefabs the start loads from the asset bundles ("common", "login"), filled as their prefab files would be.
-    // FbLoginScreen: the login screen the screen manager shows a new player (screenManagerDictionary maps FbLogin to it).
-    static void BuildFbLoginScreen(GameObject root)
-    {
-        root.AddComponent<RectTransform>();
-        var login = Add<FbLogin>(root);
-        var android = Child("AndroidSection", root);
-        var ios = Child("IosSection", root, false);
-        Set(login, "androidSection", android);
-        Set(login, "iosSection", ios);
-        Set(login, "fbLoginButtonAndroid", Add<Button>(Child("FbLoginButton", android)));
-        Set(login, "guestLoginButtonAndroid", Add<Button>(Child("GuestLoginButton", android)));
-        Set(login, "googleLoginButtonAndroid", Add<Button>(Child("GoogleLoginButton", android)));
-        Set(login, "descTextAndroid", Add<TMPro.TextMeshProUGUI>(Child("DescText", android)));
-        Set(login, "fbLoginButtonIos", Add<Button>(Child("FbLoginButton", ios)));
-        Set(login, "guestLoginButtonIos", Add<Button>(Child("GuestLoginButton", ios)));
-        Set(login, "AppleLoginButtonIos", Add<Button>(Child("AppleLoginButton", ios)));
-        Set(login, "googleLoginButtonIos", Add<Button>(Child("GoogleLoginButton", ios)));
-        Set(login, "descTextIos", Add<TMPro.TextMeshProUGUI>(Child("DescText", ios)));
-        Set(login, "loseGameAndroidSection", Child("LoseGameAndroidSection", root));
-        Set(login, "loseGameIosSection", Child("LoseGameIosSection", root, false));
-        Set(login, "introTextSection", Child("IntroTextSection", root));
-        login.onboardingScreen = Child("OnboardingScreen", root);
-        var invite = login.inviteGameObject = Child("Invite", root, false);
-        login.opponentName = Add<TMPro.TextMeshProUGUI>(Child("OpponentName", invite));
-        login.inviteMessage = Add<TMPro.TextMeshProUGUI>(Child("InviteMessage", invite));
-        var picture = Child("Picture", invite);
-        login.playerImage = Add<Image>(Child("PlayerImage", picture));
-        login.nameLetter = Add<TMPro.TextMeshProUGUI>(Child("NameLetter", picture));
-        login.loseGamePopup = Child("LoseGamePopup", root, false);
-        Add<Image>(login.loseGamePopup);
-        Child("Panel", login.loseGamePopup);
     }
 
     // A scene object is built inactive, so no Awake runs until the whole scene is wired, as when Unity loads a scene.
@@ -177,50 +149,10 @@ public static class Program
         return go;
     }
 
-    static GameObject Child(string name, GameObject parent, bool active = true)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.SetActive(active);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     static T Add<T>(GameObject go) where T : Component
     {
         var c = go.AddComponent<T>();
-        if (c.GetType().Assembly != typeof(Component).Assembly) Deserialize(c, 0);
+        if (c.GetType().Assembly != typeof(Component).Assembly) Prefabs.Fill(c, go, 0, false);
         return c;
-    }
-
-    // Sets a serialized field, public or private, as the scene file does.
-    static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
-    // What loading a scene gives a game script's serialized fields that the scene leaves unset: strings are empty,
-    // lists and arrays are empty, and [Serializable] classes of the game are new instances; object references stay null.
-    static void Deserialize(object target, int depth)
-    {
-        for (var t = target.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(target) != null) continue;
-                var ft = f.FieldType;
-                object value = ft == typeof(string) ? ""
-                    : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
-                    : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft)
-                    : ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
-                      && !(ft.Namespace ?? "").StartsWith("System") && depth < 7
-                      ? (ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft)) : null;
-                if (value == null) continue;
-                f.SetValue(target, value);
-                if (!(value is string) && !(value is System.Collections.IEnumerable)) Deserialize(value, depth + 1);
-            }
     }
 }
