@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// Game invites from Facebook app requests: the invite button, the Facebook answer (the stand-in cancels its
-// dialogs and fails Graph calls) and the game server's reply to the invite-games fetch.
+// Game invites from Facebook app requests: the invite button, a login the player cancels (the test's own
+// switch on the stand-in) and the game server's reply to the invite-games fetch.
 public class FacebookInviteTests : AppShellTest
 {
 	public FacebookInviteTests()
@@ -31,6 +31,7 @@ public class FacebookInviteTests : AppShellTest
 	[Fact]
 	public void InviteWhileLoggedOutAsksForLoginAndACancelledLoginLeavesNoInvitesToFetch()
 	{
+		Facebook.Unity.TestAccount.CancelNextLogin = true;
 		FaceBookInitializer.instance.InviteButtonClicked();
 		Assert.True(FaceBookInitializer.fbLogInProgress);
 

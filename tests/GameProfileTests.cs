@@ -32,10 +32,11 @@ public sealed class ProfileTestServer : IDisposable
 	private readonly Func<JSONObject, string> answer;
 	public readonly List<JSONObject> Requests = new List<JSONObject>();
 
-	public ProfileTestServer(Func<JSONObject, string> answer)
+	/// <summary>Listens at the game server's address, or at the one given (ending in "/").</summary>
+	public ProfileTestServer(Func<JSONObject, string> answer, string url = null)
 	{
 		this.answer = answer;
-		listener.Prefixes.Add(Constants.GAME_SERVER.EndsWith("/") ? Constants.GAME_SERVER : Constants.GAME_SERVER + "/");
+		listener.Prefixes.Add(url ?? (Constants.GAME_SERVER.EndsWith("/") ? Constants.GAME_SERVER : Constants.GAME_SERVER + "/"));
 		listener.Start();
 		new Thread(Serve) { IsBackground = true }.Start();
 	}

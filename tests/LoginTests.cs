@@ -1,4 +1,8 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using Facebook.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,9 +16,8 @@ public class LoginTests : GameTest, System.IDisposable
 	public LoginTests()
 	{
 		Part2Kit.ProfileScene();
-		Part2Kit.SilentConnection();
-		new GameObject("AnimationManager").AddComponent<AnimationManager>();
-		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
+		Part1World.UI();
+		new GameObject("FTUE").AddComponent<FTUE>();
 		new GameObject("FaceBookInitializer").AddComponent<FaceBookInitializer>();
 		FbLogin.LoginButtonClick = 0;
 
@@ -32,12 +35,21 @@ public class LoginTests : GameTest, System.IDisposable
 		new GameObject("panel").AddComponent<RectTransform>().transform.SetParent(screen.loseGamePopup.transform);
 		screen.loseGamePopup.SetActive(false);
 		go.SetActive(true);
+
+		// The stand-in's account: 27 friends, so the friends list comes in two pages of 25 and 2.
+		var friends = string.Join(",", Enumerable.Range(1, 27).Select(i => "{\"id\":\"fb" + i + "\",\"name\":\"Pal " + i + "\"}"));
+		string account = Path.Combine(Folder, "account.json");
+		File.WriteAllText(account, "{\"id\":\"fb0\",\"token\":\"tok0\",\"name\":\"Fay Lin\",\"email\":\"fay@mail.example\",\"friends\":[" + friends + "]}");
+		Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", account);
 	}
 
 	/// <summary>The screen is left as hiding leaves it: no longer waiting for an invite link.</summary>
 	void System.IDisposable.Dispose()
 	{
 		FirebaseDynamicLink.linkCallback -= screen.ShowInviteLoginFlow;
+		Environment.SetEnvironmentVariable("FACEBOOK_ACCOUNT", null);
+		UserWrapper.FbId = UserWrapper.FbAccessToken = UserWrapper.Name = "";
+		UserWrapper.LoginType = UserWrapper.LoginTypeEnum.LOGIN_TYPE_GUEST;
 		Dispose();
 	}
 
@@ -47,9 +59,58 @@ public class LoginTests : GameTest, System.IDisposable
 		return value;
 	}
 
+	// The login server on this machine: every request is kept; psfriends/sync2 is answered with the refids of
+	// the account's friends who play (Pal 2 by name, fb27 by Facebook id), anything else fails.
+	private static ProfileTestServer LoginServer() => new ProfileTestServer(req =>
+	{
+		if (req.GetField("a").str != "sync2")
+			return Part1World.Reply(req.GetField("c").str, req.GetField("a").str, new JSONObject(), success: false);
+		var d = new JSONObject();
+		d.AddField("psfriends", "{\\\"Friends\\\":\\\"Pal 2,ref2,fb2;Zed,ref27,fb27;Pal 99,ref99,fb99\\\"}");
+		return Part1World.Reply("psfriends", "sync", d);
+	}, new Uri(PSConstants.LOGIN_SERVER_LOGIN).GetLeftPart(UriPartial.Authority) + "/");
+
+	// The last request of that action the server got (a user sync of that login type, if one is given).
+	private static JSONObject Sent(ProfileTestServer server, string action, UserWrapper.LoginTypeEnum? loginType = null)
+	{
+		lock (server.Requests)
+			return server.Requests.LastOrDefault(r => r.GetField("a").str == action && (loginType == null || r.GetField("lt").str == ((int)loginType).ToString()));
+	}
+
+	[Fact]
+	public void FacebookLoginSyncsTheUserWithTheFacebookLoginType()
+	{
+		using var server = LoginServer();
+		screen.FbConnect();
+		Part1World.RunUntil(() => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
+
+		var login = Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB);
+		Assert.NotNull(login);
+		Assert.Equal("fb0", login.GetField("d").GetField("fbId").str);
+		Assert.Equal("tok0", login.GetField("d").GetField("fbAccessToken").str);
+		Assert.Equal("Fay Lin", login.GetField("d").GetField("name").str);
+		Assert.True(UserWrapper.Permission);
+	}
+
+	[Fact]
+	public void FacebookFriendsWhoPlayAreMappedFromAllPagesOfTheFriendsList()
+	{
+		using var server = LoginServer();
+		screen.FbConnect();
+		Part1World.RunUntil(() => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
+		FriendsDataManager.Reset();   // no friends from earlier tests
+
+		FriendsDataManager.SyncFriendLists(true);   // as the user sync does once logged in
+		Part1World.RunUntil(() => FriendsDataManager.fbPlayingFriends.Count == 2);
+
+		Assert.Equal("tok0", Sent(server, "sync2").GetField("d").GetField("fbAccessToken").str);
+		Assert.Equal(new[] { "ref2", "ref27" }, FriendsDataManager.fbPlayingFriends);
+	}
+
 	[Fact]
 	public void CancelledFacebookLoginGivesTheButtonsBack()
 	{
+		TestAccount.CancelNextLogin = true;
 		screen.FbConnect();
 		Assert.False(facebook.enabled);
 		Assert.Equal(1, FbLogin.LoginButtonClick);

@@ -35,9 +35,15 @@ static class TestServers
 	internal static void PointServersAtThisMachine()
 	{
 		// GAME_SERVER_URL and GAME_SERVER_UPLOAD_URL point at the listeners of the tests that play the server
-		// (GameProfileTests, DebugUploadTests).
-		foreach (var setting in new[] { "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST",
-			"CONFIG_SERVER", "TRACKING_SERVER", "ADJUST_URL", "ADJUST_IMPRESSION_URL", "CDN_SERVER", "ASSETS_SERVER",
+		// (GameProfileTests, DebugUploadTests); the login server's at a free port LoginTests listens on.
+		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int loginPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		foreach (var setting in new[] { "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST" })
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(setting)))
+				Environment.SetEnvironmentVariable(setting, "http://127.0.0.1:" + loginPort + "/" + setting.ToLowerInvariant() + "/");
+		foreach (var setting in new[] { "CONFIG_SERVER", "TRACKING_SERVER", "ADJUST_URL", "ADJUST_IMPRESSION_URL", "CDN_SERVER", "ASSETS_SERVER",
 			"QUESTS_CDN_SERVER", "QUESTS_SERVER", "ONLINE_DICTIONARY_SERVER", "DICTIONARY_SERVER", "IMAGES_SERVER",
 			"VERSUS_STATS_SERVER", "PIPELINE_SERVER", "API_SERVER", "FRIENDS_SYNC_SERVER", "UPLOADS_SERVER", "AD_SIGNATURE_SERVER" })
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(setting)))

@@ -1,5 +1,5 @@
-// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): there is no push service, so no token
-// is issued and no message arrives.
+// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): the app's registration token is issued
+// on the first ask and kept for the run, as the service gives it at start; no message arrives.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -28,7 +28,8 @@ namespace Firebase.Messaging
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
-        public static Task<string> GetTokenAsync() =>
-            Task.FromException<string>(new InvalidOperationException("No push service: no registration token"));
+        private static readonly string Token = "standin-fcm-" + Guid.NewGuid().ToString("N");
+
+        public static Task<string> GetTokenAsync() => Task.FromResult(Token);
     }
 }
