@@ -16,7 +16,7 @@ public class BoardPopupTests : GameTest
 		Part2Kit.SilentConnection();
 		Part2Kit.Dictionary("cat", "act", "at", "ta", "tea", "eat", "ate", "rat", "tar", "art");
 		Part2Kit.Sound();
-		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
+		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
 		new GameObject("LoadImage").AddComponent<LoadImage>();
 		new GameObject("AnimationManager").AddComponent<AnimationManager>();
 		var hud = new GameObject("GameBoardBottomHUD").AddComponent<GameBoardBottomHUD>();
@@ -141,6 +141,41 @@ public class BoardPopupTests : GameTest
 	}
 
 	[Fact]
+	public void SuperSwapConfirmedOnTheBroadcastBarSpendsOne()
+	{
+		Game.PowerupSuperSwapCount = 3;
+		new GameObject("BroadcastTopHUD").AddComponent<BroadcastTopHUD>().ripples = new GameObject("ripples");
+		var bar = new GameObject("BroadcastBottomHUD");
+		bar.SetActive(false);
+		var hud = bar.AddComponent<BroadcastBottomHUD>();
+		hud.swapConfirmationPanel = new GameObject("swapConfirmationPanel", typeof(RectTransform), typeof(CanvasGroup)).GetComponent<RectTransform>();
+		hud.swap = new GameObject("swap").AddComponent<Button>();
+		hud.superSwap = new GameObject("superSwap").AddComponent<Button>();
+		hud.makeYourMoveButton = new GameObject("makeYourMoveButton", typeof(Image));
+		hud.makeYourMoveButtonWELRERENGradient = hud.makeYourMoveButton.AddComponent<WELREREN.WELRERENGradient>();
+		hud.makeYourMoveButtonWELRERENGradient.useTheme = false;
+		hud.moreSection = new GameObject("moreSection").AddComponent<CanvasGroup>();
+		hud.moreButton = new GameObject("moreButton", typeof(Button));
+		bar.SetActive(true);
+		board.superSwapPrefab = Prefab<GameBoardSuperSwapPopup>();
+		board.superSwapPrefab.GetComponent<GameBoardSuperSwapPopup>().superSwapDottedLines = new GameObject[0];
+		var broadcast = new MultiPlayerGame();
+		broadcast.CreateNewGame("mbna", "", "Broadcast");
+		board.UpdateGameBoard(broadcast);
+		string rack = broadcast.Rack;
+		GameBoardBottomHUD.RaiseOnSuperSwapClicked(broadcast.GameId);
+		FrameLoop.Run(60);
+
+		hud.SuperSwapApplied();
+		FrameLoop.Run(120);
+
+		Assert.Equal(2, Game.PowerupSuperSwapCount);
+		Assert.NotEqual(rack, broadcast.Rack);
+		Assert.True(broadcast.CheckIfSelfTurn());
+		Assert.False(board.canSwapTiles);
+	}
+
+	[Fact]
 	public void SuperSwapPopupClosedKeepsTheRack()
 	{
 		board.superSwapPrefab = Prefab<GameBoardSuperSwapPopup>();
@@ -167,7 +202,7 @@ public class BoardPopupTests : GameTest
 		int centre = game.GridDim / 2 * game.GridDim + game.GridDim / 2;
 		var blank = board.UITiles[0].GetComponent<UITile>();
 
-		board.PlaceTileOnSlot(blank, centre);
+		Pointer.Drag(blank.gameObject, board.BoardSlots[centre].transform.position);
 		Assert.True(board.paused);
 		Assert.True(board.IsGameBoardSelectJokerLetterEnabled());
 		GameBoardSelectJoker.instance.ApplyJokerTile("C");

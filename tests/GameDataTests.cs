@@ -28,10 +28,8 @@ public class GameDataTests : GameRulesTest
 		Game.TotalGamesCreated = 3;
 		var game = new MultiPlayerGame();
 		game.CreateNewGame(Opp, "", "Opponent", GRIDTYPE.MINI_9);
-		board = Single<GameController>();
-		if (GameBoardBottomHUD.instance == null) { Single<GameBoardBottomHUD>(); Single<GameBoardTopHUD>(); }
 		PutRack(game, "CATUUUU");
-		board.UpdateGameBoard(game);
+		Board().UpdateGameBoard(game);
 		Place("CAT", 4, 3);
 
 		Assert.StartsWith("m9_", game.GameId);

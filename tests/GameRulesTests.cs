@@ -11,7 +11,7 @@ using Xunit;
 public abstract class GameRulesTest : GameTest, System.IDisposable
 {
 	protected const string Me = "me1", Opp = "opp1";
-	protected static readonly string[] Words = { "cat", "cats", "at", "act", "acts", "ta", "sat", "as", "tea", "eat", "ate", "tat", "hell", "quiz", "qi", "za", "ax" };
+	protected static readonly string[] Words = { "cat", "cats", "at", "act", "acts", "ta", "sat", "as", "tea", "eat", "ate", "tat", "hell", "quiz", "qi", "za", "ax", "pirates" };
 	protected GameController board;
 
 	protected GameRulesTest()
@@ -37,7 +37,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		Single<Track>();
 		Single<WeeklyQuests>();
 		Single<ConnectionWrapper>();
-		Single<UIController>();
+		Single<UIController>().eventSystem = Single<UnityEngine.EventSystems.EventSystem>().gameObject;
 		for (int i = 0; i < 500 && !(bool)loaded.GetValue(null); i++) System.Threading.Thread.Sleep(10);
 		FrameLoop.Run(5);
 		Assert.True(WordListManager.CheckIfWordPlayable("cat"));
@@ -50,6 +50,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
 		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
 		UserWrapper.SyncId = "";
+		Util.CurScreen = 0;
 		FillLoadedUserData();
 	}
 
@@ -94,10 +95,18 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		var game = new MultiPlayerGame();
 		game.CreateNewGame(opp, "", "Opponent");
 		PutRack(game, rack, oppRack);
+		Board().UpdateGameBoard(game);
+		return game;
+	}
+
+	/// <summary>The board screen's controller and HUDs, wired as the board prefab wires them.</summary>
+	protected GameController Board()
+	{
+		if (board != null) return board;
 		board = Single<GameController>();
 		if (GameBoardBottomHUD.instance == null) { Single<GameBoardBottomHUD>(); Single<GameBoardTopHUD>(); }
-		board.UpdateGameBoard(game);
-		return game;
+		BoardPrefab.Wire(board, GameBoardBottomHUD.instance);
+		return board;
 	}
 
 	/// <summary>A game against a bot, whose replies the bot move manager computes in the background.</summary>
@@ -120,7 +129,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	protected UITile Tile(string letter) =>
 		board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == letter && !t.IsPlaced && !t.finished);
 
-	/// <summary>Places letters from the rack on the classic board from (x, y) across or down.</summary>
+	/// <summary>Drags letters from the rack onto the classic board from (x, y) across or down.</summary>
 	protected void Place(string word, int x, int y, bool across = true)
 	{
 		int n = GameController.currentGame.GridDim;
@@ -128,29 +137,70 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		{
 			int id = (x + (across ? 0 : i)) * n + y + (across ? i : 0);
 			if (!board.IsBoardSlotCompleted(id))
-				Assert.True(board.PlaceTileOnSlot(Tile(word[i].ToString()), id));
+				Drop(Tile(word[i].ToString()), id);
 		}
+	}
+
+	protected void Drop(UITile tile, int slotId)
+	{
+		Pointer.Drag(tile.gameObject, board.BoardSlots[slotId].transform.position);
+		Assert.Equal(slotId, tile.boardTile.slotId);
+	}
+
+	/// <summary>Presses play and says yes to the confirmation; answers the question the dialog asked.</summary>
+	protected string Play()
+	{
+		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
+		var dialog = Object.FindObjectOfType<GameBoardConfirmationDialog>();
+		string question = dialog.confirmationDialogText.text;
+		Pointer.Tap(dialog.transform.Find("YesButton").gameObject);
+		return question;
 	}
 }
 
 public class GameRulesTests : GameRulesTest
 {
 	[Fact]
-	public void WordPlacedOnBoardIsScoredAndPlayed()
+	public void WordDraggedOntoTheBoardIsPlayedAndTheBotAnswers()
 	{
-		var game = NewGame("CATSXYZ");
+		var game = NewBotGame("CATSXYZ");
+		game.BotRack = "SUUUUVV";
+		string header = null;
+		GameBoardTopHUD.OnLastPlayedWordChanged += (text, thinking) => header = text;
 		Place("CAT", 7, 6);
 
-		Assert.True(board.CheckForValidWord());
 		// C3 A1 T1 across the centre's double word: (3 + 1 + 1) x 2.
-		Assert.Equal(10, board.CurrentScore);
-		Assert.Equal(new[] { "CAT" }, board.WordsFormed.Keys);
-		Assert.True(board.ApplyTurn());
-
+		Assert.Equal("Play CAT for 10 points?", Play());
 		Assert.Equal("10", game.Player1Info["sc"]);
 		Assert.Equal('C', game.GridMatrix[7, 6]);
 		Assert.Equal(7, game.Rack.Length);
 		Assert.False(game.CheckIfSelfTurn());
+		Assert.True(Part2Kit.RunUntil(game.CheckIfSelfTurn));
+		Assert.Contains(" played ", header);
+		Assert.NotEqual("0", game.Player2Info["sc"]);
+	}
+
+	[Fact]
+	public void BotAnswersEachBotGameOfTheRun()
+	{
+		foreach (string rack in new[] { "CATUUUU", "CATEEEE" })
+		{
+			var game = NewBotGame(rack);
+			Place("CAT", 7, 6);
+			Play();
+			Assert.True(Part2Kit.RunUntil(game.CheckIfSelfTurn));
+		}
+	}
+
+	[Fact]
+	public void AllSevenRackTilesInOneMoveEarnTheBingoBonus()
+	{
+		var game = NewGame("PIRATES");
+		Place("PIRATES", 7, 4);
+
+		// P3 I1 R1 A1 T1 E1 S1 across the centre's double word, and 35 for the seven tiles.
+		Assert.Equal("Play PIRATES for 53 points?", Play());
+		Assert.Equal("53", game.Player1Info["sc"]);
 	}
 
 	/// <summary>Plays CAT through the centre, then hands the turn back to the user with the rack given.</summary>
@@ -187,16 +237,17 @@ public class GameRulesTests : GameRulesTest
 	{
 		AfterCat("SATUUUU");
 		int n = 15;
-		board.PlaceTileOnSlot(Tile("S"), 7 * n + 9);
-		board.PlaceTileOnSlot(Tile("A"), 8 * n + 10);
+		UITile s = Tile("S"), a = Tile("A");
+		Drop(s, 7 * n + 9);
+		Drop(a, 8 * n + 10);
 		Assert.Equal("TILES SHOULD BE IN 1 LINE!", board.PlacementError);
-		board.CancelLetters();
-		board.PlaceTileOnSlot(Tile("S"), 7 * n + 9);
-		board.PlaceTileOnSlot(Tile("A"), 7 * n + 11);
+		Pointer.Drag(a.boardTile.gameObject, board.BoardSlots[7 * n + 11].transform.position);
 		Assert.Equal("TILES SHOULD NOT HAVE SPACES!", board.PlacementError);
-		board.CancelLetters();
-		board.PlaceTileOnSlot(Tile("A"), 2 * n + 2);
-		board.PlaceTileOnSlot(Tile("T"), 2 * n + 3);
+		Pointer.Drag(s.boardTile.gameObject, s.transform.parent.position);
+		Pointer.Drag(a.boardTile.gameObject, a.transform.parent.position);
+		Assert.Null(board.GetFreeUISlot());
+		Drop(Tile("A"), 2 * n + 2);
+		Drop(Tile("T"), 2 * n + 3);
 		Assert.Equal("NO CONNECTION WITH OLD TILES!", board.PlacementError);
 	}
 
@@ -209,7 +260,7 @@ public class GameRulesTests : GameRulesTest
 	{
 		var game = AfterCat("SATUUUU");
 		for (int i = 0; i < letters.Length; i++)
-			board.PlaceTileOnSlot(Tile(letters[i].ToString()), cells[2 * i] * 15 + cells[2 * i + 1]);
+			Drop(Tile(letters[i].ToString()), cells[2 * i] * 15 + cells[2 * i + 1]);
 
 		Assert.True(board.CheckForValidWord(), board.PlacementError);
 		Assert.Equal(words.Split(',').OrderBy(w => w), board.WordsFormed.Keys.OrderBy(w => w));
@@ -253,8 +304,8 @@ public class GameRulesTests : GameRulesTest
 		var game = NewGame("CATUUUU");
 		int left = game.GetTilesLeftCount();
 		board.canSwapTiles = true;
-		foreach (var t in board.UITiles.Select(t => t.GetComponent<UITile>()).Where(t => t.Letter == "U"))
-			board.ToggleTileForSwap(t);
+		foreach (var t in board.UITiles.Where(t => t.GetComponent<UITile>().Letter == "U"))
+			Pointer.Tap(t);
 
 		Assert.True(board.PlaySwap());
 		Assert.Equal(7, game.Rack.Length);
@@ -272,7 +323,7 @@ public class GameRulesTests : GameRulesTest
 		game.LetterBag[4] = 6;
 		game.UpdateLettersList();
 		board.canSwapTiles = true;
-		board.ToggleTileForSwap(Tile("U"));
+		Pointer.Tap(Tile("U").gameObject);
 
 		Assert.False(board.PlaySwap());
 		Assert.True(game.CheckIfSelfTurn());

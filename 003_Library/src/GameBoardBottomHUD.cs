@@ -57,6 +57,15 @@ public class GameBoardBottomHUD : MonoBehaviour
     }
 
     /// <summary>
+    /// Play button: asks to confirm the tiles placed, or tells why they cannot be played.
+    /// </summary>
+    public void PlayButtonClicked()
+    {
+        bool tileKilled;
+        GameController.data.ShowApplyConfirmDialog(out tileKilled);
+    }
+
+    /// <summary>
     /// Play is offered while it is the user's turn and tiles lie on the board.
     /// </summary>
     public void TogglePlayButton()

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// The board's rules: placing and recalling tiles, and checking and scoring a placement.
@@ -179,6 +181,38 @@ public partial class GameController
         PreApply();
     }
 
+    /// <summary>
+    /// A dragged tile is let go: a rack tile, or one placed this turn (taken off the board first),
+    /// goes on the free slot under the pointer, or back to the rack where there is none.
+    /// </summary>
+    public void DropTile(UITile tile, PointerEventData eventData)
+    {
+        letterDragging = false;
+        BoardSlot slot = SlotUnderPointer(eventData);
+        tile.transform.localPosition = Vector3.zero;
+        if (tile.boardTile != null)
+            RecallJokerTile(tile.gameObject);
+        if (slot != null)
+            PlaceTileOnSlot(tile, slot.slotId);
+    }
+
+    /// <summary>
+    /// The board slot under the pointer, found through the event system's raycast; the dragged
+    /// tile itself is passed over.
+    /// </summary>
+    private BoardSlot SlotUnderPointer(PointerEventData eventData)
+    {
+        List<RaycastResult> hits = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(eventData, hits);
+        foreach (RaycastResult hit in hits)
+        {
+            BoardSlot slot = hit.gameObject.GetComponentInParent<BoardSlot>();
+            if (slot != null && (eventData.pointerDrag == null || !hit.gameObject.transform.IsChildOf(eventData.pointerDrag.transform)))
+                return slot;
+        }
+        return null;
+    }
+
     public void RecallButtonClicked()
     {
         CancelLetters();
@@ -217,8 +251,8 @@ public partial class GameController
 
     private BoardTile NewBoardTile(BoardSlot slot)
     {
-        GameObject go = new GameObject("BoardTile");
-        go.transform.SetParent(slot.transform);
+        GameObject go = new GameObject("BoardTile", typeof(RectTransform), typeof(Image));
+        go.transform.SetParent(slot.transform, false);
         BoardTile tile = go.AddComponent<BoardTile>();
         tile.letterText = NewText(go.transform, "Letter");
         tile.letterScore = NewText(go.transform, "Score");
@@ -321,8 +355,9 @@ public partial class GameController
     /// ('?' empty). The tiles must lie in one line without gaps, cover the centre on the first move
     /// and touch a played tile later. Each word of two or more letters through a new tile counts:
     /// letter premiums apply to new tiles only, and the word premiums of its new tiles multiply the
-    /// word. words lists each word (upper case) with its score, start slot and direction. Returns
-    /// the total; error is null when the placement is legal.
+    /// word. Using all seven rack tiles adds the bingo bonus. words lists each word (upper case)
+    /// with its score, start slot and direction. Returns the total; error is null when the
+    /// placement is legal.
     /// </summary>
     public static int ScorePlacement(MultiPlayerGame game, char[,] grid, bool[,] jokers, Dictionary<int, char> placed, HashSet<int> blanks,
         out List<FormedWord> words, out List<string> invalid, out string error)
@@ -410,6 +445,8 @@ public partial class GameController
             if (!IsWordInDictionary(word))
                 invalid.Add(word);
         }
+        if (placed.Count == RACK_SIZE)
+            total += BINGO_BONUS;
         if (words.Count == 0)
             error = Library.Strings.ERROR_TEXT_INVALID_WORD;
         return total;

@@ -337,11 +337,13 @@ public partial class GameController
     }
 
     /// <summary>
-    /// The super swap popup closes: confirmed, the rack is exchanged and the game records it.
+    /// The super swap popup closes: confirmed, the rack is exchanged and the game records it, unless
+    /// this turn's super swap was already made (the broadcast bar's SuperSwapApplied makes it
+    /// before it closes the popup).
     /// </summary>
     public void DisableSuperSwap(bool swapApplied)
     {
-        if (swapApplied && IsUsersTurn())
+        if (swapApplied && IsUsersTurn() && currentGame.PowerupSuperSwapTurn != currentGame.TurnCount)
         {
             ApplySuperSwap();
             currentGame.PlaySuperSwap();
@@ -462,7 +464,8 @@ public partial class GameController
 
     /// <summary>
     /// Starts the move search for the user's rack (the moves feed the word strength meter, radar
-    /// and alliance); it runs in the background when the bot manager is there.
+    /// and alliance); it runs in the background when the bot manager is there, with a handler of
+    /// its own so that the game is not queued as a bot move.
     /// </summary>
     public void CheckAndComputePossibleMoves()
     {
@@ -472,9 +475,18 @@ public partial class GameController
         if (game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0)
             return;
         if (BotMoveManager.instance != null)
-            BotMoveManager.instance.ComputeMovesForGame(game, -1);
+            BotMoveManager.instance.ComputeMovesForGame(game, -1, PossibleMovesComputed);
         else
             game.GeneratePossibleMoves(game.Rack);
+    }
+
+    /// <summary>
+    /// The user's move search is done: the bot manager goes on with the searches queued behind it.
+    /// </summary>
+    private void PossibleMovesComputed(object sender, RunWorkerCompletedEventArgs e)
+    {
+        if (BotMoveManager.instance != null)
+            BotMoveManager.instance.TriggerBotMoveForGames();
     }
 
     #endregion

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using WELREREN;
 
 /// <summary>
@@ -33,6 +34,10 @@ public partial class GameController : MonoBehaviour
     }
 
     public const int RACK_SIZE = 7;
+    // Extra points for using all seven rack tiles in one move.
+    public const int BINGO_BONUS = 35;
+    // Side of a cell and of a rack tile of the board built without its prefab.
+    private const float PLAIN_TILE_SIZE = 100f;
     private const float BOT_THINK_TIME = 1.5f;
 
     #region Scene references
@@ -258,7 +263,8 @@ public partial class GameController : MonoBehaviour
 
     /// <summary>
     /// Uses the board's tagged slots and the rack slots of the scene when they exist, and builds
-    /// plain ones otherwise, so the board also works without its prefab.
+    /// plain ones otherwise, so the board also works without its prefab: a grid of cells with the
+    /// rack in a row above it, each cell and tile a graphic the event system's raycast finds.
     /// </summary>
     public void SetupBoard(int gridDim)
     {
@@ -278,8 +284,9 @@ public partial class GameController : MonoBehaviour
             Transform parent = boardSlotsParent != null ? boardSlotsParent.transform : transform;
             for (int i = 0; i < gridDim * gridDim; i++)
             {
-                GameObject slot = new GameObject("BoardSlot" + i);
-                slot.transform.SetParent(parent);
+                GameObject slot = new GameObject("BoardSlot" + i, typeof(RectTransform), typeof(Image));
+                slot.transform.SetParent(parent, false);
+                slot.transform.localPosition = new Vector3(i % gridDim, -(i / gridDim)) * PLAIN_TILE_SIZE;
                 slot.AddComponent<BoardSlot>();
                 BoardSlots.Add(slot);
             }
@@ -294,11 +301,12 @@ public partial class GameController : MonoBehaviour
             Transform parent = rackParent != null ? rackParent.transform : transform;
             for (int i = UITiles.Count; i < RACK_SIZE; i++)
             {
-                GameObject slot = new GameObject("UISlot" + i);
-                slot.transform.SetParent(parent);
+                GameObject slot = new GameObject("UISlot" + i, typeof(RectTransform));
+                slot.transform.SetParent(parent, false);
+                slot.transform.localPosition = new Vector3(i, 2) * PLAIN_TILE_SIZE;
                 UISlot uiSlot = slot.AddComponent<UISlot>();
-                GameObject tileObject = new GameObject("UITile" + i);
-                tileObject.transform.SetParent(slot.transform);
+                GameObject tileObject = new GameObject("UITile" + i, typeof(RectTransform), typeof(Image));
+                tileObject.transform.SetParent(slot.transform, false);
                 UITile tile = tileObject.AddComponent<UITile>();
                 tile.letterString = NewText(tileObject.transform, "Letter");
                 tile.letterScore = NewText(tileObject.transform, "Score");

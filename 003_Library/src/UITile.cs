@@ -1,11 +1,13 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// A tile of the player's rack. finished marks a tile whose letter was played (or that holds no
-/// letter since the bag ran out); the rack is the letters of the unfinished tiles.
+/// letter since the bag ran out); the rack is the letters of the unfinished tiles. A tile is
+/// dragged onto a board slot to place it, and tapped to mark it while the swap panel is open.
 /// </summary>
-public class UITile : MonoBehaviour
+public class UITile : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IPointerClickHandler
 {
     public TMP_Text letterString;
     public TMP_Text letterScore;
@@ -35,5 +37,32 @@ public class UITile : MonoBehaviour
     {
         if (GameController.data != null && GameController.data.canSwapTiles)
             GameController.data.ToggleTileForSwap(this);
+    }
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        if (!eventData.dragging)
+            OnTileClicked();
+    }
+
+    /// <summary>
+    /// The tile is picked up from the rack; not while a popup holds the board.
+    /// </summary>
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (GameController.data != null && !GameController.data.paused && !finished && !IsPlaced)
+            GameController.data.letterDragging = true;
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (GameController.data != null && GameController.data.letterDragging)
+            transform.position = eventData.position;
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (GameController.data != null && GameController.data.letterDragging)
+            GameController.data.DropTile(this, eventData);
     }
 }
