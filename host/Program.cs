@@ -18,7 +18,15 @@ public static class Program
             Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 
         // The game's servers run on this machine: each server setting left unset points at one local server (SERVER_ROOT).
-        string server = Environment.GetEnvironmentVariable("SERVER_ROOT") ?? "http://localhost:8080/";
+        // Without SERVER_ROOT, the start brings its own: the servers' stand-in, in this process, at the default root.
+        string server = Environment.GetEnvironmentVariable("SERVER_ROOT");
+        GameServer.Server standIn = null;
+        if (string.IsNullOrEmpty(server))
+        {
+            server = "http://localhost:8080/";
+            try { standIn = new GameServer.Server(server); Console.WriteLine("Host: the game's servers' stand-in listens at " + server); }
+            catch (System.Net.HttpListenerException e) { Console.WriteLine("Host: the game's servers' stand-in could not listen at " + server + ": " + e.Message); }
+        }
         foreach (var (name, path) in new[] { ("GAME_SERVER_URL", ""), ("GAME_SERVER_UPLOAD_URL", "upload"), ("ADJUST_URL", "adjust/"), ("ADJUST_IMPRESSION_URL", "adjust/impression/"),
             ("LOGIN_SERVER_LOGIN", "login"), ("LOGIN_SERVER_REST", "rest"), ("CONFIG_SERVER", "misc_web_server/configs"), ("TRACKING_SERVER", "track"),
             ("ASSETS_SERVER", ""), ("CDN_SERVER", ""), ("QUESTS_SERVER", ""), ("QUESTS_CDN_SERVER", ""), ("ONLINE_DICTIONARY_SERVER", ""), ("DICTIONARY_SERVER", ""), ("IMAGES_SERVER", ""), ("VERSUS_STATS_SERVER", ""),
@@ -29,6 +37,7 @@ public static class Program
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         int ran = FrameLoop.Run(frames);
         Console.WriteLine("Host: " + ran + " frames run" + (FrameLoop.HasQuit ? ", the game quit." : "."));
+        standIn?.Dispose();
         return 0;
     }
 

@@ -71,4 +71,29 @@ public class StartTests : GameTest
 		Assert.True(loginShown >= 2, "the login screen was shown " + loginShown + " time(s)");
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 	}
+
+	// With the servers' stand-in, the start's silent login makes a new guest: the game's login chain takes the id
+	// (user/login2), syncs the profile, experiments, runtime and game lists, and the login waits only on the name.
+	[Fact]
+	public void WithTheServersStandInTheStartLogsANewGuestIn()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		// A process starts the game once: the store's tables and the runtime request of the start above (to no
+		// server) are not held against this one.
+		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+			(table.GetValue(null) as System.Collections.IDictionary)?.Clear();
+		RuntimeWrapper.Reset();
+		string before = UserWrapper.PsId;
+		string exceptions = RunStart(() => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != "");
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.NotEqual("", UserWrapper.PsId);
+		Assert.Equal(UserWrapper.PsId, UserWrapper.SyncId);
+		Assert.Equal("ng", PlayerPrefs.GetString("user_state"));
+		Assert.True(User.GameSyncDone && User.ExpSyncDone && User.OpenGamesSyncDone && User.CompletedGamesSyncDone);
+		Assert.True(ExperimentWrapper.ExpLoaded);
+		Assert.Equal("14", RuntimeWrapper.GetRuntimeString("dtf"));
+		Assert.Empty(UIController.instance.mlGameList);
+		Assert.False(User.LoginCompleted);
+	}
 }

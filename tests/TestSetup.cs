@@ -27,13 +27,20 @@ public class OrderedTests : ITestCollectionOrderer, ITestCaseOrderer
 
 static class TestServers
 {
+	/// <summary>Where the server settings point: a free port on this machine, closed but while a test's own listener (the servers' stand-in) is on it.</summary>
+	public static string Root { get; private set; }
+
 	/// <summary>
-	/// Server settings are read once per process: unless a run sets them, they point at a closed port on this
-	/// machine, so a job that syncs in passing sends nothing beyond it.
+	/// Server settings are read once per process: unless a run sets them, they point at a port on this machine
+	/// that nothing listens at, so a job that syncs in passing sends nothing beyond it.
 	/// </summary>
 	[System.Runtime.CompilerServices.ModuleInitializer]
 	internal static void PointServersAtThisMachine()
 	{
+		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		Root = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
 		// GAME_SERVER_URL and GAME_SERVER_UPLOAD_URL point at the listeners of the tests that play the server
 		// (GameProfileTests, DebugUploadTests).
 		foreach (var setting in new[] { "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST",
@@ -41,7 +48,7 @@ static class TestServers
 			"QUESTS_CDN_SERVER", "QUESTS_SERVER", "ONLINE_DICTIONARY_SERVER", "DICTIONARY_SERVER", "IMAGES_SERVER",
 			"VERSUS_STATS_SERVER", "PIPELINE_SERVER", "API_SERVER", "FRIENDS_SYNC_SERVER", "UPLOADS_SERVER", "AD_SIGNATURE_SERVER" })
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(setting)))
-				Environment.SetEnvironmentVariable(setting, "http://127.0.0.1:9/" + setting.ToLowerInvariant() + "/");
+				Environment.SetEnvironmentVariable(setting, Root + setting.ToLowerInvariant() + "/");
 	}
 }
 

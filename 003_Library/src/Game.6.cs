@@ -90,6 +90,7 @@ public static partial class Game {
         nudgedPlayers = nudgedPlayers ?? new HashSet<string>();
         name = name ?? ""; firstName = firstName ?? ""; lastName = lastName ?? ""; username = username ?? ""; email = email ?? "";
         phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
+        weeklyTotalMovesPlayed = weeklyTotalMovesPlayed ?? ""; weeklyTotalPointsScored = weeklyTotalPointsScored ?? "";
     }
 
     public static void ResetProfileParameters() {
