@@ -80,7 +80,7 @@ public static partial class Game {
         CreateEmptyCollections();
     }
 
-    /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>
+    /// <summary>A new player's lists, sets and maps (the session's nudges too) and the texts the screens read start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
             if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
@@ -91,6 +91,7 @@ public static partial class Game {
         name = name ?? ""; firstName = firstName ?? ""; lastName = lastName ?? ""; username = username ?? ""; email = email ?? "";
         phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
         weeklyTotalMovesPlayed = weeklyTotalMovesPlayed ?? ""; weeklyTotalPointsScored = weeklyTotalPointsScored ?? "";
+        settingsPanelButtonString = settingsPanelButtonString ?? ""; wowMomentsStr = wowMomentsStr ?? ""; questCenterAnimationData = questCenterAnimationData ?? "";
     }
 
     public static void ResetProfileParameters() {
