@@ -88,9 +88,10 @@ public class FirebaseDynamicLink : MonoBehaviour
         {
             // Each Update dequeues at most one saved link. PlayerPrefs is written only here on the
             // main thread, never inside the short-link continuation that fills the queue.
-            KeyValuePair<string, string> kvp = this.generatedDLs.Dequeue();
-            // A default pair, with null key and value, is taken as an empty slot and ends the
+            // An empty queue (a link type that saves nothing still sets dlGenerated) reads as the
+            // default pair, with null key and value, which is taken as an empty slot and ends the
             // draining instead of being written.
+            this.generatedDLs.TryDequeue(out KeyValuePair<string, string> kvp);
             if (!kvp.Equals(default(KeyValuePair<string, string>)))
             {
                 PlayerPrefs.SetString(kvp.Key, kvp.Value);
@@ -98,8 +99,7 @@ public class FirebaseDynamicLink : MonoBehaviour
             }
             else
                 this.dlGenerated = false;
-            // The flag is cleared once the queue is empty, so the next frame never calls Dequeue
-            // on an empty queue, which would throw.
+            // The flag is cleared once the queue is empty.
             if (this.generatedDLs.Count == 0)
                 this.dlGenerated = false;
         }
