@@ -35,7 +35,7 @@ public static class Program
     // The builders of the game's scenes and of the prefabs the start loads, as the player's build holds them.
     public static void RegisterScenes()
     {
-        AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go));
+        AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go).seqList = new List<GameActionSequenceScriptableObject>(AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, "common")).LoadAllAssets<GameActionSequenceScriptableObject>()));
         AssetBundle.RegisterPrefab("FbLoginScreen", BuildFbLoginScreen);
         UnityEngine.SceneManagement.SceneManager.Register("Splash", 0, BuildSplash);
         UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, BuildLoginScene);

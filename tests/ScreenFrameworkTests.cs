@@ -58,6 +58,27 @@ public class ScreenFrameworkTests : AppShellTest
 		Assert.Single(PSScreenManager.ScreenHistory);
 	}
 
+	// The device back key is Escape on the console the game runs on; here the console's input is a reader that holds the ESC a terminal sends.
+	[Fact]
+	public void BackKeyTakesTheScreenInFocusBack()
+	{
+		StartScreenManager();
+		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		var other = PSScreenManager.ShowScreen<ScreenFrameworkOtherScreen>();
+		FrameLoop.RunFrame();
+		var console = Console.In;
+		Console.SetIn(new StringReader("\u001b"));
+		try
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			FrameLoop.Run(int.MaxValue, () => other == null || clock.Elapsed.TotalSeconds > 5);
+		}
+		finally { Console.SetIn(console); }
+
+		Assert.True(other == null);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));
+	}
+
 	[Fact]
 	public void PopupOpensOverScreenAndBackClosesItFirst()
 	{

@@ -1,15 +1,20 @@
 using UnityEngine;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
 public class SettingsAndSoundTests : Part5Test
 {
-	// The settings popup's sound row as laid out in its prefab: an icon and a toggle switch with a knob.
+	// The settings popup's sound row as laid out in its prefab: an icon and a toggle switch with a knob. Its icons come from
+	// the main atlas, which the host's splash scene asks for as it loads (the login scene it goes on to is left empty here).
 	private static SettingsPanel Settings()
 	{
-		WarsAssetLoader.mainAtlas = new SpriteAtlas();
+		System.Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", System.IO.Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets"));
+		WarsAssetLoader.mainAtlas = null;
+		Program.RegisterScenes();
+		UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, () => { });
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		FrameLoop.Run(5);
 		var settings = new GameObject("SettingsPanel").AddComponent<SettingsPanel>();
 		settings.soundSprite = new GameObject("SoundIcon").AddComponent<Image>();
 		var toggle = new GameObject("SoundToggle");
@@ -28,8 +33,8 @@ public class SettingsAndSoundTests : Part5Test
 	[Fact]
 	public void SoundButtonTurnsSoundOffAndBackOn()
 	{
-		var sound = Part5Fixture.Sound();
 		var settings = Settings();
+		var sound = Part5Fixture.Sound();
 		int changed = 0;
 		SoundController.soundStateChanged = () => changed++;
 		Assert.False(sound.soundSource.mute);
@@ -39,6 +44,7 @@ public class SettingsAndSoundTests : Part5Test
 		Assert.Equal(0, PlayerPrefs.GetInt("SOUND"));
 		Assert.True(sound.soundSource.mute);
 		Assert.False(settings.soundToggle.state);
+		Assert.Equal("Sound off", settings.soundSprite.sprite.name);
 
 		settings.SoundButtonClicked();
 		FrameLoop.Run(40);

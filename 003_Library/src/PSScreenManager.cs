@@ -126,6 +126,15 @@ public class PSScreenManager : MonoBehaviour
         _instance = null;
     }
 
+    // The device back key goes to the screen in focus.
+    private void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            BackActionOnFocus();
+        }
+    }
+
     // Force instantiate the internal dictionary
     public static void SetupInternalDictionary()
     {

@@ -143,17 +143,36 @@ namespace UnityEngine
             return asset;
         }
 
+        // Every asset of a folder, each as the type its file gives.
+        internal static IEnumerable<Object> LoadAll(string folder)
+            => Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal).Select(f => Load(folder, Path.GetFileName(f), typeof(Object))).Where(a => a != null);
+
         // A ScriptableObject asset (.asset) is JSON: "m_Script" names its class, the other keys are its serialized fields.
+        // A ScriptableObject it holds (a sub-asset, which Unity keeps in the same file) is written in place the same way.
         static Object LoadScriptableObject(string file, Type type)
         {
-            var json = File.ReadAllText(file);
-            var script = (string)Newtonsoft.Json.Linq.JObject.Parse(json)["m_Script"];
+            var so = FromJson(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)), type);
+            if (so != null) so.name = Path.GetFileNameWithoutExtension(file);
+            return so;
+        }
+
+        static ScriptableObject FromJson(Newtonsoft.Json.Linq.JObject json, Type type)
+        {
+            var script = (string)json["m_Script"];
             var t = script == null ? null : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script)).FirstOrDefault(x => x != null);
             if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t) || !type.IsAssignableFrom(t)) return null;
             var so = ScriptableObject.CreateInstance(t);
-            JsonUtility.Overwrite(json, so);
-            so.name = Path.GetFileNameWithoutExtension(file);
+            JsonUtility.Overwrite(json.ToString(), so, new SubAssets());
             return so;
+        }
+
+        sealed class SubAssets : Newtonsoft.Json.JsonConverter
+        {
+            public override bool CanWrite => false;
+            public override bool CanConvert(Type t) => typeof(ScriptableObject).IsAssignableFrom(t);
+            public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type t, object existing, Newtonsoft.Json.JsonSerializer serializer)
+                => reader.TokenType == Newtonsoft.Json.JsonToken.Null ? null : FromJson(Newtonsoft.Json.Linq.JObject.Load(reader), t);
+            public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer) => throw new NotSupportedException();
         }
     }
 
@@ -171,6 +190,7 @@ namespace UnityEngine
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public Object LoadAsset(string name, Type type) => folder == null ? null : AssetFiles.Load(folder, name, type);
+        public T[] LoadAllAssets<T>() where T : Object => folder == null ? new T[0] : AssetFiles.LoadAll(folder).OfType<T>().ToArray();
         public void Unload(bool unloadAllLoadedObjects) { folder = null; destroyed = true; }
     }
 

@@ -196,10 +196,26 @@ namespace UnityEngine
 
 namespace UnityEngine.U2D
 {
-    // Unity raises atlasRequested when a sprite of an atlas not yet loaded is needed; nothing here is late-bound, so it is never raised.
+    // Unity raises atlasRequested when sprites bound to an atlas that is not in the build load, and the game hands the atlas back
+    // through the callback. Here no atlas is in the build: each ships in an asset bundle (a .spriteatlas file under the streaming
+    // assets), so every scene load, once the scene's objects are awake, asks for each one not yet handed back.
     public static class SpriteAtlasManager
     {
-        public static event Action<string, Action<SpriteAtlas>> atlasRequested { add { } remove { } }
+        static readonly HashSet<string> registered = new HashSet<string>();
+        public static event Action<string, Action<SpriteAtlas>> atlasRequested;
+
+        static SpriteAtlasManager() { FrameLoop.OnReset += registered.Clear; }
+
+        internal static void RequestLateBound()
+        {
+            var folder = Application.streamingAssetsPath;
+            if (atlasRequested == null || !System.IO.Directory.Exists(folder)) return;
+            foreach (var file in System.IO.Directory.GetFiles(folder, "*.spriteatlas", System.IO.SearchOption.AllDirectories))
+            {
+                var tag = System.IO.Path.GetFileNameWithoutExtension(file);
+                if (!registered.Contains(tag)) atlasRequested(tag, atlas => { if (atlas != null) registered.Add(tag); });
+            }
+        }
     }
 
     // An atlas of the sprites named in its file (one name a line), each a blank placeholder; a sprite it does not hold answers null, as in Unity.

@@ -1,5 +1,10 @@
-// Stand-in for UnityEngine's device queries (Input, SystemInfo, QualitySettings): a desktop machine with no touches and no mouse presses.
+// Stand-in for UnityEngine's device queries (Input, SystemInfo, QualitySettings): a desktop machine with no touches and no mouse presses;
+// its keyboard is the console.
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -11,6 +16,8 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
+    public enum KeyCode { Escape = 27 }
+
     public static class Input
     {
         public static int touchCount => 0;
@@ -18,6 +25,30 @@ namespace UnityEngine
         public static Vector3 mousePosition => Vector3.zero;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
+        /// <summary>True in the frame after the key was pressed.</summary>
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+
+        // The console's keys: the Escape key typed on the terminal the program started on; from any other input (a pipe, a file,
+        // a reader given to Console.SetIn), read on a worker thread so that a frame never waits, the ESC character a terminal sends for it.
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly ConcurrentQueue<KeyCode> pressed = new ConcurrentQueue<KeyCode>();
+        static TextReader terminal, reading;
+
+        // Called by FrameLoop at the start of a frame: the keys pressed since the last frame are down in this one.
+        internal static void ReadKeys()
+        {
+            down.Clear();
+            var input = Console.In;
+            terminal ??= Console.IsInputRedirected ? TextReader.Null : input;
+            if (ReferenceEquals(input, terminal))
+                while (Console.KeyAvailable) { if (Console.ReadKey(true).Key == ConsoleKey.Escape) down.Add(KeyCode.Escape); }
+            else if (!ReferenceEquals(input, reading))
+            {
+                reading = input;
+                new Thread(() => { for (int c; (c = input.Read()) >= 0;) if (c == (int)KeyCode.Escape) pressed.Enqueue(KeyCode.Escape); }) { IsBackground = true }.Start();
+            }
+            while (pressed.TryDequeue(out var key)) down.Add(key);
+        }
     }
 
     public enum DeviceType { Desktop = 3 }

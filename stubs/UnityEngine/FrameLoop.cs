@@ -52,12 +52,13 @@ namespace UnityEngine
         static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
         static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
-        /// <summary>Runs one frame: Time advances by FrameStep, then scene loads, Start, FixedUpdate (each fixedDeltaTime passed), Update,
+        /// <summary>Runs one frame: Time advances by FrameStep, then the keys pressed since the last frame, scene loads, Start, FixedUpdate (each fixedDeltaTime passed), Update,
         /// coroutines, invokes, OnTweenStep, LateUpdate, end-of-frame coroutines, destroys, and the quit if Application.Quit was called.</summary>
         public static void RunFrame()
         {
             if (HasQuit) return;
             Time.BeginFrame(FrameStep);
+            Input.ReadKeys();
             SceneManagement.SceneManager.ProcessPending();
             foreach (var b in behaviours.ToArray())
                 if (!b.started && b.awoken && Live(b)) { b.started = true; b.Send("Start"); }

@@ -23,6 +23,7 @@ namespace UnityEngine
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsResolver() };
         public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
-        internal static void Overwrite(string json, object obj) => JsonConvert.PopulateObject(json, obj, settings);
+        internal static void Overwrite(string json, object obj, JsonConverter converter)
+            => JsonConvert.PopulateObject(json, obj, new JsonSerializerSettings { ContractResolver = settings.ContractResolver, Converters = { converter } });
     }
 }

@@ -48,7 +48,7 @@ namespace UnityEngine.SceneManagement
             foreach (var go in FrameLoop.gameObjects.ToArray())
                 if (go.transform.parent == null && !go.keepOnLoad) Object.DestroyImmediate(go);
             active = e;
-            try { e.builder(); } catch (Exception ex) { Debug.LogException(ex); }
+            try { e.builder(); U2D.SpriteAtlasManager.RequestLateBound(); } catch (Exception ex) { Debug.LogException(ex); }
         }
 
         internal static void Reset() { pending = active = null; }
