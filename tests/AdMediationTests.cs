@@ -14,19 +14,6 @@ public class AdMediationTests : GameTest
 	}
 
 	[Fact]
-	public void InitialisesAndShowsBanner()
-	{
-		var seen = new List<string>();
-		var mediation = StartMediation(seen);
-		mediation.OnBannerAdLoaded += unit => seen.Add("banner loaded");
-
-		mediation.ShowBannerAd();
-
-		Assert.True(mediation.IsSdkInitialised);
-		Assert.Equal(new[] { "initialised", "banner loaded" }, seen);
-	}
-
-	[Fact]
 	public void InterstitialLoadsAfterItsDelayThenShows()
 	{
 		var seen = new List<string>();

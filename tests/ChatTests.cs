@@ -15,10 +15,10 @@ public class ChatTests : GameTest
 		Chat.setDatabaseRef(FirebaseDatabase.DefaultInstance.RootReference);
 	}
 
-	private static List<DataSnapshot> Inbox(string refid)
+	private static List<Dictionary<string, object>> Inbox(string refid)
 	{
-		var node = FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/" + refid).GetValueAsync().Result;
-		return node.Exists ? node.Children.ToList() : new List<DataSnapshot>();
+		var node = Part2Kit.DatabaseNode("chats/chat_st/" + refid) as Dictionary<string, object>;
+		return node == null ? new List<Dictionary<string, object>>() : node.Values.Cast<Dictionary<string, object>>().ToList();
 	}
 
 	[Fact]
@@ -30,9 +30,9 @@ public class ChatTests : GameTest
 		Assert.Equal("good move", chat.MsgList[1700000123].msg);
 		var inbox = Inbox("chat-opp");
 		Assert.Single(inbox);
-		Assert.True(System.Convert.ToInt64(inbox[0].Child("st").Value) > 0);
+		Assert.True(System.Convert.ToInt64(inbox[0]["st"]) > 0);
 		// The opponent's client rebuilds the message from its minimal form.
-		Message received = Message.decodeAndConstructMessage((string)inbox[0].Child("encoded").Value);
+		Message received = Message.decodeAndConstructMessage((string)inbox[0]["encoded"]);
 		Assert.Equal("good move", received.msg);
 		Assert.Equal("me", received.refId);
 		Assert.Equal(1700000123, received.Ts);

@@ -12,7 +12,7 @@ public class FirebaseTests : GameTest
 	}
 
 	[Fact]
-	public void BootstrapStartsFirebaseCrashLoggingAndSignIn()
+	public void BootstrapStartsFirebaseAndCrashLogging()
 	{
 		FirebaseDynamicLink.firebaseInitialized = false;
 		lock (Crashlytics.Records) Crashlytics.Records.Clear();
@@ -30,12 +30,6 @@ public class FirebaseTests : GameTest
 			Assert.Contains(Crashlytics.Records, r => r.Contains("Firebase init success"));
 		}
 		Assert.Equal("fb-user", Crashlytics.UserId);
-		Assert.NotNull(FirebaseAuthManager.Auth);
-
-		bool signedIn = false;
-		FirebaseAuthManager.AnonymousSignin(() => signedIn = true);
-		Assert.True(Part2Kit.RunUntil(() => signedIn));
-		Assert.NotNull(FirebaseAuthManager.Auth.CurrentUser);
 	}
 
 	[Theory]

@@ -14,9 +14,9 @@ public class OpenGamesTests : GameTest
 		FirebaseDB.initializationNeeded = false;
 	}
 
-	private static DataSnapshot Node(string path)
+	private static Dictionary<string, object> Node(string path)
 	{
-		return FirebaseDatabase.DefaultInstance.GetReference(path).GetValueAsync().Result;
+		return Part2Kit.DatabaseNode(path) as Dictionary<string, object>;
 	}
 
 	[Fact]
@@ -33,12 +33,12 @@ public class OpenGamesTests : GameTest
 
 		FirebaseDB.InitializeDBRefs();
 
-		DataSnapshot written = Node("mpgames_st2/opp-db/" + game.GameId);
-		Assert.Equal(game.GameId, written.Child("gi").Value);
-		Assert.Equal(game.LastPlayed, System.Convert.ToInt64(written.Child("lp").Value));
-		Assert.True(System.Convert.ToInt64(written.Child("st").Value) > 0);
+		var written = Node("mpgames_st2/opp-db/" + game.GameId);
+		Assert.Equal(game.GameId, written["gi"]);
+		Assert.Equal(game.LastPlayed, System.Convert.ToInt64(written["lp"]));
+		Assert.True(System.Convert.ToInt64(written["st"]) > 0);
 		// A bot's game is kept locally only.
-		Assert.False(Node("mpgames_st2/%BOT%/" + botGame.GameId).Exists);
+		Assert.Null(Node("mpgames_st2/%BOT%/" + botGame.GameId));
 		Assert.Equal(botGame.LastPlayed, OpenGames.getOpenGames().GetLastPlayedForGame(botGame.GameId));
 	}
 
@@ -55,6 +55,6 @@ public class OpenGamesTests : GameTest
 		FrameLoop.Run(2);
 
 		Assert.True(openGames.lastGameUpdateFetched > before);
-		Assert.Equal(System.Convert.ToInt64(Node("mpgames_st2/me/opp_me_g1").Child("st").Value), openGames.lastGameUpdateFetched);
+		Assert.Equal(System.Convert.ToInt64(Node("mpgames_st2/me/opp_me_g1")["st"]), openGames.lastGameUpdateFetched);
 	}
 }

@@ -10,15 +10,20 @@ public class Part1AdNetworkTests : Part1Test
 	[InlineData(6, 1, 100L, false)]    // ad-free days still running
 	public void BannerShowsOnlyPastUnlockTurnWithExperimentAndNoAdFreeDays(int turns, int experiment, long adFreeDaysLeft, bool shown)
 	{
-		Part1World.Scene();
+		var ads = Part1World.AdNetwork(1);
 		Part1World.ServerTime(1_700_000_000);
 		Part1World.Runtime("ad_unlock,5:8");
 		Part1World.Experiment("ads_banner_new", experiment);
 		Game.TotalTurnCount = turns;
 		Game.AdFreeDaysEndTimestamp = Game.ServerTime + adFreeDaysLeft;
-		var ads = Part1World.Add<AdNetwork>();
+		var home = new GameObject("Home", typeof(RectTransform));
+		AdNetwork.curActiveScreen = home;
+		ads.topAdBannerBG.SetActive(false);
 
-		Assert.Equal(shown, ads.CanShowBannerAd());
+		ads.CheckAndShowBannerAd(2);   // the home screen: a banner screen
+
+		Assert.Equal(shown, ads.topAdBannerBG.activeSelf);
+		Assert.Equal(shown ? -150f : 0f, home.GetComponent<RectTransform>().offsetMax.y);
 	}
 
 	[Fact]

@@ -88,4 +88,15 @@ public static class Part2Kit
 		// At start the game loads the saved profile; a new player has none.
 		Game.LoadGameData();
 	}
+
+	/// <summary>What the database holds at path, read as the game reads it: a value listener's first snapshot.</summary>
+	public static object DatabaseNode(string path)
+	{
+		object node = null;
+		System.EventHandler<Firebase.Database.ValueChangedEventArgs> read = (sender, args) => node = args.Snapshot.Value;
+		var reference = Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference(path);
+		reference.ValueChanged += read;
+		reference.ValueChanged -= read;
+		return node;
+	}
 }

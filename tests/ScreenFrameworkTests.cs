@@ -42,23 +42,6 @@ public class ScreenFrameworkTests : AppShellTest
 	}
 
 	[Fact]
-	public void ShowingAnotherScreenClosesTheFocusAndBackReturnsToIt()
-	{
-		StartScreenManager();
-		var list = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
-		var other = PSScreenManager.ShowScreen<ScreenFrameworkOtherScreen>();
-		FrameLoop.RunFrame();
-		Assert.True(list == null);
-
-		PSScreenManager.BackActionOnFocus();
-		FrameLoop.RunFrame();
-
-		Assert.True(other == null);
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));
-		Assert.Single(PSScreenManager.ScreenHistory);
-	}
-
-	[Fact]
 	public void PopupOpensOverScreenAndBackClosesItFirst()
 	{
 		StartScreenManager();

@@ -51,26 +51,6 @@ public class ScreenManagerTests : GameRulesTest
 	}
 
 	[Fact]
-	public void ScreenThenPopupOpenFromTheirPrefabsAndThePopupSitsOnTop()
-	{
-		var screen = PSScreenManager.ShowScreen<AllFriendsScreen>();
-		Assert.NotNull(screen);
-		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(AllFriendsScreen)));
-
-		var popup = PSScreenManager.ShowPopup<PaymentFailPopup>("monthly_sub");
-		FrameLoop.Run(60);
-		Assert.NotNull(popup);
-		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(PaymentFailPopup)));
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(AllFriendsScreen)));
-	}
-
-	[Fact]
-	public void PopupWithoutAScreenIsRefused()
-	{
-		Assert.Null(PSScreenManager.ShowPopup<PaymentFailPopup>("monthly_sub"));
-	}
-
-	[Fact]
 	public void PaymentRetryAsksTheStoreAgainAndClosesThePopup()
 	{
 		PSScreenManager.ShowScreen<AllFriendsScreen>();

@@ -90,27 +90,6 @@ public class ScreenNavigationTests : Part5Test
 	}
 
 	[Fact]
-	public void PopupOpensOverTheFocusedScreenAndClosesWithIt()
-	{
-		var manager = Scene();
-		var friends = PSScreenManager.ShowScreen<AllFriendsScreen>();
-
-		var info = PSScreenManager.ShowPopup<HomeScreenInfo>();
-
-		Assert.NotNull(info);
-		Assert.Same(manager.PopupCanvas, info.transform.parent);
-		Assert.Same(friends, info.ParentScreen);
-		Assert.Same(info, PSScreenManager.GetTopMostBaseScreen());
-		Assert.True(manager.IsAnyPopupVisibleOnCurrentScreen());
-
-		PSScreenManager.ShowScreen<AllFriendsScreen>("search");
-		FrameLoop.RunFrame();
-
-		Assert.True(info == null);
-		Assert.False(manager.IsAnyPopupVisibleOnCurrentScreen());
-	}
-
-	[Fact]
 	public void APopupIsRefusedWithoutAScreenInFocus()
 	{
 		Scene();

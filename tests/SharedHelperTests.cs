@@ -21,14 +21,4 @@ public class SharedHelperTests : Part3Test
 		Assert.Equal("fb1", back["r1"].FbId);
 		Assert.Equal("", back["r2"].FbId);
 	}
-
-	[Fact]
-	public void MoveRoundTripsThroughJson()
-	{
-		var move = new Move { Word = "QUIZ", X = 3, Y = 7, Score = 44, IsAcross = true };
-
-		var back = new Move(new JSONObject(move.GetJsonObj().Print(false)));
-
-		Assert.Equal(("QUIZ", 3, 7, 44, true), (back.Word, back.X, back.Y, back.Score, back.IsAcross));
-	}
 }

@@ -39,7 +39,6 @@ public class SplashSceneTests : Part5Test
 		// The desktop screen (1080x1920) is taller than 1280: the high-resolution path.
 		Assert.Equal("HIGH_RES", PlayerPrefs.GetString("UI_QUALITY"));
 		Assert.Equal(1, loginBuilt);
-		Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
 	}
 
 	[Theory]

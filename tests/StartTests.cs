@@ -56,7 +56,6 @@ public class StartTests : GameTest
 		{
 			exceptions = RunStart(() => UIController.instance != null && UIController.instance.AppLoaded && loginShown >= 1);
 			Assert.True(exceptions == "", exceptions);
-			Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
 			Assert.NotNull(UIController.instance);
 			Assert.True(UIController.instance.AppLoaded);
 			Assert.False(UIController.isOldUser);

@@ -7,6 +7,7 @@ namespace AppleAuth.Interfaces
 
 namespace AppleAuth.Native
 {
+    // The namespace is imported by the game's scripts (FirebaseAuthManager); nothing creates one.
     public class PayloadDeserializer { }
 }
 

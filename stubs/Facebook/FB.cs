@@ -10,7 +10,7 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET, DELETE }
     public enum ShareDialogMode { AUTOMATIC }
 
     public class AccessToken

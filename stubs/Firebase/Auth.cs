@@ -12,10 +12,6 @@ namespace Firebase.Auth
         internal FirebaseUser(string userId) { UserId = userId; }
     }
 
-    public class UserProfile
-    {
-    }
-
     public class Credential
     {
         internal readonly string Provider;

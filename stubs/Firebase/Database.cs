@@ -1,7 +1,7 @@
 // Stand-in for Firebase Realtime Database (Firebase.Database): a small working in-memory database.
-// Paths, set (values and raw JSON), update, push, get, remove, value and child listeners and the
-// queries the game uses (order by child/key, start/end/equal, limit first/last). Tasks complete at
-// once; listeners are told of a change before the write's task is handed back.
+// Paths, set (values and raw JSON), update, push, remove, value and child listeners and the
+// queries the game uses (order by child, start at). Tasks complete at once; listeners are told of a
+// change before the write's task is handed back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +22,6 @@ namespace Firebase.Database
     public class DatabaseError
     {
         public string Message { get; }
-        internal DatabaseError(string message) { Message = message; }
     }
 
     public class ValueChangedEventArgs : EventArgs
@@ -174,7 +173,7 @@ namespace Firebase.Database
 
         internal class Listener
         {
-            internal const int Value = 0, Added = 1, Changed = 2, Removed = 3;
+            internal const int Value = 0, Added = 1, Changed = 2;
             internal readonly Query Query;
             internal readonly int Kind;
             internal readonly Delegate Handler;
@@ -198,12 +197,6 @@ namespace Firebase.Database
                 var last = _last ?? new List<KeyValuePair<string, object>>();
                 _last = children;
                 var handler = (EventHandler<ChildChangedEventArgs>)Handler;
-                if (Kind == Removed)
-                {
-                    foreach (var old in last.Where(o => !children.Any(c => c.Key == o.Key)))
-                        handler(Query, new ChildChangedEventArgs(new DataSnapshot(Query.Reference.Child(old.Key), old.Value), null));
-                    return;
-                }
                 for (int i = 0; i < children.Count; i++)
                 {
                     var c = children[i];
@@ -220,47 +213,28 @@ namespace Firebase.Database
         internal readonly FirebaseDatabase Db;
         internal readonly string PathName;
         private string _orderBy;          // null: by key; otherwise a child path
-        private object _start, _end, _equal;
-        private bool _hasStart, _hasEnd, _hasEqual;
-        private int _first, _last;
+        private object _start;
+        private bool _hasStart;
 
         internal Query(FirebaseDatabase db, string path) { Db = db; PathName = path; }
 
         public DatabaseReference Reference => new DatabaseReference(Db, PathName);
 
-        internal string Spec => PathName + "|" + _orderBy + "|" + (_hasStart ? Key(_start) : "") + "|" + (_hasEnd ? Key(_end) : "") + "|" + (_hasEqual ? Key(_equal) : "") + "|" + _first + "|" + _last;
+        internal string Spec => PathName + "|" + _orderBy + "|" + (_hasStart ? Key(_start) : "");
         private static string Key(object v) => v?.GetType().Name + ":" + v;
-        private bool IsPlain => _orderBy == null && !_hasStart && !_hasEnd && !_hasEqual && _first == 0 && _last == 0;
+        private bool IsPlain => _orderBy == null && !_hasStart;
 
         private Query With(Action<Query> change)
         {
-            var q = new Query(Db, PathName)
-            {
-                _orderBy = _orderBy, _start = _start, _end = _end, _equal = _equal,
-                _hasStart = _hasStart, _hasEnd = _hasEnd, _hasEqual = _hasEqual, _first = _first, _last = _last
-            };
+            var q = new Query(Db, PathName) { _orderBy = _orderBy, _start = _start, _hasStart = _hasStart };
             change(q);
             return q;
         }
 
         public Query OrderByChild(string path) => With(q => q._orderBy = FirebaseDatabase.Path(path));
-        public Query OrderByKey() => With(q => q._orderBy = null);
         public Query StartAt(double value) => With(q => { q._start = value; q._hasStart = true; });
-        public Query StartAt(string value) => With(q => { q._start = value; q._hasStart = true; });
-        public Query EndAt(double value) => With(q => { q._end = value; q._hasEnd = true; });
-        public Query EndAt(string value) => With(q => { q._end = value; q._hasEnd = true; });
-        public Query EqualTo(double value) => With(q => { q._equal = value; q._hasEqual = true; });
-        public Query EqualTo(string value) => With(q => { q._equal = value; q._hasEqual = true; });
-        public Query EqualTo(bool value) => With(q => { q._equal = value; q._hasEqual = true; });
-        public Query LimitToFirst(int limit) => With(q => { q._first = limit; q._last = 0; });
-        public Query LimitToLast(int limit) => With(q => { q._last = limit; q._first = 0; });
 
         public void KeepSynced(bool keepSynced) { }
-
-        public Task<DataSnapshot> GetValueAsync()
-        {
-            lock (Db.Gate) return Task.FromResult(Snapshot(Select()));
-        }
 
         public event EventHandler<ValueChangedEventArgs> ValueChanged
         {
@@ -277,17 +251,12 @@ namespace Firebase.Database
             add => Db.Listen(this, FirebaseDatabase.Listener.Changed, value);
             remove => Db.Unlisten(this, FirebaseDatabase.Listener.Changed, value);
         }
-        public event EventHandler<ChildChangedEventArgs> ChildRemoved
-        {
-            add => Db.Listen(this, FirebaseDatabase.Listener.Removed, value);
-            remove => Db.Unlisten(this, FirebaseDatabase.Listener.Removed, value);
-        }
 
         internal DataSnapshot Snapshot(List<KeyValuePair<string, object>> children)
         {
             object node = IsPlain ? Db.Read(PathName)
                 : children.Count == 0 ? null : children.ToDictionary(c => c.Key, c => c.Value);
-            return new DataSnapshot(Reference, node, children);
+            return new DataSnapshot(Reference, node);
         }
 
         /// <summary>The children at this path that the query selects, in its order.</summary>
@@ -303,10 +272,6 @@ namespace Firebase.Database
                 return r != 0 ? r : CompareKeys(a.Key, b.Key);
             });
             if (_hasStart) list = list.Where(c => Compare(sortValue(c), _start) >= 0).ToList();
-            if (_hasEnd) list = list.Where(c => Compare(sortValue(c), _end) <= 0).ToList();
-            if (_hasEqual) list = list.Where(c => Compare(sortValue(c), _equal) == 0).ToList();
-            if (_first > 0) list = list.Take(_first).ToList();
-            if (_last > 0) list = list.Skip(Math.Max(0, list.Count - _last)).ToList();
             return list;
         }
 
@@ -344,8 +309,6 @@ namespace Firebase.Database
     {
         internal DatabaseReference(FirebaseDatabase db, string path) : base(db, path) { }
 
-        public string Key => PathName == "" ? null : PathName.Substring(PathName.LastIndexOf('/') + 1);
-
         public DatabaseReference Child(string pathString) => new DatabaseReference(Db, FirebaseDatabase.Join(PathName, pathString));
 
         /// <summary>A new child with a unique key that sorts after the earlier ones; nothing is written.</summary>
@@ -377,30 +340,15 @@ namespace Firebase.Database
     public class DataSnapshot
     {
         private readonly object _node;
-        private readonly List<KeyValuePair<string, object>> _children;
 
-        internal DataSnapshot(DatabaseReference reference, object node, List<KeyValuePair<string, object>> children = null)
+        internal DataSnapshot(DatabaseReference reference, object node)
         {
             Reference = reference;
             _node = node;
-            _children = children ?? (node is Dictionary<string, object> d
-                ? d.OrderBy(e => e.Key, Comparer<string>.Create(Query.CompareKeys)).ToList()
-                : new List<KeyValuePair<string, object>>());
         }
 
         public DatabaseReference Reference { get; }
-        public string Key => Reference.Key;
         public object Value => FirebaseDatabase.Export(_node);
-        public bool Exists => _node != null;
-        public IEnumerable<DataSnapshot> Children => _children.Select(c => new DataSnapshot(Reference.Child(c.Key), c.Value)).ToList();
-
-        public DataSnapshot Child(string path)
-        {
-            object node = _node;
-            foreach (var part in FirebaseDatabase.Path(path).Split('/'))
-                node = node is Dictionary<string, object> d && d.TryGetValue(part, out var child) ? child : null;
-            return new DataSnapshot(Reference.Child(path), node);
-        }
 
         public string GetRawJsonValue() => _node == null ? null : FirebaseDatabase.Json(_node);
     }

@@ -1,7 +1,6 @@
-// Stand-in for the Firebase core SDK (Firebase.FirebaseApp, dependency check, log level), its task
-// extension (Firebase.Extensions) and the editor database-URL helper (Firebase.Unity.Editor).
+// Stand-in for the Firebase core SDK (Firebase.FirebaseApp, dependency check, log level) and its task
+// extension (Firebase.Extensions).
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -13,28 +12,10 @@ namespace Firebase
 
     public class FirebaseApp
     {
-        private static readonly Dictionary<string, FirebaseApp> Apps = new Dictionary<string, FirebaseApp>();
         private static LogLevel _logLevel;
 
-        private FirebaseApp() { }
-
-        public static FirebaseApp DefaultInstance
-        {
-            get
-            {
-                lock (Apps)
-                {
-                    if (!Apps.TryGetValue("__FIRAPP_DEFAULT", out var app)) Apps["__FIRAPP_DEFAULT"] = app = new FirebaseApp();
-                    return app;
-                }
-            }
-        }
-
-        /// <summary>The app created under that name, or null when there is none.</summary>
-        public static FirebaseApp GetInstance(string name)
-        {
-            lock (Apps) return Apps.TryGetValue(name, out var app) ? app : null;
-        }
+        /// <summary>The app created under that name: none is created here, so null.</summary>
+        public static FirebaseApp GetInstance(string name) => null;
 
         public static LogLevel LogLevel
         {
@@ -63,17 +44,6 @@ namespace Firebase.Extensions
         {
             ((IAsyncResult)task).AsyncWaitHandle.WaitOne();
             return task.ContinueWith(continuation, CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
-        }
-    }
-}
-
-namespace Firebase.Unity.Editor
-{
-    public static class FirebaseEditorExtensions
-    {
-        public static void SetEditorDatabaseUrl(this FirebaseApp app, string databaseUrl)
-        {
-            Console.WriteLine("[Firebase] database URL " + databaseUrl + " (kept in memory here)");
         }
     }
 }

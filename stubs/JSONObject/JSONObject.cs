@@ -166,7 +166,6 @@ public class JSONObject
     public void AddField(string name, int val) { AddField(name, Number(val)); }
     public void AddField(string name, long val) { AddField(name, Number(val)); }
     public void AddField(string name, float val) { AddField(name, Number(val)); }
-    public void AddField(string name, double val) { AddField(name, Number(val)); }
 
     public void SetField(string name, JSONObject obj)
     {
@@ -179,7 +178,6 @@ public class JSONObject
     public void SetField(string name, int val) { SetField(name, Number(val)); }
     public void SetField(string name, long val) { SetField(name, Number(val)); }
     public void SetField(string name, float val) { SetField(name, Number(val)); }
-    public void SetField(string name, double val) { SetField(name, Number(val)); }
 
     public void RemoveField(string name)
     {

@@ -15,7 +15,6 @@ namespace TMPro
     {
         [SerializeField] protected string m_text = "";
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
-        public void SetText(string sourceText) => text = sourceText;
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36f;
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;

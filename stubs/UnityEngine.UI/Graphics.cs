@@ -27,7 +27,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public abstract class BaseMeshEffect : UIBehaviour { }

@@ -36,6 +36,5 @@ namespace UnityEngine
 
         /// <summary>Ends the frame loop at the end of the current frame (FrameLoop.HasQuit turns true).</summary>
         public static void Quit() => FrameLoop.QuitRequested = true;
-        public static void Quit(int exitCode) => Quit();
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's asset types (ScriptableObject, TextAsset, Sprite, Texture2D, AudioClip, Font),
-// AssetBundle and Resources: a bundle is a folder holding one file per asset; art loads as a blank placeholder.
+// Stand-in for Unity's asset types (ScriptableObject, TextAsset, Sprite, Texture2D, AudioClip, Font) and
+// AssetBundle: a bundle is a folder holding one file per asset; art loads as a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,11 +24,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 
@@ -72,16 +69,9 @@ namespace UnityEngine
             => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; internal set; }
-    }
+    public class AudioClip : Object { }
 
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public class Font : Object { }
 
     // Finds "name" or "name.<any extension>" in a folder and makes the asset of the asked type from it.
     static class AssetFiles
@@ -161,7 +151,7 @@ namespace UnityEngine
     {
         string folder;
         /// <summary>Host API: registers the code that fills the prefab asset called assetName (a root GameObject of that name,
-        /// inactive in the hierarchy); AssetBundle.LoadAsset and Resources.Load answer it under that name.</summary>
+        /// inactive in the hierarchy); AssetBundle.LoadAsset answers it under that name.</summary>
         public static void RegisterPrefab(string assetName, Action<GameObject> build) => AssetFiles.RegisterPrefab(assetName, build);
         public static AssetBundle LoadFromFile(string path)
         {
@@ -172,13 +162,5 @@ namespace UnityEngine
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public Object LoadAsset(string name, Type type) => folder == null ? null : AssetFiles.Load(folder, name, type);
         public void Unload(bool unloadAllLoadedObjects) { folder = null; destroyed = true; }
-    }
-
-    public static class Resources
-    {
-        static string Folder => Application.Folder("UNITY_RESOURCES_PATH", "Resources");
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => AssetFiles.Load(Folder, path, systemTypeInstance);
     }
 }

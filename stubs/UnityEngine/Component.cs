@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject?.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         internal virtual void SyncState(bool active) { }
         internal virtual void DestroyComponent()
@@ -21,18 +20,10 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public Component GetComponent(string type) => gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type) => gameObject.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public Component GetComponentInParent(Type type) => gameObject.GetComponentInParent(type);
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
     }
 
@@ -134,9 +125,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => FrameLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => FrameLoop.CancelInvokes(this, null);
         public void CancelInvoke(string methodName) => FrameLoop.CancelInvokes(this, methodName);
-        public bool IsInvoking() => FrameLoop.IsInvoking(this, null);
         public bool IsInvoking(string methodName) => FrameLoop.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

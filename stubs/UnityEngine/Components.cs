@@ -82,9 +82,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public void SetBool(int id, bool value) => bools[id.ToString()] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void SetTrigger(string name) => triggers.Add(name);
         public void SetTrigger(int id) => triggers.Add(id.ToString());
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void ResetTrigger(int id) => triggers.Remove(id.ToString());
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
@@ -97,9 +95,7 @@ namespace UnityEngine
     public sealed class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
-        public AnimationClip clip { get; set; }
         public void AddClip(AnimationClip clip, string newName) => clips[newName] = clip;
-        public bool Play() => clip != null;
         public bool Play(string animation) => clips.ContainsKey(animation);
     }
 
@@ -108,17 +104,14 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
     }
 
@@ -148,8 +141,6 @@ namespace UnityEngine
         float duration = 5f;
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => Stop(true);
         public void Stop(bool withChildren) { isPlaying = false; if (withChildren) foreach (var child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false); }
         // Nothing is drawn, so emitted particles have nowhere to go.
         public void Emit(int count) { }

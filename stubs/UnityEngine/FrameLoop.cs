@@ -47,7 +47,7 @@ namespace UnityEngine
             invokes.Add((owner, method, Time.time + delay, rate));
         }
         internal static void CancelInvokes(MonoBehaviour owner, string method) => invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
+        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => ReferenceEquals(i.owner, owner) && i.method == method);
 
         static void Guard(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
         static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;

@@ -17,7 +17,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
@@ -60,8 +59,7 @@ namespace UnityEngine
                 return transform;
             }
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObject = this;
             components.Add(c);
@@ -116,7 +114,6 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         internal IEnumerable<GameObject> Subtree(bool includeInactive)
         {
@@ -131,34 +128,15 @@ namespace UnityEngine
             foreach (var g in Subtree(includeInactive)) { var c = g.GetComponent<T>(); if (c != null) return c; }
             return default;
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-            => Subtree(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Subtree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Subtree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 
         IEnumerable<GameObject> Ancestry()
         {
             for (var t = transform; t != null; t = t.parent) yield return t.gameObject;
         }
         public T GetComponentInParent<T>() => Ancestry().Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
-        public Component GetComponentInParent(Type type) => Ancestry().Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
 
         public bool CompareTag(string tag) => this.tag == tag;
-
-        public static GameObject Find(string name)
-        {
-            if (name == null) return null;
-            var path = name.Trim('/').Split('/');
-            foreach (var go in FrameLoop.gameObjects.ToArray())
-            {
-                if (!go.activeInHierarchy || go.name != path[0] || (name.StartsWith("/") && go.transform.parent != null)) continue;
-                if (path.Length == 1) return go;
-                var t = go.transform.Find(string.Join("/", path.Skip(1)));
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-            }
-            return null;
-        }
     }
 }

@@ -7,17 +7,11 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single }
 
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-    }
-
     public static class SceneManager
     {
         sealed class Entry { public string name; public int index; public Action builder; }
         static readonly List<Entry> entries = new List<Entry>();
-        static Entry pending, active;
+        static Entry pending;
 
         /// <summary>Host API: registers the code that builds the scene called name, at build index index.
         /// LoadScene runs it at the start of the next frame, after destroying the old scene's objects.</summary>
@@ -27,9 +21,6 @@ namespace UnityEngine.SceneManagement
             entries.Add(new Entry { name = name, index = index, builder = builder });
         }
 
-        public static Scene GetActiveScene() => new Scene { name = active?.name, buildIndex = active?.index ?? -1 };
-
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(entries.FirstOrDefault(e => e.name == sceneName), sceneName);
         public static void LoadScene(int sceneBuildIndex) => Queue(entries.FirstOrDefault(e => e.index == sceneBuildIndex), "#" + sceneBuildIndex);
 
@@ -47,10 +38,9 @@ namespace UnityEngine.SceneManagement
             pending = null;
             foreach (var go in FrameLoop.gameObjects.ToArray())
                 if (go.transform.parent == null && !go.keepOnLoad) Object.DestroyImmediate(go);
-            active = e;
             try { e.builder(); } catch (Exception ex) { Debug.LogException(ex); }
         }
 
-        internal static void Reset() { pending = active = null; }
+        internal static void Reset() { pending = null; }
     }
 }

@@ -141,7 +141,6 @@ namespace UnityEngine
             }
         }
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             var ps = ParentSize;
@@ -157,12 +156,6 @@ namespace UnityEngine
             corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
             corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
-            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         Task task;
@@ -30,7 +30,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
 
-        public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; method = "GET"; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
@@ -137,7 +136,6 @@ namespace UnityEngine
         readonly string boundary = "----UnityBoundary" + Guid.NewGuid().ToString("N");
         bool binary;
         public void AddField(string fieldName, string value) => fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
             binary = true;
