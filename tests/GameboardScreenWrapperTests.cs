@@ -1,13 +1,14 @@
 using UnityEngine;
 using Xunit;
 
-// The game board screen wrapper: opening it swaps the home camera for the board; back first closes the spinner.
+// The game board screen wrapper: opening it swaps the home camera for the board; back first closes the spinner
+// and drops the share that waited behind it.
 public class GameboardScreenWrapperTests : Part1Test, System.IDisposable
 {
 	private readonly int screen = Util.CurScreen;
 
 	[Fact]
-	public void OpeningTheBoardShowsItAndBackFirstDismissesTheLoadingSpinner()
+	public void OpeningTheBoardShowsItAndBackFirstDismissesTheLoadingSpinnerAndItsWaitingShare()
 	{
 		var ui = Part1World.UI();
 		ui.scrabblePrefab = new GameObject("Scrabble");
@@ -28,10 +29,13 @@ public class GameboardScreenWrapperTests : Part1Test, System.IDisposable
 		Assert.False(ui.mainCamera.activeSelf);
 		Assert.True(ui.scrabblePrefab.activeSelf);
 
+		var invite = new GameObject("GameBoardMoreInvitePanel", typeof(RectTransform)).AddComponent<GameBoardMoreInvitePanel>();
+		invite.onSuccessfullDynamicLinkGeneration = () => { };   // a share waiting for the game's link
 		board.ShowLoadingScreenForInvitePanel();
 		wrapper.HardwareBackButtonPressed();
 
 		Assert.False(board.spinnerLoadingScreen.activeSelf);
+		Assert.Null(invite.onSuccessfullDynamicLinkGeneration);
 		Assert.True(wrapper != null);   // the board stays open
 	}
 

@@ -32,14 +32,14 @@ public class CardDropZone : MonoBehaviour, IDropHandler
 				card.GetComponent<CanvasGroup> ().DOFade (0, 0.5f);
 				SoundController.data.SuperSwap();
 				card.inUse = true;
-				GameController.data.EnableSuperSwap ();
+				PowerupManager.instance.SuperSwapPowerupApplied ();
 				break;
 			case PowerUpCard.PowerUpType.WordRadar:
 				// Word Radar resets itself when its fade ends; Super Swap stays in use until reset
 				// from elsewhere.
 				Track.TrackCounter("game", GameController.currentGame.GameId, "powerup_use", card.powerUpType.ToString(), "", "", "", "", "");				SoundController.data.WordRadar();
 				card.GetComponent<CanvasGroup> ().DOFade (0, 0.5f).OnComplete(()=>card.ResetPowerUpCardDeactivated());
-				GameController.data.WordRadarSelected ();
+				PowerupManager.instance.WordRadarPowerupApplied ();
                 break;
 			}
 		}

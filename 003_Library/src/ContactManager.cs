@@ -476,7 +476,7 @@ public class ContactManager : MonoBehaviour
         string separator = "; ";
         StringBuilder sb = new StringBuilder();
         // The Android SMS recipient list uses ","; other platforms use "; ".
-        if(PSUtil.GetPlatform() == PSPlatform.PS_PLATFORM_ANDROID)
+        if(PSUtil.GetPlatform() == PSUtil.PS_PLATFORM_ANDROID)
         {
             separator = ",";
         }

@@ -68,7 +68,7 @@ public class DictionaryMeaningPopup : WellaLor.PopupScreen
 		if (GameController.data != null)
 		{
 			GameController.data.paused = false;
-			GameController.data.ToggleCamera(true);
+			GameController.data.ToggleCamera(to: true);
 		}
 	}
 }

@@ -203,7 +203,7 @@ public class DictionaryPanel : MonoBehaviour
 		SoundController.data.playTap();
 		PSScreenManager.BackActionOnFocus();
 		Track.TrackCounter("dialog", "", "", "meaning", "close");
-		GameController.data.CheckAndShowChatSuggestionsPopupVar1(true);
+		GameController.data.CheckAndShowChatSuggestionsPopupVar1(justHideView: true);
 	}
 
 	private void OnDisable()

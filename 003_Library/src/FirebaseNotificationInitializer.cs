@@ -261,7 +261,7 @@ public class FirebaseNotificationInitializer : MonoBehaviour
         {
             ProcessKey_infoNotifData(notifData);
         }
-        else if (PSUtil.GetPlatform() != PSPlatform.IOS)
+        else if (PSUtil.GetPlatform() != PSUtil.PlatformServices.IOS)
         {
             LocalNotifHandler.instance.LocalNotifClicked = notifData;
             LocalNotifHandler.instance.HandleLocalNotifClick();
@@ -527,7 +527,7 @@ public class FirebaseNotificationInitializer : MonoBehaviour
 
         // On iOS the full game travels in gameInfo and is applied like a move push, but without
         // the update check and on a new instance rather than the listed one.
-        if (PSUtil.GetPlatform() == PSPlatform.IOS)
+        if (PSUtil.GetPlatform() == PSUtil.PlatformServices.IOS)
         {
             if (notifData.ContainsKey("gameInfo"))
             {

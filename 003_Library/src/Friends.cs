@@ -348,6 +348,7 @@ public static class Friends
                 }
                 else
                 {
+					User.SetUserCategory();
 					syncPsFriends(true);
                     dirtyBit = true;
                 }
@@ -516,7 +517,7 @@ public static class Friends
                     ProfileManager.SyncFullProfiles(true);
                 }
 
-                Game.NotifyPlayingFriends(playingFriends.ConvertAll(f => f.FbId));
+                Game.NotifyPlayingFriends(playingFriends);
                 checkAndSyncPSFriendsStatus();
 
                 dirtyBit = true;

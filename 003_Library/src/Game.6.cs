@@ -215,6 +215,11 @@ public static partial class Game {
         return PSUtil.ConvertStringToIntList(lastTenDauDays).Sum();
     }
 
+    /// <summary>The same count, as the quest center's entry check (TriggerQuestCenterAnimation) asks for it.</summary>
+    public static int GetLastTenDauDaysDataForQc() {
+        return GetLastTenDauDays();
+    }
+
     /// <summary>Starts a new session when the last launch is more than half an hour ago.</summary>
     public static void CheckForSession() {
         long now = PSUtil.GetCurrentTimestamp();
@@ -285,6 +290,10 @@ public static partial class Game {
     /// action brings: the turn score, the words formed with their scores, the bonus squares covered ("dl tl dw tw"),
     /// or the ref id chatted with. Only one sub-quest completes per action; the caller clears QuestUpdateInProgress.
     /// </summary>
+    public static void UpdateWeeklyQuestTaskProgress(WeeklyQuests.TaskType task) {
+        UpdateWeeklyQuestTaskProgress((int)task);
+    }
+
     public static void UpdateWeeklyQuestTaskProgress(int questType, object data = null) {
         WeeklyQuest quest = WeeklyQuests.CurrentQuest;
         if (quest == null || quest.QuestCompleted || questUpdateInProgress || currentQuestSubId >= quest.Quests.Count) {
@@ -427,6 +436,11 @@ public static partial class Game {
     }
 
     /// <summary>A new player tells the Facebook friends who already play; once.</summary>
+    /// <summary>The Facebook friends who play, as Friends keeps them; their Facebook ids are sent.</summary>
+    public static void NotifyPlayingFriends(List<Friend2> playingFriends) {
+        NotifyPlayingFriends(playingFriends.ConvertAll(f => f.FbId));
+    }
+
     public static void NotifyPlayingFriends(List<string> fbPlayingFriends) {
         if (!notifyFriends || fbPlayingFriends == null || fbPlayingFriends.Count == 0) {
             return;

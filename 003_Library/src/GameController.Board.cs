@@ -14,9 +14,10 @@ public partial class GameController
 
     /// <summary>
     /// Shows a game on the board: the tiles played so far, the user's rack, the header and the
-    /// buttons. Tiles placed but not played are sent back to the rack.
+    /// buttons. Tiles placed but not played are sent back to the rack. movesComputed: the caller
+    /// has just computed the possible moves (MultiPlayerGame's sync), so they are not asked for again.
     /// </summary>
-    public void UpdateGameBoard(MultiPlayerGame game)
+    public void UpdateGameBoard(MultiPlayerGame game, bool movesComputed = false)
     {
         if (game == null)
             return;
@@ -50,7 +51,10 @@ public partial class GameController
         ClearPlacementResult();
         RefreshHuds();
         if (!game.GameOver && game.CheckIfSelfTurn())
-            CheckAndComputePossibleMoves();
+        {
+            if (!movesComputed)
+                CheckAndComputePossibleMoves();
+        }
         else if (!game.GameOver && game.Bot && !BotMoveInProgress)
             StartBotReply();
     }

@@ -60,9 +60,9 @@ public partial class GameController
 
     #region Camera, loading and screen
 
-    public void ToggleCamera(bool on)
+    public void ToggleCamera(bool to)
     {
-        SetActive(cameraScale, on);
+        SetActive(cameraScale, to);
     }
 
     /// <summary>
@@ -459,11 +459,11 @@ public partial class GameController
     }
 
     /// <summary>
-    /// Offers quick chat replies after a turn in a game with a person.
+    /// Offers quick chat replies after a turn in a game with a person; justHideView only hides them.
     /// </summary>
-    public void CheckAndShowChatSuggestionsPopupVar1(bool afterPopup)
+    public void CheckAndShowChatSuggestionsPopupVar1(bool justHideView)
     {
-        bool show = CanShowChatSuggestionsVar1() && turnPlayedOnGameboard && !paused && !chatSuggestionClicked;
+        bool show = !justHideView && CanShowChatSuggestionsVar1() && turnPlayedOnGameboard && !paused && !chatSuggestionClicked;
         SetActive(chatSuggestionsBox, show);
     }
 
@@ -584,9 +584,17 @@ public partial class GameController
         owlOnBoard = null;
     }
 
+    /// <summary>
+    /// Called when the board's spinner is taken down before its work ended (back key, another game):
+    /// the shares the invite panels queued behind the spinner until the game's link is made are dropped,
+    /// so none of them opens later.
+    /// </summary>
     public void CancelShowProfileCard()
     {
-        CancelInvoke("ShowProfileCard");
+        if (GameBoardMoreInvitePanel.instance != null)
+            GameBoardMoreInvitePanel.instance.onSuccessfullDynamicLinkGeneration = null;
+        if (MoreInvitePanel.instance != null)
+            MoreInvitePanel.instance.OnDynamicLinkGenerationFinished = null;
     }
 
     #endregion

@@ -1455,7 +1455,7 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
                         if (GameController.CheckIfGameBoardIsActiveOrNot(this) && GameController.currentGame.GameId == this.GameId)
                         {
                             GameController.data.CheckAndComputePossibleMoves();
-                            GameController.data.UpdateGameBoard(this);
+                            GameController.data.UpdateGameBoard(this, true);
                         }
                         else
                         {

@@ -49,11 +49,20 @@ public static class PSConstants
     public enum SOURCE_ADJUST_EVENT_TRACK { GAME_INSTALL_PROFILE = Quests.SOURCE_ID_PROFILE }
 }
 
-/// <summary>Platform codes of PSUtil.GetPlatform() under the names different callers use.</summary>
-public static class PSPlatform
+/// <summary>
+/// Platform codes of PSUtil.GetPlatform() under the names different callers use. Callers compare it with
+/// GetPlatform's int and cast that int to it (XPromoQuestRuntimes), so it converts both ways.
+/// </summary>
+public struct PSPlatform
 {
-    public const int ANDROID = PSConstants.PLATFORM_ANDROID, IOS = PSConstants.PLATFORM_IOS;
-    public const int PS_PLATFORM_ANDROID = ANDROID, PS_PLATFORM_IOS = IOS;
+    public static readonly PSPlatform ANDROID = new PSPlatform(PSConstants.PLATFORM_ANDROID), IOS = new PSPlatform(PSConstants.PLATFORM_IOS);
+    public static readonly PSPlatform PS_PLATFORM_ANDROID = ANDROID, PS_PLATFORM_IOS = IOS;
+
+    private readonly int code;
+    private PSPlatform(int code) { this.code = code; }
+
+    public static explicit operator PSPlatform(int code) => new PSPlatform(code);
+    public static implicit operator int(PSPlatform platform) => platform.code;
 }
 
 public static class Platform { public const int Android = PSConstants.PLATFORM_ANDROID, iOS = PSConstants.PLATFORM_IOS; }

@@ -12,6 +12,9 @@ using Firebase.Crashlytics;
 public class PSUtil
 {
     public const long SECONDS_IN_12_HOURS = 12 * 3600;
+    /// <summary>GetPlatform's codes under the names ContactManager and FirebaseNotificationInitializer use.</summary>
+    public const int PS_PLATFORM_ANDROID = PSConstants.PLATFORM_ANDROID;
+    public static class PlatformServices { public const int IOS = PSConstants.PLATFORM_IOS; }
     public static System.Random randomObj = new System.Random();
     public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     /// <summary>

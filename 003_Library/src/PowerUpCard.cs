@@ -381,7 +381,7 @@ public class PowerUpCard : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
                     PowerupManager.instance.powerupCardTweenInProgress = false;
                 });       
             }
-            PowerupManager.instance.DisableCardPick(cardId);
+            PowerupManager.instance.DisableCardinteractable(cardId);
 		}
     }
 

@@ -363,6 +363,23 @@ public class PowerupManager : MonoBehaviour
         card.LiftCard();
     }
 
+    /// <summary>A Super Swap card dropped on the board (CardDropZone): the swap starts, as a tap on the power-up starts it.</summary>
+    public void SuperSwapPowerupApplied() {
+        GameController.data.EnableSuperSwap();
+        UpdatePowerUpData();
+    }
+
+    /// <summary>A Word Radar card dropped on the board (CardDropZone): the radar runs, as a tap on the power-up runs it.</summary>
+    public void WordRadarPowerupApplied() {
+        GameController.data.WordRadarSelected();
+        UpdatePowerUpData();
+    }
+
+    /// <summary>A lifted card (PowerUpCard.LiftCard) is the only one that can be picked.</summary>
+    public void DisableCardinteractable(int cardId) {
+        DisableCardPick(cardId);
+    }
+
     public void DisableCardPick(int cardId) {
         for (int i = 0; i < powerupCardsList.Count; i++) {
             if (i != cardId) {

@@ -649,7 +649,7 @@ public class ProfileScreen : MonoBehaviour
             Util.shareText(dynLink, stringBuilder.ToString(), "profile");
         }
 
-        Game.UpdateWeeklyQuestTaskProgress(13);
+        Game.UpdateWeeklyQuestTaskProgress(WeeklyQuests.TaskType.ShareSelf);
         // Clears the in-progress flag directly after requesting the ShareSelf task update.
         Game.QuestUpdateInProgress = false;
     }

@@ -479,7 +479,7 @@ public class TriggerQuestCenterAnimation
 		}
 		
 		//days played in last 10 days check from ten_dau_days
-		if ( PspnQuestCenterOpenedInLastDays.ElementAt(0) != 1000 && PspnQuestCenterOpenedInLastDays.ElementAt(1) !=  1000 && !(Game.GetLastTenDauDays() < PspnQuestCenterOpenedInLastDays.ElementAt(0)) ){
+		if ( PspnQuestCenterOpenedInLastDays.ElementAt(0) != 1000 && PspnQuestCenterOpenedInLastDays.ElementAt(1) !=  1000 && !(Game.GetLastTenDauDaysDataForQc() < PspnQuestCenterOpenedInLastDays.ElementAt(0)) ){
 			return false;
 		}
 		

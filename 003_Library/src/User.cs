@@ -43,6 +43,17 @@ public class User : UserWrapper
 		}
     }
 
+    /// <summary>
+    /// The player's category from the Facebook friends fetch (Friends.FriendListCallback): whether any of
+    /// their Facebook friends play.
+    /// </summary>
+    public static string UserCategory { get; private set; } = "";
+
+    public static void SetUserCategory()
+    {
+        UserCategory = Friends.playingFriends.Count > 0 ? "fb_friends_playing" : "no_fb_friends_playing";
+    }
+
     public static void RaiseTriggerNextSyncDoneAction()
     {
         TriggerNextSyncDoneAction?.Invoke();

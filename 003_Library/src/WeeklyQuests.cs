@@ -12,6 +12,7 @@ using UnityEngine.U2D;
 /// </summary>
 public class WeeklyQuests : MonoBehaviour
 {
+    public enum TaskType { ShareSelf = QuestType.SHARE_PROFILE }
     const string ASSET_BUNDLE_NAME = @"quest.unity3d";
     const string FILE_QUEST_INFO = @"wr_info1.cfg";
     const string FILE_OLD_QUEST_INFO = @"wr_info.cfg";

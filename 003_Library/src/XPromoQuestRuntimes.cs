@@ -83,7 +83,7 @@ public class XPromoQuestRuntimes
                     {
                         string updatedKey = item.Key;
                         bool isIosKeyFromServer = checkIosKey(item.Key);
-                        int platform = PSUtil.GetPlatform();
+                        PSPlatform platform = (PSPlatform) PSUtil.GetPlatform();
 
                         // On iOS a key ending in "_i" replaces its plain twin. Example:
                         // "cap,1;cap_i,4" stores cap=4. On other platforms "_i" keys are skipped.
