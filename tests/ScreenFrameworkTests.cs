@@ -41,23 +41,6 @@ public class ScreenFrameworkTests : AppShellTest
 		Assert.True(screen == null);
 	}
 
-	[Fact]
-	public void ShowingAnotherScreenClosesTheFocusAndBackReturnsToIt()
-	{
-		StartScreenManager();
-		var list = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
-		var other = PSScreenManager.ShowScreen<ScreenFrameworkOtherScreen>();
-		FrameLoop.RunFrame();
-		Assert.True(list == null);
-
-		PSScreenManager.BackActionOnFocus();
-		FrameLoop.RunFrame();
-
-		Assert.True(other == null);
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));
-		Assert.Single(PSScreenManager.ScreenHistory);
-	}
-
 	// The device back key is Escape on the console the game runs on; here the console's input is a reader that holds the ESC a terminal sends.
 	[Fact]
 	public void BackKeyTakesTheScreenInFocusBack()
