@@ -44,7 +44,7 @@ public static class Program
     public static void RegisterScenes()
     {
         Prefabs.Register();
-        AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go));
+        AssetBundle.RegisterPrefab("GameActionsExecutor", go => Add<GameActionExecutor>(go).seqList = new List<GameActionSequenceScriptableObject>(AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, "common")).LoadAllAssets<GameActionSequenceScriptableObject>()));
         UnityEngine.SceneManagement.SceneManager.Register("Splash", 0, BuildSplash);
         UnityEngine.SceneManagement.SceneManager.Register("LoginScene", 1, BuildLoginScene);
     }

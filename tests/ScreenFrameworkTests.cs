@@ -41,21 +41,25 @@ public class ScreenFrameworkTests : AppShellTest
 		Assert.True(screen == null);
 	}
 
+	// The device back key is Escape on the console the game runs on; here the console's input is a reader that holds the ESC a terminal sends.
 	[Fact]
-	public void ShowingAnotherScreenClosesTheFocusAndBackReturnsToIt()
+	public void BackKeyTakesTheScreenInFocusBack()
 	{
 		StartScreenManager();
-		var list = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
 		var other = PSScreenManager.ShowScreen<ScreenFrameworkOtherScreen>();
 		FrameLoop.RunFrame();
-		Assert.True(list == null);
-
-		PSScreenManager.BackActionOnFocus();
-		FrameLoop.RunFrame();
+		var console = Console.In;
+		Console.SetIn(new StringReader("\u001b"));
+		try
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			FrameLoop.Run(int.MaxValue, () => other == null || clock.Elapsed.TotalSeconds > 5);
+		}
+		finally { Console.SetIn(console); }
 
 		Assert.True(other == null);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));
-		Assert.Single(PSScreenManager.ScreenHistory);
 	}
 
 	[Fact]

@@ -1,5 +1,5 @@
-// Stand-in for Unity's asset types (ScriptableObject, TextAsset, Sprite, Texture2D, AudioClip, Font),
-// AssetBundle and Resources: a bundle is a folder holding one file per asset; art loads as a blank placeholder.
+// Stand-in for Unity's asset types (ScriptableObject, TextAsset, Sprite, Texture2D, AudioClip, Font) and
+// AssetBundle: a bundle is a folder holding one file per asset; art loads as a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,11 +24,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 
@@ -72,16 +69,9 @@ namespace UnityEngine
             => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; internal set; }
-    }
+    public class AudioClip : Object { }
 
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public class Font : Object { }
 
     // Finds "name" or "name.<any extension>" in a folder and makes the asset of the asked type from it.
     static class AssetFiles
@@ -143,17 +133,36 @@ namespace UnityEngine
             return asset;
         }
 
+        // Every asset of a folder, each as the type its file gives.
+        internal static IEnumerable<Object> LoadAll(string folder)
+            => Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal).Select(f => Load(folder, Path.GetFileName(f), typeof(Object))).Where(a => a != null);
+
         // A ScriptableObject asset (.asset) is JSON: "m_Script" names its class, the other keys are its serialized fields.
+        // A ScriptableObject it holds (a sub-asset, which Unity keeps in the same file) is written in place the same way.
         static Object LoadScriptableObject(string file, Type type)
         {
-            var json = File.ReadAllText(file);
-            var script = (string)Newtonsoft.Json.Linq.JObject.Parse(json)["m_Script"];
+            var so = FromJson(Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)), type);
+            if (so != null) so.name = Path.GetFileNameWithoutExtension(file);
+            return so;
+        }
+
+        static ScriptableObject FromJson(Newtonsoft.Json.Linq.JObject json, Type type)
+        {
+            var script = (string)json["m_Script"];
             var t = script == null ? null : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script)).FirstOrDefault(x => x != null);
             if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t) || !type.IsAssignableFrom(t)) return null;
             var so = ScriptableObject.CreateInstance(t);
-            JsonUtility.Overwrite(json, so);
-            so.name = Path.GetFileNameWithoutExtension(file);
+            JsonUtility.Overwrite(json.ToString(), so, new SubAssets());
             return so;
+        }
+
+        sealed class SubAssets : Newtonsoft.Json.JsonConverter
+        {
+            public override bool CanWrite => false;
+            public override bool CanConvert(Type t) => typeof(ScriptableObject).IsAssignableFrom(t);
+            public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type t, object existing, Newtonsoft.Json.JsonSerializer serializer)
+                => reader.TokenType == Newtonsoft.Json.JsonToken.Null ? null : FromJson(Newtonsoft.Json.Linq.JObject.Load(reader), t);
+            public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer) => throw new NotSupportedException();
         }
     }
 
@@ -161,7 +170,7 @@ namespace UnityEngine
     {
         string folder;
         /// <summary>Host API: registers the code that fills the prefab asset called assetName (a root GameObject of that name,
-        /// inactive in the hierarchy); AssetBundle.LoadAsset and Resources.Load answer it under that name.</summary>
+        /// inactive in the hierarchy); AssetBundle.LoadAsset answers it under that name.</summary>
         public static void RegisterPrefab(string assetName, Action<GameObject> build) => AssetFiles.RegisterPrefab(assetName, build);
         public static AssetBundle LoadFromFile(string path)
         {
@@ -171,14 +180,7 @@ namespace UnityEngine
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public Object LoadAsset(string name, Type type) => folder == null ? null : AssetFiles.Load(folder, name, type);
+        public T[] LoadAllAssets<T>() where T : Object => folder == null ? new T[0] : AssetFiles.LoadAll(folder).OfType<T>().ToArray();
         public void Unload(bool unloadAllLoadedObjects) { folder = null; destroyed = true; }
-    }
-
-    public static class Resources
-    {
-        static string Folder => Application.Folder("UNITY_RESOURCES_PATH", "Resources");
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => AssetFiles.Load(Folder, path, systemTypeInstance);
     }
 }

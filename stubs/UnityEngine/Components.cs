@@ -82,9 +82,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public void SetBool(int id, bool value) => bools[id.ToString()] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void SetTrigger(string name) => triggers.Add(name);
         public void SetTrigger(int id) => triggers.Add(id.ToString());
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void ResetTrigger(int id) => triggers.Remove(id.ToString());
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
@@ -97,9 +95,7 @@ namespace UnityEngine
     public sealed class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
-        public AnimationClip clip { get; set; }
         public void AddClip(AnimationClip clip, string newName) => clips[newName] = clip;
-        public bool Play() => clip != null;
         public bool Play(string animation) => clips.ContainsKey(animation);
     }
 
@@ -108,17 +104,14 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
     }
 
@@ -148,8 +141,6 @@ namespace UnityEngine
         float duration = 5f;
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => Stop(true);
         public void Stop(bool withChildren) { isPlaying = false; if (withChildren) foreach (var child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false); }
         // Nothing is drawn, so emitted particles have nowhere to go.
         public void Emit(int count) { }
@@ -196,10 +187,26 @@ namespace UnityEngine
 
 namespace UnityEngine.U2D
 {
-    // Unity raises atlasRequested when a sprite of an atlas not yet loaded is needed; nothing here is late-bound, so it is never raised.
+    // Unity raises atlasRequested when sprites bound to an atlas that is not in the build load, and the game hands the atlas back
+    // through the callback. Here no atlas is in the build: each ships in an asset bundle (a .spriteatlas file under the streaming
+    // assets), so every scene load, once the scene's objects are awake, asks for each one not yet handed back.
     public static class SpriteAtlasManager
     {
-        public static event Action<string, Action<SpriteAtlas>> atlasRequested { add { } remove { } }
+        static readonly HashSet<string> registered = new HashSet<string>();
+        public static event Action<string, Action<SpriteAtlas>> atlasRequested;
+
+        static SpriteAtlasManager() { FrameLoop.OnReset += registered.Clear; }
+
+        internal static void RequestLateBound()
+        {
+            var folder = Application.streamingAssetsPath;
+            if (atlasRequested == null || !System.IO.Directory.Exists(folder)) return;
+            foreach (var file in System.IO.Directory.GetFiles(folder, "*.spriteatlas", System.IO.SearchOption.AllDirectories))
+            {
+                var tag = System.IO.Path.GetFileNameWithoutExtension(file);
+                if (!registered.Contains(tag)) atlasRequested(tag, atlas => { if (atlas != null) registered.Add(tag); });
+            }
+        }
     }
 
     // An atlas of the sprites named in its file (one name a line), each a blank placeholder; a sprite it does not hold answers null, as in Unity.
