@@ -12,9 +12,16 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTest
 {
-	// Loads the host's scene 0 with the host's data and runs frames until done.
+	// Loads the host's scene 0 with the host's data and runs frames until done. A process starts the game once:
+	// the store's tables, the runtime and the player of an earlier start in this process are not held against this one.
 	static string RunStart(Func<bool> done)
 	{
+		UIController.isOldUser = false;
+		UserWrapper.ResetUser();
+		UserWrapper.SyncId = "";
+		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+			(table.GetValue(null) as System.Collections.IDictionary)?.Clear();
+		RuntimeWrapper.Reset();
 		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 		Program.RegisterScenes();
 		SceneManager.LoadScene(0);
@@ -77,11 +84,6 @@ public class StartTests : GameTest
 	public void WithTheServersStandInTheStartLogsANewGuestIn()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		// A process starts the game once: the store's tables and the runtime request of the start above (to no
-		// server) are not held against this one.
-		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
-			(table.GetValue(null) as System.Collections.IDictionary)?.Clear();
-		RuntimeWrapper.Reset();
 		string before = UserWrapper.PsId;
 		string exceptions = RunStart(() => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != "");
 
@@ -94,5 +96,60 @@ public class StartTests : GameTest
 		Assert.Equal("14", RuntimeWrapper.GetRuntimeString("dtf"));
 		Assert.Empty(UIController.instance.mlGameList);
 		Assert.False(User.LoginCompleted);
+	}
+
+	// A returning player (a login and two games saved by the game's own saves) opens on the home list, which makes a
+	// panel for each game: bob's move is the player's, cy waits on the player's move.
+	[Fact]
+	public void AReturningPlayerReachesTheHomeListWithItsGamePanels()
+	{
+		Game.Reset();
+		UserWrapper.PsId = UserWrapper.SyncId = "ann";
+		UserWrapper.Name = "Ann Lee";
+		UserWrapper.SaveUserData();
+		var games = new System.Collections.Generic.List<string>();
+		foreach (var (id, myMove) in new[] { ("bob", true), ("cy", false) })
+		{
+			var game = new MultiPlayerGame();
+			game.CreateNewGame(id, "", id);
+			if (!myMove) game.LastPlayedBy = "ann";
+			games.Add(game.GetLocalMultiplayerGameObject().Print());
+		}
+		Util.WriteTextToFile("openGames2.dat", PSUtil.ConvertStringListToString(games, "[*]"));
+		Game.SaveGameData();
+		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
+		PlayerPrefs.Save();
+
+		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(UIController.isOldUser);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		var panels = MpGameList.instance.HomePanelMap;
+		Assert.NotNull(panels[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>());
+		Assert.NotNull(panels[UIController.tmList.Find(g => g.GetOpponentRefId() == "cy").GameId].GetComponent<TheirMovePanel>());
+	}
+
+	// A new guest, with the servers' stand-in: the login screen's guest button (twice: the first shows the
+	// lose-progress warning), a name on the guest login popup, and the game's tutorial opens.
+	[Fact]
+	public void WithTheServersStandInTheTutorialOpensForANewGuestWhoGivesAName()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
+		var login = UnityEngine.Object.FindObjectOfType<FbLogin>();
+		login.GuestLogin();
+		login.GuestLogin();
+		exceptions += RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(AnonymousLogin)));
+		var guest = UnityEngine.Object.FindObjectOfType<AnonymousLogin>();
+		guest.inputfield.text = "Alice Smith";
+		guest.Login();
+		exceptions += RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal("Alice Smith", Game.Name);
+		Assert.True(User.LoginCompleted);
+		Assert.Equal(1, PlayerPrefs.GetInt("FTUE_MID_RESUME"));
+		Assert.False(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 	}
 }
