@@ -85,6 +85,8 @@ namespace UnityEngine
         internal void DestroyNow()
         {
             if (destroyed) return;
+            // As in Unity, the whole hierarchy is disabled (OnDisable) before any of it is destroyed.
+            foreach (var g in Subtree(true).ToArray()) foreach (var c in g.components.ToArray()) c.SyncState(false);
             transform.Detach();
             DestroyTree(this);
         }
