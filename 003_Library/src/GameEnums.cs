@@ -74,7 +74,8 @@ public enum TimerFormat { HMS, HMSNoExtensions, HM1, MS, MSNoExtenions, SS }
 
 public enum XP_EARN_TYPE { ROBOT_PLAY_MOVE, HUMAN_PLAY_MOVE, WORD2EARN_MOVE, MATCH_COMPLETED }
 
-public enum IAPPackageTypes { CoinsSubscriptionMonthly, CoinsSubscriptionYearly }
+/// <summary>Product ids of the subscriptions the store's banner sells: the subscription popup's monthly and yearly packs.</summary>
+public static class IAPPackageTypes { public const string CoinsSubscriptionMonthly = IAPManager.SUBSCRIPTION_MONTHLY_WITHOUT_FREETRIAL_ID, CoinsSubscriptionYearly = IAPManager.SUBSCRIPTION_YEARLY_ID; }
 
 /// <summary>
 /// Weekly quest sub-task types (SubQuest.Type, from the server); the numbers are also the task ids passed to
