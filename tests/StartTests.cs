@@ -94,5 +94,7 @@ public class StartTests : GameTest
 		Assert.Equal("14", RuntimeWrapper.GetRuntimeString("dtf"));
 		Assert.Empty(UIController.instance.mlGameList);
 		Assert.False(User.LoginCompleted);
+		// The login's reset gives the new player the game's start values: five leaderboard boosters.
+		Assert.Equal(5, Game.BoosterCount);
 	}
 }

@@ -68,15 +68,24 @@ public static partial class Game {
         return true;
     }
 
+    // What each value of this class holds at start, taken once its field initialisers have run.
+    static readonly Dictionary<FieldInfo, object> initialValues;
+
+    static Game() {
+        initialValues = typeof(Game).GetFields(STATIC_FIELDS).Where(f => !f.IsInitOnly && !f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+            .ToDictionary(f => f, f => f.GetValue(null));
+    }
+
     /// <summary>Puts every value of this class back to what it holds at start, for a logout or another user.</summary>
     public static void Reset() {
-        foreach (var f in typeof(Game).GetFields(STATIC_FIELDS)) {
-            if (!f.IsInitOnly && !f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType)) {
-                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+        foreach (var entry in initialValues) {
+            var value = entry.Value;
+            // A list, set or map held at start is copied, so the start values stay as they were.
+            if (value != null && !(value is string) && !entry.Key.FieldType.IsValueType) {
+                value = Activator.CreateInstance(entry.Key.FieldType, value);
             }
+            entry.Key.SetValue(null, value);
         }
-        // Runs the field initialisers again.
-        typeof(Game).TypeInitializer.Invoke(null, null);
         CreateEmptyCollections();
     }
 
