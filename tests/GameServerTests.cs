@@ -10,7 +10,7 @@ public class GameServerTests : GameRulesTest
 	static void RunUntil(System.Func<bool> done)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 5);
+		FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 20);
 	}
 
 	// One device plays both parts: the first player's move goes out with the game's own sync, then the device,

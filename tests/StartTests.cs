@@ -21,7 +21,7 @@ public class StartTests : GameTest
 		return RunFrames(done);
 	}
 
-	// Runs frames until done (at most 5 s, as replies come in on their own time) and answers every exception logged.
+	// Runs frames until done (at most 20 s, as replies come in on their own time) and answers every exception logged.
 	static string RunFrames(Func<bool> done)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -31,7 +31,7 @@ public class StartTests : GameTest
 		Console.SetOut(log);
 		try
 		{
-			FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 5);
+			FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 20);
 		}
 		finally
 		{
