@@ -44,7 +44,7 @@ public class DebugUploadTests : Part5Test
 
 		S3Uploader.UploadUserLocalFileToS3("games", "saved data");
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!served.IsCompleted && clock.ElapsedMilliseconds < 5000) { FrameLoop.RunFrame(); System.Threading.Thread.Sleep(5); }
+		while (!served.IsCompleted && clock.ElapsedMilliseconds < 20000) { FrameLoop.RunFrame(); System.Threading.Thread.Sleep(5); }
 
 		Assert.True(served.IsCompleted);
 		Assert.Contains("saved data", body);

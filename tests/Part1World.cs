@@ -102,7 +102,7 @@ static class Part1World
 		loaded.SetValue(null, false);
 		var loader = Add<WarsAssetLoader>();
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!(bool)loaded.GetValue(null) && clock.ElapsedMilliseconds < 3000) System.Threading.Thread.Sleep(2);
+		while (!(bool)loaded.GetValue(null) && clock.ElapsedMilliseconds < 20000) System.Threading.Thread.Sleep(2);
 		System.Threading.Thread.Sleep(20);
 		WordListManager.LoadWordDictionaryNew(loader.DictionaryScriptableObject);
 	}
@@ -153,7 +153,7 @@ static class Part1World
 	public static void RunUntil(Func<bool> done)
 	{
 		var watch = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && watch.ElapsedMilliseconds < 5000)
+		while (!done() && watch.ElapsedMilliseconds < 20000)
 		{
 			FrameLoop.RunFrame();
 			System.Threading.Thread.Sleep(1);

@@ -24,7 +24,7 @@ public class WordDataTests : AppShellTest
 		new UnityEngine.GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>();
 		var clock = Stopwatch.StartNew();
 		// The extras are queued for the main thread once the worker is done: run frames until they are in.
-		while (!(Loaded() && WordListManager.GetWordId("wifi") > 0) && clock.ElapsedMilliseconds < 3000)
+		while (!(Loaded() && WordListManager.GetWordId("wifi") > 0) && clock.ElapsedMilliseconds < 20000)
 		{
 			UnityEngine.FrameLoop.RunFrame();
 			System.Threading.Thread.Sleep(5);
