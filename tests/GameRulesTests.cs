@@ -89,10 +89,10 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	}
 
 	/// <summary>A new classic game against a player, the user to move, with the racks given.</summary>
-	protected MultiPlayerGame NewGame(string rack, string oppRack = null, string opp = Opp)
+	protected MultiPlayerGame NewGame(string rack, string oppRack = null, string opp = Opp, GRIDTYPE grid = GRIDTYPE.CLASSIC)
 	{
 		var game = new MultiPlayerGame();
-		game.CreateNewGame(opp, "", "Opponent");
+		game.CreateNewGame(opp, "", "Opponent", grid);
 		PutRack(game, rack, oppRack);
 		board = Single<GameController>();
 		if (GameBoardBottomHUD.instance == null) { Single<GameBoardBottomHUD>(); Single<GameBoardTopHUD>(); }
@@ -101,10 +101,17 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	}
 
 	/// <summary>A game against a bot, whose replies the bot move manager computes in the background.</summary>
-	protected MultiPlayerGame NewBotGame(string rack)
+	protected MultiPlayerGame NewBotGame(string rack, string bot = "%BOT%", GRIDTYPE grid = GRIDTYPE.CLASSIC)
 	{
 		if (BotMoveManager.instance == null) { Single<LocalNotifHandler>(); Single<BotMoveManager>(); }
-		return NewGame(rack, opp: "%BOT%");
+		return NewGame(rack, opp: bot, grid: grid);
+	}
+
+	/// <summary>Waits for the bot manager's background move search (the player's moves are searched there too).</summary>
+	protected static void BotIdle()
+	{
+		var bw = (System.ComponentModel.BackgroundWorker)typeof(BotMoveManager).GetField("bw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BotMoveManager.instance);
+		for (int i = 0; i < 500 && bw.IsBusy; i++) System.Threading.Thread.Sleep(10);
 	}
 
 	/// <summary>Gives the racks named, the tiles going back into and out of the bag.</summary>

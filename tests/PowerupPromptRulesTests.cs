@@ -1,8 +1,8 @@
 using Xunit;
 
 // Survey part 4, job 23: power-up prompts the player keeps closing without a tap move the player
-// to a lower prompt frequency, a tap restarts the count, and the state is kept in its file.
-public class PowerupPromptRulesTests : Part5Test, System.IDisposable
+// to a lower prompt frequency, a tap restarts the count, and the game's save keeps the state in its file.
+public class PowerupPromptRulesTests : GameRulesTest, System.IDisposable
 {
 	private static void Forget()
 	{
@@ -10,7 +10,7 @@ public class PowerupPromptRulesTests : Part5Test, System.IDisposable
 		Part3Fields.SetStatic(typeof(PowerupPromptsManager), "PromptsData", string.Empty);
 	}
 
-	public new void Dispose() { Forget(); base.Dispose(); }
+	public new void Dispose() { Forget(); Part5Fixture.SetTotalTurnCount(0); base.Dispose(); }
 
 	private static void ShowAndClose(int times, bool tapped = false)
 	{
@@ -38,7 +38,7 @@ public class PowerupPromptRulesTests : Part5Test, System.IDisposable
 
 		Assert.Equal(PowerupPromptsManager.PROMPT_FREQUENCY_BUCKET.LOW_FREQUENCY, data.CurrentPromptBucket);
 		Assert.Equal(-1, data.TurnCountOfFirstPromptInCurrentBucket);
-		PowerupPromptsManager.Save();
+		UIController.instance.SaveAll();
 		Forget();
 		PowerupPromptsManager.Load();
 		Assert.Equal(PowerupPromptsManager.PROMPT_FREQUENCY_BUCKET.LOW_FREQUENCY, PowerupPromptsManager.GameData.CurrentPromptBucket);

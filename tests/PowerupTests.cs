@@ -20,16 +20,18 @@ public class PowerupTests : GameRulesTest
 	}
 
 	[Fact]
-	public void StarterPowerupsAreGrantedOnce()
+	public void ANewPlayersFirstBoardGrantsTheStarterPowerupsAndCoinsOnce()
 	{
-		PowerupDataManager.GrantPowerupsAfterUnlock();
+		int cash = Economy.TotalCash;
+		var game = NewGame("CATUUUU");
 		int granted = Game.PowerupSuperSwapCount;
 		Game.PowerupSuperSwapCount = 0;
 		Game.PowerupWordRadarCount = 0;
-		PowerupDataManager.GrantPowerupsAfterUnlock();
+		board.UpdateGameBoard(game);
 
 		Assert.Contains(granted, new[] { PowerupDataManager.POWERUP_START_COUNT, PowerupDataManager.POWERUP_START_COUNT_PLP });
 		Assert.Equal(0, Game.PowerupSuperSwapCount);
+		Assert.Equal(cash + Economy.CASH_START_VALUE, Economy.TotalCash);
 	}
 
 	[Fact]

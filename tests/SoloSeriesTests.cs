@@ -1,28 +1,46 @@
 using UnityEngine;
 using Xunit;
 
-public class SoloSeriesTests : Part5Test
+/// <summary>The solo series as the board and the game's load and save carry it.</summary>
+public class SoloSeriesTests : GameRulesTest
 {
-	private static SoloPlayManagerData FreshSeries(int experiment, int level)
+	private const string SoloBot = "%SOLOPLAY%1";
+
+	/// <summary>A series at the given level, its game on the board with the player to make the last move.</summary>
+	private MultiPlayerGame LastMoveOfASoloGame(int experiment, int level)
 	{
 		Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
-		SoloPlayManagerData.ManagerDataLoaded = false;
-		var data = SoloPlayManager.ManagerData;
-		data.SavedExperiment = experiment;
-		data.CurrentLevel = level;
-		return data;
+		SoloPlayManager.ManagerData.SavedExperiment = experiment;
+		SoloPlayManager.ManagerData.CurrentLevel = level;
+		var game = NewBotGame("CATUUUU", SoloBot);
+		BotIdle();
+		PutRack(game, "CAT");
+		game.Player1Info["wl"] = "1,2,3";   // some turns into the game, as its save holds it
+		game.LetterBag = new int[27];
+		game.UpdateLettersList();
+		board.UpdateGameBoard(game);
+		BotIdle();
+		return game;
+	}
+
+	private void WinIt(MultiPlayerGame game)
+	{
+		Place("CAT", 7, 6);
+		Assert.True(board.ApplyTurn());
+		Assert.True(game.GameOver);
+		BotIdle();
 	}
 
 	[Fact]
-	public void WinningTheFirstLevelGrantsCoinsAfterTheCelebrationAndMovesOn()
+	public void WinningASoloGameMovesTheSeriesOnAndGrantsTheLevelsCoinsAfterTheCelebration()
 	{
 		Part5Fixture.SyncRuntimes("smart_bot_level1_coin_reward,25");
-		var data = FreshSeries(0, 1);
+		var game = LastMoveOfASoloGame(0, 1);
 		int cash = Economy.TotalCash, granted = 0;
 		SoloPlayManager.coinsGrantedAction = count => granted = count;
 
-		SoloPlayManager.WonGame();
-		Assert.Equal(2, data.CurrentLevel);
+		WinIt(game);
+		Assert.Equal(2, SoloPlayManager.ManagerData.CurrentLevel);
 		FrameLoop.Run(60 * 6);
 		Assert.Equal(cash, Economy.TotalCash);
 		FrameLoop.Run(60 * 3, () => granted != 0);
@@ -37,35 +55,50 @@ public class SoloSeriesTests : Part5Test
 	[InlineData(1, 10, true)]
 	public void SeriesLengthFollowsTheSavedExperiment(int experiment, int level, bool completed)
 	{
-		FreshSeries(experiment, level);
+		var game = LastMoveOfASoloGame(experiment, level);
 		SoloPlayManager.coinsGrantedAction = null;
 
-		SoloPlayManager.WonGame();
+		WinIt(game);
 
 		Assert.Equal(completed, SoloPlayManager.IsSoloPlaySeriesCompleted);
 		FrameLoop.Run(60 * 9);   // let the delayed level reward land within this test
 	}
 
 	[Fact]
-	public void SavedSeriesLoadsBack()
+	public void ASeriesIsStartedWithTheRunningExperimentAndKeptWithTheGameData()
 	{
-		var data = FreshSeries(1, 4);
-		data.RandomSeed = 77;
-		data.OwlPosition = 112;
-		data.RoundNo = 3;
-		data.OwlCatchStatus = "1,0:0,1";
-		data.RoundInfoPopupSeen = true;
+		Part3Game.Experiment("solo_series_v2", 2);
+		try
+		{
+			Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+			Game.SaveGameData();   // game data saved before the series existed
+			Assert.True(Game.LoadGameData());
+			var data = SoloPlayManager.ManagerData;
+			Assert.Equal(2, data.SavedExperiment);
+			Assert.Equal(System.DateTime.Now.Date, data.CurrentDayStartTime);
+			data.CurrentLevel = 4;
+			data.RandomSeed = 77;
+			data.OwlPosition = 112;
+			data.RoundNo = 3;
+			data.OwlCatchStatus = "10:01";
+			data.RoundInfoPopupSeen = true;
+			Game.SaveGameData();
 
-		var loaded = new SoloPlayManagerData();
-		loaded.LoadFromString(data.ToString());
-		SoloPlayManagerData.ManagerDataLoaded = false;
-
-		Assert.Equal(4, loaded.CurrentLevel);
-		Assert.Equal(77, loaded.RandomSeed);
-		Assert.Equal(112, loaded.OwlPosition);
-		Assert.Equal(3, loaded.RoundNo);
-		Assert.Equal("1,0:0,1", loaded.OwlCatchStatus);
-		Assert.True(loaded.RoundInfoPopupSeen);
-		Assert.Equal(1, loaded.SavedExperiment);
+			Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+			Assert.True(Game.LoadGameData());
+			var loaded = SoloPlayManager.ManagerData;
+			Assert.Equal(4, loaded.CurrentLevel);
+			Assert.Equal(77, loaded.RandomSeed);
+			Assert.Equal(112, loaded.OwlPosition);
+			Assert.Equal(3, loaded.RoundNo);
+			Assert.Equal("10:01", loaded.OwlCatchStatus);
+			Assert.True(loaded.RoundInfoPopupSeen);
+			Assert.Equal(2, loaded.SavedExperiment);
+		}
+		finally
+		{
+			Part3Game.ExperimentNames.Remove("solo_series_v2");
+			((System.Collections.Generic.Dictionary<string, Experiment>)Part3Fields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap")).Remove("solo_series_v2");
+		}
 	}
 }

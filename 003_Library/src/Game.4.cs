@@ -537,6 +537,11 @@ public static partial class Game {
         }
 
 
+        // A player whose game data came from the server alone starts the solo series here.
+        if (!global::SoloPlayManagerData.ManagerDataLoaded) {
+            LoadSoloSeries();
+        }
+
         // Saved and marked loaded on every accepted sync, whether push or pull.
         GameLoaded = true;
 

@@ -33,6 +33,9 @@ public static partial class Game {
         if (string.IsNullOrEmpty(UserWrapper.SyncId)) {
             return;
         }
+        if (global::SoloPlayManagerData.ManagerDataLoaded) {
+            soloPlayManagerData = SoloPlayManager.ManagerData.ToString();
+        }
         var data = new Dictionary<string, object>();
         foreach (var f in SavedFields()) {
             data[f.Name] = f.GetValue(null);
@@ -63,9 +66,24 @@ public static partial class Game {
             Debug.LogError("Game data could not be loaded: " + e.Message);
             return false;
         }
+        LoadSoloSeries();
         gameLoaded = true;
         RaiseGameDataLoaded();
         return true;
+    }
+
+    /// <summary>
+    /// The solo series is kept in soloPlayManagerData with the rest of the game data, loaded with it
+    /// or with the server's. A player with none saved starts a new series, which takes the running
+    /// solo series experiment.
+    /// </summary>
+    static void LoadSoloSeries() {
+        var series = SoloPlayManager.ManagerData;
+        if (string.IsNullOrEmpty(soloPlayManagerData)) {
+            series.ResetManagerData();
+            soloPlayManagerData = series.ToString();
+        }
+        series.LoadFromString(soloPlayManagerData);
     }
 
     /// <summary>Puts every value of this class back to what it holds at start, for a logout or another user.</summary>
@@ -78,6 +96,7 @@ public static partial class Game {
         // Runs the field initialisers again.
         typeof(Game).TypeInitializer.Invoke(null, null);
         CreateEmptyCollections();
+        global::SoloPlayManagerData.ManagerDataLoaded = false;
     }
 
     /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>

@@ -48,9 +48,10 @@ public partial class GameController
         if (GameBoardTopHUD.instance != null)
             GameBoardTopHUD.instance.Init(game);
         ClearPlacementResult();
+        GrantStarterPowerups();
         RefreshHuds();
         if (!game.GameOver && game.CheckIfSelfTurn())
-            CheckAndComputePossibleMoves();
+            StartPlayerTurn(game);
         else if (!game.GameOver && game.Bot && !BotMoveInProgress)
             StartBotReply();
     }
@@ -182,6 +183,7 @@ public partial class GameController
     public void RecallButtonClicked()
     {
         CancelLetters();
+        CountRecallOrShuffle();
         ResetHelpTimers();
     }
 
@@ -212,6 +214,8 @@ public partial class GameController
         if (CheckIfAnyTilePlacedOnGameboard())
             return;
         SetRack(Util.ShuffleNewLetters(RackInTiles(false)));
+        ClassifierDataTracking.UpdateShufflesUsed(1);
+        CountRecallOrShuffle();
         ResetHelpTimers();
     }
 

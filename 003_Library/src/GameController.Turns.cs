@@ -118,7 +118,9 @@ public partial class GameController
 
         game.UpdateLettersList();
         SetRack(game.GenerateNewLettersForRack(RackInTiles(false)));
+        PowerupPromptsManager.PostTurnPlayedByPlayer();
         game.PlayTurn(0, score.ToString(), words);
+        CountScoredMove(game, score, words);
         AfterTurnPlayed(game);
         return true;
     }
@@ -138,6 +140,7 @@ public partial class GameController
     private void AfterTurnPlayed(MultiPlayerGame game)
     {
         turnPlayedOnGameboard = true;
+        CountOwlCatch(game, true);
         ClearPlacementResult();
         if (!game.GameOver && CheckForGameOver(game))
             GameOver(game);
@@ -203,6 +206,7 @@ public partial class GameController
             return;
         CancelLetters();
         MultiPlayerGame game = currentGame;
+        PowerupPromptsManager.PostTurnPlayedByPlayer();
         game.PlayTurn(-1);
         AfterTurnPlayed(game);
     }
@@ -247,6 +251,7 @@ public partial class GameController
         tilesToSwap.Clear();
         SetRack(newRack);
         canSwapTiles = false;
+        PowerupPromptsManager.PostTurnPlayedByPlayer();
         game.PlayTurn(-2);
         AfterTurnPlayed(game);
         return true;
@@ -287,6 +292,7 @@ public partial class GameController
         game.GameStatus = UserWrapper.SyncId == game.Player1RefId ? GameStatus.ResignedP1 : GameStatus.ResignedP2;
         Track.TrackCounter("game", game.GameIdForTracking, "resign", game.TurnCount.ToString(), "", "", game.GetOpponentRefId(), "", "");
         game.resignGame();
+        ClassifierDataTracking.UpdateResigns(1);
         game.SetResults(true, "resign");
         UIController.instance.UpdateGameAsCompleted(game, false, true, true);
         turnPlayedOnGameboard = true;
@@ -332,6 +338,7 @@ public partial class GameController
         game.PowerupSuperSwapTurn = game.TurnCount;
         if (Game.PowerupSuperSwapCount > 0)
             Game.PowerupSuperSwapCount--;
+        CountPowerupUse(game, PowerupTypes.SuperSwap);
         game.PossibleMoves.Clear();
         CheckAndComputePossibleMoves();
     }
@@ -373,6 +380,7 @@ public partial class GameController
         game.powerupWordRadarTurn = game.TurnCount;
         if (Game.PowerupWordRadarCount > 0)
             Game.PowerupWordRadarCount--;
+        CountPowerupUse(game, PowerupTypes.WordRadar);
         game.syncToServer(false, false, true);
     }
 
@@ -395,6 +403,7 @@ public partial class GameController
         game.powerupAllianceTurn = game.TurnCount;
         if (!free && Game.PowerupAllianceCount > 0)
             Game.PowerupAllianceCount--;
+        CountPowerupUse(game, PowerupTypes.Alliance);
         game.syncToServer(false, false, true);
     }
 
@@ -550,6 +559,7 @@ public partial class GameController
             game.UpdateLettersList();
             game.PlayTurn(0, score.ToString(), wordScores);
         }
+        CountOwlCatch(game, false);
         BotMoveInProgress = false;
         hasToShowBotAnimation = false;
         UpdateGameBoard(game);
@@ -645,7 +655,7 @@ public partial class GameController
         }
         else if (game.CheckIfSelfTurn())
         {
-            CheckAndComputePossibleMoves();
+            StartPlayerTurn(game);
         }
     }
 
@@ -665,6 +675,8 @@ public partial class GameController
         {
             game.AwardBonusPointsForOwl();
             game.FinishGame();
+            if (game.isSoloPlayGame() && game.CheckIfGameWon())
+                SoloPlayManager.WonGame();
             game.SetResults(true, "finish");
             UIController.instance.UpdateGameAsCompleted(game, false, true, true);
         }

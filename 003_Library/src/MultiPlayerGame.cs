@@ -5086,6 +5086,12 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
         {
             return true;
         }
+        // A five-round solo game ends once both sides have played the last round.
+        if (isSoloPlayGame() && SoloPlayManager.ManagerData.Is5ModeGameplayEnabledForCurrentLevel && turnCount >= 2 * SoloPlayManager.NUMBER_OF_ROUNDS)
+        {
+            SetGameStatus();
+            return true;
+        }
         if (totalTilesLeft == 0)
         {
             if (string.IsNullOrEmpty(rack) || (bot && string.IsNullOrEmpty(botRack) && !CheckIfSelfTurn()))

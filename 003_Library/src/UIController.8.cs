@@ -80,6 +80,21 @@ public partial class UIController : MonoBehaviour
         LocalSessionDataManager.SaveLocalData();
         LoadImage.instance.Save();
         VersusStatManager.Save();
+        // The managers that load their own files with the player's data save them here too.
+        if (!string.IsNullOrEmpty(UserWrapper.SyncId))
+        {
+            Inventory.Save();
+            PspnW2eQuestDataManager.Save();
+            BroadcastDataManager.Save();
+            MessageCenterDataManager.Save();
+            DailyQuestsManager.Save();
+            BubblePopDataManager.Save();
+            SubscriptionDataManager.Save();
+            EventsDataManager.SaveEventsData();
+            PowerupPromptsManager.Save();
+            LevelProgressionManager.Save();
+            SpellTestManager.Save();
+        }
         PlayerPrefs.Save();
     }
 
