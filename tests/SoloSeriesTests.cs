@@ -65,6 +65,27 @@ public class SoloSeriesTests : GameRulesTest
 	}
 
 	[Fact]
+	public void AFiveRoundGameEndsWithTheBotsMoveOfTheFifthRound()
+	{
+		Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+		SoloPlayManager.ManagerData.CurrentLevel = 1;
+		SoloPlayManager.ManagerData.Is5ModeGameplayEnabledForCurrentLevel = true;   // as a game of experiments 1 and 2 starts
+		var game = NewBotGame("CATUUUU", SoloBot);
+		BotIdle();
+		game.TurnCount = 8;   // four rounds played
+		Place("CAT", 7, 6);
+		Assert.True(board.ApplyTurn());
+		Assert.False(game.GameOver);
+		BotIdle();
+		board.PlayBotMove(null);
+
+		Assert.True(game.GameOver);
+		Assert.Equal(GameStatus.WonP1, game.GameStatus);
+		Assert.Equal(2, SoloPlayManager.ManagerData.CurrentLevel);
+		FrameLoop.Run(60 * 9);   // let the delayed level reward land within this test
+	}
+
+	[Fact]
 	public void ASeriesIsStartedWithTheRunningExperimentAndKeptWithTheGameData()
 	{
 		Part3Game.Experiment("solo_series_v2", 2);
