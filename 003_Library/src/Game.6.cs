@@ -33,6 +33,9 @@ public static partial class Game {
         if (string.IsNullOrEmpty(UserWrapper.SyncId)) {
             return;
         }
+        if (global::SoloPlayManagerData.ManagerDataLoaded) {
+            soloPlayManagerData = SoloPlayManager.ManagerData.ToString();
+        }
         var data = new Dictionary<string, object>();
         foreach (var f in SavedFields()) {
             data[f.Name] = f.GetValue(null);
@@ -63,6 +66,7 @@ public static partial class Game {
             Debug.LogError("Game data could not be loaded: " + e.Message);
             return false;
         }
+        LoadSoloSeries();
         gameLoaded = true;
         RaiseGameDataLoaded();
         return true;
@@ -76,6 +80,20 @@ public static partial class Game {
             .ToDictionary(f => f, f => f.GetValue(null));
     }
 
+    /// <summary>
+    /// The solo series is kept in soloPlayManagerData with the rest of the game data, loaded with it
+    /// or with the server's. A player with none saved starts a new series, which takes the running
+    /// solo series experiment.
+    /// </summary>
+    static void LoadSoloSeries() {
+        var series = SoloPlayManager.ManagerData;
+        if (string.IsNullOrEmpty(soloPlayManagerData)) {
+            series.ResetManagerData();
+            soloPlayManagerData = series.ToString();
+        }
+        series.LoadFromString(soloPlayManagerData);
+    }
+
     /// <summary>Puts every value of this class back to what it holds at start, for a logout or another user.</summary>
     public static void Reset() {
         foreach (var entry in initialValues) {
@@ -87,6 +105,7 @@ public static partial class Game {
             entry.Key.SetValue(null, value);
         }
         CreateEmptyCollections();
+        global::SoloPlayManagerData.ManagerDataLoaded = false;
     }
 
     /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>
