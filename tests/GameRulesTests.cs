@@ -193,6 +193,21 @@ public class GameRulesTests : GameRulesTest
 	}
 
 	[Fact]
+	public void MoveSearchThatTheBotsReplyStartsEndsOnTheFrameThread()
+	{
+		var game = NewBotGame("CATUUUU");
+		Place("CAT", 7, 6);
+		Play();
+		// The bot's reply is played in a frame and starts the user's move search on the bot manager's worker.
+		Assert.True(Part2Kit.RunUntil(game.CheckIfSelfTurn));
+		var search = (System.ComponentModel.BackgroundWorker)typeof(BotMoveManager).GetField("bw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BotMoveManager.instance);
+		int thread = 0;
+		search.RunWorkerCompleted += (sender, e) => thread = System.Environment.CurrentManagedThreadId;
+		Assert.True(Part2Kit.RunUntil(() => thread != 0));
+		Assert.Equal(System.Environment.CurrentManagedThreadId, thread);
+	}
+
+	[Fact]
 	public void AllSevenRackTilesInOneMoveEarnTheBingoBonus()
 	{
 		var game = NewGame("PIRATES");

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -13,6 +14,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(MonoBehaviour owner, string method, float at, float rate)> invokes = new List<(MonoBehaviour, string, float, float)>();
         static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
+        static FrameSynchronizationContext context = new FrameSynchronizationContext();
 
         /// <summary>Length of one frame in seconds; Time advances by this much each RunFrame.</summary>
         public static float FrameStep = 1f / 60f;
@@ -53,10 +55,19 @@ namespace UnityEngine
         static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
         /// <summary>Runs one frame: Time advances by FrameStep, then scene loads, Start, FixedUpdate (each fixedDeltaTime passed), Update,
-        /// coroutines, invokes, OnTweenStep, LateUpdate, end-of-frame coroutines, destroys, and the quit if Application.Quit was called.</summary>
+        /// work posted to the main thread's synchronization context, coroutines, invokes, OnTweenStep, LateUpdate, end-of-frame coroutines,
+        /// destroys, and the quit if Application.Quit was called. The frame runs with that context as the thread's current one.</summary>
         public static void RunFrame()
         {
             if (HasQuit) return;
+            var outer = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try { Frame(); }
+            finally { SynchronizationContext.SetSynchronizationContext(outer); }
+        }
+
+        static void Frame()
+        {
             Time.BeginFrame(FrameStep);
             SceneManagement.SceneManager.ProcessPending();
             foreach (var b in behaviours.ToArray())
@@ -66,6 +77,7 @@ namespace UnityEngine
                     if (b.started && Live(b)) b.Send("FixedUpdate");
             foreach (var b in behaviours.ToArray())
                 if (b.started && Live(b)) b.Send("Update");
+            foreach (var (callback, state) in context.Take()) Guard(() => callback(state));
 
             foreach (var c in coroutines.ToArray())
                 if (c.lastFrame != Time.frameCount && !c.Finished) c.Step(false);
@@ -112,12 +124,13 @@ namespace UnityEngine
             HasQuit = true;
         }
 
-        /// <summary>Destroys every object as an unloaded scene does (OnDisable, OnDestroy), drops every coroutine, invoke and scene, and resets Time, Random, the log filter, the PlayerPrefs cache and the quit state (between tests).</summary>
+        /// <summary>Destroys every object as an unloaded scene does (OnDisable, OnDestroy), drops every coroutine, invoke, posted work and scene, and resets Time, Random, the log filter, the PlayerPrefs cache and the quit state (between tests).</summary>
         public static void Reset()
         {
             foreach (var go in gameObjects.ToArray()) if (!go.destroyed && go.transform.parent == null) Guard(() => Object.DestroyImmediate(go));
             foreach (var go in gameObjects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+            context = new FrameSynchronizationContext();   // work an earlier test's threads post later is dropped with the old one
             QuitRequested = HasQuit = false;
             Time.Reset();
             Random.InitState(0);
