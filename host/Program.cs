@@ -24,6 +24,10 @@ public static class Program
             ("ASSETS_SERVER", ""), ("CDN_SERVER", ""), ("QUESTS_SERVER", ""), ("QUESTS_CDN_SERVER", ""), ("ONLINE_DICTIONARY_SERVER", ""), ("DICTIONARY_SERVER", ""), ("IMAGES_SERVER", ""), ("VERSUS_STATS_SERVER", ""),
             ("PIPELINE_SERVER", "pipeline"), ("API_SERVER", "api/rest"), ("FRIENDS_SYNC_SERVER", "friends/rest"), ("UPLOADS_SERVER", "uploads/upload"), ("AD_SIGNATURE_SERVER", "skads/sign") })
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(name))) Environment.SetEnvironmentVariable(name, server + path);
+        // The platform store's price list: each of the game's products at the price its own package data holds ("id:$price:...").
+        foreach (var table in new[] { "coinPacksV2", "coinPacksV3", "subscriptionPacks" })
+            foreach (var pack in (string[])typeof(IAPManager).GetField(table, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                UnityEngine.Purchasing.TestStore.Prices[pack.Split(':')[0]] = pack.Split(':')[1];
 
         RegisterScenes();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);

@@ -80,6 +80,10 @@ public static partial class Game {
         CreateEmptyCollections();
     }
 
+    static Game() {
+        CreateEmptyCollections();
+    }
+
     /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {

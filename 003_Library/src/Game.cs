@@ -1523,8 +1523,8 @@ public static partial class Game {
     #region Mystery Box
     private static List<int> mysteryBoxList = new List<int>();
     /// <summary>
-    /// With no stored box, a fresh MysteryBox is returned on every read and never kept, so changes
-    /// to it are lost.
+    /// With no stored box, a fresh MysteryBox is returned on every read and never kept; it holds no
+    /// counts of its own (they are in MysteryBoxList).
     /// </summary>
     public static MysteryBox MysteryBox {
         get {
@@ -1538,13 +1538,12 @@ public static partial class Game {
     }
 
     /// <summary>
-    /// An empty store reads as three zeros. That placeholder list is not stored, so assign through
-    /// the setter to keep values.
+    /// An empty store is filled with three zeros and read as such, so a count added to it is kept.
     /// </summary>
     public static List<int> MysteryBoxList {
         get {
             if (mysteryBoxList.Count == 0) {
-                var tempList = new List<int>();
+                var tempList = mysteryBoxList;
                 tempList.Add(0);
                 tempList.Add(0);
                 tempList.Add(0);
@@ -1563,8 +1562,8 @@ public static partial class Game {
 
     #endregion
 
-    private static string chattedUsersForQuest;
-    private static string chattedUsersForQuestCenter;
+    private static string chattedUsersForQuest = "";
+    private static string chattedUsersForQuestCenter = "";
     private static int totalResponseTimePoints;
     private static int dailyResponseTimePoints;
     private static long startResponseTimeTs;

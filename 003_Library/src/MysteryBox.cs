@@ -23,8 +23,7 @@ public class MysteryBox {
     public void MysteryBoxEarned(Mbox typeOfBox, string track_o = "") {
         int typeIndex = (int)typeOfBox;
         mBoxList[typeIndex] += 1;
-        // Writes the list back to Game so the new count is stored, not only changed in the
-        // returned list.
+        // Writes the list back to Game, which marks the game data for the next sync.
         Game.MysteryBoxList = mBoxList;
         CheckAndUpdateMysteryBoxClaimPanel();
 

@@ -2902,8 +2902,8 @@ public class Runtime
             string value = RuntimeWrapper.GetRuntimeString("mvst");
             // Accepts the remote list only when its first value is 5 or 3. Any other leading value
             // keeps the default {3, 1, 2}.
-            if ((!string.IsNullOrEmpty(value) && PSUtil.ConvertStringToIntList(value, "-").ToArray()[0] == 5)
-                || PSUtil.ConvertStringToIntList(value, "-").ToArray()[0] == 3)
+            if (!string.IsNullOrEmpty(value) && (PSUtil.ConvertStringToIntList(value, "-").ToArray()[0] == 5
+                || PSUtil.ConvertStringToIntList(value, "-").ToArray()[0] == 3))
             {
                 medalCounts = PSUtil.ConvertStringToIntList(value, "-").ToArray();
             }

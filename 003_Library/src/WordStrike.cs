@@ -1398,7 +1398,9 @@ public class WordStrike : MiniGame
         // Advancing the round raises onRoundChanged only while it stays at or below NO_OF_ROUNDS.
         CurrRound++;
 
-        SetOpponentRack();
+        // No new bot rack is drawn after the last round's move.
+        if (CurrRound <= NO_OF_ROUNDS)
+            SetOpponentRack();
         UpdateLetterBag();
         WordStrikeBotMoveManager.instance.ResetGameToPerform();
     }

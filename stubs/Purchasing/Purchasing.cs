@@ -1,6 +1,7 @@
 // Stand-in for Unity In-App Purchasing (UnityEngine.Purchasing and .Extension). The store
-// initialises with the products the game adds and answers unpaid: every purchase fails and no
-// product holds a receipt. Only a test's own call to TestStore.CompletePurchase makes one succeed.
+// initialises with the products the game adds, priced from its price list (TestStore.Prices), and
+// answers unpaid: every purchase fails and no product holds a receipt. Only a test's own call to
+// TestStore.CompletePurchase makes one succeed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,19 +29,21 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        /// <summary>The store knows no prices here, so the string is empty.</summary>
-        public string localizedPriceString { get; } = "";
+        private readonly string _id;
+        internal ProductMetadata(string id) { _id = id; }
+        /// <summary>The price the store's price list holds for the product; "" for a product it does not list.</summary>
+        public string localizedPriceString => TestStore.Prices.TryGetValue(_id, out var price) ? price : "";
     }
 
     public class Product
     {
         public ProductDefinition definition { get; }
-        public ProductMetadata metadata { get; } = new ProductMetadata();
+        public ProductMetadata metadata { get; }
         public bool availableToPurchase => true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
         internal DateTime purchaseTime;
-        internal Product(ProductDefinition definition) { this.definition = definition; }
+        internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(definition.id); }
     }
 
     public class ProductCollection
@@ -119,6 +122,9 @@ namespace UnityEngine.Purchasing
     public class TestStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         public static TestStore Current { get; private set; }
+        /// <summary>The store's price list (product id to the price it shows), as its console holds it for the
+        /// app: the start fills it from the game's own package data; a test may set one.</summary>
+        public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
 
         private readonly IStoreListener _listener;
         public ProductCollection products { get; } = new ProductCollection();
