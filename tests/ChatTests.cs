@@ -79,3 +79,57 @@ public class ChatTests : GameTest
 		Assert.Equal(ts, m.Ts);
 	}
 }
+
+/// <summary>Job 24: the chat as the board's chat button opens it over the board, two messages typed and sent.</summary>
+public class ChatScreenTests : GameRulesTest
+{
+	// The chat popup's prefab: each part a child carrying the part's component, and a bubble prefab.
+	private static void Prefab(System.Type type, GameObject go)
+	{
+		if (type != typeof(ChatScreen)) return;
+		var chat = Parts(go.GetComponent<ChatScreen>(), "chatInputfield", "profile", "chatInputPanel", "chatButtonWELRERENImage", "chatButtonWELRERENGradient", "chatText", "allChatsContainer");
+		((GameObject)Part1World.Get(chat, "allChatsContainer")).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+		var bubble = new GameObject("ChatBubble", typeof(RectTransform));
+		bubble.SetActive(false);
+		Parts(bubble.AddComponent<ChatBubble>(), "chatText", "timeText", "chatBubbleImage");
+		chat.chatPrefab = bubble;
+	}
+
+	private static T Parts<T>(T target, params string[] fields) where T : Component
+	{
+		foreach (var name in fields)
+		{
+			var f = typeof(T).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			var part = AppShellTestScene.Child(target.gameObject, name);
+			f.SetValue(target, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
+		}
+		Part1World.Wire(target);
+		return target;
+	}
+
+	[Fact]
+	public void TwoMessagesSentFromTheBoardsChatReachTheOpponentAndCountForTheQuestCenter()
+	{
+		NewGame("CATSXYZ");
+		board.letterTileCanvas = new GameObject("LetterTileCanvas", typeof(RectTransform));
+		UIController.instance.messenger = Messenger.getMessenger();
+		UIController.instance.networkAvailable = true;
+		UIController.instance.eventSystem = new GameObject("EventSystem");
+		FirebaseDB.InitializeDBRefs();
+		var screens = AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), typeof(ChatScreen) }, Prefab);
+		AppShellTestScene.Set(screens, "popupCanvas", new GameObject("PopupCanvas", typeof(RectTransform)).transform);
+		Part5Fixture.Sound();
+		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		Object.FindObjectOfType<GameBoardTopHUD>().ChatButtonClicked();
+		FrameLoop.Run(30);
+
+		foreach (var text in new[] { "Hello, good luck!", "Nice move" })
+		{
+			ChatScreen.instance.chatInputfield.text = text;
+			ChatScreen.instance.SendChatMessage();
+		}
+
+		Assert.Equal(2, FirebaseDatabase.DefaultInstance.GetReference("chats/chat_st/" + Opp).GetValueAsync().Result.Children.Count());
+		Assert.True(Game.DidChatWithUserThisWeek(Opp, true));   // the quest center's chat count
+	}
+}

@@ -59,4 +59,38 @@ public class EventsAllocationTests : GameTest
 		Assert.Equal("wseb_1_7", data.LeaderboardBucketId);
 		Assert.Equal(40, data.LeaderboardScore);
 	}
+
+	// A Word Strike match as the event's play button starts it (the allocation and its reply, the scene's managers'
+	// CreateNewGame), played through its four rounds each way with the default runtime (no "mvst"): the end grants
+	// a win's medals, and no bot rack is drawn after the last round.
+	[Fact]
+	public void WordStrikeMatchPlayedToTheEndGrantsTheMedalsAndDrawsNoRackAfterTheLastRound()
+	{
+		string content = System.IO.Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
+		System.IO.Directory.CreateDirectory(content);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeWordListScriptableObject.asset"), "{\"m_Script\":\"WordStrikeWordListScriptableObject\",\"words\":[\"brave\",\"to\"],\"scores\":[120,10]}");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeTileRackScriptableObject.asset"), "{\"m_Script\":\"WordStrikeTileRackScriptableObject\",\"words\":[\"outline\"]}");
+		new GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>();
+		EventsDataManager.HandleDownloadedData("{\"version\":3,\"generatedTs\":1,\"schema\":[\"eventId\",\"mini_game\",\"st\",\"et\",\"pcount\",\"bot_perc\",\"min_build\",\"pay\",\"ttc\"],\"config\":[" + Row(7, "WORD_STRIKE", now - 3600, now + 3600) + "]}");
+		EventsDataManager.AllocateUser(EventsDataManager.EventsMap[7]);
+		EventsDataManager.ResponseHandler("{\"s\":true,\"c\":\"mgEvents\",\"a\":\"allocateMgEvent\",\"d\":{\"bucketId\":\"wseb_1_7\"}}");
+		new GameObject("Managers").AddComponent<Managers>();
+		var manager = WordStrikeManager.Instance;
+		manager.InitialiseWsManager(7);
+		manager.CreateNewGame();
+		var game = manager.CurrentGame;
+
+		for (int row = 0; row < WordStrike.NO_OF_ROUNDS; row++)
+		{
+			// Each side moves once its moves are worked out in the background, as the board waits for them.
+			Assert.True(System.Threading.SpinWait.SpinUntil(game.AreSelfMovesGenerated, 2000));
+			game.PlayTurn(row, new WordStrikeMove(WordStrikeMoveType.WORD, game.CalculateRowScore("BRAVE", row), "BRAVE", row), false);
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => WordStrikeBotMoveManager.instance.gameToPerform == game, 2000));
+			game.PlayTurn(row, new WordStrikeMove(WordStrikeMoveType.WORD, game.CalculateRowScore("TO", row), "TO", row), true);
+		}
+
+		Assert.Equal(StateMachine.MiniGameStateMachineManager.GameStates.CompletedState, game.GameStatus);
+		Assert.Equal(3, manager.Medals);
+		Assert.Equal("ULINE", game.BotRack);
+	}
 }

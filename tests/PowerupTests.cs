@@ -74,7 +74,7 @@ public class PowerupTests : GameRulesTest
 	[Fact]
 	public void MysteryBoxesAreCountedByKindAndUsed()
 	{
-		Game.MysteryBoxList = new List<int> { 0, 0, 0 };
+		Game.MysteryBoxList = new List<int>();   // a new player's: no box stored yet
 		Game.MysteryBox.MysteryBoxEarned(MysteryBox.Mbox.SILVER, "test");
 		Game.MysteryBox.MysteryBoxEarned(MysteryBox.Mbox.SILVER, "test");
 		Game.MysteryBox.MysteryBoxUsed(MysteryBox.Mbox.SILVER);

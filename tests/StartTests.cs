@@ -71,4 +71,22 @@ public class StartTests : GameTest
 		Assert.True(loginShown >= 2, "the login screen was shown " + loginShown + " time(s)");
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 	}
+
+	// A new player's first start in a process of its own (the class data as a new process holds it), run past the
+	// first profile sync (the sync loop's third run, 25 s in): the game data of a player with no saved profile holds it up.
+	[Fact]
+	public void NewPlayersStartRunsPastTheFirstProfileSync()
+	{
+		var start = new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" 1560") { RedirectStandardOutput = true };
+		start.Environment["UNITY_STREAMING_ASSETS_PATH"] = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		start.Environment["SERVER_ROOT"] = "http://127.0.0.1:9/";
+		start.Environment["DEBUG_CONSOLE"] = "1";
+		using var host = System.Diagnostics.Process.Start(start);
+		string log = host.StandardOutput.ReadToEnd();
+		host.WaitForExit();
+
+		Assert.Contains("ADD method called : BLOCKED", log);
+		Assert.DoesNotContain("[Exception]", log);
+		Assert.Contains("Host: 1560 frames run.", log);
+	}
 }

@@ -6,9 +6,12 @@ using Xunit;
 
 public class StoreV3Tests : Part5Test
 {
-	// A coin-pack card of the store screen as its prefab lays it out, with the scene's loading overlay.
-	private static Button CoinPackCard(int coins)
+	// A coin-pack card of the store screen as its prefab lays it out, with the scene's loading overlay, for the game's
+	// own 450-coin package at the price the store gives it (a store manager started as in a new process).
+	private Button CoinPackCard()
 	{
+		CleanUp();
+		TestStore.Prices[IAPManager.BUNDLE_ID_2] = "$1.99";
 		Part5Fixture.Bundles("popupassetbundle", "common");
 		var ui = Part5Fixture.UIController();
 		ui.loadingIconScreen = new GameObject("LoadingIcon");
@@ -27,8 +30,7 @@ public class StoreV3Tests : Part5Test
 		Part5Fixture.SetField(card, "coinsButton", new GameObject("Buy").AddComponent<Button>());
 		var store = new GameObject("StoreScreenV3");
 		store.SetActive(false);
-		card.Init(new IAPPackage { productId = IAPManager.BUNDLE_ID_2, price = "$1.99", dollarPrice = "$1.99", grantValue = coins, description = "A stack" },
-			store.AddComponent<StoreScreenV3>(), new GameObject("Coin"), null, 1);
+		card.Init(IAPManager.CoinPackages[IAPManager.BUNDLE_ID_2], store.AddComponent<StoreScreenV3>(), new GameObject("Coin"), null, 1);
 		return panelButton;
 	}
 
@@ -39,12 +41,13 @@ public class StoreV3Tests : Part5Test
 		foreach (var list in new[] { "coinPackagesV2", "coinPackagesV3", "miniStoreCoinIds", "bubblePopIapIds", "subscriptionPackages" })
 			((System.Collections.IDictionary)typeof(IAPManager).GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 		Part5Fixture.SetStatic(typeof(IAPManager), "m_StoreController", null);
+		TestStore.Prices.Clear();
 	}
 
 	[Fact]
 	public void CoinPackIsGrantedOnlyOnceTheStoreCompletesThePayment()
 	{
-		var buy = CoinPackCard(450);
+		var buy = CoinPackCard();
 		int cash = Economy.TotalCash;
 
 		buy.onClick.Invoke();
@@ -54,12 +57,13 @@ public class StoreV3Tests : Part5Test
 		TestStore.Current.CompletePurchase(IAPManager.BUNDLE_ID_2);
 
 		Assert.Equal(cash + 450, Economy.TotalCash);
+		Assert.True(Game.IsPayer);
 	}
 
 	[Fact]
 	public void CoinPackOverTheCoinCapIsNotOffered()
 	{
-		var buy = CoinPackCard(450);
+		var buy = CoinPackCard();
 		int cash = Economy.TotalCash;
 		Economy.AddCash(49700 - cash);
 		IAPManager.packagePurchaseSuccessful = null;

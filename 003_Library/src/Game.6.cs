@@ -84,7 +84,7 @@ public static partial class Game {
         CreateEmptyCollections();
     }
 
-    /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>
+    /// <summary>A new player's lists, sets and maps (the session's nudges too), profile texts and chat-quest lists start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
             if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
@@ -94,6 +94,7 @@ public static partial class Game {
         nudgedPlayers = nudgedPlayers ?? new HashSet<string>();
         name = name ?? ""; firstName = firstName ?? ""; lastName = lastName ?? ""; username = username ?? ""; email = email ?? "";
         phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
+        chattedUsersForQuest = chattedUsersForQuest ?? ""; chattedUsersForQuestCenter = chattedUsersForQuestCenter ?? "";
     }
 
     public static void ResetProfileParameters() {

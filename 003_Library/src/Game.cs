@@ -1562,8 +1562,8 @@ public static partial class Game {
 
     #endregion
 
-    private static string chattedUsersForQuest = "";
-    private static string chattedUsersForQuestCenter = "";
+    private static string chattedUsersForQuest;
+    private static string chattedUsersForQuestCenter;
     private static int totalResponseTimePoints;
     private static int dailyResponseTimePoints;
     private static long startResponseTimeTs;
