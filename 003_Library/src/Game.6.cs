@@ -78,6 +78,7 @@ public static partial class Game {
     static Game() {
         initialValues = typeof(Game).GetFields(STATIC_FIELDS).Where(f => !f.IsInitOnly && !f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType))
             .ToDictionary(f => f, f => f.GetValue(null));
+        CreateEmptyCollections();
     }
 
     /// <summary>
@@ -108,7 +109,7 @@ public static partial class Game {
         global::SoloPlayManagerData.ManagerDataLoaded = false;
     }
 
-    /// <summary>A new player's lists, sets and maps (the session's nudges too) and profile texts start empty, not null.</summary>
+    /// <summary>A new player's lists, sets and maps (the session's nudges too), profile texts and chat-quest lists start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
             if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
@@ -119,6 +120,7 @@ public static partial class Game {
         name = name ?? ""; firstName = firstName ?? ""; lastName = lastName ?? ""; username = username ?? ""; email = email ?? "";
         phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
         weeklyTotalMovesPlayed = weeklyTotalMovesPlayed ?? ""; weeklyTotalPointsScored = weeklyTotalPointsScored ?? "";
+        chattedUsersForQuest = chattedUsersForQuest ?? ""; chattedUsersForQuestCenter = chattedUsersForQuestCenter ?? "";
     }
 
     public static void ResetProfileParameters() {
