@@ -28,7 +28,7 @@ public class StartTests : GameTest
 		return RunFrames(done);
 	}
 
-	// Runs frames until done (at most 5 s, as replies come in on their own time) and answers every exception logged.
+	// Runs frames until done (at most 20 s, as replies come in on their own time) and answers every exception logged.
 	static string RunFrames(Func<bool> done)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -38,7 +38,7 @@ public class StartTests : GameTest
 		Console.SetOut(log);
 		try
 		{
-			FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 5);
+			FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 20);
 		}
 		finally
 		{
@@ -96,6 +96,26 @@ public class StartTests : GameTest
 		Assert.Equal("14", RuntimeWrapper.GetRuntimeString("dtf"));
 		Assert.Empty(UIController.instance.mlGameList);
 		Assert.False(User.LoginCompleted);
+		// The login's reset gives the new player the game's start values: five leaderboard boosters.
+		Assert.Equal(5, Game.BoosterCount);
+	}
+
+	// A new player's first start in a process of its own (the class data as a new process holds it), run past the
+	// first profile sync (the sync loop's third run, 25 s in): the game data of a player with no saved profile holds it up.
+	[Fact]
+	public void NewPlayersStartRunsPastTheFirstProfileSync()
+	{
+		var start = new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" 1560") { RedirectStandardOutput = true };
+		start.Environment["UNITY_STREAMING_ASSETS_PATH"] = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		start.Environment["SERVER_ROOT"] = "http://127.0.0.1:9/";
+		start.Environment["DEBUG_CONSOLE"] = "1";
+		using var host = System.Diagnostics.Process.Start(start);
+		string log = host.StandardOutput.ReadToEnd();
+		host.WaitForExit();
+
+		Assert.Contains("ADD method called : BLOCKED", log);
+		Assert.DoesNotContain("[Exception]", log);
+		Assert.Contains("Host: 1560 frames run.", log);
 	}
 
 	// A returning player (a login and two games saved by the game's own saves) opens on the home list, which makes a

@@ -33,6 +33,9 @@ public static partial class Game {
         if (string.IsNullOrEmpty(UserWrapper.SyncId)) {
             return;
         }
+        if (global::SoloPlayManagerData.ManagerDataLoaded) {
+            soloPlayManagerData = SoloPlayManager.ManagerData.ToString();
+        }
         var data = new Dictionary<string, object>();
         foreach (var f in SavedFields()) {
             data[f.Name] = f.GetValue(null);
@@ -63,24 +66,51 @@ public static partial class Game {
             Debug.LogError("Game data could not be loaded: " + e.Message);
             return false;
         }
+        LoadSoloSeries();
         gameLoaded = true;
         RaiseGameDataLoaded();
         return true;
     }
 
-    /// <summary>Puts every value of this class back to what it holds at start, for a logout or another user.</summary>
-    public static void Reset() {
-        foreach (var f in typeof(Game).GetFields(STATIC_FIELDS)) {
-            if (!f.IsInitOnly && !f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType)) {
-                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            }
-        }
-        // Runs the field initialisers again.
-        typeof(Game).TypeInitializer.Invoke(null, null);
+    // What each value of this class holds at start, taken once its field initialisers have run.
+    static readonly Dictionary<FieldInfo, object> initialValues;
+
+    static Game() {
+        initialValues = typeof(Game).GetFields(STATIC_FIELDS).Where(f => !f.IsInitOnly && !f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+            .ToDictionary(f => f, f => f.GetValue(null));
         CreateEmptyCollections();
     }
 
-    /// <summary>A new player's lists, sets and maps (the session's nudges too) and the texts the screens read start empty, not null.</summary>
+    /// <summary>
+    /// The solo series is kept in soloPlayManagerData with the rest of the game data, loaded with it
+    /// or with the server's. A player with none saved starts a new series, which takes the running
+    /// solo series experiment.
+    /// </summary>
+    static void LoadSoloSeries() {
+        var series = SoloPlayManager.ManagerData;
+        if (string.IsNullOrEmpty(soloPlayManagerData)) {
+            series.ResetManagerData();
+            soloPlayManagerData = series.ToString();
+        }
+        series.LoadFromString(soloPlayManagerData);
+    }
+
+    /// <summary>Puts every value of this class back to what it holds at start, for a logout or another user.</summary>
+    public static void Reset() {
+        foreach (var entry in initialValues) {
+            var value = entry.Value;
+            // A list, set or map held at start is copied, so the start values stay as they were.
+            if (value != null && !(value is string) && !entry.Key.FieldType.IsValueType) {
+                value = Activator.CreateInstance(entry.Key.FieldType, value);
+            }
+            entry.Key.SetValue(null, value);
+        }
+        CreateEmptyCollections();
+        global::SoloPlayManagerData.ManagerDataLoaded = false;
+    }
+
+    /// <summary>A new player's lists, sets and maps (the session's nudges too), profile texts, chat-quest lists and the texts
+    /// the settings, profile and quest center read start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
             if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
@@ -91,6 +121,7 @@ public static partial class Game {
         name = name ?? ""; firstName = firstName ?? ""; lastName = lastName ?? ""; username = username ?? ""; email = email ?? "";
         phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
         weeklyTotalMovesPlayed = weeklyTotalMovesPlayed ?? ""; weeklyTotalPointsScored = weeklyTotalPointsScored ?? "";
+        chattedUsersForQuest = chattedUsersForQuest ?? ""; chattedUsersForQuestCenter = chattedUsersForQuestCenter ?? "";
         settingsPanelButtonString = settingsPanelButtonString ?? ""; wowMomentsStr = wowMomentsStr ?? ""; questCenterAnimationData = questCenterAnimationData ?? "";
     }
 

@@ -51,12 +51,10 @@ public partial class GameController
         if (GameBoardTopHUD.instance != null)
             GameBoardTopHUD.instance.Init(game);
         ClearPlacementResult();
+        GrantStarterPowerups();
         RefreshHuds();
         if (!game.GameOver && game.CheckIfSelfTurn())
-        {
-            if (!movesComputed)
-                CheckAndComputePossibleMoves();
-        }
+            StartPlayerTurn(game, movesComputed);
         else if (!game.GameOver && game.Bot && !BotMoveInProgress)
             StartBotReply();
     }
@@ -220,6 +218,7 @@ public partial class GameController
     public void RecallButtonClicked()
     {
         CancelLetters();
+        CountRecallOrShuffle();
         ResetHelpTimers();
     }
 
@@ -250,6 +249,8 @@ public partial class GameController
         if (CheckIfAnyTilePlacedOnGameboard())
             return;
         SetRack(Util.ShuffleNewLetters(RackInTiles(false)));
+        ClassifierDataTracking.UpdateShufflesUsed(1);
+        CountRecallOrShuffle();
         ResetHelpTimers();
     }
 
