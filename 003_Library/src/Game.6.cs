@@ -109,7 +109,8 @@ public static partial class Game {
         global::SoloPlayManagerData.ManagerDataLoaded = false;
     }
 
-    /// <summary>A new player's lists, sets and maps (the session's nudges too), profile texts and chat-quest lists start empty, not null.</summary>
+    /// <summary>A new player's lists, sets and maps (the session's nudges too), profile texts, chat-quest lists and the texts
+    /// the settings, profile and quest center read start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
             if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
@@ -121,6 +122,7 @@ public static partial class Game {
         phoneNumber = phoneNumber ?? ""; gender = gender ?? ""; dateOfBirth = dateOfBirth ?? ""; about = about ?? ""; country = country ?? ""; referrer = referrer ?? "";
         weeklyTotalMovesPlayed = weeklyTotalMovesPlayed ?? ""; weeklyTotalPointsScored = weeklyTotalPointsScored ?? "";
         chattedUsersForQuest = chattedUsersForQuest ?? ""; chattedUsersForQuestCenter = chattedUsersForQuestCenter ?? "";
+        settingsPanelButtonString = settingsPanelButtonString ?? ""; wowMomentsStr = wowMomentsStr ?? ""; questCenterAnimationData = questCenterAnimationData ?? "";
     }
 
     public static void ResetProfileParameters() {
