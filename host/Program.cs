@@ -82,6 +82,7 @@ public static class Program
         var unstretchedTweenedCanvas = CanvasRoot("UnstretchedTweenedCanvas");
         var unstretchedPopupCanvas = CanvasRoot("UnstretchedPopupCanvas");
         var eventSystem = Root("EventSystem");
+        Add<UnityEngine.EventSystems.EventSystem>(eventSystem);
 
         // Awake order: the loaders and services first, the controllers that read them last.
         var roots = new List<GameObject> { camera, mainCanvas, animatingCanvas, popupCanvas, tweenedCanvas, unstretchedTweenedCanvas, unstretchedPopupCanvas, eventSystem };

@@ -29,7 +29,7 @@ public class GameDataTests : GameRulesTest
 		var game = new MultiPlayerGame();
 		game.CreateNewGame(Opp, "", "Opponent", GRIDTYPE.MINI_9);
 		PutRack(game, "CATUUUU");
-		Board().UpdateGameBoard(game);
+		Open(game);
 		Place("CAT", 4, 3);
 
 		Assert.StartsWith("m9_", game.GameId);

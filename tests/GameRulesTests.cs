@@ -21,6 +21,8 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		FillLoadedUserData();
 		string bundle = Path.Combine(Application.streamingAssetsPath, WarsAssetLoader.CONTENT_ASSET_BUNDLE);
 		Directory.CreateDirectory(bundle);
+		foreach (string other in new[] { "atlasbundlew", "popupassetbundle", "gameboard" }) // the art bundles, and the board prefab's
+			Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, other));
 		string Quote(IEnumerable<string> s) => string.Join(",", s.Select(w => "\"" + w + "\""));
 		var prefixes = Words.SelectMany(w => Enumerable.Range(1, w.Length).Select(n => w.Substring(0, n))).Distinct();
 		File.WriteAllText(Path.Combine(bundle, "dictionary.asset"), "{\"m_Script\":\"DictionaryScriptableObject\",\"words\":[" + Quote(Words) + "],\"scores\":[" + string.Join(",", Words.Select(w => "120")) + "]}");
@@ -95,18 +97,30 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		var game = new MultiPlayerGame();
 		game.CreateNewGame(opp, "", "Opponent", grid);
 		PutRack(game, rack, oppRack);
-		Board().UpdateGameBoard(game);
+		Open(game);
 		return game;
 	}
 
-	/// <summary>The board screen's controller and HUDs, wired as the board prefab wires them.</summary>
-	protected GameController Board()
+	/// <summary>
+	/// Opens the board on the game as UIController.ContinueGame does: the game made current, the board there hidden and
+	/// shown again, or else the host's board prefab instantiated (InstantiateGameBoard); the board screen is on show.
+	/// </summary>
+	protected GameController Open(MultiPlayerGame game)
 	{
-		if (board != null) return board;
-		board = Single<GameController>();
-		if (GameBoardBottomHUD.instance == null) { Single<GameBoardBottomHUD>(); Single<GameBoardTopHUD>(); }
-		BoardPrefab.Wire(board, GameBoardBottomHUD.instance);
-		return board;
+		GameController.currentGame = game;
+		Util.CurScreen = GameController.ScreenName.GAME_SCREEN;
+		if (board != null)
+		{
+			board.gameObject.SetActive(false);
+			board.gameObject.SetActive(true);
+			return board;
+		}
+		// The scene's sound and animation managers, which the board's dialogs use.
+		if (SoundController.data == null) Part2Kit.Sound();
+		if (AnimationManager.Style == null) Single<AnimationManager>();
+		Program.RegisterScenes();
+		UIController.instance.scrabblePrefab = Object.Instantiate(UIController.instance.ScrabblePrefabContainerGetter);
+		return board = UIController.instance.scrabblePrefab.GetComponent<GameController>();
 	}
 
 	/// <summary>A game against a bot, whose replies the bot move manager computes in the background.</summary>
@@ -160,7 +174,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
 		var dialog = Object.FindObjectOfType<GameBoardConfirmationDialog>();
 		string question = dialog.confirmationDialogText.text;
-		Pointer.Tap(dialog.transform.Find("YesButton").gameObject);
+		Pointer.Tap(dialog.panel.transform.Find("YesButton").gameObject);
 		return question;
 	}
 }
