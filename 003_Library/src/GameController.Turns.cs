@@ -164,6 +164,9 @@ public partial class GameController
         if (game == null || game.TurnCount == 0)
             return;
         KeyValuePair<string, string> last = game.GetWordScoreForLastPlayedTurn(game.GetOpponentInfo());
+        // An opponent who has not moved yet has no last turn to show.
+        if (string.IsNullOrEmpty(last.Key))
+            return;
         string name = Util.getFirstName(game.GetOpponentName(), true);
         string text;
         switch (last.Key)
