@@ -60,6 +60,7 @@ public class BoardProgressTests : GameRulesTest
 
 			Assert.Equal(3, DailyQuestsManager.GetCurrentDailyQuests()[DailyQuestType.dailyWarsPlayTiles].curProgress);
 			Assert.Equal(10, Game.MoveScoresToday);
+			Assert.Equal(10, Game.CurrentWeeklyTotalPointsScored);
 			Assert.Equal(1, Game.DwPlacedToday);   // the centre square
 			UIController.instance.SaveAll();   // what the app does when it pauses
 			ForgetQuests();

@@ -14,8 +14,8 @@ public partial class GameController
     /// <summary>
     /// A word the player played for score. On the leaderboard the player is in, the score counts,
     /// raised by half in berserk mode or while a bought booster lasts (which spends one); the
-    /// daily quests get the tiles, points, words and premium squares, and the day's counts the
-    /// move.
+    /// daily quests get the tiles, points, words and premium squares, and the day's and the week's
+    /// counts the move.
     /// </summary>
     private static void CountScoredMove(MultiPlayerGame game, int score, Dictionary<string, int> words)
     {
@@ -42,6 +42,7 @@ public partial class GameController
             }
         Game.MovesPlayedToday++;
         Game.MoveScoresToday += score;
+        Game.UpdateWeeklyWordsFormedAndPointsScored(score);
         Game.DlPlacedToday += game.dl;
         Game.DwPlacedToday += game.dw;
         Game.TlPlacedToday += game.tl;
