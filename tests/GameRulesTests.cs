@@ -339,13 +339,15 @@ public class GameRulesTests : GameRulesTest
 	{
 		var game = NewGame("CATUUUU");
 		int left = game.GetTilesLeftCount();
-		board.canSwapTiles = true;
+		Pointer.Tap(GameBoardBottomHUD.instance.swap.gameObject);
+		FrameLoop.Run(60);
 		foreach (var t in board.UITiles.Where(t => t.GetComponent<UITile>().Letter == "U"))
 			Pointer.Tap(t);
+		Pointer.Tap(Object.FindObjectOfType<GameBoardSwapPopup>().transform.Find("panel/ConfirmButton").gameObject);
+		FrameLoop.Run(60);
 
-		Assert.True(board.PlaySwap());
 		Assert.Equal(7, game.Rack.Length);
-		Assert.Contains("CAT", string.Concat(game.Rack.OrderBy(c => c)).Replace("B", "") + "CAT");
+		Assert.All("CAT", c => Assert.Contains(c, game.Rack));
 		Assert.Equal(left, game.GetTilesLeftCount());
 		Assert.Equal("-2", game.Player1Info["wl"]);
 		Assert.False(game.CheckIfSelfTurn());

@@ -66,6 +66,14 @@ public class GameBoardBottomHUD : MonoBehaviour
     }
 
     /// <summary>
+    /// Swap button: opens the swap panel, where rack tiles are tapped to mark them.
+    /// </summary>
+    public void SwapButtonClicked()
+    {
+        GameController.data.SwapButtonClicked();
+    }
+
+    /// <summary>
     /// Play is offered while it is the user's turn and tiles lie on the board.
     /// </summary>
     public void TogglePlayButton()

@@ -214,6 +214,13 @@ public partial class GameController
         AfterTurnPlayed(game);
     }
 
+    public void SwapButtonClicked()
+    {
+        GameBoardSwapPopup popup = Open<GameBoardSwapPopup>(swapPrefab, letterTileCanvas);
+        if (popup != null)
+            popup.Init();
+    }
+
     /// <summary>
     /// Marks a rack tile to be swapped, or unmarks it.
     /// </summary>
@@ -260,10 +267,15 @@ public partial class GameController
         return true;
     }
 
+    /// <summary>
+    /// The swap panel closes; confirmed, the marked tiles are kept for the PlaySwap its close
+    /// animation makes.
+    /// </summary>
     public void DisableSwapMode(bool swapApplied)
     {
         canSwapTiles = false;
-        tilesToSwap.Clear();
+        if (!swapApplied)
+            tilesToSwap.Clear();
         paused = false;
         RefreshHuds();
     }
