@@ -17,10 +17,7 @@ public class DebugUploadTests : Part5Test
 	internal static void PointUploadSettingHere()
 	{
 		if (Environment.GetEnvironmentVariable("GAME_SERVER_UPLOAD_URL") != null) return;
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		uploadUrl = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/upload/";
-		probe.Stop();
+		uploadUrl = "http://127.0.0.1:" + TestServers.FreePort() + "/upload/";
 		Environment.SetEnvironmentVariable("GAME_SERVER_UPLOAD_URL", uploadUrl);
 	}
 

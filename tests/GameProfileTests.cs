@@ -19,13 +19,7 @@ public sealed class ProfileTestServer : IDisposable
 	internal static void PointGameServerHere()
 	{
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
-		{
-			var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/");
-		}
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + TestServers.FreePort() + "/");
 	}
 
 	private readonly HttpListener listener = new HttpListener();
@@ -47,26 +41,35 @@ public sealed class ProfileTestServer : IDisposable
 		{
 			HttpListenerContext ctx;
 			try { ctx = listener.GetContext(); } catch (Exception) { return; }
-			string reply = "{\"s\":false}";
+			// A request is answered in its own form, encrypted (msg, ts) or plain (data); anything else is not
+			// found here, and a request whose answer fails is a server error, as a server answers them.
+			string reply = "";
+			int status = 404;
 			try
 			{
 				string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
 				var form = System.Web.HttpUtility.ParseQueryString(body);
-				if (form["ts"] != null)
+				bool encrypted = form["ts"] != null;
+				if (encrypted || form["data"] != null)
 				{
-					long ts = long.Parse(form["ts"]);
-					var request = new JSONObject(EncryptionUtil.DecryptData(Convert.FromBase64String(form["msg"]), ts));
+					long ts = encrypted ? long.Parse(form["ts"]) : 0;
+					var request = new JSONObject(encrypted ? EncryptionUtil.DecryptData(Convert.FromBase64String(form["msg"]), ts) : form["data"]);
 					lock (Requests) Requests.Add(request);
-					reply = Convert.ToBase64String(EncryptionUtil.Encrypt(answer(request), ts));
+					reply = answer(request);
+					if (encrypted) reply = Convert.ToBase64String(EncryptionUtil.Encrypt(reply, ts));
+					status = 200;
 				}
 			}
 			catch (Exception e)
 			{
 				Debug.LogException(e);
+				status = 500;
+				reply = "";
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(reply);
 			try
 			{
+				ctx.Response.StatusCode = status;
 				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				ctx.Response.Close();
 			}
@@ -74,8 +77,10 @@ public sealed class ProfileTestServer : IDisposable
 		}
 	}
 
+	/// <summary>Closes once the game's requests on their way here are answered.</summary>
 	public void Dispose()
 	{
+		FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20));
 		listener.Close();
 	}
 }

@@ -20,8 +20,11 @@ public class LeaderboardTests : Part3Test, IDisposable
 		Game.SetLeaderboardNextBucketId("");
 	}
 
+	/// <summary>Leaves no schedule to the next test: a frame tick would make one of its leaderboards current.</summary>
 	public new void Dispose()
 	{
+		LeaderboardDataManager.LeaderboardsMap.Clear();
+		LeaderboardDataManager.ResetLeaderboardData();
 		Part3Game.ClearServerClock();
 		base.Dispose();
 	}

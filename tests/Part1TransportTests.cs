@@ -18,11 +18,7 @@ public class Part1TransportTests : Part1Test
 
 		public Server(Func<JSONObject, string> answer)
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Url = "http://127.0.0.1:" + port + "/";
+			Url = "http://127.0.0.1:" + TestServers.FreePort() + "/";
 			listener.Prefixes.Add(Url);
 			listener.Start();
 			Task.Run(() =>
@@ -38,7 +34,11 @@ public class Part1TransportTests : Part1Test
 			});
 		}
 
-		public void Dispose() => listener.Close();
+		public void Dispose()
+		{
+			FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20));
+			listener.Close();
+		}
 	}
 
 	[Fact]
@@ -58,6 +58,30 @@ public class Part1TransportTests : Part1Test
 		Assert.Equal("runtime", server.Request.GetField("c").str);
 		Assert.Equal("ok", RuntimeWrapper.GetRuntimeString("p1_transport"));
 		Assert.Equal(1_700_000_500, Game.ServerTime);
+	}
+
+	// A request failing while another is in flight (a time request to a server that is down, say) leaves the other's
+	// reply to its handler: the server holds the runtime reply back until the failed user request has been handled.
+	[Fact]
+	public void RequestFailingWhileAnotherIsInFlightLeavesTheOthersReplyToItsHandler()
+	{
+		Part1World.ServerTime(1_700_000_000);
+		var conn = Part1World.Add<ConnectionWrapper>();
+		var d = new JSONObject();
+		d.AddField("runtime", "{\\\"r\\\":\\\"p1_overlap,ok\\\"}");
+		d.AddField("lastSync", "1700000500");
+		using var held = new System.Threading.ManualResetEventSlim();
+		using var server = new Server(req => { held.Wait(); return Part1World.Reply("runtime", "sync", d); });
+		conn.SendRequest(server.Url, "getRuntime", "runtime", new JSONObject());
+		Part1World.RunUntil(() => server.Request != null);
+
+		UserWrapper.syncInProgress = true;
+		conn.SendRequest(TestServers.Root, "sync", "user", new JSONObject());   // nothing listens there
+		Part1World.RunUntil(() => !UserWrapper.syncInProgress);
+		held.Set();
+		Part1World.RunUntil(() => RuntimeWrapper.GetRuntimeString("p1_overlap") != "");
+
+		Assert.Equal("ok", RuntimeWrapper.GetRuntimeString("p1_overlap"));
 	}
 
 	[Fact]

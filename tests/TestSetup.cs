@@ -31,16 +31,29 @@ static class TestServers
 	public static string Root { get; private set; }
 
 	/// <summary>
+	/// A port nothing listens at, below the ports Linux gives outgoing connections (32768 up): a port from that range may be
+	/// an outgoing connection's own, of this run or another, when a test's listener wants it.
+	/// </summary>
+	public static int FreePort()
+	{
+		var random = new System.Random();
+		while (true)
+		{
+			int port = random.Next(10000, 32768);
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port);
+			try { probe.Start(); probe.Stop(); return port; }
+			catch (System.Net.Sockets.SocketException) { }
+		}
+	}
+
+	/// <summary>
 	/// Server settings are read once per process: unless a run sets them, they point at a port on this machine
 	/// that nothing listens at, so a job that syncs in passing sends nothing beyond it.
 	/// </summary>
 	[System.Runtime.CompilerServices.ModuleInitializer]
 	internal static void PointServersAtThisMachine()
 	{
-		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		Root = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
-		probe.Stop();
+		Root = "http://127.0.0.1:" + FreePort() + "/";
 		// GAME_SERVER_URL and GAME_SERVER_UPLOAD_URL point at the listeners of the tests that play the server
 		// (GameProfileTests, DebugUploadTests).
 		foreach (var setting in new[] { "LOGIN_SERVER_LOGIN", "LOGIN_SERVER_REST",
@@ -74,6 +87,11 @@ public abstract class GameTest : IDisposable
 		dispatcher.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		var pending = (System.Collections.Generic.Queue<Action>)dispatcher.GetField("pending", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 		lock (pending) pending.Clear();
+		// The game's static events still hold the handlers of an earlier test's objects, gone with its frame loop
+		// (each TimeManager asks the server's time on every resume): only the handlers of live objects stay.
+		foreach (var f in typeof(GameEvents).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+			if (f.GetValue(null) is Delegate handlers)
+				f.SetValue(null, handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).Aggregate((Delegate)null, (all, h) => Delegate.Combine(all, h)));
 	}
 
 	public void Dispose()

@@ -29,7 +29,6 @@ public class ConnectionWrapper : MonoBehaviour
 
     string results;
     bool requestFinished;
-    bool requestErrorOccurred;
 
     public static bool newUrlRequestFailedVar2 = false;
 
@@ -236,8 +235,8 @@ public class ConnectionWrapper : MonoBehaviour
     }
 
     /// <summary>
-    /// requestFinished and requestErrorOccurred are shared fields. Overlapping requests overwrite
-    /// each other's values.
+    /// requestFinished is a shared field: overlapping requests overwrite its value. Whether a
+    /// request failed is kept per request, so one request's failure never drops another's reply.
     /// </summary>
     public IEnumerator PostRequest(string reqUrl, JSONObject jObj, bool canShowError, int objectListIndex, long currentTs, string encryptedBodyString)
     {
@@ -245,7 +244,7 @@ public class ConnectionWrapper : MonoBehaviour
         // must be base64-decoded and decrypted with the same ts.
         bool encryptionDone = false;
         requestFinished = false;
-        requestErrorOccurred = false;
+        bool requestErrorOccurred = false;
         string lt = "";
         if(jObj.GetField("c").str=="user" && jObj.GetField("a").str == "login2" && jObj.HasField("lt")) {
             lt = jObj.GetField("lt").str;

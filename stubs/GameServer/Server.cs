@@ -37,8 +37,10 @@ namespace GameServer
 			new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 		}
 
+		/// <summary>Closes once the game's requests on their way here are answered.</summary>
 		public void Dispose()
 		{
+			UnityEngine.FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20));
 			try { listener.Close(); } catch (ObjectDisposedException) { }
 		}
 

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -114,6 +115,10 @@ namespace UnityEngine
             while (n < maxFrames && !HasQuit && (until == null || !until())) { RunFrame(); n++; }
             return n;
         }
+
+        /// <summary>Waits, for at most the time given, until every web request sent so far has been answered or has failed; answers
+        /// whether they all have. A server on this machine closes only after this: closing one while it reads a request can take the process down.</summary>
+        public static bool WaitForWebRequests(TimeSpan timeout) => Task.WaitAll(Networking.UnityWebRequest.Pending(), timeout);
 
         /// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the player does when the app goes to or comes back from the background.</summary>
         public static void SendPause(bool paused) { foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationPause", paused); }

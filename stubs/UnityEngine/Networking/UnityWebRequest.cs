@@ -45,10 +45,20 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            if (task == null) { result = Result.InProgress; task = Task.Run(Run); }
+            if (task == null)
+            {
+                result = Result.InProgress;
+                task = Task.Run(Run);
+                lock (pending) pending.Add(task);
+                task.ContinueWith(t => { lock (pending) pending.Remove(t); }, TaskContinuationOptions.ExecuteSynchronously);
+            }
             return new UnityWebRequestAsyncOperation(this);
         }
         public AsyncOperation Send() => SendWebRequest();
+
+        /// <summary>The requests sent and not yet answered or failed.</summary>
+        internal static Task[] Pending() { lock (pending) return pending.ToArray(); }
+        static readonly List<Task> pending = new List<Task>();
 
         async Task Run()
         {
