@@ -18,6 +18,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	{
 		UserWrapper.SyncId = Me;
 		Game.Reset();
+		GameController.currentGame = null;   // an earlier test's game: the new board's OnEnable would show it and search its moves
 		FillLoadedUserData();
 		string bundle = Path.Combine(Application.streamingAssetsPath, WarsAssetLoader.CONTENT_ASSET_BUNDLE);
 		Directory.CreateDirectory(bundle);
@@ -112,15 +113,16 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	/// <summary>A game against a bot, whose replies the bot move manager computes in the background.</summary>
 	protected MultiPlayerGame NewBotGame(string rack, string bot = "%BOT%", GRIDTYPE grid = GRIDTYPE.CLASSIC)
 	{
+		FrameLoop.MakeMainThread();
 		if (BotMoveManager.instance == null) { Single<LocalNotifHandler>(); Single<BotMoveManager>(); }
 		return NewGame(rack, opp: bot, grid: grid);
 	}
 
-	/// <summary>Waits for the bot manager's background move search (the player's moves are searched there too).</summary>
+	/// <summary>Runs frames until the bot manager's background move search (the player's moves are searched there too) has completed.</summary>
 	protected static void BotIdle()
 	{
 		var bw = (System.ComponentModel.BackgroundWorker)typeof(BotMoveManager).GetField("bw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BotMoveManager.instance);
-		for (int i = 0; i < 500 && bw.IsBusy; i++) System.Threading.Thread.Sleep(10);
+		for (int i = 0; i < 500 && bw.IsBusy; i++) { FrameLoop.RunFrame(); System.Threading.Thread.Sleep(10); }
 	}
 
 	/// <summary>Gives the racks named, the tiles going back into and out of the bag.</summary>

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -72,12 +71,9 @@ static class TestServers
 public abstract class GameTest : IDisposable
 {
 	protected readonly string Folder;
-	private readonly SynchronizationContext outerContext = SynchronizationContext.Current;
-	private readonly BetweenFramesContext betweenFrames = new BetweenFramesContext();
 
 	protected GameTest()
 	{
-		SynchronizationContext.SetSynchronizationContext(betweenFrames);
 		Folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Folder, "persistent"));
 		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(Folder, "streaming"));
@@ -100,46 +96,7 @@ public abstract class GameTest : IDisposable
 
 	public void Dispose()
 	{
-		betweenFrames.WaitUntilDone(TimeSpan.FromSeconds(20));
-		SynchronizationContext.SetSynchronizationContext(outerContext);
 		FrameLoop.Reset();
 		try { Directory.Delete(Folder, true); } catch (IOException) { }
-	}
-
-	/// <summary>
-	/// The test thread's context where a test calls the game between frames. Work posted to it (a background worker's
-	/// completion) runs on the thread pool, as with none, but with this context current, so that a worker started from
-	/// there is counted as well: a test ends once every worker it started, and every one those started, has completed,
-	/// and none completes inside the next test.
-	/// </summary>
-	private sealed class BetweenFramesContext : SynchronizationContext
-	{
-		[ThreadStatic] private static BetweenFramesContext running;
-		private int pending;
-
-		public override void OperationStarted() => Interlocked.Increment(ref pending);
-		public override void OperationCompleted() => Interlocked.Decrement(ref pending);
-
-		public override void Post(SendOrPostCallback d, object state)
-		{
-			OperationStarted();
-			ThreadPool.QueueUserWorkItem(_ =>
-			{
-				SetSynchronizationContext(this);
-				running = this;
-				try { d(state); }
-				catch (Exception e) { Debug.LogException(e); }
-				finally { running = null; SetSynchronizationContext(null); OperationCompleted(); }
-			});
-		}
-
-		public override SynchronizationContext CreateCopy() => this;
-
-		/// <summary>Waits for all of it but the work that calls this (the test framework's own goes on here too).</summary>
-		public void WaitUntilDone(TimeSpan timeout)
-		{
-			int self = running == this ? 1 : 0;
-			SpinWait.SpinUntil(() => Volatile.Read(ref pending) == self, timeout);
-		}
 	}
 }

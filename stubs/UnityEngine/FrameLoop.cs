@@ -116,6 +116,11 @@ namespace UnityEngine
             return n;
         }
 
+        /// <summary>Makes the frame loop's main-thread context the calling thread's own between frames too, as Unity's main thread always has it:
+        /// a BackgroundWorker started or an await begun by game code that the caller runs between frames then completes in a frame, on this thread.
+        /// (A test calls it from its body: a context set before, in its constructor, the test framework wraps and waits on.)</summary>
+        public static void MakeMainThread() => SynchronizationContext.SetSynchronizationContext(context);
+
         /// <summary>Waits, for at most the time given, until every web request sent so far has been answered or has failed; answers
         /// whether they all have. A server on this machine closes only after this: closing one while it reads a request can take the process down.</summary>
         public static bool WaitForWebRequests(TimeSpan timeout) => Task.WaitAll(Networking.UnityWebRequest.Pending(), timeout);
@@ -136,7 +141,9 @@ namespace UnityEngine
             foreach (var go in gameObjects.ToArray()) if (!go.destroyed && go.transform.parent == null) Guard(() => Object.DestroyImmediate(go));
             foreach (var go in gameObjects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+            bool mainThread = SynchronizationContext.Current == context;
             context = new FrameSynchronizationContext();   // work an earlier test's threads post later is dropped with the old one
+            if (mainThread) SynchronizationContext.SetSynchronizationContext(context);
             QuitRequested = HasQuit = false;
             Time.Reset();
             Random.InitState(0);
