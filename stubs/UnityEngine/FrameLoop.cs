@@ -28,10 +28,14 @@ namespace UnityEngine
         /// <summary>True once the quit has been carried out (OnApplicationQuit sent, PlayerPrefs saved).</summary>
         public static bool HasQuit { get; private set; }
 
-        internal static void Register(GameObject go) => gameObjects.Add(go);
-        internal static void Register(Component c) { if (c is MonoBehaviour mb) behaviours.Add(mb); }
-        internal static void Unregister(GameObject go) => gameObjects.Remove(go);
-        internal static void Unregister(Component c) { if (c is MonoBehaviour mb) behaviours.Remove(mb); }
+        // An object may be made on another thread (a worker queuing work for the main thread makes the dispatcher that runs it):
+        // the lists are locked, so that a frame's copy of them never holds one half added.
+        internal static void Register(GameObject go) { lock (gameObjects) gameObjects.Add(go); }
+        internal static void Register(Component c) { if (c is MonoBehaviour mb) lock (behaviours) behaviours.Add(mb); }
+        internal static void Unregister(GameObject go) { lock (gameObjects) gameObjects.Remove(go); }
+        internal static void Unregister(Component c) { if (c is MonoBehaviour mb) lock (behaviours) behaviours.Remove(mb); }
+        internal static GameObject[] AllGameObjects() { lock (gameObjects) return gameObjects.ToArray(); }
+        static MonoBehaviour[] Behaviours() { lock (behaviours) return behaviours.ToArray(); }
         internal static void QueueDestroy(Object obj, float at) => destroyQueue.Add((obj, at));
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -72,12 +76,12 @@ namespace UnityEngine
             Time.BeginFrame(FrameStep);
             Input.ReadKeys();
             SceneManagement.SceneManager.ProcessPending();
-            foreach (var b in behaviours.ToArray())
+            foreach (var b in Behaviours())
                 if (!b.started && b.awoken && Live(b)) { b.started = true; b.Send("Start"); }
             for (; Time.fixedTime + Time.fixedDeltaTime <= Time.time; Time.fixedTime += Time.fixedDeltaTime)
-                foreach (var b in behaviours.ToArray())
+                foreach (var b in Behaviours())
                     if (b.started && Live(b)) b.Send("FixedUpdate");
-            foreach (var b in behaviours.ToArray())
+            foreach (var b in Behaviours())
                 if (b.started && Live(b)) b.Send("Update");
             foreach (var (callback, state) in context.Take()) Guard(() => callback(state));
 
@@ -96,7 +100,7 @@ namespace UnityEngine
 
             if (OnTweenStep != null) Guard(OnTweenStep);
 
-            foreach (var b in behaviours.ToArray())
+            foreach (var b in Behaviours())
                 if (b.started && Live(b)) b.Send("LateUpdate");
             foreach (var c in coroutines.ToArray())
                 if (c.WaitsForEndOfFrame && !c.Finished) c.Step(true);
@@ -126,11 +130,11 @@ namespace UnityEngine
         public static bool WaitForWebRequests(TimeSpan timeout) => Task.WaitAll(Networking.UnityWebRequest.Pending(), timeout);
 
         /// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the player does when the app goes to or comes back from the background.</summary>
-        public static void SendPause(bool paused) { foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationPause", paused); }
+        public static void SendPause(bool paused) { foreach (var b in Behaviours()) if (Live(b)) b.Send("OnApplicationPause", paused); }
 
         static void DoQuit()
         {
-            foreach (var b in behaviours.ToArray()) if (Live(b)) b.Send("OnApplicationQuit");
+            foreach (var b in Behaviours()) if (Live(b)) b.Send("OnApplicationQuit");
             PlayerPrefs.Save();
             HasQuit = true;
         }
@@ -138,9 +142,11 @@ namespace UnityEngine
         /// <summary>Destroys every object as an unloaded scene does (OnDisable, OnDestroy), drops every coroutine, invoke, posted work and scene, and resets Time, Random, the log filter, the PlayerPrefs cache and the quit state (between tests).</summary>
         public static void Reset()
         {
-            foreach (var go in gameObjects.ToArray()) if (!go.destroyed && go.transform.parent == null) Guard(() => Object.DestroyImmediate(go));
-            foreach (var go in gameObjects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
-            gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+            foreach (var go in AllGameObjects()) if (!go.destroyed && go.transform.parent == null) Guard(() => Object.DestroyImmediate(go));
+            foreach (var go in AllGameObjects()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
+            lock (gameObjects) gameObjects.Clear();
+            lock (behaviours) behaviours.Clear();
+            coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             bool mainThread = SynchronizationContext.Current == context;
             context = new FrameSynchronizationContext();   // work an earlier test's threads post later is dropped with the old one
             if (mainThread) SynchronizationContext.SetSynchronizationContext(context);

@@ -167,7 +167,7 @@ namespace UnityEngine
 
         static IEnumerable<Object> FindAll(Type type)
         {
-            foreach (var go in FrameLoop.gameObjects.ToArray())
+            foreach (var go in FrameLoop.AllGameObjects())
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;

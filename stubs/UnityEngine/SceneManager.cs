@@ -36,7 +36,7 @@ namespace UnityEngine.SceneManagement
             var e = pending;
             if (e == null) return;
             pending = null;
-            foreach (var go in FrameLoop.gameObjects.ToArray())
+            foreach (var go in FrameLoop.AllGameObjects())
                 if (go.transform.parent == null && !go.keepOnLoad) Object.DestroyImmediate(go);
             try { e.builder(); U2D.SpriteAtlasManager.RequestLateBound(); } catch (Exception ex) { Debug.LogException(ex); }
         }
