@@ -70,7 +70,7 @@ public class EventsAllocationTests : GameTest
 		System.IO.Directory.CreateDirectory(content);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeWordListScriptableObject.asset"), "{\"m_Script\":\"WordStrikeWordListScriptableObject\",\"words\":[\"brave\",\"to\"],\"scores\":[120,10]}");
 		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeTileRackScriptableObject.asset"), "{\"m_Script\":\"WordStrikeTileRackScriptableObject\",\"words\":[\"outline\"]}");
-		new GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>();
+		MainThread.Run(() => new GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>());
 		EventsDataManager.HandleDownloadedData("{\"version\":3,\"generatedTs\":1,\"schema\":[\"eventId\",\"mini_game\",\"st\",\"et\",\"pcount\",\"bot_perc\",\"min_build\",\"pay\",\"ttc\"],\"config\":[" + Row(7, "WORD_STRIKE", now - 3600, now + 3600) + "]}");
 		EventsDataManager.AllocateUser(EventsDataManager.EventsMap[7]);
 		EventsDataManager.ResponseHandler("{\"s\":true,\"c\":\"mgEvents\",\"a\":\"allocateMgEvent\",\"d\":{\"bucketId\":\"wseb_1_7\"}}");

@@ -32,7 +32,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		loaded.SetValue(null, false);
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
 		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).SetValue(null, "");
-		Single<WarsAssetLoader>();
+		MainThread.Run(() => Single<WarsAssetLoader>());   // its dictionary worker completes in a frame
 		Single<LoadImage>();
 		Single<ResponseTimeTraining>();
 		Single<Track>();

@@ -100,7 +100,8 @@ static class Part1World
 		// The loader wakes with a background load of the dictionary: let it finish before the test reads the words.
 		var loaded = typeof(WordListManager).GetField("dictionaryLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 		loaded.SetValue(null, false);
-		var loader = Add<WarsAssetLoader>();
+		WarsAssetLoader loader = null;
+		MainThread.Run(() => loader = Add<WarsAssetLoader>());
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		while (!(bool)loaded.GetValue(null) && clock.ElapsedMilliseconds < 20000) System.Threading.Thread.Sleep(2);
 		System.Threading.Thread.Sleep(20);

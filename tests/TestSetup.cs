@@ -66,6 +66,23 @@ static class TestServers
 }
 
 /// <summary>
+/// Game code a test runs between frames, run as on Unity's main thread: what it starts in the background (a worker whose
+/// completion logs through the game's one shared log builder, say) completes in a frame, not on another thread beside the test.
+/// The test's own context is put back after: set in a test's constructor, the frame loop's would be wrapped by the test
+/// framework, which then waits for work that no frame may run.
+/// </summary>
+static class MainThread
+{
+	public static void Run(Action gameCode)
+	{
+		var outer = System.Threading.SynchronizationContext.Current;
+		FrameLoop.MakeMainThread();
+		try { gameCode(); }
+		finally { System.Threading.SynchronizationContext.SetSynchronizationContext(outer); }
+	}
+}
+
+/// <summary>
 /// Gives each test a fresh frame loop and its own player folders.
 /// </summary>
 public abstract class GameTest : IDisposable

@@ -21,7 +21,7 @@ public class WordDataTests : AppShellTest
 	{
 		ContentBundle();
 		typeof(WordListManager).GetField("prefixes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		new UnityEngine.GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>();
+		MainThread.Run(() => new UnityEngine.GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>());
 		var clock = Stopwatch.StartNew();
 		// The extras are queued for the main thread once the worker is done: run frames until they are in.
 		while (!(Loaded() && WordListManager.GetWordId("wifi") > 0) && clock.ElapsedMilliseconds < 20000)
