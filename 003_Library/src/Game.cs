@@ -1446,8 +1446,8 @@ public static partial class Game {
     private static int total50Score;
     private static int total100Score;
     private static int totalJQXZUsed;
-    private static string weeklyTotalPointsScored = "";
-    private static string weeklyTotalMovesPlayed = "";
+    private static string weeklyTotalPointsScored;
+    private static string weeklyTotalMovesPlayed;
     private static int currentWeeklyTotalPointsScored;
     private static int currentWeeklyTotalMovesPlayed;
     private static bool isAlternateQuestInUse;
