@@ -318,15 +318,15 @@ public static partial class Game {
     #endregion
 
     #region weekly quests
+    public static void UpdateWeeklyQuestTaskProgress(WeeklyQuests.TaskType task) {
+        UpdateWeeklyQuestTaskProgress((int)task);
+    }
+
     /// <summary>
     /// Adds progress to the current sub-quest of the weekly quest when it is of this type. data is what the move or
     /// action brings: the turn score, the words formed with their scores, the bonus squares covered ("dl tl dw tw"),
     /// or the ref id chatted with. Only one sub-quest completes per action; the caller clears QuestUpdateInProgress.
     /// </summary>
-    public static void UpdateWeeklyQuestTaskProgress(WeeklyQuests.TaskType task) {
-        UpdateWeeklyQuestTaskProgress((int)task);
-    }
-
     public static void UpdateWeeklyQuestTaskProgress(int questType, object data = null) {
         WeeklyQuest quest = WeeklyQuests.CurrentQuest;
         if (quest == null || quest.QuestCompleted || questUpdateInProgress || currentQuestSubId >= quest.Quests.Count) {
@@ -468,12 +468,12 @@ public static partial class Game {
         SendGameRequest("getReferrals", null);
     }
 
-    /// <summary>A new player tells the Facebook friends who already play; once.</summary>
     /// <summary>The Facebook friends who play, as Friends keeps them; their Facebook ids are sent.</summary>
     public static void NotifyPlayingFriends(List<Friend2> playingFriends) {
         NotifyPlayingFriends(playingFriends.ConvertAll(f => f.FbId));
     }
 
+    /// <summary>A new player tells the Facebook friends who already play; once.</summary>
     public static void NotifyPlayingFriends(List<string> fbPlayingFriends) {
         if (!notifyFriends || fbPlayingFriends == null || fbPlayingFriends.Count == 0) {
             return;
