@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -7,12 +6,6 @@ using Xunit;
 /// </summary>
 public class GameServerTests : GameRulesTest
 {
-	static void RunUntil(System.Func<bool> done)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 20);
-	}
-
 	// One device plays both parts: the first player's move goes out with the game's own sync, then the device,
 	// signed in as the opponent, fetches its open games and gets the game with that move, its turn to play.
 	[Fact]
@@ -22,12 +15,12 @@ public class GameServerTests : GameRulesTest
 		var game = NewGame("CATUUUU");
 		Place("CAT", 7, 6);
 		Assert.True(board.ApplyTurn());
-		RunUntil(() => !game.GameId.Contains("nogid"));
+		Part1World.RunUntil(() => !game.GameId.Contains("nogid"));
 		Assert.DoesNotContain("nogid", game.GameId);
 
 		UserWrapper.SyncId = Opp;
 		MultiPlayerGame.GetOpenMultiPlayerGamesData(0, true);
-		RunUntil(() => UIController.instance.mlGameList.Any(g => g != game && g.GameId == game.GameId));
+		Part1World.RunUntil(() => UIController.instance.mlGameList.Any(g => g != game && g.GameId == game.GameId));
 
 		var received = UIController.instance.mlGameList.Single(g => g.GameId == game.GameId);
 		Assert.NotSame(game, received);

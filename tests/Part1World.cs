@@ -149,7 +149,7 @@ static class Part1World
 		return ads;
 	}
 
-	/// <summary>Runs frames until the condition holds, giving real work (HTTP) real time, at most five seconds.</summary>
+	/// <summary>Runs frames until the condition holds, giving real work (HTTP) real time, at most twenty seconds.</summary>
 	public static void RunUntil(Func<bool> done)
 	{
 		var watch = System.Diagnostics.Stopwatch.StartNew();
