@@ -1,18 +1,9 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Xunit;
 
 /// <summary>What the player's moves on the board count toward: the leaderboard, the daily quests, the power-up prompts.</summary>
 public class BoardProgressTests : GameRulesTest
 {
-	private static void ForgetQuests()
-	{
-		const BindingFlags Statics = BindingFlags.NonPublic | BindingFlags.Static;
-		((Dictionary<DailyQuestType, DailyQuest>)typeof(DailyQuestsManager).GetField("dailyQuests", Statics).GetValue(null)).Clear();
-		typeof(DailyQuestsManager).GetField("localDataLoaded", Statics).SetValue(null, false);
-		typeof(DailyQuestsManager).GetField("lastDailyQuestEndTime", Statics).SetValue(null, 0L);
-	}
-
 	[Fact]
 	public void AScoredMoveRaisesTheLeaderboardScoreAndSpendsABooster()
 	{
@@ -45,7 +36,7 @@ public class BoardProgressTests : GameRulesTest
 	[Fact]
 	public void AMoveProgressesTheTileQuestAndTheSaveKeepsIt()
 	{
-		ForgetQuests();
+		DailyQuestsTests.ForgetQuests();
 		QuestsWrapper.CurrQuestsDict = new Dictionary<string, QuestConfigData>
 		{
 			["games"] = new QuestConfigData { Id = "games", QuestType = "dailyWarsStartGame", BucketId = 125, Params = "2", Reward = 1f, Desc = "%value%" },
@@ -63,13 +54,13 @@ public class BoardProgressTests : GameRulesTest
 			Assert.Equal(10, Game.CurrentWeeklyTotalPointsScored);
 			Assert.Equal(1, Game.DwPlacedToday);   // the centre square
 			UIController.instance.SaveAll();   // what the app does when it pauses
-			ForgetQuests();
+			DailyQuestsTests.ForgetQuests();
 			Assert.Equal(3, DailyQuestsManager.GetCurrentDailyQuests()[DailyQuestType.dailyWarsPlayTiles].curProgress);
 		}
 		finally
 		{
 			QuestsWrapper.CurrQuestsDict = new Dictionary<string, QuestConfigData>();
-			ForgetQuests();
+			DailyQuestsTests.ForgetQuests();
 		}
 	}
 

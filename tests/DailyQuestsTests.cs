@@ -21,7 +21,7 @@ public class DailyQuestsTests : GameTest
 	}
 
 	/// <summary>As at a fresh start: nothing loaded yet, nothing held in memory.</summary>
-	private static void ForgetQuests()
+	internal static void ForgetQuests()
 	{
 		((Dictionary<DailyQuestType, DailyQuest>)typeof(DailyQuestsManager).GetField("dailyQuests", Statics).GetValue(null)).Clear();
 		typeof(DailyQuestsManager).GetField("localDataLoaded", Statics).SetValue(null, false);
