@@ -11,17 +11,6 @@ namespace UnityEngine
 
         public override void Post(SendOrPostCallback d, object state) { lock (posted) posted.Enqueue((d, state)); }
 
-        /// <summary>Runs d at once on the frame thread; from another thread, waits until a frame has run it.</summary>
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Current == this) { d(state); return; }
-            using (var done = new ManualResetEventSlim())
-            {
-                Post(s => { try { d(s); } finally { done.Set(); } }, state);
-                done.Wait();
-            }
-        }
-
         /// <summary>The work posted before this call, taken off the queue; work it posts waits for the next frame.</summary>
         internal (SendOrPostCallback callback, object state)[] Take()
         {
