@@ -140,6 +140,8 @@ public static class Program
         ui.eventSystem = eventSystem;
         ui.homeCanvas = Child("HomeCanvas", mainCanvas);
         ui.loadingIconScreen = Child("LoadingIconScreen", mainCanvas, false);
+        Add<WELREREN.WELRERENImage>(ui.loadingIconScreen);
+        Add<WELREREN.WELRERENGradient>(ui.loadingIconScreen);
         ui.loadingAnimationPanel = Child("LoadingAnimationPanel", mainCanvas, false);
         ui.notifPanel = Child("NotifPanel", mainCanvas);
         ui.notifPanelComp = (NotifPanel)Prefabs.Blank(ui.notifPanel, typeof(NotifPanel));
