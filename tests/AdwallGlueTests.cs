@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 13: the ad wall glue the native module calls back by name (UIController.UpdateQuestStautusForAdwall).
+// The ad wall glue the native module calls back by name (UIController.UpdateQuestStautusForAdwall).
 public class AdwallGlueTests : Part5Test
 {
 	private const string Quest = "{\"qt\":\"installGame\",\"pa\":\"com.other.game\",\"re\":1,\"gh\":{0},\"b\":1,\"p\":1,\"cg\":1,\"d\":\"Install\"}";

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-// Survey part 4, job 30 (best-match list behind the carousel): slots the server's players leave
+// The best-match list behind the carousel: slots the server's players leave
 // free are filled with numbered bots, never the bare smart bot "%BOT%".
 public class BestMatchBotFillTests : Part5Test
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Survey part 4, job 29: the board's play-button animation after a move shrinks the fill, shows
+// The board's play-button animation after a move shrinks the fill, shows
 // the tick, and gives the button back only when the whole sequence has run.
 public class BoardAnimationTests : Part1Test
 {

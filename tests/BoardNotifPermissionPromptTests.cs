@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Survey part 4, job 17: the board's notification-permission prompt is offered only in games
+// The board's notification-permission prompt is offered only in games
 // against people, and showing it starts its cooldown.
 public class BoardNotifPermissionPromptTests : GameRulesTest
 {

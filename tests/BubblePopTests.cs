@@ -2,7 +2,7 @@ using System.Collections;
 using System.Reflection;
 using Xunit;
 
-/// <summary>Job 17 (part 1): the cross-promo "bubble" popups and their daily limits.</summary>
+/// <summary>The cross-promo "bubble" popups and their daily limits.</summary>
 public class BubblePopTests : Part3Test, System.IDisposable
 {
 	public new void Dispose()

@@ -80,7 +80,7 @@ public class ChatTests : GameTest
 	}
 }
 
-/// <summary>Job 24: the chat as the board's chat button opens it over the board, two messages typed and sent.</summary>
+/// <summary>The chat as the board's chat button opens it over the board, two messages typed and sent.</summary>
 public class ChatScreenTests : GameRulesTest
 {
 	// The chat popup's prefab: each part a child carrying the part's component, and a bubble prefab.

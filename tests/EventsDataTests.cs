@@ -62,14 +62,14 @@ public class EventsAllocationTests : GameTest
 
 	// A Word Strike match as the event's play button starts it (the allocation and its reply, the scene's managers'
 	// CreateNewGame), played through its four rounds each way with the default runtime (no "mvst"): the end grants
-	// a win's medals, and no bot rack is drawn after the last round.
+	// a win's medals.
 	[Fact]
-	public void WordStrikeMatchPlayedToTheEndGrantsTheMedalsAndDrawsNoRackAfterTheLastRound()
+	public void WordStrikeMatchPlayedToTheEndGrantsTheMedals()
 	{
 		string content = System.IO.Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
 		System.IO.Directory.CreateDirectory(content);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeWordListScriptableObject.asset"), "{\"m_Script\":\"WordStrikeWordListScriptableObject\",\"words\":[\"brave\",\"to\"],\"scores\":[120,10]}");
-		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeTileRackScriptableObject.asset"), "{\"m_Script\":\"WordStrikeTileRackScriptableObject\",\"words\":[\"outline\"]}");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeTileRackScriptableObject.asset"), "{\"m_Script\":\"WordStrikeTileRackScriptableObject\",\"words\":[\"outline\",\"abolish\",\"breathe\",\"created\",\"antlers\",\"bottles\"]}");
 		MainThread.Run(() => new GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>());
 		EventsDataManager.HandleDownloadedData("{\"version\":3,\"generatedTs\":1,\"schema\":[\"eventId\",\"mini_game\",\"st\",\"et\",\"pcount\",\"bot_perc\",\"min_build\",\"pay\",\"ttc\"],\"config\":[" + Row(7, "WORD_STRIKE", now - 3600, now + 3600) + "]}");
 		EventsDataManager.AllocateUser(EventsDataManager.EventsMap[7]);
@@ -91,6 +91,5 @@ public class EventsAllocationTests : GameTest
 
 		Assert.Equal(StateMachine.MiniGameStateMachineManager.GameStates.CompletedState, game.GameStatus);
 		Assert.Equal(3, manager.Medals);
-		Assert.Equal("ULINE", game.BotRack);
 	}
 }

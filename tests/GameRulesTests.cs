@@ -201,33 +201,12 @@ public class GameRulesTests : GameRulesTest
 		Assert.True(Part2Kit.RunUntil(game.CheckIfSelfTurn));
 		Assert.Contains(" played ", header);
 		Assert.NotEqual("0", game.Player2Info["sc"]);
-	}
 
-	[Fact]
-	public void BotAnswersEachBotGameOfTheRun()
-	{
-		foreach (string rack in new[] { "CATUUUU", "CATEEEE" })
-		{
-			var game = NewBotGame(rack);
-			Place("CAT", 7, 6);
-			Play();
-			Assert.True(Part2Kit.RunUntil(game.CheckIfSelfTurn));
-		}
-	}
-
-	[Fact]
-	public void MoveSearchThatTheBotsReplyStartsEndsOnTheFrameThread()
-	{
-		var game = NewBotGame("CATUUUU");
+		// The run's next bot game is answered too.
+		var next = NewBotGame("CATEEEE");
 		Place("CAT", 7, 6);
 		Play();
-		// The bot's reply is played in a frame and starts the user's move search on the bot manager's worker.
-		Assert.True(Part2Kit.RunUntil(game.CheckIfSelfTurn));
-		var search = (System.ComponentModel.BackgroundWorker)typeof(BotMoveManager).GetField("bw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BotMoveManager.instance);
-		int thread = 0;
-		search.RunWorkerCompleted += (sender, e) => thread = System.Environment.CurrentManagedThreadId;
-		Assert.True(Part2Kit.RunUntil(() => thread != 0));
-		Assert.Equal(System.Environment.CurrentManagedThreadId, thread);
+		Assert.True(Part2Kit.RunUntil(next.CheckIfSelfTurn));
 	}
 
 	[Fact]

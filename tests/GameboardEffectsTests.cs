@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J20 (part 5): gameboard effects that carry logic, the special-bingo word panel.</summary>
+/// <summary>Gameboard effects that carry logic, the special-bingo word panel.</summary>
 public class GameboardEffectsTests : Part1Test
 {
 	[Fact]

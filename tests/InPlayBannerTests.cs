@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Survey part 4, job 18: the in-play banner (UIController.ShowInPlayNotif -> NotifPanel) slides in
+// The in-play banner (UIController.ShowInPlayNotif -> NotifPanel) slides in
 // with its message, answers a tap once, and slides back out after its time.
 public class InPlayBannerTests : Part1Test
 {

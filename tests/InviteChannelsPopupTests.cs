@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Survey part 4, job 20: the invite-channels popup (MysteryBoxDescPopup) surfaces from the home
+// The invite-channels popup (MysteryBoxDescPopup) surfaces from the home
 // popup table once the player has played enough turns, then only after its cooldown and a further
 // run of turns.
 public class InviteChannelsPopupTests : AppShellTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-// Survey part 4, job 28: the popup that offers ad-free days for an invite, shown from the board's
+// The popup that offers ad-free days for an invite, shown from the board's
 // popup table when the ad count is reached and its cooldown has passed.
 public class NoAdsInvitePopupTests : AppShellTest
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Survey part 4, job 14: the day-0 onboarding screen starts the tutorial sequence when its five
+// The day-0 onboarding screen starts the tutorial sequence when its five
 // second bar fills; a player who has played before goes to the login screen instead.
 public class OnboardingScreenTests : Part1Test, System.IDisposable
 {

@@ -17,7 +17,7 @@ public static class Part5Fixture
 	}
 
 	/// <summary>The scene's UIController as the game reads it through instance, with the network up; its Awake
-	/// (the whole login start) is not run: issue 13's tests cover that.</summary>
+	/// (the whole login start) is not run: StartTests runs it.</summary>
 	public static UIController UIController()
 	{
 		// A fresh scene: only its own objects listen for economy refreshes, not those of scenes torn down before.

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Job 4: the pause/resume lifecycle (UIController.OnApplicationPause, called by the engine).
+// The pause/resume lifecycle (UIController.OnApplicationPause, called by the engine).
 public class PauseLifecycleTests : AppShellTest
 {
 	private static void Pause(UIController ui, bool pause) =>

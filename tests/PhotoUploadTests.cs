@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-// Job 9: the profile photo upload (UIController.uploadPhotoToServer, then UploadPhoto).
+// The profile photo upload (UIController.uploadPhotoToServer, then UploadPhoto).
 public class PhotoUploadTests : Part1Test
 {
 	[Fact]

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Survey part 4, job 23: power-up prompts the player keeps closing without a tap move the player
+// Power-up prompts the player keeps closing without a tap move the player
 // to a lower prompt frequency, a tap restarts the count, and the game's save keeps the state in its file.
 public class PowerupPromptRulesTests : GameRulesTest, System.IDisposable
 {

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Survey part 4, job 16: the GDPR/CCPA consent popup the home popup table opens while consent is
+// The GDPR/CCPA consent popup the home popup table opens while consent is
 // owed; accepting records consent and closes it, the back button does not.
 public class PrivacyConsentPopupTests : AppShellTest
 {

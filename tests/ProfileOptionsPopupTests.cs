@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Survey part 4, job 10: the options popup of a profile (UIController.ShowChatOptionsPanel) offers
+// The options popup of a profile (UIController.ShowChatOptionsPanel) offers
 // blocking on someone else's profile and the account options on one's own.
 public class ProfileOptionsPopupTests : AppShellTest
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Survey part 4, job 9: the profile share card fills its stats when it opens.
+// The profile share card fills its stats when it opens.
 public class ProfileShareCardTests : Part1Test, System.IDisposable
 {
 	private readonly int won = Game.WinValue, lost = Game.LossValue, best = Game.BestWordScore, high = Game.HighestScore;

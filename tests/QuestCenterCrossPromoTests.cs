@@ -5,7 +5,7 @@ using WELREREN;
 using Xunit;
 using static Quests;
 
-/// <summary>Part 1 job 18 / part 5 J5: another game's install quest in the quest popup's cross-promo panel.</summary>
+/// <summary>Another game's install quest in the quest popup's cross-promo panel.</summary>
 public class QuestCenterCrossPromoTests : Part5Test
 {
 	protected override void CleanUp()

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-/// <summary>Part 5 J8: where the solo series hides the owl, and the rounds of a catch-the-owl game on the board.</summary>
+/// <summary>Where the solo series hides the owl, and the rounds of a catch-the-owl game on the board.</summary>
 public class SoloOwlTests : GameRulesTest
 {
 	[Fact]

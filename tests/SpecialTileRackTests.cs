@@ -4,7 +4,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-// Job 22: the "watch to earn" special tile rack popup (W2ETileRackGameAccept) over the classic board.
+// The "watch to earn" special tile rack popup (W2ETileRackGameAccept) over the classic board.
 public class SpecialTileRackTests : AppShellTest
 {
 	private readonly int cash = Economy.TotalCash;

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using WELREREN;
 using Xunit;
 
-/// <summary>Part 5 J10: the spell-test game screen, tiles tapped into the answer slots and the Play check.</summary>
+/// <summary>The spell-test game screen, tiles tapped into the answer slots and the Play check.</summary>
 public class SpellTestScreenTests : AppShellTest
 {
 	private static T Ui<T>(GameObject parent, string name) where T : Component => AppShellTestScene.Child(parent, name).AddComponent<T>();

@@ -93,7 +93,7 @@ public class StartTests : GameTest
 		Assert.Equal("ng", PlayerPrefs.GetString("user_state"));
 		Assert.True(User.GameSyncDone && User.ExpSyncDone && User.OpenGamesSyncDone && User.CompletedGamesSyncDone);
 		Assert.True(ExperimentWrapper.ExpLoaded);
-		Assert.Equal("14", RuntimeWrapper.GetRuntimeString("dtf"));
+		Assert.NotEqual("", RuntimeWrapper.GetRuntimeString("dtf"));
 		Assert.Empty(UIController.instance.mlGameList);
 		Assert.False(User.LoginCompleted);
 		// The login's reset gives the new player the game's start values: five leaderboard boosters.

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 3: the periodic sync loop (UIController.attemptSyncs, every 10 s): the tick-modulo tasks.
+// The periodic sync loop (UIController.attemptSyncs, every 10 s): the tick-modulo tasks.
 public class SyncLoopTests : AppShellTest
 {
 	private readonly int tickets = Economy.Tickets;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 24: the unique words popup (UniqueWordsFormedPopup) opened from the profile.
+// The unique words popup (UniqueWordsFormedPopup) opened from the profile.
 public class UniqueWordsPopupTests : Part1Test
 {
 	private static GameObject Tile()

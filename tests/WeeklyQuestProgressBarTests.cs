@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Survey part 4, job 24: the weekly-quest progress bar of the quest screen fills to the current
+// The weekly-quest progress bar of the quest screen fills to the current
 // sub-quest's share and marks each level done, in progress or locked.
 public class WeeklyQuestProgressBarTests : Part5Test
 {

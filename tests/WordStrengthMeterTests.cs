@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Job 23: the word strength meter on the classic board (WordStrengthMeterPanel).
+// The word strength meter on the classic board (WordStrengthMeterPanel).
 public class WordStrengthMeterTests : Part1Test
 {
 	// The panel as the board prefab holds it: a header, and a meter whose second child holds 20 blocks.

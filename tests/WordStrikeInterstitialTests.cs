@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Job 37: the Word Strike interstitial rules (WSAdsManager.CheckAndShowInterstitial).
+// The Word Strike interstitial rules (WSAdsManager.CheckAndShowInterstitial).
 public class WordStrikeInterstitialTests : Part1Test
 {
 	[Theory]

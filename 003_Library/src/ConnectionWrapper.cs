@@ -235,8 +235,8 @@ public class ConnectionWrapper : MonoBehaviour
     }
 
     /// <summary>
-    /// requestFinished is a shared field: overlapping requests overwrite its value. Whether a
-    /// request failed is kept per request, so one request's failure never drops another's reply.
+    /// requestFinished is a shared field: overlapping requests overwrite its value.
+    /// requestErrorOccurred is this request's own.
     /// </summary>
     public IEnumerator PostRequest(string reqUrl, JSONObject jObj, bool canShowError, int objectListIndex, long currentTs, string encryptedBodyString)
     {

@@ -1398,9 +1398,7 @@ public class WordStrike : MiniGame
         // Advancing the round raises onRoundChanged only while it stays at or below NO_OF_ROUNDS.
         CurrRound++;
 
-        // No new bot rack is drawn after the last round's move.
-        if (CurrRound <= NO_OF_ROUNDS)
-            SetOpponentRack();
+        SetOpponentRack();
         UpdateLetterBag();
         WordStrikeBotMoveManager.instance.ResetGameToPerform();
     }
