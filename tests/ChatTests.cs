@@ -95,6 +95,14 @@ public class ChatScreenTests : GameRulesTest
 		chat.chatPrefab = bubble;
 	}
 
+	// The screen manager with a screen on show, over which the popup given opens.
+	private static void Screens(System.Type popup, System.Action<System.Type, GameObject> build)
+	{
+		var screens = AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), popup }, build);
+		AppShellTestScene.Set(screens, "popupCanvas", new GameObject("PopupCanvas", typeof(RectTransform)).transform);
+		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+	}
+
 	private static T Parts<T>(T target, params string[] fields) where T : Component
 	{
 		foreach (var name in fields)
@@ -116,10 +124,8 @@ public class ChatScreenTests : GameRulesTest
 		UIController.instance.networkAvailable = true;
 		UIController.instance.eventSystem = new GameObject("EventSystem");
 		FirebaseDB.InitializeDBRefs();
-		var screens = AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), typeof(ChatScreen) }, Prefab);
-		AppShellTestScene.Set(screens, "popupCanvas", new GameObject("PopupCanvas", typeof(RectTransform)).transform);
+		Screens(typeof(ChatScreen), Prefab);
 		Part5Fixture.Sound();
-		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
 		Object.FindObjectOfType<GameBoardTopHUD>().ChatButtonClicked();
 		FrameLoop.Run(30);
 
@@ -131,5 +137,23 @@ public class ChatScreenTests : GameRulesTest
 
 		Assert.Equal(2, ((Dictionary<string, object>)Part2Kit.DatabaseNode("chats/chat_st/" + Opp)).Count);
 		Assert.True(Game.DidChatWithUserThisWeek(Opp, true));   // the quest center's chat count
+	}
+
+	[Fact]
+	public void OpponentBlockedFromTheChatIsBlockedOnTheServer()
+	{
+		using var server = new GameServer.Server(Constants.GAME_SERVER);
+		NewGame("CATSXYZ");
+		UIController.instance.networkAvailable = true;
+		Screens(typeof(BlockPanel), (type, go) => Prefabs.Blank(go, type));
+		// The chat options' block opens the panel on the opponent's profile; its confirm is the handler the prefab wires.
+		PSScreenManager.ShowPopupImmediate<BlockPanel>(new ProfileData(Opp) { Name = "Opponent" }).ConfirmButtonClicked();
+		Assert.Contains(Opp, Game.BlockedRefids);
+
+		// The opponent's device saves its profile; the server's reply names who blocks it.
+		UserWrapper.SyncId = Opp;
+		Game.syncToServer(true);
+		Part1World.RunUntil(() => Game.BlockedByRefids.Contains(Me));
+		Assert.Contains(Me, Game.BlockedByRefids);
 	}
 }

@@ -440,13 +440,13 @@ public partial class GameController
     }
 
     /// <summary>
-    /// Blocks the opponent of the game on the board.
+    /// Blocks the opponent of the game on the board, on the device and with the game server.
     /// </summary>
     public void BlockUser()
     {
         if (currentGame == null)
             return;
-        Game.AddBlockedRefid(currentGame.GetOpponentRefId());
+        Game.BlockOrUnblockUser(currentGame.GetOpponentRefId(), true);
         updateIngameUnreadCount(currentGame.GetOpponentRefId());
     }
 

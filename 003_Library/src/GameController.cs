@@ -227,7 +227,7 @@ public partial class GameController : MonoBehaviour
 
     public static void BlockUser(string refId, Transform parent)
     {
-        Game.AddBlockedRefid(refId);
+        Game.BlockOrUnblockUser(refId, true);
         if (data != null)
             data.updateIngameUnreadCount(refId);
     }
