@@ -156,4 +156,16 @@ public class ChatScreenTests : GameRulesTest
 		Part1World.RunUntil(() => Game.BlockedByRefids.Contains(Me));
 		Assert.Contains(Me, Game.BlockedByRefids);
 	}
+
+	[Fact]
+	public void QuickChatRepliesAreOfferedOnceAMoveAgainstAPersonIsPlayed()
+	{
+		NewGame("CATSXYZ");
+		Place("CAT", 7, 6);
+		Assert.False(board.chatSuggestionsBox.activeSelf);
+
+		Play();
+
+		Assert.True(board.chatSuggestionsBox.activeSelf);
+	}
 }

@@ -135,7 +135,7 @@ public partial class GameController
 
     /// <summary>
     /// After the user's turn: the game ends, or the turn passes to the opponent, whose reply a bot
-    /// computes and plays.
+    /// computes and plays; quick chat replies are then offered.
     /// </summary>
     private void AfterTurnPlayed(MultiPlayerGame game)
     {
@@ -145,6 +145,7 @@ public partial class GameController
         if (!game.GameOver && CheckForGameOver(game))
             GameOver(game);
         SwitchPlayer(false);
+        CheckAndShowChatSuggestionsPopupVar1(justHideView: false);
     }
 
     public void SetLastTurnStatus(MultiPlayerGame game)

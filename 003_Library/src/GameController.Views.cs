@@ -459,11 +459,11 @@ public partial class GameController
     }
 
     /// <summary>
-    /// Offers quick chat replies after a turn in a game with a person; justHideView only hides them.
+    /// Offers quick chat replies after a turn in a game with a person, and again once a view over them has just been hidden.
     /// </summary>
     public void CheckAndShowChatSuggestionsPopupVar1(bool justHideView)
     {
-        bool show = !justHideView && CanShowChatSuggestionsVar1() && turnPlayedOnGameboard && !paused && !chatSuggestionClicked;
+        bool show = CanShowChatSuggestionsVar1() && turnPlayedOnGameboard && !paused && !chatSuggestionClicked;
         SetActive(chatSuggestionsBox, show);
     }
 
