@@ -66,6 +66,10 @@ public class EventsAllocationTests : GameTest
 	[Fact]
 	public void WordStrikeMatchPlayedToTheEndGrantsTheMedalsAndDrawsNoRackAfterTheLastRound()
 	{
+		// The Word Strike screens as the host builds them: the match opens its start screen and ends on the game-over popup.
+		AppShellTestScene.StartScreenManager(new[] { typeof(WSGameStartScreen), typeof(WSGameOverScreen) }, (type, go) => Prefabs.Blank(go, type));
+		new GameObject("LoadImage").AddComponent<LoadImage>();
+		AppShellTestScene.Bundle("popupassetbundle");
 		string content = System.IO.Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
 		System.IO.Directory.CreateDirectory(content);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(content, "WordStrikeWordListScriptableObject.asset"), "{\"m_Script\":\"WordStrikeWordListScriptableObject\",\"words\":[\"brave\",\"to\"],\"scores\":[120,10]}");
@@ -90,6 +94,7 @@ public class EventsAllocationTests : GameTest
 		}
 
 		Assert.Equal(StateMachine.MiniGameStateMachineManager.GameStates.CompletedState, game.GameStatus);
+		Assert.Equal(manager.Medals.ToString(), EventsDataManager.EventDataMap[7].EncodedDataJson.GetField("Medals").str);
 		Assert.Equal(3, manager.Medals);
 		Assert.Equal("ULINE", game.BotRack);
 	}
