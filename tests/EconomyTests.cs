@@ -89,4 +89,18 @@ public class EconomyTests : GameTest, System.IDisposable
 		Economy.RewardInitialCash();
 		Assert.Equal(Economy.CASH_START_VALUE, Economy.TotalCash);
 	}
+
+	[Fact]
+	public void CoinsAndTicketsAreSavedWithTheGameDataForTheNextStart()
+	{
+		UserWrapper.SyncId = "wallet-user";
+		LoadWallet(70, 2, 0);
+		Economy.AddCash(10);
+		Game.SaveGameData();
+		LoadWallet(0, 0, 0);
+
+		Assert.True(Game.LoadGameData());
+		Assert.Equal(80, Economy.TotalCash);
+		Assert.Equal(2, Economy.Tickets);
+	}
 }

@@ -28,7 +28,7 @@ public static partial class Game {
                 || (f.FieldType.IsGenericType && typeof(IEnumerable).IsAssignableFrom(f.FieldType))));
     }
 
-    /// <summary>Writes the player's game data (every stored value of this class) to the local file.</summary>
+    /// <summary>Writes the player's game data (every stored value of this class, and the coins and tickets) to the local file.</summary>
     public static void SaveGameData() {
         if (string.IsNullOrEmpty(UserWrapper.SyncId)) {
             return;
@@ -41,6 +41,7 @@ public static partial class Game {
             data[f.Name] = f.GetValue(null);
         }
         data["refid"] = UserWrapper.SyncId;
+        data["economy"] = Economy.AddTempEconomyFields(Economy.AddEconomyFields(new JSONObject())).Print();
         Util.WriteTextToFile(GAME_DATA_FILENAME, JsonConvert.SerializeObject(data));
     }
 
@@ -60,6 +61,9 @@ public static partial class Game {
                 if (data.TryGetValue(f.Name, out var value)) {
                     f.SetValue(null, value.ToObject(f.FieldType));
                 }
+            }
+            if (data.TryGetValue("economy", out var economy)) {
+                Economy.Load(new JSONObject((string)economy));
             }
         }
         catch (Exception e) {
