@@ -1,8 +1,9 @@
 // Stands in for the game's servers: the players who log in and what the servers keep for them (profile, experiments,
-// friends, blocks, inventory, subscription, quest progress, message-center tokens, leaderboard and event buckets),
-// and the handlers of every controller but mpgame.
+// friends, blocks, inventory, subscription, quest progress, message-center tokens, leaderboard and event buckets,
+// requests from other games, the account chosen of two), and the handlers of every controller but mpgame.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace GameServer
@@ -35,20 +36,24 @@ namespace GameServer
 		readonly Dictionary<string, List<string>> buckets = new Dictionary<string, List<string>>();
 		readonly Dictionary<string, int> eventScores = new Dictionary<string, int>();
 		readonly Dictionary<string, string> crossGameProgress = new Dictionary<string, string>();
+		readonly Dictionary<string, string> syncIds = new Dictionary<string, string>(); // an id a player left -> the one it chose
+		readonly Dictionary<string, string> requests = new Dictionary<string, string>(); // advertiser id -> its requests, as its game last sent them
 
 		Dictionary<string, Func<JSONObject, JSONObject>> Handlers() => new Dictionary<string, Func<JSONObject, JSONObject>>
 		{
-			{ "user/login2", Login }, { "user/dailyPing2", d => Reply("user", UserLine(Me(d), Now)) },
-			{ "ip/privacy", d => Reply("v", "1", "p", "") }, // no country is known here, so no privacy law applies
-			{ "requests/getRequestsData", d => Reply("r", "{}") }, // requests come from other games: none here
+			{ "user/login2", Login }, { "user/dailyPing2", d => Reply("user", UserLine(Me(d), Now)) }, { "user/updateSyncId", UpdateSyncId },
+			{ "ip/privacy", d => Reply("v", Setting("privacy_version"), "p", Setting("privacy_law")) },
+			{ "requests/getRequestsData", d => Reply("r", Nested(requests.TryGetValue(Str(d, "receiverAdId"), out var sent) ? Reply("o", sent) : Obj())) },
+			{ "requests/updateRequests", d => { requests[Str(d, "receiverAdId")] = Str(d, "oldRequestList"); return null; } },
 			{ "game/getTime", d => Reply("st", Now.ToString()) }, { "game/save", SaveProfile }, { "game/findOldUser", FindOldUser },
 			{ "game/randomPlayers5", RandomPlayers }, { "game/getOnlineStatus", OnlineStatus }, { "game/getSingleOnlineStatus", SingleOnlineStatus },
 			{ "game/getImportantFieldsProfile", d => Reply("profiles", string.Join(",", Known(Str(d, "rids")).Select(p => p.Id + ":" + p.LastSeen))) },
 			{ "game/getPlayerStatus2", d => Reply("plArr", string.Join(",", Known(Str(d, "refids")).Select(p => p.Id + ":" + Clean(p.Name) + ":" + p.FbId + ":" + p.LastSeen))) },
 			{ "game/getReferrals", Referrals }, { "game/searchByUsername", SearchByUsername }, { "game/searchForLoginData", SearchForLoginData },
-			{ "game/getBotStats", BotStats }, { "game/blockOrUnblockUser", Block },
+			{ "game/getBotStats", BotStats }, { "game/blockOrUnblockUser", Block }, { "game/getUwf", UniqueWords },
+			{ "game/nudge", Push }, { "game/chatPushNotif", Push }, { "game/notifyFriends", NotifyFriends },
 			{ "exp/fetch", Experiments }, { "exp/update", d => { Me(d).UserExp = Str(d, "userExp"); return null; } },
-			{ "runtime/getRuntime", d => Reply("runtime", Nested(Reply("r", Data("runtime.txt").Trim())), "lastSync", Now.ToString()) },
+			{ "runtime/getRuntime", d => Reply("runtime", Nested(Reply("r", Entries("runtime.txt"))), "lastSync", Now.ToString()) },
 			{ "track/sync", d => Reply("lastSync", Now.ToString(), "trackId", Str(d, "tid"), "savedCount", List(Str(d, "tr"), "^").Length.ToString()) },
 			{ "friend/af", d => { Me(d).Friends.Add(Str(d, "oid")); return Reply("data", Str(d, "oid")); } },
 			{ "friend/rf", d => { Me(d).Friends.Remove(Str(d, "oid")); return Reply("data", Str(d, "oid")); } },
@@ -61,7 +66,7 @@ namespace GameServer
 			{ "mgEvents/fetchAndUpdateMgEventPlayers", EventPlayers },
 			{ "mgEvents/updateMgEventScore", d => { eventScores[Me(d).Id + "/" + Str(d, "eventId")] = (int)Long(d, "score"); return null; } },
 			{ "wotd/fetchWotdData", WordsOfTheDay },
-			{ "quests/checkVersion", d => Reply("v", "1") }, { "quests/getDollar", d => Reply("d", "100") }, // a dollar's worth of coins, a setting
+			{ "quests/checkVersion", d => Reply("v", Setting("quests_version")) }, { "quests/getDollar", d => Reply("d", Setting("dollar_value")) },
 			{ "quests/getInGameProgress", InGameProgress }, { "quests/updateInGameProgress", d => { var p = Me(d); p.InGameProgress = Str(d, "progress"); p.InGameUpdate = Now; return null; } },
 			{ "quests/getCrossGameProgress", CrossGameProgress }, { "quests/updateCrossGameProgress", d => { crossGameProgress[Str(d, "advertiserId")] = Reply("i", Str(d, "advertiserId"), "q", Str(d, "progress"), "l", Now.ToString(), "agd", Str(d, "agd")).Print(); return null; } },
 			{ "subs/sync", Subscription }, { "subs/activate", d => { var p = Me(d); p.SubId = Str(d, "subId"); p.SubActive = p.SubId != ""; return null; } },
@@ -96,6 +101,8 @@ namespace GameServer
 		Player Take(string id, JSONObject d)
 		{
 			Player p;
+			string chosen;
+			if (syncIds.TryGetValue(id, out chosen)) id = chosen;
 			if (!players.TryGetValue(id, out p))
 			{
 				long created;
@@ -106,6 +113,9 @@ namespace GameServer
 		}
 
 		IEnumerable<Player> Known(string ids) => List(ids).Where(players.ContainsKey).Select(id => players[id]);
+
+		// A value the servers are set up with (server.txt: privacy, quests, coins), one "key,value" a line.
+		static string Setting(string key) => Entries("server.txt").Split(';').Select(e => e.Split(',')).Where(kv => kv[0] == key).Select(kv => kv[1]).FirstOrDefault() ?? "";
 
 		static string Clean(string s) => new string((s ?? "").Where(ch => ":,;^".IndexOf(ch) < 0).ToArray());
 
@@ -127,6 +137,15 @@ namespace GameServer
 			long lastUpdate = created ? p.Created : Math.Max(Now, p.Created + 1);
 			return Reply("reqId", Str(d, "reqId"), "xid", p.Id, "gpsid", p.Id, "user", UserLine(p, lastUpdate), "additionalInfoHash", "", "additionalUser", "",
 				"agi", "", "gi", "gi" + p.Id, "infoHash", "ih" + p.Id, "xh", "xh" + p.Id);
+		}
+
+		// A player with two accounts chose one: requests under the id it leaves (oldSyncId) are the chosen one's (newSyncId).
+		JSONObject UpdateSyncId(JSONObject d)
+		{
+			Player chosen;
+			if (!players.TryGetValue(Str(d, "newSyncId"), out chosen)) throw new Refused("no such player");
+			syncIds[Str(d, "oldSyncId")] = chosen.Id;
+			return Reply("syncId", chosen.Id);
 		}
 
 		// UserWrapper.LoadServerObj's '^' record: id, created, last update, -, sync id, -, -, email, -, name, -, gender.
@@ -234,6 +253,33 @@ namespace GameServer
 			return Reply("bs", string.Join(",", lines));
 		}
 
+		// The words the player formed in the games held (word ids, each once), compressed as the game stores them.
+		// A turn's words in "wl" are ':'-joined, turns ','-joined; a pass or swap is a negative number.
+		JSONObject UniqueWords(JSONObject d)
+		{
+			string me = Me(d).Id;
+			var ids = games.Values.Select(g => Str(g, "pid") == me ? g.GetField("pm") : Str(g, "oid") == me ? g.GetField("opm") : null).Where(m => m != null)
+				.SelectMany(m => Str(m, "wl").Split(',', ':')).Where(w => long.TryParse(w, out long id) && id > 0).Distinct();
+			return Reply("uwf", PSUtil.compressText(string.Join(",", ids)));
+		}
+
+		// A push (a nudge, a chat line) to the player push_refid names: it reaches that player's device when its game gave a push id.
+		JSONObject Push(JSONObject d)
+		{
+			Me(d);
+			Player to;
+			bool sent = players.TryGetValue(Str(d, "push_refid"), out to) && to.Stat("pushid") != "";
+			return Reply("push_refid", Str(d, "push_refid"), "sent", sent ? "true" : "false");
+		}
+
+		// A new player's Facebook friends who play (fids) are told of it: the players held under those Facebook ids.
+		JSONObject NotifyFriends(JSONObject d)
+		{
+			Player me = Me(d);
+			var fids = new HashSet<string>(List(Str(d, "fids")));
+			return Reply("rids", string.Join(",", players.Values.Where(p => p != me && fids.Contains(p.FbId)).Select(p => p.Id)));
+		}
+
 		JSONObject Block(JSONObject d)
 		{
 			Player me = Me(d);
@@ -247,27 +293,38 @@ namespace GameServer
 		JSONObject Experiments(JSONObject d)
 		{
 			Player me = Me(d);
-			string catalog = string.Join(";", Data("experiments.txt").Split('\n').Select(l => l.Trim()).Where(l => l != ""));
+			string catalog = Entries("experiments.txt");
 			return Reply("refid", me.Id, "lastUpdate", (catalog.GetHashCode() & 0xFFFFFF).ToString(), "userExp", Nested(Reply("RefId", me.Id, "Experiment", me.UserExp)), "exp", catalog);
 		}
 
 		// ----- friends -----
 
-		// Friends of the players asked about, but for the asker: friend:through whom.
+		// Friends of the players asked about, but for the asker: friend:through whom, each followed by a comma.
 		JSONObject MutualFriends(JSONObject d)
 		{
 			Player me = Me(d);
 			var asked = new HashSet<string>(List(Str(d, "rids")));
-			var pairs = Known(Str(d, "rids")).SelectMany(p => p.Friends.Where(f => f != me.Id && !asked.Contains(f)).Select(f => f + ":" + p.Id));
-			return Reply("data", string.Join(",", pairs));
+			var pairs = Known(Str(d, "rids")).SelectMany(p => p.Friends.Where(f => f != me.Id && !asked.Contains(f)).Select(f => f + ":" + p.Id + ","));
+			return Reply("data", string.Concat(pairs));
 		}
 
-		// Friends with a Facebook id: name,refid,fbid;...
+		// The players among the Facebook friends of the account the token is for: name,refid,fbid;...
 		JSONObject PsFriends(JSONObject d)
 		{
 			Player me = Me(d);
-			var friends = Known(string.Join(",", me.Friends)).Where(p => p.FbId != "").Select(p => Clean(p.Name) + "," + p.Id + "," + p.FbId);
+			var fbFriends = FacebookFriends(Str(d, "fbAccessToken"));
+			var friends = players.Values.Where(p => p != me && p.FbId != "" && fbFriends.Contains(p.FbId)).Select(p => Clean(p.Name) + "," + p.Id + "," + p.FbId);
 			return Reply("psfriends", Nested(Reply("Friends", string.Join(";", friends))));
+		}
+
+		// Facebook answers for its own tokens: here its stand-in's account (the file it signs in, FACEBOOK_ACCOUNT or the one
+		// beside it), whose friends' Facebook ids a token of that account gets.
+		static HashSet<string> FacebookFriends(string token)
+		{
+			string file = Environment.GetEnvironmentVariable("FACEBOOK_ACCOUNT") is string f && f != "" ? f : Path.Combine(AppContext.BaseDirectory, "Facebook", "account.json");
+			var account = File.Exists(file) ? new JSONObject(File.ReadAllText(file)) : Obj();
+			if (token == "" || Str(account, "token") != token) throw new Refused("invalid Facebook token");
+			return new HashSet<string>((account.GetField("friends")?.list ?? new List<JSONObject>()).Select(friend => Str(friend, "id")));
 		}
 
 		// ----- message center -----
@@ -302,10 +359,16 @@ namespace GameServer
 			return null;
 		}
 
-		// Helping uses the request and sends the asker a claim (type 1); a bot's help is sent in the bot's name.
+		// Helping uses the request and sends the asker a claim (type 1); a request already helped is not helped again. A bot's
+		// help answers no request held and is sent in the bot's name.
 		JSONObject HelpFriend(JSONObject d)
 		{
-			UseToken(Long(d, "tid"));
+			if (Str(d, "botrid") == "")
+			{
+				Token asked = tokens.FirstOrDefault(t => t.Id == Long(d, "tid"));
+				if (asked == null || asked.Used) throw new Refused("no help request " + Str(d, "tid") + " open");
+				asked.Used = true;
+			}
 			AddToken(1, Str(d, "botrid") != "" ? Str(d, "botrid") : Me(d).Id, Str(d, "srid"));
 			return null;
 		}

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -101,7 +102,7 @@ namespace GameServer
 			return Encoding.UTF8.GetBytes(encrypted ? Convert.ToBase64String(EncryptionUtil.Encrypt(reply, ts)) : reply);
 		}
 
-		/// <summary>One handler per controller/action; a reply routed as ConnectionWrapper.HandleResult routes it.</summary>
+		/// <summary>One handler per controller/action, an action without one refused; a reply routed as ConnectionWrapper.HandleResult routes it.</summary>
 		JSONObject Dispatch(JSONObject request)
 		{
 			var reply = new JSONObject();
@@ -120,7 +121,8 @@ namespace GameServer
 			{
 				if (!Signed(d)) throw new Refused("Invalid hash passed");
 				Func<JSONObject, JSONObject> handler;
-				data = handlers.TryGetValue(key, out handler) ? handler(d) ?? Obj() : Obj();
+				if (!handlers.TryGetValue(key, out handler)) throw new Refused("unknown action " + key);
+				data = handler(d) ?? Obj();
 			}
 			catch (Refused e)
 			{
@@ -201,6 +203,9 @@ namespace GameServer
 		}
 
 		static string Data(string file) => File.ReadAllText(Path.Combine(dataFolder, file));
+
+		// A data file written one entry a line, as the game reads such a list: its entries joined by ';'.
+		static string Entries(string file) => string.Join(";", Data(file).Split('\n').Select(l => l.Trim()).Where(l => l != ""));
 
 		// Dated files hold times from when they were written: moved on by whole weeks so the first entry runs now.
 		static string Current(string text)
