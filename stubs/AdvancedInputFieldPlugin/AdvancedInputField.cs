@@ -1,6 +1,6 @@
 // Stand-in for the AdvancedInputField plugin (AdvancedInputFieldPlugin): an input field that holds its
-// text and selection and fires its events, and the native keyboard manager (a desktop player has no
-// native keyboard). Nothing is drawn.
+// text and selection, takes the console's typing while selected and fires its events, and the native keyboard
+// manager (a desktop player has no native keyboard). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,6 +36,22 @@ namespace AdvancedInputFieldPlugin
         public bool Selected => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
         public virtual RectTransform TextAreaTransform => null;
         public virtual RectTransform TextContentTransform => null;
+
+        // A desktop player's keyboard is the console: while the field is selected, the characters typed go into its text (a
+        // backspace takes the last one off), and Return is the keyboard's Done: the editing ends, the field is let go and
+        // raises its end-edit event.
+        void Update()
+        {
+            if (!Selected || !interactable) return;
+            foreach (char c in Input.inputString)
+                if (c == '\r' || c == '\n')
+                {
+                    EventSystem.current.SetSelectedGameObject(null);
+                    OnEndEdit.Invoke(Text, EndEditReason.KEYBOARD_DONE);
+                    return;
+                }
+                else Text = c == '\b' ? Text.Substring(0, Math.Max(0, Text.Length - 1)) : Text + c;
+        }
 
         // Sizing and alignment follow the text renderer; with nothing drawn there is nothing to fit.
         protected virtual void UpdateSize(TextRenderer textRenderer) { }

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's built-in components (canvas, camera, animation, audio, sprites, particles, 2D physics):
-// they hold the state the game sets; nothing is drawn, played or simulated.
+// they hold the state the game sets; nothing is drawn or simulated, and an Animator plays no more than its clip's events.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -85,11 +86,48 @@ namespace UnityEngine
         public void SetTrigger(int id) => triggers.Add(id.ToString());
         public void ResetTrigger(int id) => triggers.Remove(id.ToString());
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        [NonSerialized] bool playing;
+
+        // Enabled on an active object, it plays its controller's first clip from the start, once: when the clip has run
+        // its length, each of the clip's events calls its method on the object's scripts, as Unity sends them.
+        internal override void SyncState(bool active)
+        {
+            if (!active || !enabled || playing || runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) return;
+            playing = true;
+            float start = Time.time;
+            void Step()
+            {
+                var clip = runtimeAnimatorController.animationClips[0];
+                if (!destroyed && isActiveAndEnabled && Time.time < start + clip.length) return;
+                FrameLoop.OnTweenStep -= Step;
+                playing = false;
+                if (destroyed || !isActiveAndEnabled) return;
+                foreach (var e in clip.events)
+                    foreach (var b in gameObject.GetComponents<MonoBehaviour>()) b.Send(e.functionName);
+            }
+            FrameLoop.OnTweenStep += Step;
+        }
+    }
+
+    /// <summary>The controller an Animator plays; host API: the host builds one of a prefab's clips.</summary>
+    public class RuntimeAnimatorController : Object
+    {
+        public RuntimeAnimatorController(params AnimationClip[] clips) { animationClips = clips; }
+        public AnimationClip[] animationClips { get; }
+    }
+
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
     }
 
     public sealed class AnimationClip : Object
     {
         public float length { get; set; }
+        public AnimationEvent[] events { get; private set; } = new AnimationEvent[0];
+        public void AddEvent(AnimationEvent evt) => events = events.Append(evt).ToArray();
     }
 
     public sealed class Animation : Behaviour

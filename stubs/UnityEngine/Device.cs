@@ -27,27 +27,32 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => false;
         /// <summary>True in the frame after the key was pressed.</summary>
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        /// <summary>The characters typed since the last frame (Return as a line end, a backspace as '\b').</summary>
+        public static string inputString { get; private set; } = "";
 
-        // The console's keys: the Escape key typed on the terminal the program started on; from any other input (a pipe, a file,
-        // a reader given to Console.SetIn), read on a worker thread so that a frame never waits, the ESC character a terminal sends for it.
+        // The console's keys: the Escape key and the characters typed on the terminal the program started on; from any other
+        // input (a pipe, a file, a reader given to Console.SetIn), read on a worker thread so that a frame never waits, the ESC
+        // character a terminal sends for it and the other characters.
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly ConcurrentQueue<KeyCode> pressed = new ConcurrentQueue<KeyCode>();
+        static readonly ConcurrentQueue<char> pressed = new ConcurrentQueue<char>();
         static TextReader terminal, reading;
 
         // Called by FrameLoop at the start of a frame: the keys pressed since the last frame are down in this one.
         internal static void ReadKeys()
         {
             down.Clear();
+            var typed = new System.Text.StringBuilder();
             var input = Console.In;
             terminal ??= Console.IsInputRedirected ? TextReader.Null : input;
             if (ReferenceEquals(input, terminal))
-                while (Console.KeyAvailable) { if (Console.ReadKey(true).Key == ConsoleKey.Escape) down.Add(KeyCode.Escape); }
+                while (Console.KeyAvailable) { var key = Console.ReadKey(true); if (key.Key == ConsoleKey.Escape) down.Add(KeyCode.Escape); else if (key.KeyChar != 0) typed.Append(key.KeyChar); }
             else if (!ReferenceEquals(input, reading))
             {
                 reading = input;
-                new Thread(() => { for (int c; (c = input.Read()) >= 0;) if (c == (int)KeyCode.Escape) pressed.Enqueue(KeyCode.Escape); }) { IsBackground = true }.Start();
+                new Thread(() => { for (int c; (c = input.Read()) >= 0;) pressed.Enqueue((char)c); }) { IsBackground = true }.Start();
             }
-            while (pressed.TryDequeue(out var key)) down.Add(key);
+            while (pressed.TryDequeue(out var c)) if (c == (char)KeyCode.Escape) down.Add(KeyCode.Escape); else typed.Append(c);
+            inputString = typed.ToString();
         }
     }
 
