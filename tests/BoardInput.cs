@@ -26,6 +26,10 @@ public static class Pointer
 		Under<IPointerClickHandler>(e).GetComponent<IPointerClickHandler>().OnPointerClick(e);
 	}
 
+	/// <summary>A tap on a button that no graphic lays out (the blank prefab's): the click the input module sends it.</summary>
+	public static void Press(GameObject button)
+		=> button.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(EventSystem.current));
+
 	static GameObject Under<T>(PointerEventData e)
 	{
 		var hits = new List<RaycastResult>();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -13,10 +14,12 @@ using Xunit;
 public class StartTests : GameTest
 {
 	// Loads the host's scene 0 with the host's data and runs frames until done. A process starts the game once:
-	// the store's tables, the runtime and the player of an earlier start in this process are not held against this one.
+	// the store's tables, the runtime, the player and the bottom bar of an earlier start in this process are not held
+	// against this one.
 	static string RunStart(Func<bool> done)
 	{
 		UIController.isOldUser = false;
+		typeof(UIController).GetField("InitializedBottomPanelOnce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		UserWrapper.ResetUser();
 		UserWrapper.SyncId = "";
 		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
@@ -123,6 +126,83 @@ public class StartTests : GameTest
 	[Fact]
 	public void AReturningPlayerReachesTheHomeListWithItsGamePanels()
 	{
+		string exceptions = StartAReturningPlayer();
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(UIController.isOldUser);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		var panels = MpGameList.instance.HomePanelMap;
+		Assert.NotNull(panels[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>());
+		Assert.NotNull(panels[UIController.tmList.Find(g => g.GetOpponentRefId() == "cy").GameId].GetComponent<TheirMovePanel>());
+	}
+
+	// A returning player's random game by taps: the home list's random, the opponent selector until its clip ends, the game
+	// start screen, and the board, which takes a move.
+	[Fact]
+	public void ARandomGameFromTheHomeListReachesTheBoardThroughTheSelector()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = StartAReturningPlayer();
+		Pointer.Press(UnityEngine.Object.FindObjectOfType<MpGameListV2>().transform.Find("RandomOpponentClick").gameObject);
+		exceptions += RunFrames(() => YourMove(0));
+		var game = GameController.currentGame;
+		Move(game);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.StartsWith("%BOT%_", game.GetOpponentRefId());
+		Assert.Equal(1, game.TurnCount);
+	}
+
+	// A returning player's smart bot game by taps, the bottom bar's create and the create screen's solo: after the bot's
+	// reply its popup closes as its clip ends, and the board takes the next move.
+	[Fact]
+	public void AfterTheSmartBotsReplyTheBoardTakesTheNextMove()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = StartAReturningPlayer();
+		Pointer.Press(UnityEngine.Object.FindObjectOfType<BottomButtonPanel>().transform.Find("createButton").gameObject);
+		exceptions += RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(CreateScreen)));
+		Pointer.Press(UnityEngine.Object.FindObjectOfType<CreateScreen>().transform.Find("SoloBotClicked").gameObject);
+		exceptions += RunFrames(() => YourMove(0));
+		var game = GameController.currentGame;
+		Move(game);
+		exceptions += RunFrames(() => YourMove(2));
+		Move(game);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal("%BOT%", game.GetOpponentRefId());
+		Assert.Equal(3, game.TurnCount);
+	}
+
+	// The board is up on the player's turn, free to take a move, and the game's own search has found the player's moves.
+	static bool YourMove(int turn)
+	{
+		var game = GameController.currentGame;
+		return game != null && game.TurnCount == turn && PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && !GameController.data.paused
+			&& !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == turn && game.PossibleMoves.Count > 0;
+	}
+
+	// Drags the tiles of a move the search found (one the rack's letters make without a blank) and plays it.
+	static void Move(MultiPlayerGame game)
+	{
+		var board = GameController.data;
+		int Cell(Move m, int i) => (m.X + (m.IsAcross ? 0 : i)) * game.GridDim + m.Y + (m.IsAcross ? i : 0);
+		var move = game.PossibleMoves.First(m => Enumerable.Range(0, m.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(m, i)))
+			.GroupBy(i => char.ToUpper(m.Word[i])).All(g => game.Rack.Count(c => c == g.Key) >= g.Count()));
+		for (int i = 0; i < move.Word.Length; i++)
+			if (!board.IsBoardSlotCompleted(Cell(move, i)))
+			{
+				var tile = board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == char.ToUpper(move.Word[i]).ToString() && !t.IsPlaced && !t.finished);
+				Pointer.Drag(tile.gameObject, board.BoardSlots[Cell(move, i)].transform.position);
+			}
+		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
+		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
+	}
+
+	/// <summary>Starts a returning player as the game's own saves leave one (its login, and two games, bob's move the
+	/// player's) until the home list shows; answers the exceptions logged.</summary>
+	static string StartAReturningPlayer()
+	{
 		Game.Reset();
 		UserWrapper.PsId = UserWrapper.SyncId = "ann";
 		UserWrapper.Name = "Ann Lee";
@@ -139,31 +219,29 @@ public class StartTests : GameTest
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
 		PlayerPrefs.Save();
-
-		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-
-		Assert.True(exceptions == "", exceptions);
-		Assert.True(UIController.isOldUser);
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-		var panels = MpGameList.instance.HomePanelMap;
-		Assert.NotNull(panels[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>());
-		Assert.NotNull(panels[UIController.tmList.Find(g => g.GetOpponentRefId() == "cy").GameId].GetComponent<TheirMovePanel>());
+		return RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 	}
 
-	// A new guest, with the servers' stand-in: the login screen's guest button (twice: the first shows the
-	// lose-progress warning), a name on the guest login popup, and the game's tutorial opens.
+	// A new guest, with the servers' stand-in: taps on the login screen's guest button (twice: the first shows the
+	// lose-progress warning), a name typed on the keyboard into the guest login popup, which the popup's submit takes once
+	// the typing has enabled it, and the game's tutorial opens.
 	[Fact]
 	public void WithTheServersStandInTheTutorialOpensForANewGuestWhoGivesAName()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
-		var login = UnityEngine.Object.FindObjectOfType<FbLogin>();
-		login.GuestLogin();
-		login.GuestLogin();
+		var guestButton = UnityEngine.Object.FindObjectOfType<FbLogin>().transform.Find("guestLoginButtonAndroid").gameObject;
+		Pointer.Press(guestButton);
+		Pointer.Press(guestButton);
 		exceptions += RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(AnonymousLogin)));
 		var guest = UnityEngine.Object.FindObjectOfType<AnonymousLogin>();
-		guest.inputfield.text = "Alice Smith";
-		guest.Login();
+		exceptions += RunFrames(() => guest.inputfield.Selected);
+		var keyboard = Console.In;
+		Console.SetIn(new StringReader("Alice Smith"));
+		try { exceptions += RunFrames(() => guest.inputfield.text == "Alice Smith"); }
+		finally { Console.SetIn(keyboard); }
+		Assert.True(guest.submitButton.interactable);
+		Pointer.Press(guest.submitButton.gameObject);
 		exceptions += RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 
 		Assert.True(exceptions == "", exceptions);
