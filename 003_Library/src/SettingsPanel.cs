@@ -266,7 +266,7 @@ public class SettingsPanel : PopupScreen
 		sequence.OnComplete(() => {
             // After closing, the panel is placed off screen to the right.
             panel.GetComponent<RectTransform>().offsetMin = new Vector2(OFFSET + UnityEngine.Screen.width, 0);
-            panel.GetComponent<RectTransform>().offsetMax = new Vector2(UnityEngine.Screen.width, MpGameList.instance.Screen.GetComponent<RectTransform>().offsetMax.y);
+            panel.GetComponent<RectTransform>().offsetMax = new Vector2(UnityEngine.Screen.width, panel.GetComponent<RectTransform>().offsetMax.y);
             outroCallback();
         });
 
