@@ -66,6 +66,8 @@ public class EventsAllocationTests : GameTest
 	[Fact]
 	public void WordStrikeMatchPlayedToTheEndGrantsTheMedals()
 	{
+		// A player new to Word Strike: the first match deals the tutorial's rack, which plays BRAVE.
+		Game.Reset();
 		// The Word Strike screens as the host builds them: the match opens its start screen and ends on the game-over popup.
 		AppShellTestScene.StartScreenManager(new[] { typeof(WSGameStartScreen), typeof(WSGameOverScreen) }, (type, go) => Prefabs.Blank(go, type));
 		new GameObject("LoadImage").AddComponent<LoadImage>();

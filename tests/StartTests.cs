@@ -14,9 +14,9 @@ using Xunit;
 public class StartTests : GameTest
 {
 	// Loads the host's scene 0 with the host's data and runs frames until done. A process starts the game once:
-	// the store's tables, the runtime, the player and the bottom bar of an earlier start in this process are not held
-	// against this one.
-	static string RunStart(Func<bool> done)
+	// the store's tables, the runtime, the player and the home list's bottom panel of an earlier start in this process are
+	// not held against this one.
+	internal static string RunStart(Func<bool> done)
 	{
 		UIController.isOldUser = false;
 		typeof(UIController).GetField("InitializedBottomPanelOnce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
@@ -32,7 +32,7 @@ public class StartTests : GameTest
 	}
 
 	// Runs frames until done (at most 20 s, as replies come in on their own time) and answers every exception logged.
-	static string RunFrames(Func<bool> done)
+	internal static string RunFrames(Func<bool> done)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		var console = Console.Out;
@@ -199,11 +199,18 @@ public class StartTests : GameTest
 		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
 	}
 
-	/// <summary>Starts a returning player as the game's own saves leave one (its login, and two games, bob's move the
-	/// player's) until the home list shows; answers the exceptions logged.</summary>
+	// Starts a returning player until the home list shows; answers the exceptions logged.
 	static string StartAReturningPlayer()
 	{
+		SaveReturningPlayer();
+		return RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+	}
+
+	// A returning player ann with the given turns played, saved by the game's own saves: a login and two games.
+	internal static void SaveReturningPlayer(int turns = 0)
+	{
 		Game.Reset();
+		typeof(Game).GetField("totalTurnCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, turns);
 		UserWrapper.PsId = UserWrapper.SyncId = "ann";
 		UserWrapper.Name = "Ann Lee";
 		UserWrapper.SaveUserData();
@@ -219,7 +226,6 @@ public class StartTests : GameTest
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
 		PlayerPrefs.Save();
-		return RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 	}
 
 	// A new guest, with the servers' stand-in: taps on the login screen's guest button (twice: the first shows the
