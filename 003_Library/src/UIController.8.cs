@@ -160,7 +160,8 @@ public partial class UIController : MonoBehaviour
 
     /// <summary>
     /// Moves a finished game out of the open lists into the completed lists (results or completed, by its Results
-    /// flag), drops its home panel, and saves both stores unless the caller saves later.
+    /// flag), puts a completed panel in place of its home panel while the home list is alive, and saves both stores
+    /// unless the caller saves later.
     /// </summary>
     public void UpdateGameAsCompleted(MultiPlayerGame mpGameObj, bool forceUpdate = false, bool repopulateList = true, bool save = true)
     {
@@ -191,6 +192,26 @@ public partial class UIController : MonoBehaviour
                 panel.SetActive(false);
                 Destroy(panel);
             }
+        }
+
+        bool result = grList.Contains(mpGameObj);
+        if (MpGameList.instance != null && (result || cmpList.Contains(mpGameObj)))
+        {
+            MpGameList list = MpGameList.instance;
+            GameObject container = result ? list.resultsPanelContainer : list.completedGamesPanelContainer;
+            if (container == null)
+            {
+                container = Instantiate(list.mpGameContainerPrefab, list.panelContainer.transform);
+                if (result) list.resultsPanelContainer = container;
+                else list.completedGamesPanelContainer = container;
+            }
+            GameObject panelToAdd = Instantiate(list.CompletedGamePrefab, container.transform);
+            panelToAdd.GetComponent<GamePanel>().selfGame = mpGameObj;
+            list.HomePanelMap.Add(mpGameObj.GameId, panelToAdd);
+            CompletedGamePanelV2 completedPanel = panelToAdd.GetComponent<CompletedGamePanelV2>();
+            completedPanel.selfGame = mpGameObj;
+            completedPanel.rematchCallback = list.Rematch;
+            completedPanel.init(mpGameObj, list.ContinueGame);
         }
 
         if (save)
