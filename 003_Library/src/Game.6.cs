@@ -95,9 +95,11 @@ public static partial class Game {
         series.LoadFromString(soloPlayManagerData);
     }
 
-    /// <summary>Puts every value of this class back to what it holds at start, for a logout or another user.</summary>
+    /// <summary>Puts every value of this class back to what it holds at start, for a logout or another user; the
+    /// device's last launch time, recorded at the app's start with its LAST_LAUNCH_TIME key, stays.</summary>
     public static void Reset() {
         foreach (var entry in initialValues) {
+            if (entry.Key.Name == nameof(lastLaunchTime)) continue;
             var value = entry.Value;
             // A list, set or map held at start is copied, so the start values stay as they were.
             if (value != null && !(value is string) && !entry.Key.FieldType.IsValueType) {
@@ -260,7 +262,6 @@ public static partial class Game {
             return;
         }
         bool sameDay = currentLaunchTime > 0 && PSUtil.ConvertTimestampToDateTime(currentLaunchTime).Date == PSUtil.ConvertTimestampToDateTime(now).Date;
-        lastLaunchTime = currentLaunchTime;
         currentLaunchTime = now;
         sessionCount++;
         perDaySessionCount = sameDay ? perDaySessionCount + 1 : 1;
