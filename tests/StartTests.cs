@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -13,7 +14,7 @@ using Xunit;
 public class StartTests : GameTest
 {
 	// Loads the host's scene 0 with the host's data and runs frames until done. A process starts the game once:
-	// the store's tables, the runtime and the player of an earlier start in this process are not held against this one.
+	// the store's tables, the runtime, the bottom panel and the player of an earlier start in this process are not held against this one.
 	static string RunStart(Func<bool> done)
 	{
 		UIController.isOldUser = false;
@@ -22,6 +23,7 @@ public class StartTests : GameTest
 		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
 			(table.GetValue(null) as System.Collections.IDictionary)?.Clear();
 		RuntimeWrapper.Reset();
+		Part5Fixture.SetStatic(typeof(UIController), "InitializedBottomPanelOnce", false);
 		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 		Program.RegisterScenes();
 		SceneManager.LoadScene(0);
@@ -118,27 +120,28 @@ public class StartTests : GameTest
 		Assert.Contains("Host: 1560 frames run.", log);
 	}
 
-	// A returning player (a login and two games saved by the game's own saves) opens on the home list, which makes a
-	// panel for each game: bob's move is the player's, cy waits on the player's move.
-	[Fact]
-	public void AReturningPlayerReachesTheHomeListWithItsGamePanels()
+	// A returning player, ann, as the game's own saves leave her: her login, her profile and her open games, each made
+	// by CreateNewGame against the opponent named and then set as the action given sets it.
+	static MultiPlayerGame[] SaveReturningPlayer(params (string opponent, Action<MultiPlayerGame> set)[] games)
 	{
 		Game.Reset();
 		UserWrapper.PsId = UserWrapper.SyncId = "ann";
 		UserWrapper.Name = "Ann Lee";
 		UserWrapper.SaveUserData();
-		var games = new System.Collections.Generic.List<string>();
-		foreach (var (id, myMove) in new[] { ("bob", true), ("cy", false) })
-		{
-			var game = new MultiPlayerGame();
-			game.CreateNewGame(id, "", id);
-			if (!myMove) game.LastPlayedBy = "ann";
-			games.Add(game.GetLocalMultiplayerGameObject().Print());
-		}
-		Util.WriteTextToFile("openGames2.dat", PSUtil.ConvertStringListToString(games, "[*]"));
+		var made = Array.ConvertAll(games, g => { var game = new MultiPlayerGame(); game.CreateNewGame(g.opponent, "", g.opponent); g.set(game); return game; });
+		Util.WriteTextToFile("openGames2.dat", PSUtil.ConvertStringListToString(new System.Collections.Generic.List<string>(Array.ConvertAll(made, g => g.GetLocalMultiplayerGameObject().Print())), "[*]"));
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
 		PlayerPrefs.Save();
+		return made;
+	}
+
+	// A returning player (a login and two games saved by the game's own saves) opens on the home list, which makes a
+	// panel for each game: bob's move is the player's, cy waits on the player's move.
+	[Fact]
+	public void AReturningPlayerReachesTheHomeListWithItsGamePanels()
+	{
+		SaveReturningPlayer(("bob", game => { }), ("cy", game => game.LastPlayedBy = "ann"));
 
 		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 
@@ -150,12 +153,96 @@ public class StartTests : GameTest
 		Assert.NotNull(panels[UIController.tmList.Find(g => g.GetOpponentRefId() == "cy").GameId].GetComponent<TheirMovePanel>());
 	}
 
-	// A new guest, with the servers' stand-in: the login screen's guest button (twice: the first shows the
-	// lose-progress warning), a name on the guest login popup, and the game's tutorial opens.
+	// A returning player, three turns into a bot game whose bag is empty, opens it from its panel and ends it with her
+	// last tiles: AT through the centre. Back on the home list, the finished game is on a completed panel.
 	[Fact]
-	public void WithTheServersStandInTheTutorialOpensForANewGuestWhoGivesAName()
+	public void AGameFinishedOnTheBoardIsOnACompletedPanelBackHome()
+	{
+		string id = SaveReturningPlayer(("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "AT"; game.BotRack = "QZ"; }))[0].GameId;
+		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && MpGameList.instance.HomePanelMap.ContainsKey(id));
+		((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
+		exceptions += RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0);
+		var board = GameController.data;
+		foreach (var (letter, slot) in new[] { ("A", 7 * 15 + 7), ("T", 7 * 15 + 8) })
+			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == letter && !t.IsPlaced).gameObject, board.BoardSlots[slot].transform.position);
+		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
+		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
+		Assert.True(GameController.currentGame.GameOver);
+		exceptions += Escape(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		Assert.Contains(UIController.cmpList, g => g.GameId == id);
+		Assert.NotNull(MpGameList.instance.HomePanelMap[id].GetComponent<CompletedGamePanelV2>());
+	}
+
+	// Bob's move reaches Ann, a returning player waiting on him in their game on the servers: his device sends it while
+	// her app is in the background, and the game's own check of its their-move games when she comes back, eleven
+	// minutes later (its last check of this game two days old), brings it to her list: CAT through her AT, her turn.
+	[Fact]
+	public void AMoveTheOtherPlayerSendsReachesAReturningPlayerWhenSheComesBack()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		var game = SaveReturningPlayer(("bob", g =>
+		{
+			g.GridMatrix[7, 7] = 'A';
+			g.GridMatrix[7, 8] = 'T';
+			g.TurnCount = 1;
+			g.LastPlayedBy = "ann";
+			g.GameId = Send("ann", "start", g);
+			g.LastPlayed = g.lastVerificationTime = PSUtil.GetCurrentTimestamp() - 2 * 86400;
+		}))[0];
+		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		FrameLoop.SendPause(true);
+		var bobs = game.Clone();
+		bobs.GridMatrix[7, 6] = 'C';
+		bobs.TurnCount = 2;
+		bobs.LastPlayedBy = "bob";
+		Send("bob", "updategame", bobs);
+		Game.LastPauseTime -= 11 * 60;
+		FrameLoop.SendPause(false);
+		MultiPlayerGame Mine() => UIController.instance.mlGameList.Find(g => g.GameId == game.GameId);
+		exceptions += RunFrames(() => Mine().TurnCount == 2);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal('C', Mine().GridMatrix[7, 6]);
+		Assert.True(Mine().CheckIfSelfTurn());
+		Assert.NotNull(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>());
+	}
+
+	// A player's device sends the game (as MultiPlayerGame sends it, by that player) to the servers' stand-in; the
+	// game's id on the servers.
+	static string Send(string player, string action, MultiPlayerGame game)
+	{
+		string me = UserWrapper.SyncId;
+		UserWrapper.SyncId = player;
+		game.EncodeGrid();
+		var d = game.GetMultiplayerGameObject();
+		UserWrapper.SyncId = me;
+		d.AddField("syncId", player);
+		var request = new JSONObject();
+		request.AddField("c", "mpgame");
+		request.AddField("a", action);
+		request.AddField("d", d);
+		using var http = new System.Net.Http.HttpClient();
+		var form = new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { { "data", request.Print() } });
+		string reply = http.PostAsync(Constants.GAME_SERVER, form).Result.Content.ReadAsStringAsync().Result;
+		return new JSONObject(new JSONObject(reply).GetField("d").GetField("mpGame").str.Replace("\\", "")).GetField("id").str;
+	}
+
+	// The device's back key (Escape on the console the game reads), then frames until done.
+	static string Escape(Func<bool> done)
+	{
+		var console = Console.In;
+		Console.SetIn(new StringReader("\u001b"));
+		try { return RunFrames(done); }
+		finally { Console.SetIn(console); }
+	}
+
+	// A new guest's first start, with the servers' stand-in: the login screen's guest button (twice: the first shows
+	// the lose-progress warning) and a name on the guest login popup; the exceptions logged.
+	static string NewGuestGivesAName()
+	{
 		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
 		var login = UnityEngine.Object.FindObjectOfType<FbLogin>();
 		login.GuestLogin();
@@ -164,12 +251,37 @@ public class StartTests : GameTest
 		var guest = UnityEngine.Object.FindObjectOfType<AnonymousLogin>();
 		guest.inputfield.text = "Alice Smith";
 		guest.Login();
-		exceptions += RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+		return exceptions + RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+	}
+
+	// A new guest gives a name, and the game's tutorial opens.
+	[Fact]
+	public void WithTheServersStandInTheTutorialOpensForANewGuestWhoGivesAName()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = NewGuestGivesAName();
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.Equal("Alice Smith", Game.Name);
 		Assert.True(User.LoginCompleted);
 		Assert.Equal(1, PlayerPrefs.GetInt("FTUE_MID_RESUME"));
 		Assert.False(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+	}
+
+	// The new guest leaves in the middle of the tutorial and starts the game twice more, each time leaving it again: no
+	// start begins a game for her, as only a player back after three days away gets one.
+	[Fact]
+	public void WithTheServersStandInAGuestBackMidTutorialGetsNoGameStarted()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = NewGuestGivesAName();
+		for (int start = 0; start < 2; start++)
+		{
+			FrameLoop.SendPause(true);
+			exceptions += RunStart(() => MpGameList.instance != null);
+		}
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Empty(UIController.instance.mlGameList);
 	}
 }
