@@ -81,14 +81,19 @@ public class StartTests : GameTest
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 	}
 
-	// With the servers' stand-in, the start's silent login makes a new guest: the game's login chain takes the id
-	// (user/login2), syncs the profile, experiments, runtime and game lists, and the login waits only on the name.
+	// A new guest, with the servers' stand-in. The start's silent login makes the guest: the game's login chain takes the id
+	// (user/login2), syncs the profile, experiments, runtime and game lists, and the login waits only on the name. Taps on
+	// the login screen's guest button (twice: the first shows the lose-progress warning), a name typed on the keyboard into
+	// the guest login popup, which the popup's submit takes once the typing has enabled it, and the game's tutorial opens.
+	// The guest leaves in the middle of the tutorial and starts the game twice more: no start begins a game for her, as
+	// only a player back after three days away gets one.
 	[Fact]
-	public void WithTheServersStandInTheStartLogsANewGuestIn()
+	public void WithTheServersStandInANewGuestLogsInGivesANameAndIsBackMidTutorialWithNoGameStarted()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string before = UserWrapper.PsId;
-		string exceptions = RunStart(() => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != "");
+		string exceptions = RunStart(() => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
+			&& PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.NotEqual("", UserWrapper.PsId);
@@ -101,6 +106,35 @@ public class StartTests : GameTest
 		Assert.False(User.LoginCompleted);
 		// The login's reset gives the new player the game's start values: five leaderboard boosters.
 		Assert.Equal(5, Game.BoosterCount);
+
+		var guestButton = UnityEngine.Object.FindObjectOfType<FbLogin>().transform.Find("guestLoginButtonAndroid").gameObject;
+		Pointer.Press(guestButton);
+		Pointer.Press(guestButton);
+		exceptions += RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(AnonymousLogin)));
+		var guest = UnityEngine.Object.FindObjectOfType<AnonymousLogin>();
+		exceptions += RunFrames(() => guest.inputfield.Selected);
+		var keyboard = Console.In;
+		Console.SetIn(new StringReader("Alice Smith"));
+		try { exceptions += RunFrames(() => guest.inputfield.text == "Alice Smith"); }
+		finally { Console.SetIn(keyboard); }
+		Assert.True(guest.submitButton.interactable);
+		Pointer.Press(guest.submitButton.gameObject);
+		exceptions += RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal("Alice Smith", Game.Name);
+		Assert.True(User.LoginCompleted);
+		Assert.Equal(1, PlayerPrefs.GetInt("FTUE_MID_RESUME"));
+		Assert.False(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+
+		for (int start = 0; start < 2; start++)
+		{
+			FrameLoop.SendPause(true);
+			exceptions += RunStart(() => MpGameList.instance != null);
+		}
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Empty(UIController.instance.mlGameList);
 	}
 
 	// A new player's first start in a process of its own (the class data as a new process holds it), run past the
@@ -206,54 +240,108 @@ public class StartTests : GameTest
 		return RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 	}
 
-	// A returning player ann with the given turns played, saved by the game's own saves: a login and two games.
-	internal static void SaveReturningPlayer(int turns = 0)
+	// A returning player, ann, with the given turns played, as the game's own saves leave her: her login, her profile and
+	// her open games, each made by CreateNewGame against the opponent named and then set as the action given sets it
+	// (by default two: bob's move is hers, cy waits on her).
+	internal static MultiPlayerGame[] SaveReturningPlayer(int turns = 0, params (string opponent, Action<MultiPlayerGame> set)[] games)
 	{
+		if (games.Length == 0) games = new (string, Action<MultiPlayerGame>)[] { ("bob", game => { }), ("cy", game => game.LastPlayedBy = "ann") };
 		Game.Reset();
 		typeof(Game).GetField("totalTurnCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, turns);
 		UserWrapper.PsId = UserWrapper.SyncId = "ann";
 		UserWrapper.Name = "Ann Lee";
 		UserWrapper.SaveUserData();
-		var games = new System.Collections.Generic.List<string>();
-		foreach (var (id, myMove) in new[] { ("bob", true), ("cy", false) })
-		{
-			var game = new MultiPlayerGame();
-			game.CreateNewGame(id, "", id);
-			if (!myMove) game.LastPlayedBy = "ann";
-			games.Add(game.GetLocalMultiplayerGameObject().Print());
-		}
-		Util.WriteTextToFile("openGames2.dat", PSUtil.ConvertStringListToString(games, "[*]"));
+		var made = Array.ConvertAll(games, g => { var game = new MultiPlayerGame(); game.CreateNewGame(g.opponent, "", g.opponent); g.set(game); return game; });
+		Util.WriteTextToFile("openGames2.dat", PSUtil.ConvertStringListToString(new System.Collections.Generic.List<string>(Array.ConvertAll(made, g => g.GetLocalMultiplayerGameObject().Print())), "[*]"));
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
 		PlayerPrefs.Save();
+		return made;
 	}
 
-	// A new guest, with the servers' stand-in: taps on the login screen's guest button (twice: the first shows the
-	// lose-progress warning), a name typed on the keyboard into the guest login popup, which the popup's submit takes once
-	// the typing has enabled it, and the game's tutorial opens.
+	// A returning player, three turns into a bot game whose bag is empty, opens it from its panel and ends it with her
+	// last tiles: AT through the centre. Back on the home list, the finished game is on a completed panel.
 	[Fact]
-	public void WithTheServersStandInTheTutorialOpensForANewGuestWhoGivesAName()
+	public void AGameFinishedOnTheBoardIsOnACompletedPanelBackHome()
 	{
-		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
-		var guestButton = UnityEngine.Object.FindObjectOfType<FbLogin>().transform.Find("guestLoginButtonAndroid").gameObject;
-		Pointer.Press(guestButton);
-		Pointer.Press(guestButton);
-		exceptions += RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(AnonymousLogin)));
-		var guest = UnityEngine.Object.FindObjectOfType<AnonymousLogin>();
-		exceptions += RunFrames(() => guest.inputfield.Selected);
-		var keyboard = Console.In;
-		Console.SetIn(new StringReader("Alice Smith"));
-		try { exceptions += RunFrames(() => guest.inputfield.text == "Alice Smith"); }
-		finally { Console.SetIn(keyboard); }
-		Assert.True(guest.submitButton.interactable);
-		Pointer.Press(guest.submitButton.gameObject);
-		exceptions += RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "AT"; game.BotRack = "QZ"; }))[0].GameId;
+		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && MpGameList.instance.HomePanelMap.ContainsKey(id));
+		((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
+		exceptions += RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0);
+		var board = GameController.data;
+		foreach (var (letter, slot) in new[] { ("A", 7 * 15 + 7), ("T", 7 * 15 + 8) })
+			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == letter && !t.IsPlaced).gameObject, board.BoardSlots[slot].transform.position);
+		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
+		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
+		Assert.True(GameController.currentGame.GameOver);
+		exceptions += Escape(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.Equal("Alice Smith", Game.Name);
-		Assert.True(User.LoginCompleted);
-		Assert.Equal(1, PlayerPrefs.GetInt("FTUE_MID_RESUME"));
-		Assert.False(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		Assert.Contains(UIController.cmpList, g => g.GameId == id);
+		Assert.NotNull(MpGameList.instance.HomePanelMap[id].GetComponent<CompletedGamePanelV2>());
+	}
+
+	// Bob's move reaches Ann, a returning player waiting on him in their game on the servers: his device sends it while
+	// her app is in the background, and the game's own check of its their-move games when she comes back, eleven
+	// minutes later (its last check of this game two days old), brings it to her list: CAT through her AT, her turn.
+	[Fact]
+	public void AMoveTheOtherPlayerSendsReachesAReturningPlayerWhenSheComesBack()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		var game = SaveReturningPlayer(0, ("bob", g =>
+		{
+			g.GridMatrix[7, 7] = 'A';
+			g.GridMatrix[7, 8] = 'T';
+			g.TurnCount = 1;
+			g.LastPlayedBy = "ann";
+			g.GameId = Send("ann", "start", g);
+			g.LastPlayed = g.lastVerificationTime = PSUtil.GetCurrentTimestamp() - 2 * 86400;
+		}))[0];
+		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		FrameLoop.SendPause(true);
+		var bobs = game.Clone();
+		bobs.GridMatrix[7, 6] = 'C';
+		bobs.TurnCount = 2;
+		bobs.LastPlayedBy = "bob";
+		Send("bob", "updategame", bobs);
+		Game.LastPauseTime -= 11 * 60;
+		FrameLoop.SendPause(false);
+		MultiPlayerGame Mine() => UIController.instance.mlGameList.Find(g => g.GameId == game.GameId);
+		exceptions += RunFrames(() => Mine().TurnCount == 2);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal('C', Mine().GridMatrix[7, 6]);
+		Assert.True(Mine().CheckIfSelfTurn());
+		Assert.NotNull(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>());
+	}
+
+	// A player's device sends the game (as MultiPlayerGame sends it, by that player) to the servers' stand-in; the
+	// game's id on the servers.
+	static string Send(string player, string action, MultiPlayerGame game)
+	{
+		string me = UserWrapper.SyncId;
+		UserWrapper.SyncId = player;
+		game.EncodeGrid();
+		var d = game.GetMultiplayerGameObject();
+		UserWrapper.SyncId = me;
+		d.AddField("syncId", player);
+		var request = new JSONObject();
+		request.AddField("c", "mpgame");
+		request.AddField("a", action);
+		request.AddField("d", d);
+		using var http = new System.Net.Http.HttpClient();
+		var form = new System.Net.Http.FormUrlEncodedContent(new System.Collections.Generic.Dictionary<string, string> { { "data", request.Print() } });
+		string reply = http.PostAsync(Constants.GAME_SERVER, form).Result.Content.ReadAsStringAsync().Result;
+		return new JSONObject(new JSONObject(reply).GetField("d").GetField("mpGame").str.Replace("\\", "")).GetField("id").str;
+	}
+
+	// The device's back key (Escape on the console the game reads), then frames until done.
+	static string Escape(Func<bool> done)
+	{
+		var console = Console.In;
+		Console.SetIn(new StringReader("\u001b"));
+		try { return RunFrames(done); }
+		finally { Console.SetIn(console); }
 	}
 }
