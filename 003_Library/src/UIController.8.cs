@@ -160,7 +160,7 @@ public partial class UIController : MonoBehaviour
 
     /// <summary>
     /// Moves a finished game out of the open lists into the completed lists (results or completed, by its Results
-    /// flag), drops its home panel, and saves both stores unless the caller saves later.
+    /// flag), gives it a completed home panel in place of its old one, and saves both stores unless the caller saves later.
     /// </summary>
     public void UpdateGameAsCompleted(MultiPlayerGame mpGameObj, bool forceUpdate = false, bool repopulateList = true, bool save = true)
     {
@@ -191,6 +191,18 @@ public partial class UIController : MonoBehaviour
                 panel.SetActive(false);
                 Destroy(panel);
             }
+        }
+
+        // The game gets its completed panel, which the list's results or completed section places.
+        if (MpGameList.instance != null)
+        {
+            GameObject completedPanel = Instantiate(MpGameList.instance.CompletedGamePrefab, MpGameList.instance.panelContainer.transform);
+            MpGameList.instance.HomePanelMap.Add(mpGameObj.GameId, completedPanel);
+            completedPanel.GetComponent<GamePanel>().selfGame = mpGameObj;
+            CompletedGamePanelV2 completed = completedPanel.GetComponent<CompletedGamePanelV2>();
+            completed.selfGame = mpGameObj;
+            completed.rematchCallback = MpGameList.instance.Rematch;
+            completed.init(mpGameObj, MpGameList.instance.ContinueGame);
         }
 
         if (save)
