@@ -75,6 +75,7 @@ public static class Program
         var camera = Root("Main Camera");
         camera.tag = "MainCamera";
         Add<Camera>(camera);
+        Add<CameraScale>(camera);
         var mainCanvas = CanvasRoot("Canvas");
         var animatingCanvas = CanvasRoot("AnimatingCanvas");
         var popupCanvas = CanvasRoot("PopupCanvas");
