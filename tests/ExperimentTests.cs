@@ -16,7 +16,7 @@ public class ExperimentTests : GameTest
 		Part2Kit.SilentConnection();
 	}
 
-	private static void ForgetExperiments()
+	internal static void ForgetExperiments()
 	{
 		((IDictionary)typeof(ExperimentWrapper).GetField("_experimentsMap", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		ExperimentWrapper.Reset();

@@ -13,8 +13,9 @@ using Xunit;
 public class StartTests : GameTest
 {
 	// Loads the host's scene 0 with the host's data and runs frames until done. A process starts the game once:
-	// the store's tables, the runtime and the player of an earlier start in this process are not held against this one.
-	static string RunStart(Func<bool> done)
+	// the store's tables, the runtime, the experiments, the player, the screen manager's queued actions and the bottom
+	// panel of an earlier start in this process are not held against this one.
+	internal static string RunStart(Func<bool> done)
 	{
 		UIController.isOldUser = false;
 		UserWrapper.ResetUser();
@@ -22,6 +23,9 @@ public class StartTests : GameTest
 		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
 			(table.GetValue(null) as System.Collections.IDictionary)?.Clear();
 		RuntimeWrapper.Reset();
+		ExperimentTests.ForgetExperiments();
+		typeof(PSScreenManager).GetField("pendingActions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		typeof(UIController).GetField("InitializedBottomPanelOnce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 		Program.RegisterScenes();
 		SceneManager.LoadScene(0);
@@ -29,7 +33,7 @@ public class StartTests : GameTest
 	}
 
 	// Runs frames until done (at most 20 s, as replies come in on their own time) and answers every exception logged.
-	static string RunFrames(Func<bool> done)
+	internal static string RunFrames(Func<bool> done)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		var console = Console.Out;
@@ -123,7 +127,22 @@ public class StartTests : GameTest
 	[Fact]
 	public void AReturningPlayerReachesTheHomeListWithItsGamePanels()
 	{
+		SaveReturningPlayer();
+		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(UIController.isOldUser);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		var panels = MpGameList.instance.HomePanelMap;
+		Assert.NotNull(panels[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>());
+		Assert.NotNull(panels[UIController.tmList.Find(g => g.GetOpponentRefId() == "cy").GameId].GetComponent<TheirMovePanel>());
+	}
+
+	// A returning player ann with the given turns played, saved by the game's own saves: a login and two games.
+	internal static void SaveReturningPlayer(int turns = 0)
+	{
 		Game.Reset();
+		typeof(Game).GetField("totalTurnCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, turns);
 		UserWrapper.PsId = UserWrapper.SyncId = "ann";
 		UserWrapper.Name = "Ann Lee";
 		UserWrapper.SaveUserData();
@@ -139,15 +158,6 @@ public class StartTests : GameTest
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
 		PlayerPrefs.Save();
-
-		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-
-		Assert.True(exceptions == "", exceptions);
-		Assert.True(UIController.isOldUser);
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-		var panels = MpGameList.instance.HomePanelMap;
-		Assert.NotNull(panels[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>());
-		Assert.NotNull(panels[UIController.tmList.Find(g => g.GetOpponentRefId() == "cy").GameId].GetComponent<TheirMovePanel>());
 	}
 
 	// A new guest, with the servers' stand-in: the login screen's guest button (twice: the first shows the
