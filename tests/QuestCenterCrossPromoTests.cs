@@ -66,6 +66,7 @@ public class QuestCenterCrossPromoTests : Part5Test
 	[Fact]
 	public void TappingAnOpenInstallQuestStartsItForTheInstallReward()
 	{
+		ExperimentTests.ForgetExperiments();   // a player in no social quest variant
 		var quest = SavedInstallQuest("0");
 		Part5Fixture.UIController();
 		Part5Fixture.Sound();

@@ -14,17 +14,20 @@ using Xunit;
 public class StartTests : GameTest
 {
 	// Loads the host's scene 0 with the host's data and runs frames until done. A process starts the game once:
-	// the store's tables, the runtime, the player and the home list's bottom panel of an earlier start in this process are
-	// not held against this one.
+	// the store's tables, the runtime, the experiments, the player, the screen manager's queued actions, the bottom
+	// panel and the weekly quests' download of an earlier start in this process are not held against this one.
 	internal static string RunStart(Func<bool> done)
 	{
 		UIController.isOldUser = false;
-		typeof(UIController).GetField("InitializedBottomPanelOnce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		UserWrapper.ResetUser();
 		UserWrapper.SyncId = "";
 		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
 			(table.GetValue(null) as System.Collections.IDictionary)?.Clear();
 		RuntimeWrapper.Reset();
+		ExperimentTests.ForgetExperiments();
+		typeof(PSScreenManager).GetField("pendingActions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		typeof(UIController).GetField("InitializedBottomPanelOnce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		typeof(WeeklyQuests).GetField("isBundleLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 		Program.RegisterScenes();
 		SceneManager.LoadScene(0);
@@ -213,6 +216,7 @@ public class StartTests : GameTest
 	{
 		var game = GameController.currentGame;
 		return game != null && game.TurnCount == turn && PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && !GameController.data.paused
+			&& UIController.instance.eventSystem.activeSelf
 			&& !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == turn && game.PossibleMoves.Count > 0;
 	}
 
