@@ -149,6 +149,7 @@ public class ChatScreenTests : GameRulesTest
 		// The chat options' block opens the panel on the opponent's profile; its confirm is the handler the prefab wires.
 		PSScreenManager.ShowPopupImmediate<BlockPanel>(new ProfileData(Opp) { Name = "Opponent" }).ConfirmButtonClicked();
 		Assert.Contains(Opp, Game.BlockedRefids);
+		FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(20));
 
 		// The opponent's device saves its profile; the server's reply names who blocks it.
 		UserWrapper.SyncId = Opp;

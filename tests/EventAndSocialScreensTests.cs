@@ -40,7 +40,7 @@ public class EventAndSocialScreensTests : Part5Test
 		var panel = MpGameList.instance.HomePanelMap[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>();
 		((Button)Part1World.Get(panel, "button")).onClick.Invoke();
 		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
-		GameBoardTopHUD.instance.ChatButtonClicked();
+		Pointer.Press(GameBoardTopHUD.instance.transform.Find("ChatButtonClicked").gameObject);
 		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(ChatScreen)) && Suggestion() != "");
 		Assert.Equal(ChatScreen.instance.chatPanel, ChatPanel.instance.gameObject);
 		string suggestion = Suggestion();
@@ -62,7 +62,7 @@ public class EventAndSocialScreensTests : Part5Test
 		// The player's profile and its edit popup, then the word of the day in the dictionary.
 		UIController.instance.ShowProfileScreen(null, true, "footer");
 		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
-		Object.FindObjectOfType<ProfileScreenV3>().TopNavEditClicked();
+		Pointer.Press(Object.FindObjectOfType<ProfileScreenV3>().transform.Find("TopNavEditClicked").gameObject);
 		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
 		UIController.instance.ShowWotdScreen();
 		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(DictionaryScreen)));

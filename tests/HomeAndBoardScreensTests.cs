@@ -45,18 +45,24 @@ public class HomeAndBoardScreensTests : Part5Test
 		SpellTestButton.instance.GetComponent<Button>().onClick.Invoke();
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
-		PSScreenManager.ShowScreen<SpellTestGameScreen>("start");
+		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<SpellTestIntroPopup>(), "playButton"));
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestGameScreen)));
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestGameScreen)));
 		Assert.All(Object.FindObjectOfType<SpellTestGameScreen>().tiles, tile => Assert.NotEqual("", tile.TileLetter));
 		PSScreenManager.BackActionOnFocus();
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(GameboardScreen)));
 
-		// The resign buttons' handlers, as the board's more panel and its resign popup call them.
-		GameController.data.ResignButtonClicked();
-		Object.FindObjectOfType<GameBoardResignGamePopup>().ResignButtonClicked();
-		exceptions += StartTests.RunFrames(() => GameController.data.gameOverPanel.activeInHierarchy);
+		// The board's more button, the more panel's resign and the resign popup's resign.
+		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardMorePanel>() != null);
+		Pointer.Press(Object.FindObjectOfType<GameBoardMorePanel>().transform.Find("ResignButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardResignGamePopup>() != null);
+		Pointer.Press(Object.FindObjectOfType<GameBoardResignGamePopup>().transform.Find("ResignButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames(() => GameController.data.gameOverPanel.activeInHierarchy && UIController.instance.eventSystem.activeSelf);
 		Assert.Equal("YOU RESIGNED!", GameController.data.gameOverPanel.GetComponent<GameOverScrabble>().gameStatusText.text);
+		// Back closes the more panel, still open over the finished game, then leaves the board.
+		PSScreenManager.BackActionOnFocus();
+		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardMorePanel>() == null && UIController.instance.eventSystem.activeSelf);
 		PSScreenManager.BackActionOnFocus();
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 
