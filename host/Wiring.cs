@@ -88,13 +88,6 @@ public static partial class Prefabs
 	// A control's name and its handler's, without the words that say it is one: "guestLoginButtonIos" and "GuestLogin" are "guestlogin".
 	static string Key(string name) => Regex.Replace(name.ToLowerInvariant(), "^on|button|btn|clicked|click|pressed|tapped|(ios|android)$", "");
 
-	static IEnumerable<FieldInfo> Serialized(Type type)
-	{
-		for (var t = type; t != null && t.Assembly == Code.Assembly; t = t.BaseType)
-			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute))) yield return f;
-	}
-
 	// The event a control raises when used: a button's or a script's click, a toggle's or an input field's change. An object
 	// named as a button is one.
 	static UnityEventBase Event(UnityEngine.Object part, string name)

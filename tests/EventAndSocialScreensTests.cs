@@ -32,8 +32,8 @@ public class EventAndSocialScreensTests : Part5Test
 		Until(() => Economy.TotalCash > coins);
 		Assert.Equal(coins + (int)Mathf.Floor(Runtime.AlliancePowerupPrice / 3), Economy.TotalCash);
 		// The device's back key (Escape, on the console the engine reads) closes it.
-		System.Console.SetIn(new System.IO.StringReader("\u001b"));
-		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
+		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
+		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)), exceptions);
 
 		// Bob's game from its panel, then the chat from the board: the suggestions show once the chat has slid in, and a
 		// tap on one sends it as a bubble.

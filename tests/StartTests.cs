@@ -341,7 +341,7 @@ public class StartTests : GameTest
 	}
 
 	// The device's back key (Escape on the console the game reads), then frames until done.
-	static string Escape(Func<bool> done)
+	internal static string Escape(Func<bool> done)
 	{
 		var console = Console.In;
 		Console.SetIn(new StringReader("\u001b"));

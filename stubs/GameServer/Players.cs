@@ -345,10 +345,13 @@ namespace GameServer
 
 		void AddToken(int type, string from, string to) => tokens.Add(new Token { Id = tokens.Count + 1, Type = type, From = from, To = to, Created = Now });
 
-		void UseToken(long id)
+		// Uses the open token of that id; false when none is open.
+		bool UseToken(long id)
 		{
 			Token t = tokens.FirstOrDefault(x => x.Id == id);
-			if (t != null) t.Used = true;
+			if (t == null || t.Used) return false;
+			t.Used = true;
+			return true;
 		}
 
 		// A help request (type 0) to each friend asked.
@@ -363,12 +366,7 @@ namespace GameServer
 		// help answers no request held and is sent in the bot's name.
 		JSONObject HelpFriend(JSONObject d)
 		{
-			if (Str(d, "botrid") == "")
-			{
-				Token asked = tokens.FirstOrDefault(t => t.Id == Long(d, "tid"));
-				if (asked == null || asked.Used) throw new Refused("no help request " + Str(d, "tid") + " open");
-				asked.Used = true;
-			}
+			if (Str(d, "botrid") == "" && !UseToken(Long(d, "tid"))) throw new Refused("no help request " + Str(d, "tid") + " open");
 			AddToken(1, Str(d, "botrid") != "" ? Str(d, "botrid") : Me(d).Id, Str(d, "srid"));
 			return null;
 		}
