@@ -140,25 +140,6 @@ public class ChatScreenTests : GameRulesTest
 	}
 
 	[Fact]
-	public void OpponentBlockedFromTheChatIsBlockedOnTheServer()
-	{
-		using var server = new GameServer.Server(Constants.GAME_SERVER);
-		NewGame("CATSXYZ");
-		UIController.instance.networkAvailable = true;
-		Screens(typeof(BlockPanel), (type, go) => Prefabs.Blank(go, type));
-		// The chat options' block opens the panel on the opponent's profile; its confirm is the handler the prefab wires.
-		PSScreenManager.ShowPopupImmediate<BlockPanel>(new ProfileData(Opp) { Name = "Opponent" }).ConfirmButtonClicked();
-		Assert.Contains(Opp, Game.BlockedRefids);
-		FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(20));
-
-		// The opponent's device saves its profile; the server's reply names who blocks it.
-		UserWrapper.SyncId = Opp;
-		Game.syncToServer(true);
-		Part1World.RunUntil(() => Game.BlockedByRefids.Contains(Me));
-		Assert.Contains(Me, Game.BlockedByRefids);
-	}
-
-	[Fact]
 	public void QuickChatRepliesAreOfferedOnceAMoveAgainstAPersonIsPlayed()
 	{
 		NewGame("CATSXYZ");

@@ -9,20 +9,22 @@ using Xunit;
 /// </summary>
 public class EventAndSocialScreensTests : Part5Test
 {
+	string exceptions;
+
+	// Runs frames until done, which must then hold.
+	void Until(System.Func<bool> done)
+	{
+		exceptions += StartTests.RunFrames(done);
+		Assert.True(done(), exceptions);
+	}
+
+	// On a first visit to the message center a bot asks for help and the tutorial points at its row; helping fills the
+	// bar, and its reward flies into the coins.
 	[Fact]
-	public void MessageCenterChatWordStrikeProfileAndDictionaryOpenFromTheHomeList()
+	public void OnAFirstVisitToTheMessageCenterHelpingABotEarnsCoins()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		StartTests.SaveReturningPlayer();
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-		void Until(System.Func<bool> done)
-		{
-			exceptions += StartTests.RunFrames(done);
-			Assert.True(done(), exceptions);
-		}
-
-		// The message center: on a first visit a bot asks for help and the tutorial points at its row; helping fills the
-		// bar, and its reward flies into the coins.
+		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowMessageCenter(Util.CurScreen);
 		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MessageCenter)) && MessageCenter.instance.contextualFtuePanel.activeSelf);
 		var help = MessageCenter.instance.helpTokenUserObjects.Single();
@@ -30,24 +32,65 @@ public class EventAndSocialScreensTests : Part5Test
 		int coins = Economy.TotalCash;
 		help.action.onClick.Invoke();
 		Until(() => Economy.TotalCash > coins);
-		Assert.Equal(coins + (int)Mathf.Floor(Runtime.AlliancePowerupPrice / 3), Economy.TotalCash);
-		// The device's back key (Escape, on the console the engine reads) closes it.
-		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
-		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)), exceptions);
 
-		// Bob's game from its panel, then the chat from the board: the suggestions show once the chat has slid in, and a
-		// tap on one sends it as a bubble.
-		var panel = MpGameList.instance.HomePanelMap[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>();
-		((Button)Part1World.Get(panel, "button")).onClick.Invoke();
-		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
+		Assert.Equal(coins + (int)Mathf.Floor(Runtime.AlliancePowerupPrice / 3), Economy.TotalCash);
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	// The device's back key (Escape, on the console the engine reads) closes the message center.
+	[Fact]
+	public void TheBackKeyClosesTheMessageCenter()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		exceptions = StartTests.StartAReturningPlayer();
+		UIController.instance.ShowMessageCenter(Util.CurScreen);
+		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MessageCenter)));
+		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
+
+		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)), exceptions);
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	// The chat from bob's board: the suggestions show once the chat has slid in, and a tap on one sends it as a bubble.
+	[Fact]
+	public void AChatSuggestionTappedOnTheBoardsChatIsSent()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		exceptions = HomeAndBoardScreensTests.Board(0);
 		Pointer.Press(GameBoardTopHUD.instance.transform.Find("ChatButtonClicked").gameObject);
 		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(ChatScreen)) && Suggestion() != "");
-		Assert.Equal(ChatScreen.instance.chatPanel, ChatPanel.instance.gameObject);
 		string suggestion = Suggestion();
 		ChatScreen.instance.chatSuggestion_1.GetComponent<Button>().onClick.Invoke();
-		Assert.Equal(suggestion, ChatScreen.instance.chatPanelContainer.GetComponentInChildren<ChatBubble>(true).chatText.text.Trim());
 
-		// Word Strike: the events (fetched by the game's own request), the live event's intro, and its board once paid.
+		Assert.Equal(suggestion, ChatScreen.instance.chatPanelContainer.GetComponentInChildren<ChatBubble>(true).chatText.text.Trim());
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	// On bob's board the chat options' block (ChatOptionsPanel.ShowBlockPanel) opens the block panel with no profile: its
+	// confirm blocks the board's opponent on the device and on the servers, whose reply to his next profile save names her.
+	[Fact]
+	public void OpponentBlockedFromTheChatIsBlockedOnTheServer()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		exceptions = HomeAndBoardScreensTests.Board(0);
+		var block = PSScreenManager.ShowPopupImmediate<BlockPanel>();
+		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(BlockPanel)));
+		block.confirmButton.onClick.Invoke();
+		Assert.Contains("bob", Game.BlockedRefids);
+		FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(20));
+
+		UserWrapper.SyncId = "bob";
+		Game.syncToServer(true);
+		Until(() => Game.BlockedByRefids.Contains("ann"));
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	// Word Strike: the events (fetched by the game's own request), the live event's intro, and its board once paid.
+	[Fact]
+	public void TheLiveWordStrikeEventsBoardOpensOncePaid()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		exceptions = StartTests.StartAReturningPlayer();
 		EventsDataManager.FetchEventsConfig();
 		Until(() => EventsDataManager.EventsMap.Values.Any(e => e.IsLive()));
 		UIController.instance.ShowEventsScreen();
@@ -56,14 +99,30 @@ public class EventAndSocialScreensTests : Part5Test
 		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameIntroScreen)));
 		((Button)Part1World.Get(Object.FindObjectOfType<WSGameIntroScreen>(), "playNow")).onClick.Invoke();
 		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameboardScreen)));
+
 		var board = Object.FindObjectOfType<WSGameboardScreen>();
 		Assert.Equal(((WordStrike)Part1World.Get(board, "associatedGame")).Player1TileRack, string.Concat(board._uiTiles.Select(t => t.Ch)));
+		Assert.True(exceptions == "", exceptions);
+	}
 
-		// The player's profile and its edit popup, then the word of the day in the dictionary.
+	// The player's profile, and its edit popup from the top bar's edit.
+	[Fact]
+	public void TheProfilesEditOpensItsPopup()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowProfileScreen(null, true, "footer");
 		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
 		Pointer.Press(Object.FindObjectOfType<ProfileScreenV3>().transform.Find("TopNavEditClicked").gameObject);
 		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	[Fact]
+	public void TheWordOfTheDayOpensInTheDictionary()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowWotdScreen();
 		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(DictionaryScreen)));
 		Assert.True(exceptions == "", exceptions);

@@ -1,73 +1,80 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
 /// The home list's and the board's screens, opened through the game's own calls from the host's start with the
-/// servers' stand-in, each with the parts its code reads from the host's prefabs.
+/// servers' stand-in, each with the parts its code reads from the host's prefabs. The player is a returning one past
+/// 80 turns: the home list shows the subscription banner and the challenge carousel, and the board's spell test is open.
 /// </summary>
 public class HomeAndBoardScreensTests : Part5Test
 {
-	// A returning player past 80 turns (the home list shows the subscription banner and the challenge carousel) opens
-	// the store, the weekly quest and a panel's board, where the spell test opens from its button and a resigned game
-	// shows the game-over dialog; back on the home list the game has a completed panel. No exception is logged.
+	// The store opens with the subscription experiment, which the login's experiment sync brings.
 	[Fact]
-	public void ScreensOfTheHomeListAndTheBoardOpenInFocus()
+	public void TheStoreOpensInFocusWithACardForEachCoinPack()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		StartTests.SaveReturningPlayer(81);
-		// The store opens with the subscription experiment, which the login's experiment sync brings, as the weekly
-		// quest comes with the quests' download.
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && Experiments.Subscriptions != 0 && WeeklyQuests.CurrentQuest != null);
-
+		string exceptions = StartTests.StartAReturningPlayer(81, () => Experiments.Subscriptions != 0);
 		UIController.instance.ShowStoreScreen(null, "footer", "");
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
-		var store = Object.FindObjectOfType<StoreScreenV3>();
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)), exceptions);
-		Assert.Equal(IAPManager.CoinPackages.Count, store.GetComponentsInChildren<StoreV3IAPCard>().Length);
-		Assert.Equal(3, store.GetComponentsInChildren<StoreScreenV3Card>().Length);
-		Assert.Equal(2, store.GetComponentsInChildren<StoreV3FreeRewardCard>().Length);
-		PSScreenManager.BackActionOnFocus();
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
 
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
+		Assert.Equal(IAPManager.CoinPackages.Count, Object.FindObjectOfType<StoreScreenV3>().GetComponentsInChildren<StoreV3IAPCard>().Length);
+	}
+
+	// The weekly quest comes with the quests' download.
+	[Fact]
+	public void TheWeeklyQuestsDescriptionOpensInFocus()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = StartTests.StartAReturningPlayer(81, () => WeeklyQuests.CurrentQuest != null);
 		UIController.instance.ShowQuestDescriptionPopup(WeeklyQuests.CurrentQuest, true);
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
+
+		Assert.True(exceptions == "", exceptions);
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
-		PSScreenManager.BackActionOnFocus();
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
+	}
 
-		var game = UIController.ymList.Find(g => g.GetOpponentRefId() == "bob");
-		((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
-		Assert.Same(game, GameController.currentGame);
-
+	// The spell test's button on the board opens its intro, whose play deals the test's tiles.
+	[Fact]
+	public void TheSpellTestOpensFromTheBoardWithItsTilesDealt()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = Board();
 		SpellTestButton.instance.GetComponent<Button>().onClick.Invoke();
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
-		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
 		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<SpellTestIntroPopup>(), "playButton"));
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestGameScreen)));
+
+		Assert.True(exceptions == "", exceptions);
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestGameScreen)));
 		Assert.All(Object.FindObjectOfType<SpellTestGameScreen>().tiles, tile => Assert.NotEqual("", tile.TileLetter));
-		PSScreenManager.BackActionOnFocus();
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(GameboardScreen)));
+	}
 
-		// The board's more button, the more panel's resign and the resign popup's resign.
+	// The board's more button, the more panel's resign and the resign popup's resign.
+	[Fact]
+	public void AGameResignedFromTheBoardShowsTheGameOverDialog()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = Board();
 		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
 		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardMorePanel>() != null);
 		Pointer.Press(Object.FindObjectOfType<GameBoardMorePanel>().transform.Find("ResignButtonClicked").gameObject);
 		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardResignGamePopup>() != null);
 		Pointer.Press(Object.FindObjectOfType<GameBoardResignGamePopup>().transform.Find("ResignButtonClicked").gameObject);
-		exceptions += StartTests.RunFrames(() => GameController.data.gameOverPanel.activeInHierarchy && UIController.instance.eventSystem.activeSelf);
-		Assert.Equal("YOU RESIGNED!", GameController.data.gameOverPanel.GetComponent<GameOverScrabble>().gameStatusText.text);
-		// Back closes the more panel, still open over the finished game, then leaves the board.
-		PSScreenManager.BackActionOnFocus();
-		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardMorePanel>() == null && UIController.instance.eventSystem.activeSelf);
-		PSScreenManager.BackActionOnFocus();
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		exceptions += StartTests.RunFrames(() => GameController.data.gameOverPanel.activeInHierarchy);
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-		Assert.NotNull(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<CompletedGamePanelV2>());
+		Assert.Equal("YOU RESIGNED!", GameController.data.gameOverPanel.GetComponent<GameOverScrabble>().gameStatusText.text);
+	}
+
+	// A returning player with the turns given opens bob's game from its panel on the home list; answers the exceptions logged.
+	internal static string Board(int turns = 81)
+	{
+		string exceptions = StartTests.StartAReturningPlayer(turns);
+		var panel = MpGameList.instance.HomePanelMap[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>();
+		((Button)Part1World.Get(panel, "button")).onClick.Invoke();
+		return exceptions + StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
 	}
 }

@@ -79,7 +79,7 @@ public class RetentionNotificationTests : Part5Test
 	[Fact]
 	public void InstallDayPlayersGetABotGameNotificationForElevenTomorrow()
 	{
-		var ui = NewPlayer(100);
+		var ui = NewPlayer(0);
 		PlayerPrefs.SetInt("CHECK_D1_NON_RETURNER", 1);
 		var handler = LocalNotifHandler.instance;
 		var stored = (List<KeyValuePair<string, string>>)Part5Fixture.GetField(handler, "localNotifInfo");

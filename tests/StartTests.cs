@@ -84,19 +84,13 @@ public class StartTests : GameTest
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 	}
 
-	// A new guest, with the servers' stand-in. The start's silent login makes the guest: the game's login chain takes the id
-	// (user/login2), syncs the profile, experiments, runtime and game lists, and the login waits only on the name. Taps on
-	// the login screen's guest button (twice: the first shows the lose-progress warning), a name typed on the keyboard into
-	// the guest login popup, which the popup's submit takes once the typing has enabled it, and the game's tutorial opens.
-	// The guest leaves in the middle of the tutorial and starts the game twice more: no start begins a game for her, as
-	// only a player back after three days away gets one.
+	// A new guest, with the servers' stand-in: the start's silent login makes her. The game's login chain takes the id
+	// (user/login2), syncs the profile, experiments, runtime and game lists, and the login waits only on the name.
 	[Fact]
-	public void WithTheServersStandInANewGuestLogsInGivesANameAndIsBackMidTutorialWithNoGameStarted()
+	public void WithTheServersStandInTheStartsSilentLoginMakesANewGuest()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string before = UserWrapper.PsId;
-		string exceptions = RunStart(() => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
-			&& PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
+		string exceptions = NewGuest();
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.NotEqual("", UserWrapper.PsId);
@@ -109,7 +103,54 @@ public class StartTests : GameTest
 		Assert.False(User.LoginCompleted);
 		// The login's reset gives the new player the game's start values: five leaderboard boosters.
 		Assert.Equal(5, Game.BoosterCount);
+	}
 
+	[Fact]
+	public void ANewGuestGivesANameByTapsAndTheTutorialOpens()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = NamedGuest();
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal("Alice Smith", Game.Name);
+		Assert.True(User.LoginCompleted);
+		Assert.Equal(1, PlayerPrefs.GetInt("FTUE_MID_RESUME"));
+		Assert.False(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+	}
+
+	// The guest leaves in the middle of the tutorial and starts the game twice more: no start begins a game for her, as
+	// only a player back after three days away gets one.
+	[Fact]
+	public void AGuestBackMidTutorialHasNoGameStarted()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = NamedGuest();
+		for (int start = 0; start < 2; start++)
+		{
+			FrameLoop.SendPause(true);
+			exceptions += RunStart(() => MpGameList.instance != null);
+		}
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Empty(UIController.instance.mlGameList);
+	}
+
+	// Starts a new device, which holds no player's data, until the silent login has made a new guest, who waits on the
+	// login screen; answers the exceptions logged.
+	static string NewGuest()
+	{
+		Game.Reset();
+		string before = UserWrapper.PsId;
+		return RunStart(() => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
+			&& PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
+	}
+
+	// A new guest, then taps on the login screen's guest button (twice: the first shows the lose-progress warning), a name
+	// typed on the keyboard into the guest login popup, which the popup's submit takes once the typing has enabled it, until
+	// the game's tutorial opens; answers the exceptions logged.
+	static string NamedGuest()
+	{
+		string exceptions = NewGuest();
 		var guestButton = UnityEngine.Object.FindObjectOfType<FbLogin>().transform.Find("guestLoginButtonAndroid").gameObject;
 		Pointer.Press(guestButton);
 		Pointer.Press(guestButton);
@@ -122,22 +163,7 @@ public class StartTests : GameTest
 		finally { Console.SetIn(keyboard); }
 		Assert.True(guest.submitButton.interactable);
 		Pointer.Press(guest.submitButton.gameObject);
-		exceptions += RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
-
-		Assert.True(exceptions == "", exceptions);
-		Assert.Equal("Alice Smith", Game.Name);
-		Assert.True(User.LoginCompleted);
-		Assert.Equal(1, PlayerPrefs.GetInt("FTUE_MID_RESUME"));
-		Assert.False(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
-
-		for (int start = 0; start < 2; start++)
-		{
-			FrameLoop.SendPause(true);
-			exceptions += RunStart(() => MpGameList.instance != null);
-		}
-
-		Assert.True(exceptions == "", exceptions);
-		Assert.Empty(UIController.instance.mlGameList);
+		return exceptions + RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 	}
 
 	// A new player's first start in a process of its own (the class data as a new process holds it), run past the
@@ -237,11 +263,11 @@ public class StartTests : GameTest
 		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
 	}
 
-	// Starts a returning player until the home list shows; answers the exceptions logged.
-	static string StartAReturningPlayer()
+	// Starts a returning player with the turns given until the home list shows and done holds; answers the exceptions logged.
+	internal static string StartAReturningPlayer(int turns = 0, Func<bool> done = null)
 	{
-		SaveReturningPlayer();
-		return RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		SaveReturningPlayer(turns);
+		return RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && (done == null || done()));
 	}
 
 	// A returning player, ann, with the given turns played, as the game's own saves leave her: her login, her profile and

@@ -460,6 +460,7 @@ public partial class GameController
 
     /// <summary>
     /// Offers quick chat replies after a turn in a game with a person, and again once a view over them has just been hidden.
+    /// justHideView is no longer read; it stays because the first-commit callers pass it, one of them by name.
     /// </summary>
     public void CheckAndShowChatSuggestionsPopupVar1(bool justHideView)
     {
