@@ -1,6 +1,6 @@
-// What a prefab's stored wiring holds, which the blank prefabs take from the game's code: each button, input field and
-// toggle that the code leaves to the prefab calls the handler its screen has for it, and a missing animation clip is a
-// blank one that ends at once, raising at its end the animation events the code names for it.
+// What a prefab's stored wiring holds, which the blank prefabs take from the game's code: each button, input field, toggle
+// and script's own stored event that the code leaves to the prefab calls the handler its screen has for it, and a missing
+// animation clip is a blank one that ends at once, raising at its end the animation events the code names for it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +14,8 @@ using UnityEngine.UI;
 public static partial class Prefabs
 {
 	// Controls whose handler is not named for them, or is one that the code also calls: the component, the control's name
-	// as Key reads it, the handler (null: none, where the one handler whose name starts with the control's is another's).
+	// as Key reads it, the handler (null: none, where the one handler named for the control is another's). A control with
+	// two events (a tab's unlocked and locked actions) lists a handler for each.
 	static readonly (Type type, string control, string handler)[] Handlers =
 	{
 		(typeof(FbLogin), "fblogin", nameof(FbLogin.FbConnect)),
@@ -25,26 +26,45 @@ public static partial class Prefabs
 		(typeof(DictionaryScreen), "searchinputfieldv2", nameof(DictionaryScreen.ToggleCrossButton)),
 		(typeof(ContactListScreen), "searchinputfieldv2", nameof(ContactListScreen.ToggleCrossButton)),
 		(typeof(BottomButtonPanel), "create", nameof(BottomButtonPanel.ShowCreateScreen)),
+		(typeof(BottomButtonPanel), "homesingle", nameof(BottomButtonPanel.ShowMultiplayerGameScreen)),
+		(typeof(BottomButtonPanel), "questssingle", nameof(BottomButtonPanel.ShowQuestCenterScreen)),
+		(typeof(BottomButtonPanel), "questssingle", nameof(BottomButtonPanel.ShowQuestCenterLockedToaster)),
+		(typeof(ProfileScreenV2), "friend", nameof(ProfileScreenV2.TopNavFriendAction)),
+		(typeof(EditProfileV2), "done", nameof(EditProfileV2.SaveButtonClicked)),
+		(typeof(EditProfileV2), "cancel", nameof(EditProfileV2.OnBackButtonPressed)),
+		(typeof(ProfileScreenV3), "seepreviewdefault", nameof(ProfileScreenV3.CattalyaPreviewClicked)),
+		(typeof(ProfileScreenV3), "seepreviewvintage", nameof(ProfileScreenV3.VintagePreviewClicked)),
+		(typeof(ProfileScreenV3), "seepreviewxmas", nameof(ProfileScreenV3.ChristmasPreviewClicked)),
 		// The super swap button opens the super swap; SuperSwapApplied is what its confirm does.
 		(typeof(BroadcastBottomHUD), "superswap", null),
 	};
 
-	// The animation events the code names for the clip of a component's Animator.
-	static readonly Dictionary<Type, string[]> AnimationEvents = new Dictionary<Type, string[]>
+	// The animation events the code names for a component's Animator: raised at the end of its first clip, or of the clip
+	// of the state the code's trigger names.
+	static readonly Dictionary<Type, (string trigger, string[] events)> AnimationEvents = new Dictionary<Type, (string, string[])>
 	{
-		{ typeof(RandomOpponentSelector), new[] { "ShowGameStartScreen" } },
+		{ typeof(RandomOpponentSelector), (null, new[] { "ShowGameStartScreen" }) },
+		{ typeof(SpellTestGameScreen), ("puzzleOutro", new[] { nameof(SpellTestGameScreen.OnPuzzleOutroComplete) }) },
 	};
 
 	// The messages the engine sends a script by name: never a control's handler.
 	static readonly string[] Messages = { "Awake", "Start", "Update", "LateUpdate", "FixedUpdate", "OnEnable", "OnDisable", "OnDestroy",
 		"OnApplicationPause", "OnApplicationFocus", "OnApplicationQuit", "OnValidate", "OnRectTransformDimensionsChange" };
 
+	// A handler named as a click; a name that says a tap, and, short of that, one that says another call: a drag, a swipe or a
+	// scroll, an animation's end, the keyboard, a setter, a check or refresh, a save or load, a test exception.
+	const string Click = "(Click|Clicked|Pressed|Tapped)$", Tap = "Click|Press|Tap";
+	const string NotTap = "Drag|Swipe|Scroll|Complete|Animation|FadeIn|Keyboard|Exception|^(Set|Get|Update|[Cc]heck)[A-Z]|^(Save|Load)$";
+
 	/// <summary>
 	/// Gives a built prefab its stored wiring. The handlers of a game component are its public methods that no code calls, and
 	/// those named as a click that the code calls but does not hand on itself. A control field of the component (a button, or
-	/// an object named as one; a toggle; an input field; a script's click event) that the code does not wire itself calls the
-	/// handler named for it (Key: the same name, else the only one that starts with it) or the one Handlers gives. A handler
-	/// left over that no button of the prefab calls yet gets a button of its own, named for it.
+	/// an object named as one; a toggle; an input field; a script's own stored events) that the code does not wire itself
+	/// calls the handler named for it (Key: the same name, else the only one that starts with it; failing a handler, such a
+	/// method that the code also calls) or the ones Handlers gives; of a script's several events, each takes the one whose
+	/// name shares its words. A handler left over that is named for its component is the click of the component's own object
+	/// where that is a button; another that no button of the prefab calls yet gets a button of its own, named for it, where
+	/// its name says a tap. An animation event is raised by the clip of its component's animator, on the component's object.
 	/// </summary>
 	static void Wire(GameObject prefab)
 	{
@@ -54,33 +74,50 @@ public static partial class Prefabs
 		foreach (var c in prefab.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.GetType().Assembly == Code.Assembly))
 		{
 			var type = c.GetType();
-			var handlers = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.DeclaringType.Assembly == Code.Assembly && m.ReturnType == typeof(void)
-				&& !m.IsSpecialName && !m.ContainsGenericParameters && !Messages.Contains(m.Name) && m.GetParameters().All(p => p.IsOptional)
-				&& (!Code.Called(m) || !m.IsVirtual && Regex.IsMatch(m.Name, "(Click|Clicked|Pressed|Tapped)$") && !Code.Wires(m))).ToList();
+			var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.DeclaringType.Assembly == Code.Assembly && m.ReturnType == typeof(void)
+				&& !m.IsSpecialName && !m.ContainsGenericParameters && !Messages.Contains(m.Name) && m.GetParameters().All(p => p.IsOptional)).ToList();
+			var handlers = methods.Where(m => !Code.Called(m) || !m.IsVirtual && Regex.IsMatch(m.Name, Click) && !Code.Wires(m)).ToList();
+			var calledToo = methods.Except(handlers).Where(m => !Code.Wires(m)).ToList();
 			var named = Handlers.Where(h => h.type.IsInstanceOfType(c)).ToList();
 			var used = new HashSet<MethodInfo>();
 			foreach (var f in Serialized(type))
 			{
 				if (f.FieldType.IsArray || Code.Wired.Contains(f) || !(f.GetValue(c) is UnityEngine.Object part) || part == null) continue;
-				string key = Key(f.Name);
-				var starting = handlers.Where(m => key != "" && Key(m.Name).StartsWith(key)).ToList();
-				var entry = named.FirstOrDefault(h => h.control == key);
-				var handler = entry.type != null ? (entry.handler == null ? null : type.GetMethod(entry.handler))
-					: handlers.FirstOrDefault(m => Key(m.Name) == key) ?? (starting.Count == 1 ? starting[0] : null);
-				var click = handler == null || wired.Contains((c, handler.Name)) ? null : Event(part, f.Name);
-				if (click == null || click.GetPersistentEventCount() > 0) continue;
-				Call(click, c, handler);
-				used.Add(handler);
+				var entries = named.Where(h => h.control == Key(f.Name)).ToList();
+				var (key, stored) = ControlKey(f);
+				bool For(MethodInfo m) => key != "" && (Key(m.Name).StartsWith(key) || stored && Key(m.Name).StartsWith("show" + key));
+				var candidates = entries.Count > 0 ? entries.Where(h => h.handler != null).Select(h => type.GetMethod(h.handler)).ToList()
+					: handlers.Any(For) ? handlers.Where(For).ToList() : calledToo.Where(For).ToList();
+				if (candidates.Count == 0) continue;
+				var events = Events(part, f.Name, Pick(candidates, key, new[] { "onClick" }, 0) != null);
+				for (int i = 0; i < events.Count; i++)
+				{
+					var handler = Pick(candidates, key, events.Select(e => e.name).ToArray(), i);
+					if (handler == null || wired.Contains((c, handler.Name)) || events[i].e.GetPersistentEventCount() > 0) continue;
+					Call(events[i].e, c, handler);
+					used.Add(handler);
+				}
 			}
-			foreach (var handler in handlers.Where(m => !used.Contains(m) && !wired.Contains((c, m.Name))))
+			var left = handlers.Where(m => !used.Contains(m) && !wired.Contains((c, m.Name))).ToList();
+			var own = left.Where(m => Words(m.Name).All(Words(type.Name).Contains)).ToList();
+			if (own.Count == 1 && Events(c.gameObject, type.Name, true) is var click && click.Count == 1 && click[0].e is Button.ButtonClickedEvent && click[0].e.GetPersistentEventCount() == 0)
+			{
+				Call(click[0].e, c, own[0]);
+				left.Remove(own[0]);
+			}
+			AnimationEvents.TryGetValue(type, out var animation);
+			foreach (var handler in left.Where(m => (Regex.IsMatch(m.Name, Tap) || !Regex.IsMatch(m.Name, NotTap)) && animation.events?.Contains(m.Name) != true))
 				Call(Child(handler.Name, c.gameObject).AddComponent<Button>().onClick, c, handler);
 			foreach (var f in Serialized(type).Where(f => f.FieldType == typeof(AnimationClip) && f.GetValue(c) == null))
 				f.SetValue(c, new AnimationClip { name = f.Name });
-			if (AnimationEvents.TryGetValue(type, out var events))
+			if (animation.events != null)
 			{
-				var clip = new AnimationClip { name = type.Name };
-				foreach (var e in events) clip.AddEvent(new AnimationEvent { functionName = e });
-				(c.GetComponent<Animator>() ?? c.gameObject.AddComponent<Animator>()).runtimeAnimatorController = new RuntimeAnimatorController(clip);
+				var clip = new AnimationClip { name = animation.trigger ?? type.Name };
+				foreach (var e in animation.events) clip.AddEvent(new AnimationEvent { functionName = e });
+				// The events reach the scripts of the animator's own object: the component's animator is there.
+				var animator = c.GetComponent<Animator>() ?? c.gameObject.AddComponent<Animator>();
+				animator.runtimeAnimatorController = animation.trigger == null ? new RuntimeAnimatorController(clip) : new RuntimeAnimatorController(new AnimationClip { name = "Entry" }, clip);
+				foreach (var f in Serialized(type).Where(f => f.FieldType == typeof(Animator))) f.SetValue(c, animator);
 			}
 		}
 	}
@@ -88,19 +125,50 @@ public static partial class Prefabs
 	// A control's name and its handler's, without the words that say it is one: "guestLoginButtonIos" and "GuestLogin" are "guestlogin".
 	static string Key(string name) => Regex.Replace(name.ToLowerInvariant(), "^on|button|btn|clicked|click|pressed|tapped|(ios|android)$", "");
 
-	// The event a control raises when used: a button's or a script's click, a toggle's or an input field's change. An object
-	// named as a button is one.
-	static UnityEventBase Event(UnityEngine.Object part, string name)
+	// A control field's key, and whether its kind holds stored events of its own. Such a control named for its kind is keyed by
+	// the rest of its name, and its events call the handler named for it or for showing it: "storeSingleButton", a
+	// BottomPanelSingleButton, is "store", and its unlocked action calls ShowStoreScreen.
+	static (string key, bool stored) ControlKey(FieldInfo f)
+	{
+		if (!Serialized(f.FieldType).Any(e => typeof(UnityEventBase).IsAssignableFrom(e.FieldType))) return (Key(f.Name), false);
+		var words = Split(f.Name);
+		for (var kind = Split(f.FieldType.Name); words.Count > 1 && kind.Count > 0 && words[^1] == kind[^1]; kind.RemoveAt(kind.Count - 1)) words.RemoveAt(words.Count - 1);
+		return (Key(string.Concat(words)), true);
+	}
+
+	static List<string> Split(string name) => Regex.Matches(name, "[A-Z]?[a-z0-9]+|[A-Z]+(?![a-z])").Select(w => w.Value.ToLowerInvariant()).ToList();
+
+	// The words of a name that Key keeps: "OnFriendsClick" is "friends".
+	static string[] Words(string name) => Split(name).Where((w, i) => !(i == 0 && w == "on") && !Regex.IsMatch(w, "^(button|btn|clicked|click|pressed|tapped)$")).ToArray();
+
+	// Of the handlers named for a control, the one for its i-th event: the one whose name shares the words that set that event
+	// apart from the control's others (a tab's lpLockedAction: ShowEventsScreenLockedToaster), else for the first event one
+	// that shares none of the others'; of these the one named for the control alone, else the only one.
+	static MethodInfo Pick(List<MethodInfo> candidates, string key, string[] events, int i)
+	{
+		var words = events.Select(Words).ToList();
+		var common = words.Aggregate((a, b) => a.Intersect(b).ToArray());
+		bool Shares(MethodInfo m, int e) => Words(m.Name).Intersect(words[e].Except(common)).Any();
+		var mine = candidates.Where(m => Shares(m, i)).ToList();
+		if (mine.Count == 0 && i == 0) mine = candidates.Where(m => !Enumerable.Range(0, events.Length).Any(e => Shares(m, e))).ToList();
+		return mine.FirstOrDefault(m => Key(m.Name) == key) ?? (mine.Count == 1 ? mine[0] : null);
+	}
+
+	// The events a control raises when used: a button's click, a toggle's or an input field's change, else a script's own stored
+	// events. An object named as a button is one, made so where add.
+	static List<(UnityEventBase e, string name)> Events(UnityEngine.Object part, string name, bool add)
 	{
 		var go = part as GameObject ?? (part as Component)?.gameObject;
-		if (go == null) return null;
+		var events = new List<(UnityEventBase, string)>();
+		if (go == null) return events;
 		foreach (var c in go.GetComponents<Component>())
-			foreach (var member in new[] { "onClick", "onPointerClick", "onValueChanged", "OnValueChanged" })
-			{
-				var value = c.GetType().GetProperty(member)?.GetValue(c) ?? c.GetType().GetField(member)?.GetValue(c);
-				if (value is UnityEventBase e) return e;
-			}
-		return Regex.IsMatch(name, "button|btn", RegexOptions.IgnoreCase) ? go.AddComponent<Button>().onClick : null;
+			foreach (var member in new[] { "onClick", "onValueChanged", "OnValueChanged" })
+				if ((c.GetType().GetProperty(member)?.GetValue(c) ?? c.GetType().GetField(member)?.GetValue(c)) is UnityEventBase e) return new List<(UnityEventBase, string)> { (e, member) };
+		foreach (var script in go.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == Code.Assembly))
+			foreach (var f in Serialized(script.GetType()).Where(f => typeof(UnityEventBase).IsAssignableFrom(f.FieldType)))
+				if (f.GetValue(script) is UnityEventBase e) events.Add((e, f.Name));
+		if (events.Count == 0 && add && Regex.IsMatch(name, "button|btn", RegexOptions.IgnoreCase)) events.Add((go.AddComponent<Button>().onClick, "onClick"));
+		return events;
 	}
 
 	// The handler called with the event's own arguments where it takes them, else with its defaults.

@@ -83,7 +83,13 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public void SetBool(int id, bool value) => bools[id.ToString()] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
-        public void SetTrigger(int id) => triggers.Add(id.ToString());
+        // A trigger moves to the state whose clip is named for it, where the controller has one, and plays that clip.
+        public void SetTrigger(int id)
+        {
+            triggers.Add(id.ToString());
+            var clip = runtimeAnimatorController?.animationClips.FirstOrDefault(c => StringToHash(c.name) == id);
+            if (clip != null && isActiveAndEnabled) PlayClip(clip);
+        }
         public void ResetTrigger(int id) => triggers.Remove(id.ToString());
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 
@@ -95,11 +101,15 @@ namespace UnityEngine
         internal override void SyncState(bool active)
         {
             if (!active || !enabled || playing || runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) return;
+            PlayClip(runtimeAnimatorController.animationClips[0]);
+        }
+
+        void PlayClip(AnimationClip clip)
+        {
             playing = true;
             float start = Time.time;
             void Step()
             {
-                var clip = runtimeAnimatorController.animationClips[0];
                 if (!destroyed && isActiveAndEnabled && Time.time < start + clip.length) return;
                 FrameLoop.OnTweenStep -= Step;
                 playing = false;

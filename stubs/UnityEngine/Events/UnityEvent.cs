@@ -20,11 +20,10 @@ namespace UnityEngine.Events
         /// <summary>Host API, what the editor stores for a prefab's event: a call of target's method with the arguments
         /// given, or (null) with the event's own.</summary>
         public void AddPersistentListener(Object target, MethodInfo method, object[] arguments) => persistent.Add((target, method, arguments));
-        public int GetPersistentEventCount() => Persistent().Count;
-        public Object GetPersistentTarget(int index) => Persistent()[index].target;
-        public string GetPersistentMethodName(int index) => Persistent()[index].method.Name;
-        // What the prefab holds: its stored calls, and the listeners on engine objects that Instantiate carries over.
-        internal abstract List<(Object target, MethodInfo method, object[] arguments)> Persistent();
+        // Only the stored calls, as in Unity: listeners added at run time are not counted.
+        public int GetPersistentEventCount() => persistent.Count;
+        public Object GetPersistentTarget(int index) => persistent[index].target;
+        public string GetPersistentMethodName(int index) => persistent[index].method.Name;
 
         public abstract void RemoveAllListeners();
         internal abstract UnityEventBase CopyFor(Func<Object, Object> remap);
@@ -43,12 +42,6 @@ namespace UnityEngine.Events
         public void AddListener(TAction call) => listeners.Add(call);
         public void RemoveListener(TAction call) => listeners.Remove(call);
         public override void RemoveAllListeners() => listeners.Clear();
-        internal override List<(Object target, MethodInfo method, object[] arguments)> Persistent()
-        {
-            var calls = new List<(Object, MethodInfo, object[])>(persistent);
-            foreach (var l in listeners) if (l.Target is Object o) calls.Add((o, l.Method, null));
-            return calls;
-        }
         // For Instantiate: a listener on an engine object (what the editor wires) is carried over to that object's copy;
         // closures are runtime listeners, which Unity does not copy.
         internal override UnityEventBase CopyFor(Func<Object, Object> remap)
