@@ -1,6 +1,6 @@
 // Stand-in for the ironSource mediation SDK (IronSource, IronSourceEvents and their data types).
 // No ads are fetched or drawn: each request raises the SDK events that a real load or show would,
-// at once, so the game's ad units see the same sequence of callbacks.
+// at once (a banner's load in a frame to come), so the game's ad units see the same sequence of callbacks.
 using System;
 using System.Collections.Generic;
 
@@ -194,7 +194,8 @@ public class IronSource
 		Console.WriteLine("[IronSource] banner " + size + " at " + position);
 		_bannerLoaded = true;
 		_bannerVisible = true;
-		IronSourceEvents.BannerLoaded();
+		// The loaded banner's callback comes from the SDK after the call, in a frame to come.
+		UnityEngine.FrameLoop.Post(IronSourceEvents.BannerLoaded);
 	}
 
 	public void displayBanner() { _bannerVisible = _bannerLoaded; }

@@ -125,6 +125,9 @@ namespace UnityEngine
         /// (A test calls it from its body: a context set before, in its constructor, the test framework wraps and waits on.)</summary>
         public static void MakeMainThread() => SynchronizationContext.SetSynchronizationContext(context);
 
+        /// <summary>Runs the work on the frame thread in a frame to come, as a native plug-in's callback comes to the player.</summary>
+        internal static void Post(Action work) => context.Post(_ => work(), null);
+
         /// <summary>Waits, for at most the time given, until every web request sent so far has been answered or has failed; answers
         /// whether they all have. A server on this machine closes only after this: closing one while it reads a request can take the process down.</summary>
         public static bool WaitForWebRequests(TimeSpan timeout) => Task.WaitAll(Networking.UnityWebRequest.Pending(), timeout);
