@@ -74,14 +74,14 @@ public static class Constants
 
     /// <summary>
     /// Multiplayer bot profiles 0..56 ("%BOT%_n", with numbers above 17 shifted up by one, and pic
-    /// "bot_" + index + 1); -1 is the smart bot. Stats are derived from the index so each bot keeps the same profile.
+    /// "botProfiles/bot_" + index + 1); -1 is the smart bot. Stats are derived from the index so each bot keeps the same profile.
     /// </summary>
     public static Dictionary<string, string> GET_BOT_INFO(int index = -1)
     {
         if (index < 0 || index >= BOT_NAMES.Length)
             return BotInfo("Smart Bot", "smartbot", "%BOT%", 0);
         int number = index > 17 ? index + 1 : index;
-        return BotInfo(BOT_NAMES[index], "bot_" + (index + 1), "%BOT%_" + number, index);
+        return BotInfo(BOT_NAMES[index], "botProfiles/bot_" + (index + 1), "%BOT%_" + number, index);
     }
 
     public static Dictionary<string, string> GET_BROADCAST_BOT_INFO(int index)

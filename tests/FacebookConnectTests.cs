@@ -1,0 +1,31 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>A returning player's Facebook connect from inside the game, with the servers' and Facebook's stand-ins.</summary>
+public class FacebookConnectTests : Part5Test
+{
+	// From the home list, the friends screen's Facebook connect: the login signs the stand-in's account in, the player has
+	// the connect's coins, and the quests downloaded after the login's sync mark the connect quest claimed.
+	[Fact]
+	public void AFacebookConnectFromTheFriendsScreenCompletes()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		StartTests.SaveReturningPlayer();
+		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		int coins = Economy.TotalCash;
+		Pointer.Press(Object.FindObjectOfType<BottomButtonPanel>().transform.Find("ShowFriendsListScreen").gameObject);
+		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
+		Pointer.Press(Object.FindObjectOfType<FriendsScreen>().transform.Find("FbConnectButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames(Claimed);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(Util.IsFbLoggedIn() && Claimed());
+		Assert.Equal(coins + FaceBookInitializer.FB_CONNECT_COINS_COUNT, Economy.TotalCash);
+	}
+
+	static bool Claimed()
+	{
+		string id = Quests.GetQuestIdForQuestType(Quests.QuestCenterQuestType.fbConnect);
+		return id != "" && Quests.GetInGameProgressFromProgressMap(id).GetField("status").str == "3";
+	}
+}
