@@ -143,6 +143,7 @@ public static class Program
         ui.loadingIconScreen = Child("LoadingIconScreen", mainCanvas, false);
         Add<WELREREN.WELRERENImage>(ui.loadingIconScreen);
         Add<WELREREN.WELRERENGradient>(ui.loadingIconScreen);
+        Add<SpinnerLoading>(ui.loadingIconScreen);
         ui.loadingAnimationPanel = Child("LoadingAnimationPanel", mainCanvas, false);
         ui.notifPanel = Child("NotifPanel", mainCanvas);
         ui.notifPanelComp = (NotifPanel)Prefabs.Blank(ui.notifPanel, typeof(NotifPanel));

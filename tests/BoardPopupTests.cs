@@ -125,7 +125,7 @@ public class BoardPopupTests : GameTest
 		board.superSwapPrefab = Prefab<GameBoardSuperSwapPopup>();
 		board.superSwapPrefab.GetComponent<GameBoardSuperSwapPopup>().superSwapDottedLines = new GameObject[0];
 		string rack = game.Rack;
-		GameBoardBottomHUD.RaiseOnSuperSwapClicked(game.GameId);
+		board.EnableSuperSwap();
 		var popup = Object.FindObjectOfType<GameBoardSuperSwapPopup>();
 		FrameLoop.Run(60);
 		Assert.True(board.canSwapTiles);
@@ -163,7 +163,7 @@ public class BoardPopupTests : GameTest
 		broadcast.CreateNewGame("mbna", "", "Broadcast");
 		board.UpdateGameBoard(broadcast);
 		string rack = broadcast.Rack;
-		GameBoardBottomHUD.RaiseOnSuperSwapClicked(broadcast.GameId);
+		board.EnableSuperSwap();
 		FrameLoop.Run(60);
 
 		hud.SuperSwapApplied();
@@ -180,7 +180,7 @@ public class BoardPopupTests : GameTest
 	{
 		board.superSwapPrefab = Prefab<GameBoardSuperSwapPopup>();
 		string rack = game.Rack;
-		GameBoardBottomHUD.RaiseOnSuperSwapClicked(game.GameId);
+		board.EnableSuperSwap();
 		FrameLoop.Run(60);
 		Object.FindObjectOfType<GameBoardSuperSwapPopup>().CloseButtonClicked();
 		FrameLoop.Run(120);

@@ -99,6 +99,8 @@ public abstract class GameTest : IDisposable
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles = null;
 		typeof(Util).GetField("persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 		IntentReceiver.internalPath = string.Empty;
+		// An earlier start's experiments (the variants the servers' stand-in gave) are not held against this test.
+		ExperimentTests.ForgetExperiments();
 		// A worker thread left over from an earlier test may have made the dispatcher during the reset.
 		var dispatcher = typeof(commonInfra.Unity.PSThreadDispatcher);
 		dispatcher.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

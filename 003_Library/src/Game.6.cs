@@ -116,7 +116,7 @@ public static partial class Game {
     }
 
     /// <summary>A new player's lists, sets and maps (the session's nudges too), profile texts, chat-quest lists and the texts
-    /// the settings, profile and quest center read start empty, not null.</summary>
+    /// the settings, profile, quest center and IDFA flow read start empty, not null.</summary>
     static void CreateEmptyCollections() {
         foreach (var f in SavedFields()) {
             if (f.FieldType != typeof(string) && f.GetValue(null) == null) {
@@ -129,6 +129,7 @@ public static partial class Game {
         weeklyTotalMovesPlayed = weeklyTotalMovesPlayed ?? ""; weeklyTotalPointsScored = weeklyTotalPointsScored ?? "";
         chattedUsersForQuest = chattedUsersForQuest ?? ""; chattedUsersForQuestCenter = chattedUsersForQuestCenter ?? "";
         settingsPanelButtonString = settingsPanelButtonString ?? ""; wowMomentsStr = wowMomentsStr ?? ""; questCenterAnimationData = questCenterAnimationData ?? "";
+        iosIdfaV3Data = iosIdfaV3Data ?? "";
     }
 
     public static void ResetProfileParameters() {

@@ -40,20 +40,12 @@ public class GameBoardBottomHUD : MonoBehaviour
     void Awake()
     {
         instance = this;
-        OnSuperSwapClicked += SuperSwapClicked;
     }
 
     void OnDestroy()
     {
-        OnSuperSwapClicked -= SuperSwapClicked;
         if (instance == this)
             instance = null;
-    }
-
-    private void SuperSwapClicked(string gameId)
-    {
-        if (GameController.data != null && GameController.currentGame != null && GameController.currentGame.GameId == gameId)
-            GameController.data.EnableSuperSwap();
     }
 
     /// <summary>

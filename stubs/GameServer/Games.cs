@@ -17,14 +17,16 @@ namespace GameServer
 		/// <summary>
 		/// The game as a device sends it, in the form the game reads from the server (MultiPlayerGame.LoadGameObjServer):
 		/// flags and counts typed, each player's meta an object with that player's rack (rc) and result-seen flag (rs).
-		/// The sender's rack is "rc"; the other's is "br" (a bot), "orc" (a new game) or the one held.
+		/// The sender's rack is "rc"; the other's is "br" (a bot), "orc" (a new game) or the one held. Last played (lp) is the
+		/// time the servers record the move.
 		/// </summary>
 		static JSONObject Record(JSONObject d, string id, string sender, JSONObject held)
 		{
 			var g = Reply("id", id);
 			foreach (string k in new[] { "lpb", "pid", "oid", "grt", "gr", "ni", "lb", "gt" }) g.AddField(k, Str(d, k));
 			foreach (string k in new[] { "b", "go", "motd" }) g.AddField(k, Bool(d, k));
-			foreach (string k in new[] { "lp", "tc", "gs" }) g.AddField(k, Long(d, k));
+			foreach (string k in new[] { "tc", "gs" }) g.AddField(k, Long(d, k));
+			g.AddField("lp", Now);
 			bool first = sender == Str(d, "pid");
 			JSONObject other = held?.GetField(first ? "opm" : "pm");
 			string otherRack = d.HasField("br") ? Str(d, "br") : d.HasField("orc") ? Str(d, "orc") : Str(other, "rc");

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// A returning player's boards and home list from the host's start with the servers' stand-in: a board opened from a
+/// panel of the home list, a reply between two players' devices, and the home list's popups on a later return.
+/// </summary>
+public class HomeListAndBoardTests : Part5Test
+{
+	// Ann, back a day after her last launch, taps bob's panel: the board that opens takes a rack tile dragged onto its
+	// centre at once.
+	[Fact]
+	public void ABoardOpenedFromTheHomeListTakesADragAtOnce()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = Start(0, () => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
+		var tile = GameController.data.UITiles[0].GetComponent<UITile>();
+		Pointer.Drag(tile.gameObject, GameController.data.BoardSlots[7 * 15 + 7].transform.position);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(tile.IsPlaced);
+	}
+
+	// Ann plays the first move of her game with bob; bob's device, started next, takes it from his home list and replies a
+	// second later (the servers' times are whole seconds); Ann's device, started again, has the reply on her home list:
+	// her turn, turn 2.
+	[Fact]
+	public void AReplyReachesTheOtherPlayersHomeList()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string ann = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+		StartTests.SaveReturningPlayer(0, ("bob", g => { }));
+		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && FirebaseDynamicLink.firebaseInitialized);
+		var game = UIController.ymList.Find(g => g.GetOpponentRefId() == "bob");
+		Play(game);
+		exceptions += StartTests.RunFrames(() => !game.GameId.Contains("nogid") && !game.IsDirty);
+
+		Device(Path.Combine(Folder, "bob"));
+		Game.Reset();
+		UserWrapper.PsId = UserWrapper.SyncId = "bob";
+		UserWrapper.Name = "Bob Ray";
+		UserWrapper.SaveUserData();
+		Game.SaveGameData();
+		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
+		exceptions += StartTests.RunStart(() => MpGameList.instance != null && MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
+		var bobs = UIController.ymList.Find(g => g.GameId == game.GameId);
+		System.Threading.Thread.Sleep(1000);
+		Play(bobs);
+		exceptions += StartTests.RunFrames(() => bobs.TurnCount == 2 && !bobs.IsDirty);
+
+		Device(ann);
+		exceptions += StartTests.RunStart(() => MpGameList.instance != null && MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel)
+			&& panel.GetComponent<YourMovePanel>() != null);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Contains(UIController.ymList, g => g.GameId == game.GameId && g.TurnCount == 2);
+	}
+
+	// Ann, past 80 turns, meets the broadcast tutorial on the home list at the start. She closes it, opens a board and
+	// comes back: the list, shown a second time, still shows its popups, here the invite popup, within two seconds (120
+	// frames).
+	[Fact]
+	public void TheHomeListShownASecondTimeStillShowsItsPopups()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = Start(81, () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)));
+		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
+		OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
+		int frames = 0;
+		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)) || ++frames == 120);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)));
+	}
+
+	// Ann with the given turns, last launched yesterday, past the tutorial, started until done.
+	static string Start(int turns, Func<bool> done)
+	{
+		StartTests.SaveReturningPlayer(turns);
+		Game.LastLaunchTime = PSUtil.GetCurrentTimestamp() - 86400;
+		Game.SaveGameData();
+		PlayerPrefs.SetInt("FTUE", 1);
+		return StartTests.RunStart(done);
+	}
+
+	// A tap on the game's panel of the home list, then frames until its board is up and takes input.
+	static void OpenBoard(MultiPlayerGame game)
+	{
+		Pointer.Press(((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
+		StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
+			&& UIController.instance.eventSystem.activeSelf);
+	}
+
+	// Opens the game's board from its panel and plays a move the game's own search found with the rack's letters (no blank).
+	static void Play(MultiPlayerGame game)
+	{
+		OpenBoard(game);
+		StartTests.RunFrames(() => !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
+		var board = GameController.data;
+		int Cell(Move m, int i) => (m.X + (m.IsAcross ? 0 : i)) * game.GridDim + m.Y + (m.IsAcross ? i : 0);
+		var move = game.PossibleMoves.First(m => Enumerable.Range(0, m.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(m, i)))
+			.GroupBy(i => char.ToUpper(m.Word[i])).All(l => game.Rack.Count(c => c == l.Key) >= l.Count()));
+		foreach (int i in Enumerable.Range(0, move.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(move, i))))
+			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == char.ToUpper(move.Word[i]).ToString() && !t.IsPlaced).gameObject,
+				board.BoardSlots[Cell(move, i)].transform.position);
+		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
+		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
+	}
+
+	// The app goes to the background and this process becomes the device whose folder is given: what a new process would
+	// not hold (the frame loop's objects, the cached save folder, the open games' record) is let go.
+	static void Device(string folder)
+	{
+		FrameLoop.SendPause(true);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+		FrameLoop.Reset();
+		typeof(Util).GetField("persistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "");
+		IntentReceiver.internalPath = string.Empty;
+		typeof(OpenGames).GetField("openGames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+}
