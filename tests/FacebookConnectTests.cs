@@ -13,7 +13,7 @@ public class FacebookConnectTests : Part5Test
 		StartTests.SaveReturningPlayer();
 		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 		int coins = Economy.TotalCash;
-		Pointer.Press(Object.FindObjectOfType<BottomButtonPanel>().transform.Find("ShowFriendsListScreen").gameObject);
+		Pointer.Press(((BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, "friendsSingleButton")).ThisButton.gameObject);
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
 		Pointer.Press(Object.FindObjectOfType<FriendsScreen>().transform.Find("FbConnectButtonClicked").gameObject);
 		exceptions += StartTests.RunFrames(Claimed);
