@@ -35,6 +35,8 @@ public static partial class Prefabs
 		(typeof(ProfileScreenV3), "seepreviewdefault", nameof(ProfileScreenV3.CattalyaPreviewClicked)),
 		(typeof(ProfileScreenV3), "seepreviewvintage", nameof(ProfileScreenV3.VintagePreviewClicked)),
 		(typeof(ProfileScreenV3), "seepreviewxmas", nameof(ProfileScreenV3.ChristmasPreviewClicked)),
+		// The opened box's actions section holds its continue button.
+		(typeof(MysteryBoxRewardPopup), "actionssections", nameof(MysteryBoxRewardPopup.ContinueWithoutReward)),
 		// The super swap button opens the super swap; SuperSwapApplied is what its confirm does.
 		(typeof(BroadcastBottomHUD), "superswap", null),
 	};
