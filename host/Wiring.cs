@@ -132,6 +132,7 @@ public static partial class Prefabs
 			foreach (var t in Assembly.GetTypes())
 				foreach (var m in t.GetMethods(All).Cast<MethodBase>().Concat(t.GetConstructors(All)))
 					Read(m);
+			Resolve();
 		}
 
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -145,14 +146,15 @@ public static partial class Prefabs
 			var methodArgs = m.IsGenericMethod ? m.GetGenericArguments() : null;
 			FieldInfo field = null;
 			string text = null;
+			var frame = new Frame();
 			for (int at = 0, sinceField = 9, sinceText = 9; at < il.Length; sinceField++, sinceText++)
 			{
 				var op = codes[il[at] == 0xFE ? (short)(0xFE00 | il[at + 1]) : il[at]];
 				at += op.Size;
 				int token = at + 4 <= il.Length ? BitConverter.ToInt32(il, at) : 0;
+				MemberInfo member = null;
 				if (op.OperandType == OperandType.InlineMethod || op.OperandType == OperandType.InlineField)
 				{
-					MemberInfo member;
 					try { member = op.OperandType == OperandType.InlineMethod ? m.Module.ResolveMethod(token, typeArgs, methodArgs) : (MemberInfo)m.Module.ResolveField(token, typeArgs, methodArgs); }
 					catch (ArgumentException) { member = null; }
 					if (member is MethodBase callee) (op.Value == OpCodes.Ldftn.Value || op.Value == OpCodes.Ldvirtftn.Value ? delegated : called).Add((callee.Module, callee.MetadataToken));
@@ -161,6 +163,8 @@ public static partial class Prefabs
 					if (member is MethodBase && byName.Contains(member.Name) && sinceText <= 3) namedCalls.Add(text);
 				}
 				else if (op.OperandType == OperandType.InlineString) { text = m.Module.ResolveString(token); sinceText = 0; }
+				Step(frame, m, op, member, op.OperandType == OperandType.ShortInlineI ? (sbyte)il[at] : op.OperandType == OperandType.ShortInlineVar ? il[at]
+					: op.OperandType == OperandType.InlineVar ? BitConverter.ToUInt16(il, at) : token);
 				at += op.OperandType switch
 				{
 					OperandType.InlineNone => 0,
@@ -171,6 +175,112 @@ public static partial class Prefabs
 					_ => 4,
 				};
 			}
+		}
+
+		/// <summary>What the code reads of each part: a field's part, the script's own object (keyed by the script's type) or a
+		/// method's result, with the places of the children it reads (~n: a list's entry n) and the component it gets there;
+		/// the size of each list of parts for the entries the code reads by a constant index, where the code does not fill it.</summary>
+		public static readonly Dictionary<MemberInfo, List<(int[] path, Type type)>> Reads = new Dictionary<MemberInfo, List<(int[], Type)>>();
+		public static readonly Dictionary<FieldInfo, int> Sizes = new Dictionary<FieldInfo, int>();
+		static readonly HashSet<FieldInfo> filled = new HashSet<FieldInfo>();
+		static readonly Dictionary<MemberInfo, Part> aliases = new Dictionary<MemberInfo, Part>();
+		static readonly string[] fills = { "Add", "AddRange", "Insert", "Clear", "Remove", "RemoveAt" };
+		// The place of a part's last child (GetChild(childCount - 1)), and of the part or a child of it (GetComponentInChildren).
+		public const int Last = int.MaxValue, InChildren = int.MinValue;
+		static readonly object childCount = new object();
+
+		// A part as the code holds it: what it comes from, and the places read from there.
+		sealed class Part
+		{
+			public MemberInfo Of;
+			public int[] Path = new int[0];
+			public Part To(int place) => new Part { Of = Of, Path = Path.Append(place).ToArray() };
+		}
+
+		// What a method holds on its stack, in its locals and in the fields it sets, as far as it is a part or a constant.
+		sealed class Frame
+		{
+			public readonly List<object> Stack = new List<object>();
+			public readonly Dictionary<int, object> Locals = new Dictionary<int, object>();
+			public readonly Dictionary<FieldInfo, object> Set = new Dictionary<FieldInfo, object>();
+		}
+
+		// One instruction on the frame: a part comes from a field's load, the script itself, a copy (Instantiate) or a call;
+		// transform and gameObject are the same part, GetChild(constant or childCount - 1) and a list's entry at a constant a
+		// part of it; GetComponent<T>() reads T there, GetComponentInChildren<T>() of a field's part there or in a child.
+		static void Step(Frame frame, MethodBase m, OpCode op, MemberInfo member, int operand)
+		{
+			var call = member as MethodBase;
+			short v = op.Value;
+			int Count(StackBehaviour b) => b.ToString().EndsWith("0") ? 0 : b.ToString().Split('_').Length;
+			int pops = op.StackBehaviourPop != StackBehaviour.Varpop ? Count(op.StackBehaviourPop)
+				: call != null ? call.GetParameters().Length + (call.IsStatic || v == OpCodes.Newobj.Value ? 0 : 1)
+				: m is MethodInfo mi && mi.ReturnType != typeof(void) ? 1 : 0;
+			var args = frame.Stack.Skip(Math.Max(0, frame.Stack.Count - pops)).Concat(Enumerable.Repeat<object>(null, Math.Max(0, pops - frame.Stack.Count))).ToArray();
+			frame.Stack.RemoveRange(Math.Max(0, frame.Stack.Count - pops), Math.Min(pops, frame.Stack.Count));
+			var part = args.FirstOrDefault() as Part;
+			int? at = args.Length > 1 ? args[1] as int? : null;
+			object result = null;
+			if (v == OpCodes.Ldarg_0.Value && !m.IsStatic && typeof(Component).IsAssignableFrom(m.DeclaringType)) result = new Part { Of = m.DeclaringType };
+			else if (v >= OpCodes.Ldc_I4_M1.Value && v <= OpCodes.Ldc_I4_8.Value) result = v - OpCodes.Ldc_I4_0.Value;
+			else if (v == OpCodes.Ldc_I4_S.Value || v == OpCodes.Ldc_I4.Value) result = operand;
+			else if (v >= OpCodes.Ldloc_0.Value && v <= OpCodes.Ldloc_3.Value || v == OpCodes.Ldloc_S.Value || v == OpCodes.Ldloc.Value)
+				frame.Locals.TryGetValue(op.OperandType == OperandType.InlineNone ? v - OpCodes.Ldloc_0.Value : operand, out result);
+			else if (v >= OpCodes.Stloc_0.Value && v <= OpCodes.Stloc_3.Value || v == OpCodes.Stloc_S.Value || v == OpCodes.Stloc.Value)
+				frame.Locals[op.OperandType == OperandType.InlineNone ? v - OpCodes.Stloc_0.Value : operand] = args[0] as Part;
+			else if (v == OpCodes.Dup.Value) result = args[0];
+			else if (v == OpCodes.Ldfld.Value && member is FieldInfo f && !frame.Set.TryGetValue(f, out result)) result = new Part { Of = f.Name == "<>4__this" ? f.FieldType : f };
+			else if (v == OpCodes.Stfld.Value && member is FieldInfo set)
+			{
+				frame.Set[set] = args[1] as Part;
+				if (args[1] is Part captured && set.DeclaringType.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) aliases[set] = captured;
+			}
+			else if (v == OpCodes.Ret.Value && args.FirstOrDefault() is Part returned && m.GetParameters().Length == 0) aliases[m] = returned;
+			else if (op.Name.StartsWith("ldelem") || call?.Name == "get_Item" && call.DeclaringType.IsGenericType && call.DeclaringType.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				if (part != null && part.Path.Length == 0 && part.Of is FieldInfo list && at is int n)
+				{
+					Sizes[list] = Math.Max(n + 1, Sizes.TryGetValue(list, out var size) ? size : 0);
+					result = part.To(~n);
+				}
+			}
+			else if (call != null && (call.Name == "get_transform" || call.Name == "get_gameObject")) result = part;
+			else if (call?.Name == "GetChild" && at is int child && part != null)
+			{
+				if (child != Last) Read(part.To(child), typeof(Transform));
+				result = part.To(child);
+			}
+			else if (call?.Name == "get_childCount" && part != null) result = childCount;
+			else if (v == OpCodes.Sub.Value && args[0] == childCount && at == 1) result = Last;
+			else if ((call?.Name == "GetComponent" || call?.Name == "GetComponentInChildren" && part?.Of is FieldInfo) && call.IsGenericMethod && !call.ContainsGenericParameters && part != null)
+			{
+				Read(call.Name == "GetComponent" ? part : part.To(InChildren), ((MethodInfo)call).GetGenericArguments()[0]);
+				result = part;
+			}
+			else if (call?.Name == "Instantiate" && call.DeclaringType == typeof(UnityEngine.Object)) result = part;
+			else if (call != null && fills.Contains(call.Name) && call.DeclaringType.IsGenericType && call.DeclaringType.GetGenericTypeDefinition() == typeof(List<>) && part?.Of is FieldInfo code) filled.Add(code);
+			else if (call is MethodInfo get && get.Module == m.Module && get.GetParameters().Length == 0 && get.ReturnType != typeof(void)) result = new Part { Of = get };
+			int pushes = op.StackBehaviourPush == StackBehaviour.Varpush ? (call is MethodInfo r && r.ReturnType == typeof(void) ? 0 : 1) : Count(op.StackBehaviourPush);
+			for (int i = 0; i < pushes; i++) frame.Stack.Add(result);
+			if (op.FlowControl == FlowControl.Branch || op.FlowControl == FlowControl.Return || op.FlowControl == FlowControl.Throw
+				|| op.StackBehaviourPop == StackBehaviour.Varpop && call == null && v != OpCodes.Ret.Value) frame.Stack.Clear();
+		}
+
+		// A child read by place is there (its Transform), as is the component read.
+		static void Read(Part part, Type type)
+		{
+			if (!Reads.TryGetValue(part.Of, out var reads)) Reads[part.Of] = reads = new List<(int[], Type)>();
+			reads.Add((part.Path, type));
+		}
+
+		// The reads of a method's result or of a variable a lambda captures are reads of the part it holds; a list the code
+		// fills itself has no fixed size.
+		static void Resolve()
+		{
+			foreach (var (alias, part) in aliases)
+				if (Reads.Remove(alias, out var reads))
+					foreach (var (path, type) in reads) Read(new Part { Of = part.Of, Path = part.Path.Concat(path).ToArray() }, type);
+			foreach (var list in filled) Sizes.Remove(list);
 		}
 	}
 }

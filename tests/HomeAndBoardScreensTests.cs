@@ -27,7 +27,7 @@ public class HomeAndBoardScreensTests : Part5Test
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)), exceptions);
 		Assert.Equal(IAPManager.CoinPackages.Count, store.GetComponentsInChildren<StoreV3IAPCard>().Length);
 		Assert.Equal(3, store.GetComponentsInChildren<StoreScreenV3Card>().Length);
-		Assert.Equal(2, store.GetComponentsInChildren<StoreV3FreeRewardCard>().Length);
+		Assert.Equal(3, store.GetComponentsInChildren<StoreV3FreeRewardCard>().Length);
 		PSScreenManager.BackActionOnFocus();
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
 
