@@ -189,12 +189,14 @@ public static partial class Prefabs
 		public const int Last = int.MaxValue, InChildren = int.MinValue;
 		static readonly object childCount = new object();
 
-		// A part as the code holds it: what it comes from, and the places read from there.
+		// A part as the code holds it: what it comes from and the places read from there, or else the part a variable set on
+		// another branch holds.
 		sealed class Part
 		{
 			public MemberInfo Of;
 			public int[] Path = new int[0];
-			public Part To(int place) => new Part { Of = Of, Path = Path.Append(place).ToArray() };
+			public Part Or;
+			public Part To(int place) => new Part { Of = Of, Path = Path.Append(place).ToArray(), Or = Or?.To(place) };
 		}
 
 		// What a method holds on its stack, in its locals and in the fields it sets, as far as it is a part or a constant.
@@ -227,13 +229,16 @@ public static partial class Prefabs
 			else if (v >= OpCodes.Ldloc_0.Value && v <= OpCodes.Ldloc_3.Value || v == OpCodes.Ldloc_S.Value || v == OpCodes.Ldloc.Value)
 				frame.Locals.TryGetValue(op.OperandType == OperandType.InlineNone ? v - OpCodes.Ldloc_0.Value : operand, out result);
 			else if (v >= OpCodes.Stloc_0.Value && v <= OpCodes.Stloc_3.Value || v == OpCodes.Stloc_S.Value || v == OpCodes.Stloc.Value)
-				frame.Locals[op.OperandType == OperandType.InlineNone ? v - OpCodes.Stloc_0.Value : operand] = args[0] as Part;
+			{
+				int local = op.OperandType == OperandType.InlineNone ? v - OpCodes.Stloc_0.Value : operand;
+				frame.Locals[local] = args[0] is Part set && frame.Locals.TryGetValue(local, out var held) && held is Part other && other.Of != set.Of ? new Part { Of = set.Of, Path = set.Path, Or = other } : args[0] as Part;
+			}
 			else if (v == OpCodes.Dup.Value) result = args[0];
 			else if (v == OpCodes.Ldfld.Value && member is FieldInfo f && !frame.Set.TryGetValue(f, out result)) result = new Part { Of = f.Name == "<>4__this" ? f.FieldType : f };
-			else if (v == OpCodes.Stfld.Value && member is FieldInfo set)
+			else if (v == OpCodes.Stfld.Value && member is FieldInfo field)
 			{
-				frame.Set[set] = args[1] as Part;
-				if (args[1] is Part captured && set.DeclaringType.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) aliases[set] = captured;
+				frame.Set[field] = args[1] as Part;
+				if (args[1] is Part captured && field.DeclaringType.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) aliases[field] = captured;
 			}
 			else if (v == OpCodes.Ret.Value && args.FirstOrDefault() is Part returned && m.GetParameters().Length == 0) aliases[m] = returned;
 			else if (op.Name.StartsWith("ldelem") || call?.Name == "get_Item" && call.DeclaringType.IsGenericType && call.DeclaringType.GetGenericTypeDefinition() == typeof(List<>))
@@ -269,8 +274,11 @@ public static partial class Prefabs
 		// A child read by place is there (its Transform), as is the component read.
 		static void Read(Part part, Type type)
 		{
-			if (!Reads.TryGetValue(part.Of, out var reads)) Reads[part.Of] = reads = new List<(int[], Type)>();
-			reads.Add((part.Path, type));
+			for (; part != null; part = part.Or)
+			{
+				if (!Reads.TryGetValue(part.Of, out var reads)) Reads[part.Of] = reads = new List<(int[], Type)>();
+				reads.Add((part.Path, type));
+			}
 		}
 
 		// The reads of a method's result or of a variable a lambda captures are reads of the part it holds; a list the code
@@ -279,7 +287,8 @@ public static partial class Prefabs
 		{
 			foreach (var (alias, part) in aliases)
 				if (Reads.Remove(alias, out var reads))
-					foreach (var (path, type) in reads) Read(new Part { Of = part.Of, Path = part.Path.Concat(path).ToArray() }, type);
+					foreach (var (path, type) in reads)
+						for (var held = part; held != null; held = held.Or) Read(new Part { Of = held.Of, Path = held.Path.Concat(path).ToArray() }, type);
 			foreach (var list in filled) Sizes.Remove(list);
 		}
 	}

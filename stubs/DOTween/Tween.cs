@@ -82,9 +82,9 @@ namespace DG.Tweening
                 if (to == 0) RenderStart(); else RenderIn(l, to, false);
                 return;
             }
-            while (active || parent != null)
+            // The loop is counted on, not worked out again from the position, which a float may put just before its end.
+            for (int loop = LoopOf(fullPosition, n); active || parent != null; loop++)
             {
-                int loop = LoopOf(fullPosition, n);
                 float loopEnd = duration * (loop + 1);
                 if (to < loopEnd || loop == n - 1) { RenderIn(loop, to, callbacks); fullPosition = to; break; }
                 RenderIn(loop, loopEnd, callbacks);

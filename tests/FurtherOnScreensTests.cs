@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// A returning player further on (60 turns, a live Word Strike event, the day's word among her daily quests, two word
+/// radars) from the host's start, by taps, drags and the back key, through the parts the host's prefabs give what the
+/// game's code reads of them. No exception is logged.
+/// </summary>
+public class FurtherOnScreensTests : Part5Test
+{
+	[Fact]
+	public void APlayerFurtherOnPlaysThroughTheHomeListBoardQuestCenterFriendsAndWordStrike()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		// Bob plays on a device of his own; Ann's has not fetched the day's word yet, nor played the event.
+		Device("user", "login2", "{\"syncId\":\"bob\",\"name\":\"Bob Stone\"}");
+		Device("game", "save", "{\"syncId\":\"bob\",\"pname\":\"Bob Stone\",\"lvl\":7,\"wgc\":12,\"lgc\":5,\"ttc\":1}");
+		StartTests.SaveReturningPlayer(60, ("%BOT%", g => { }), ("bob", g => { }));
+		Game.PowerupWordRadarCount = 2;
+		Game.SaveGameData();
+		Part5Fixture.SetStatic(typeof(WOTDManager), "wotd", null);
+		Part5Fixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
+		EventsDataManager.EventDataMap.Clear();
+		string exceptions = StartTests.RunStart(() => Home() && EventsDataManager.IsAnyEventLive() && WOTDManager.Wotd?.Wotd.Length > 0);
+		// The day's quests run out: the next ones, made with the day's word known, hold it.
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", 0L);
+
+		// With the event live, the home list comes back from a board with its game panels, which open their boards.
+		exceptions += Open("bob");
+		exceptions += StartTests.Escape(Home);
+		exceptions += Open("%BOT%");
+		var game = GameWith("%BOT%");
+		Assert.Same(game, GameController.currentGame);
+
+		// A move holding a letter of the day's word moves its quest on, and the bot answers.
+		string wotd = WOTDManager.Wotd.Wotd.ToUpper();
+		var board = GameController.data;
+		var move = game.PossibleMoves.First(m => m.Word.ToUpper().Any(wotd.Contains) && m.Word.ToUpper().GroupBy(c => c).All(l => game.Rack.Count(c => c == l.Key) >= l.Count()));
+		for (int i = 0; i < move.Word.Length; i++)
+			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == char.ToUpper(move.Word[i]).ToString() && !t.IsPlaced).gameObject,
+				board.BoardSlots[(move.X + (move.IsAcross ? 0 : i)) * game.GridDim + move.Y + (move.IsAcross ? i : 0)].transform.position);
+		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
+		Pointer.Tap(Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
+		exceptions += StartTests.RunFrames(() => game.TurnCount == 2 && !board.paused && game.MovesComputedForTurn == 2);
+		Assert.Equal(2, game.TurnCount);
+		Assert.Contains(DailyQuestsManager.GetCurrentDailyQuests()[DailyQuestType.dailyWarsFormWotd].miscProgress, wotd.Contains);
+
+		// Word radar, pressed and released on the bar, marks where a word goes.
+		var radar = PowerupManager.instance.wordRadarPowerup.gameObject;
+		radar.GetComponent<IPointerDownHandler>().OnPointerDown(new PointerEventData(EventSystem.current));
+		radar.GetComponent<IPointerUpHandler>().OnPointerUp(new PointerEventData(EventSystem.current));
+		exceptions += StartTests.RunFrames(() => game.wordRadarSlotIds?.Count > 0);
+		Assert.NotEmpty(game.wordRadarSlotIds);
+		exceptions += StartTests.Escape(Home);
+
+		// The quest center with its daily quests and its cards; the friends screen.
+		Bar("ShowQuestCenterScreen");
+		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<QuestCenterScreen>()?.GetComponentsInChildren<QuestCenterCard>().Length > 0);
+		Assert.Equal(3, Object.FindObjectOfType<QuestCenterScreen>().GetComponentsInChildren<DailyQuestPanel>().Length);
+		exceptions += StartTests.Escape(Home);
+		Bar("ShowFriendsListScreen");
+		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
+		exceptions += StartTests.Escape(Home);
+
+		// Bob's picture on his panel opens his profile, compared with hers.
+		exceptions += StartTests.RunFrames(() => ProfileManager.GetProfileData("bob", false) != null);
+		var picture = MpGameList.instance.HomePanelMap[GameWith("bob").GameId].GetComponentInChildren<QuestPanelProfileImage>();
+		Pointer.Press(((Button)Part1World.Get(picture, "loadProfileButton")).gameObject);
+		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
+		Assert.Equal("12", ((List<TMPro.TMP_Text>)Part1World.Get(Object.FindObjectOfType<ProfileScreenV3>(), "theirStats"))[0].text);
+		exceptions += StartTests.Escape(Home);
+
+		// Word Strike from the bar: the live event's panel, its intro's play, and the tutorial's tile tapped onto the rack.
+		Bar("ShowEventsScreen");
+		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<EventPanelLarge>() != null);
+		Pointer.Press(Object.FindObjectOfType<EventPanelLarge>().gameObject);
+		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<WSGameIntroScreen>() != null);
+		Pointer.Press(((Button)Part1World.Get(Object.FindObjectOfType<WSGameIntroScreen>(), "playNow")).gameObject);
+		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameboardScreen)) && WSGameboardScreen.IsFtueVisible());
+		var tile = Object.FindObjectOfType<WSGameboardScreen>()._uiTiles.First(t => t.Ch == WSGameboardScreen.GetNextFtueCharacterToPlay());
+		Pointer.Press(tile.gameObject);
+		exceptions += StartTests.RunFrames(() => tile.WSTileRackSlot != null);
+		Assert.Same(WSTileRack.instance.TileRackParent, tile.WSTileRackSlot.transform.parent);
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	static bool Home() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2));
+
+	static MultiPlayerGame GameWith(string opponent) => UIController.instance.mlGameList.Find(g => g.GetOpponentRefId() == opponent);
+
+	// The game's panel on the home list, tapped, opens its board, ready for a move.
+	static string Open(string opponent)
+	{
+		var game = GameWith(opponent);
+		Pointer.Press(((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
+		return StartTests.RunFrames(() => GameController.currentGame == game && PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && !GameController.data.paused
+			&& game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
+	}
+
+	// The bottom bar's button for one of its screens.
+	static void Bar(string screen) => Pointer.Press(Object.FindObjectsOfType<BottomButtonPanel>().First(b => b.gameObject.activeInHierarchy).transform.Find(screen).gameObject);
+
+	// Another player's device: a request to the servers, as the game sends one unencrypted.
+	static void Device(string controller, string action, string data)
+	{
+		using var http = new System.Net.Http.HttpClient();
+		http.PostAsync(Constants.GAME_SERVER, new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { ["data"] = "{\"c\":\"" + controller + "\",\"a\":\"" + action + "\",\"d\":" + data + "}" })).Wait();
+	}
+}
