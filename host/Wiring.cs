@@ -112,7 +112,8 @@ public static partial class Prefabs
 	}
 
 	/// <summary>What the game's code does with its methods and fields, read from its IL: the methods it calls, makes a delegate
-	/// of or names to Invoke or StartCoroutine, and the control fields whose events it gives listeners itself.</summary>
+	/// of or names to Invoke or StartCoroutine, the control fields whose events it gives listeners itself, and what it reads
+	/// of each part.</summary>
 	static class Code
 	{
 		public static readonly Assembly Assembly = typeof(UIController).Assembly;
@@ -199,7 +200,7 @@ public static partial class Prefabs
 			public Part To(int place) => new Part { Of = Of, Path = Path.Append(place).ToArray(), Or = Or?.To(place) };
 		}
 
-		// What a method holds on its stack, in its locals and in the fields it sets, as far as it is a part or a constant.
+		// What a method holds on its stack (parts and constants), in its locals and in the fields it sets (parts).
 		sealed class Frame
 		{
 			public readonly List<object> Stack = new List<object>();
@@ -207,9 +208,9 @@ public static partial class Prefabs
 			public readonly Dictionary<FieldInfo, object> Set = new Dictionary<FieldInfo, object>();
 		}
 
-		// One instruction on the frame: a part comes from a field's load, the script itself, a copy (Instantiate) or a call;
-		// transform and gameObject are the same part, GetChild(constant or childCount - 1) and a list's entry at a constant a
-		// part of it; GetComponent<T>() reads T there, GetComponentInChildren<T>() of a field's part there or in a child.
+		// One instruction on the frame: a part comes from a field's load, the script itself, a copy (Instantiate), a call or a
+		// variable; transform and gameObject are the same part, GetChild(constant or childCount - 1) and a list's entry at a
+		// constant a part of it; GetComponent<T>() reads T there, GetComponentInChildren<T>() of a field's part there or in a child.
 		static void Step(Frame frame, MethodBase m, OpCode op, MemberInfo member, int operand)
 		{
 			var call = member as MethodBase;

@@ -72,8 +72,8 @@ public class ButtonController : MonoBehaviour
     {
         if (state == BUTTON_STATE.ENABLE)
         {
-            // Enable waits one frame and disable two, so disabling and enabling in the same frame
-            // ends on the enabled look first and the disabled look last.
+            // Enable waits one frame and disable two; each look is applied only if its state is still
+            // the last one asked for.
             this.StartCoroutine(EnableButton());
         }
         else if (state == BUTTON_STATE.DISABLE)
@@ -85,6 +85,7 @@ public class ButtonController : MonoBehaviour
     protected IEnumerator EnableButton()
     {
         yield return new WaitForEndOfFrame();
+        if (buttonState != BUTTON_STATE.ENABLE) yield break;
         buttonImage.sprite = WarsAssetLoader.mainAtlas.GetSprite(BUTTON_SPRITE_ENABLED);
         buttonImage.color = initButtonColor;
         buttonText.color = initTextColor;
@@ -123,6 +124,7 @@ public class ButtonController : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         yield return new WaitForEndOfFrame();
+        if (buttonState != BUTTON_STATE.DISABLE) yield break;
 
         buttonImage.sprite = WarsAssetLoader.mainAtlas.GetSprite(BUTTON_SPRITE_DISABLED);
         buttonImage.color = DISALED_COLOR;
