@@ -150,6 +150,7 @@ public class WiredTapsTests : Part5Test
 	static MultiPlayerGame OpenBoard(string opponent)
 	{
 		var game = UIController.ymList.Find(g => g.GetOpponentRefId() == opponent);
+		StartTests.RunFrames(() => MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
 		((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
 		StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
 		return game;

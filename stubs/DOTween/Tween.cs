@@ -82,6 +82,7 @@ namespace DG.Tweening
                 if (to == 0) RenderStart(); else RenderIn(l, to, false);
                 return;
             }
+            // The loop is counted on, not worked out again from the position, which a float may put just before its end.
             for (int loop = LoopOf(fullPosition, n); active || parent != null; loop++)
             {
                 float loopEnd = duration * (loop + 1);
