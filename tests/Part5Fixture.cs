@@ -120,6 +120,7 @@ public abstract class Part5Test : GameTest, System.IDisposable
 	private readonly string created = Game.Created;
 	private readonly bool subscriber = Game.IsSubscriber;
 	private readonly bool ruxFlows = LocalSessionDataManager.RuxFlowsEnabled;
+	private readonly int level = LevelProgressionManager.CurrentLevel;
 
 	public new void Dispose()
 	{
@@ -136,6 +137,7 @@ public abstract class Part5Test : GameTest, System.IDisposable
 		Game.Created = created;
 		Game.IsSubscriber = subscriber;
 		LocalSessionDataManager.RuxFlowsEnabled = ruxFlows;
+		LevelProgressionManager.CurrentLevel = level;
 		base.Dispose();
 	}
 

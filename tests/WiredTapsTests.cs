@@ -133,9 +133,8 @@ public class WiredTapsTests : Part5Test
 		string exceptions = Start(() => Game.PowerupSuperSwapCount == 1, 25, () => Game.PowerupSuperSwapCount = 1);
 		var game = OpenBoard("bob");
 		string rack = game.Rack;
-		// The bar shows its power-ups as the ripple popup's close shows them (the board itself makes no such call).
-		PowerupManager.instance.ShowPowerups();
 		var powerup = PowerupManager.instance.superSwapPowerup;
+		exceptions += StartTests.RunFrames(() => powerup.interactable);
 		powerup.OnPointerDown(new PointerEventData(EventSystem.current));
 		powerup.OnPointerUp(new PointerEventData(EventSystem.current));
 		exceptions += StartTests.RunFrames(() => GameBoardSuperSwapPopup.instance != null && GameBoardSuperSwapPopup.instance.gameObject.activeInHierarchy);

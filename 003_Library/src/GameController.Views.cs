@@ -40,6 +40,7 @@ public partial class GameController
             GameBoardBottomHUD.instance.ToggleShuffleVisibility(true, true);
             GameBoardBottomHUD.instance.CheckAndToggleSwapPassButtons();
             GameBoardBottomHUD.instance.UpdateInviteButton();
+            UpdatePowerupComponents();
         }
         LetterLeftProgressBarSetup();
         ShowWordStrengthMeterIcon(IsPlacementValid);

@@ -255,6 +255,14 @@ public partial class GameController : MonoBehaviour
         ResetHelpTimers();
     }
 
+    /// <summary>
+    /// On the board's first opening its HUDs wake after it: they are set once all are awake.
+    /// </summary>
+    void Start()
+    {
+        RefreshHuds();
+    }
+
     void OnDestroy()
     {
         if (data == this)
