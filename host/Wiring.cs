@@ -160,7 +160,7 @@ public static partial class Prefabs
 	// events. An object named as a button is one, made so where add.
 	static List<(UnityEventBase e, string name)> Events(UnityEngine.Object part, string name, bool add)
 	{
-		var go = part as GameObject ?? (part as Component)?.gameObject;
+		var go = Owner(part);
 		var events = new List<(UnityEventBase, string)>();
 		if (go == null) return events;
 		foreach (var c in go.GetComponents<Component>())

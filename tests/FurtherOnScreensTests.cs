@@ -101,8 +101,7 @@ public class FurtherOnScreensTests : Part5Test
 	static string Open(string opponent)
 	{
 		var game = GameWith(opponent);
-		Pointer.Press(((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
-		return StartTests.RunFrames(() => GameController.currentGame == game && PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && !GameController.data.paused
+		return HomeListAndBoardTests.OpenBoard(game) + StartTests.RunFrames(() => GameController.currentGame == game && !GameController.data.paused
 			&& game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
 	}
 

@@ -18,7 +18,7 @@ public class HomeListAndBoardTests : Part5Test
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = Start(0, () => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-		OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
+		exceptions += OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
 		var tile = GameController.data.UITiles[0].GetComponent<UITile>();
 		Pointer.Drag(tile.gameObject, GameController.data.BoardSlots[7 * 15 + 7].transform.position);
 
@@ -37,7 +37,7 @@ public class HomeListAndBoardTests : Part5Test
 		StartTests.SaveReturningPlayer(0, ("bob", g => { }));
 		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && FirebaseDynamicLink.firebaseInitialized);
 		var game = UIController.ymList.Find(g => g.GetOpponentRefId() == "bob");
-		Play(game);
+		exceptions += Play(game);
 		exceptions += StartTests.RunFrames(() => !game.GameId.Contains("nogid") && !game.IsDirty);
 
 		Device(Path.Combine(Folder, "bob"));
@@ -50,7 +50,7 @@ public class HomeListAndBoardTests : Part5Test
 		exceptions += StartTests.RunStart(() => MpGameList.instance != null && MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
 		var bobs = UIController.ymList.Find(g => g.GameId == game.GameId);
 		System.Threading.Thread.Sleep(1000);
-		Play(bobs);
+		exceptions += Play(bobs);
 		exceptions += StartTests.RunFrames(() => bobs.TurnCount == 2 && !bobs.IsDirty);
 
 		Device(ann);
@@ -68,9 +68,11 @@ public class HomeListAndBoardTests : Part5Test
 	public void TheHomeListShownASecondTimeStillShowsItsPopups()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		// A popup an earlier test showed in this process does not hold this list's popups back.
+		PSScreenManager.lastPopupSeenAt = 0;
 		string exceptions = Start(81, () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)));
 		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
-		OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
+		exceptions += OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
 		int frames = 0;
 		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)) || ++frames == 120);
 
@@ -88,28 +90,23 @@ public class HomeListAndBoardTests : Part5Test
 		return StartTests.RunStart(done);
 	}
 
-	// A tap on the game's panel of the home list, then frames until its board is up and takes input.
-	static void OpenBoard(MultiPlayerGame game)
+	// A tap on the game's panel of the home list, once it is there, then frames until its board is up and takes input;
+	// answers the exceptions logged.
+	internal static string OpenBoard(MultiPlayerGame game)
 	{
+		string exceptions = StartTests.RunFrames(() => MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
 		Pointer.Press(((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
-		StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
+		return exceptions + StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
 			&& UIController.instance.eventSystem.activeSelf);
 	}
 
-	// Opens the game's board from its panel and plays a move the game's own search found with the rack's letters (no blank).
-	static void Play(MultiPlayerGame game)
+	// Opens the game's board from its panel and plays a move the game's own search found.
+	static string Play(MultiPlayerGame game)
 	{
-		OpenBoard(game);
-		StartTests.RunFrames(() => !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
-		var board = GameController.data;
-		int Cell(Move m, int i) => (m.X + (m.IsAcross ? 0 : i)) * game.GridDim + m.Y + (m.IsAcross ? i : 0);
-		var move = game.PossibleMoves.First(m => Enumerable.Range(0, m.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(m, i)))
-			.GroupBy(i => char.ToUpper(m.Word[i])).All(l => game.Rack.Count(c => c == l.Key) >= l.Count()));
-		foreach (int i in Enumerable.Range(0, move.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(move, i))))
-			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == char.ToUpper(move.Word[i]).ToString() && !t.IsPlaced).gameObject,
-				board.BoardSlots[Cell(move, i)].transform.position);
-		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
-		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
+		string exceptions = OpenBoard(game);
+		exceptions += StartTests.RunFrames(() => !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
+		StartTests.Move(game);
+		return exceptions;
 	}
 
 	// The app goes to the background and this process becomes the device whose folder is given: what a new process would

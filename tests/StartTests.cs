@@ -247,7 +247,7 @@ public class StartTests : GameTest
 	}
 
 	// Drags the tiles of a move the search found (one the rack's letters make without a blank) and plays it.
-	static void Move(MultiPlayerGame game)
+	internal static void Move(MultiPlayerGame game)
 	{
 		var board = GameController.data;
 		int Cell(Move m, int i) => (m.X + (m.IsAcross ? 0 : i)) * game.GridDim + m.Y + (m.IsAcross ? i : 0);
