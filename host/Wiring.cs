@@ -39,6 +39,8 @@ public static partial class Prefabs
 		(typeof(MysteryBoxRewardPopup), "actionssections", nameof(MysteryBoxRewardPopup.ContinueWithoutReward)),
 		// The super swap button opens the super swap; SuperSwapApplied is what its confirm does.
 		(typeof(BroadcastBottomHUD), "superswap", null),
+		// The play button's handler is also the one the turn's timer raises, through the event the bar subscribes it to.
+		(typeof(WSGameboardBottomHUD), "playenabled", nameof(WSGameboardBottomHUD.PlayButtonClicked)),
 	};
 
 	// The animation events the code names for a component's Animator: raised at the end of its first clip, or of the clip
@@ -182,8 +184,8 @@ public static partial class Prefabs
 	}
 
 	/// <summary>What the game's code does with its methods and fields, read from its IL: the methods it calls, makes a delegate
-	/// of or names to Invoke or StartCoroutine, the control fields whose events it gives listeners itself, and what it reads
-	/// of each part.</summary>
+	/// of or names to Invoke or StartCoroutine, the control fields whose events it gives listeners itself, the screens whose
+	/// static events a script hears from its Awake, and what it reads of each part.</summary>
 	static class Code
 	{
 		public static readonly Assembly Assembly = typeof(UIController).Assembly;
@@ -193,6 +195,10 @@ public static partial class Prefabs
 		static readonly Dictionary<short, OpCode> codes = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => o.Value);
 		static readonly string[] byName = { "Invoke", "InvokeRepeating", "StartCoroutine", "SendMessage", "BroadcastMessage" };
 		static readonly string[] events = { "get_onClick", "get_onValueChanged", "onClick", "onValueChanged", "OnValueChanged", "OnEndEdit", "onPointerClick" };
+
+		/// <summary>The scripts that join a screen: those that hear, from their Awake, the static events of that screen alone.</summary>
+		public static IEnumerable<Type> Joining(Type screen) => hears.Where(h => h.Value.Count == 1 && h.Value.Contains(screen)).Select(h => h.Key);
+		static readonly Dictionary<Type, HashSet<Type>> hears = new Dictionary<Type, HashSet<Type>>();
 
 		public static bool Called(MethodInfo m) => Wires(m) || new[] { m, m.GetBaseDefinition() }.Any(b => called.Contains((b.Module, b.MetadataToken)));
 		// The code hands the method on itself: as a delegate (a listener, a callback) or by name.
@@ -232,6 +238,10 @@ public static partial class Prefabs
 					if (member != null && events.Contains(member.Name) && sinceField <= 3) Wired.Add(field);
 					else if (member is FieldInfo f) { field = f; sinceField = 0; }
 					if (member is MethodBase && byName.Contains(member.Name) && sinceText <= 3) namedCalls.Add(text);
+					// A script that subscribes in its Awake to a screen's static event (a delegate field set, an event's add).
+					if (m.Name == "Awake" && member != null && typeof(WellaLor.BaseScreen).IsAssignableFrom(member.DeclaringType) && !typeof(WellaLor.BaseScreen).IsAssignableFrom(m.DeclaringType)
+						&& (op.Value == OpCodes.Stsfld.Value && member is FieldInfo { FieldType: var heard } && typeof(Delegate).IsAssignableFrom(heard) || member is MethodInfo { IsStatic: true } add && add.Name.StartsWith("add_")))
+						(hears.TryGetValue(m.DeclaringType, out var screens) ? screens : hears[m.DeclaringType] = new HashSet<Type>()).Add(member.DeclaringType);
 				}
 				else if (op.OperandType == OperandType.InlineString) { text = m.Module.ResolveString(token); sinceText = 0; }
 				Step(frame, m, op, member, op.OperandType == OperandType.ShortInlineI ? (sbyte)il[at] : op.OperandType == OperandType.ShortInlineVar ? il[at]
