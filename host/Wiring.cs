@@ -14,8 +14,9 @@ using UnityEngine.UI;
 public static partial class Prefabs
 {
 	// Controls whose handler is not named for them, or is one that the code also calls: the component, the control's name
-	// as Key reads it, the handler (null: none, where the one handler named for the control is another's). A control with
-	// two events (a tab's unlocked and locked actions) lists a handler for each.
+	// as Key reads it (a control field, or the script's own stored event), the handler (null: none, where the one handler
+	// named for the control is another's). A control with two events (a tab's unlocked and locked actions) lists a handler
+	// for each. A handler left over that is listed here has a button of its own though its name says no tap.
 	static readonly (Type type, string control, string handler)[] Handlers =
 	{
 		(typeof(FbLogin), "fblogin", nameof(FbLogin.FbConnect)),
@@ -35,10 +36,24 @@ public static partial class Prefabs
 		(typeof(ProfileScreenV3), "seepreviewdefault", nameof(ProfileScreenV3.CattalyaPreviewClicked)),
 		(typeof(ProfileScreenV3), "seepreviewvintage", nameof(ProfileScreenV3.VintagePreviewClicked)),
 		(typeof(ProfileScreenV3), "seepreviewxmas", nameof(ProfileScreenV3.ChristmasPreviewClicked)),
+		(typeof(ProfileScreenV3), "morethemestab", nameof(ProfileScreenV3.ShowMoreThemesClicked)),
+		// The weekly quest panel's button raises the panel's own stored OnPanelClick.
+		(typeof(QuestPanel), "panel", nameof(QuestPanel.QuestPanelClickedUnityEvent)),
+		// The spell test's disabled play answers a word that is none of the options.
+		(typeof(SpellTestGameScreen), "playdisabled", nameof(SpellTestGameScreen.OnOutOfOptionChosen)),
 		// The opened box's actions section holds its continue button.
 		(typeof(MysteryBoxRewardPopup), "actionssections", nameof(MysteryBoxRewardPopup.ContinueWithoutReward)),
 		// The super swap button opens the super swap; SuperSwapApplied is what its confirm does.
 		(typeof(BroadcastBottomHUD), "superswap", null),
+		// Taps whose handler's name says none, each on a button of its own.
+		(typeof(MpGameListHeader), "showprofilescreen", nameof(MpGameListHeader.ShowProfileScreenButton)),
+		(typeof(MpGameListHeader), "showlevelprogressionscreen", nameof(MpGameListHeader.ShowLevelProgressionScreen)),
+		(typeof(MpGameListHeader), "showsettingspanel", nameof(MpGameListHeader.ShowSettingsPanelButton)),
+		(typeof(CreateScreen), "sendlink", nameof(CreateScreen.SendLink)),
+		(typeof(PrivacyPolicyPopup), "acceptprivacypolicy", nameof(PrivacyPolicyPopup.AcceptPrivacyPolicy)),
+		(typeof(PlpLevelUp1), "close", nameof(PlpLevelUp1.Close)),
+		(typeof(QuitScreen), "back", nameof(QuitScreen.Back)),
+		(typeof(QuitScreen), "quit", nameof(QuitScreen.Quit)),
 	};
 
 	// The animation events the code names for a component's Animator: raised at the end of its first clip, or of the clip
@@ -53,10 +68,8 @@ public static partial class Prefabs
 	static readonly string[] Messages = { "Awake", "Start", "Update", "LateUpdate", "FixedUpdate", "OnEnable", "OnDisable", "OnDestroy",
 		"OnApplicationPause", "OnApplicationFocus", "OnApplicationQuit", "OnValidate", "OnRectTransformDimensionsChange" };
 
-	// A handler named as a click; a name that says a tap, and, short of that, one that says another call: a drag, a swipe or a
-	// scroll, an animation's end, the keyboard, a setter, a check or refresh, a save or load, a test exception.
+	// A handler named as a click; a name that says a tap.
 	const string Click = "(Click|Clicked|Pressed|Tapped)$", Tap = "Click|Press|Tap";
-	const string NotTap = "Drag|Swipe|Scroll|Complete|Animation|FadeIn|Keyboard|Exception|^(Set|Get|Update|[Cc]heck)[A-Z]|^(Save|Load)$";
 
 	/// <summary>
 	/// Gives a built prefab its stored wiring. The handlers of a game component are its public methods that no code calls, and
@@ -66,7 +79,8 @@ public static partial class Prefabs
 	/// method that the code also calls) or the ones Handlers gives; of a script's several events, each takes the one whose
 	/// name shares its words. A handler left over that is named for its component is the click of the component's own object
 	/// where that is a button; another that no button of the prefab calls yet gets a button of its own, named for it, where
-	/// its name says a tap. An animation event is raised by the clip of its component's animator, on the component's object.
+	/// its name says a tap or Handlers names it. An animation event is raised by the clip of its component's animator, on the
+	/// component's object.
 	/// </summary>
 	static void Wire(GameObject prefab)
 	{
@@ -100,6 +114,10 @@ public static partial class Prefabs
 					used.Add(handler);
 				}
 			}
+			// A script's own stored event that Handlers names calls the handler named there.
+			foreach (var f in Serialized(type).Where(f => f.GetValue(c) is UnityEventBase e && e.GetPersistentEventCount() == 0))
+				foreach (var h in named.Where(h => h.control == Key(f.Name) && h.handler != null))
+					Call((UnityEventBase)f.GetValue(c), c, type.GetMethod(h.handler));
 			var left = handlers.Where(m => !used.Contains(m) && !wired.Contains((c, m.Name))).ToList();
 			var own = left.Where(m => Words(m.Name).All(Words(type.Name).Contains)).ToList();
 			if (own.Count == 1 && Events(c.gameObject, type.Name, true) is var click && click.Count == 1 && click[0].e is Button.ButtonClickedEvent && click[0].e.GetPersistentEventCount() == 0)
@@ -108,7 +126,7 @@ public static partial class Prefabs
 				left.Remove(own[0]);
 			}
 			AnimationEvents.TryGetValue(type, out var animation);
-			foreach (var handler in left.Where(m => (Regex.IsMatch(m.Name, Tap) || !Regex.IsMatch(m.Name, NotTap)) && animation.events?.Contains(m.Name) != true))
+			foreach (var handler in left.Where(m => (Regex.IsMatch(m.Name, Tap) || named.Any(h => h.handler == m.Name)) && animation.events?.Contains(m.Name) != true))
 				Call(Child(handler.Name, c.gameObject).AddComponent<Button>().onClick, c, handler);
 			foreach (var f in Serialized(type).Where(f => f.FieldType == typeof(AnimationClip) && f.GetValue(c) == null))
 				f.SetValue(c, new AnimationClip { name = f.Name });
@@ -182,8 +200,8 @@ public static partial class Prefabs
 	}
 
 	/// <summary>What the game's code does with its methods and fields, read from its IL: the methods it calls, makes a delegate
-	/// of or names to Invoke or StartCoroutine, the control fields whose events it gives listeners itself, and what it reads
-	/// of each part.</summary>
+	/// of or names to Invoke or StartCoroutine, the control fields whose events it gives listeners itself, what it reads
+	/// of each part and the parts it copies and shows.</summary>
 	static class Code
 	{
 		public static readonly Assembly Assembly = typeof(UIController).Assembly;
@@ -253,6 +271,8 @@ public static partial class Prefabs
 		/// the size of each list of parts for the entries the code reads by a constant index, where the code does not fill it.</summary>
 		public static readonly Dictionary<MemberInfo, List<(int[] path, Type type)>> Reads = new Dictionary<MemberInfo, List<(int[], Type)>>();
 		public static readonly Dictionary<FieldInfo, int> Sizes = new Dictionary<FieldInfo, int>();
+		// The parts the code copies (Instantiate), and those it shows itself or a copy of (SetActive, but with false).
+		public static readonly HashSet<FieldInfo> Copied = new HashSet<FieldInfo>(), Shown = new HashSet<FieldInfo>();
 		static readonly HashSet<FieldInfo> filled = new HashSet<FieldInfo>();
 		static readonly Dictionary<MemberInfo, Part> aliases = new Dictionary<MemberInfo, Part>();
 		static readonly string[] fills = { "Add", "AddRange", "Insert", "Clear", "Remove", "RemoveAt" };
@@ -333,7 +353,8 @@ public static partial class Prefabs
 				Read(call.Name == "GetComponent" ? part : part.To(InChildren), ((MethodInfo)call).GetGenericArguments()[0]);
 				result = part;
 			}
-			else if (call?.Name == "Instantiate" && call.DeclaringType == typeof(UnityEngine.Object)) result = part;
+			else if (call?.Name == "Instantiate" && call.DeclaringType == typeof(UnityEngine.Object)) { result = part; if (part?.Of is FieldInfo copied && part.Path.Length == 0) Copied.Add(copied); }
+			else if (call?.Name == "SetActive" && part?.Of is FieldInfo shown && part.Path.Length == 0 && at != 0) Shown.Add(shown);
 			else if (call != null && fills.Contains(call.Name) && call.DeclaringType.IsGenericType && call.DeclaringType.GetGenericTypeDefinition() == typeof(List<>) && part?.Of is FieldInfo code) filled.Add(code);
 			else if (call is MethodInfo get && get.Module == m.Module && get.GetParameters().Length == 0 && get.ReturnType != typeof(void)) result = new Part { Of = get };
 			int pushes = op.StackBehaviourPush == StackBehaviour.Varpush ? (call is MethodInfo r && r.ReturnType == typeof(void) ? 0 : 1) : Count(op.StackBehaviourPush);

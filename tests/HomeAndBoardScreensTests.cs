@@ -23,12 +23,18 @@ public class HomeAndBoardScreensTests : Part5Test
 		Assert.Equal(IAPManager.CoinPackages.Count, Object.FindObjectOfType<StoreScreenV3>().GetComponentsInChildren<StoreV3IAPCard>().Length);
 	}
 
-	// The weekly quest comes with the quests' download.
+	// The weekly quest comes with the quests' download. Its panel on the home carousel, shown while the quest center is open,
+	// opens the quest center (QuestPanel.cs:242-249).
 	[Fact]
 	public void TheWeeklyQuestsDescriptionOpensInFocus()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = StartTests.StartAReturningPlayer(81, () => WeeklyQuests.CurrentQuest != null);
+		string exceptions = StartTests.StartAReturningPlayer(81, () => Object.FindObjectOfType<HomeCarousel>()?.questPage.activeInHierarchy == true);
+		var page = Object.FindObjectOfType<HomeCarousel>()?.questPage;
+		Assert.True(page?.activeInHierarchy == true, "the carousel's quest page " + exceptions);
+		Pointer.Press(page.GetComponent<QuestPanel>().panelButton.gameObject);
+		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(QuestCenterScreen)));
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(QuestCenterScreen)), exceptions);
 		UIController.instance.ShowQuestDescriptionPopup(WeeklyQuests.CurrentQuest, true);
 		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
 

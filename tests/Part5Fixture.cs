@@ -120,7 +120,7 @@ public abstract class Part5Test : GameTest, System.IDisposable
 	private readonly string created = Game.Created;
 	private readonly bool subscriber = Game.IsSubscriber;
 	private readonly bool ruxFlows = LocalSessionDataManager.RuxFlowsEnabled;
-	private readonly int level = LevelProgressionManager.CurrentLevel;
+	private readonly int level = LevelProgressionManager.CurrentLevel, levelsOn = LevelProgressionManager.ManagerData.EnableFlag;
 
 	public new void Dispose()
 	{
@@ -138,6 +138,7 @@ public abstract class Part5Test : GameTest, System.IDisposable
 		Game.IsSubscriber = subscriber;
 		LocalSessionDataManager.RuxFlowsEnabled = ruxFlows;
 		LevelProgressionManager.CurrentLevel = level;
+		LevelProgressionManager.ManagerData.EnableFlag = levelsOn;
 		base.Dispose();
 	}
 

@@ -37,6 +37,7 @@ public class WiredTapsTests : Part5Test
 		Pointer.Press(Tab("questsSingleButton").ThisButton.gameObject);
 		var toaster = ((GameObject)Part1World.Get(BottomButtonPanel.instance, "toasterGo")).GetComponent<LevelProgressionLockedToaster>();
 		Assert.Equal("Unlocks at level " + LevelProgressionManager.GetRewardUnlockLevel(LevelReward.UnlockQC), ((TMPro.TMP_Text)Part1World.Get(toaster, "toasterText")).text);
+		Assert.True(toaster.gameObject.activeInHierarchy);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 		Assert.True(exceptions == "", exceptions);
 	}
@@ -80,7 +81,7 @@ public class WiredTapsTests : Part5Test
 	}
 
 	// The Christmas theme is not the player's: its card, with its preview, is hidden on the profile's themes, so no tap
-	// previews or applies it.
+	// previews or applies it; the more-themes tab offers it in the store.
 	[Fact]
 	public void TheChristmasCardCannotBeReachedWhileTheThemeIsNotOwned()
 	{
@@ -97,6 +98,9 @@ public class WiredTapsTests : Part5Test
 		foreach (var preview in previews) Pointer.Press(preview.gameObject);
 		FrameLoop.Run(60);
 		Assert.Null(Object.FindObjectOfType<ThemePreviewPopup>());
+		Pointer.Press((GameObject)Part1World.Get(profile, "moreThemesTab"));
+		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)), exceptions);
 		Assert.True(exceptions == "", exceptions);
 	}
 
