@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -44,5 +45,54 @@ public class PlayerLevelTests : Part3Test
 		LevelProgressionManager.GrantXP(50, "move");
 
 		Assert.Equal(-1, LevelProgressionManager.CurrentLevel);
+	}
+}
+
+/// <summary>
+/// Player levels on the board, from the host's start with the servers' stand-in.
+/// </summary>
+public class PlayerLevelUpTests : Part5Test
+{
+	// From the host's start, a returning player last here yesterday (not back after days away, whose first moves show no
+	// popups), at level 0, with the power-up card seen and no daily quest done, plays against the bot by taps: a move that
+	// gains no level shows no level-up screen; one move short of level 1, that move brings the level-up screen up on the board.
+	[Fact]
+	public void AMoveThatGainsALevelShowsTheLevelUpScreenOnTheBoard()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string id = StartTests.SaveReturningPlayer(60, ("%BOT%", g => { }))[0].GameId;
+		Game.LastLaunchTime = PSUtil.GetCurrentTimestamp() - 86400;
+		Game.MiniPowerupCardSeen = true;
+		Game.SaveGameData();
+		Part5Fixture.SetStatic(typeof(LevelProgressionManager), "_instance", null);
+		LevelProgressionManager.CurrentLevel = 0;
+		LevelProgressionManager.IsEnabled(true);
+		LevelProgressionManager.Save();
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new System.Collections.Generic.Dictionary<DailyQuestType, DailyQuest>());
+		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && LevelProgressionManager.IsFeatureOn);
+		Assert.True(LevelProgressionManager.IsFeatureOn, "the home list with player levels on: " + exceptions);
+		var game = UIController.ymList.Find(g => g.GameId == id);
+		exceptions += HomeListAndBoardTests.OpenBoard(game);
+		LevelProgressionManager.NextLevelTarget = LevelProgressionConstants.ProgressionMapData[1].XpNeeded;
+		LevelProgressionManager.CurrentLevelProgress = 0;
+		bool LevelUp() => Object.FindObjectsOfType<LevelUpScreen>().Any(s => s.gameObject.activeInHierarchy);
+		bool Free(int turn) => game.TurnCount == turn && !GameController.data.paused && UIController.instance.eventSystem.activeSelf
+			&& !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen() && game.MovesComputedForTurn == turn && game.PossibleMoves.Count > 0;
+
+		exceptions += StartTests.RunFrames(() => Free(0));
+		Assert.True(Free(0), "the board free for the first move: " + exceptions);
+		StartTests.Move(game);
+		exceptions += StartTests.RunFrames(() => Free(2));
+		Assert.True(Free(2), "the bot's reply and the board free for the next move, with no popup on it: " + exceptions);
+		Assert.False(LevelUp());
+		Assert.Equal(0, LevelProgressionManager.CurrentLevel);
+		LevelProgressionManager.CurrentLevelProgress = LevelProgressionManager.NextLevelTarget - 1;
+		StartTests.Move(game);
+		exceptions += StartTests.RunFrames(LevelUp);
+
+		Assert.True(LevelUp(), "the level-up screen after the move that gains level 1: " + exceptions);
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal(1, LevelProgressionManager.CurrentLevel);
+		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
 	}
 }

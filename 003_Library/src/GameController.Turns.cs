@@ -140,6 +140,7 @@ public partial class GameController
     private void AfterTurnPlayed(MultiPlayerGame game)
     {
         turnPlayedOnGameboard = true;
+        popupsAfterMoveDue = true;
         CountOwlCatch(game, true);
         ClearPlacementResult();
         if (!game.GameOver && CheckForGameOver(game))

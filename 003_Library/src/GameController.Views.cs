@@ -319,10 +319,34 @@ public partial class GameController
         UIController.instance.ShowMysteryBoxRewardPopup(MysteryBox.Mbox.BRONZE, true);
     }
 
+    /// <summary>
+    /// After the player's move is confirmed: an interstitial where one is due, whose close runs the
+    /// popups due after the move (AdNetwork.PerformActionsAfterAdClosed). Where none shows, they run
+    /// here, 0.1 s later as after a close. The dialog calls this when its close completes and again
+    /// when the close is killed; the popups run once a move.
+    /// </summary>
     public void ShowInterstitialAfterAnim()
     {
-        if (AdNetwork.instance != null)
-            AdNetwork.instance.CheckAndShowInterstitialAd();
+        bool adShown = AdNetwork.instance != null && AdNetwork.instance.CheckAndShowInterstitialAd();
+        if (!adShown && popupsAfterMoveDue)
+            Invoke(nameof(ShowPopupsAfterMove), 0.1f);
+        popupsAfterMoveDue = false;
+    }
+
+    /// <summary>
+    /// What an interstitial's close shows after the player's move, in its order and under its checks:
+    /// the level-up screen when one is due, else the board's popup round. Nothing shows during a
+    /// returning player's first moves, as when the board opens (and as no interstitial shows then).
+    /// </summary>
+    private void ShowPopupsAfterMove()
+    {
+        if (Util.CurScreen != ScreenName.GAME_SCREEN || currentGame == null || currentGame.LastPlayedBy != UserWrapper.SyncId
+            || PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen() || Requirements.IsMovesConditionForPopupRUXSatisfied)
+            return;
+        if (IsCurrentGameInProgress && LevelProgressionManager.ManagerData.ShowLevelUpScreen && LevelProgressionManager.IsFeatureOn)
+            PSScreenManager.ShowPopup<LevelUpScreen>();
+        else if (!CheckForInvitePanel() && UIController.instance.questCompletePopup == null)
+            CheckAndShowPopup(false);
     }
 
     /// <summary>

@@ -98,6 +98,8 @@ public partial class GameController : MonoBehaviour
     private readonly List<BoardTile> placedTiles = new List<BoardTile>();
     private readonly HashSet<UITile> tilesToSwap = new HashSet<UITile>();
     private string pendingConfirmation;
+    // The player has moved, and the popups after the move have not run yet.
+    private bool popupsAfterMoveDue;
     private GameObject owlOnBoard;
     #endregion
 
