@@ -335,7 +335,8 @@ public partial class GameController
 
     /// <summary>
     /// What an interstitial's close shows after the player's move, in its order and under its checks:
-    /// the level-up screen when one is due, else the board's popup round. Nothing shows during a
+    /// the level-up screen when one is due, else the subscription offer once enough ads were seen,
+    /// else the board's popup round. Nothing shows during a
     /// returning player's first moves, as when the board opens (and as no interstitial shows then).
     /// </summary>
     private void ShowPopupsAfterMove()
@@ -345,6 +346,8 @@ public partial class GameController
             return;
         if (IsCurrentGameInProgress && LevelProgressionManager.ManagerData.ShowLevelUpScreen && LevelProgressionManager.IsFeatureOn)
             PSScreenManager.ShowPopup<LevelUpScreen>();
+        else if (SubscriptionDataManager.CanShowSubscriptionPopup() && !(AdNetwork.adViewCount < Runtime.SubsFirstView))
+            PSScreenManager.ShowPopup<SubscriptionPopup>();
         else if (!CheckForInvitePanel() && UIController.instance.questCompletePopup == null)
             CheckAndShowPopup(false);
     }
