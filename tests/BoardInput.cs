@@ -30,6 +30,14 @@ public static class Pointer
 	public static void Press(GameObject button)
 		=> button.GetComponent<IPointerClickHandler>().OnPointerClick(new PointerEventData(EventSystem.current));
 
+	/// <summary>A finger put down on the target and lifted, as a power-up reads its press.</summary>
+	public static void Hold(GameObject target)
+	{
+		var e = new PointerEventData(EventSystem.current);
+		target.GetComponent<IPointerDownHandler>().OnPointerDown(e);
+		target.GetComponent<IPointerUpHandler>().OnPointerUp(e);
+	}
+
 	static GameObject Under<T>(PointerEventData e)
 	{
 		var hits = new List<RaycastResult>();

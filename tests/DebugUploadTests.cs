@@ -40,10 +40,8 @@ public class DebugUploadTests : Part5Test
 		long before = PSUtil.GetCurrentTimestamp();
 
 		S3Uploader.UploadUserLocalFileToS3("games", "saved data");
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!served.IsCompleted && clock.ElapsedMilliseconds < 20000) { FrameLoop.RunFrame(); System.Threading.Thread.Sleep(5); }
+		Part1World.RunUntil("the upload served", () => served.IsCompleted);
 
-		Assert.True(served.IsCompleted);
 		Assert.Contains("saved data", body);
 		Assert.Contains("userLocalData_st", body);
 		string prefix = "games_" + Application.version.Replace(".", "-") + "_u42_";

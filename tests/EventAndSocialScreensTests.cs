@@ -11,12 +11,8 @@ public class EventAndSocialScreensTests : Part5Test
 {
 	string exceptions;
 
-	// Runs frames until done, which must then hold.
-	void Until(System.Func<bool> done)
-	{
-		exceptions += StartTests.RunFrames(done);
-		Assert.True(done(), exceptions);
-	}
+	// Runs frames until done, what is waited for.
+	void Until(string waitedFor, System.Func<bool> done) => exceptions += StartTests.RunFrames(waitedFor, done);
 
 	// On a first visit to the message center a bot asks for help and the tutorial points at its row; helping fills the
 	// bar, and its reward flies into the coins.
@@ -26,12 +22,12 @@ public class EventAndSocialScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowMessageCenter(Util.CurScreen);
-		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MessageCenter)) && MessageCenter.instance.contextualFtuePanel.activeSelf);
+		Until("the message center's tutorial", () => PSScreenManager.IsTopBaseScreenOfType(typeof(MessageCenter)) && MessageCenter.instance.contextualFtuePanel.activeSelf);
 		var help = MessageCenter.instance.helpTokenUserObjects.Single();
 		Assert.Equal(help.transform, MessageCenter.instance.contextualFtuePanel.transform.parent);
 		int coins = Economy.TotalCash;
 		help.action.onClick.Invoke();
-		Until(() => Economy.TotalCash > coins);
+		Until("the help's coins", () => Economy.TotalCash > coins);
 
 		Assert.Equal(coins + (int)Mathf.Floor(Runtime.AlliancePowerupPrice / 3), Economy.TotalCash);
 		Assert.True(exceptions == "", exceptions);
@@ -44,8 +40,8 @@ public class EventAndSocialScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowMessageCenter(Util.CurScreen);
-		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MessageCenter)));
-		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
+		Until("the message center", () => PSScreenManager.IsTopBaseScreenOfType(typeof(MessageCenter)));
+		exceptions += StartTests.Escape("the home list", () => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
 
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)), exceptions);
 		Assert.True(exceptions == "", exceptions);
@@ -58,7 +54,7 @@ public class EventAndSocialScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = HomeAndBoardScreensTests.Board(0);
 		Pointer.Press(GameBoardTopHUD.instance.transform.Find("ChatButtonClicked").gameObject);
-		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(ChatScreen)) && Suggestion() != "");
+		Until("the chat's suggestions", () => PSScreenManager.IsTopBaseScreenOfType(typeof(ChatScreen)) && Suggestion() != "");
 		string suggestion = Suggestion();
 		ChatScreen.instance.chatSuggestion_1.GetComponent<Button>().onClick.Invoke();
 
@@ -74,34 +70,38 @@ public class EventAndSocialScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = HomeAndBoardScreensTests.Board(0);
 		var block = PSScreenManager.ShowPopupImmediate<BlockPanel>();
-		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(BlockPanel)));
+		Until("the block panel", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BlockPanel)));
 		block.confirmButton.onClick.Invoke();
 		Assert.Contains("bob", Game.BlockedRefids);
-		FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(20));
+		Assert.True(FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(20)), "20 s passed waiting for the block's request to be answered");
 
 		UserWrapper.SyncId = "bob";
 		Game.syncToServer(true);
-		Until(() => Game.BlockedByRefids.Contains("ann"));
+		Until("bob's profile save blocked by ann", () => Game.BlockedByRefids.Contains("ann"));
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	// Word Strike: the events (fetched by the game's own request), the live event's intro, and its board once paid.
+	// Word Strike: the events (fetched by the game's own request), the live event's intro, and its board once paid, which takes
+	// the tutorial's tile tapped onto its rack.
 	[Fact]
 	public void TheLiveWordStrikeEventsBoardOpensOncePaid()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = StartTests.StartAReturningPlayer();
 		EventsDataManager.FetchEventsConfig();
-		Until(() => EventsDataManager.EventsMap.Values.Any(e => e.IsLive()));
+		Until("a live event", () => EventsDataManager.EventsMap.Values.Any(e => e.IsLive()));
 		UIController.instance.ShowEventsScreen();
-		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(EventScreen)) && Object.FindObjectOfType<EventPanelLarge>() != null);
+		Until("the events screen with the event's panel", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(EventScreen)) && Object.FindObjectOfType<EventPanelLarge>() != null);
 		Object.FindObjectOfType<EventPanelLarge>().GetComponent<Button>().onClick.Invoke();
-		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameIntroScreen)));
+		Until("the event's intro", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameIntroScreen)));
 		((Button)Part1World.Get(Object.FindObjectOfType<WSGameIntroScreen>(), "playNow")).onClick.Invoke();
-		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameboardScreen)));
+		Until("the Word Strike board's tutorial", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameboardScreen)) && WSGameboardScreen.IsFtueVisible());
 
 		var board = Object.FindObjectOfType<WSGameboardScreen>();
 		Assert.Equal(((WordStrike)Part1World.Get(board, "associatedGame")).Player1TileRack, string.Concat(board._uiTiles.Select(t => t.Ch)));
+		var tile = board._uiTiles.First(t => t.Ch == WSGameboardScreen.GetNextFtueCharacterToPlay());
+		Pointer.Press(tile.gameObject);
+		Until("the tile on the rack", () => tile.WSTileRackSlot != null);
 		Assert.True(exceptions == "", exceptions);
 	}
 
@@ -112,9 +112,9 @@ public class EventAndSocialScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowProfileScreen(null, true, "footer");
-		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
+		Until("the profile", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
 		Pointer.Press(Object.FindObjectOfType<ProfileScreenV3>().transform.Find("TopNavEditClicked").gameObject);
-		Until(() => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
+		Until("the edit profile popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
 		Assert.True(exceptions == "", exceptions);
 	}
 
@@ -124,7 +124,7 @@ public class EventAndSocialScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowWotdScreen();
-		Until(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(DictionaryScreen)));
+		Until("the dictionary", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(DictionaryScreen)));
 		Assert.True(exceptions == "", exceptions);
 	}
 

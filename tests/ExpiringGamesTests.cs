@@ -60,7 +60,7 @@ public class ExpiringGamesTests : GameTest
 			Assert.True(panel.nudgeButton.gameObject.activeSelf);
 
 			panel.NudgeAllClicked();
-			Assert.True(Part2Kit.RunUntil(() => { lock (server.Requests) return server.Requests.Count(r => r.GetField("a").str == "nudge") >= 2; }));
+			Part1World.RunUntil("the two nudges sent", () => { lock (server.Requests) return server.Requests.Count(r => r.GetField("a").str == "nudge") >= 2; });
 			FrameLoop.Run(60);
 			Assert.True(panel.nudgeButtonDisabled.gameObject.activeSelf);
 

@@ -11,12 +11,12 @@ public class FacebookConnectTests : Part5Test
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		StartTests.SaveReturningPlayer();
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		string exceptions = StartTests.RunStart("the home list", StartTests.Home);
 		int coins = Economy.TotalCash;
 		Pointer.Press(((BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, "friendsSingleButton")).ThisButton.gameObject);
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
+		exceptions += StartTests.RunFrames("the friends screen", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
 		Pointer.Press(Object.FindObjectOfType<FriendsScreen>().transform.Find("FbConnectButtonClicked").gameObject);
-		exceptions += StartTests.RunFrames(Claimed);
+		exceptions += StartTests.RunFrames("the connect quest claimed", Claimed);
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.True(Util.IsFbLoggedIn() && Claimed());

@@ -21,7 +21,7 @@ public class FirebaseTests : GameTest
 		new GameObject("LocalNotifHandler").AddComponent<LocalNotifHandler>();
 		new GameObject("FirebaseNotificationInitializer").AddComponent<FirebaseNotificationInitializer>();
 		new GameObject("FirebaseDynamicLink").AddComponent<FirebaseDynamicLink>();
-		Assert.True(Part2Kit.RunUntil(() => FirebaseDynamicLink.firebaseInitialized));
+		Part1World.RunUntil("Firebase initialised", () => FirebaseDynamicLink.firebaseInitialized);
 		FrameLoop.RunFrame();
 
 		lock (Crashlytics.Records)
@@ -82,7 +82,7 @@ public class FirebaseTests : GameTest
 		typeof(FirebaseRemoteConfig).GetField("setDefaultValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 
 		FirebaseRemoteConfig.sync();
-		Assert.True(Part2Kit.RunUntil(() => FirebaseRemoteConfig.lastFetched > 0));
+		Part1World.RunUntil("the remote config fetched", () => FirebaseRemoteConfig.lastFetched > 0);
 
 		var config = Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance;
 		Assert.Equal("0", config.GetValue(FirebasePredictions.d10PlusKey).StringValue);

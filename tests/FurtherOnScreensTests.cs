@@ -1,112 +1,74 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// A returning player further on (60 turns, level 8, a live Word Strike event, the day's word among her daily quests, two word
-/// radars) from the host's start, by taps, drags and the back key, through the parts the host's prefabs give what the
-/// game's code reads of them. No exception is logged.
+/// A returning player further on, from the host's start with the servers' stand-in, by taps and drags on bob's game: the
+/// day's word's quest, word radar, and bob's profile compared with hers. No exception is logged.
 /// </summary>
 public class FurtherOnScreensTests : Part5Test
 {
+	// The day's quests, which these tests make anew and move on, are put back as an earlier test left them.
+	readonly object dailyQuests = Part1World.Get(typeof(DailyQuestsManager), "dailyQuests");
+	readonly object lastQuestsEnd = Part1World.Get(typeof(DailyQuestsManager), "lastDailyQuestEndTime");
+	readonly bool questsPopup = DailyQuestsManager.showAutoPopupOnGameboard;
+
+	protected override void CleanUp()
+	{
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", dailyQuests);
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", lastQuestsEnd);
+		DailyQuestsManager.showAutoPopupOnGameboard = questsPopup;
+	}
+
+	// Past 20 turns, with the day's word fetched at the start (her device has not fetched it yet) and the day's quests then
+	// made anew, so that they hold it: a move on bob's board holding a letter of the word moves the word's quest on.
 	[Fact]
-	public void APlayerFurtherOnPlaysThroughTheHomeListBoardQuestCenterFriendsAndWordStrike()
+	public void AMoveHoldingALetterOfTheDaysWordMovesItsQuestOn()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		// Bob plays on a device of his own; Ann's has not fetched the day's word yet, nor played the event.
-		Device("user", "login2", "{\"syncId\":\"bob\",\"name\":\"Bob Stone\"}");
-		Device("game", "save", "{\"syncId\":\"bob\",\"pname\":\"Bob Stone\",\"lvl\":7,\"wgc\":12,\"lgc\":5,\"ttc\":1}");
-		StartTests.SaveReturningPlayer(60, ("%BOT%", g => { }), ("bob", g => { }));
-		Game.PowerupWordRadarCount = 2;
-		Game.SaveGameData();
-		// At level 8 the bar's quest center and events are unlocked.
-		LevelProgressionManager.CurrentLevel = 8;
-		LevelProgressionManager.Save();
 		Part5Fixture.SetStatic(typeof(WOTDManager), "wotd", null);
 		Part5Fixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
-		EventsDataManager.EventDataMap.Clear();
-		string exceptions = StartTests.RunStart(() => Home() && EventsDataManager.IsAnyEventLive() && WOTDManager.Wotd?.Wotd.Length > 0);
-		// The day's quests run out: the next ones, made with the day's word known, hold it.
+		string exceptions = StartTests.StartAReturningPlayer(20, "the day's word and its quest", () => WOTDManager.Wotd?.Wotd.Length > 0
+			&& QuestsWrapper.CurrQuestsDict.Values.Any(quest => quest.QuestType == nameof(DailyQuestType.dailyWarsFormWotd)));
 		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", 0L);
 		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>());
-
-		// With the event live, the home list comes back from a board with its game panels, which open their boards.
-		exceptions += Open("bob");
-		exceptions += StartTests.Escape(Home);
-		exceptions += Open("%BOT%");
-		var game = GameWith("%BOT%");
-		Assert.Same(game, GameController.currentGame);
-
-		// A move holding a letter of the day's word moves its quest on, and the bot answers.
 		string wotd = WOTDManager.Wotd.Wotd.ToUpper();
-		var board = GameController.data;
-		var move = game.PossibleMoves.First(m => m.Word.ToUpper().Any(wotd.Contains) && m.Word.ToUpper().GroupBy(c => c).All(l => game.Rack.Count(c => c == l.Key) >= l.Count()));
-		for (int i = 0; i < move.Word.Length; i++)
-			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == char.ToUpper(move.Word[i]).ToString() && !t.IsPlaced).gameObject,
-				board.BoardSlots[(move.X + (move.IsAcross ? 0 : i)) * game.GridDim + move.Y + (move.IsAcross ? i : 0)].transform.position);
-		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
-		Pointer.Tap(Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
-		exceptions += StartTests.RunFrames(() => game.TurnCount == 2 && !board.paused && game.MovesComputedForTurn == 2);
-		Assert.Equal(2, game.TurnCount);
-		Assert.Contains(DailyQuestsManager.GetCurrentDailyQuests()[DailyQuestType.dailyWarsFormWotd].miscProgress, wotd.Contains);
-
-		// Word radar, pressed and released on the bar, marks where a word goes.
-		var radar = PowerupManager.instance.wordRadarPowerup.gameObject;
-		radar.GetComponent<IPointerDownHandler>().OnPointerDown(new PointerEventData(EventSystem.current));
-		radar.GetComponent<IPointerUpHandler>().OnPointerUp(new PointerEventData(EventSystem.current));
-		exceptions += StartTests.RunFrames(() => game.wordRadarSlotIds?.Count > 0);
-		Assert.NotEmpty(game.wordRadarSlotIds);
-		exceptions += StartTests.Escape(Home);
-
-		// The quest center with its daily quests and its cards; the friends screen.
-		Bar("questsSingleButton");
-		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<QuestCenterScreen>()?.GetComponentsInChildren<QuestCenterCard>().Length > 0);
-		Assert.Equal(3, Object.FindObjectOfType<QuestCenterScreen>().GetComponentsInChildren<DailyQuestPanel>().Length);
-		exceptions += StartTests.Escape(Home);
-		Bar("friendsSingleButton");
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
-		exceptions += StartTests.Escape(Home);
-
-		// Bob's picture on his panel opens his profile, compared with hers.
-		exceptions += StartTests.RunFrames(() => ProfileManager.GetProfileData("bob", false) != null);
-		var picture = MpGameList.instance.HomePanelMap[GameWith("bob").GameId].GetComponentInChildren<QuestPanelProfileImage>();
-		Pointer.Press(((Button)Part1World.Get(picture, "loadProfileButton")).gameObject);
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
-		Assert.Equal("12", ((List<TMPro.TMP_Text>)Part1World.Get(Object.FindObjectOfType<ProfileScreenV3>(), "theirStats"))[0].text);
-		exceptions += StartTests.Escape(Home);
-
-		// Word Strike from the bar: the live event's panel, its intro's play, and the tutorial's tile tapped onto the rack.
-		Bar("eventsSingleButton");
-		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<EventPanelLarge>() != null);
-		Pointer.Press(Object.FindObjectOfType<EventPanelLarge>().gameObject);
-		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<WSGameIntroScreen>() != null);
-		Pointer.Press(((Button)Part1World.Get(Object.FindObjectOfType<WSGameIntroScreen>(), "playNow")).gameObject);
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameboardScreen)) && WSGameboardScreen.IsFtueVisible());
-		var tile = Object.FindObjectOfType<WSGameboardScreen>()._uiTiles.First(t => t.Ch == WSGameboardScreen.GetNextFtueCharacterToPlay());
-		Pointer.Press(tile.gameObject);
-		exceptions += StartTests.RunFrames(() => tile.WSTileRackSlot != null);
-		Assert.Same(WSTileRack.instance.TileRackParent, tile.WSTileRackSlot.transform.parent);
+		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"), m => m.Word.ToUpper().Any(wotd.Contains));
+		exceptions += StartTests.RunFrames("the day's word's quest moved on", () => DailyQuestsManager.GetCurrentDailyQuests()
+			.TryGetValue(DailyQuestType.dailyWarsFormWotd, out var quest) && quest.miscProgress.Any(wotd.Contains));
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	static bool Home() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2));
-
-	static MultiPlayerGame GameWith(string opponent) => UIController.instance.mlGameList.Find(g => g.GetOpponentRefId() == opponent);
-
-	// The game's panel on the home list, tapped, opens its board, ready for a move.
-	static string Open(string opponent)
+	// Past the power-ups' unlock, with word radars in stock: word radar, pressed and released on bob's board as soon as it
+	// opens, marks where a word goes.
+	[Fact]
+	public void WordRadarOnABoardJustOpenedMarksWhereAWordGoes()
 	{
-		var game = GameWith(opponent);
-		return HomeListAndBoardTests.OpenBoard(game) + StartTests.RunFrames(() => GameController.currentGame == game && !GameController.data.paused
-			&& game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = WiredTapsTests.HoldOnBobsBoard("word radar", () => PowerupManager.instance.wordRadarPowerup, () => Game.PowerupWordRadarCount = 2, () => Game.PowerupWordRadarCount == 2);
+		exceptions += StartTests.RunFrames("word radar's slots", () => StartTests.GameWith("bob").wordRadarSlotIds?.Count > 0);
+		Assert.True(exceptions == "", exceptions);
 	}
 
-	// The bottom bar's tab for one of its screens.
-	static void Bar(string tab) => Pointer.Press(((BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, tab)).ThisButton.gameObject);
+	// Bob, who plays on a device of his own, has won 12 games. On her next start, her device holding his profile from her
+	// first, his picture on his panel opens his profile, compared with hers.
+	[Fact]
+	public void BobsPictureOpensHisProfileComparedWithHers()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		Device("user", "login2", "{\"syncId\":\"bob\",\"name\":\"Bob Stone\"}");
+		Device("game", "save", "{\"syncId\":\"bob\",\"pname\":\"Bob Stone\",\"lvl\":7,\"wgc\":12,\"lgc\":5,\"ttc\":1}");
+		string exceptions = StartTests.StartAReturningPlayer(0, "bob's profile", () => ProfileManager.GetProfileData("bob", false) != null);
+		exceptions += StartTests.StartAgain("bob's panel", () => StartTests.Home() && MpGameList.instance.HomePanelMap.ContainsKey(StartTests.GameWith("bob").GameId));
+		var picture = MpGameList.instance.HomePanelMap[StartTests.GameWith("bob").GameId].GetComponentInChildren<QuestPanelProfileImage>();
+		Pointer.Press(((Button)Part1World.Get(picture, "loadProfileButton")).gameObject);
+		List<TMPro.TMP_Text> Theirs() => (List<TMPro.TMP_Text>)Part1World.Get(Object.FindObjectOfType<ProfileScreenV3>(), "theirStats");
+		exceptions += StartTests.RunFrames("bob's profile with his stats", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)) && Theirs()[0].text != "");
+		Assert.Equal("12", Theirs()[0].text);
+		Assert.True(exceptions == "", exceptions);
+	}
 
 	// Another player's device: a request to the servers, as the game sends one unencrypted.
 	static void Device(string controller, string action, string data)

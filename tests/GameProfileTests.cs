@@ -80,7 +80,7 @@ public sealed class ProfileTestServer : IDisposable
 	/// <summary>Closes once the game's requests on their way here are answered.</summary>
 	public void Dispose()
 	{
-		FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20));
+		Assert.True(FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20)), "20 s passed waiting for the requests to this server to be answered");
 		listener.Close();
 	}
 }
@@ -123,7 +123,7 @@ public class GameProfileTests : GameTest, System.IDisposable
 		using (var server = new ProfileTestServer(req => req.GetField("a").str == "save" ? SyncReply(RefId, true, Stats) : "{\"s\":false}"))
 		{
 			Game.syncToServer(true);
-			Assert.True(Part2Kit.RunUntil(() => !Game.syncInProgress));
+			Part1World.RunUntil("the profile's save answered", () => !Game.syncInProgress);
 
 			JSONObject sent;
 			lock (server.Requests) sent = server.Requests.Find(r => r.GetField("a").str == "save");

@@ -41,7 +41,8 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		Single<WeeklyQuests>();
 		Single<ConnectionWrapper>();
 		Single<UIController>().eventSystem = Single<UnityEngine.EventSystems.EventSystem>().gameObject;
-		for (int i = 0; i < 500 && !(bool)loaded.GetValue(null); i++) System.Threading.Thread.Sleep(10);
+		for (int i = 0; i < 2000 && !(bool)loaded.GetValue(null); i++) System.Threading.Thread.Sleep(10);
+		Assert.True((bool)loaded.GetValue(null), "20 s passed waiting for the dictionary's background load");
 		FrameLoop.Run(5);
 		Assert.True(WordListManager.CheckIfWordPlayable("cat"));
 	}
@@ -136,7 +137,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	protected static void BotIdle()
 	{
 		var bw = (System.ComponentModel.BackgroundWorker)typeof(BotMoveManager).GetField("bw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BotMoveManager.instance);
-		for (int i = 0; i < 500 && bw.IsBusy; i++) { FrameLoop.RunFrame(); System.Threading.Thread.Sleep(10); }
+		Part1World.RunUntil("the bot manager's move search done", () => !bw.IsBusy);
 	}
 
 	/// <summary>Gives the racks named, the tiles going back into and out of the bag.</summary>
@@ -198,7 +199,7 @@ public class GameRulesTests : GameRulesTest
 		Assert.Equal('C', game.GridMatrix[7, 6]);
 		Assert.Equal(7, game.Rack.Length);
 		Assert.False(game.CheckIfSelfTurn());
-		Assert.True(Part2Kit.RunUntil(game.CheckIfSelfTurn));
+		Part1World.RunUntil("the bot's reply", game.CheckIfSelfTurn);
 		Assert.Contains(" played ", header);
 		Assert.NotEqual("0", game.Player2Info["sc"]);
 
@@ -206,7 +207,7 @@ public class GameRulesTests : GameRulesTest
 		var next = NewBotGame("CATEEEE");
 		Place("CAT", 7, 6);
 		Play();
-		Assert.True(Part2Kit.RunUntil(next.CheckIfSelfTurn));
+		Part1World.RunUntil("the bot's reply in the next game", next.CheckIfSelfTurn);
 	}
 
 	[Fact]

@@ -45,8 +45,7 @@ public class GameboardEffectsTests : Part1Test
 		Assert.Equal("72", bubble.GetComponentInChildren<TMP_Text>().text);
 		Assert.Equal("72", shield.text);
 		Assert.False(container.activeSelf);   // the container opens once the last tile has popped in
-		FrameLoop.Run(60, () => container.activeSelf);
-		Assert.True(container.activeSelf);
+		Part1World.RunFramesUntil("the container open", 60, () => container.activeSelf);
 		Assert.Equal(1f, tiles[3].GetComponent<CanvasGroup>().alpha);
 	}
 }

@@ -1,11 +1,10 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
 /// The home list's and the board's screens, opened through the game's own calls from the host's start with the
 /// servers' stand-in, each with the parts its code reads from the host's prefabs. The player is a returning one past
-/// 80 turns: the home list shows the subscription banner and the challenge carousel, and the board's spell test is open.
+/// 80 turns: the home list shows the subscription banner and the challenge carousel.
 /// </summary>
 public class HomeAndBoardScreensTests : Part5Test
 {
@@ -14,9 +13,9 @@ public class HomeAndBoardScreensTests : Part5Test
 	public void TheStoreOpensInFocusWithACardForEachCoinPack()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = StartTests.StartAReturningPlayer(81, () => Experiments.Subscriptions != 0);
+		string exceptions = StartTests.StartAReturningPlayer(81, "the subscriptions' experiment", () => Experiments.Subscriptions != 0);
 		UIController.instance.ShowStoreScreen(null, "footer", "");
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
+		exceptions += StartTests.RunFrames("the store", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
@@ -28,28 +27,12 @@ public class HomeAndBoardScreensTests : Part5Test
 	public void TheWeeklyQuestsDescriptionOpensInFocus()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = StartTests.StartAReturningPlayer(81, () => WeeklyQuests.CurrentQuest != null);
+		string exceptions = StartTests.StartAReturningPlayer(81, "the weekly quest", () => WeeklyQuests.CurrentQuest != null);
 		UIController.instance.ShowQuestDescriptionPopup(WeeklyQuests.CurrentQuest, true);
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
+		exceptions += StartTests.RunFrames("the quest's description", () => PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
-	}
-
-	// The spell test's button on the board opens its intro, whose play deals the test's tiles.
-	[Fact]
-	public void TheSpellTestOpensFromTheBoardWithItsTilesDealt()
-	{
-		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = Board();
-		SpellTestButton.instance.GetComponent<Button>().onClick.Invoke();
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
-		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<SpellTestIntroPopup>(), "playButton"));
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestGameScreen)));
-
-		Assert.True(exceptions == "", exceptions);
-		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestGameScreen)));
-		Assert.All(Object.FindObjectOfType<SpellTestGameScreen>().tiles, tile => Assert.NotEqual("", tile.TileLetter));
 	}
 
 	// The board's more button, the more panel's resign and the resign popup's resign.
@@ -59,11 +42,11 @@ public class HomeAndBoardScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = Board();
 		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
-		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardMorePanel>() != null);
+		exceptions += StartTests.RunFrames("the more panel", () => Object.FindObjectOfType<GameBoardMorePanel>() != null);
 		Pointer.Press(Object.FindObjectOfType<GameBoardMorePanel>().transform.Find("ResignButtonClicked").gameObject);
-		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<GameBoardResignGamePopup>() != null);
+		exceptions += StartTests.RunFrames("the resign popup", () => Object.FindObjectOfType<GameBoardResignGamePopup>() != null);
 		Pointer.Press(Object.FindObjectOfType<GameBoardResignGamePopup>().transform.Find("ResignButtonClicked").gameObject);
-		exceptions += StartTests.RunFrames(() => GameController.data.gameOverPanel.activeInHierarchy);
+		exceptions += StartTests.RunFrames("the game over panel", () => GameController.data.gameOverPanel.activeInHierarchy);
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.Equal("YOU RESIGNED!", GameController.data.gameOverPanel.GetComponent<GameOverScrabble>().gameStatusText.text);
@@ -71,10 +54,5 @@ public class HomeAndBoardScreensTests : Part5Test
 
 	// A returning player with the turns given opens bob's game from its panel on the home list; answers the exceptions logged.
 	internal static string Board(int turns = 81)
-	{
-		string exceptions = StartTests.StartAReturningPlayer(turns);
-		var panel = MpGameList.instance.HomePanelMap[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>();
-		((Button)Part1World.Get(panel, "button")).onClick.Invoke();
-		return exceptions + StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
-	}
+		=> StartTests.StartAReturningPlayer(turns) + HomeListAndBoardTests.OpenBoard(StartTests.GameWith("bob"));
 }

@@ -17,8 +17,8 @@ public class HomeListAndBoardTests : Part5Test
 	public void ABoardOpenedFromTheHomeListTakesADragAtOnce()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = Start(0, () => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-		exceptions += OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
+		string exceptions = Start(0, "the home list", StartTests.Home);
+		exceptions += OpenBoard(StartTests.GameWith("bob"));
 		var tile = GameController.data.UITiles[0].GetComponent<UITile>();
 		Pointer.Drag(tile.gameObject, GameController.data.BoardSlots[7 * 15 + 7].transform.position);
 
@@ -35,10 +35,10 @@ public class HomeListAndBoardTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string ann = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
 		StartTests.SaveReturningPlayer(0, ("bob", g => { }));
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && FirebaseDynamicLink.firebaseInitialized);
-		var game = UIController.ymList.Find(g => g.GetOpponentRefId() == "bob");
+		string exceptions = StartTests.RunStart("the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized);
+		var game = StartTests.GameWith("bob");
 		exceptions += Play(game);
-		exceptions += StartTests.RunFrames(() => !game.GameId.Contains("nogid") && !game.IsDirty);
+		exceptions += StartTests.RunFrames("ann's move sent", () => !game.GameId.Contains("nogid") && !game.IsDirty);
 
 		Device(Path.Combine(Folder, "bob"));
 		Game.Reset();
@@ -47,15 +47,15 @@ public class HomeListAndBoardTests : Part5Test
 		UserWrapper.SaveUserData();
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
-		exceptions += StartTests.RunStart(() => MpGameList.instance != null && MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
+		exceptions += StartTests.RunStart("the game's panel on bob's home list", () => MpGameList.instance != null && MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
 		var bobs = UIController.ymList.Find(g => g.GameId == game.GameId);
 		System.Threading.Thread.Sleep(1000);
 		exceptions += Play(bobs);
-		exceptions += StartTests.RunFrames(() => bobs.TurnCount == 2 && !bobs.IsDirty);
+		exceptions += StartTests.RunFrames("bob's reply sent", () => bobs.TurnCount == 2 && !bobs.IsDirty);
 
 		Device(ann);
-		exceptions += StartTests.RunStart(() => MpGameList.instance != null && MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel)
-			&& panel.GetComponent<YourMovePanel>() != null);
+		exceptions += StartTests.RunStart("the game on a your-move panel on ann's home list", () => MpGameList.instance != null
+			&& MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel) && panel.GetComponent<YourMovePanel>() != null);
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.Contains(UIController.ymList, g => g.GameId == game.GameId && g.TurnCount == 2);
@@ -70,48 +70,48 @@ public class HomeListAndBoardTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		// A popup an earlier test showed in this process does not hold this list's popups back.
 		PSScreenManager.lastPopupSeenAt = 0;
-		string exceptions = Start(81, () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)));
-		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
-		exceptions += OpenBoard(UIController.ymList.Find(g => g.GetOpponentRefId() == "bob"));
+		string exceptions = Start(81, "the broadcast tutorial", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)));
+		exceptions += StartTests.Escape("the home list", () => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
+		exceptions += OpenBoard(StartTests.GameWith("bob"));
 		int frames = 0;
-		exceptions += StartTests.Escape(() => PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)) || ++frames == 120);
+		exceptions += StartTests.Escape("the invite popup or 120 frames", () => PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)) || ++frames == 120);
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)));
+		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)), "120 frames passed waiting for the invite popup");
 	}
 
-	// Ann with the given turns, last launched yesterday, past the tutorial, started until done.
-	static string Start(int turns, Func<bool> done)
+	// Ann with the given turns, last launched yesterday, past the tutorial, started until done, what is waited for.
+	static string Start(int turns, string waitedFor, Func<bool> done)
 	{
 		StartTests.SaveReturningPlayer(turns);
 		Game.LastLaunchTime = PSUtil.GetCurrentTimestamp() - 86400;
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FTUE", 1);
-		return StartTests.RunStart(done);
+		return StartTests.RunStart(waitedFor, done);
 	}
 
-	// A tap on the game's panel of the home list, once it is there, then frames until its board is up and takes input;
-	// answers the exceptions logged.
+	// A tap on the game's panel of the home list, once it shows, then frames until its board is up and takes input; answers
+	// the exceptions logged.
 	internal static string OpenBoard(MultiPlayerGame game)
 	{
-		string exceptions = StartTests.RunFrames(() => MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
+		string exceptions = StartTests.RunFrames("the game's panel shown", () => MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel) && panel.activeInHierarchy);
 		Pointer.Press(((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
-		return exceptions + StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
+		return exceptions + StartTests.RunFrames("the board taking input", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
 			&& UIController.instance.eventSystem.activeSelf);
 	}
 
-	// Opens the game's board from its panel and plays a move the game's own search found.
-	static string Play(MultiPlayerGame game)
+	// Opens the game's board from its panel and plays a move the game's own search found (one which picks, if given).
+	internal static string Play(MultiPlayerGame game, Func<Move, bool> which = null)
 	{
 		string exceptions = OpenBoard(game);
-		exceptions += StartTests.RunFrames(() => !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
-		StartTests.Move(game);
+		exceptions += StartTests.RunFrames("the board's moves found", () => !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
+		StartTests.Move(game, which);
 		return exceptions;
 	}
 
 	// The app goes to the background and this process becomes the device whose folder is given: what a new process would
 	// not hold (the frame loop's objects, the cached save folder, the open games' record) is let go.
-	static void Device(string folder)
+	internal static void Device(string folder)
 	{
 		FrameLoop.SendPause(true);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);

@@ -82,7 +82,7 @@ public class LoginTests : GameTest, System.IDisposable
 	{
 		using var server = LoginServer();
 		screen.FbConnect();
-		Part1World.RunUntil(() => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
+		Part1World.RunUntil("the Facebook login sent", () => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
 
 		var login = Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB);
 		Assert.NotNull(login);
@@ -97,11 +97,11 @@ public class LoginTests : GameTest, System.IDisposable
 	{
 		using var server = LoginServer();
 		screen.FbConnect();
-		Part1World.RunUntil(() => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
+		Part1World.RunUntil("the Facebook login sent", () => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
 		FriendsDataManager.Reset();   // no friends from earlier tests
 
 		FriendsDataManager.SyncFriendLists(true);   // as the user sync does once logged in
-		Part1World.RunUntil(() => FriendsDataManager.fbPlayingFriends.Count == 2);
+		Part1World.RunUntil("the two friends who play", () => FriendsDataManager.fbPlayingFriends.Count == 2);
 
 		Assert.Equal("tok0", Sent(server, "sync2").GetField("d").GetField("fbAccessToken").str);
 		Assert.Equal(new[] { "ref2", "ref27" }, FriendsDataManager.fbPlayingFriends);

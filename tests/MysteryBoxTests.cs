@@ -14,14 +14,14 @@ public class MysteryBoxTests : Part5Test
 		StartTests.SaveReturningPlayer();
 		Game.MysteryBoxList = new List<int> { 1, 0, 0 };
 		Game.SaveGameData();
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && MysteryBoxClaimPanel.instance != null && MysteryBoxClaimPanel.instance.gameObject.activeInHierarchy);
+		string exceptions = StartTests.RunStart("the home list's box claim", () => StartTests.Home() && MysteryBoxClaimPanel.instance != null && MysteryBoxClaimPanel.instance.gameObject.activeInHierarchy);
 		Pointer.Press(MysteryBoxClaimPanel.instance.claimButton.gameObject);
-		exceptions += StartTests.RunFrames(() => Object.FindObjectOfType<MysteryBoxRewardPopup>() != null);
+		exceptions += StartTests.RunFrames("the box's popup", () => Object.FindObjectOfType<MysteryBoxRewardPopup>() != null);
 		var popup = Object.FindObjectOfType<MysteryBoxRewardPopup>();
 		Pointer.Press(popup.transform.Find("ScreenTapped").gameObject);
-		exceptions += StartTests.RunFrames(() => popup.buttonActionsSections.activeInHierarchy);
+		exceptions += StartTests.RunFrames("the box's rewards and actions", () => popup.buttonActionsSections.activeInHierarchy);
 		Pointer.Press(popup.buttonActionsSections);
-		exceptions += StartTests.RunFrames(() => popup == null);
+		exceptions += StartTests.RunFrames("the popup closed", () => popup == null);
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.True(popup == null);

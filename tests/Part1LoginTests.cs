@@ -56,7 +56,7 @@ public class Part1LoginTests : Part1Test
 		try
 		{
 			AppleSignIn.AttemptAppleSignIn();
-			Part1World.RunUntil(() => Part1World.Get(typeof(AppleSignIn), "s_LoginCompletedCallback") != null);
+			Part1World.RunUntil("the native sign-in asked for", () => Part1World.Get(typeof(AppleSignIn), "s_LoginCompletedCallback") != null);
 
 			// The credential check got no answer within 1.5 s, so the native sign-in was asked for; it answers nobody.
 			Assert.NotNull(Part1World.Get(typeof(AppleSignIn), "s_LoginCompletedCallback"));

@@ -47,7 +47,7 @@ public class Part1OffersTests : Part1Test
 			var timer = BerserkModeTimer.Instance;
 			Assert.False(timer.HasBerserkModeTimeStarted);
 
-			FrameLoop.Run(60 * 5, () => started > 0);
+			Part1World.RunFramesUntil("the berserk mode started", 60 * 5, () => started > 0);
 
 			Assert.Equal(1, started);
 			Assert.True(timer.HasBerserkModeTimeStarted);

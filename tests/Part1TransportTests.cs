@@ -36,7 +36,7 @@ public class Part1TransportTests : Part1Test
 
 		public void Dispose()
 		{
-			FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20));
+			Assert.True(FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20)), "20 s passed waiting for the requests to this server to be answered");
 			listener.Close();
 		}
 	}
@@ -52,7 +52,7 @@ public class Part1TransportTests : Part1Test
 		using var server = new Server(req => Part1World.Reply(req.GetField("c").str, "sync", d));
 
 		conn.SendRequest(server.Url, "getRuntime", "runtime", new JSONObject());
-		Part1World.RunUntil(() => RuntimeWrapper.GetRuntimeString("p1_transport") != "");
+		Part1World.RunUntil("the runtime reply handled", () => RuntimeWrapper.GetRuntimeString("p1_transport") != "");
 
 		Assert.Equal("getRuntime", server.Request.GetField("a").str);
 		Assert.Equal("runtime", server.Request.GetField("c").str);
@@ -73,13 +73,13 @@ public class Part1TransportTests : Part1Test
 		using var held = new System.Threading.ManualResetEventSlim();
 		using var server = new Server(req => { held.Wait(); return Part1World.Reply("runtime", "sync", d); });
 		conn.SendRequest(server.Url, "getRuntime", "runtime", new JSONObject());
-		Part1World.RunUntil(() => server.Request != null);
+		Part1World.RunUntil("the runtime request at the server", () => server.Request != null);
 
 		UserWrapper.syncInProgress = true;
 		conn.SendRequest(TestServers.Root, "sync", "user", new JSONObject());   // nothing listens there
-		Part1World.RunUntil(() => !UserWrapper.syncInProgress);
+		Part1World.RunUntil("the failed user request handled", () => !UserWrapper.syncInProgress);
 		held.Set();
-		Part1World.RunUntil(() => RuntimeWrapper.GetRuntimeString("p1_overlap") != "");
+		Part1World.RunUntil("the held runtime reply handled", () => RuntimeWrapper.GetRuntimeString("p1_overlap") != "");
 
 		Assert.Equal("ok", RuntimeWrapper.GetRuntimeString("p1_overlap"));
 	}

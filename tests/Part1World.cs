@@ -104,6 +104,7 @@ static class Part1World
 		MainThread.Run(() => loader = Add<WarsAssetLoader>());
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		while (!(bool)loaded.GetValue(null) && clock.ElapsedMilliseconds < 20000) System.Threading.Thread.Sleep(2);
+		Xunit.Assert.True((bool)loaded.GetValue(null), "20 s passed waiting for the dictionary's background load");
 		System.Threading.Thread.Sleep(20);
 		WordListManager.LoadWordDictionaryNew(loader.DictionaryScriptableObject);
 	}
@@ -150,15 +151,27 @@ static class Part1World
 		return ads;
 	}
 
-	/// <summary>Runs frames until the condition holds, giving real work (HTTP) real time, at most twenty seconds.</summary>
-	public static void RunUntil(Func<bool> done)
+	/// <summary>Runs frames until done, what is waited for, holds, giving real work (HTTP) real time, at most twenty seconds;
+	/// fails there, naming what it waited for, if it does not.</summary>
+	public static void RunUntil(string waitedFor, Func<bool> done)
 	{
 		var watch = System.Diagnostics.Stopwatch.StartNew();
-		while (!done() && watch.ElapsedMilliseconds < 20000)
+		bool met;
+		while (!(met = done()) && watch.ElapsedMilliseconds < 20000)
 		{
 			FrameLoop.RunFrame();
 			System.Threading.Thread.Sleep(1);
 		}
+		if (!met) Xunit.Assert.Fail("20 s passed waiting for " + waitedFor);
+	}
+
+	/// <summary>Runs frames until done, what is waited for, holds, at most the frames given (the game's own time); fails
+	/// there, naming what it waited for, if it does not.</summary>
+	public static void RunFramesUntil(string waitedFor, int frames, Func<bool> done)
+	{
+		bool met = false;
+		FrameLoop.Run(frames, () => met = done());
+		if (!met) Xunit.Assert.Fail(frames + " frames passed waiting for " + waitedFor);
 	}
 
 	/// <summary>A fresh server clock (the scene's TimeManager) set to the given time.</summary>

@@ -12,18 +12,6 @@ public static class Part2Kit
 		typeof(Util).GetField("persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 	}
 
-	/// <summary>Runs frames until the condition holds, giving real time to work done off the frame loop (HTTP).</summary>
-	public static bool RunUntil(System.Func<bool> until, int milliseconds = 5000)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!until() && clock.ElapsedMilliseconds < milliseconds)
-		{
-			FrameLoop.RunFrame();
-			System.Threading.Thread.Sleep(1);
-		}
-		return until();
-	}
-
 	/// <summary>The scene's connection, its requests handed to the native bridge, which is silent off Android.</summary>
 	public static ConnectionWrapper SilentConnection()
 	{

@@ -29,9 +29,8 @@ public class PhotoUploadTests : Part1Test
 		try
 		{
 			ui.uploadPhotoToServer("picked.jpg");
-			Part1World.RunUntil(() => !Game.uploadPhotoInProgress);
+			Part1World.RunUntil("the photo's upload served and done", () => !Game.uploadPhotoInProgress && served.IsCompleted);
 
-			Assert.True(served.IsCompleted);
 			Assert.Contains("JPEGDATA", body);
 			Assert.Contains("u42_4.jpg", body);
 			Assert.Contains("u42_3.jpg", body);

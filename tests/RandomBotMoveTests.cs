@@ -11,9 +11,9 @@ public class RandomBotMoveTests : Part5Test
 	{
 		var bot = Constants.GET_BOT_INFO(4);
 		string id = StartTests.SaveReturningPlayer(0, (bot["refid"], g => { g.GetOpponentInfo()["fid"] = bot["pic"]; g.LastPlayedBy = "ann"; }))[0].GameId;
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && MpGameList.instance.HomePanelMap.ContainsKey(id));
+		string exceptions = StartTests.RunStart("the game's panel on the home list", () => StartTests.Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
 		((Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<TheirMovePanel>(), "panelButton")).onClick.Invoke();
-		exceptions += StartTests.RunFrames(() => LocalNotifHandler.instance.CheckIfGameNotifScheduled(id));
+		exceptions += StartTests.RunFrames("the bot's move scheduled", () => LocalNotifHandler.instance.CheckIfGameNotifScheduled(id));
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.True(LocalNotifHandler.instance.CheckIfGameNotifScheduled(id));

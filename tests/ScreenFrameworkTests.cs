@@ -51,14 +51,9 @@ public class ScreenFrameworkTests : AppShellTest
 		FrameLoop.RunFrame();
 		var console = Console.In;
 		Console.SetIn(new StringReader("\u001b"));
-		try
-		{
-			var clock = System.Diagnostics.Stopwatch.StartNew();
-			FrameLoop.Run(int.MaxValue, () => other == null || clock.Elapsed.TotalSeconds > 5);
-		}
+		try { Part1World.RunUntil("the other screen closed", () => other == null); }
 		finally { Console.SetIn(console); }
 
-		Assert.True(other == null);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));
 	}
 

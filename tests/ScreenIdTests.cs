@@ -13,13 +13,13 @@ public class ScreenIdTests : GameTest
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		StartTests.SaveReturningPlayer();
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && EventsDataManager.IsEventsEnabled);
+		string exceptions = StartTests.RunStart("the home list with events on", () => StartTests.Home() && EventsDataManager.IsEventsEnabled);
 		for (int visit = 1; visit <= 2; visit++)
 		{
 			Pointer.Press(Object.FindObjectOfType<BottomButtonPanel>().transform.Find("createButton").gameObject);
-			exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(CreateScreen)));
+			exceptions += StartTests.RunFrames("the create screen", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(CreateScreen)));
 			Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(CreateScreen)), "visit " + visit + exceptions);
-			exceptions += StartTests.Escape(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+			exceptions += StartTests.Escape("the home list", StartTests.Home);
 		}
 
 		Assert.True(exceptions == "", exceptions);

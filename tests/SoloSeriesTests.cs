@@ -43,7 +43,7 @@ public class SoloSeriesTests : GameRulesTest
 		Assert.Equal(2, SoloPlayManager.ManagerData.CurrentLevel);
 		FrameLoop.Run(60 * 6);
 		Assert.Equal(cash, Economy.TotalCash);
-		FrameLoop.Run(60 * 3, () => granted != 0);
+		Part1World.RunFramesUntil("the coins granted", 60 * 3, () => granted != 0);
 
 		Assert.Equal(cash + 25, Economy.TotalCash);
 		Assert.Equal(25, granted);

@@ -79,8 +79,7 @@ public class SpellTestScreenTests : AppShellTest
 		typeof(SpellTestManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 
 		var screen = PSScreenManager.ShowScreen<SpellTestGameScreen>("start");
-		FrameLoop.Run(300, () => screen.GetComponentInChildren<Timer>() != null);   // the 3-2-1 intro hands over to the round timer
-		Assert.NotNull(screen.GetComponentInChildren<Timer>());
+		Part1World.RunFramesUntil("the 3-2-1 intro's hand over to the round timer", 300, () => screen.GetComponentInChildren<Timer>() != null);
 		Assert.Equal("1/3", screen.puzzleText.text);
 		return screen;
 	}

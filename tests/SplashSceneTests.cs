@@ -48,10 +48,12 @@ public class SplashSceneTests : Part5Test
 	{
 		if (launchedBefore) PlayerPrefs.SetInt("FIRST_LAUNCH", 1);
 		var scene = BuildSplash(false);
-		var seen = new List<string>();
-		for (int i = 0; i < tipCount * 2; i++)
+		int interval = (int)(Constants.LOADING_TIPS_TIME_INTERVAL * 60) + 10;
+		FrameLoop.Run(interval);
+		var seen = new List<string> { scene.tipsText.text };
+		while (seen.Count < tipCount * 2)
 		{
-			FrameLoop.Run((int)(Constants.LOADING_TIPS_TIME_INTERVAL * 60) + 10, () => seen.Count > 0 && scene.tipsText.text != seen[seen.Count - 1]);
+			Part1World.RunFramesUntil("the next tip", interval, () => scene.tipsText.text != seen[seen.Count - 1]);
 			seen.Add(scene.tipsText.text);
 		}
 

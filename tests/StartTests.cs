@@ -13,46 +13,67 @@ using Xunit;
 /// </summary>
 public class StartTests : GameTest
 {
-	// Loads the host's scene 0 with the host's data and runs frames until done. A process starts the game once:
-	// the store's tables, the runtime, the experiments, the player, the screen manager's queued actions, the bottom
-	// panel and the weekly quests' download of an earlier start in this process are not held against this one.
-	internal static string RunStart(Func<bool> done)
+	// Loads the host's scene 0 with the host's data and runs frames until done, what is waited for; done is first asked once
+	// the scene has loaded, so that an earlier start's objects do not answer it. A process starts the game once: the store's
+	// tables, the runtime, the experiments, the player, her level data, the other players' profiles and when they were last
+	// fetched, the boards seen, a login left waiting on a new guest's name (which holds back the home list's refills), the
+	// screen manager's queued actions, the bottom panel, the weekly quests' download and a game start left running of an
+	// earlier start in this process are not held against this one.
+	internal static string RunStart(string waitedFor, Func<bool> done)
 	{
 		UIController.isOldUser = false;
 		UserWrapper.ResetUser();
 		UserWrapper.SyncId = "";
+		User.LoginCompleted = true;
 		foreach (var table in typeof(IAPManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
 			(table.GetValue(null) as System.Collections.IDictionary)?.Clear();
 		RuntimeWrapper.Reset();
+		typeof(LevelProgressionManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		GameboardScreen.GameBoardScreenViewCount = 0;
+		ProfileManager.profileMap.Clear();
+		ProfileManager.profileDataLoaded = false;
+		Part5Fixture.SetStatic(typeof(ProfileManager), "lastSyncTime", 0L);
+		foreach (var synced in new[] { "lastSyncTimeForProfile", "lastSyncStartTimeForProfile" })
+			((System.Collections.IDictionary)Part1World.Get(typeof(ProfileManager), synced)).Clear();
 		ExperimentTests.ForgetExperiments();
 		typeof(PSScreenManager).GetField("pendingActions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		typeof(UIController).GetField("InitializedBottomPanelOnce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		typeof(WeeklyQuests).GetField("isBundleLoaded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		GameStartScreen.gameStartAnimInProgress = false;
 		Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 		Program.RegisterScenes();
 		SceneManager.LoadScene(0);
-		return RunFrames(done);
+		int frames = 0;
+		return RunFrames(waitedFor, () => frames++ > 0 && done());
 	}
 
-	// Runs frames until done (at most 20 s, as replies come in on their own time) and answers every exception logged.
-	internal static string RunFrames(Func<bool> done)
+	// Runs frames until done (at most 20 s, as replies come in on their own time) and answers every exception logged; fails
+	// there, naming what it waited for, if done does not come.
+	internal static string RunFrames(string waitedFor, Func<bool> done)
 	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		var console = Console.Out;
 		var filter = Debug.unityLogger.filterLogType;
 		var log = new StringWriter();
-		Console.SetOut(log);
+		// A worker's line may be written on its own thread while this one reads the log: both hold its lock.
+		var synced = TextWriter.Synchronized(log);
+		Console.SetOut(synced);
+		bool met = false;
 		try
 		{
-			FrameLoop.Run(int.MaxValue, () => done() || clock.Elapsed.TotalSeconds > 20);
+			FrameLoop.Run(int.MaxValue, () => (met = done()) || clock.Elapsed.TotalSeconds > 20);
 		}
 		finally
 		{
 			Console.SetOut(console);
 			Debug.unityLogger.filterLogType = filter;
 		}
-		int at = log.ToString().IndexOf("[Exception]", StringComparison.Ordinal);
-		return at < 0 ? "" : log.ToString().Substring(at);
+		string text;
+		lock (synced) text = log.ToString();
+		int at = text.IndexOf("[Exception]", StringComparison.Ordinal);
+		string exceptions = at < 0 ? "" : text.Substring(at);
+		if (!met) Assert.Fail("20 s passed waiting for " + waitedFor + "\n" + exceptions);
+		return exceptions;
 	}
 
 	// The game starts once a process, as the player does (its managers fill static tables on Start), so one run
@@ -67,7 +88,7 @@ public class StartTests : GameTest
 		string exceptions;
 		try
 		{
-			exceptions = RunStart(() => UIController.instance != null && UIController.instance.AppLoaded && loginShown >= 1);
+			exceptions = RunStart("the app loaded on the login screen", () => UIController.instance != null && UIController.instance.AppLoaded && loginShown >= 1);
 			Assert.True(exceptions == "", exceptions);
 			Assert.NotNull(UIController.instance);
 			Assert.True(UIController.instance.AppLoaded);
@@ -75,7 +96,7 @@ public class StartTests : GameTest
 			Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 			Assert.True(UnityEngine.Object.FindObjectOfType<FbLogin>().gameObject.activeInHierarchy);
 
-			exceptions = RunFrames(() => loginShown >= 2);
+			exceptions = RunFrames("the login screen shown again", () => loginShown >= 2);
 		}
 		finally { GameEvents.OnScreenChanged -= count; }
 
@@ -128,7 +149,7 @@ public class StartTests : GameTest
 		for (int start = 0; start < 2; start++)
 		{
 			FrameLoop.SendPause(true);
-			exceptions += RunStart(() => MpGameList.instance != null);
+			exceptions += RunStart("the tutorial resumed", () => UIController.instance != null && UIController.instance.AppLoaded && Tutorial());
 		}
 
 		Assert.True(exceptions == "", exceptions);
@@ -141,7 +162,7 @@ public class StartTests : GameTest
 	{
 		Game.Reset();
 		string before = UserWrapper.PsId;
-		return RunStart(() => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
+		return RunStart("a new guest on the login screen", () => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
 			&& PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
 	}
 
@@ -154,17 +175,19 @@ public class StartTests : GameTest
 		var guestButton = UnityEngine.Object.FindObjectOfType<FbLogin>().transform.Find("guestLoginButtonAndroid").gameObject;
 		Pointer.Press(guestButton);
 		Pointer.Press(guestButton);
-		exceptions += RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(AnonymousLogin)));
+		exceptions += RunFrames("the guest login popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(AnonymousLogin)));
 		var guest = UnityEngine.Object.FindObjectOfType<AnonymousLogin>();
-		exceptions += RunFrames(() => guest.inputfield.Selected);
+		exceptions += RunFrames("the name field selected", () => guest.inputfield.Selected);
 		var keyboard = Console.In;
 		Console.SetIn(new StringReader("Alice Smith"));
-		try { exceptions += RunFrames(() => guest.inputfield.text == "Alice Smith"); }
+		try { exceptions += RunFrames("the name typed and the submit enabled", () => guest.inputfield.text == "Alice Smith" && guest.submitButton.interactable); }
 		finally { Console.SetIn(keyboard); }
-		Assert.True(guest.submitButton.interactable);
 		Pointer.Press(guest.submitButton.gameObject);
-		return exceptions + RunFrames(() => PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && !PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
+		return exceptions + RunFrames("the login completed and the tutorial", () => User.LoginCompleted && PlayerPrefs.GetInt("FTUE_MID_RESUME") == 1 && Tutorial());
 	}
+
+	// One of the tutorial's screens, as the experiments and runtimes pick it, is up.
+	static bool Tutorial() => new[] { typeof(HowToPlayV3), typeof(HowToPlayV4), typeof(PickOpponentV2), typeof(FtueListScreen) }.Any(screen => UnityEngine.Object.FindObjectOfType(screen) != null);
 
 	// A new player's first start in a process of its own (the class data as a new process holds it), run past the
 	// first profile sync (the sync loop's third run, 25 s in): the game data of a player with no saved profile holds it up.
@@ -189,14 +212,17 @@ public class StartTests : GameTest
 	[Fact]
 	public void AReturningPlayerReachesTheHomeListWithItsGamePanels()
 	{
-		string exceptions = StartAReturningPlayer();
+		GameObject Panel(string opponent)
+		{
+			var game = GameWith(opponent);
+			return game != null && MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel) ? panel : null;
+		}
+		string exceptions = StartAReturningPlayer(0, "bob's and cy's panels", () => Panel("bob") != null && Panel("cy") != null);
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.True(UIController.isOldUser);
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
-		var panels = MpGameList.instance.HomePanelMap;
-		Assert.NotNull(panels[UIController.ymList.Find(g => g.GetOpponentRefId() == "bob").GameId].GetComponent<YourMovePanel>());
-		Assert.NotNull(panels[UIController.tmList.Find(g => g.GetOpponentRefId() == "cy").GameId].GetComponent<TheirMovePanel>());
+		Assert.NotNull(Panel("bob").GetComponent<YourMovePanel>());
+		Assert.NotNull(Panel("cy").GetComponent<TheirMovePanel>());
 	}
 
 	// A returning player's random game by taps: the home list's random, the opponent selector until its clip ends, the game
@@ -207,7 +233,7 @@ public class StartTests : GameTest
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = StartAReturningPlayer();
 		Pointer.Press(UnityEngine.Object.FindObjectOfType<MpGameListV2>().transform.Find("RandomOpponentClick").gameObject);
-		exceptions += RunFrames(() => YourMove(0));
+		exceptions += RunFrames("the board on the player's first turn", () => YourMove(0));
 		var game = GameController.currentGame;
 		Move(game);
 
@@ -224,12 +250,12 @@ public class StartTests : GameTest
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = StartAReturningPlayer();
 		Pointer.Press(UnityEngine.Object.FindObjectOfType<BottomButtonPanel>().transform.Find("createButton").gameObject);
-		exceptions += RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(CreateScreen)));
+		exceptions += RunFrames("the create screen", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(CreateScreen)));
 		Pointer.Press(UnityEngine.Object.FindObjectOfType<CreateScreen>().transform.Find("SoloBotClicked").gameObject);
-		exceptions += RunFrames(() => YourMove(0));
+		exceptions += RunFrames("the board on the player's first turn", () => YourMove(0));
 		var game = GameController.currentGame;
 		Move(game);
-		exceptions += RunFrames(() => YourMove(2));
+		exceptions += RunFrames("the board on the player's turn after the bot's reply", () => YourMove(2));
 		Move(game);
 
 		Assert.True(exceptions == "", exceptions);
@@ -246,12 +272,13 @@ public class StartTests : GameTest
 			&& !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == turn && game.PossibleMoves.Count > 0;
 	}
 
-	// Drags the tiles of a move the search found (one the rack's letters make without a blank) and plays it.
-	internal static void Move(MultiPlayerGame game)
+	// Drags the tiles of a move the search found (one the rack's letters make without a blank, and which picks, if given) and
+	// plays it.
+	internal static void Move(MultiPlayerGame game, Func<Move, bool> which = null)
 	{
 		var board = GameController.data;
 		int Cell(Move m, int i) => (m.X + (m.IsAcross ? 0 : i)) * game.GridDim + m.Y + (m.IsAcross ? i : 0);
-		var move = game.PossibleMoves.First(m => Enumerable.Range(0, m.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(m, i)))
+		var move = game.PossibleMoves.First(m => (which == null || which(m)) && Enumerable.Range(0, m.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(m, i)))
 			.GroupBy(i => char.ToUpper(m.Word[i])).All(g => game.Rack.Count(c => c == g.Key) >= g.Count()));
 		for (int i = 0; i < move.Word.Length; i++)
 			if (!board.IsBoardSlotCompleted(Cell(move, i)))
@@ -263,12 +290,29 @@ public class StartTests : GameTest
 		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
 	}
 
-	// Starts a returning player with the turns given until the home list shows and done holds; answers the exceptions logged.
-	internal static string StartAReturningPlayer(int turns = 0, Func<bool> done = null)
+	// Starts a returning player with the turns given (and what saved sets saved too) until the home list shows and done, what
+	// is waited for, holds; answers the exceptions logged.
+	internal static string StartAReturningPlayer(int turns = 0, string waitedFor = null, Func<bool> done = null, Action saved = null)
 	{
 		SaveReturningPlayer(turns);
-		return RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && (done == null || done()));
+		saved?.Invoke();
+		Game.SaveGameData();
+		return RunStart("the home list" + (done == null ? "" : " and " + waitedFor), () => Home() && (done == null || done()));
 	}
+
+	// The player's app closed and started again on her device until done, what is waited for, holds: what a new process would
+	// not hold is let go, so that no reply to the last start's requests comes into this one. Answers the exceptions logged.
+	internal static string StartAgain(string waitedFor, Func<bool> done)
+	{
+		HomeListAndBoardTests.Device(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"));
+		return RunStart(waitedFor, done);
+	}
+
+	// The player's game with the opponent named.
+	internal static MultiPlayerGame GameWith(string opponent) => UIController.instance.mlGameList.Find(g => g.GetOpponentRefId() == opponent);
+
+	// The home list is the screen on top.
+	internal static bool Home() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2));
 
 	// A returning player, ann, with the given turns played, as the game's own saves leave her: her login, her profile and
 	// her open games, each made by CreateNewGame against the opponent named and then set as the action given sets it
@@ -295,19 +339,18 @@ public class StartTests : GameTest
 	public void AGameFinishedOnTheBoardIsOnACompletedPanelBackHome()
 	{
 		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "AT"; game.BotRack = "QZ"; }))[0].GameId;
-		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && MpGameList.instance.HomePanelMap.ContainsKey(id));
+		string exceptions = RunStart("the game's panel on the home list", () => Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
 		((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
-		exceptions += RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0);
+		exceptions += RunFrames("the board with its tiles", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0);
 		var board = GameController.data;
 		foreach (var (letter, slot) in new[] { ("A", 7 * 15 + 7), ("T", 7 * 15 + 8) })
 			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == letter && !t.IsPlaced).gameObject, board.BoardSlots[slot].transform.position);
 		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
 		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
 		Assert.True(GameController.currentGame.GameOver);
-		exceptions += Escape(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		exceptions += Escape("the home list", Home);
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 		Assert.Contains(UIController.cmpList, g => g.GameId == id);
 		Assert.NotNull(MpGameList.instance.HomePanelMap[id].GetComponent<CompletedGamePanelV2>());
 	}
@@ -328,7 +371,7 @@ public class StartTests : GameTest
 			g.GameId = Send("ann", "start", g);
 			g.LastPlayed = g.lastVerificationTime = PSUtil.GetCurrentTimestamp() - 2 * 86400;
 		}))[0];
-		string exceptions = RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		string exceptions = RunStart("the home list", Home);
 		FrameLoop.SendPause(true);
 		var bobs = game.Clone();
 		bobs.GridMatrix[7, 6] = 'C';
@@ -338,12 +381,12 @@ public class StartTests : GameTest
 		Game.LastPauseTime -= 11 * 60;
 		FrameLoop.SendPause(false);
 		MultiPlayerGame Mine() => UIController.instance.mlGameList.Find(g => g.GameId == game.GameId);
-		exceptions += RunFrames(() => Mine().TurnCount == 2);
+		exceptions += RunFrames("bob's move, on a your-move panel", () => Mine().TurnCount == 2
+			&& MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel) && panel.GetComponent<YourMovePanel>() != null);
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.Equal('C', Mine().GridMatrix[7, 6]);
 		Assert.True(Mine().CheckIfSelfTurn());
-		Assert.NotNull(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>());
 	}
 
 	// A player's device sends the game (as MultiPlayerGame sends it, by that player) to the servers' stand-in; the
@@ -366,12 +409,12 @@ public class StartTests : GameTest
 		return new JSONObject(new JSONObject(reply).GetField("d").GetField("mpGame").str.Replace("\\", "")).GetField("id").str;
 	}
 
-	// The device's back key (Escape on the console the game reads), then frames until done.
-	internal static string Escape(Func<bool> done)
+	// The device's back key (Escape on the console the game reads), then frames until done, what is waited for.
+	internal static string Escape(string waitedFor, Func<bool> done)
 	{
 		var console = Console.In;
 		Console.SetIn(new StringReader("\u001b"));
-		try { return RunFrames(done); }
+		try { return RunFrames(waitedFor, done); }
 		finally { Console.SetIn(console); }
 	}
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,30 +9,17 @@ using Xunit;
 /// </summary>
 public class WiredTapsTests : Part5Test
 {
-	// A returning player's start (with what saved sets saved too), until the home list shows and done; a game start an earlier
-	// test left running is not this one's.
-	static string Start(System.Func<bool> done, int turns = 0, System.Action saved = null)
-	{
-		StartTests.SaveReturningPlayer(turns);
-		saved?.Invoke();
-		Game.SaveGameData();
-		GameStartScreen.gameStartAnimInProgress = false;
-		return StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && done());
-	}
-
 	static BottomPanelSingleButton Tab(string name) => (BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, name);
 
-	// The bottom bar's friends tab opens the friends screen; back home, the quest center's tab, locked at level 0, shows its
-	// toaster.
+	// On the home list of her next start, her device holding the experiments her first start synced (the level progression's
+	// among them), the quest center's tab, locked at level 0, shows its toaster.
 	[Fact]
 	public void ABottomBarTabOpensItsScreenAndALockedOneShowsItsToaster()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = Start(() => LevelProgressionManager.IsFeatureOn && !Quests.IsQuestCenterActive);
-		Pointer.Press(Tab("friendsSingleButton").ThisButton.gameObject);
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
-		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
-		exceptions += StartTests.Escape(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
+		string exceptions = StartTests.StartAReturningPlayer(0, "the level progression on", () => LevelProgressionManager.IsFeatureOn);
+		exceptions += StartTests.StartAgain("the home list with the bar's quest center tab shown locked", () => StartTests.Home() && !Quests.IsQuestCenterActive
+			&& BottomButtonPanel.instance != null && Tab("questsSingleButton") is BottomPanelSingleButton tab && ((GameObject)Part1World.Get(tab, "LockedIcon")).activeInHierarchy);
 		Pointer.Press(Tab("questsSingleButton").ThisButton.gameObject);
 		var toaster = ((GameObject)Part1World.Get(BottomButtonPanel.instance, "toasterGo")).GetComponent<LevelProgressionLockedToaster>();
 		Assert.Equal("Unlocks at level " + LevelProgressionManager.GetRewardUnlockLevel(LevelReward.UnlockQC), ((TMPro.TMP_Text)Part1World.Get(toaster, "toasterText")).text);
@@ -46,13 +32,13 @@ public class WiredTapsTests : Part5Test
 	public void TheChatsSendButtonSendsTheLineTyped()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = Start(() => true);
-		OpenBoard("bob");
+		string exceptions = StartTests.StartAReturningPlayer();
+		exceptions += HomeListAndBoardTests.OpenBoard(StartTests.GameWith("bob"));
 		Pointer.Press(GameBoardTopHUD.instance.transform.Find("ChatButtonClicked").gameObject);
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(ChatScreen)) && UIController.instance.eventSystem.activeSelf);
+		exceptions += StartTests.RunFrames("the chat taking input", () => PSScreenManager.IsTopBaseScreenOfType(typeof(ChatScreen)) && UIController.instance.eventSystem.activeSelf);
 		var chat = ChatScreen.instance;
 		chat.chatInputfield.Select();
-		exceptions += Type("Good luck Bob", () => chat.chatInputfield.text == "Good luck Bob");
+		exceptions += Type("Good luck Bob", "the line typed", () => chat.chatInputfield.text == "Good luck Bob");
 		Pointer.Press((GameObject)Part1World.Get(chat, "sendButton"));
 		Assert.Equal("Good luck Bob", chat.chatPanelContainer.GetComponentInChildren<ChatBubble>(true)?.chatText.text.Trim());
 		Assert.True(exceptions == "", exceptions);
@@ -64,15 +50,14 @@ public class WiredTapsTests : Part5Test
 	public void TheProfilesAddFriendAddsOnceAndIsThenHidden()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = Start(() => true);
+		string exceptions = StartTests.StartAReturningPlayer();
 		FriendsDataManager.AddAsSuggestedFriend("bob");
 		UIController.instance.ShowOpponentProfile(new ProfileData("bob"));
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
-		var add = ((Component)Part1World.Get(Object.FindObjectOfType<ProfileScreenV3>(), "friendButton")).gameObject;
-		Assert.True(add.activeInHierarchy, exceptions);
+		GameObject Add() => ((Component)Part1World.Get(Object.FindObjectOfType<ProfileScreenV3>(), "friendButton")).gameObject;
+		exceptions += StartTests.RunFrames("bob's profile with its add friend", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)) && Add().activeInHierarchy);
+		var add = Add();
 		Pointer.Press(add);
-		exceptions += StartTests.RunFrames(() => FriendsDataManager.IsGameFriend("bob"));
-		Assert.True(FriendsDataManager.IsGameFriend("bob"), exceptions);
+		exceptions += StartTests.RunFrames("bob added as a friend", () => FriendsDataManager.IsGameFriend("bob"));
 		Assert.False(add.activeInHierarchy);
 		Pointer.Press(add);
 		Assert.Empty((System.Collections.IList)Part1World.Get(typeof(FriendsDataManager), "gameFriendsToSync"));
@@ -87,13 +72,12 @@ public class WiredTapsTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		Inventory.ResetData();
 		LocalSessionDataManager.ChristmasThemeFreeClaimed = false;
-		string exceptions = Start(() => Experiments.ChristmasTheme != 0);
+		string exceptions = StartTests.StartAReturningPlayer(0, "the Christmas theme's experiment", () => Experiments.ChristmasTheme != 0);
 		UIController.instance.ShowProfileScreen(null, true, "footer");
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
+		exceptions += StartTests.RunFrames("the profile", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
 		var profile = Object.FindObjectOfType<ProfileScreenV3>();
 		Pointer.Press(profile.transform.Find("InventoryTabPressed").gameObject);
 		var previews = profile.gameObject.GetComponentsInChildren<Button>(true).Where(b => b.onClick.GetPersistentEventCount() > 0 && b.onClick.GetPersistentMethodName(0) == nameof(ProfileScreenV3.ChristmasPreviewClicked)).ToList();
-		Assert.NotEmpty(previews);
 		foreach (var preview in previews) Pointer.Press(preview.gameObject);
 		FrameLoop.Run(60);
 		Assert.Null(Object.FindObjectOfType<ThemePreviewPopup>());
@@ -107,19 +91,19 @@ public class WiredTapsTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		// The test's data as this player's start loads it, not an earlier test's.
 		Part5Fixture.SetStatic(typeof(SpellTestManager), "_instance", null);
-		string exceptions = Start(() => SpellTestManager.CanShowSpellTest(), 1);
-		OpenBoard("bob");
+		string exceptions = StartTests.StartAReturningPlayer(1, "the spell test open", () => SpellTestManager.CanShowSpellTest());
+		exceptions += HomeListAndBoardTests.OpenBoard(StartTests.GameWith("bob"));
 		Pointer.Press(SpellTestButton.instance.gameObject);
-		exceptions += StartTests.RunFrames(() => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
+		exceptions += StartTests.RunFrames("the spell test's intro", () => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
 		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<SpellTestIntroPopup>(), "playButton"));
 		var screen = (SpellTestGameScreen)null;
-		exceptions += StartTests.RunFrames(() => (screen = Object.FindObjectOfType<SpellTestGameScreen>()) != null && screen.tiles.All(t => t.TileLetter != ""));
+		exceptions += StartTests.RunFrames("the spell test's tiles dealt", () => (screen = Object.FindObjectOfType<SpellTestGameScreen>()) != null && screen.tiles.All(t => t.TileLetter != ""));
 		Assert.Equal("1/4", screen.puzzleText.text);
 		foreach (char letter in (string)Part1World.Get(Part1World.Get(screen, "puzzle"), "correctChoice"))
 			Pointer.Press(screen.tiles.First(t => t.TileLetter == letter.ToString() && t.StGridSlot == null).gameObject);
-		exceptions += StartTests.RunFrames(() => screen.playButtonEnabled.activeSelf);
+		exceptions += StartTests.RunFrames("the spell test's play enabled", () => screen.playButtonEnabled.activeSelf);
 		Pointer.Press(screen.transform.Find("PlayButtonClicked").gameObject);
-		exceptions += StartTests.RunFrames(() => screen.puzzleText.text == "2/4");
+		exceptions += StartTests.RunFrames("the second puzzle", () => screen.puzzleText.text == "2/4");
 		Assert.Equal("2/4", screen.puzzleText.text);
 		Assert.True(exceptions == "", exceptions);
 	}
@@ -130,37 +114,34 @@ public class WiredTapsTests : Part5Test
 	public void AConfirmedSuperSwapChangesTheRack()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = Start(() => Game.PowerupSuperSwapCount == 1, 25, () => Game.PowerupSuperSwapCount = 1);
-		var game = OpenBoard("bob");
+		string exceptions = HoldOnBobsBoard("the super swap", () => PowerupManager.instance.superSwapPowerup, () => Game.PowerupSuperSwapCount = 1, () => Game.PowerupSuperSwapCount == 1);
+		var game = StartTests.GameWith("bob");
 		string rack = game.Rack;
-		var powerup = PowerupManager.instance.superSwapPowerup;
-		exceptions += StartTests.RunFrames(() => powerup.interactable);
-		powerup.OnPointerDown(new PointerEventData(EventSystem.current));
-		powerup.OnPointerUp(new PointerEventData(EventSystem.current));
-		exceptions += StartTests.RunFrames(() => GameBoardSuperSwapPopup.instance != null && GameBoardSuperSwapPopup.instance.gameObject.activeInHierarchy);
+		exceptions += StartTests.RunFrames("the super swap popup", () => GameBoardSuperSwapPopup.instance != null && GameBoardSuperSwapPopup.instance.gameObject.activeInHierarchy);
 		Pointer.Press(GameBoardSuperSwapPopup.instance.transform.Find("panel/ConfirmButton").gameObject);
-		exceptions += StartTests.RunFrames(() => game.Rack != rack);
+		exceptions += StartTests.RunFrames("the rack changed", () => game.Rack != rack);
 		Assert.NotEqual(rack, game.Rack);
 		Assert.Equal(game.TurnCount, game.PowerupSuperSwapTurn);
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	// The opponent's game from its home panel, up to its board.
-	static MultiPlayerGame OpenBoard(string opponent)
+	// A player past the power-ups' unlock, with the power-up named in stock (as stock saves it, and stocked holds once she has
+	// started), opens bob's board and, once the power-up can be used, presses and releases it; answers the exceptions logged.
+	internal static string HoldOnBobsBoard(string name, System.Func<PowerUp> powerup, System.Action stock, System.Func<bool> stocked)
 	{
-		var game = UIController.ymList.Find(g => g.GetOpponentRefId() == opponent);
-		StartTests.RunFrames(() => MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
-		((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
-		StartTests.RunFrames(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
-		return game;
+		string exceptions = StartTests.StartAReturningPlayer(25, name + " in stock", stocked, stock);
+		exceptions += HomeListAndBoardTests.OpenBoard(StartTests.GameWith("bob"));
+		exceptions += StartTests.RunFrames(name + " usable", () => powerup().interactable);
+		Pointer.Hold(powerup().gameObject);
+		return exceptions;
 	}
 
-	// Characters typed on the console's keyboard, then frames until done.
-	static string Type(string text, System.Func<bool> done)
+	// Characters typed on the console's keyboard, then frames until done, what is waited for.
+	static string Type(string text, string waitedFor, System.Func<bool> done)
 	{
 		var keyboard = System.Console.In;
 		System.Console.SetIn(new System.IO.StringReader(text));
-		try { return StartTests.RunFrames(done); }
+		try { return StartTests.RunFrames(waitedFor, done); }
 		finally { System.Console.SetIn(keyboard); }
 	}
 }

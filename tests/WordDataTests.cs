@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -22,13 +21,8 @@ public class WordDataTests : AppShellTest
 		ContentBundle();
 		typeof(WordListManager).GetField("prefixes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		MainThread.Run(() => new UnityEngine.GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>());
-		var clock = Stopwatch.StartNew();
 		// The extras are queued for the main thread once the worker is done: run frames until they are in.
-		while (!(Loaded() && WordListManager.GetWordId("wifi") > 0) && clock.ElapsedMilliseconds < 20000)
-		{
-			UnityEngine.FrameLoop.RunFrame();
-			System.Threading.Thread.Sleep(5);
-		}
+		Part1World.RunUntil("the word lists with their extras", () => Loaded() && WordListManager.GetWordId("wifi") > 0);
 	}
 
 	private static bool Loaded()
