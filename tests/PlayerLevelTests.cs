@@ -69,8 +69,7 @@ public class PlayerLevelUpTests : Part5Test
 		LevelProgressionManager.IsEnabled(true);
 		LevelProgressionManager.Save();
 		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new System.Collections.Generic.Dictionary<DailyQuestType, DailyQuest>());
-		string exceptions = StartTests.RunStart(() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && LevelProgressionManager.IsFeatureOn);
-		Assert.True(LevelProgressionManager.IsFeatureOn, "the home list with player levels on: " + exceptions);
+		string exceptions = StartTests.RunStart("the home list with player levels on", () => StartTests.Home() && LevelProgressionManager.IsFeatureOn);
 		var game = UIController.ymList.Find(g => g.GameId == id);
 		exceptions += HomeListAndBoardTests.OpenBoard(game);
 		LevelProgressionManager.NextLevelTarget = LevelProgressionConstants.ProgressionMapData[1].XpNeeded;
@@ -79,18 +78,15 @@ public class PlayerLevelUpTests : Part5Test
 		bool Free(int turn) => game.TurnCount == turn && !GameController.data.paused && UIController.instance.eventSystem.activeSelf
 			&& !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen() && game.MovesComputedForTurn == turn && game.PossibleMoves.Count > 0;
 
-		exceptions += StartTests.RunFrames(() => Free(0));
-		Assert.True(Free(0), "the board free for the first move: " + exceptions);
+		exceptions += StartTests.RunFrames("the board free for the first move", () => Free(0));
 		StartTests.Move(game);
-		exceptions += StartTests.RunFrames(() => Free(2));
-		Assert.True(Free(2), "the bot's reply and the board free for the next move, with no popup on it: " + exceptions);
+		exceptions += StartTests.RunFrames("the bot's reply and the board free for the next move, with no popup on it", () => Free(2));
 		Assert.False(LevelUp());
 		Assert.Equal(0, LevelProgressionManager.CurrentLevel);
 		LevelProgressionManager.CurrentLevelProgress = LevelProgressionManager.NextLevelTarget - 1;
 		StartTests.Move(game);
-		exceptions += StartTests.RunFrames(LevelUp);
+		exceptions += StartTests.RunFrames("the level-up screen after the move that gains level 1", LevelUp);
 
-		Assert.True(LevelUp(), "the level-up screen after the move that gains level 1: " + exceptions);
 		Assert.True(exceptions == "", exceptions);
 		Assert.Equal(1, LevelProgressionManager.CurrentLevel);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
