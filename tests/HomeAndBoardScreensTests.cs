@@ -23,19 +23,18 @@ public class HomeAndBoardScreensTests : Part5Test
 	}
 
 	// The weekly quest comes with the quests' download. Its panel on the home carousel, shown while the quest center is open,
-	// opens the quest center (QuestPanel.cs:242-249).
+	// opens the quest center (QuestPanel.cs:242-249), whose weekly bar offers the reroll of the task in progress.
 	[Fact]
-	public void TheWeeklyQuestsDescriptionOpensInFocus()
+	public void TheWeeklyQuestsPanelLeadsToTheRerollOfItsTask()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = StartTests.StartAReturningPlayer(81, "the carousel's quest page", () => Object.FindObjectOfType<HomeCarousel>()?.questPage.activeInHierarchy == true);
 		Pointer.Press(Object.FindObjectOfType<HomeCarousel>().questPage.GetComponent<QuestPanel>().panelButton.gameObject);
 		exceptions += StartTests.RunFrames("the quest center", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(QuestCenterScreen)));
-		UIController.instance.ShowQuestDescriptionPopup(WeeklyQuests.CurrentQuest, true);
-		exceptions += StartTests.RunFrames("the quest's description", () => PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
-
+		var bar = Object.FindObjectOfType<QuestCenterScreen>().GetComponentInChildren<ProgressBarQuest>();
+		Pointer.Press(bar.rerollButton);
+		exceptions += StartTests.RunFrames("the reroll popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(RerollPopup)));
 		Assert.True(exceptions == "", exceptions);
-		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(QuestDescription)));
 	}
 
 	// The board's more button, the more panel's resign and the resign popup's resign.
