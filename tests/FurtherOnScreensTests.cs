@@ -78,10 +78,10 @@ public class FurtherOnScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		foreach (var time in new[] { "lastConfigDownloadTime", "lastAllocateRequestTime" }) Part5Fixture.SetStatic(typeof(LeaderboardDataManager), time, 0L);
 		StartTests.SaveReturningPlayer(60, ("%BOT%", g => { }));
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>());
 		LevelProgressionManager.CurrentLevel = 8;
 		LevelProgressionManager.Save();
 		string exceptions = StartTests.RunStart("the home list", StartTests.Home);
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>());
 		var game = StartTests.GameWith("%BOT%");
 		exceptions += HomeListAndBoardTests.Play(game);
 		exceptions += StartTests.RunFrames("the board on her turn after the bot's answer", () => StartTests.YourMove(2));

@@ -72,7 +72,7 @@ public class StartTests : GameTest
 		lock (synced) text = log.ToString();
 		int at = text.IndexOf("[Exception]", StringComparison.Ordinal);
 		string exceptions = at < 0 ? "" : text.Substring(at);
-		if (!met) Assert.Fail("20 s passed waiting for " + waitedFor + "\n" + exceptions);
+		if (!met) Assert.Fail("20 s passed waiting for " + waitedFor + " (on top: " + PSScreenManager.GetTopMostBaseScreen()?.GetType().Name + ")\n" + exceptions);
 		return exceptions;
 	}
 
