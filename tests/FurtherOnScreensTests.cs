@@ -70,8 +70,8 @@ public class FurtherOnScreensTests : Part5Test
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	// At level 8, the leaderboards fetched at her start and no daily quest to claim after a move: her first move against the
-	// bot puts her in a bucket and her next scores there; the leaderboard, from the bar's tab, lists her row with that score.
+	// At level 8, the leaderboards fetched at her start: her first move against the bot puts her in a bucket and her next
+	// scores there; the leaderboard, from the bar's tab, lists her row with that score.
 	[Fact]
 	public void TheLeaderboardFromTheBarListsHerRowWithTheScoreOfHerMoves()
 	{
@@ -81,12 +81,14 @@ public class FurtherOnScreensTests : Part5Test
 		LevelProgressionManager.CurrentLevel = 8;
 		LevelProgressionManager.Save();
 		string exceptions = StartTests.RunStart("the home list", StartTests.Home);
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>());
 		var game = StartTests.GameWith("%BOT%");
 		exceptions += HomeListAndBoardTests.Play(game);
 		exceptions += StartTests.RunFrames("the board on her turn after the bot's answer", () => StartTests.YourMove(2));
 		StartTests.Move(game);
-		exceptions += StartTests.RunFrames("a leaderboard score from her second move", () => Game.LeaderboardScore > 0);
+		exceptions += StartTests.RunFrames("a leaderboard score from her second move and the bot's answer", () => Game.LeaderboardScore > 0 && game.TurnCount == 4 && game.MovesComputedForTurn == 4);
+		// Back home: the back key first closes what her moves brought up (a daily quest done, its claim).
+		while (PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen())
+			exceptions += StartTests.Escape("the popup closed", () => !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen());
 		exceptions += StartTests.Escape("the home list", StartTests.Home);
 		Pointer.Press(((BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, "leaderboardSingleButton")).ThisButton.gameObject);
 		exceptions += StartTests.RunFrames("her leaderboard row with her score", () => Object.FindObjectsOfType<LeaderboardPlayerPanelLp>().Any(row =>
