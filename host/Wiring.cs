@@ -119,7 +119,10 @@ public static partial class Prefabs
 			// A script's own stored event that Handlers names calls the handler named there.
 			foreach (var f in Serialized(type).Where(f => f.GetValue(c) is UnityEventBase e && e.GetPersistentEventCount() == 0))
 				foreach (var h in named.Where(h => h.control == Key(f.Name) && h.handler != null))
+				{
 					Call((UnityEventBase)f.GetValue(c), c, type.GetMethod(h.handler));
+					used.Add(type.GetMethod(h.handler));
+				}
 			var left = handlers.Where(m => !used.Contains(m) && !wired.Contains((c, m.Name))).ToList();
 			var own = left.Where(m => Words(m.Name).All(Words(type.Name).Contains)).ToList();
 			if (own.Count == 1 && Events(c.gameObject, type.Name, true) is var click && click.Count == 1 && click[0].e is Button.ButtonClickedEvent && click[0].e.GetPersistentEventCount() == 0)

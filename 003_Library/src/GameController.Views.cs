@@ -336,8 +336,8 @@ public partial class GameController
     /// <summary>
     /// What an interstitial's close shows after the player's move, in its order and under its checks:
     /// the level-up screen when one is due, else the subscription offer once enough ads were seen,
-    /// else the board's popup round. Nothing shows during a
-    /// returning player's first moves, as when the board opens (and as no interstitial shows then).
+    /// else the board's popup round. Nothing shows during a returning player's first moves, as when
+    /// the board opens (and as no interstitial shows then).
     /// </summary>
     private void ShowPopupsAfterMove()
     {
