@@ -47,6 +47,8 @@ public static partial class Prefabs
 		(typeof(BroadcastBottomHUD), "superswap", null),
 		// The play button's handler is also the one the turn's timer raises, through the event the bar subscribes it to.
 		(typeof(WSGameboardBottomHUD), "playenabled", nameof(WSGameboardBottomHUD.PlayButtonClicked)),
+		// The resign popup's back to the game says no to the resign.
+		(typeof(ResignPopUp), "backtogame", nameof(ResignPopUp.NoButtonClicked)),
 		// Taps whose handler's name says none, each on a button of its own.
 		(typeof(MpGameListHeader), "showprofilescreen", nameof(MpGameListHeader.ShowProfileScreenButton)),
 		(typeof(MpGameListHeader), "showlevelprogressionscreen", nameof(MpGameListHeader.ShowLevelProgressionScreen)),

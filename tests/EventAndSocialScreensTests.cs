@@ -103,8 +103,9 @@ public class EventAndSocialScreensTests : Part5Test
 		Pointer.Press(tile.gameObject);
 		Until("the tile on the rack", () => tile.WSTileRackSlot != null);
 
-		// The rest of the tutorial's word laid, the play button plays it and the round moves on; the top bar's back button
-		// opens the resign, whose yes ends the game.
+		// The rest of the tutorial's word laid, the play button plays it and the round moves on; the shuffle moves the full
+		// rack's tiles between their places, and the turn's timer passes the next two turns. The top bar's back button opens
+		// the resign, whose back to the game closes it and whose yes ends the game.
 		var strike = WordStrikeManager.Instance.CurrentGame;
 		for (string next = tile.Ch; next != ""; )
 		{
@@ -114,7 +115,19 @@ public class EventAndSocialScreensTests : Part5Test
 		}
 		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "playButtonEnabled"));
 		Until("Word Strike's second round", () => strike.CurrRound == 2);
-		Pointer.Press(Object.FindObjectOfType<WSGameboardTopHUD>().transform.Find("BackButtonClicked").gameObject);
+		var rack = board._uiSlots.Select(s => s.WSUiTile).ToList();
+		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "shuffleButton"));
+		Until("the rack shuffled", () => !rack.SequenceEqual(board._uiSlots.Select(s => s.WSUiTile)));
+		Until("the fourth round, the timer having passed two turns", () => strike.CurrRound == 4);
+		var back = Object.FindObjectOfType<WSGameboardTopHUD>().transform.Find("BackButtonClicked").gameObject;
+		Pointer.Press(back);
+		Until("the resign popup", () => Object.FindObjectOfType<ResignPopUp>() != null);
+		// Back on the board well before the turn's timer, which closes popups too, runs out.
+		float tapped = Time.time;
+		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<ResignPopUp>(), "backToGame"));
+		Until("the board again, or 5 s", () => PSScreenManager.IsTopBaseScreenOfType(typeof(WSGameboardScreen)) || Time.time > tapped + 5);
+		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(WSGameboardScreen)), "the resign popup still up 5 s after its back to the game");
+		Pointer.Press(back);
 		Until("the resign popup", () => Object.FindObjectOfType<ResignPopUp>() != null);
 		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<ResignPopUp>(), "yesButton"));
 		Until("the game resigned", () => strike.GameOver);

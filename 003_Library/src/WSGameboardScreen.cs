@@ -1049,7 +1049,7 @@ public class WSGameboardScreen : TweenedScreen
             }
         }
 
-        occupiedUiSlots.Shuffle();
+        PSUtil.Shuffle(occupiedUiSlots);
 
         // This assumes every UI slot is occupied, which CanShuffleTiles ensures by requiring all
         // rack slots to be empty. Otherwise occupiedUiSlots is shorter than _uiTiles and the index
