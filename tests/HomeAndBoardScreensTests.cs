@@ -37,7 +37,8 @@ public class HomeAndBoardScreensTests : Part5Test
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	// The board's more button, the more panel's resign and the resign popup's resign.
+	// The board's more button, its panel closed by the back key and opened again: its pass and the pass popup's pass; then the
+	// more panel's resign and the resign popup's resign.
 	[Fact]
 	public void AGameResignedFromTheBoardShowsTheGameOverDialog()
 	{
@@ -45,6 +46,13 @@ public class HomeAndBoardScreensTests : Part5Test
 		string exceptions = Board();
 		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
 		exceptions += StartTests.RunFrames("the more panel", () => Object.FindObjectOfType<GameBoardMorePanel>() != null);
+		exceptions += StartTests.Escape("the more panel closed", () => Object.FindObjectOfType<GameBoardMorePanel>() == null);
+		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames("the more panel again", () => Object.FindObjectOfType<GameBoardMorePanel>() != null);
+		Pointer.Press(Object.FindObjectOfType<GameBoardMorePanel>().passButton);
+		exceptions += StartTests.RunFrames("the pass popup", () => Object.FindObjectOfType<GameBoardPassPopup>() != null);
+		Pointer.Press(Object.FindObjectOfType<GameBoardPassPopup>().transform.Find("PassButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames("the turn passed", () => GameController.currentGame.TurnCount == 1);
 		Pointer.Press(Object.FindObjectOfType<GameBoardMorePanel>().transform.Find("ResignButtonClicked").gameObject);
 		exceptions += StartTests.RunFrames("the resign popup", () => Object.FindObjectOfType<GameBoardResignGamePopup>() != null);
 		Pointer.Press(Object.FindObjectOfType<GameBoardResignGamePopup>().transform.Find("ResignButtonClicked").gameObject);

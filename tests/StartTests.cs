@@ -334,11 +334,13 @@ public class StartTests : GameTest
 	}
 
 	// A returning player, three turns into a bot game whose bag is empty, opens it from its panel and ends it with her
-	// last tiles: AT through the centre. Back on the home list, the finished game is on a completed panel.
+	// last tiles: AT through the centre. The next-game panel lists her game with bob, where it is her move, and not cy's,
+	// which waits on him. Back on the home list, the finished game is on a completed panel.
 	[Fact]
 	public void AGameFinishedOnTheBoardIsOnACompletedPanelBackHome()
 	{
-		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "AT"; game.BotRack = "QZ"; }))[0].GameId;
+		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "AT"; game.BotRack = "QZ"; }),
+			("bob", game => { }), ("cy", game => game.LastPlayedBy = "ann"))[0].GameId;
 		string exceptions = RunStart("the game's panel on the home list", () => Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
 		((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
 		exceptions += RunFrames("the board with its tiles", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0);
@@ -348,6 +350,11 @@ public class StartTests : GameTest
 		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
 		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
 		Assert.True(GameController.currentGame.GameOver);
+		exceptions += RunFrames("the next-game panel", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)));
+		var listed = UnityEngine.Object.FindObjectOfType<NextGamePanel>().list.GetComponentsInChildren<NextGameUserPanel>().Select(row => row.oppRefId);
+		Assert.Contains("bob", listed);
+		Assert.DoesNotContain("cy", listed);
+		exceptions += Escape("the next-game panel closed", () => !PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)));
 		exceptions += Escape("the home list", Home);
 
 		Assert.True(exceptions == "", exceptions);

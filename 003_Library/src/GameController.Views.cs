@@ -154,7 +154,7 @@ public partial class GameController
     {
         if (IsGameBoardMorePanelEnabled())
             return;
-        GameBoardMorePanel panel = GameBoardMorePanel.instance ?? Open<GameBoardMorePanel>(morePanelPrefab, gameboardMorePanelParent);
+        GameBoardMorePanel panel = GameBoardMorePanel.instance != null ? GameBoardMorePanel.instance : Open<GameBoardMorePanel>(morePanelPrefab, gameboardMorePanelParent);
         if (panel != null)
         {
             panel.gameObject.SetActive(true);
@@ -249,7 +249,7 @@ public partial class GameController
 
     public void ShowNextGamePanel()
     {
-        SetActive(nextGamePanel, true);
+        PSScreenManager.ShowPopup<NextGamePanel>();
     }
 
     private void AutoTriggerNextGamePanel()
