@@ -249,7 +249,10 @@ public partial class GameController
 
     public void ShowNextGamePanel()
     {
-        PSScreenManager.ShowPopup<NextGamePanel>();
+        // The popup shown is the next-game panel that the ads and CreateNewGame read.
+        NextGamePanel panel = PSScreenManager.ShowPopup<NextGamePanel>();
+        if (panel != null)
+            nextGamePanel = panel.gameObject;
     }
 
     private void AutoTriggerNextGamePanel()
