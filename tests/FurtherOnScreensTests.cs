@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// A returning player further on, from the host's start with the servers' stand-in, by taps and drags on bob's game: the
-/// day's word's quest, word radar, and bob's profile compared with hers; her row on the leaderboard. No exception is logged.
+/// day's word's quest, word radar, and bob's profile compared with hers; her row on the leaderboard and its friends tab. No
+/// exception is logged.
 /// </summary>
 public class FurtherOnScreensTests : Part5Test
 {
@@ -93,6 +94,10 @@ public class FurtherOnScreensTests : Part5Test
 		Pointer.Press(((BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, "leaderboardSingleButton")).ThisButton.gameObject);
 		exceptions += StartTests.RunFrames("her leaderboard row with her score", () => Object.FindObjectsOfType<LeaderboardPlayerPanelLp>().Any(row =>
 			(string)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "refId") == UserWrapper.SyncId && ((TMPro.TMP_Text)Part1World.Get(row, "playerLbScore")).text == Game.LeaderboardScore.ToString()));
+		// Her friends tab lists her friends' scores: she alone, having none.
+		Pointer.Press(((Button)Part1World.Get(((GameObject)Part1World.Get(Object.FindObjectOfType<LeaderboardTabSection>(), "friendsTab")).GetComponent<LeaderboardTab>(), "button")).gameObject);
+		exceptions += StartTests.RunFrames("her row in the friends list", () => Object.FindObjectsOfType<LeaderboardPlayerPanelLp>().Any(row =>
+			(string)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "refId") == UserWrapper.SyncId && (LeaderboardScreen.TAB_STATE)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "tabState") == LeaderboardScreen.TAB_STATE.FRIENDS));
 		Assert.True(exceptions == "", exceptions);
 	}
 
