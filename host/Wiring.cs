@@ -256,7 +256,8 @@ public static partial class Prefabs
 					try { member = op.OperandType == OperandType.InlineMethod ? m.Module.ResolveMethod(token, typeArgs, methodArgs) : (MemberInfo)m.Module.ResolveField(token, typeArgs, methodArgs); }
 					catch (ArgumentException) { member = null; }
 					if (member is MethodBase callee) (op.Value == OpCodes.Ldftn.Value || op.Value == OpCodes.Ldvirtftn.Value ? delegated : called).Add((callee.Module, callee.MetadataToken));
-					if (member != null && events.Contains(member.Name) && sinceField <= 3) Wired.Add(field);
+					// Clearing a control's listeners (RemoveAllListeners) is not wiring it: its stored call stays, as in Unity.
+					if (member != null && events.Contains(member.Name) && sinceField <= 3) { if (Callee(m, il, at + 4) != "RemoveAllListeners") Wired.Add(field); }
 					else if (member is FieldInfo f) { field = f; sinceField = 0; }
 					if (member is MethodBase && byName.Contains(member.Name) && sinceText <= 3) namedCalls.Add(text);
 					// A script that subscribes in its Awake to a screen's static event (a delegate field set, an event's add).
@@ -277,6 +278,14 @@ public static partial class Prefabs
 					_ => 4,
 				};
 			}
+		}
+
+		// The name of the method the instruction at a place calls, where it is a call.
+		static string Callee(MethodBase m, byte[] il, int at)
+		{
+			if (at + 5 > il.Length || il[at] != OpCodes.Call.Value && il[at] != OpCodes.Callvirt.Value) return null;
+			try { return m.Module.ResolveMethod(BitConverter.ToInt32(il, at + 1), m.DeclaringType.IsGenericType ? m.DeclaringType.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null).Name; }
+			catch (ArgumentException) { return null; }
 		}
 
 		/// <summary>What the code reads of each part: a field's part, the script's own object (keyed by the script's type) or a
