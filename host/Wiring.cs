@@ -16,7 +16,8 @@ public static partial class Prefabs
 	// Controls whose handler is not named for them, or is one that the code also calls: the component, the control's name
 	// as Key reads it (a control field, or the script's own stored event), the handler (null: none, where the one handler
 	// named for the control is another's). A control with two events (a tab's unlocked and locked actions) lists a handler
-	// for each. A handler left over that is listed here has a button of its own though its name says no tap.
+	// for each. A handler listed here that no control calls has a button of its own though neither its name nor its tap sound
+	// says a tap, or though the code also calls it.
 	static readonly (Type type, string control, string handler)[] Handlers =
 	{
 		(typeof(FbLogin), "fblogin", nameof(FbLogin.FbConnect)),
@@ -56,6 +57,16 @@ public static partial class Prefabs
 		(typeof(PlpLevelUp1), "close", nameof(PlpLevelUp1.Close)),
 		(typeof(QuitScreen), "back", nameof(QuitScreen.Back)),
 		(typeof(QuitScreen), "quit", nameof(QuitScreen.Quit)),
+		(typeof(FbLoginPopup), "dismissfbpopup", nameof(FbLoginPopup.DismissFbPopup)),
+		(typeof(ContactPermissionDialog), "continue", nameof(ContactPermissionDialog.Continue)),
+		(typeof(ContactPermissionDialog), "close", nameof(ContactPermissionDialog.Close)),
+		(typeof(ContactListDialog), "playselected", nameof(ContactListDialog.PlaySelected)),
+		(typeof(ContactListDialog), "notnow", nameof(ContactListDialog.NotNow)),
+		(typeof(EditProfileV2), "selectphoto", nameof(EditProfileV2.SelectPhoto)),
+		(typeof(EditProfileV2), "choosefbpic", nameof(EditProfileV2.ChooseFBPic)),
+		(typeof(EditProfileV2), "dateofbirthpicker", nameof(EditProfileV2.DateOfBirthPicker)),
+		// The invite popup's close, which the friends screens' Back also calls.
+		(typeof(MysteryBoxDescPopup), "closemysterboxpopup", nameof(MysteryBoxDescPopup.CloseMysterBoxPopup)),
 	};
 
 	// The animation events the code names for a component's Animator: raised at the end of its first clip, or of the clip
@@ -81,8 +92,8 @@ public static partial class Prefabs
 	/// method that the code also calls) or the ones Handlers gives; of a script's several events, each takes the one whose
 	/// name shares its words. A handler left over that is named for its component is the click of the component's own object
 	/// where that is a button; another that no button of the prefab calls yet gets a button of its own, named for it, where
-	/// its name says a tap or Handlers names it. An animation event is raised by the clip of its component's animator, on the
-	/// component's object.
+	/// its name says a tap, it plays the tap sound, or Handlers names it. An animation event is raised by the clip of its
+	/// component's animator, on the component's object.
 	/// </summary>
 	static void Wire(GameObject prefab)
 	{
@@ -123,7 +134,7 @@ public static partial class Prefabs
 					Call((UnityEventBase)f.GetValue(c), c, type.GetMethod(h.handler));
 					used.Add(type.GetMethod(h.handler));
 				}
-			var left = handlers.Where(m => !used.Contains(m) && !wired.Contains((c, m.Name))).ToList();
+			var left = handlers.Union(named.Where(h => h.handler != null).Select(h => type.GetMethod(h.handler))).Where(m => !used.Contains(m) && !wired.Contains((c, m.Name))).ToList();
 			var own = left.Where(m => Words(m.Name).All(Words(type.Name).Contains)).ToList();
 			if (own.Count == 1 && Events(c.gameObject, type.Name, true) is var click && click.Count == 1 && click[0].e is Button.ButtonClickedEvent && click[0].e.GetPersistentEventCount() == 0)
 			{
@@ -131,7 +142,7 @@ public static partial class Prefabs
 				left.Remove(own[0]);
 			}
 			AnimationEvents.TryGetValue(type, out var animation);
-			foreach (var handler in left.Where(m => (Regex.IsMatch(m.Name, Tap) || named.Any(h => h.handler == m.Name)) && animation.events?.Contains(m.Name) != true))
+			foreach (var handler in left.Where(m => (Regex.IsMatch(m.Name, Tap) || Code.Taps(m) || named.Any(h => h.handler == m.Name)) && animation.events?.Contains(m.Name) != true))
 				Call(Child(handler.Name, c.gameObject).AddComponent<Button>().onClick, c, handler);
 			foreach (var f in Serialized(type).Where(f => f.FieldType == typeof(AnimationClip) && f.GetValue(c) == null))
 				f.SetValue(c, new AnimationClip { name = f.Name });
@@ -205,12 +216,13 @@ public static partial class Prefabs
 	}
 
 	/// <summary>What the game's code does with its methods and fields, read from its IL: the methods it calls, makes a delegate
-	/// of or names to Invoke or StartCoroutine, the control fields whose events it gives listeners itself, the screens whose
-	/// static events a script hears from its Awake, what it reads of each part and the parts it copies and shows.</summary>
+	/// of or names to Invoke or StartCoroutine and those that play the tap sound, the control fields whose events it gives
+	/// listeners itself, the screens whose static events a script hears from its Awake, what it reads of each part and the
+	/// parts it copies and shows.</summary>
 	static class Code
 	{
 		public static readonly Assembly Assembly = typeof(UIController).Assembly;
-		static readonly HashSet<(Module, int)> called = new HashSet<(Module, int)>(), delegated = new HashSet<(Module, int)>();
+		static readonly HashSet<(Module, int)> called = new HashSet<(Module, int)>(), delegated = new HashSet<(Module, int)>(), taps = new HashSet<(Module, int)>();
 		static readonly HashSet<string> namedCalls = new HashSet<string>();
 		public static readonly HashSet<FieldInfo> Wired = new HashSet<FieldInfo>();
 		static readonly Dictionary<short, OpCode> codes = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => o.Value);
@@ -224,6 +236,8 @@ public static partial class Prefabs
 		public static bool Called(MethodInfo m) => Wires(m) || new[] { m, m.GetBaseDefinition() }.Any(b => called.Contains((b.Module, b.MetadataToken)));
 		// The code hands the method on itself: as a delegate (a listener, a callback) or by name.
 		public static bool Wires(MethodInfo m) => namedCalls.Contains(m.Name) || delegated.Contains((m.Module, m.MetadataToken));
+		// The method's body plays the tap sound, as the game's taps do.
+		public static bool Taps(MethodInfo m) => taps.Contains((m.Module, m.MetadataToken));
 
 		static Code()
 		{
@@ -256,6 +270,7 @@ public static partial class Prefabs
 					try { member = op.OperandType == OperandType.InlineMethod ? m.Module.ResolveMethod(token, typeArgs, methodArgs) : (MemberInfo)m.Module.ResolveField(token, typeArgs, methodArgs); }
 					catch (ArgumentException) { member = null; }
 					if (member is MethodBase callee) (op.Value == OpCodes.Ldftn.Value || op.Value == OpCodes.Ldvirtftn.Value ? delegated : called).Add((callee.Module, callee.MetadataToken));
+					if (member is MethodInfo { Name: nameof(SoundController.playTap) } tap && tap.DeclaringType == typeof(SoundController)) taps.Add((m.Module, m.MetadataToken));
 					if (member != null && events.Contains(member.Name) && sinceField <= 3) Wired.Add(field);
 					else if (member is FieldInfo f) { field = f; sinceField = 0; }
 					if (member is MethodBase && byName.Contains(member.Name) && sinceText <= 3) namedCalls.Add(text);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -56,5 +57,29 @@ public class FbConnectPromptTests : GameTest
 		if (!hasInstallId) PlayerPrefs.DeleteKey("first_initiate_id");
 
 		Assert.False(FbLoginPopup.CanShowPopupOnGameboard());
+	}
+}
+
+/// <summary>The Facebook prompt on the board, from the host's start with the servers' stand-in.</summary>
+public class FbConnectPromptOnTheBoardTests : Part5Test
+{
+	// Ann, 15 turns in, last here yesterday, her prompt due (her first game's id kept, the prompt's moves since played), plays
+	// a move on bob's board by taps: the prompt comes up after it, and its later leaves the board playable: it takes a tile.
+	[Fact]
+	public void ThePromptsLaterAfterAMoveLeavesTheBoardPlayable()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = HomeListAndBoardTests.Start(15, "the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized);
+		PlayerPrefs.SetString("first_initiate_id", StartTests.GameWith("bob").GameId);
+		Game.FbPopupMoveIndex = Runtime.FbPopupMoves;
+		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
+		exceptions += StartTests.RunFrames("the Facebook prompt after the move", () => FbLoginPopup.instance != null && FbLoginPopup.instance.gameObject.activeInHierarchy);
+		Pointer.Press(FbLoginPopup.instance.transform.Find(nameof(FbLoginPopup.DismissFbPopup)).gameObject);
+		exceptions += StartTests.RunFrames("the prompt closed", () => !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen());
+		var tile = GameController.data.UITiles.Select(t => t.GetComponent<UITile>()).First(t => !t.IsPlaced && !t.finished);
+		Pointer.Drag(tile.gameObject, GameController.data.BoardSlots.First(s => !s.GetComponent<BoardSlot>().completed).transform.position);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(tile.IsPlaced);
 	}
 }

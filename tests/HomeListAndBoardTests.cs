@@ -81,7 +81,7 @@ public class HomeListAndBoardTests : Part5Test
 	}
 
 	// Ann with the given turns, last launched yesterday, past the tutorial, started until done, what is waited for.
-	static string Start(int turns, string waitedFor, Func<bool> done)
+	internal static string Start(int turns, string waitedFor, Func<bool> done)
 	{
 		StartTests.SaveReturningPlayer(turns);
 		Game.LastLaunchTime = PSUtil.GetCurrentTimestamp() - 86400;
