@@ -63,8 +63,14 @@ public class FbConnectPromptTests : GameTest
 /// <summary>The Facebook prompt on the board, from the host's start with the servers' stand-in.</summary>
 public class FbConnectPromptOnTheBoardTests : Part5Test
 {
-	// Ann, 15 turns in, last here yesterday, her prompt due (her first game's id kept, the prompt's moves since played), plays
-	// a move on bob's board by taps: the prompt comes up after it, and its later leaves the board playable: it takes a tile.
+	// The day's quests an earlier test left, which this one makes anew, are put back.
+	readonly object dailyQuests = Part1World.Get(typeof(DailyQuestsManager), "dailyQuests");
+
+	protected override void CleanUp() => Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", dailyQuests);
+
+	// Ann, 15 turns in, last here yesterday, her prompt due (her first game's id kept, the prompt's moves since played) and the
+	// day's quests, made anew once her start is done, all claimed, plays a move on bob's board by taps: the prompt comes up
+	// after it, and its later leaves the board playable: it takes a tile.
 	[Fact]
 	public void ThePromptsLaterAfterAMoveLeavesTheBoardPlayable()
 	{
@@ -72,6 +78,8 @@ public class FbConnectPromptOnTheBoardTests : Part5Test
 		string exceptions = HomeListAndBoardTests.Start(15, "the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized);
 		PlayerPrefs.SetString("first_initiate_id", StartTests.GameWith("bob").GameId);
 		Game.FbPopupMoveIndex = Runtime.FbPopupMoves;
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new System.Collections.Generic.Dictionary<DailyQuestType, DailyQuest>());
+		foreach (var quest in DailyQuestsManager.GetCurrentDailyQuests().Values) quest.status = DailyQuest.Status.CLAIMED;
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
 		exceptions += StartTests.RunFrames("the Facebook prompt after the move", () => FbLoginPopup.instance != null && FbLoginPopup.instance.gameObject.activeInHierarchy);
 		Pointer.Press(FbLoginPopup.instance.transform.Find(nameof(FbLoginPopup.DismissFbPopup)).gameObject);
