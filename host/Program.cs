@@ -1,5 +1,5 @@
 // The start: does the Unity player's part and no more. It registers the builders of the game's two scenes,
-// loads scene 0 and runs the frame loop until the game quits or for the number of frames given as the first argument.
+// loads scene 0 and runs the frame loop, at the player's rate, until the game quits or for the number of frames given as the first argument.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +39,8 @@ public static class Program
 
         RegisterScenes();
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        // A player's frames come at their real rate: one a frame's step of real time, so the game's clock keeps to the wall clock.
+        FrameLoop.RealRate = true;
         int ran = FrameLoop.Run(frames);
         Console.WriteLine("Host: " + ran + " frames run" + (FrameLoop.HasQuit ? ", the game quit." : "."));
         standIn?.Dispose();

@@ -19,6 +19,12 @@ namespace UnityEngine
 
         /// <summary>Length of one frame in seconds; Time advances by this much each RunFrame.</summary>
         public static float FrameStep = 1f / 60f;
+        /// <summary>Set by the host's start: frames then come at their real rate, as a player's do, so that the game's clock keeps to the wall clock.
+        /// RunFrame first waits for the frame's due time, a FrameStep of real time after the last frame's; frames behind it run without waiting,
+        /// so the game's clock catches up, but by at most a third of a second (Unity's longest frame). Off, frames run as fast as they can.</summary>
+        public static bool RealRate;
+        static readonly System.Diagnostics.Stopwatch realClock = System.Diagnostics.Stopwatch.StartNew();
+        static TimeSpan frameDue;
         /// <summary>Per-frame work of other stand-ins (tweens): runs after coroutines and invokes, before LateUpdate.</summary>
         public static event Action OnTweenStep;
         /// <summary>Raised by Reset so other stand-ins can drop their own state.</summary>
@@ -65,6 +71,14 @@ namespace UnityEngine
         public static void RunFrame()
         {
             if (HasQuit) return;
+            if (RealRate)
+            {
+                // Sleeps the whole milliseconds left to the frame's due time, then yields for the part of one left.
+                for (TimeSpan left; (left = frameDue - realClock.Elapsed) > TimeSpan.Zero; )
+                    if (left.TotalMilliseconds >= 1) Thread.Sleep((int)left.TotalMilliseconds); else Thread.Yield();
+                var longest = realClock.Elapsed - TimeSpan.FromSeconds(1f / 3);
+                frameDue = (frameDue > longest ? frameDue : longest) + TimeSpan.FromSeconds(FrameStep);
+            }
             var outer = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(context);
             try { Frame(); }
