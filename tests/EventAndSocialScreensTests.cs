@@ -73,7 +73,7 @@ public class EventAndSocialScreensTests : Part5Test
 		Until("the block panel", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BlockPanel)));
 		block.confirmButton.onClick.Invoke();
 		Assert.Contains("bob", Game.BlockedRefids);
-		Assert.True(FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(20)), "20 s passed waiting for the block's request to be answered");
+		Assert.True(FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(Waits.Seconds)), Waits.Seconds + " s passed waiting for the block's request to be answered");
 
 		UserWrapper.SyncId = "bob";
 		Game.syncToServer(true);

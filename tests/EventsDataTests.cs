@@ -89,9 +89,9 @@ public class EventsAllocationTests : GameTest
 		for (int row = 0; row < WordStrike.NO_OF_ROUNDS; row++)
 		{
 			// Each side moves once its moves are worked out in the background, as the board waits for them.
-			Assert.True(System.Threading.SpinWait.SpinUntil(game.AreSelfMovesGenerated, 20000), "20 s passed waiting for the player's moves");
+			Assert.True(System.Threading.SpinWait.SpinUntil(game.AreSelfMovesGenerated, Waits.Seconds * 1000), Waits.Seconds + " s passed waiting for the player's moves");
 			game.PlayTurn(row, new WordStrikeMove(WordStrikeMoveType.WORD, game.CalculateRowScore("BRAVE", row), "BRAVE", row), false);
-			Assert.True(System.Threading.SpinWait.SpinUntil(() => WordStrikeBotMoveManager.instance.gameToPerform == game, 20000), "20 s passed waiting for the bot's move");
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => WordStrikeBotMoveManager.instance.gameToPerform == game, Waits.Seconds * 1000), Waits.Seconds + " s passed waiting for the bot's move");
 			game.PlayTurn(row, new WordStrikeMove(WordStrikeMoveType.WORD, game.CalculateRowScore("TO", row), "TO", row), true);
 		}
 

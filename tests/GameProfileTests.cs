@@ -80,7 +80,7 @@ public sealed class ProfileTestServer : IDisposable
 	/// <summary>Closes once the game's requests on their way here are answered.</summary>
 	public void Dispose()
 	{
-		Assert.True(FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20)), "20 s passed waiting for the requests to this server to be answered");
+		Assert.True(FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(Waits.Seconds)), Waits.Seconds + " s passed waiting for the requests to this server to be answered");
 		listener.Close();
 	}
 }

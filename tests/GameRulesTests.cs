@@ -41,8 +41,8 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		Single<WeeklyQuests>();
 		Single<ConnectionWrapper>();
 		Single<UIController>().eventSystem = Single<UnityEngine.EventSystems.EventSystem>().gameObject;
-		for (int i = 0; i < 2000 && !(bool)loaded.GetValue(null); i++) System.Threading.Thread.Sleep(10);
-		Assert.True((bool)loaded.GetValue(null), "20 s passed waiting for the dictionary's background load");
+		for (int i = 0; i < Waits.Seconds * 100 && !(bool)loaded.GetValue(null); i++) System.Threading.Thread.Sleep(10);
+		Assert.True((bool)loaded.GetValue(null), Waits.Seconds + " s passed waiting for the dictionary's background load");
 		FrameLoop.Run(5);
 		Assert.True(WordListManager.CheckIfWordPlayable("cat"));
 	}

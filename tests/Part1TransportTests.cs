@@ -36,7 +36,7 @@ public class Part1TransportTests : Part1Test
 
 		public void Dispose()
 		{
-			Assert.True(FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(20)), "20 s passed waiting for the requests to this server to be answered");
+			Assert.True(FrameLoop.WaitForWebRequests(TimeSpan.FromSeconds(Waits.Seconds)), Waits.Seconds + " s passed waiting for the requests to this server to be answered");
 			listener.Close();
 		}
 	}

@@ -103,8 +103,8 @@ static class Part1World
 		WarsAssetLoader loader = null;
 		MainThread.Run(() => loader = Add<WarsAssetLoader>());
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!(bool)loaded.GetValue(null) && clock.ElapsedMilliseconds < 20000) System.Threading.Thread.Sleep(2);
-		Xunit.Assert.True((bool)loaded.GetValue(null), "20 s passed waiting for the dictionary's background load");
+		while (!(bool)loaded.GetValue(null) && clock.Elapsed.TotalSeconds < Waits.Seconds) System.Threading.Thread.Sleep(2);
+		Xunit.Assert.True((bool)loaded.GetValue(null), Waits.Seconds + " s passed waiting for the dictionary's background load");
 		System.Threading.Thread.Sleep(20);
 		WordListManager.LoadWordDictionaryNew(loader.DictionaryScriptableObject);
 	}
@@ -151,18 +151,18 @@ static class Part1World
 		return ads;
 	}
 
-	/// <summary>Runs frames until done, what is waited for, holds, giving real work (HTTP) real time, at most twenty seconds;
+	/// <summary>Runs frames until done, what is waited for, holds, giving real work (HTTP) real time, at most Waits.Seconds;
 	/// fails there, naming what it waited for, if it does not.</summary>
 	public static void RunUntil(string waitedFor, Func<bool> done)
 	{
 		var watch = System.Diagnostics.Stopwatch.StartNew();
 		bool met;
-		while (!(met = done()) && watch.ElapsedMilliseconds < 20000)
+		while (!(met = done()) && watch.Elapsed.TotalSeconds < Waits.Seconds)
 		{
 			FrameLoop.RunFrame();
 			System.Threading.Thread.Sleep(1);
 		}
-		if (!met) Xunit.Assert.Fail("20 s passed waiting for " + waitedFor);
+		if (!met) Xunit.Assert.Fail(Waits.Seconds + " s passed waiting for " + waitedFor);
 	}
 
 	/// <summary>Runs frames until done, what is waited for, holds, at most the frames given (the game's own time); fails

@@ -47,7 +47,7 @@ public class StartTests : GameTest
 		return RunFrames(waitedFor, () => frames++ > 0 && done());
 	}
 
-	// Runs frames until done (at most 20 s, as replies come in on their own time) and answers every exception logged; fails
+	// Runs frames until done (at most Waits.Seconds, as replies come in on their own time) and answers every exception logged; fails
 	// there, naming what it waited for, if done does not come.
 	internal static string RunFrames(string waitedFor, Func<bool> done)
 	{
@@ -61,7 +61,7 @@ public class StartTests : GameTest
 		bool met = false;
 		try
 		{
-			FrameLoop.Run(int.MaxValue, () => (met = done()) || clock.Elapsed.TotalSeconds > 20);
+			FrameLoop.Run(int.MaxValue, () => (met = done()) || clock.Elapsed.TotalSeconds > Waits.Seconds);
 		}
 		finally
 		{
@@ -72,7 +72,7 @@ public class StartTests : GameTest
 		lock (synced) text = log.ToString();
 		int at = text.IndexOf("[Exception]", StringComparison.Ordinal);
 		string exceptions = at < 0 ? "" : text.Substring(at);
-		if (!met) Assert.Fail("20 s passed waiting for " + waitedFor + " (on top: " + PSScreenManager.GetTopMostBaseScreen()?.GetType().Name + ")\n" + exceptions);
+		if (!met) Assert.Fail(Waits.Seconds + " s passed waiting for " + waitedFor + " (on top: " + PSScreenManager.GetTopMostBaseScreen()?.GetType().Name + ")\n" + exceptions);
 		return exceptions;
 	}
 

@@ -65,6 +65,13 @@ static class TestServers
 	}
 }
 
+/// <summary>The wall time a test's wait for work done on its own time (replies, background work) gives it before it fails: only a
+/// hang reaches it, also on a loaded machine.</summary>
+static class Waits
+{
+	public const int Seconds = 300;
+}
+
 /// <summary>
 /// Game code a test runs between frames, run as on Unity's main thread: what it starts in the background (a worker whose
 /// completion logs through the game's one shared log builder, say) completes in a frame, not on another thread beside the test.
