@@ -14,7 +14,7 @@ public class WiredTapsTests : Part5Test
 	// On the home list of her next start, her device holding the experiments her first start synced (the level progression's
 	// among them), the quest center's tab, locked at level 0, shows its toaster.
 	[Fact]
-	public void ABottomBarTabOpensItsScreenAndALockedOneShowsItsToaster()
+	public void ALockedBottomBarTabShowsItsToaster()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = StartTests.StartAReturningPlayer(0, "the level progression on", () => LevelProgressionManager.IsFeatureOn);
