@@ -54,9 +54,7 @@ public static partial class Prefabs
 		(typeof(MpGameListHeader), "showprofilescreen", nameof(MpGameListHeader.ShowProfileScreenButton)),
 		(typeof(MpGameListHeader), "showlevelprogressionscreen", nameof(MpGameListHeader.ShowLevelProgressionScreen)),
 		(typeof(MpGameListHeader), "showsettingspanel", nameof(MpGameListHeader.ShowSettingsPanelButton)),
-		(typeof(CreateScreen), "sendlink", nameof(CreateScreen.SendLink)),
 		(typeof(PrivacyPolicyPopup), "acceptprivacypolicy", nameof(PrivacyPolicyPopup.AcceptPrivacyPolicy)),
-		(typeof(PlpLevelUp1), "close", nameof(PlpLevelUp1.Close)),
 		(typeof(QuitScreen), "back", nameof(QuitScreen.Back)),
 		(typeof(QuitScreen), "quit", nameof(QuitScreen.Quit)),
 		(typeof(FbLoginPopup), "dismissfbpopup", nameof(FbLoginPopup.DismissFbPopup)),
@@ -120,7 +118,7 @@ public static partial class Prefabs
 				var candidates = entries.Count > 0 ? entries.Where(h => h.handler != null).Select(h => type.GetMethod(h.handler)).ToList()
 					: handlers.Any(For) ? handlers.Where(For).ToList() : calledToo.Where(For).ToList();
 				if (candidates.Count == 0) continue;
-				var events = Events(part, f.Name, Pick(candidates, key, new[] { "onClick" }, 0) != null);
+				var events = Events(part, f.Name, Pick(candidates, key, new[] { "onClick" }, 0) != null, entries.Count > 0);
 				for (int i = 0; i < events.Count; i++)
 				{
 					var handler = Pick(candidates, key, events.Select(e => e.name).ToArray(), i);
@@ -193,8 +191,8 @@ public static partial class Prefabs
 	}
 
 	// The events a control raises when used: a button's click, a toggle's or an input field's change, else a script's own stored
-	// events. An object named as a button is one, made so where add.
-	static List<(UnityEventBase e, string name)> Events(UnityEngine.Object part, string name, bool add)
+	// events. An object named as a button, or one Handlers names, is one, made so where add.
+	static List<(UnityEventBase e, string name)> Events(UnityEngine.Object part, string name, bool add, bool named = false)
 	{
 		var go = Owner(part);
 		var events = new List<(UnityEventBase, string)>();
@@ -205,7 +203,7 @@ public static partial class Prefabs
 		foreach (var script in go.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == Code.Assembly))
 			foreach (var f in Serialized(script.GetType()).Where(f => typeof(UnityEventBase).IsAssignableFrom(f.FieldType)))
 				if (f.GetValue(script) is UnityEventBase e) events.Add((e, f.Name));
-		if (events.Count == 0 && add && Regex.IsMatch(name, "button|btn", RegexOptions.IgnoreCase)) events.Add((go.AddComponent<Button>().onClick, "onClick"));
+		if (events.Count == 0 && add && (named || Regex.IsMatch(name, "button|btn", RegexOptions.IgnoreCase))) events.Add((go.AddComponent<Button>().onClick, "onClick"));
 		return events;
 	}
 
