@@ -134,16 +134,28 @@ public class EventAndSocialScreensTests : Part5Test
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	// The player's profile, and its edit popup from the top bar's edit.
+	// The player's profile, and its edit popup from the top bar's edit: a gender tapped there and saved is on again when
+	// the popup reopens.
 	[Fact]
-	public void TheProfilesEditOpensItsPopup()
+	public void TheProfilesEditSavesTheGenderTapped()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = StartTests.StartAReturningPlayer();
 		UIController.instance.ShowProfileScreen(null, true, "footer");
 		Until("the profile", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
-		Pointer.Press(Object.FindObjectOfType<ProfileScreenV3>().transform.Find("TopNavEditClicked").gameObject);
+		var editButton = Object.FindObjectOfType<ProfileScreenV3>().transform.Find("TopNavEditClicked").gameObject;
+		Pointer.Press(editButton);
 		Until("the edit profile popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
+		var edit = Object.FindObjectOfType<EditProfileV2>();
+		Pointer.Press(edit.toggle[1].gameObject);
+		Pointer.Press(edit.doneButton.gameObject);
+		Pointer.Press(edit.transform.Find("SaveClicked").gameObject);
+		Until("the profile again", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
+		Pointer.Press(editButton);
+		Until("the edit profile popup again", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
+
+		Assert.Equal("Female", Game.Gender);
+		Assert.True(Object.FindObjectOfType<EditProfileV2>().toggle[1].isOn);
 		Assert.True(exceptions == "", exceptions);
 	}
 
