@@ -116,8 +116,14 @@ public class EventAndSocialScreensTests : Part5Test
 		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "playButtonEnabled"));
 		Until("Word Strike's second round", () => strike.CurrRound == 2);
 		var rack = board._uiSlots.Select(s => s.WSUiTile).ToList();
-		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "shuffleButton"));
-		Until("the rack shuffled", () => !rack.SequenceEqual(board._uiSlots.Select(s => s.WSUiTile)));
+		// A shuffle may give back the order it had (one in 5,040 for seven tiles); one of three must change it.
+		for (int taps = 0; taps < 3 && rack.SequenceEqual(board._uiSlots.Select(s => s.WSUiTile)); taps++)
+		{
+			Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "shuffleButton"));
+			float at = Time.time;
+			Until("the shuffled tiles in their places", () => Time.time > at + 0.25f);
+		}
+		Assert.False(rack.SequenceEqual(board._uiSlots.Select(s => s.WSUiTile)), "three shuffles left the rack's order as it was");
 		Until("the fourth round, the timer having passed two turns", () => strike.CurrRound == 4);
 		var back = Object.FindObjectOfType<WSGameboardTopHUD>().transform.Find("BackButtonClicked").gameObject;
 		Pointer.Press(back);

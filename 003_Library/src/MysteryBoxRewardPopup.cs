@@ -116,6 +116,7 @@ public class MysteryBoxRewardPopup : WellaLor.PopupScreen
         }
         if (!boxOpened)
         {
+            CancelInvoke(nameof(OpenMysteryBox));
             OpenMysteryBox();
         }
         else if (claimAllClicked)
@@ -234,7 +235,7 @@ public class MysteryBoxRewardPopup : WellaLor.PopupScreen
         }
         string desc = string.Empty;
         currentMysteryBoxFx = Instantiate(mysteryBoxFx, this.transform);
-        // Cancels any pending open from an earlier init so a box is never opened twice.
+        // Cancels any pending open from an earlier init; a tap that opens the box cancels it too.
         CancelInvoke(nameof(OpenMysteryBox));
         Invoke(nameof(OpenMysteryBox), 1.25f); // This is invoke instead of coroutine because when returning from store popup current popup gets disables and reenables and because of this coroutine stops..
         alliancePowerup.gameObject.SetActive(false);
