@@ -63,3 +63,35 @@ public class NoAdsInvitePopupTests : AppShellTest
 		Assert.False(LocalSessionDataManager.CanShowNoAdsInvitePopup());
 	}
 }
+
+/// <summary>The no-ads popup on the board, from the host's start with the servers' stand-in.</summary>
+public class NoAdsInvitePopupOnTheBoardTests : Part5Test
+{
+	protected override void CleanUp()
+	{
+		LocalSessionDataManager.LastSeenNoAdsOnInvitePopupDayNo = 0;
+		LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup = 0;
+		Game.MiniPowerupCardSeen = false;
+	}
+
+	// Ann, who does not pay and has seen the power-up card, has seen two interstitials since the popup last showed (never).
+	// She plays a move on bob's board by taps: the popup comes up after it, from the host's screen dictionary and prefab, and
+	// restarts her ad count; its close takes it away.
+	[Fact]
+	public void ThePopupComesAfterAMoveOnTheBoard()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		// A popup an earlier test showed in this process does not hold this one back.
+		PSScreenManager.lastPopupSeenAt = 0;
+		string exceptions = HomeListAndBoardTests.Start(15, "the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized);
+		Game.MiniPowerupCardSeen = true;
+		LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup = Runtime.AdCountToShowPopup;
+		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
+		exceptions += StartTests.RunFrames("the no-ads popup after the move", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NoAdsOnInvitePopup)));
+		Assert.Equal(0, LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup);
+		Pointer.Press(Object.FindObjectOfType<NoAdsOnInvitePopup>().transform.Find(nameof(NoAdsOnInvitePopup.CloseButtonClicked)).gameObject);
+		exceptions += StartTests.RunFrames("the popup closed", () => !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen());
+
+		Assert.True(exceptions == "", exceptions);
+	}
+}
