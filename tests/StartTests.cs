@@ -333,28 +333,47 @@ public class StartTests : GameTest
 		return made;
 	}
 
-	// A returning player, three turns into a bot game whose bag is empty, opens it from its panel and ends it with her
-	// last tiles: AT through the centre. The next-game panel lists her game with bob, where it is her move, and not cy's,
-	// which waits on him. Back on the home list, the finished game is on a completed panel.
+	// A returning player, three turns into a bot game whose bag is empty, opens it from its panel and plays AT through
+	// the centre: the game goes on, as the bot can still play CAT. So it does after that, as she can still play her S,
+	// and she ends it with it: AS down from the A. The next-game panel lists her game with bob, where it is her move, and
+	// not cy's, which waits on him. Back on the home list, the finished game is on a completed panel.
 	[Fact]
 	public void AGameFinishedOnTheBoardIsOnACompletedPanelBackHome()
 	{
-		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "AT"; game.BotRack = "QZ"; }),
+		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "ATS"; game.BotRack = "CQZ"; }),
 			("bob", game => { }), ("cy", game => game.LastPlayedBy = "ann"))[0].GameId;
 		string exceptions = RunStart("the game's panel on the home list", () => Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
 		((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
-		exceptions += RunFrames("the board with its tiles", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0);
+		exceptions += RunFrames("the board taking input", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
+			&& UIController.instance.eventSystem.activeSelf);
 		var board = GameController.data;
-		foreach (var (letter, slot) in new[] { ("A", 7 * 15 + 7), ("T", 7 * 15 + 8) })
-			Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == letter && !t.IsPlaced).gameObject, board.BoardSlots[slot].transform.position);
-		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
-		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
-		Assert.True(GameController.currentGame.GameOver);
+		var game = GameController.currentGame;
+		void Play(params (string letter, int slot)[] tiles)
+		{
+			foreach (var (letter, slot) in tiles)
+				Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == letter && !t.IsPlaced).gameObject, board.BoardSlots[slot].transform.position);
+			Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
+			Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
+		}
+		Play(("A", 7 * 15 + 7), ("T", 7 * 15 + 8));
+		Assert.False(game.GameOver);
+		exceptions += RunFrames("the bot's CAT and her moves found", () => game.GameOver || game.CheckIfSelfTurn() && !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount
+			&& UIController.instance.eventSystem.activeSelf);
+		FrameLoop.Run(1);   // the game's own check of the end is answered with the search, in the frame after it
+		Assert.False(game.GameOver);
+		Assert.Equal('C', game.GridMatrix[7, 6]);
+		Play(("S", 8 * 15 + 7));
+		Assert.True(game.GameOver);
 		exceptions += RunFrames("the next-game panel", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)));
 		var listed = UnityEngine.Object.FindObjectOfType<NextGamePanel>().list.GetComponentsInChildren<NextGameUserPanel>().Select(row => row.oppRefId);
 		Assert.Contains("bob", listed);
 		Assert.DoesNotContain("cy", listed);
-		exceptions += Escape("the next-game panel closed", () => !PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)));
+		// Back home: the back key first closes the next-game panel and what her moves brought up (a daily quest done, its claim).
+		for (var top = PSScreenManager.GetTopMostTweenedScreen().Popups; top.Count > 0; )
+		{
+			var popup = top[top.Count - 1];
+			exceptions += Escape(popup.GetType().Name + " closed", () => !top.Contains(popup));
+		}
 		exceptions += Escape("the home list", Home);
 
 		Assert.True(exceptions == "", exceptions);

@@ -591,9 +591,12 @@ public partial class GameController
         CountOwlCatch(game, false);
         BotMoveInProgress = false;
         hasToShowBotAnimation = false;
+        // Checked before the board starts the player's move search: the check asks for that search
+        // itself and checks again once it is done.
+        bool over = CheckForGameOver(game);
         UpdateGameBoard(game);
         UpdateLastWordPlayedTemp(game);
-        if (CheckForGameOver(game))
+        if (over)
             GameOver(game);
     }
 

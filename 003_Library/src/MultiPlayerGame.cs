@@ -5066,8 +5066,8 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
     /// The game is over after the pass rule, after turn 10 of the D0 FTUE experiment, or when the
     /// bag is empty and the user's rack is empty. It is also over when the bag is empty, the bot
     /// rack is empty and it is the bot's turn. If the bag is empty but racks remain, it waits for a
-    /// move search for this turn. When no moves are found it ends, and if the search has not run
-    /// yet it starts one and rechecks in RecheckGameOver.
+    /// move search for this turn. When the finished search found no moves it ends, and if the search
+    /// has not run yet it starts one and rechecks in RecheckGameOver.
     /// </summary>
     public bool CheckForGameOver()
     {
@@ -5101,7 +5101,7 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
             }
             else
             {
-                if (movesComputedForTurn == turnCount)
+                if (movesComputedForTurn == turnCount && !isBackgroundWorkerRunnning)
                 {
                     if (possibleMoves.Count > 0)
                     {
