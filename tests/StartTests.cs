@@ -333,36 +333,29 @@ public class StartTests : GameTest
 		return made;
 	}
 
-	// A returning player, three turns into a bot game whose bag is empty, opens it from its panel and plays AT through
-	// the centre: the game goes on, as the bot can still play CAT. So it does after that, as she can still play her S,
-	// and she ends it with it: AS down from the A. The next-game panel lists her game with bob, where it is her move, and
-	// not cy's, which waits on him. Back on the home list, the finished game is on a completed panel.
+	// A returning player, three turns into a bot game whose bag is empty and whose board is full from a long game, opens it
+	// from its panel and, once the game's search of her moves is over, plays EAT with her E and A: the game goes on while
+	// the bot's search, its two blanks tried all over the board's top rows, has found no move yet. So it does after the
+	// bot's move, and she ends it with her S. The next-game panel lists her game with bob, where it is her move, and not
+	// cy's, which waits on him. Back on the home list, the finished game is on a completed panel.
 	[Fact]
 	public void AGameFinishedOnTheBoardIsOnACompletedPanelBackHome()
 	{
-		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "ATS"; game.BotRack = "CQZ"; }),
+		string id = SaveReturningPlayer(0, ("%BOT%", game => { game.Player1Info["wl"] = "1,2,3"; game.LetterBag = new int[27]; game.UpdateLettersList(); game.Rack = "EAS"; game.BotRack = "RWAZN**";
+			game.Grid = "14G$13NO$12TO$8E1DRAW$7PAIR1X1F$1JOB1BEAR1O3O$3ICE2L1POWER$SING1D1EYE2E1U$T8Y2R1M$A4DANCE1MEG$I3T3U2E$D3AVAST1LEFT$4I2H3TOOK$4L1LUSH2U$7N4RAN$"; }),
 			("bob", game => { }), ("cy", game => game.LastPlayedBy = "ann"))[0].GameId;
 		string exceptions = RunStart("the game's panel on the home list", () => Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
 		((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
-		exceptions += RunFrames("the board taking input", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
-			&& UIController.instance.eventSystem.activeSelf);
-		var board = GameController.data;
+		var worker = (System.ComponentModel.BackgroundWorker)Part1World.Get(BotMoveManager.instance, "bw");
+		exceptions += RunFrames("the board on her turn, the search done", () => GameController.currentGame != null && YourMove(GameController.currentGame.TurnCount) && !worker.IsBusy);
 		var game = GameController.currentGame;
-		void Play(params (string letter, int slot)[] tiles)
-		{
-			foreach (var (letter, slot) in tiles)
-				Pointer.Drag(board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == letter && !t.IsPlaced).gameObject, board.BoardSlots[slot].transform.position);
-			Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
-			Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
-		}
-		Play(("A", 7 * 15 + 7), ("T", 7 * 15 + 8));
+		int turn = game.TurnCount;
+		Move(game, m => m.Word == "eat" && m.X == 10);
 		Assert.False(game.GameOver);
-		exceptions += RunFrames("the bot's CAT and her moves found", () => game.GameOver || game.CheckIfSelfTurn() && !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount
-			&& UIController.instance.eventSystem.activeSelf);
+		exceptions += RunFrames("the bot's move and her moves found", () => game.GameOver || YourMove(turn + 2));
 		FrameLoop.Run(1);   // the game's own check of the end is answered with the search, in the frame after it
 		Assert.False(game.GameOver);
-		Assert.Equal('C', game.GridMatrix[7, 6]);
-		Play(("S", 8 * 15 + 7));
+		Move(game);
 		Assert.True(game.GameOver);
 		exceptions += RunFrames("the next-game panel", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)));
 		var listed = UnityEngine.Object.FindObjectOfType<NextGamePanel>().list.GetComponentsInChildren<NextGameUserPanel>().Select(row => row.oppRefId);
