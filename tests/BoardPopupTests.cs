@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -194,9 +195,7 @@ public class BoardPopupTests : GameTest
 	{
 		board.selectJokerPrefab = new GameObject("GameBoardSelectJoker");
 		board.selectJokerPrefab.SetActive(false);
-		var prefab = board.selectJokerPrefab.AddComponent<GameBoardSelectJoker>();
-		prefab.panel = new GameObject("panel").AddComponent<RectTransform>();
-		prefab.blackOverlay = new GameObject("overlay").AddComponent<Image>();
+		Prefabs.Blank(board.selectJokerPrefab, typeof(GameBoardSelectJoker));
 		game.Rack = "*ATERSN";
 		board.UpdateGameBoard(game);
 		int centre = game.GridDim / 2 * game.GridDim + game.GridDim / 2;
@@ -205,7 +204,8 @@ public class BoardPopupTests : GameTest
 		Pointer.Drag(blank.gameObject, board.BoardSlots[centre].transform.position);
 		Assert.True(board.paused);
 		Assert.True(board.IsGameBoardSelectJokerLetterEnabled());
-		GameBoardSelectJoker.instance.ApplyJokerTile("C");
+		FrameLoop.Run(60);
+		Pointer.Tap(GameBoardSelectJoker.instance.GetComponentsInChildren<WELREREN.WELRERENText>().First(t => t.text == "C").gameObject);
 		FrameLoop.Run(60);
 
 		BoardTile tile = blank.boardTile;
