@@ -80,6 +80,24 @@ public class HomeListAndBoardTests : Part5Test
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(MysteryBoxDescPopup)), "120 frames passed waiting for the invite popup");
 	}
 
+	// Ann starts a game with the smart bot by taps (the bottom bar's create, the create screen's solo) and leaves its board
+	// by the back key while its start animation runs: bob's panel on the home list then opens his board.
+	[Fact]
+	public void ABoardLeftInItsStartAnimationLetsTheNextBoardOpen()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = StartTests.StartAReturningPlayer();
+		Pointer.Press(UnityEngine.Object.FindObjectOfType<BottomButtonPanel>().transform.Find("createButton").gameObject);
+		exceptions += StartTests.RunFrames("the create screen", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(CreateScreen)));
+		Pointer.Press(UnityEngine.Object.FindObjectOfType<CreateScreen>().transform.Find("SoloBotClicked").gameObject);
+		exceptions += StartTests.RunFrames("the board in its start animation", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameStartScreen.gameStartAnimInProgress);
+		exceptions += StartTests.Escape("the home list", StartTests.Home);
+		exceptions += OpenBoard(StartTests.GameWith("bob"));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal("bob", GameController.currentGame.GetOpponentRefId());
+	}
+
 	// Ann with the given turns, last launched yesterday, past the tutorial, started until done, what is waited for.
 	internal static string Start(int turns, string waitedFor, Func<bool> done)
 	{

@@ -106,10 +106,12 @@ public class GameStartScreen : MonoBehaviour
     /// <summary>
     /// Disabling this object destroys it, so Hide and ResetGameStartAnimation both end this
     /// instance's life. A later Show needs a fresh instance, and instance will point at whichever
-    /// one last ran Awake.
+    /// one last ran Awake. The flag is cleared through the field, so a board left during the intro
+    /// lets later boards open and runs no popup queued for it.
     /// </summary>
     void OnDisable() 
     {
+        gameStartAnimInProgress = false;
         Destroy(gameObject);
     }
 
