@@ -16,9 +16,9 @@ public class StartTests : GameTest
 	// Loads the host's scene 0 with the host's data and runs frames until done, what is waited for; done is first asked once
 	// the scene has loaded, so that an earlier start's objects do not answer it. A process starts the game once: the store's
 	// tables, the runtime, the experiments, the player, her level data, the other players' profiles and when they were last
-	// fetched, the boards seen, a login left waiting on a new guest's name (which holds back the home list's refills), the
-	// screen manager's queued actions, the bottom panel, the weekly quests' download and a game start left running of an
-	// earlier start in this process are not held against this one.
+	// fetched, the boards seen, the word list loaded, a login left waiting on a new guest's name (which holds back the home
+	// list's refills), the screen manager's queued actions, the bottom panel, the weekly quests' download and a game start
+	// left running of an earlier start in this process are not held against this one.
 	internal static string RunStart(string waitedFor, Func<bool> done)
 	{
 		UIController.isOldUser = false;
@@ -33,6 +33,7 @@ public class StartTests : GameTest
 		ProfileManager.profileMap.Clear();
 		ProfileManager.profileDataLoaded = false;
 		Part5Fixture.SetStatic(typeof(ProfileManager), "lastSyncTime", 0L);
+		Part5Fixture.SetStatic(typeof(WordListManager), "dictionaryLoaded", false);
 		foreach (var synced in new[] { "lastSyncTimeForProfile", "lastSyncStartTimeForProfile" })
 			((System.Collections.IDictionary)Part1World.Get(typeof(ProfileManager), synced)).Clear();
 		ExperimentTests.ForgetExperiments();

@@ -78,8 +78,9 @@ public class BotMoveManager : MonoBehaviour
     public void TriggerBotMoveForGames()
     {
         // Requests run one at a time on the single BackgroundWorker. The next one starts only when
-        // the worker is idle, and RunSchedulerForBotMove calls back in to continue the queue.
-        if (gamesToSchedule.Count > 0 && !bw.IsBusy)
+        // the worker is idle and the word list is loaded; RunSchedulerForBotMove and the word
+        // list's load call back in to continue the queue.
+        if (gamesToSchedule.Count > 0 && !bw.IsBusy && WordListManager.DictionaryLoaded)
         {
             BWRequest nextGame = gamesToSchedule[0];
             gamesToSchedule.RemoveAt(0);

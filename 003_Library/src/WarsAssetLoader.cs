@@ -182,8 +182,8 @@ public class WarsAssetLoader : AssetLoader {
         bw.DoWork += new DoWorkEventHandler(LoadDictionary);
         bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(LoadDictionaryComplete);
         // Work runs off the main thread; LoadDictionary must not touch Unity objects beyond the
-        // one already loaded here, and completion only logs, so a failure in the worker surfaces
-        // nowhere else.
+        // one already loaded here. Completion logs and starts the bot searches queued meanwhile;
+        // a failure in the worker surfaces nowhere else.
         bw.RunWorkerAsync();
     }
 
@@ -212,6 +212,8 @@ public class WarsAssetLoader : AssetLoader {
 
     private void LoadDictionaryComplete(object sender, RunWorkerCompletedEventArgs e) {
         Logger.Log(-1, "Dictionary Loading complete");
+        if (BotMoveManager.instance != null)
+            BotMoveManager.instance.TriggerBotMoveForGames();
     }
 
     /// <summary>LoadAsset typed as the field it fills; an asset of another type reads as null.</summary>

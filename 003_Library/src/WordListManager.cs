@@ -34,6 +34,8 @@ public static class WordListManager
 
 	private static bool dictionaryLoaded;
 
+	public static bool DictionaryLoaded => dictionaryLoaded;
+
 	public static List<string> GoodWords => goodWords;
 
 	public static Dictionary<string, int> ScoreDictMap => scoreIndexDictMap;
