@@ -50,6 +50,8 @@ public static partial class Prefabs
 		(typeof(WSGameboardBottomHUD), "playenabled", nameof(WSGameboardBottomHUD.PlayButtonClicked)),
 		// The resign popup's back to the game says no to the resign.
 		(typeof(ResignPopUp), "backtogame", nameof(ResignPopUp.NoButtonClicked)),
+		// The quest claim popup's cross, shown once its coins land, closes it as the back key does.
+		(typeof(DailyQuestAutoClaimPopup), "cross", nameof(DailyQuestAutoClaimPopup.HardwareBackButtonPressed)),
 		// Taps whose handler's name says none, each on a button of its own.
 		(typeof(MpGameListHeader), "showprofilescreen", nameof(MpGameListHeader.ShowProfileScreenButton)),
 		(typeof(MpGameListHeader), "showlevelprogressionscreen", nameof(MpGameListHeader.ShowLevelProgressionScreen)),

@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// A returning player further on, from the host's start with the servers' stand-in, by taps and drags on bob's game: the
-/// day's word's quest, word radar, and bob's profile compared with hers; her row on the leaderboard and its friends tab. No
-/// exception is logged.
+/// day's word's quest and the claim popup of a day's quest, word radar, and bob's profile compared with hers; her row on the
+/// leaderboard and its friends tab. No exception is logged.
 /// </summary>
 public class FurtherOnScreensTests : Part5Test
 {
@@ -40,6 +40,40 @@ public class FurtherOnScreensTests : Part5Test
 		exceptions += StartTests.RunFrames("the day's word's quest moved on", () => DailyQuestsManager.GetCurrentDailyQuests()
 			.TryGetValue(DailyQuestType.dailyWarsFormWotd, out var quest) && quest.miscProgress.Any(wotd.Contains));
 		Assert.True(exceptions == "", exceptions);
+	}
+
+	// Her day's tile quest a tile short, a move on bob's board completes it, and the claim popup after the move pays it with
+	// the board's input off while its coins fly. The back key then, or its cross once they have landed, closes it, and the
+	// board's shuffle takes a tap.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TheQuestClaimPopupClosedByTheBackKeyOrItsCrossLeavesTheBoardTakingTaps(bool cross)
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		// A popup an earlier test showed in this process does not hold this one back.
+		PSScreenManager.lastPopupSeenAt = 0;
+		string exceptions = HomeListAndBoardTests.Start(20, "the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized);
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", PSUtil.GetCurrentTimestamp() + 3600);
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>
+			{ [DailyQuestType.dailyWarsPlayTiles] = new DailyQuest("tiles", DailyQuestType.dailyWarsPlayTiles, "Play 1 tile", 0, 1, "", "", 20, DailyQuest.Status.IN_PROGRESS, 127) });
+		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
+		exceptions += StartTests.RunFrames("the claim's coins", () => Object.FindObjectOfType<DailyQuestAutoClaimPopup>() != null && !UIController.instance.eventSystem.activeSelf);
+		var popup = Object.FindObjectOfType<DailyQuestAutoClaimPopup>();
+		if (cross)
+		{
+			var crossButton = (GameObject)Part1World.Get(popup, "crossButton");
+			exceptions += StartTests.RunFrames("its cross", () => crossButton.activeInHierarchy);
+			Pointer.Press(crossButton);
+			exceptions += StartTests.RunFrames("the popup closed", () => popup == null);
+		}
+		else exceptions += StartTests.Escape("the popup closed", () => popup == null);
+		int shuffles = PowerupPromptsManager.RecallShuffleCountInATurn;
+		Assert.True(UIController.instance.eventSystem.activeSelf, "the board's input is off");
+		Pointer.Tap(GameBoardBottomHUD.instance.shuffleButton);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal(shuffles + 1, PowerupPromptsManager.RecallShuffleCountInATurn);
 	}
 
 	// Past the power-ups' unlock, with word radars in stock: word radar, pressed and released on bob's board as soon as it

@@ -209,8 +209,8 @@ public class DailyQuestAutoClaimPopup : PopupScreen
 
     private System.Collections.IEnumerator PlayW2ECoinAnimation(int reward)
     {
-        // Input stays blocked for about 1.5 s until the coins land, and the close button only
-        // appears afterwards.
+        // Input stays blocked for about 1.5 s until the coins land (DoBeforeHide turns it back on if
+        // the popup closes first), and the close button only appears afterwards.
         Util.EnableUserInputs(false);
         _coinsCounterObj.gameObject.SetActive(true);
         // Starts the counter at the pre-claim total; the claim has already run, so TotalCash
@@ -275,6 +275,11 @@ public class DailyQuestAutoClaimPopup : PopupScreen
     {
         Track.TrackCounter("dialog", "", "", "daily_quest_claim", "close", _questObject.questId);
         CheckHide();
+    }
+
+    public override void DoBeforeHide()
+    {
+        Util.EnableUserInputs(true);
     }
 
     private int SetPriority()
