@@ -408,6 +408,81 @@ public class StartTests : GameTest
 		Assert.True(Mine().CheckIfSelfTurn());
 	}
 
+	// Bob's move reaches Ann's board, open on their game, as his device sends it: to the servers and into her list of games.
+	// His E takes the bag's last tile, and no letter fits anywhere: each empty cell has Qs and Js above and below. Her rack,
+	// two blanks in it, keeps the board's search of her moves running when the game's own check of the end meets it; the
+	// game ends once that search is over.
+	[Fact]
+	public void BobsMoveThatEmptiesTheBagEndsTheGameOnHerBoardWhereNoLetterFits()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		var game = SaveReturningPlayer(0, ("bob", g =>
+		{
+			for (int x = 0; x < 15; x++)
+				for (int y = 0; y < 15; y++)
+					g.GridMatrix[x, y] = x == 8 ? '?' : (x + y) % 2 == 0 ? 'Q' : 'J';
+			g.LetterBag = new int[27];
+			g.LetterBag[0] = 1;
+			g.UpdateLettersList();
+			g.Rack = "AERST**";
+			g.TurnCount = 1;
+			g.LastPlayedBy = "ann";
+			g.GameId = Send("ann", "start", g);
+			g.LastPlayed = PSUtil.GetCurrentTimestamp() - 60;   // her move a minute ago, before the servers' whole seconds
+		}))[0];
+		// As in a new process: no earlier start's listeners on the database, her games' record read from her device, Firebase
+		// not up yet.
+		Part5Fixture.SetStatic(typeof(Firebase.Database.FirebaseDatabase), "_default", null);
+		Part5Fixture.SetStatic(typeof(OpenGames), "openGames", null);
+		FirebaseDynamicLink.firebaseInitialized = false;
+		string exceptions = RunStart("the game's panel on the home list", () => Home() && FirebaseDynamicLink.firebaseInitialized && MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
+		Pointer.Press(((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<TheirMovePanel>(), "panelButton")).gameObject);
+		exceptions += RunFrames("her board on bob's turn", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.currentGame?.GameId == game.GameId);
+		var mine = GameController.currentGame;
+		var bobs = mine.Clone();
+		bobs.GridMatrix[8, 7] = 'E';
+		bobs.LetterBag = new int[27];
+		bobs.TurnCount = 2;
+		bobs.LastPlayedBy = "bob";
+		bobs.LastPlayed = mine.LastPlayed + 1;
+		Send("bob", "updategame", bobs);
+		Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("mpgames_st2/ann/" + mine.GameId).SetValueAsync(new System.Collections.Generic.Dictionary<string, object>
+			{ { "gi", mine.GameId }, { "lp", bobs.LastPlayed }, { "st", Firebase.Database.ServerValue.Timestamp } }).Wait();
+		var worker = (System.ComponentModel.BackgroundWorker)Part1World.Get(BotMoveManager.instance, "bw");
+		exceptions += RunFrames("bob's move on her board and the search of her moves over", () => mine.TurnCount == 2 && mine.MovesComputedForTurn == 2 && !worker.IsBusy);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal(0, mine.GetTilesLeftCount());
+		Assert.Empty(mine.PossibleMoves);
+		Assert.True(mine.GameOver);
+		Assert.True(GameController.data.gameOverPanel.activeInHierarchy);
+	}
+
+	// Ann resigns her game with the smart bot while it thinks over its reply. The bot's turn, when it comes, finds the game
+	// over; the board shows the end once, so the next-game panel that the back key closed does not come back.
+	[Fact]
+	public void AGameResignedWhileTheBotThinksShowsItsEndOnce()
+	{
+		string id = SaveReturningPlayer(0, ("%BOT%", game => { }))[0].GameId;
+		string exceptions = RunStart("the game's panel on the home list", () => Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
+		Pointer.Press(((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).gameObject);
+		exceptions += RunFrames("the board on her turn", () => YourMove(0));
+		Move(GameController.currentGame);
+		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
+		exceptions += RunFrames("the more panel", () => UnityEngine.Object.FindObjectOfType<GameBoardMorePanel>() != null);
+		Pointer.Press(UnityEngine.Object.FindObjectOfType<GameBoardMorePanel>().transform.Find("ResignButtonClicked").gameObject);
+		exceptions += RunFrames("the resign popup", () => UnityEngine.Object.FindObjectOfType<GameBoardResignGamePopup>() != null);
+		Pointer.Press(UnityEngine.Object.FindObjectOfType<GameBoardResignGamePopup>().transform.Find("ResignButtonClicked").gameObject);
+		exceptions += RunFrames("the next-game panel", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)));
+		exceptions += Escape("the more panel closed", () => !GameController.data.IsGameBoardMorePanelEnabled());
+		exceptions += Escape("the next-game panel closed", () => !PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)));
+		int frames = 0;
+		exceptions += RunFrames("the next-game panel again or 5 s", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)) || ++frames == 300);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.False(PSScreenManager.IsTopBaseScreenOfType(typeof(NextGamePanel)), "the next-game panel came back after the back key closed it");
+	}
+
 	// A player's device sends the game (as MultiPlayerGame sends it, by that player) to the servers' stand-in; the
 	// game's id on the servers.
 	static string Send(string player, string action, MultiPlayerGame game)

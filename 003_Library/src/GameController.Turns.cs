@@ -491,7 +491,8 @@ public partial class GameController
     /// <summary>
     /// Starts the move search for the user's rack (the moves feed the word strength meter, radar
     /// and alliance); it runs in the background when the bot manager is there, with a handler of
-    /// its own so that the game is not queued as a bot move.
+    /// its own so that the game is not queued as a bot move. When it is done the game's end is
+    /// checked again, as a check made while it ran was not queued.
     /// </summary>
     public void CheckAndComputePossibleMoves()
     {
@@ -501,7 +502,7 @@ public partial class GameController
         if (game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0)
             return;
         if (BotMoveManager.instance != null)
-            BotMoveManager.instance.ComputeMovesForGame(game, -1, PossibleMovesComputed);
+            BotMoveManager.instance.ComputeMovesForGame(game, -1, game.RecheckGameOver + (RunWorkerCompletedEventHandler)PossibleMovesComputed);
         else
             game.GeneratePossibleMoves(game.Rack);
     }
@@ -725,8 +726,16 @@ public partial class GameController
             GameOver(game);
     }
 
+    private MultiPlayerGame gameOverShown;
+
+    /// <summary>
+    /// Shows the result once a game: a later call for a game already over shows nothing again.
+    /// </summary>
     private void ShowGameOver(MultiPlayerGame game)
     {
+        if (game == gameOverShown)
+            return;
+        gameOverShown = game;
         CancelLetters();
         RefreshHuds();
         if (GameBoardTopHUD.instance != null)

@@ -5067,7 +5067,10 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
     /// bag is empty and the user's rack is empty. It is also over when the bag is empty, the bot
     /// rack is empty and it is the bot's turn. If the bag is empty but racks remain, it waits for a
     /// move search for this turn. When the finished search found no moves it ends, and if the search
-    /// has not run yet it starts one and rechecks in RecheckGameOver.
+    /// has not run yet it starts one and rechecks in RecheckGameOver. A check made while the search
+    /// runs asks for nothing (the bot manager drops the request); the end is checked again after
+    /// that search: by RecheckGameOver after the player's search on the board, and by the bot
+    /// manager before it plays the bot's move.
     /// </summary>
     public bool CheckForGameOver()
     {
