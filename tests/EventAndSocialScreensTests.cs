@@ -175,5 +175,38 @@ public class EventAndSocialScreensTests : Part5Test
 		Assert.True(exceptions == "", exceptions);
 	}
 
+	// Ann looks up house, garden and river on the dictionary screen (the home list header's settings, its dictionary, each
+	// word typed and ended with the keyboard's Done) and leaves it by the back key; on bob's board, after her move, the more
+	// panel's dictionary shows the meanings of her word.
+	[Fact]
+	public void TheBoardsDictionaryShowsItsMeaningsAfterWordsLookedUpOnTheDictionaryScreen()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		exceptions = StartTests.StartAReturningPlayer();
+		Pointer.Press(Stored(Object.FindObjectOfType<MpGameListHeader>(), nameof(MpGameListHeader.ShowSettingsPanelButton)));
+		Until("the settings panel", () => Object.FindObjectOfType<SettingsPanel>() != null);
+		Pointer.Press(Stored(Object.FindObjectOfType<SettingsPanel>(), nameof(SettingsPanel.DictionaryButtonClicked)));
+		Until("the dictionary's search field focused", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(DictionaryScreen)) && Object.FindObjectOfType<DictionaryScreen>().searchInputfieldV2.Selected);
+		var screen = Object.FindObjectOfType<DictionaryScreen>();
+		foreach (string word in new[] { "house", "garden", "river" })
+		{
+			screen.searchInputfieldV2.Select();
+			exceptions += WiredTapsTests.Type(new string('\b', screen.searchInputfieldV2.text.Length) + word + "\r", word + "'s meaning",
+				() => ((WordInstance)Part1World.Get(screen, "wd"))?.Wotd == word && !(bool)Part1World.Get(screen, "waitingForWordMeaning"));
+		}
+		exceptions += StartTests.Escape("the home list", StartTests.Home);
+		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
+		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
+		Until("the more panel", () => Object.FindObjectOfType<GameBoardMorePanel>() != null);
+		Pointer.Press(Stored(Object.FindObjectOfType<GameBoardMorePanel>(), nameof(GameBoardMorePanel.DictionaryButtonClicked)));
+		Until("the meanings popup", () => Object.FindObjectOfType<DictionaryMeaningPopup>() != null);
+
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	// The button whose stored call is the handler named, under root.
+	static GameObject Stored(Component root, string handler)
+		=> root.gameObject.GetComponentsInChildren<Button>(true).First(b => b.onClick.GetPersistentEventCount() > 0 && b.onClick.GetPersistentMethodName(0) == handler).gameObject;
+
 	static string Suggestion() => ChatScreen.instance.chatSuggestion_1.GetComponentInChildren<TMPro.TMP_Text>().text;
 }

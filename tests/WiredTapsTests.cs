@@ -140,7 +140,7 @@ public class WiredTapsTests : Part5Test
 	}
 
 	// Characters typed on the console's keyboard, then frames until done, what is waited for.
-	static string Type(string text, string waitedFor, System.Func<bool> done)
+	internal static string Type(string text, string waitedFor, System.Func<bool> done)
 	{
 		var keyboard = System.Console.In;
 		System.Console.SetIn(new System.IO.StringReader(text));

@@ -468,9 +468,8 @@ public class DictionaryScreen : TweenedScreen
 					WordInstance meaning = OnlineDictionaryManager.GetMeaningForWord(enteredWord);
 					if (meaning == null)
 					{
-						// Subscribed per lookup and removed in CheckForResponse and OnDestroy, but
-						// not in ReloadScreenWithWordData, so repeated searches can stack
-						// handlers.
+						// Subscribed per lookup and removed in ReloadScreenWithWordData,
+						// CheckForResponse and OnDestroy.
 						OnlineDictionaryManager.OnUiRefreshDataFetch += ReloadScreenWithWordData;
 						waitingForWordMeaning = true;
 						if (IsInvoking("CheckForResponse"))
@@ -516,6 +515,7 @@ public class DictionaryScreen : TweenedScreen
 
 	void ReloadScreenWithWordData(WordInstance w)
 	{
+		OnlineDictionaryManager.OnUiRefreshDataFetch -= ReloadScreenWithWordData;
 		waitingForWordMeaning = false;
 		if (UIController.instance.scrabblePrefab != null && UIController.instance.scrabblePrefab.activeSelf == true)
 		{

@@ -438,13 +438,13 @@ namespace GameServer
 			return Reply("wotdData", Nested(days));
 		}
 
-		// The online dictionary: a word's meaning from the same list.
+		// The online dictionary: a word's meaning from the same list; a word it holds no meaning for comes back with none.
 		static string Meaning(string word)
 		{
-			JSONObject entry = new JSONObject(Data("words.json")).list.FirstOrDefault(w => Str(w, "wd").Equals(word, StringComparison.OrdinalIgnoreCase));
+			JSONObject entry = new JSONObject(Data("words.json")).list.FirstOrDefault(w => Str(w, "wd").Equals(word, StringComparison.OrdinalIgnoreCase)) ?? Reply("wd", word);
 			var reply = Obj();
-			reply.AddField("s", entry != null);
-			if (entry != null) reply.AddField("d", Reply("wordData", Nested(entry)));
+			reply.AddField("s", true);
+			reply.AddField("d", Reply("wordData", Nested(entry)));
 			return reply.Print();
 		}
 
