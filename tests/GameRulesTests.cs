@@ -40,6 +40,8 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		Single<Track>();
 		Single<WeeklyQuests>();
 		Single<ConnectionWrapper>();
+		Single<CameraScale>();   // the scene's board camera and main atlas, which the board's word strength meter reads
+		WarsAssetLoader.mainAtlas = new UnityEngine.U2D.SpriteAtlas();
 		Single<UIController>().eventSystem = Single<UnityEngine.EventSystems.EventSystem>().gameObject;
 		for (int i = 0; i < Waits.Seconds * 100 && !(bool)loaded.GetValue(null); i++) System.Threading.Thread.Sleep(10);
 		Assert.True((bool)loaded.GetValue(null), Waits.Seconds + " s passed waiting for the dictionary's background load");

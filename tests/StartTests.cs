@@ -17,11 +17,12 @@ public class StartTests : GameTest
 	// the scene has loaded, so that an earlier start's objects do not answer it. A process starts the game once: the store's
 	// tables, the runtime, the experiments, the player, her level data, the other players' profiles and when they were last
 	// fetched, the boards seen, the word list loaded, a login left waiting on a new guest's name (which holds back the home
-	// list's refills), the screen manager's queued actions, the bottom panel, the weekly quests' download and a game start
-	// left running of an earlier start in this process are not held against this one.
+	// list's refills), the screen manager's queued actions, the bottom panel, the weekly quests' download, a game start
+	// left running and the main atlas of an earlier start in this process are not held against this one.
 	internal static string RunStart(string waitedFor, Func<bool> done)
 	{
 		UIController.isOldUser = false;
+		WarsAssetLoader.mainAtlas = null;
 		UserWrapper.ResetUser();
 		UserWrapper.SyncId = "";
 		User.LoginCompleted = true;
@@ -277,19 +278,28 @@ public class StartTests : GameTest
 	// plays it.
 	internal static void Move(MultiPlayerGame game, Func<Move, bool> which = null)
 	{
-		var board = GameController.data;
-		int Cell(Move m, int i) => (m.X + (m.IsAcross ? 0 : i)) * game.GridDim + m.Y + (m.IsAcross ? i : 0);
-		var move = game.PossibleMoves.First(m => (which == null || which(m)) && Enumerable.Range(0, m.Word.Length).Where(i => !board.IsBoardSlotCompleted(Cell(m, i)))
-			.GroupBy(i => char.ToUpper(m.Word[i])).All(g => game.Rack.Count(c => c == g.Key) >= g.Count()));
-		for (int i = 0; i < move.Word.Length; i++)
-			if (!board.IsBoardSlotCompleted(Cell(move, i)))
-			{
-				var tile = board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == char.ToUpper(move.Word[i]).ToString() && !t.IsPlaced && !t.finished);
-				Pointer.Drag(tile.gameObject, board.BoardSlots[Cell(move, i)].transform.position);
-			}
+		Lay(game, game.PossibleMoves.First(m => (which == null || which(m)) && MadeOf(game, game.Rack, m, false)));
 		Pointer.Tap(GameBoardBottomHUD.instance.playButtonEnabled);
 		Pointer.Tap(UnityEngine.Object.FindObjectOfType<GameBoardConfirmationDialog>().panel.transform.Find("YesButton").gameObject);
 	}
+
+	// Drags the rack's tiles of a move's letters onto its empty cells.
+	internal static void Lay(MultiPlayerGame game, Move move)
+	{
+		var board = GameController.data;
+		for (int i = 0; i < move.Word.Length; i++)
+			if (!board.IsBoardSlotCompleted(Cell(game, move, i)))
+			{
+				var tile = board.UITiles.Select(t => t.GetComponent<UITile>()).First(t => t.Letter == char.ToUpper(move.Word[i]).ToString() && !t.IsPlaced && !t.finished);
+				Pointer.Drag(tile.gameObject, board.BoardSlots[Cell(game, move, i)].transform.position);
+			}
+	}
+
+	// The move's letters on the board's empty cells are tiles of the rack, each letter it lacks a blank of it where blanks count.
+	internal static bool MadeOf(MultiPlayerGame game, string rack, Move m, bool blanks) => Enumerable.Range(0, m.Word.Length).Where(i => !GameController.data.IsBoardSlotCompleted(Cell(game, m, i)))
+		.GroupBy(i => char.ToUpper(m.Word[i])).Sum(g => Math.Max(0, g.Count() - rack.Count(c => c == g.Key))) <= (blanks ? rack.Count(c => c == '*') : 0);
+
+	static int Cell(MultiPlayerGame game, Move m, int i) => (m.X + (m.IsAcross ? 0 : i)) * game.GridDim + m.Y + (m.IsAcross ? i : 0);
 
 	// Starts a returning player with the turns given (and what saved sets saved too) until the home list shows and done, what
 	// is waited for, holds; answers the exceptions logged.

@@ -62,3 +62,64 @@ public class WordStrengthMeterTests : Part1Test
 		Assert.False(panel.wordMeter.activeSelf);
 	}
 }
+
+// The meter on bob's board, from the host's start with the servers' stand-in: ann, a returning player, lays on their new game's
+// board the tiles of a move the board's own search found.
+public class WordStrengthMeterBoardTests : Part5Test
+{
+	string exceptions;
+
+	// Ann's meter stored on as her last move left it, bob's board open on her turn with her moves found.
+	MultiPlayerGame Board()
+	{
+		exceptions = StartTests.StartAReturningPlayer(1, null, null, () => PlayerPrefs.SetInt("WORD_STRENGTH_METER_STATE", WordStrengthMeterPanel.WSM_METER_ON));
+		var game = StartTests.GameWith("bob");
+		exceptions += HomeListAndBoardTests.OpenBoard(game);
+		exceptions += StartTests.RunFrames("the board's moves found", () => !game.IsBackgroundWorkerRunnning && game.MovesComputedForTurn == game.TurnCount && game.PossibleMoves.Count > 0);
+		return game;
+	}
+
+	// A word laid shows the meter's icon valid; its first-time toaster, tapped, opens the meter's panel of the words formed.
+	// The word laid backwards, no word, shows the icon invalid.
+	[Fact]
+	public void TheIconRatesTheWordLaidAndItsToasterOpensThePanelOfTheWordsFormed()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		var game = Board();
+		string Backwards(Move m) => new string(m.Word.Reverse().ToArray());
+		var move = game.PossibleMoves.First(m => StartTests.MadeOf(game, game.Rack, m, false) && !WordListManager.CheckIfWordPlayable(Backwards(m)));
+		StartTests.Lay(game, move);
+		var icon = GameController.data.wordStrengthMeterIcon.GetComponent<WSMIcon>();
+		Assert.True(icon.gameObject.activeSelf);
+		Assert.Equal(WordStrengthMeterPanel.WSM_METER_VALID_SPRITE, icon.icon.sprite?.name);
+		exceptions += StartTests.RunFrames("the meter's toaster", () => icon.FtuePanel != null && icon.FtuePanel.activeSelf);
+		Pointer.Press(icon.FtuePanel);
+		exceptions += StartTests.RunFrames("the meter's panel", () => WordStrengthMeterPanel.instance != null && WordStrengthMeterPanel.instance.gameObject.activeInHierarchy);
+		Assert.Equal(move.Word.ToUpper() + " ", WordStrengthMeterPanel.instance.wordsFormedText.text);
+
+		Pointer.Tap(GameBoardBottomHUD.instance.recallButton);
+		StartTests.Lay(game, new Move { Word = Backwards(move), X = move.X, Y = move.Y, IsAcross = move.IsAcross });
+		Assert.True(icon.gameObject.activeSelf);
+		Assert.Equal(WordStrengthMeterPanel.WSM_METER_INVALID_SPRITE, icon.icon.sprite?.name);
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	// Ann turns the meter off with the more panel's switch: the word she lays next shows no icon.
+	[Fact]
+	public void TheMeterSwitchedOffShowsNoIconForTheNextWord()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		var game = Board();
+		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames("the more panel taking input", () => Object.FindObjectOfType<GameBoardMorePanel>() != null && UIController.instance.eventSystem.activeSelf);
+		var more = Object.FindObjectOfType<GameBoardMorePanel>();
+		Pointer.Press(more.transform.Find("WordStrengthMeterButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames("the switch moved off", () => !more.wsmToggleSwitch.state && UIController.instance.eventSystem.activeSelf);
+		exceptions += StartTests.Escape("the more panel closed", () => !GameController.data.IsGameBoardMorePanelEnabled() && UIController.instance.eventSystem.activeSelf);
+		StartTests.Lay(game, game.PossibleMoves.First(m => StartTests.MadeOf(game, game.Rack, m, false)));
+
+		Assert.True(GameController.data.CheckIfAnyTilePlacedOnGameboard());
+		Assert.False(GameController.data.wordStrengthMeterIcon.activeSelf);
+		Assert.True(exceptions == "", exceptions);
+	}
+}

@@ -43,7 +43,7 @@ public partial class GameController
             UpdatePowerupComponents();
         }
         LetterLeftProgressBarSetup();
-        ShowWordStrengthMeterIcon(IsPlacementValid);
+        ShowWordStrengthMeterIcon(true);
     }
 
     private static void SetActive(GameObject go, bool on)
@@ -400,7 +400,10 @@ public partial class GameController
 
     public void ShowWordStrengthMeterIcon(bool show)
     {
-        SetActive(wordStrengthMeterIcon, show && CheckIfAnyTilePlacedOnGameboard());
+        show = show && CheckIfAnyTilePlacedOnGameboard() && PlayerPrefs.GetInt("WORD_STRENGTH_METER_STATE") == WordStrengthMeterPanel.WSM_METER_ON;
+        SetActive(wordStrengthMeterIcon, show);
+        if (show)
+            wordStrengthMeterIcon.GetComponent<WSMIcon>().init(IsPlacementValid, WordsFormed.Keys.ToList(), CurrentScore);
     }
 
     #endregion
