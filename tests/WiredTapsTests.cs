@@ -112,7 +112,7 @@ public class WiredTapsTests : Part5Test
 	}
 
 	// A player past the power-ups' unlock, with a super swap in stock, taps it on bob's board: the super swap opens, and its
-	// confirm changes the rack.
+	// confirm changes the rack; the board's search then finds the moves of the new rack.
 	[Fact]
 	public void AConfirmedSuperSwapChangesTheRack()
 	{
@@ -122,9 +122,11 @@ public class WiredTapsTests : Part5Test
 		string rack = game.Rack;
 		exceptions += StartTests.RunFrames("the super swap popup", () => GameBoardSuperSwapPopup.instance != null && GameBoardSuperSwapPopup.instance.gameObject.activeInHierarchy);
 		Pointer.Press(GameBoardSuperSwapPopup.instance.transform.Find("panel/ConfirmButton").gameObject);
-		exceptions += StartTests.RunFrames("the rack changed", () => game.Rack != rack);
+		var worker = (System.ComponentModel.BackgroundWorker)Part1World.Get(BotMoveManager.instance, "bw");
+		exceptions += StartTests.RunFrames("the rack changed and its moves found", () => game.Rack != rack && !worker.IsBusy && game.PossibleMoves.Count > 0);
 		Assert.NotEqual(rack, game.Rack);
 		Assert.Equal(game.TurnCount, game.PowerupSuperSwapTurn);
+		Assert.All(game.PossibleMoves, m => Assert.True(StartTests.MadeOf(game, game.Rack, m, true), m.Word + " is not made of " + game.Rack));
 		Assert.True(exceptions == "", exceptions);
 	}
 

@@ -352,6 +352,7 @@ public partial class GameController
         foreach (char c in rack)
             game.Alphabet.ConsumeLetterBack(c.ToString());
         SetRack(newRack);
+        game.Rack = newRack;
         game.PowerupSuperSwapTurn = game.TurnCount;
         if (Game.PowerupSuperSwapCount > 0)
             Game.PowerupSuperSwapCount--;
