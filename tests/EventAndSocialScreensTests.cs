@@ -191,8 +191,10 @@ public class EventAndSocialScreensTests : Part5Test
 		foreach (string word in new[] { "house", "garden", "river" })
 		{
 			screen.searchInputfieldV2.Select();
-			exceptions += WiredTapsTests.Type(new string('\b', screen.searchInputfieldV2.text.Length) + word + "\r", word + "'s meaning",
-				() => ((WordInstance)Part1World.Get(screen, "wd"))?.Wotd == word && !(bool)Part1World.Get(screen, "waitingForWordMeaning"));
+			exceptions += WiredTapsTests.Type(new string('\b', screen.searchInputfieldV2.text.Length) + word + "\r", word + "'s lookup sent",
+				() => (bool)Part1World.Get(screen, "waitingForWordMeaning"));
+			Assert.True(FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(Waits.Seconds)), Waits.Seconds + " s passed waiting for " + word + "'s lookup to be answered");
+			Until(word + "'s meaning", () => ((WordInstance)Part1World.Get(screen, "wd"))?.Wotd == word && !(bool)Part1World.Get(screen, "waitingForWordMeaning"));
 		}
 		exceptions += StartTests.Escape("the home list", StartTests.Home);
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
