@@ -116,7 +116,8 @@ public static class Program
         Single<LoadImage>();
         Single<ContactManager>();
         Single<BroadcastController>();
-        Single<ResponseTimeTraining>();
+        var training = Single<ResponseTimeTraining>();
+        Prefabs.Blank(training, typeof(ResponseTimeTraining));
         Single<ActionSequenceManager>();
         Single<AppleSignIn>();
         var ftue = Single<FTUE>();

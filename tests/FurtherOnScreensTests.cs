@@ -15,12 +15,18 @@ public class FurtherOnScreensTests : Part5Test
 	readonly object dailyQuests = Part1World.Get(typeof(DailyQuestsManager), "dailyQuests");
 	readonly object lastQuestsEnd = Part1World.Get(typeof(DailyQuestsManager), "lastDailyQuestEndTime");
 	readonly bool questsPopup = DailyQuestsManager.showAutoPopupOnGameboard;
+	// So are the free booster's window, which one test ends in the day's first second, and the count of popups open on a board.
+	readonly object berserkStart = Part1World.Get(typeof(Runtime), "leaderboardBerserkModeStartTimeSeconds"), berserkLength = Part1World.Get(typeof(Runtime), "leaderboardBerserkModeDurationSeconds");
+	readonly object boardPopups = Part1World.Get(typeof(GameController), "popupsOpen");
 
 	protected override void CleanUp()
 	{
 		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", dailyQuests);
 		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", lastQuestsEnd);
 		DailyQuestsManager.showAutoPopupOnGameboard = questsPopup;
+		Part1World.Runtime("lb_berserk_start," + berserkStart, "lb_berserk_dur," + berserkLength);
+		Part5Fixture.SetStatic(typeof(BerserkModeTimer), "_instance", null);
+		Part5Fixture.SetStatic(typeof(GameController), "popupsOpen", boardPopups);
 	}
 
 	// Past 20 turns, with the day's word fetched at the start (her device has not fetched it yet) and the day's quests then
@@ -54,9 +60,7 @@ public class FurtherOnScreensTests : Part5Test
 		// A popup an earlier test showed in this process does not hold this one back.
 		PSScreenManager.lastPopupSeenAt = 0;
 		string exceptions = HomeListAndBoardTests.Start(20, "the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized);
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", PSUtil.GetCurrentTimestamp() + 3600);
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>
-			{ [DailyQuestType.dailyWarsPlayTiles] = new DailyQuest("tiles", DailyQuestType.dailyWarsPlayTiles, "Play 1 tile", 0, 1, "", "", 20, DailyQuest.Status.IN_PROGRESS, 127) });
+		TileQuest(1);
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
 		exceptions += StartTests.RunFrames("the claim's coins", () => Object.FindObjectOfType<DailyQuestAutoClaimPopup>() != null && !UIController.instance.eventSystem.activeSelf);
 		var popup = Object.FindObjectOfType<DailyQuestAutoClaimPopup>();
@@ -74,6 +78,14 @@ public class FurtherOnScreensTests : Part5Test
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.Equal(shuffles + 1, PowerupPromptsManager.RecallShuffleCountInATurn);
+	}
+
+	// Her day's one quest: to play the tiles given, none played yet.
+	static void TileQuest(int tiles)
+	{
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", PSUtil.GetCurrentTimestamp() + 3600);
+		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>
+			{ [DailyQuestType.dailyWarsPlayTiles] = new DailyQuest("tiles", DailyQuestType.dailyWarsPlayTiles, "Play " + tiles + " tile" + (tiles == 1 ? "" : "s"), 0, tiles, "", "", 20, DailyQuest.Status.IN_PROGRESS, 127) });
 	}
 
 	// Past the power-ups' unlock, with word radars in stock: word radar, pressed and released on bob's board as soon as it
@@ -133,6 +145,45 @@ public class FurtherOnScreensTests : Part5Test
 		exceptions += StartTests.RunFrames("her row in the friends list", () => Object.FindObjectsOfType<LeaderboardPlayerPanelLp>().Any(row =>
 			(string)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "refId") == UserWrapper.SyncId && (LeaderboardScreen.TAB_STATE)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "tabState") == LeaderboardScreen.TAB_STATE.FRIENDS));
 		Assert.True(exceptions == "", exceptions);
+	}
+
+	// The day's free-booster window over (in its first second), the leaderboards fetched at her start (she has played since
+	// before the levels came, so 60 turns unlock them): bob's board, the day's first, shows the in-play notice that she missed
+	// the free booster.
+	[Fact]
+	public void ABoardOpenedAfterTheFreeBoostersWindowShowsTheMissedBoosterNotice()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		// A popup an earlier test showed in this process, or left open on its board, does not hold this one back.
+		PSScreenManager.lastPopupSeenAt = 0;
+		Part5Fixture.SetStatic(typeof(GameController), "popupsOpen", 0);
+		foreach (var time in new[] { "lastConfigDownloadTime", "lastAllocateRequestTime" }) Part5Fixture.SetStatic(typeof(LeaderboardDataManager), time, 0L);
+		Part1World.Runtime("lb_berserk_start,0", "lb_berserk_dur,1");
+		Part5Fixture.SetStatic(typeof(BerserkModeTimer), "_instance", null);
+		LevelProgressionManager.CurrentLevel = -1;
+		string exceptions = HomeListAndBoardTests.Start(60, "the leaderboard", LeaderboardDataManager.IsLeaderBoardActive);
+		exceptions += HomeListAndBoardTests.OpenBoard(StartTests.GameWith("bob"));
+		exceptions += StartTests.RunFrames("the leaderboard's notice", () => NotifPanel.instance.LeaderboardNotifInView);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Contains("You missed the free booster today.", ((GameObject)Part1World.Get(NotifPanel.instance, "leaderboardNotif")).GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text));
+	}
+
+	// Ann, 31 turns in since before the levels came, has not seen the response-time tutorial; her day's one quest is a hundred
+	// tiles away. Her move on bob's board, where he moved a minute ago at turn 2, brings the tutorial up.
+	[Fact]
+	public void AMoveOnAPlayersBoardPastTurnTwoShowsTheResponseTimeTutorial()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		LevelProgressionManager.CurrentLevel = -1;
+		string exceptions = HomeListAndBoardTests.Start(31, "the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized,
+			("bob", game => { game.TurnCount = 2; game.LastPlayed = PSUtil.GetCurrentTimestamp() - 60; }));
+		TileQuest(100);
+		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
+		exceptions += StartTests.RunFrames("her move and the tutorial no longer due", () => Game.TotalTurnCount == 32 && !ResponseTimeTraining.instance.ShowFtue);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.True(Object.FindObjectOfType<ResponseTimeFtue>()?.gameObject.activeInHierarchy == true, "no response-time tutorial shown");
 	}
 
 	// Another player's device: a request to the servers, as the game sends one unencrypted.

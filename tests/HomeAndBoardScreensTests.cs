@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,21 @@ public class HomeAndBoardScreensTests : Part5Test
 		Pointer.Press(bar.rerollButton);
 		exceptions += StartTests.RunFrames("the reroll popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(RerollPopup)));
 		Assert.True(exceptions == "", exceptions);
+	}
+
+	// The day's word, fetched at her start, is on the home carousel's word page: its letters and its first definition.
+	[Fact]
+	public void TheHomeCarouselsWordPageShowsTheDaysWord()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		Part5Fixture.SetStatic(typeof(WOTDManager), "wotd", null);
+		Part5Fixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
+		string exceptions = StartTests.StartAReturningPlayer(0, "the carousel's word page", () => Object.FindObjectOfType<HomeCarousel>()?.wotdPage.activeInHierarchy == true);
+		var page = Object.FindObjectOfType<HomeCarousel>().wotdPage;
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal(WOTDManager.Wotd.Wotd.ToUpper(), string.Concat(page.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text)));
+		Assert.Contains(WOTDManager.Wotd.PosDefMap.Values.First().Split("$$")[0], page.GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text));
 	}
 
 	// The board's more button, its panel closed by the back key and opened again: its pass and the pass popup's pass; then the

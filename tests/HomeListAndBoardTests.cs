@@ -98,10 +98,11 @@ public class HomeListAndBoardTests : Part5Test
 		Assert.Equal("bob", GameController.currentGame.GetOpponentRefId());
 	}
 
-	// Ann with the given turns, last launched yesterday, past the tutorial, started until done, what is waited for.
-	internal static string Start(int turns, string waitedFor, Func<bool> done)
+	// Ann with the given turns (and games, as SaveReturningPlayer makes them), last launched yesterday, past the tutorial, started
+	// until done, what is waited for.
+	internal static string Start(int turns, string waitedFor, Func<bool> done, params (string opponent, Action<MultiPlayerGame> set)[] games)
 	{
-		StartTests.SaveReturningPlayer(turns);
+		StartTests.SaveReturningPlayer(turns, games);
 		Game.LastLaunchTime = PSUtil.GetCurrentTimestamp() - 86400;
 		Game.SaveGameData();
 		PlayerPrefs.SetInt("FTUE", 1);
