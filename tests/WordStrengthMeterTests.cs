@@ -33,6 +33,7 @@ public class WordStrengthMeterTests : Part1Test
 	public void MeterLightsTwoBlocksPerStrengthLevelOfTheBestMove(int score, int blocksLit)
 	{
 		Part1World.Add<GameController>();
+		FrameLoop.Run(1);   // the board's start, with no tiles laid, before the panel opens
 		var game = new MultiPlayerGame();
 		game.CreateNewGame("opp", "", "Rival", GRIDTYPE.WxW, false, 0);
 		game.PossibleMoves.Add(new Move { Score = 100 });
@@ -79,8 +80,8 @@ public class WordStrengthMeterBoardTests : Part5Test
 		return game;
 	}
 
-	// A word laid shows the meter's icon valid; its first-time toaster, tapped, opens the meter's panel of the words formed.
-	// The word laid backwards, no word, shows the icon invalid.
+	// A word laid shows the meter's icon valid and one first-time toaster, which, tapped, opens the meter's panel of the words
+	// formed; the tiles taken back close it. The word laid backwards, no word, shows the icon invalid.
 	[Fact]
 	public void TheIconRatesTheWordLaidAndItsToasterOpensThePanelOfTheWordsFormed()
 	{
@@ -96,8 +97,10 @@ public class WordStrengthMeterBoardTests : Part5Test
 		Pointer.Press(icon.FtuePanel);
 		exceptions += StartTests.RunFrames("the meter's panel", () => WordStrengthMeterPanel.instance != null && WordStrengthMeterPanel.instance.gameObject.activeInHierarchy);
 		Assert.Equal(move.Word.ToUpper() + " ", WordStrengthMeterPanel.instance.wordsFormedText.text);
+		Assert.Single(GameController.data.letterTileCanvas.GetComponentsInChildren<UnityEngine.EventSystems.EventTrigger>(true), t => t.name == icon.ftueToasterPrefab.name + "(Clone)");
 
 		Pointer.Tap(GameBoardBottomHUD.instance.recallButton);
+		Assert.False(WordStrengthMeterPanel.instance.gameObject.activeSelf);
 		StartTests.Lay(game, new Move { Word = Backwards(move), X = move.X, Y = move.Y, IsAcross = move.IsAcross });
 		Assert.True(icon.gameObject.activeSelf);
 		Assert.Equal(WordStrengthMeterPanel.WSM_METER_INVALID_SPRITE, icon.icon.sprite?.name);

@@ -402,8 +402,18 @@ public partial class GameController
     {
         show = show && CheckIfAnyTilePlacedOnGameboard() && PlayerPrefs.GetInt("WORD_STRENGTH_METER_STATE") == WordStrengthMeterPanel.WSM_METER_ON;
         SetActive(wordStrengthMeterIcon, show);
-        if (show)
-            wordStrengthMeterIcon.GetComponent<WSMIcon>().init(IsPlacementValid, WordsFormed.Keys.ToList(), CurrentScore);
+        if (!show)
+        {
+            // Hiding the icon closes its open panel, as the icon's tap does.
+            if (WordStrengthMeterPanel.instance != null)
+                WordStrengthMeterPanel.instance.HideWSMPanel();
+            return;
+        }
+        WSMIcon icon = wordStrengthMeterIcon.GetComponent<WSMIcon>();
+        // Each init of a valid word starts the first-time pulse and toaster timer afresh.
+        if (icon.IsFtueOn)
+            icon.ResetAnimation();
+        icon.init(IsPlacementValid, WordsFormed.Keys.ToList(), CurrentScore);
     }
 
     #endregion
