@@ -352,13 +352,13 @@ public partial class GameController
         foreach (char c in rack)
             game.Alphabet.ConsumeLetterBack(c.ToString());
         SetRack(newRack);
-        game.Rack = newRack;
         game.PowerupSuperSwapTurn = game.TurnCount;
         if (Game.PowerupSuperSwapCount > 0)
             Game.PowerupSuperSwapCount--;
         CountPowerupUse(game, PowerupTypes.SuperSwap);
         game.PossibleMoves.Clear();
-        CheckAndComputePossibleMoves();
+        // A frame later: each caller's PlaySuperSwap writes the new rack into the game first.
+        Invoke(nameof(CheckAndComputePossibleMoves), 0f);
     }
 
     /// <summary>
