@@ -408,6 +408,24 @@ public class GameRulesTests : GameRulesTest
 		Assert.Equal(moves[0].Score, board.CurrentScore);
 	}
 
+	// The bot lays TA down from CAT's T; the user's TA across into its A forms AT down: the search scores the cross word's new
+	// T as the board does, not as a blank.
+	[Fact]
+	public void MoveSearchScoresACrossWordAsTheBoardScoresIt()
+	{
+		var game = AfterCat("TUUUUVV", "%BOT%");
+		board.SkipTurn();
+		game.BotRack = "AUUUUVV";
+		board.PlayBotMove(new Move { Word = "TA", X = 7, Y = 8, IsAcross = false });
+		BotIdle();
+		var moves = board.GetMovesForAlliancePowerup(100, false).Where(m => m.Word.ToUpper() == "TA" && m.X == 8 && m.Y == 7 && m.IsAcross).ToList();
+		Place("TA", 8, 7);
+
+		Assert.True(board.CheckForValidWord(), board.PlacementError);
+		Assert.NotEmpty(moves);
+		Assert.All(moves, m => Assert.Equal(board.CurrentScore, m.Score));
+	}
+
 	[Fact]
 	public void BotMoveIsPlayedFromItsRackAndScored()
 	{

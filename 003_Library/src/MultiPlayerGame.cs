@@ -3273,7 +3273,7 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
     private bool CheckOtherFormedWords(char[,] grid, int x, int y, bool isAcross, out int score)
     {
         string str = "";
-        string actualRack = tempRack.ToLower();
+        string actualRack = tempRack.ToUpper();
         score = 0;
         if (isAcross)
         {
