@@ -74,6 +74,9 @@ public class EventAndSocialScreensTests : Part5Test
 		block.confirmButton.onClick.Invoke();
 		Assert.Contains("bob", Game.BlockedRefids);
 		Assert.True(FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(Waits.Seconds)), Waits.Seconds + " s passed waiting for the block's request to be answered");
+		// Her start's replies, all in by now, are taken (ConnectionWrapper reads each a frame after it comes) before the test is
+		// bob: the reply to her daily ping sets her sync id again, and the game turns away a profile's reply for another id.
+		FrameLoop.Run(2);
 
 		UserWrapper.SyncId = "bob";
 		Game.syncToServer(true);
@@ -182,7 +185,9 @@ public class EventAndSocialScreensTests : Part5Test
 	public void TheBoardsDictionaryShowsItsMeaningsAfterWordsLookedUpOnTheDictionaryScreen()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		exceptions = StartTests.StartAReturningPlayer();
+		// Last seen four days ago, as in a process of her own: the board holds its popups for a player back after days, so no
+		// quest an earlier test left completed shows its claim ahead of the meanings.
+		exceptions = StartTests.StartAReturningPlayer(saved: () => Game.LastLaunchTime = PSUtil.GetCurrentTimestamp() - 4 * 86400);
 		Pointer.Press(Stored(Object.FindObjectOfType<MpGameListHeader>(), nameof(MpGameListHeader.ShowSettingsPanelButton)));
 		Until("the settings panel", () => Object.FindObjectOfType<SettingsPanel>() != null);
 		Pointer.Press(Stored(Object.FindObjectOfType<SettingsPanel>(), nameof(SettingsPanel.DictionaryButtonClicked)));

@@ -163,8 +163,7 @@ public class StartTests : GameTest
 	static string NewGuest()
 	{
 		Game.Reset();
-		string before = UserWrapper.PsId;
-		return RunStart("a new guest on the login screen", () => UserWrapper.PsId != before && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
+		return RunStart("a new guest on the login screen", () => UserWrapper.PsId != "" && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
 			&& PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
 	}
 
