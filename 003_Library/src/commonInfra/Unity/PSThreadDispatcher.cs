@@ -60,6 +60,8 @@ namespace commonInfra.Unity
 
         private void Update()
         {
+            // A dispatcher made on a worker thread may run before EnsureInstance has assigned it.
+            instance = this;
             while (true)
             {
                 Action action;
