@@ -93,7 +93,7 @@ public class EventAndSocialScreensTests : Part5Test
 		UIController.instance.ShowEventsScreen();
 		Until("the events screen with the event's panel", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(EventScreen)) && Object.FindObjectOfType<EventPanelLarge>() != null);
 		Object.FindObjectOfType<EventPanelLarge>().GetComponent<Button>().onClick.Invoke();
-		Until("the event's intro", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameIntroScreen)));
+		Until("the event's intro", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameIntroScreen)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		((Button)Part1World.Get(Object.FindObjectOfType<WSGameIntroScreen>(), "playNow")).onClick.Invoke();
 		Until("the Word Strike board's tutorial", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameboardScreen)) && WSGameboardScreen.IsFtueVisible());
 
@@ -151,14 +151,14 @@ public class EventAndSocialScreensTests : Part5Test
 		Until("the profile", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
 		var editButton = Object.FindObjectOfType<ProfileScreenV3>().transform.Find("TopNavEditClicked").gameObject;
 		Pointer.Press(editButton);
-		Until("the edit profile popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
+		Until("the edit profile popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		var edit = Object.FindObjectOfType<EditProfileV2>();
 		Pointer.Press(edit.toggle[1].gameObject);
 		Pointer.Press(edit.doneButton.gameObject);
 		Pointer.Press(edit.transform.Find("SaveClicked").gameObject);
 		Until("the profile again", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
 		Pointer.Press(editButton);
-		Until("the edit profile popup again", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)));
+		Until("the edit profile popup again", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
 
 		Assert.Equal("Female", Game.Gender);
 		Assert.True(Object.FindObjectOfType<EditProfileV2>().toggle[1].isOn);

@@ -45,7 +45,7 @@ public class HomeAndBoardScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		Part5Fixture.SetStatic(typeof(WOTDManager), "wotd", null);
 		Part5Fixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
-		string exceptions = StartTests.StartAReturningPlayer(0, "the carousel's word page", () => Object.FindObjectOfType<HomeCarousel>()?.wotdPage.activeInHierarchy == true);
+		string exceptions = StartTests.StartAReturningPlayer(0, "the carousel's word page", () => StartTests.Home() && Object.FindObjectOfType<HomeCarousel>()?.wotdPage.activeInHierarchy == true);
 		var page = Object.FindObjectOfType<HomeCarousel>().wotdPage;
 
 		Assert.True(exceptions == "", exceptions);

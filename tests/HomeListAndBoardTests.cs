@@ -26,6 +26,22 @@ public class HomeListAndBoardTests : Part5Test
 		Assert.True(tile.IsPlaced);
 	}
 
+	// Ann opens bob's board and comes back by the back key: the home list's loading overlay, put on by the list's start, is
+	// off once the list shows, and a second (60 frames) later.
+	[Fact]
+	public void BackOnTheHomeListFromABoardTheLoadingOverlayIsOff()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = Start(0, "the home list", StartTests.Home);
+		exceptions += OpenBoard(StartTests.GameWith("bob"));
+		exceptions += StartTests.Escape("the home list", StartTests.Home);
+		int frames = 0;
+		exceptions += StartTests.RunFrames("60 frames on the home list", () => ++frames == 60);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.False(UIController.instance.loadingIconScreen.activeSelf);
+	}
+
 	// Ann plays the first move of her game with bob; bob's device, started next, takes it from his home list and replies a
 	// second later (the servers' times are whole seconds); Ann's device, started again, has the reply on her home list:
 	// her turn, turn 2.
@@ -70,7 +86,7 @@ public class HomeListAndBoardTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		// A popup an earlier test showed in this process does not hold this list's popups back.
 		PSScreenManager.lastPopupSeenAt = 0;
-		string exceptions = Start(81, "the broadcast tutorial", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)));
+		string exceptions = Start(81, "the broadcast tutorial", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		exceptions += StartTests.Escape("the home list", () => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
 		exceptions += OpenBoard(StartTests.GameWith("bob"));
 		int frames = 0;
@@ -116,7 +132,7 @@ public class HomeListAndBoardTests : Part5Test
 		string exceptions = StartTests.RunFrames("the game's panel shown", () => MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel) && panel.activeInHierarchy);
 		Pointer.Press(((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
 		return exceptions + StartTests.RunFrames("the board taking input", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
-			&& UIController.instance.eventSystem.activeSelf);
+			&& UIController.instance.eventSystem.activeSelf && Part1World.Shown(PSScreenManager.GetTopMostTweenedScreen()));
 	}
 
 	// Opens the game's board from its panel and plays a move the game's own search found (one which picks, if given).

@@ -87,7 +87,7 @@ public class NoAdsInvitePopupOnTheBoardTests : Part5Test
 		Game.MiniPowerupCardSeen = true;
 		LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup = Runtime.AdCountToShowPopup;
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
-		exceptions += StartTests.RunFrames("the no-ads popup after the move", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NoAdsOnInvitePopup)));
+		exceptions += StartTests.RunFrames("the no-ads popup after the move", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NoAdsOnInvitePopup)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		Assert.Equal(0, LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup);
 		Pointer.Press(Object.FindObjectOfType<NoAdsOnInvitePopup>().transform.Find(nameof(NoAdsOnInvitePopup.CloseButtonClicked)).gameObject);
 		exceptions += StartTests.RunFrames("the popup closed", () => !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen());

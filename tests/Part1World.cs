@@ -174,6 +174,9 @@ static class Part1World
 		if (!met) Xunit.Assert.Fail(frames + " frames passed waiting for " + waitedFor);
 	}
 
+	/// <summary>The screen is shown, as it is a frame after it is made: it hears the screens' close event.</summary>
+	public static bool Shown(WellaLor.BaseScreen screen) => Array.Exists(GameEvents.OnUiEventCloseScreen?.GetInvocationList() ?? new Delegate[0], d => d.Target == screen);
+
 	/// <summary>A fresh server clock (the scene's TimeManager) set to the given time.</summary>
 	public static void ServerTime(long time)
 	{

@@ -31,6 +31,7 @@ public class ScreenFrameworkTests : AppShellTest
 		PSScreenManager.OnScreenManagerScreenOpened = t => opened.Add(t);
 
 		var screen = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		FrameLoop.RunFrame();
 
 		Assert.Equal(1, screen.shown);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));

@@ -96,6 +96,7 @@ public class SettingsAndSoundTests : Part5Test
 		GameObject Part(string name) => (GameObject)Part5Fixture.GetField(popup, name);
 
 		popup.Initialize();
+		FrameLoop.RunFrame();
 		Assert.True(Part("fbButton").activeSelf);
 		Assert.True(Part("googleButton").activeSelf);
 		Assert.False(Part("fbConnected").activeSelf || Part("googleConnected").activeSelf);

@@ -322,8 +322,8 @@ public class StartTests : GameTest
 	// The player's game with the opponent named.
 	internal static MultiPlayerGame GameWith(string opponent) => UIController.instance.mlGameList.Find(g => g.GetOpponentRefId() == opponent);
 
-	// The home list is the screen on top.
-	internal static bool Home() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2));
+	// The home list is the screen on top, shown.
+	internal static bool Home() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && Part1World.Shown(PSScreenManager.GetTopMostTweenedScreen());
 
 	// A returning player, ann, with the given turns played, as the game's own saves leave her: her login, her profile and
 	// her open games, each made by CreateNewGame against the opponent named and then set as the action given sets it

@@ -100,7 +100,7 @@ public class WiredTapsTests : Part5Test
 		exceptions += StartTests.RunFrames("the spell test's intro", () => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
 		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<SpellTestIntroPopup>(), "playButton"));
 		var screen = (SpellTestGameScreen)null;
-		exceptions += StartTests.RunFrames("the spell test's tiles dealt", () => (screen = Object.FindObjectOfType<SpellTestGameScreen>()) != null && screen.tiles.All(t => t.TileLetter != ""));
+		exceptions += StartTests.RunFrames("the spell test's tiles dealt", () => (screen = Object.FindObjectOfType<SpellTestGameScreen>()) != null && Part1World.Shown(screen) && screen.tiles.All(t => t.TileLetter != ""));
 		Assert.Equal("1/4", screen.puzzleText.text);
 		foreach (char letter in (string)Part1World.Get(Part1World.Get(screen, "puzzle"), "correctChoice"))
 			Pointer.Press(screen.tiles.First(t => t.TileLetter == letter.ToString() && t.StGridSlot == null).gameObject);

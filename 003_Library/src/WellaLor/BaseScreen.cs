@@ -5,8 +5,9 @@ namespace WellaLor
 {
 	/// <summary>
 	/// What the screen managers call on every screen and popup: Initialize shows the screen (intro
-	/// animation, then Show and PostShow), CheckHide closes it (DoBeforeHide, outro animation, then
-	/// Hide). The event wiring of Show and Hide is in the older half, BaseScreen.cs.
+	/// animation, then Show and PostShow a frame later, after its Start), CheckHide closes it
+	/// (DoBeforeHide, outro animation, then Hide). The event wiring of Show and Hide is in the older
+	/// half, BaseScreen.cs.
 	/// </summary>
 	public abstract partial class BaseScreen
 	{
@@ -22,8 +23,18 @@ namespace WellaLor
 		{
 			MarkAsInitialized();
 			IntroAnimation();
-			Show();
+			StartCoroutine(ShowAfterStart());
 			return this;
+		}
+
+		/// <summary>The engine runs a new screen's Start in the frame after it is made: Show waits a frame for it.</summary>
+		private System.Collections.IEnumerator ShowAfterStart()
+		{
+			yield return null;
+			if (!hiding)
+			{
+				Show();
+			}
 		}
 
 		/// <summary>For screens whose Initialize does not call the base one.</summary>
