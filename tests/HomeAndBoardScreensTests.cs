@@ -38,7 +38,8 @@ public class HomeAndBoardScreensTests : Part5Test
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	// The day's word, fetched at her start, is on the home carousel's word page: its letters and its first definition.
+	// The day's word, fetched at her start, is on the home carousel's word page: a tile for each of its letters, and its first
+	// definition.
 	[Fact]
 	public void TheHomeCarouselsWordPageShowsTheDaysWord()
 	{
@@ -49,7 +50,7 @@ public class HomeAndBoardScreensTests : Part5Test
 		var page = Object.FindObjectOfType<HomeCarousel>().wotdPage;
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.Equal(WOTDManager.Wotd.Wotd.ToUpper(), string.Concat(page.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text)));
+		Assert.Equal(WOTDManager.Wotd.Wotd.ToUpper().Select(letter => letter.ToString()), page.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text));
 		Assert.Contains(WOTDManager.Wotd.PosDefMap.Values.First().Split("$$")[0], page.GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text));
 	}
 
