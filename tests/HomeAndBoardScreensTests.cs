@@ -38,18 +38,19 @@ public class HomeAndBoardScreensTests : Part5Test
 		Assert.True(exceptions == "", exceptions);
 	}
 
-	// The day's word, fetched at her start, is on the home carousel's word page: its letters and its first definition.
+	// The day's word, fetched at her start, is on the home carousel's word page: a tile for each of its letters, and its first
+	// definition.
 	[Fact]
 	public void TheHomeCarouselsWordPageShowsTheDaysWord()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		Part5Fixture.SetStatic(typeof(WOTDManager), "wotd", null);
 		Part5Fixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
-		string exceptions = StartTests.StartAReturningPlayer(0, "the carousel's word page", () => Object.FindObjectOfType<HomeCarousel>()?.wotdPage.activeInHierarchy == true);
+		string exceptions = StartTests.StartAReturningPlayer(0, "the carousel's word page", () => StartTests.Home() && Object.FindObjectOfType<HomeCarousel>()?.wotdPage.activeInHierarchy == true);
 		var page = Object.FindObjectOfType<HomeCarousel>().wotdPage;
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.Equal(WOTDManager.Wotd.Wotd.ToUpper(), string.Concat(page.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text)));
+		Assert.Equal(WOTDManager.Wotd.Wotd.ToUpper().Select(letter => letter.ToString()), page.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text));
 		Assert.Contains(WOTDManager.Wotd.PosDefMap.Values.First().Split("$$")[0], page.GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text));
 	}
 
