@@ -426,6 +426,42 @@ public class GameRulesTests : GameRulesTest
 		Assert.All(moves, m => Assert.Equal(board.CurrentScore, m.Score));
 	}
 
+	// The bot lays TAT down from CAT's T, then ACTS up to CATS. Each move the search lists for a rack with a blank scores what the board
+	// scores for its tiles laid from the rack (a listing does not say which tile the blank is): also where the search's pass through its
+	// first tile finds it, that tile with its square's premium (an A on the triple letter at (9,9), an S on the double word at (4,10))
+	// and, where the rack has no such letter, as a blank (the X of AX down at (3,10)).
+	[Fact]
+	public void MoveSearchScoresEveryMoveAsTheBoardScoresIt()
+	{
+		var game = AfterCat("AS*UUVV", "%BOT%");
+		foreach (var (word, x, y, rack) in new[] { ("TAT", 7, 8, "ATUUUVV"), ("ACTS", 4, 9, "ACTSUUV") })
+		{
+			board.SkipTurn();
+			game.BotRack = rack;
+			board.PlayBotMove(new Move { Word = word, X = x, Y = y, IsAcross = false });
+			BotIdle();
+		}
+		var moves = board.GetMovesForAlliancePowerup(100, false);
+		game.DecodeGrid(false);
+		char[,] grid = game.GridMatrix;
+		int n = game.GridDim;
+
+		Assert.Contains(moves, m => m.Word.ToUpper() == "AX" && m.X == 3 && m.Y == 10 && !m.IsAcross);
+		Assert.All(moves, m =>
+		{
+			var placed = new Dictionary<int, char>();
+			for (int i = 0; i < m.Word.Length; i++)
+			{
+				int x = m.X + (m.IsAcross ? 0 : i), y = m.Y + (m.IsAcross ? i : 0);
+				if (grid[x, y] == '?') placed[x * n + y] = char.ToUpper(m.Word[i]);
+			}
+			// The blank on no tile or on one of them, as far as the rack's letters allow.
+			var ways = placed.Keys.Select(id => new HashSet<int> { id }).Append(new HashSet<int>())
+				.Where(blank => { var left = game.Rack.ToList(); return placed.All(p => left.Remove(blank.Contains(p.Key) ? '*' : p.Value)); });
+			Assert.Contains(m.Score, ways.Select(blank => GameController.ScorePlacement(game, grid, game.IsJoker, placed, blank, out _, out _, out _)));
+		});
+	}
+
 	[Fact]
 	public void BotMoveIsPlayedFromItsRackAndScored()
 	{

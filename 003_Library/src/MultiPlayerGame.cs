@@ -3053,8 +3053,8 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
             return;
         }
 
-        // An existing tile sits here. The whole run of placed tiles is appended at its printed
-        // value, because premium squares only count for newly placed tiles.
+        // A tile sits here. The whole run of tiles is appended. Tiles already on the board count
+        // at their printed value, because premium squares only count for newly placed tiles.
         if (!(grid[x, yStart] == '?'))
         {
             int anchorY = yStart - 1;
@@ -3062,7 +3062,17 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
             string noFactors = "";
             while (yStart < GridDim && grid[x, yStart] != '?')
             {
-                anchorScore += GetTileScoreForGridPosition(x, yStart, grid);
+                // The tile a perpendicular search starts through was laid in this move: it takes its
+                // square's premiums, and scores as a blank where the rack has no such letter.
+                if (gridMatrix[x, yStart] == '?')
+                {
+                    anchorScore += (tempRack.ToUpper().Contains(grid[x, yStart].ToString()) ? GetTileScoreForGridPosition(x, yStart, grid) : Constants.LETTER_SCORE[26]) * LETTER_FACTORS[x, yStart];
+                    wordFactor *= WORD_FACTORS[x, yStart];
+                }
+                else
+                {
+                    anchorScore += GetTileScoreForGridPosition(x, yStart, grid);
+                }
                 noFactors += grid[x, yStart].ToString().ToLower();
                 yStart++;
             }
@@ -3186,7 +3196,17 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
             string noFactors = "";
             while (xStart < GridDim && grid[xStart, y] != '?')
             {
-                anchorScore += GetTileScoreForGridPosition(xStart, y, grid);
+                // The tile a perpendicular search starts through was laid in this move: it takes its
+                // square's premiums, and scores as a blank where the rack has no such letter.
+                if (gridMatrix[xStart, y] == '?')
+                {
+                    anchorScore += (tempRack.ToUpper().Contains(grid[xStart, y].ToString()) ? GetTileScoreForGridPosition(xStart, y, grid) : Constants.LETTER_SCORE[26]) * LETTER_FACTORS[xStart, y];
+                    wordFactor *= WORD_FACTORS[xStart, y];
+                }
+                else
+                {
+                    anchorScore += GetTileScoreForGridPosition(xStart, y, grid);
+                }
                 noFactors += grid[xStart, y].ToString().ToLower();
                 xStart++;
             }
