@@ -205,8 +205,9 @@ public class GameRulesTests : GameRulesTest
 		Assert.Contains(" played ", header);
 		Assert.NotEqual("0", game.Player2Info["sc"]);
 
-		// The run's next bot game is answered too.
+		// The run's next bot game is answered too; its board shows no header of the last game.
 		var next = NewBotGame("CATEEEE");
+		Assert.DoesNotContain(" played ", GameBoardTopHUD.instance.lastPlayedWordText.text);
 		Place("CAT", 7, 6);
 		Play();
 		Part1World.RunUntil("the bot's reply in the next game", next.CheckIfSelfTurn);

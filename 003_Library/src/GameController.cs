@@ -251,6 +251,8 @@ public partial class GameController : MonoBehaviour
         if (currentGame == null)
             return;
         currentGame.gameboardOpenCount++;
+        // The last board's header goes; the game's own (the opponent's last turn, the bot thinking) follows.
+        GameBoardTopHUD.RaiseOnLastPlayedWordChanged("", false);
         UpdateGameBoard(currentGame);
         UpdateLastWordPlayedTemp(currentGame);
         UpdateCoins();
