@@ -80,7 +80,7 @@ public class WordStrengthMeterBoardTests : Part5Test
 		return game;
 	}
 
-	// A word laid shows the meter's icon valid and one first-time toaster, which, tapped, opens the meter's panel of the words
+	// A word laid shows the meter's icon valid and its first-time toaster, which, tapped, opens the meter's panel of the words
 	// formed; the tiles taken back close it. The word laid backwards, no word, shows the icon invalid.
 	[Fact]
 	public void TheIconRatesTheWordLaidAndItsToasterOpensThePanelOfTheWordsFormed()
@@ -97,13 +97,40 @@ public class WordStrengthMeterBoardTests : Part5Test
 		Pointer.Press(icon.FtuePanel);
 		exceptions += StartTests.RunFrames("the meter's panel", () => WordStrengthMeterPanel.instance != null && WordStrengthMeterPanel.instance.gameObject.activeInHierarchy);
 		Assert.Equal(move.Word.ToUpper() + " ", WordStrengthMeterPanel.instance.wordsFormedText.text);
-		Assert.Single(GameController.data.letterTileCanvas.GetComponentsInChildren<UnityEngine.EventSystems.EventTrigger>(true), t => t.name == icon.ftueToasterPrefab.name + "(Clone)");
 
 		Pointer.Tap(GameBoardBottomHUD.instance.recallButton);
 		Assert.False(WordStrengthMeterPanel.instance.gameObject.activeSelf);
 		StartTests.Lay(game, new Move { Word = Backwards(move), X = move.X, Y = move.Y, IsAcross = move.IsAcross });
 		Assert.True(icon.gameObject.activeSelf);
 		Assert.Equal(WordStrengthMeterPanel.WSM_METER_INVALID_SPRITE, icon.icon.sprite?.name);
+		Assert.True(exceptions == "", exceptions);
+	}
+
+	// Ann lays a word's first letters, a word too, and while its first-time pulse runs the last ones (FOR, then D): 3 s on, one
+	// toaster, which, tapped, opens the meter's panel; the last tile taken back, the others left, closes it.
+	[Fact]
+	public void AWordLaidOnItsFirstLettersMakesOneToasterAndATileTakenBackClosesThePanel()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		var game = Board();
+		var (move, first) = game.PossibleMoves.Where(m => StartTests.MadeOf(game, game.Rack, m, false))
+			.SelectMany(m => game.PossibleMoves.Where(p => p.X == m.X && p.Y == m.Y && p.IsAcross == m.IsAcross && p.Word.Length < m.Word.Length && m.Word.StartsWith(p.Word)).Select(p => (m, p))).First();
+		int k = first.Word.Length;
+		StartTests.Lay(game, first);
+		float laid = Time.time;
+		exceptions += StartTests.RunFrames("a second of the first-time pulse", () => Time.time > laid + 1);
+		StartTests.Lay(game, new Move { Word = move.Word.Substring(k), X = move.X + (move.IsAcross ? 0 : k), Y = move.Y + (move.IsAcross ? k : 0), IsAcross = move.IsAcross });
+		laid = Time.time;
+		exceptions += StartTests.RunFrames("the toaster's 3 s", () => Time.time > laid + 3.5f);
+		var icon = GameController.data.wordStrengthMeterIcon.GetComponent<WSMIcon>();
+		Assert.Single(GameController.data.letterTileCanvas.GetComponentsInChildren<UnityEngine.EventSystems.EventTrigger>(true), t => t.name == icon.ftueToasterPrefab.name + "(Clone)");
+
+		Pointer.Press(icon.FtuePanel);
+		exceptions += StartTests.RunFrames("the meter's panel", () => WordStrengthMeterPanel.instance != null && WordStrengthMeterPanel.instance.gameObject.activeInHierarchy);
+		var last = GameController.data.UITiles.Select(t => t.GetComponent<UITile>()).Where(t => t.IsPlaced && t.boardTile != null).OrderByDescending(t => t.boardTile.slotId).First();
+		Pointer.Drag(last.boardTile.gameObject, last.transform.parent.position);
+		Assert.True(icon.gameObject.activeSelf);
+		Assert.False(WordStrengthMeterPanel.instance.gameObject.activeSelf);
 		Assert.True(exceptions == "", exceptions);
 	}
 

@@ -88,6 +88,9 @@ public class WSMIcon : MonoBehaviour
     /// </summary>
     public void init(bool isValid, List<string> wordsFormed, int currScore = 0)
     {
+        // A placement rated otherwise closes the panel open on the one before, as hiding the icon does.
+        if (WordStrengthMeterPanel.instance != null && (isValid != this.isValid || currScore != this.currScore || !wordsFormed.SequenceEqual(this.wordsFormed)))
+            WordStrengthMeterPanel.instance.HideWSMPanel();
         this.isValid = isValid;
         this.wordsFormed = wordsFormed;
         this.currScore = currScore;
