@@ -395,7 +395,7 @@ public static partial class Prefabs
 				result = part;
 			}
 			else if (call?.Name == "Instantiate" && call.DeclaringType == typeof(UnityEngine.Object)) { result = part; if (part?.Of is FieldInfo copied && part.Path.Length == 0) Copied.Add(copied); }
-			else if (call?.Name == "SetActive" && part?.Of is FieldInfo shown && part.Path.Length == 0 && at != 0) Shown.Add(shown);
+			else if (call?.Name == "SetActive" && at != 0) { for (var held = part; held != null; held = held.Or) if (held.Of is FieldInfo shown && held.Path.Length == 0) Shown.Add(shown); }
 			else if (call != null && fills.Contains(call.Name) && call.DeclaringType.IsGenericType && call.DeclaringType.GetGenericTypeDefinition() == typeof(List<>) && part?.Of is FieldInfo code) filled.Add(code);
 			else if (call is MethodInfo get && get.Module == m.Module && get.GetParameters().Length == 0 && get.ReturnType != typeof(void)) result = new Part { Of = get };
 			int pushes = op.StackBehaviourPush == StackBehaviour.Varpush ? (call is MethodInfo r && r.ReturnType == typeof(void) ? 0 : 1) : Count(op.StackBehaviourPush);

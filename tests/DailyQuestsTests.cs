@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -110,6 +111,11 @@ public class DailyQuestsTests : GameTest
 		DailyQuestsManager.UpdateDailyQuestProgress(DailyQuestType.dailyWarsFormWotd, 1, "VOLT");
 		Assert.Equal("LEVEL", quest.miscProgress);
 		Assert.Equal(DailyQuest.Status.COMPLETED, quest.status);
+
+		// Its panel, as the host builds it, shows a tile for each letter of the word, and no other.
+		var panel = (DailyQuestPanel)Prefabs.Blank(new GameObject("DailyQuestPanel"), typeof(DailyQuestPanel));
+		panel.init(quest, panel.transform, null);
+		Assert.Equal(new[] { "L", "E", "V", "E", "L" }, panel.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text));
 	}
 
 	[Fact]

@@ -187,7 +187,7 @@ public class FurtherOnScreensTests : Part5Test
 	}
 
 	// Another player's device: a request to the servers, as the game sends one unencrypted.
-	static void Device(string controller, string action, string data)
+	internal static void Device(string controller, string action, string data)
 	{
 		using var http = new System.Net.Http.HttpClient();
 		http.PostAsync(Constants.GAME_SERVER, new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { ["data"] = "{\"c\":\"" + controller + "\",\"a\":\"" + action + "\",\"d\":" + data + "}" })).Wait();
