@@ -20,6 +20,7 @@ public class ExperimentTests : GameTest
 	{
 		((IDictionary)typeof(ExperimentWrapper).GetField("_experimentsMap", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		ExperimentWrapper.Reset();
+		typeof(ExperimentWrapper).GetField("loadTried", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 
 	private static string SyncReply(string userExp, string exp)

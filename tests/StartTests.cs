@@ -141,38 +141,43 @@ public class StartTests : GameTest
 		Assert.False(PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)));
 	}
 
-	// The guest leaves in the middle of the tutorial and starts the game twice more: no start begins a game for her, as
-	// only a player back after three days away gets one.
+	// The guest, whose device holds the how-to-play tutorial's V3 (how_to_play 0), leaves in the middle of it and starts the
+	// game twice more: each start has the tutorial on top, without the home list's hint, which the home list that resumes it
+	// would show at the end of the frame that destroys it; no start begins a game for her, as only a player back after three
+	// days away gets one.
 	[Fact]
-	public void AGuestBackMidTutorialHasNoGameStarted()
+	public void AGuestBackMidTutorialHasItOnTopAndNoGameStarted()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = NamedGuest();
+		string exceptions = NamedGuest(() => { Part1World.Experiment("how_to_play", 0); ExperimentWrapper.Save(); });
 		for (int start = 0; start < 2; start++)
 		{
 			FrameLoop.SendPause(true);
 			exceptions += RunStart("the tutorial resumed", () => UIController.instance != null && UIController.instance.AppLoaded && Tutorial());
+			Assert.IsType<HowToPlayV3>(PSScreenManager.GetTopMostBaseScreen());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<HomeFtue>());
 		}
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.Empty(UIController.instance.mlGameList);
 	}
 
-	// Starts a new device, which holds no player's data, until the silent login has made a new guest, who waits on the
-	// login screen; answers the exceptions logged.
-	static string NewGuest()
+	// Starts a new device, which holds no player's data but what saved saves, until the silent login has made a new guest,
+	// who waits on the login screen; answers the exceptions logged.
+	static string NewGuest(Action saved = null)
 	{
 		Game.Reset();
+		saved?.Invoke();
 		return RunStart("a new guest on the login screen", () => UserWrapper.PsId != "" && User.DataSyncDone && RuntimeWrapper.GetRuntimeString("dtf") != ""
 			&& PSScreenManager.IsTopTweenedScreenOfType(typeof(FbLogin)) && PlayerPrefs.GetString("user_state") == "ng");
 	}
 
-	// A new guest, then taps on the login screen's guest button (twice: the first shows the lose-progress warning), a name
-	// typed on the keyboard into the guest login popup, which the popup's submit takes once the typing has enabled it, until
-	// the game's tutorial opens; answers the exceptions logged.
-	static string NamedGuest()
+	// A new guest (on a device with what saved saves), then taps on the login screen's guest button (twice: the first shows
+	// the lose-progress warning), a name typed on the keyboard into the guest login popup, which the popup's submit takes
+	// once the typing has enabled it, until the game's tutorial opens; answers the exceptions logged.
+	static string NamedGuest(Action saved = null)
 	{
-		string exceptions = NewGuest();
+		string exceptions = NewGuest(saved);
 		var guestButton = UnityEngine.Object.FindObjectOfType<FbLogin>().transform.Find("guestLoginButtonAndroid").gameObject;
 		Pointer.Press(guestButton);
 		Pointer.Press(guestButton);

@@ -66,8 +66,8 @@ namespace UnityEngine
         static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
         /// <summary>Runs one frame: Time advances by FrameStep, then the keys pressed since the last frame, scene loads, Start, FixedUpdate (each fixedDeltaTime passed), Update,
-        /// work posted to the main thread's synchronization context, coroutines, invokes, OnTweenStep, LateUpdate, end-of-frame coroutines,
-        /// destroys, and the quit if Application.Quit was called. The frame runs with that context as the thread's current one.</summary>
+        /// work posted to the main thread's synchronization context, coroutines, invokes, OnTweenStep, LateUpdate, destroys,
+        /// end-of-frame coroutines, and the quit if Application.Quit was called. The frame runs with that context as the thread's current one.</summary>
         public static void RunFrame()
         {
             if (HasQuit) return;
@@ -116,12 +116,12 @@ namespace UnityEngine
 
             foreach (var b in Behaviours())
                 if (b.started && Live(b)) b.Send("LateUpdate");
+            foreach (var d in destroyQueue.ToArray())
+                if (d.at <= Time.time) { destroyQueue.Remove(d); Object.DestroyImmediate(d.obj); }
+
             foreach (var c in coroutines.ToArray())
                 if (c.WaitsForEndOfFrame && !c.Finished) c.Step(true);
             coroutines.RemoveAll(c => c.Finished);
-
-            foreach (var d in destroyQueue.ToArray())
-                if (d.at <= Time.time) { destroyQueue.Remove(d); Object.DestroyImmediate(d.obj); }
 
             if (QuitRequested) DoQuit();
         }
