@@ -114,6 +114,21 @@ public class HomeListAndBoardTests : Part5Test
 		Assert.Equal("bob", GameController.currentGame.GetOpponentRefId());
 	}
 
+	// Ann's home list shows her best matches: a player's card shows the player's first name, and a tap on its play opens the
+	// best-match carousel.
+	[Fact]
+	public void ABestMatchCardShowsItsPlayerAndItsPlayOpensTheCarousel()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = Start(0, "the home list", StartTests.Home);
+		var card = MpGameList.instance.bestMatchContainer.GetComponentsInChildren<BestMatchPanel>().First(p => p.Index != ContactManager.instance.contactIndex);
+		card.playButton.onClick.Invoke();
+		exceptions += StartTests.RunFrames("the best-match carousel", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BestMatchCarouselPopup)));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal(Util.getFirstName(BestMatchScroll.BestMatchList[card.Index].GetField("n").str, true), card.title.text);
+	}
+
 	// Ann with the given turns (and games, as SaveReturningPlayer makes them), last launched yesterday, past the tutorial, started
 	// until done, what is waited for.
 	internal static string Start(int turns, string waitedFor, Func<bool> done, params (string opponent, Action<MultiPlayerGame> set)[] games)

@@ -122,7 +122,7 @@ namespace UnityEngine
         {
             if (fieldCache.TryGetValue(t, out var fs)) return fs;
             var list = new List<FieldInfo>();
-            for (var k = t; k != typeof(Component); k = k.BaseType)
+            for (var k = t; k != null && k != typeof(Component); k = k.BaseType)
                 foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (k != typeof(MonoBehaviour) && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsDefined(typeof(NonSerializedAttribute))
                         && (k.Assembly == typeof(Object).Assembly || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType)))
@@ -137,8 +137,9 @@ namespace UnityEngine
                 || !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true;
         }
 
-        // Copies the serialized fields; references into the copied hierarchy point at the copies, containers are new.
-        static void CopyFields(Component src, Component c, Dictionary<Object, Object> map)
+        // Copies the serialized fields; references into the copied hierarchy point at the copies, containers are new, and so are
+        // the game's serializable classes, copied in turn.
+        static void CopyFields(object src, object c, Dictionary<Object, Object> map)
         {
             foreach (var f in FieldsOf(c.GetType()))
             {
@@ -156,6 +157,12 @@ namespace UnityEngine
                     var nl = (IList)Activator.CreateInstance(v.GetType());
                     foreach (var e in l) nl.Add(e is Object eo && map.TryGetValue(eo, out var ne) ? ne : e);
                     v = nl;
+                }
+                else if (v != null && !(v is string) && !v.GetType().IsValueType && Serializable(v.GetType()))
+                {
+                    var nv = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+                    CopyFields(v, nv, map);
+                    v = nv;
                 }
                 f.SetValue(c, v);
             }
