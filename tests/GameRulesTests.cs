@@ -192,7 +192,8 @@ public class GameRulesTests : GameRulesTest
 		var game = NewBotGame("CATSXYZ");
 		game.BotRack = "SUUUUVV";
 		string header = null;
-		GameBoardTopHUD.OnLastPlayedWordChanged += (text, thinking) => header = text;
+		var shown = new List<string>();
+		GameBoardTopHUD.OnLastPlayedWordChanged += (text, thinking) => shown.Add(header = text);
 		Place("CAT", 7, 6);
 
 		// C3 A1 T1 across the centre's double word: (3 + 1 + 1) x 2.
@@ -204,6 +205,21 @@ public class GameRulesTests : GameRulesTest
 		Part1World.RunUntil("the bot's reply", game.CheckIfSelfTurn);
 		Assert.Contains(" played ", header);
 		Assert.NotEqual("0", game.Player2Info["sc"]);
+
+		// After the user's own word, and then a pass, the header shows the user's turn: not the bot's older one, nor a word id.
+		PutRack(game, "AUUUVVW");
+		board.UpdateGameBoard(game);
+		foreach (System.Action move in new System.Action[] { () => { Place("AT", 6, 8, false); Play(); }, () => board.SkipTurn() })
+		{
+			string older = header;
+			shown.Clear();
+			game.BotRack = "SUUUUVV";
+			move();
+			Assert.DoesNotContain(older, shown);
+			Assert.DoesNotContain(shown, t => System.Text.RegularExpressions.Regex.IsMatch(t, " played [0-9]"));
+			Part1World.RunUntil("the bot's reply", game.CheckIfSelfTurn);
+			Assert.Contains(" played ", header);
+		}
 
 		// The run's next bot game is answered too; its board shows no header of the last game.
 		var next = NewBotGame("CATEEEE");

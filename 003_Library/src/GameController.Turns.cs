@@ -159,13 +159,14 @@ public partial class GameController
     }
 
     /// <summary>
-    /// Shows what the opponent did on their last turn.
+    /// Shows what the opponent did on their last turn, when they moved last; after the player's own
+    /// move the player's own text stands.
     /// </summary>
     public void UpdateLastWordPlayedTemp(MultiPlayerGame game)
     {
-        if (game == null || game.TurnCount == 0)
+        if (game == null || game.TurnCount == 0 || game.LastPlayedBy == UserWrapper.SyncId)
             return;
-        KeyValuePair<string, string> last = game.GetWordScoreForLastPlayedTurn(game.GetOpponentInfo());
+        KeyValuePair<string, string> last = game.GetWordScoreForLastPlayedTurn(game.GetLastPlayedPlayerMeta());
         // An opponent who has not moved yet has no last turn to show.
         if (string.IsNullOrEmpty(last.Key))
             return;
