@@ -217,11 +217,13 @@ public class GameRulesTests : GameRulesTest
 	public void AllSevenRackTilesInOneMoveEarnTheBingoBonus()
 	{
 		var game = NewGame("PIRATES");
-		Place("PIRATES", 7, 4);
+		var moves = board.GetMovesForAlliancePowerup(100, false);
+		Place("PIRATES", 7, 7);
 
-		// P3 I1 R1 A1 T1 E1 S1 across the centre's double word, and 35 for the seven tiles.
-		Assert.Equal("Play PIRATES for 53 points?", Play());
-		Assert.Equal("53", game.Player1Info["sc"]);
+		// P3 I1 R1 A1 T1 (double letter) E1 S1 from the centre's double word, and 35 for the seven tiles; the search lists it so too.
+		Assert.Equal("Play PIRATES for 55 points?", Play());
+		Assert.Equal("55", game.Player1Info["sc"]);
+		Assert.Contains(moves, m => m.Word.ToUpper() == "PIRATES" && m.X == 7 && m.Y == 7 && m.IsAcross && m.Score == 55);
 	}
 
 	/// <summary>Plays CAT through the centre, then hands the turn back to the user with the rack given.</summary>
@@ -442,7 +444,8 @@ public class GameRulesTests : GameRulesTest
 			board.PlayBotMove(new Move { Word = word, X = x, Y = y, IsAcross = false });
 			BotIdle();
 		}
-		var moves = board.GetMovesForAlliancePowerup(100, false);
+		board.GetMovesForAlliancePowerup(1, false);
+		var moves = game.PossibleMoves;
 		game.DecodeGrid(false);
 		char[,] grid = game.GridMatrix;
 		int n = game.GridDim;

@@ -71,6 +71,21 @@ public class PowerupTests : GameRulesTest
 		Assert.Equal(0, Game.PowerupWordRadarCount);
 		Assert.Contains(7 * 15 + 7, game.wordRadarSlotIds);
 		Assert.InRange(game.wordRadarSlotIds.Count, 4, 12);
+
+		// CAT, then A under its T. The search lists TA across at (8,7) twice; the radar marks the best three moves: AT and TA, their
+		// T at (8,7), and TAT, its T at (9,8).
+		Place("CAT", 7, 6);
+		Assert.True(board.ApplyTurn());
+		game.LastPlayedBy = Opp;
+		PutRack(game, "AUUUVVW");
+		board.UpdateGameBoard(game);
+		Drop(Tile("A"), 8 * 15 + 8);
+		Assert.True(board.ApplyTurn());
+		game.LastPlayedBy = Opp;
+		PutRack(game, "TUUUVVW");
+		board.UpdateGameBoard(game);
+		board.WordRadarSelected();
+		Assert.Equal(new[] { 8 * 15 + 7, 9 * 15 + 8 }, game.wordRadarSlotIds.OrderBy(id => id));
 	}
 
 	[Fact]

@@ -440,7 +440,8 @@ public partial class GameController
             game.GeneratePossibleMoves(game.Rack);
         List<Move> moves = new List<Move>(game.PossibleMoves);
         moves.Sort(SortPossibleMoveListByScore);
-        moves = moves.Take(count).ToList();
+        // The search can list a move more than once: the same word at the same place and direction counts once.
+        moves = moves.GroupBy(m => (m.Word, m.X, m.Y, m.IsAcross)).Select(g => g.First()).Take(count).ToList();
         if (placeBest && moves.Count > 0)
             PlaceMove(moves[0]);
         return moves;

@@ -3437,7 +3437,12 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
         temp.X = x;
         temp.Y = y;
         temp.IsAcross = isAcross;
-        temp.Score = score;
+        // Laying all seven rack tiles (cells still empty on the board) earns the bingo bonus, as on the board.
+        int newTiles = 0;
+        for (int i = 0; i < len; i++)
+            if (gridMatrix[x + (isAcross ? 0 : i), y + (isAcross ? i : 0)] == '?')
+                newTiles++;
+        temp.Score = newTiles == GameController.RACK_SIZE ? score + GameController.BINGO_BONUS : score;
         possibleMoves.Add(temp);
 
         // The list can hold maxMovesNeeded + 1 entries, because the check runs after the add.
