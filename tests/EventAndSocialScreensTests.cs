@@ -212,7 +212,7 @@ public class EventAndSocialScreensTests : Part5Test
 	}
 
 	// The button whose stored call is the handler named, under root.
-	static GameObject Stored(Component root, string handler)
+	internal static GameObject Stored(Component root, string handler)
 		=> root.gameObject.GetComponentsInChildren<Button>(true).First(b => b.onClick.GetPersistentEventCount() > 0 && b.onClick.GetPersistentMethodName(0) == handler).gameObject;
 
 	static string Suggestion() => ChatScreen.instance.chatSuggestion_1.GetComponentInChildren<TMPro.TMP_Text>().text;

@@ -91,4 +91,25 @@ public class PlayerLevelUpTests : Part5Test
 		Assert.Equal(1, LevelProgressionManager.CurrentLevel);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)));
 	}
+
+	// From the host's start, a returning player at level 2 taps the level button on the home list: each panel of the level map
+	// shows its own level number in its own parts.
+	[Fact]
+	public void EachPanelOfTheLevelMapShowsItsOwnLevelNumber()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		StartTests.SaveReturningPlayer();
+		Part5Fixture.SetStatic(typeof(LevelProgressionManager), "_instance", null);
+		LevelProgressionManager.CurrentLevel = 2;
+		LevelProgressionManager.IsEnabled(true);
+		LevelProgressionManager.Save();
+		string exceptions = StartTests.RunStart("the home list with player levels on", () => StartTests.Home() && LevelProgressionManager.IsFeatureOn);
+		Pointer.Press(EventAndSocialScreensTests.Stored(Object.FindObjectOfType<MpGameListHeader>(), nameof(MpGameListHeader.ShowLevelProgressionScreen)));
+		exceptions += StartTests.RunFrames("the level map", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(LevelProgressionScreen)));
+		var panels = Object.FindObjectOfType<LevelProgressionScreen>().GetComponentsInChildren<LevelPanel>();
+		string Number(LevelPanel p) => string.Join(",", p.gameObject.GetComponentsInChildren<WELREREN.WELRERENText>().Select(t => t.text).Where(t => t != "" && t.All(char.IsDigit)));
+
+		Assert.Equal(Enumerable.Range(1, LevelProgressionConstants.ProgressionMapData.Count).Reverse().Select(l => l.ToString()), panels.Select(Number));
+		Assert.True(exceptions == "", exceptions);
+	}
 }

@@ -137,8 +137,10 @@ namespace UnityEngine
                 || !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true;
         }
 
+        static bool GameStruct(Type t) => t.IsValueType && t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true;
+
         // Copies the serialized fields; references into the copied hierarchy point at the copies, containers are new, and so are
-        // the game's serializable classes, copied in turn.
+        // the game's serializable classes, copied in turn, as are its serializable structs (each a box of its own, copied in place).
         static void CopyFields(object src, object c, Dictionary<Object, Object> map)
         {
             foreach (var f in FieldsOf(c.GetType()))
@@ -149,7 +151,10 @@ namespace UnityEngine
                 else if (v is Array a)
                 {
                     var na = (Array)a.Clone();
-                    for (int i = 0; i < na.Length; i++) if (na.GetValue(i) is Object e && map.TryGetValue(e, out var ne)) na.SetValue(ne, i);
+                    bool structs = GameStruct(a.GetType().GetElementType());
+                    for (int i = 0; i < na.Length; i++)
+                        if (na.GetValue(i) is Object e && map.TryGetValue(e, out var ne)) na.SetValue(ne, i);
+                        else if (structs) { var s = na.GetValue(i); CopyFields(s, s, map); na.SetValue(s, i); }
                     v = na;
                 }
                 else if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
@@ -158,6 +163,7 @@ namespace UnityEngine
                     foreach (var e in l) nl.Add(e is Object eo && map.TryGetValue(eo, out var ne) ? ne : e);
                     v = nl;
                 }
+                else if (v != null && GameStruct(v.GetType())) CopyFields(v, v, map);
                 else if (v != null && !(v is string) && !v.GetType().IsValueType && Serializable(v.GetType()))
                 {
                     var nv = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
