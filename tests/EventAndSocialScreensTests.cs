@@ -85,9 +85,10 @@ public class EventAndSocialScreensTests : Part5Test
 	}
 
 	// Word Strike: the events (fetched by the game's own request), the live event's intro, and its board once paid, which takes
-	// the tutorial's tiles tapped onto its rack and plays them; its back button resigns.
+	// the tutorial's tiles tapped onto its rack and plays them; its back button resigns, and the game-over screen's see more
+	// opens the event's leaderboard.
 	[Fact]
-	public void TheLiveWordStrikeEventsBoardOpensOncePaidPlaysAWordAndResigns()
+	public void TheLiveWordStrikeEventsBoardOpensOncePaidPlaysAWordAndResignsAndItsLeaderboardShowsItsPlayers()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		exceptions = StartTests.StartAReturningPlayer();
@@ -140,6 +141,12 @@ public class EventAndSocialScreensTests : Part5Test
 		Until("the resign popup", () => Object.FindObjectOfType<ResignPopUp>() != null);
 		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<ResignPopUp>(), "yesButton"));
 		Until("the game resigned", () => strike.GameOver);
+		// Its game-over screen's see more opens the event's leaderboard: a row for each player, and no other.
+		Until("the game-over screen", () => Object.FindObjectOfType<WSGameOverScreen>() != null);
+		Pointer.Press(Stored(Object.FindObjectOfType<WSGameOverScreen>(), nameof(WSGameOverScreen.SeeMoreClicked)));
+		Until("the leaderboard", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSLeaderboardScreen)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
+		var players = EventsDataManager.EventDataMap[WordStrikeManager.Instance.currentEventId].GetSortedLeaderboardList();
+		Assert.Equal(players.Count, Object.FindObjectOfType<WSLeaderboardScreen>().GetComponentsInChildren<WsLeaderboardPanel>().Length);
 		Assert.True(exceptions == "", exceptions);
 	}
 
