@@ -44,7 +44,7 @@ public class HomeListAndBoardTests : Part5Test
 
 	// Ann plays the first move of her game with bob; bob's device, started next, takes it from his home list and replies a
 	// second later (the servers' times are whole seconds); Ann's device, started again, has the reply on her home list:
-	// her turn, turn 2.
+	// her turn, turn 2; the board she opens shows it.
 	[Fact]
 	public void AReplyReachesTheOtherPlayersHomeList()
 	{
@@ -72,9 +72,13 @@ public class HomeListAndBoardTests : Part5Test
 		Device(ann);
 		exceptions += StartTests.RunStart("the game on a your-move panel on ann's home list", () => MpGameList.instance != null
 			&& MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel) && panel.GetComponent<YourMovePanel>() != null);
+		exceptions += OpenBoard(StartTests.GameWith("bob"));
 
 		Assert.True(exceptions == "", exceptions);
 		Assert.Contains(UIController.ymList, g => g.GameId == game.GameId && g.TurnCount == 2);
+		// Her first board after the start shows his reply, with no bot thinking.
+		Assert.StartsWith("bob played ", GameBoardTopHUD.instance.lastPlayedWordText.text);
+		Assert.False(GameBoardTopHUD.instance.thinkingIndicator.activeSelf);
 	}
 
 	// Ann, past 80 turns, meets the broadcast tutorial on the home list at the start. She closes it, opens a board and

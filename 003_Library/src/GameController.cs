@@ -260,11 +260,13 @@ public partial class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// On the board's first opening its HUDs wake after it: they are set once all are awake.
+    /// On the board's first opening its HUDs wake after it: they are set, and the header raised again, once all are awake.
     /// </summary>
     void Start()
     {
         RefreshHuds();
+        GameBoardTopHUD.RaiseOnLastPlayedWordChanged("", false);
+        UpdateLastWordPlayedTemp(currentGame);
     }
 
     void OnDestroy()
