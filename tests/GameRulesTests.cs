@@ -106,8 +106,9 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	}
 
 	/// <summary>
-	/// Opens the board on the game as UIController.ContinueGame does: the game made current, the board there hidden and
-	/// shown again, or else the host's board prefab instantiated (InstantiateGameBoard); the board screen is on show.
+	/// Opens the board on the game as UIController.ContinueGame does: the game made current, a bot move left pending
+	/// triggered, the board there hidden and shown again, or else the host's board prefab instantiated
+	/// (InstantiateGameBoard); the board screen is on show.
 	/// </summary>
 	protected GameController Open(MultiPlayerGame game)
 	{
@@ -115,6 +116,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 		Util.CurScreen = GameController.ScreenName.GAME_SCREEN;
 		if (board != null)
 		{
+			board.MakeBotMoveAfterAnimation();
 			board.gameObject.SetActive(false);
 			board.gameObject.SetActive(true);
 			return board;
@@ -221,7 +223,10 @@ public class GameRulesTests : GameRulesTest
 			Assert.Contains(" played ", header);
 		}
 
-		// The run's next bot game is answered too; its board shows no header of the last game.
+		// The player passes and leaves the board while the bot thinks (the back key turns it off): the run's next bot game is
+		// answered too, and its board shows no header of the last game.
+		board.SkipTurn();
+		board.gameObject.SetActive(false);
 		var next = NewBotGame("CATEEEE");
 		Assert.DoesNotContain(" played ", GameBoardTopHUD.instance.lastPlayedWordText.text);
 		Place("CAT", 7, 6);
@@ -492,7 +497,7 @@ public class GameRulesTests : GameRulesTest
 		GameBoardTopHUD.OnLastPlayedWordChanged += (text, thinking) => header = text;
 		board.PlayBotMove(new Move { Word = "CATS", X = 7, Y = 6, IsAcross = true });
 
-		Assert.EndsWith(" played CATS for 6", header);
+		Assert.EndsWith(" played CATS for 6 points", header);
 		Assert.Equal("6", game.Player2Info["sc"]);
 		Assert.Equal('S', game.GridMatrix[7, 9]);
 		Assert.Equal(7, game.BotRack.Length);

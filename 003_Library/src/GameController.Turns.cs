@@ -159,27 +159,16 @@ public partial class GameController
     }
 
     /// <summary>
-    /// Shows what the opponent did on their last turn, when they moved last; after the player's own
-    /// move the player's own text stands.
+    /// Shows what the last mover did on their last turn, either side; while a Smart Bot's or solo bot's reply runs, its thinking.
     /// </summary>
     public void UpdateLastWordPlayedTemp(MultiPlayerGame game)
     {
-        if (game == null || game.TurnCount == 0 || game.LastPlayedBy == UserWrapper.SyncId)
+        if (game == null || (botReply != null && !game.CheckIfSelfTurn() && RaiseBotThinking(game)) || game.TurnCount == 0)
             return;
-        KeyValuePair<string, string> last = game.GetWordScoreForLastPlayedTurn(game.GetLastPlayedPlayerMeta());
-        // An opponent who has not moved yet has no last turn to show.
-        if (string.IsNullOrEmpty(last.Key))
+        // A last mover with no turn in its list has none to show.
+        if (string.IsNullOrEmpty(game.GetWordScoreForLastPlayedTurn(game.GetLastPlayedPlayerMeta()).Key))
             return;
-        string name = Util.getFirstName(game.GetOpponentName(), true);
-        string text;
-        switch (last.Key)
-        {
-            case "-1": text = name + " passed"; break;
-            case "-2": text = name + " swapped tiles"; break;
-            case "-3": text = name + " resigned"; break;
-            default: text = name + " played " + last.Key + " for " + last.Value; break;
-        }
-        GameBoardTopHUD.RaiseOnLastPlayedWordChanged(text);
+        GameBoardTopHUD.RaiseOnLastPlayedWordChanged(UIController.SetLastPlayedString(game));
     }
 
     #endregion
@@ -656,14 +645,26 @@ public partial class GameController
 
     private IEnumerator BotReply(MultiPlayerGame game)
     {
-        string name = currentGame.isSoloPlayGame() ? SoloPlayManager.BotInfo["name"] : Util.getFirstName(game.GetOpponentName(), true);
-        GameBoardTopHUD.RaiseOnLastPlayedWordChanged(name + " is thinking...", true);
+        RaiseBotThinking(game);
         yield return new WaitForSeconds(BOT_THINK_TIME);
         yield return new WaitUntil(() => game != currentGame || game.CheckIfSelfTurn() ||
             (BotMoveManager.gamesToPerform != null && BotMoveManager.gamesToPerform.Contains(game)));
         botReply = null;
-        if (game == currentGame && !game.CheckIfSelfTurn())
+        // The bot manager plays the head of its queue: a reply queued for a board left earlier goes first.
+        while (game == currentGame && !game.CheckIfSelfTurn() && BotMoveManager.gamesToPerform.Contains(game))
             MakeBotMoveAfterAnimation();
+    }
+
+    /// <summary>
+    /// Raises the thinking text of a Smart Bot or solo bot; another bot answers as a person would, and keeps the header it has.
+    /// </summary>
+    private bool RaiseBotThinking(MultiPlayerGame game)
+    {
+        if (!game.IsSmartBotGame() && !game.isSoloPlayGame())
+            return false;
+        string name = game.isSoloPlayGame() ? SoloPlayManager.BotInfo["name"] : Util.getFirstName(game.GetOpponentName(), true);
+        GameBoardTopHUD.RaiseOnLastPlayedWordChanged(name + " is thinking...", true);
+        return true;
     }
 
     #endregion

@@ -260,6 +260,14 @@ public partial class GameController : MonoBehaviour
     }
 
     /// <summary>
+    /// Leaving the board stops its coroutines: a bot reply stopped so no longer runs, and the next opening starts it again.
+    /// </summary>
+    void OnDisable()
+    {
+        botReply = null;
+    }
+
+    /// <summary>
     /// On the board's first opening its HUDs wake after it: they are set, and the header raised again, once all are awake.
     /// </summary>
     void Start()
