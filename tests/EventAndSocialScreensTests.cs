@@ -186,8 +186,8 @@ public class EventAndSocialScreensTests : Part5Test
 	}
 
 	// Ann looks up house, garden and river on the dictionary screen (the home list header's settings, its dictionary, each
-	// word typed and ended with the keyboard's Done) and leaves it by the back key; on bob's board, after her move, the more
-	// panel's dictionary shows the meanings of her word.
+	// word typed and ended with the keyboard's Done), then the misspelt rivre, and leaves it by the back key; on bob's board,
+	// after her move, the more panel's dictionary shows the meanings of her word.
 	[Fact]
 	public void TheBoardsDictionaryShowsItsMeaningsAfterWordsLookedUpOnTheDictionaryScreen()
 	{
@@ -208,6 +208,10 @@ public class EventAndSocialScreensTests : Part5Test
 			Assert.True(FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(Waits.Seconds)), Waits.Seconds + " s passed waiting for " + word + "'s lookup to be answered");
 			Until(word + "'s meaning", () => ((WordInstance)Part1World.Get(screen, "wd"))?.Wotd == word && !(bool)Part1World.Get(screen, "waitingForWordMeaning"));
 		}
+		// A misspelt word gets its notice, and no share button to share it with.
+		screen.searchInputfieldV2.Select();
+		exceptions += WiredTapsTests.Type(new string('\b', screen.searchInputfieldV2.text.Length) + "rivre\r", "rivre's notice", () => screen.invalidText.gameObject.activeSelf);
+		Assert.False(screen.shareButton.activeInHierarchy);
 		exceptions += StartTests.Escape("the home list", StartTests.Home);
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
 		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);

@@ -106,17 +106,17 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	}
 
 	/// <summary>
-	/// Opens the board on the game as UIController.ContinueGame does: the game made current, a bot move left pending
-	/// triggered, the board there hidden and shown again, or else the host's board prefab instantiated
+	/// Opens the board on the game as UIController.ContinueGame does: a bot move left pending triggered before the game is
+	/// made current, the board there hidden and shown again, or else the host's board prefab instantiated
 	/// (InstantiateGameBoard); the board screen is on show.
 	/// </summary>
 	protected GameController Open(MultiPlayerGame game)
 	{
+		board?.MakeBotMoveAfterAnimation();
 		GameController.currentGame = game;
 		Util.CurScreen = GameController.ScreenName.GAME_SCREEN;
 		if (board != null)
 		{
-			board.MakeBotMoveAfterAnimation();
 			board.gameObject.SetActive(false);
 			board.gameObject.SetActive(true);
 			return board;

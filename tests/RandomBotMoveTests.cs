@@ -1,24 +1,35 @@
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>A random bot's reply, as the game sends it: a local notification scheduled for the bot's move.</summary>
 public class RandomBotMoveTests : Part5Test
 {
-	// A returning player whose random bot game (the bot as the game's table gives it) waits on the bot: the start computes
-	// the bot's reply, and the game's board, opened from its panel, schedules it as the bot's thinking ends. The board shows
-	// her own last turn, a pass, and no thinking: a random bot answers as a person would.
+	// A returning player whose random bot game (the bot as the game's table gives it) waits on her after the bot's pass opens
+	// its board from its panel and passes (the more panel's pass and the pass popup's): her tap leaves her own line on the
+	// header and no thinking, as a random bot answers as a person would. Her next start computes the bot's reply, and the
+	// board opened from the game's panel schedules it as a notification, its header her pass.
 	[Fact]
 	public void ARandomBotsMoveIsScheduledFromItsBoard()
 	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		var bot = Constants.GET_BOT_INFO(4);
-		string id = StartTests.SaveReturningPlayer(0, (bot["refid"], g => { g.GetOpponentInfo()["fid"] = bot["pic"]; g.LastPlayedBy = "ann"; g.Player1Info["wl"] = "-1"; g.Player1Info["sl"] = "0"; g.TurnCount = 1; }))[0].GameId;
-		string exceptions = StartTests.RunStart("the game's panel on the home list", () => StartTests.Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
-		((Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<TheirMovePanel>(), "panelButton")).onClick.Invoke();
-		exceptions += StartTests.RunFrames("the bot's move scheduled", () => LocalNotifHandler.instance.CheckIfGameNotifScheduled(id));
-
-		Assert.True(exceptions == "", exceptions);
-		Assert.True(LocalNotifHandler.instance.CheckIfGameNotifScheduled(id));
+		var game = StartTests.SaveReturningPlayer(0, (bot["refid"], g => { g.GetOpponentInfo()["fid"] = bot["pic"]; g.LastPlayedBy = bot["refid"]; g.Player2Info["wl"] = "-1"; g.Player2Info["sl"] = "0"; g.TurnCount = 1; }))[0];
+		string exceptions = StartTests.RunStart("the home list", StartTests.Home) + HomeListAndBoardTests.OpenBoard(game);
+		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);
+		exceptions += StartTests.RunFrames("the more panel", () => Object.FindObjectOfType<GameBoardMorePanel>() != null);
+		Pointer.Press(Object.FindObjectOfType<GameBoardMorePanel>().passButton);
+		exceptions += StartTests.RunFrames("the pass popup", () => Object.FindObjectOfType<GameBoardPassPopup>() != null);
+		Pointer.Press(Object.FindObjectOfType<GameBoardPassPopup>().transform.Find("PassButtonClicked").gameObject);
 		Assert.Equal("You Passed your turn", GameBoardTopHUD.instance.lastPlayedWordText.text);
 		Assert.False(GameBoardTopHUD.instance.thinkingIndicator.activeSelf);
+		var played = GameController.currentGame;
+		exceptions += StartTests.RunFrames("the pass synced", () => played.GameId != game.GameId);
+		exceptions += StartTests.StartAgain("the game's panel on the home list", () => StartTests.Home() && MpGameList.instance.HomePanelMap.ContainsKey(played.GameId));
+		((Button)Part1World.Get(MpGameList.instance.HomePanelMap[played.GameId].GetComponent<TheirMovePanel>(), "panelButton")).onClick.Invoke();
+		exceptions += StartTests.RunFrames("the bot's move scheduled", () => LocalNotifHandler.instance.CheckIfGameNotifScheduled(played.GameId));
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal("You Passed your turn", GameBoardTopHUD.instance.lastPlayedWordText.text);
 	}
 }
