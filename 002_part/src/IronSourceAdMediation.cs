@@ -478,9 +478,9 @@ public class IronSourceAdMediation : BaseAdMediation
 	public override void UpdateConsent(bool consentGranted)
 	{
 		IronSource.Agent.setConsent(consentGranted);
-		// Sends "True" or "False" matching consentGranted. The child-directed flag is always sent
+		// Sends "False" when consentGranted is true and "True" when it is false. The child-directed flag is always sent
 		// as "False".
-		IronSource.Agent.setMetaData(KEY_DO_NOT_SELL, consentGranted ? true.ToString() : false.ToString());
+		IronSource.Agent.setMetaData(KEY_DO_NOT_SELL, consentGranted ? false.ToString() : true.ToString());
 		IronSource.Agent.setMetaData(KEY_IS_CHILD_DIRECTED, false.ToString());
 	}
 
