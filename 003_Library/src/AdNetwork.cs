@@ -645,15 +645,15 @@ public class AdNetwork : MonoBehaviour
 		}
 		// Against a bot or in solo play, no interstitial follows the player's own move. Against a
 		// human, one only follows the player's own move.
-		if (GameController.currentGame.GetOpponentRefId() == "%BOT%" && GameController.currentGame.LastPlayedBy == UserWrapper.SyncId)
+		if (GameController.currentGame != null && GameController.currentGame.GetOpponentRefId() == "%BOT%" && GameController.currentGame.LastPlayedBy == UserWrapper.SyncId)
 		{
 			return false;
 		}
-		if (GameController.currentGame.isSoloPlayGame() && GameController.currentGame.LastPlayedBy == UserWrapper.SyncId)
+		if (GameController.currentGame != null && GameController.currentGame.isSoloPlayGame() && GameController.currentGame.LastPlayedBy == UserWrapper.SyncId)
 		{
 			return false;
 		}
-		if (GameController.currentGame.GetOpponentRefId() != "%BOT%" && !GameController.currentGame.isSoloPlayGame() && GameController.currentGame.LastPlayedBy != UserWrapper.SyncId)
+		if (GameController.currentGame != null && GameController.currentGame.GetOpponentRefId() != "%BOT%" && !GameController.currentGame.isSoloPlayGame() && GameController.currentGame.LastPlayedBy != UserWrapper.SyncId)
 		{
 			return false;
 		}
@@ -822,6 +822,16 @@ public class AdNetwork : MonoBehaviour
 		else if (index == staticInterIndex)
 		{
 			adTypeToShow = AdType.RV_V1;
+			count--;
+			if (count <= 0)
+			{
+				if (Runtime.InterstitialVideoCount > 0)
+					SaveVideoStaticCounterPlayerpref(videoInterIndex, Runtime.InterstitialVideoCount);
+				else
+					SaveVideoStaticCounterPlayerpref(staticInterIndex, Runtime.InterstitialStaticCount);
+			}
+			else
+				SaveVideoStaticCounterPlayerpref(staticInterIndex, count);
 		}
 		return adTypeToShow;
 	}
@@ -1116,7 +1126,7 @@ public class AdNetwork : MonoBehaviour
 			consentStatus = UserWrapper.UserConsentStatus.Consented.ToString();
 		}
 
-		if (consentStatus.Equals(UserWrapper.UserConsentStatus.Consented.ToString()))
+		if (UserWrapper.UserConsentStatus.Consented.ToString().Equals(consentStatus))
 		{
 			consentGranted = true;
 		}
