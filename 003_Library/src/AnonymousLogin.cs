@@ -53,9 +53,8 @@ public class AnonymousLogin : WellaLor.PopupScreen {
 	private void OnEnable()
 	{
         Track.TrackCounter("home", "login_screen", "view", "", "", "", "", "", "");
-        // With || this test is true for every name except an empty string, because an empty name
-        // cannot start with "ww_".
-        if (Game.Name != "" || !Game.Name.StartsWith("ww_")) {
+        // Only a non-empty name that is not an auto-generated "ww_" guest name is filled in.
+        if (Game.Name != "" && !Game.Name.StartsWith("ww_")) {
 			updateUserId (Game.Name);
 		}
 
@@ -100,6 +99,8 @@ public class AnonymousLogin : WellaLor.PopupScreen {
 
 	public bool isActive()
 	{
+		if (screen == null)
+			screen = gameObject;
 		return screen.activeSelf;
 	}
 
@@ -332,7 +333,7 @@ public class AnonymousLogin : WellaLor.PopupScreen {
 		string des = Application.persistentDataPath + "/mypic.jpeg";
 		// If the source is already mypic.jpeg, the move is skipped so the file is not deleted
 		// before being moved.
-		if (src != des) {
+		if (filename != null && src != des) {
 			if (File.Exists (des)) {
 				File.Delete (des);
 			}
