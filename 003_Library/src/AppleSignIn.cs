@@ -159,6 +159,7 @@ public class AppleSignIn : MonoBehaviour
         if(_onCredentialsChecked == false)
         {
             // Try to restart login
+            _onCredentialsChecked = true;
             Login(OnCredentialAuthorized);
         }
     }
@@ -167,12 +168,14 @@ public class AppleSignIn : MonoBehaviour
     {
         // Marking the check as answered stops the 1.5 s fallback from starting a second login.
         // Revoked and NotFound both lead to a fresh login.
+        if (_onCredentialsChecked)
+            return;
         _onCredentialsChecked = true;
 
-        // If currently signed in and authorized then just synchronize with the server and launch the main menu.
+        // If currently signed in and authorized then log in again to obtain an id token, then synchronize with the server.
         if (args.credentialState == UserCredentialState.Authorized)
         {
-            OnCredentialAuthorized(args);
+            instance.Login(OnCredentialAuthorized);
         }
         else
         {
