@@ -108,19 +108,21 @@ public class BestMatchRecyclerElement : RecyclerElement
         else
         {
             bestMatchData = BestMatchScroll.BestMatchList[index];
-            // Player cards are refilled only when the refId changes, so the same player re-shown
-            // at a new index keeps its filled views.
-            if (rid != bestMatchData.GetField("r").str)
+            // Player cards are refilled only when the refId changes or the card panel is hidden, so
+            // the same player re-shown at a new index keeps its filled views.
+            if (rid != bestMatchData.GetField("r").str || !cardPanel.activeSelf)
             {
                 rid = bestMatchData.GetField("r").str;
                 playername = BestMatchScroll.BestMatchList[index].GetField("n").str;
                 fbId = BestMatchScroll.BestMatchList[index].GetField("fb").str;
                 playerInfo = new Library.PlayerInfo(playername, fbId, rid);
-                // No early profile means the element keeps its previous content; rid is already
-                // updated, so a later load for the same player will not retry.
+                // No early profile hides the card and clears rid, so a later load for the same
+                // player retries.
                 playerProfileData = ProfileManager.GetProfileData(playerInfo.RefId);
                 if (playerProfileData == null)
                 {
+                    rid = null;
+                    cardPanel.SetActive(false);
                     return;
                 }
 
@@ -235,8 +237,8 @@ public class BestMatchRecyclerElement : RecyclerElement
             lastPlayed.gameObject.SetActive(false);
             ProfileData pvd = ProfileManager.GetProfileData(mfRFID, false);
 
-            // pvd comes from the cache only and is dereferenced without a null check here.
-            if (!string.IsNullOrEmpty(pvd.Name))
+            // pvd comes from the cache only and may be null.
+            if (pvd != null && !string.IsNullOrEmpty(pvd.Name))
             {
                 mutualFriendName.text = Util.getFirstName(pvd.Name, true);
                 LoadImage.instance.LoadLocalImage(
