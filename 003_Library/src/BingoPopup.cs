@@ -271,7 +271,7 @@ public class BingoPopup : PopupScreen
         }
         float specialPanelDelay = BINGO_PANEL_SHOW_DELAY;
         Transform bobInstance = Instantiate(_bingoType, transform).transform;
-        bingoDataInstance = _bingoType.GetComponent<BingoDataController>();
+        bingoDataInstance = bobInstance.GetComponent<BingoDataController>();
         if (_thisBingoType == BingoTypes.SpecialBingo)
         {
             bingoDataInstance.Init(_thisBingoType, currentScore, (string)parameters[2]);
