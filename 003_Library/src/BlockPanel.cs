@@ -39,8 +39,8 @@ public class BlockPanel : PopupScreen
 	}
 
 	/// <summary>
-	/// The count of selected options. It is static, shared with BlockOption, and reset in
-	/// DoBeforeHide.
+	/// The count of selected options. It is static, shared with BlockOption, and recounted from
+	/// the options' states in DoBeforeHide.
 	/// </summary>
 	public static int selectedButtonCount = 0;
 
@@ -125,6 +125,11 @@ public class BlockPanel : PopupScreen
 	public override void DoBeforeHide()
 	{
 		selectedButtonCount = 0;
+		for (int i = 0; i < blockOptions.Length; i++)
+		{
+			if (blockOptions [i].GetComponent<BlockOption> ().CurrentState == BlockOption.STATE_SELECETED)
+				selectedButtonCount++;
+		}
 	}
 
 	public void ConfirmButtonClicked ()
