@@ -203,9 +203,9 @@ public class BotMoveManager : MonoBehaviour
 
         string oppRefId = currentGame.GetOpponentRefId();
 
-        // Non-smart bots pick their move now. The smart bot picks only in the immediate-play
-        // branch below.
-        if (oppRefId != "%BOT%")
+        // Non-smart bots pick their move now, as does the smart bot when its move is scheduled.
+        // Otherwise the smart bot picks in the immediate-play branch below.
+        if (oppRefId != "%BOT%" || Game.BotAnimShown > Runtime.BotAnimToShow)
         {
             m = GetBotMove(currentGame);
         }
@@ -808,7 +808,7 @@ public class BotMoveManager : MonoBehaviour
         // The game is fetched by id. UpdateGameWithMove returns early for a null or finished game,
         // and the null check follows it.
         MultiPlayerGame currentGame = UIController.instance.GetGameReferenceFromGameId(gameId);
-        string botMove = currentGame.BotRack;
+        string botMove = currentGame != null ? currentGame.BotRack : null;
         string move = UpdateGameWithMove(ref currentGame, m);
 
         if (currentGame == null || currentGame.GameOver)
