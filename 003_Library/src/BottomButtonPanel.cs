@@ -259,7 +259,7 @@ public class BottomButtonPanel : MonoBehaviour
         {
             SetQuestsButtonState(false);
         }
-        else if (Util.CurScreen != PSScreenManager.SCREEN_TAG_ENUM.ScreenLeaderboard)
+        else if (Util.CurScreen == PSScreenManager.SCREEN_TAG_ENUM.ScreenLeaderboard)
         {
             SetLeaderboardButtonState(false);
         }
