@@ -546,6 +546,7 @@ public class BroadcastCard : MonoBehaviour {
             createButton.onClick.AddListener(() => CreateButtonClicked());
             // OnDisable removes this subscription again, so the reset only runs while this card
             // stays enabled.
+            BroadcastController.onLoadingComplete -= BroadcastController.instance.ResetBroadcastDataAndStartNewBroadcast;
             BroadcastController.onLoadingComplete += BroadcastController.instance.ResetBroadcastDataAndStartNewBroadcast;
         }
         else
