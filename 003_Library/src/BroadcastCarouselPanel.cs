@@ -113,7 +113,7 @@ public class BroadcastCarouselPanel : MonoBehaviour
         {
             GameObject userObject = null;
             // Cards beyond what earlier refreshes created are instantiated; surplus cards from a
-            // longer earlier list are not removed or hidden here.
+            // longer earlier list are hidden after this loop.
             if (i < carouselObjects.Count)
                 userObject = carouselObjects[i];
             if (userObject == null)
@@ -127,6 +127,13 @@ public class BroadcastCarouselPanel : MonoBehaviour
             userObject.transform.SetAsLastSibling();
             userObject.GetComponent<BroadcastCarouselUser>().Init(i);
             userObject.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
+            userObject.SetActive(true);
+        }
+
+        for (int j = count; j < carouselObjects.Count; j++)
+        {
+            if (carouselObjects[j] != null)
+                carouselObjects[j].SetActive(false);
         }
     }
 
