@@ -163,8 +163,9 @@ public class BroadcastCarouselUser : MonoBehaviour
         FireClickTracking();
 
         // A challenge counts as expired once it has been created 3 or more times globally; the own
-        // slot and bot are exempt.
+        // slot, share tile and bot are exempt.
         if (index != BroadcastCarouselPanel.SMART_BOT_BROADCAST_INDEX && broadcastGameInfo != null && index != 0 &&
+            index != BroadcastCarouselPanel.instance.whatsAppShareIndex &&
             broadcastGameInfo.GlobalCreatedCount >= 3)
         {
             Track.TrackCounter("dialog", "", "", "bc_expire", "view");
