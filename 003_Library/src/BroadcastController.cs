@@ -371,7 +371,7 @@ public class BroadcastController : MonoBehaviour
             for (int i = 0; i < len; ++i)
             {
                 mp = l[i];
-                bool checkWordFormedWithBroadcastWord = ValidateWordFormedWithBroadcastWord(mp);
+                bool checkWordFormedWithBroadcastWord = mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && ValidateWordFormedWithBroadcastWord(mp);
                 // A game counts only when it is an open-challenge game, at least two turns are in,
                 // the opponent is a real player rather than the challenge placeholder, and our
                 // word matches the broadcast word.
@@ -386,7 +386,7 @@ public class BroadcastController : MonoBehaviour
             for (int i = 0; i < len; ++i)
             {
                 mp = l[i];
-                bool checkWordFormedWithBroadcastWord = ValidateWordFormedWithBroadcastWord(mp);
+                bool checkWordFormedWithBroadcastWord = mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && ValidateWordFormedWithBroadcastWord(mp);
                 if (mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && checkWordFormedWithBroadcastWord)
                 {
                     refids.Add(mp.GetOpponentRefId());
@@ -400,6 +400,8 @@ public class BroadcastController : MonoBehaviour
 
     private bool ValidateWordFormedWithBroadcastWord(MultiPlayerGame mpGame) {
         bool checkWordFormedWithBroadcastWord = false;
+        if (BroadcastDataManager.CreatedBroadcast == null)
+            return checkWordFormedWithBroadcastWord;
         Dictionary<string, string> turnInfo = mpGame.GetSelfInfo();
         // Assumes the self info always has a "wl" entry; a missing key throws
         // KeyNotFoundException, and only the first comma-separated entry is read.
@@ -574,6 +576,7 @@ public class BroadcastController : MonoBehaviour
             SendTracking(mpGame, "start",
                 FriendsDataManager.TypeOfFriend(broadcastGameInfo.PlayerId), track_f);
             onBroadcastJoinComplete?.Invoke();
+            onBroadcastJoinComplete = null;
         }
         else
         {
@@ -605,11 +608,13 @@ public class BroadcastController : MonoBehaviour
             }
             BroadcastDataManager.waitingForBroadcastJoinSuccess = false;
             onSuccessfullBroadcastGameFetchComplete = null;
+            onBroadcastJoinComplete = null;
             Util.ShowMessage("Oops! Some error occured. Please try again after some time.");
         }
         else
         {
             onBroadcastJoinComplete?.Invoke();
+            onBroadcastJoinComplete = null;
         }
     }
     #endregion
