@@ -148,10 +148,14 @@ public class BroadcastGameInfo
            LocalNotifHandler.instance.CancelScheduledMove("BROADCAST_BOT_MOVE");
         }
 
-        // "bot" is optional and defaults to false.
+        // "bot" is optional and defaults to false; the saved form writes it as "bg".
         if (j.HasField("bot"))
         {
             botGame = j.GetField("bot").b;
+        }
+        else if (j.HasField("bg"))
+        {
+            botGame = j.GetField("bg").b;
         }
         else
         {
@@ -186,6 +190,10 @@ public class BroadcastGameInfo
         {
             botGame = j.GetField("bot").b;
         }
+        else if (j.HasField("bg"))
+        {
+            botGame = j.GetField("bg").b;
+        }
         else
         {
             botGame = false;
@@ -193,8 +201,8 @@ public class BroadcastGameInfo
     }
 
     /// <summary>
-    /// Writes the flag as "bg", not "bot", so feeding this output back into the constructors leaves
-    /// BotGame false.
+    /// Writes the flag as "bg", which the constructors read when "bot" is absent, so feeding this
+    /// output back into them keeps BotGame.
     /// </summary>
     public JSONObject GetBroadcastGameInfo()
     {
