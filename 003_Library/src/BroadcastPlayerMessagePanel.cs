@@ -60,7 +60,7 @@ public class BroadcastPlayerMessagePanel : MonoBehaviour
         AddCustomEventToThePanel();
 
         //After the initialization we will check the panel state.... based of the panel state we will switch to selected or deselected state
-        if (panelIndex == PANEL_STATE_SELECTED)
+        if (panelState == PANEL_STATE_SELECTED)
         {
             SwitchToSelectView();
         }
