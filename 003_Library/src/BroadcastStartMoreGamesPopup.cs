@@ -2,6 +2,7 @@ using DG.Tweening;
 using WellaLor;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -84,13 +85,16 @@ public class BroadcastStartMoreGamesPopup: PopupScreen
 	    List<BroadcastGameInfo> broadcastGameswithoutlatest = BroadcastDataManager.GenerateBroadcastGamesList(false);
 	    var count = broadcastGameswithoutlatest.Count;
 	    // Drops the first entry, matching the carousel.
-	    broadcastGameswithoutlatest = broadcastGameswithoutlatest.GetRange(1, count - 1);
+	    if (count > 0)
+		    broadcastGameswithoutlatest = broadcastGameswithoutlatest.GetRange(1, count - 1);
         
 	    List<BroadcastGameInfo> selectedInfoList = new List<BroadcastGameInfo>();
 	    
-	    // Repeats until three different games are picked, so the list needs at least three
-	    // distinct entries after the cuts or this loop never ends.
-	    while (selectedInfoList.Count < NO_OF_BROADCAST_SMG_PANELS)
+	    // Repeats until three different games are picked, or as many as the drawable
+	    // distinct entries allow: the draw's upper bound is exclusive, so it reaches indices 1 to
+	    // Count - 2 (only 1 when Count is 2).
+	    var panelsToShow = Math.Min(NO_OF_BROADCAST_SMG_PANELS, broadcastGameswithoutlatest.Skip(1).Take(Math.Max(1, broadcastGameswithoutlatest.Count - 2)).Distinct().Count());
+	    while (selectedInfoList.Count < panelsToShow)
 	    {
 		    // Draws from 1 upward, so the first remaining entry is never offered.
 		    var randomIndex = PSUtil.getRandomIntInRange(1, broadcastGameswithoutlatest.Count - 1);
@@ -118,6 +122,9 @@ public class BroadcastStartMoreGamesPopup: PopupScreen
 				broadcastSMGPanel.SetActive(true);
 		    
 	    }
+	    
+	    selectedIndexList.RemoveAll(i => i >= selectedInfoList.Count);
+	    SetPlayGameButtonState();
 	    
 	    
 	    
