@@ -1510,8 +1510,8 @@ public class BubblePopDataManager
             return false;
         }
 
-        if (PspnBubblePopMinDaysToShow[bubbleIndex] > Game.DaysSinceInstall &&
-                    !(PspnBubblePopMinDaysToShow[bubbleIndex] == -1))
+        if (PspnBubblePopMinDaysToShow[bubbleIndex] > Game.DaysSinceInstall ||
+                    PspnBubblePopMinDaysToShow[bubbleIndex] == -1)
         {
             return false;
         }
