@@ -746,9 +746,9 @@ public class ChatScreen : PopupScreen
             UIController.instance.ShowInPlayNotif("", "noInternet");
             return;
         }
-        // A pending prefilled message takes priority over whatever is typed in the field. Only
+        // A pending prefilled message is used only when the field is empty. Only
         // typed text is trimmed.
-        if (!string.IsNullOrEmpty(prefFilledMessageString))
+        if (!string.IsNullOrEmpty(prefFilledMessageString) && string.IsNullOrEmpty(chatInputfield.text))
         {
             chatInputfield.text = prefFilledMessageString;
         }
