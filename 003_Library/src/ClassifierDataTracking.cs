@@ -133,15 +133,15 @@ public static class ClassifierDataTracking
             movesPassed = PSUtil.ConvertStringToIntList(jsonData.GetField("mpass").str, ",");
             movesPlayed = PSUtil.ConvertStringToIntList(jsonData.GetField("mplay").str, ",");
             movesReceived = PSUtil.ConvertStringToIntList(jsonData.GetField("mr").str, ",");
-            // Files that lack this key get an empty list. CheckForDateChange then pads it with
-            // zeros only for the days it rolls, so it can be shorter than the other lists.
+            // Files that lack this key get a list of zeros as long as the other lists, so its
+            // slots stay in line with theirs.
             if (jsonData.HasField("mswap"))
             {
                 movesSwapped = PSUtil.ConvertStringToIntList(jsonData.GetField("mswap").str, ",");
             }
             else
             {
-                movesSwapped = new List<int>();
+                movesSwapped = new List<int>(new int[movesReceived.Count]);
             }
             movesWithSolo = PSUtil.ConvertStringToIntList(jsonData.GetField("mws").str, ",");
             shuffleUsed = PSUtil.ConvertStringToIntList(jsonData.GetField("su").str, ",");
@@ -246,9 +246,13 @@ public static class ClassifierDataTracking
             // holds the day just finished.
             SyncData();
 
-            // The gap is counted in calendar days of the year from DayOfYear, so it always lies
-            // between 0 and 365, and one new zero slot is added per day gap.
+            // The gap is counted in calendar days from DayOfYear, wrapping across a year end, and
+            // one new zero slot is added per day gap.
             int numDaysMissed = Math.Abs(lastSyncDay - today);
+            if (lastSyncDay > today)
+            {
+                numDaysMissed = today + (DateTime.IsLeapYear(DateTime.Now.Year - 1) ? 366 : 365) - lastSyncDay;
+            }
             lastSyncDay = today;
 
             // After seven or more missed days every old slot would be pushed out anyway, so adding
