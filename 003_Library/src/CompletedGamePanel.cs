@@ -34,6 +34,7 @@ public class CompletedGamePanel : BasicMovePanel {
 		panelButton.onClick.RemoveAllListeners();
 		panelButton.onClick.AddListener (() => callback(mObj));
 		// The rematch button is wired only if rematchCallback was assigned before init runs.
+		rematchButton.onClick.RemoveAllListeners();
 		if (rematchCallback != null)
 		{
 			rematchButton.onClick.AddListener(() => rematchCallback(mObj));
@@ -60,6 +61,7 @@ public class CompletedGamePanel : BasicMovePanel {
     {
         // The local player is identified by sync id. Anyone who is not Player1 gets the mirrored
         // wording.
+        rematchButton.gameObject.SetActive(true);
         if (UserWrapper.SyncId == mObj.Player1RefId)
         {
             if (gameStatusValue == -1)
