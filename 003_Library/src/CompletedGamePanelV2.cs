@@ -98,6 +98,8 @@ public class CompletedGamePanelV2 : BasicMovePanel
 
 		// The listener is only added when a rematch callback was set before init, so set
 		// rematchCallback first.
+		rematchButton.onClick.RemoveAllListeners();
+		rematchButton.gameObject.SetActive(true);
 		if (rematchCallback != null)
 		{
 			rematchButton.onClick.AddListener(() => rematchCallback(mObj));
