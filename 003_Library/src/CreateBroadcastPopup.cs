@@ -26,8 +26,8 @@ public class CreateBroadcastPopup : PopupScreen
     }
 
     /// <summary>
-    /// Subscribes on each enable, picking the handler from the current broadcast state; nothing
-    /// here unsubscribes.
+    /// Subscribes on each enable, picking the handler from the current broadcast state; the
+    /// handler unsubscribes itself once run, or on disable when no loading screen follows.
     /// </summary>
     void OnEnable()
     {
@@ -137,12 +137,14 @@ public class CreateBroadcastPopup : PopupScreen
 
 	public void StartBroadcastGame()
 	{
+		BroadcastController.onLoadingComplete -= StartBroadcastGame;
 		BroadcastController.instance.StartBroadcastGame(false);
     }
 
 
     void OpenSelfCreatedBroadcastGame()
     {
+        BroadcastController.onLoadingComplete -= OpenSelfCreatedBroadcastGame;
         GameController.data.HideGameBoard();
         BroadcastController.instance.ContinueBroadcastGame(UIController.instance.GetSelfCreatedBroadcastGame());
     }
@@ -159,6 +161,12 @@ public class CreateBroadcastPopup : PopupScreen
 		GameController.data.ToggleCamera(true);
 
         action = null;
+
+        if (!showLoading)
+        {
+            BroadcastController.onLoadingComplete -= StartBroadcastGame;
+            BroadcastController.onLoadingComplete -= OpenSelfCreatedBroadcastGame;
+        }
 
         Destroy(gameObject);
 	}
