@@ -94,8 +94,8 @@ public class CreateFtueGameAction : GameAction
         mpGame.Player2Info["wl"] += WordListManager.GetWordId("WARS").ToString();
         mpGame.Player1Info["wl"] += WordListManager.GetWordId("WORD").ToString();
         //word info -> wordid, start position, horizontal(0) or vertical (1)
-        int startPos2 = mpGame.gridDim * 4 + 2;
-        int startPos1 = mpGame.gridDim * 2 + 4;
+        int startPos2 = mpGame.gridDim * centerTile + (centerTile - 2);
+        int startPos1 = mpGame.gridDim * (centerTile - 2) + centerTile;
         string wordpos2 = WordListManager.GetWordId("WORD").ToString() + "$" + startPos2.ToString() + "$" + 0;
         string wordpos1 = WordListManager.GetWordId("WARS").ToString() + "$" + startPos1.ToString() + "$" + 1;
         mpGame.Player1Info["wi"] += wordpos2;
