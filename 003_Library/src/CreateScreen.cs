@@ -383,8 +383,8 @@ public class CreateScreen : TweenedScreen
 			return;
 		}
 
-		// Each search adds the handler again; ShowUserNameScreen sets the delegate to null, which
-		// clears every copy at once.
+		// The handler is removed before it is added, so only one copy is subscribed at a time.
+		onsuccessfullUsernameFetch -= ShowUserNameScreen;
 		onsuccessfullUsernameFetch += ShowUserNameScreen;
 		backButton.SetActive(true);
 		Debug.Log("Searched Username is : " + searchedName);
