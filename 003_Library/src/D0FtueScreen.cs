@@ -389,6 +389,7 @@ public class D0FtueScreen : TweenedScreen
         // Removes the looping highlight tween before the button is resized.
         DOTweenAnimation anim = playButton.gameObject.GetComponent<DOTweenAnimation>();
         Destroy(anim);
+        playButton.GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(PlayButtonClicked);
         ExitFromWaitForNextAction();
         SetupTileRackStatus(1, playerScoreText);
         StartCoroutine(PlayButtonAnimation());
