@@ -130,10 +130,11 @@ public class D0ftueAmazing : PopupScreen
     {
         // The callback is wired to both completion and kill, so the screen still closes if the
         // fade is killed.
+        bool outroDone = false;
         screen.DOFade(0, 0.25f).OnComplete(() => {
-            outroCallback();
+            if (!outroDone) { outroDone = true; outroCallback(); }
         }).OnKill(() => {
-            outroCallback();
+            if (!outroDone) { outroDone = true; outroCallback(); }
         });
     }
 
