@@ -59,12 +59,13 @@ public class D0ftueTurnPopup : PopupScreen
 
     public override void OutroAnimation(Action outroCallback)
     {
+        bool outroDone = false;
         screen.DOFade(0, 0.5f).OnComplete(() =>
         {
-            outroCallback();
+            if (!outroDone) { outroDone = true; outroCallback(); }
         }).OnKill(() => 
         {
-            outroCallback();
+            if (!outroDone) { outroDone = true; outroCallback(); }
         });
     }
 
