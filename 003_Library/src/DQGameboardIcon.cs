@@ -34,7 +34,7 @@ public class DQGameboardIcon : MonoBehaviour
         // The pulse is scheduled only when the camera is not zoomed, the gameboard is the top base
         // screen and the experiment flag is 1.
         if (!CameraScale.instance.zoomed && PSScreenManager.IsTopBaseScreenOfType(typeof(GameboardScreen)) && Experiments.QcAnimation == 1) {
-            if (TileCheck()) {
+            if (!TileCheck()) {
                 TriggerQuestCenterAnimation.UpdateDataQuestCenter();
                 // Rechecks the triggers every PspnTileNoInteraction seconds after a 1 s delay;
                 // OnDisable cancels it.
