@@ -52,6 +52,7 @@ public class DailyLoginRewardProgressBar : MonoBehaviour
 
     public void OnEnable()
     {
+        onRefreshDailyLoginProgress -= InitProgress;
         onRefreshDailyLoginProgress += InitProgress;
     }
 
@@ -101,7 +102,7 @@ public class DailyLoginRewardProgressBar : MonoBehaviour
         SetProgressBar(LOGDAY, progressBarAnimation, false);
 
         if (progressBarAnimation) {
-            loginDays.text = LOGIN_DAYS.Replace("{}", (LOGDAY - 1).ToString()).Replace("[]", WEEKLY_CALENDAR_DAYS.ToString());
+            loginDays.text = LOGIN_DAYS.Replace("{}", LOGDAY.ToString()).Replace("[]", WEEKLY_CALENDAR_DAYS.ToString());
             
         } else {
             loginDays.text = LOGIN_DAYS.Replace("{}", LOGDAY.ToString()).Replace("[]", WEEKLY_CALENDAR_DAYS.ToString());
