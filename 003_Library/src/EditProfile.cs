@@ -140,7 +140,7 @@ public class EditProfile : MonoBehaviour
 	{
 		bool result = true;
 		// Only one problem is reported per call: last name and email are checked only when the
-		// first name is unchanged, and email only when the last name passes too.
+		// first name passes, and email only when the last name passes too.
 		if (this.firstName.text != Game.FirstName)
 		{
 			if (this.firstName.text.Trim() == string.Empty)
@@ -158,13 +158,13 @@ public class EditProfile : MonoBehaviour
 				result = false;
 			}
 		}
-		else if (this.lastName.text != Game.LastName && !Util.isNameValid(this.lastName.text))
+		if (result && this.lastName.text != Game.LastName && !Util.isNameValid(this.lastName.text))
 		{
 			UIController.instance.ShowInPlayNotif("", "Invalid name", null, 0, Array.Empty<object>());
 			this.lastName.text = Game.LastName;
 			result = false;
 		}
-		else if (this.email.text != Game.Email && !Util.isEmailValid(this.email.text))
+		else if (result && this.email.text != Game.Email && !Util.isEmailValid(this.email.text))
 		{
 			UIController.instance.ShowInPlayNotif(string.Empty, "Invalid email", null, 0, Array.Empty<object>());
 			this.email.text = Game.Email;
@@ -210,6 +210,7 @@ public class EditProfile : MonoBehaviour
 			this.gender.text = "Gender";
 			this.gender.color = Constants.COLOR_TEXT_WHITE;
 		}
+		this.genderSelected = this.gender.text;
 		this.genderPopup.SetActive(false);
 	}
 
