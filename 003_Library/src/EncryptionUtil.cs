@@ -90,7 +90,7 @@ public class EncryptionUtil : MonoBehaviour
             FirebaseCrashlyticsManager.Log("Decryption Failed, Reason : " + e.Message);
         }
 
-        Debug.Log("Decrypted text :" + originalData);
+        Debug.Log("Decrypted text length :" + (originalData == null ? 0 : originalData.Length));
         return originalData;
     }
 
