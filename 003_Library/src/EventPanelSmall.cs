@@ -39,7 +39,7 @@ public class EventPanelSmall : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Same formatting as the large panel: hours 0–23 and minutes, with less than a minute shown as
+	/// Same formatting as the large panel: total hours and minutes, with less than a minute shown as
 	/// "1m".
 	/// </summary>
 	static string GetTimeLeft(int time)
@@ -48,12 +48,12 @@ public class EventPanelSmall : MonoBehaviour
 
 		System.TimeSpan t = new System.TimeSpan(0, 0, 0, time);
 
-		int hrs = t.Hours;
+		int hrs = (int)t.TotalHours;
 		int mins = t.Minutes;
 
 		if (hrs > 0)
 		{
-			msg.Append(t.Hours);
+			msg.Append(hrs);
 			msg.Append("h");
 			msg.Append(" ");
 		}
