@@ -322,7 +322,7 @@ public class EventScreen : TweenedScreen
             }
         }
         // With no live, completed or upcoming panels, one placeholder with id -1 fills the list.
-        // It is not tagged UIPanel, so RefreshScreen does not remove it.
+        // It is tagged UIPanel, so RefreshScreen removes it.
         if (totalPanelCount == 0)
         {
             upcomingEventsTitle.SetActive(true);
@@ -332,6 +332,7 @@ public class EventScreen : TweenedScreen
             //Fill with dummy values
             instantiatedObj.GetComponent<EventPanelSmall>().Init(-1);
             instantiatedObj.transform.SetAsLastSibling();
+            instantiatedObj.tag = PANEL;
         }
     }
 
