@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -564,8 +565,8 @@ public static class ExperimentWrapper
     }
 
     /// <summary>
-    /// Parses the same format as hardCodedExps. Numbers use the current culture, and a missing
-    /// field or bracket throws.
+    /// Parses the same format as hardCodedExps. Integers use the current culture, probabilities the
+    /// invariant culture, and a missing field or bracket throws.
     /// </summary>
     private static List<JSONObject> DecodeGameExpData(string encoding)
     {
@@ -593,7 +594,7 @@ public static class ExperimentWrapper
             {
                 JSONObject probObj = new JSONObject();
                 probObj.AddField("name", j);
-                probObj.AddField("prob", (float)Convert.ToDouble(probList[j]));
+                probObj.AddField("prob", (float)Convert.ToDouble(probList[j], CultureInfo.InvariantCulture));
                 obj[j] = probObj;
             }
 
