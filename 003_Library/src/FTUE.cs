@@ -168,7 +168,7 @@ public class FTUE : MonoBehaviour
         PlayerPrefs.Save();
 
         ShowFTUE();
-        UIController.instance.HideNonFtueScreen();
+        if (PlayerPrefs.HasKey("FTUE_MID_RESUME")) UIController.instance.HideNonFtueScreen();
     }
 
     /// <summary>
@@ -179,6 +179,7 @@ public class FTUE : MonoBehaviour
     {
         if (!PlayerPrefs.HasKey("FTUE_MID_RESUME")) return false;
         ShowFTUE();
+        if (!PlayerPrefs.HasKey("FTUE_MID_RESUME")) return false;
         UIController.instance.HideNonFtueScreen();
         return true;
     }
@@ -193,6 +194,8 @@ public class FTUE : MonoBehaviour
         {
             ftue = false;
             ftueStarted = false;
+            PlayerPrefs.DeleteKey("FTUE_MID_RESUME");
+            PlayerPrefs.Save();
             return;
         }
         if(Experiments.D0Ftue == 0)
