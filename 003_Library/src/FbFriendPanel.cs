@@ -206,8 +206,9 @@ public class FbFriendPanel : MonoBehaviour
                 this.onlineImage.gameObject.SetActive(true);
             }
             addFriend.gameObject.SetActive(true);
-            // Listeners on addFriend are not cleared here, so calling init again on the same panel
-            // adds another AddFriend handler.
+            // Listeners on addFriend are cleared first, so calling init again on the same panel
+            // keeps a single AddFriend handler.
+            addFriend.onClick.RemoveAllListeners();
             addFriend.onClick.AddListener(() => AddFriend(obj));
             panelButton.onClick.AddListener(() =>
             {
