@@ -105,17 +105,16 @@ public class Message
         public static Message decodeAndConstructMessage(string encodedMessage)
         {
             // Four fields is the plain form. Six means the chat id was "%a%b". Eight means the
-            // sender id also started with '%'. A '%' inside msg shifts every field.
+            // sender id also started with '%'. A '%' inside msg adds fields in the middle, so the
+            // chat id is read from the front, the sender id and ts from the back, msg from the rest.
             string[] fields = encodedMessage.Split('%');
-            Message m;
-            if(fields.Length == 8) {
-                m = new Message("%" + fields[5] + "%" + fields[6], fields[3], System.Convert.ToInt64(fields[7]), "%" + fields[1] + "%" + fields[2]);
-            }
-            else if(fields.Length == 6) {
-                m = new Message(fields[4], fields[3], System.Convert.ToInt64(fields[5]), "%" + fields[1] + "%" + fields[2]);
-            }  else{
-                m = new Message(fields[2], fields[1], System.Convert.ToInt64(fields[3]), fields[0]);
-            }
+            int n = fields.Length;
+            int chatCount = (n >= 6 && fields[0] == "") ? 3 : 1;
+            int refCount = (n - chatCount >= 5 && fields[n - 4] == "") ? 3 : 1;
+            string chat = string.Join("%", fields, 0, chatCount);
+            string refid = string.Join("%", fields, n - 1 - refCount, refCount);
+            string text = string.Join("%", fields, chatCount, n - 1 - refCount - chatCount);
+            Message m = new Message(refid, text, System.Convert.ToInt64(fields[n - 1]), chat);
             return m;
         }
 }
