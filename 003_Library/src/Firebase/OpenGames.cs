@@ -12,6 +12,7 @@ using UnityEngine;
 		private int state = 0;
 		public string refId = null;
 		public long lastGameUpdateFetched = 0;
+		private Query childQuery = null;
 
 		public OpenGames ()
 		{
@@ -135,7 +136,10 @@ using UnityEngine;
 			FirebaseDB.getDBRef ().Child ("mpgames_st2").Child (User.RefId).Child (game.GameId).RemoveValueAsync ();
 			// UpdateOpponentData stores the game again through UpdateLastPLayedForGame. The local
 			// entry must therefore be removed after it, or it would stay in the list.
-			UpdateOpponentData (game);
+			string removeOppRefId = game.GetOpponentRefId ();
+			if (removeOppRefId != "na" && removeOppRefId != "fna") {
+				UpdateOpponentData (game);
+			}
 			openGamesDictionary.Remove (game.GameId);
 		}
 
@@ -170,6 +174,11 @@ using UnityEngine;
 			if (refId != null) {
 				FirebaseDatabase.DefaultInstance.GetReference ("mpgames_st2/" + refId).ValueChanged -= HandleValueChanged;
 			}
+			if (childQuery != null) {
+				childQuery.ChildChanged -= HandleChildChanged;
+				childQuery.ChildAdded -= HandleChildChanged;
+				childQuery = null;
+			}
 			refId = User.RefId;
 			if (refId != "") {
 				
@@ -177,15 +186,13 @@ using UnityEngine;
 				// delivered. For example, with lastGameUpdateFetched = 5000 the query starts at
 				// 5001, so the entry stamped 5000 is not delivered again. The bound is fixed when
 				// the listener is attached.
-				FirebaseDatabase.DefaultInstance.GetReference ("mpgames_st2/" + refId)
-							.OrderByChild ("st").StartAt(lastGameUpdateFetched + 1)
-							.ChildChanged += HandleChildChanged;
+				childQuery = FirebaseDatabase.DefaultInstance.GetReference ("mpgames_st2/" + refId)
+							.OrderByChild ("st").StartAt(lastGameUpdateFetched + 1);
+				childQuery.ChildChanged += HandleChildChanged;
 				
 				// Added and changed entries go to the same handler, so a new entry and an updated
 				// one are treated alike.
-				FirebaseDatabase.DefaultInstance.GetReference ("mpgames_st2/" + refId)
-							.OrderByChild ("st").StartAt(lastGameUpdateFetched + 1)
-							.ChildAdded += HandleChildChanged; 
+				childQuery.ChildAdded += HandleChildChanged; 
 			}
 		}
 
