@@ -415,9 +415,9 @@ public class FirebaseNotificationInitializer : MonoBehaviour
                 }
             }
 
-            // showInGameNotif is a field, not a local. After one move from a broadcast bot,
-            // nothing here sets it back to true, so move alerts stay off for every later game
-            // while this object lives.
+            // showInGameNotif is a field, not a local. It is set back to true for each move and
+            // turned off only when this move comes from a broadcast bot.
+            showInGameNotif = true;
             if (FriendsDataManager.TypeOfFriend(mp.GetOpponentRefId()) == "broadcast_bot")
             {
                 showInGameNotif = false;
@@ -633,7 +633,7 @@ public class FirebaseNotificationInitializer : MonoBehaviour
 
                 if (kv[0] != "na")
                 {
-                    invitableGamesToUpdate.Add(kv[1], kv[0]);
+                    invitableGamesToUpdate[kv[1]] = kv[0];
                 }
 
                 if (kv[1] == "na")
@@ -650,7 +650,7 @@ public class FirebaseNotificationInitializer : MonoBehaviour
                     UIController.instance.mlGameList.Remove(mpGame);
                     UIController.tmList.Remove(mpGame);
 
-                    if (GameController.data != null)
+                    if (GameController.data != null && mpGame != null)
                     {
                         // Home panels are removed only when GameController.data exists.
                         if (MpGameList.instance.HomePanelMap.ContainsKey(mpGame.GameId))
@@ -664,7 +664,10 @@ public class FirebaseNotificationInitializer : MonoBehaviour
 
                     OpenGames time = OpenGames.getOpenGames();
 
-                    time.removeOldInvitableGame(mpGame);
+                    if (mpGame != null)
+                    {
+                        time.removeOldInvitableGame(mpGame);
+                    }
                 }
                 else
                 {
