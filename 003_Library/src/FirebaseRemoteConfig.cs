@@ -108,9 +108,9 @@ public class FirebaseRemoteConfig
         {
             oldValues.Add(key,Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance.GetValue(key).StringValue);
         }
-        // ActivateAsync is not awaited, so the values read below may still be the pre-activation
-        // ones, and a change can go unreported on this pass.
-        Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance.ActivateAsync();
+        // The values below are read once ActivateAsync has completed, so they are the activated
+        // ones.
+        Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance.ActivateAsync().ContinueWithOnMainThread(activateTask => {
 
         allKeys=Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance.Keys;
         foreach( string key in allKeys)
@@ -153,5 +153,6 @@ public class FirebaseRemoteConfig
                 }
             }
         }
+        });
     }
 }
