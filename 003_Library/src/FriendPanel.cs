@@ -266,7 +266,8 @@ public class FriendPanel : MonoBehaviour
 
             addFriend.gameObject.SetActive(true);
             // addFriend is used without a null check here, unlike earlier in this method, so
-            // Suggested rows need that button assigned; its old listeners are not cleared here.
+            // Suggested rows need that button assigned; its old listeners are cleared before binding.
+            addFriend.onClick.RemoveAllListeners();
             addFriend.onClick.AddListener(() => AddFriend(obj));
             panelButton.onClick.AddListener(() => CreateNewGameWithFacebookFriend(obj, fromPopup, "suggested", trackF, type));
             playButton.onClick.AddListener(() => CreateNewGameWithFacebookFriend(obj, fromPopup, "suggested", trackF, type));
