@@ -483,12 +483,13 @@ public static class Friends
 
 			if (psFriendSting != "") {
 				// The server list looks like "name,refId,fbId;name,refId,fbId". Entries with fewer
-				// than three comma-separated parts are skipped. Entries are appended to psFriends,
-				// which is not cleared first.
+				// than three comma-separated parts are skipped. psFriends is cleared first, then
+				// the entries are appended to it.
 				string[] friend_list = psFriendSting.Split (';');
                 string[] details;
 				Friend2 f;
 
+				psFriends.Clear();
 				foreach (string friend in friend_list) {
 					details = friend.Split(',');
 					if(details.Length > 2)
@@ -533,9 +534,9 @@ public static class Friends
 			JSONObject resp = j.GetField("d");
 			string data2 = resp.GetField("data").str;
 
-			// The data is only used when it contains a comma, so a reply with a single ref id
+			// The data is only used when it is not empty, so an empty reply
 			// leaves the current suggestions in place.
-			if(data2.IndexOf(",") != -1)
+			if(!string.IsNullOrEmpty(data2))
 			{				
 				string[] rids = data2.Split(',');
                 HashSet<string> ridMap = new HashSet<string>();
@@ -559,7 +560,7 @@ public static class Friends
             JSONObject resp = j.GetField("d");
             string data2 = resp.GetField("data").str;
 
-            if(data2.IndexOf(",") != -1)
+            if(!string.IsNullOrEmpty(data2))
             {               
                 string[] mut_friends = data2.Split(',');
                 string[] details;
