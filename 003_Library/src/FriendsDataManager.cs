@@ -353,6 +353,10 @@ public class FriendsDataManager
         lastSyncMutual = 0;
         lastPlayingFriend = 0;
         localLoadInProgress = false;
+        psFriendsPlayerInfoMap.Clear();
+        psFriendRefIdMap = null;
+        isTokenRefreshed = false;
+        friendsSyncInProgess = false;
     }
 
     public enum FriendsSortingBy { DefaultSorting, SortingByGameCount }
@@ -652,9 +656,10 @@ public class FriendsDataManager
                         if (!psFriendsPlayerInfoMap.ContainsKey(refId)) {
                             psFriendsPlayerInfoMap.Add(refId, info);
                         }
-                        // Appends without clearing or a duplicate check, so repeated syncs add
-                        // repeat refids to psFriends.
-                        psFriends.Add(fields[1]);
+                        // Appends without clearing; a refid already in psFriends is not added again.
+                        if (!psFriends.Contains(fields[1])) {
+                            psFriends.Add(fields[1]);
+                        }
                         RemoveFromSuggestedFriends(fields[1]);
                     }
                 }
