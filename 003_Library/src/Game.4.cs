@@ -27,10 +27,9 @@ public static partial class Game {
         //syncAhead means this is a push data not pull
         bool syncAhead = Convert.ToBoolean(gameData.GetField("syncAhead").str);
 
-        // The "game" field arrives as an escaped JSON string, so backslashes are stripped and the
-        // text is parsed again. This also removes any backslash that belongs inside a string
-        // value.
-        string gameDataStr = game.str.Replace("\\", "");
+        // The "game" field arrives as an escaped JSON string, so one level of escaping is removed
+        // and the text is parsed again. Escapes that belong inside a string value are kept.
+        string gameDataStr = UnescapeOnce(game.str);
         game = new JSONObject(gameDataStr);
 
         // Rejects replies for an older sync id, so a late response cannot overwrite state that
@@ -619,7 +618,7 @@ public static partial class Game {
             gameData = jsonData.GetField("d");
             JSONObject game = gameData.GetField("game");
             bool syncAhead = Convert.ToBoolean(gameData.GetField("syncAhead").str);
-            string gameDataStr = game.str.Replace("\\", "");
+            string gameDataStr = UnescapeOnce(game.str);
             game = new JSONObject(gameDataStr);
 
             string old_syncid = game.GetField("refid").str;
@@ -727,6 +726,24 @@ public static partial class Game {
             TimeManager.RaiseOnServerTimeFetched();
         }
 
+    }
+
+    private static string UnescapeOnce(string s) {
+        System.Text.StringBuilder sb = new System.Text.StringBuilder(s.Length);
+        for (int i = 0; i < s.Length; i++) {
+            char c = s[i];
+            if (c == '\\' && i + 1 < s.Length) {
+                char n = s[++i];
+                if (n == 'u') {
+                    sb.Append('\\');
+                }
+                sb.Append(n);
+            }
+            else {
+                sb.Append(c);
+            }
+        }
+        return sb.ToString();
     }
 
    /// <summary>
