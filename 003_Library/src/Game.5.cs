@@ -1043,12 +1043,12 @@ public static partial class Game
     }
 
     /// <summary>
-    /// Divides the V2 per-day score total by the moves from the week-string history. The two
-    /// sources can cover different periods.
+    /// Divides the V2 per-day score total by the V2 per-day move total, so both cover the same
+    /// period.
     /// </summary>
     public static int GetPreviousWeekAverageWordScore()
     {
-        int weekMoves = GetPreviousWeekMovesPlayed();
+        int weekMoves = GetPreviousWeekMovesPlayedV2();
         int weekScores = GetPreviousWeekMoveScores();
         return ( weekMoves == 0 ? 0 : weekScores / weekMoves);
     }
