@@ -149,15 +149,16 @@ public class GameActionSequence : MonoBehaviour
                     }
                 }
 
+                GameAction current = seq[0];
                 seq[0].StartGameAction(isSubSequence);
                 // StartCoroutine runs the enumerator up to its first yield straight away. With the
                 // base enumerator, a blocking action has then already completed and been removed,
                 // so seq[0] below may be the next action or the list may be empty.
                 StartCoroutine(seq[0].GameActionLogicEnumerator());
 
-                // Advance at once for a non-blocking action. The Count check covers a blocking
-                // action that synchronously emptied the queue.
-                if (seq.Count == 0 || !seq[0].blocking)
+                // Advance at once for a non-blocking action. A blocking action that finished
+                // synchronously has already advanced the queue through its own completion event.
+                if (!current.blocking)
                 {
                     if(!isSubSequence)
                     {
