@@ -97,6 +97,7 @@ public class GameBoardHUD : MonoBehaviour {
 	}
 
 	public void updateName(string name){
+		userName = name;
 		p1NameText.text = userName;
 	}
 
