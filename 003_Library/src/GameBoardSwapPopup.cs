@@ -43,7 +43,7 @@ public class GameBoardSwapPopup : MonoBehaviour
             return;
         }
         // A super swap used on the current turn hides the super swap option.
-        if (Game.PowerupSuperSwapCount >= 0 && (GameController.currentGame.powerupSuperSwapTurn != GameController.currentGame.TurnCount))
+        if (Game.PowerupSuperSwapCount > 0 && (GameController.currentGame.powerupSuperSwapTurn != GameController.currentGame.TurnCount))
         {
             swapText.SetActive(false);
             superSwapText.SetActive(true);
