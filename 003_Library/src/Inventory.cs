@@ -86,8 +86,11 @@ public static class Inventory {
 		// sync.
 		if (status && action == ACTION_UPDATE_INVENTORY){
 			JSONObject incomingDataObj = dataObj.GetField("d");
+			HashSet<int> localThemes = new HashSet<int>(themes);
 			ConsumeServerJson(incomingDataObj);
-			dirtyBit = false;
+			localThemes.ExceptWith(themes);
+			themes.UnionWith(localThemes);
+			dirtyBit = localThemes.Count > 0;
 		}
 		else if (action == ACTION_GET_INVENTORY)
 		{
@@ -116,8 +119,8 @@ public static class Inventory {
 		
 		
 		if (inventoryJSON.HasField("thm")){
-			// The server list replaces the local one, so themes added before the reply are
-			// dropped.
+			// The server list replaces the local one; after an update, ResponseHandler adds
+			// back the themes that were added while the request was on its way.
 			themes = PSUtil.ConvertStringToIntHashset(inventoryJSON.GetField("thm").str, DELIMETER);
 		}
 	}
