@@ -381,7 +381,7 @@ public class IosIDFAV2
     private static IosIDFAV2Data _gameData;
     /// <summary>
     /// Loads the saved state lazily from Game.IosIdfaV2Data, at most once per instance. A freshly
-    /// created instance is returned before that load runs, so the parse happens on the next read.
+    /// created instance is loaded before it is returned.
     /// </summary>
     public static IosIDFAV2Data GameData
     {
@@ -391,7 +391,7 @@ public class IosIDFAV2
             if (val == null)
             {
                 _gameData = new IosIDFAV2Data();
-                return _gameData;
+                val = _gameData;
             }
 
             if (!val.Loaded)
