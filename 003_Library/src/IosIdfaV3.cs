@@ -256,7 +256,7 @@ public class IosIdfaV3
     {
         get
         {
-            if (_gameData == null) return _gameData = new IosIdfaV3Data();
+            if (_gameData == null) _gameData = new IosIdfaV3Data();
             if (_gameData.Loaded == false)
             {
                 _gameData.LoadFromString(Game.IosIdfaV3Data);
@@ -457,8 +457,8 @@ public class IosIdfaV3
                 if (IosIDFAV2.AttStatusSupported == false) return false;
 
                 var currentIosVersion = Regex.Replace(SystemInfo.operatingSystem,
-                    "(.*?)([\\d.])*([\\d]+)\\s*(.*?)",
-                    "$1$3");
+                    "^\\D*(\\d+(\\.\\d+)?).*$",
+                    "$1");
 
                 if (double.TryParse(currentIosVersion, out var ss) == false)
                 {
