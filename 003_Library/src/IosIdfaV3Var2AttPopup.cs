@@ -98,9 +98,9 @@ public class IosIdfaV3Var2AttPopup : PopupScreen
         // Tracked before the parameter is read, so the view always uses variant "1".
         Track.TrackCounter("dialog", "", _trackC, "att_track_native", "view");
         bool ipad = Util.IsDeviceIPad();
-        // Both device layouts are turned off, whatever the device reports.
-        ipadGo.SetActive(false);
-        iphoneGo.SetActive(false);
+        // Only the layout matching the reported device is shown.
+        ipadGo.SetActive(ipad);
+        iphoneGo.SetActive(!ipad);
 
         if (parameters.Length > 0)
         {
