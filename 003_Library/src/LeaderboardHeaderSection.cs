@@ -62,8 +62,10 @@ public class LeaderboardHeaderSection : MonoBehaviour {
             timerTextPrefix.text = "Leaderboard starts in:";
             leaderboardStartsTimer.gameObject.SetActive(true);
             leaderboardStartsTimer.finalTime = LeaderboardDataManager.GetNextLeaderboardStartTime();
-            // These handlers are added on every Init and never removed here, so repeated screen
-            // initialisation stacks them on the same timer.
+            // These handlers are removed before being added on every Init, so repeated screen
+            // initialisation keeps a single copy of each on the timer.
+            leaderboardStartsTimer.OnTimerEnd -= CheckAndSetCurrentLeaderboard;
+            leaderboardStartsTimer.OnTimerEnd -= LeaderboardScreen.OnPostShowCall;
             leaderboardStartsTimer.OnTimerEnd += CheckAndSetCurrentLeaderboard;
             // Once the start time passes, the current leaderboard is re-resolved first, then the
             // screen's post-show logic runs again.
