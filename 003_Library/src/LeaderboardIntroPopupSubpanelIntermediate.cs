@@ -78,10 +78,12 @@ public class LeaderboardIntroPopupSubpanelIntermediate : LeaderboardIntroPopupSu
             }
         }
         
-        // The booster delegates here are subscribed on every Init call and removed only in
-        // OnDestroy.
+        // The booster delegates here are re-subscribed on every Init call, held once each, and
+        // removed in OnDestroy.
         boosterButton.InitButton(animLayer, "");
+        boosterButton.OnClickedFireTrackings -= FireBoosterButtonClickedTrackings;
         boosterButton.OnClickedFireTrackings += FireBoosterButtonClickedTrackings;
+        BoosterButton.onBoosterButtonClicked -= OnBoosterButtonClicked;
         BoosterButton.onBoosterButtonClicked += OnBoosterButtonClicked;
 
         _continueBtnAnchorPos = continueButton.anchoredPosition;
@@ -89,7 +91,9 @@ public class LeaderboardIntroPopupSubpanelIntermediate : LeaderboardIntroPopupSu
         CheckAndShowBoosterDetails();
         ShowLbPlayers();
         
+        BerserkModeTimer.OnBerserkModeStarted -= ReinitializeBerserkObjects;
         BerserkModeTimer.OnBerserkModeStarted += ReinitializeBerserkObjects;
+        BerserkModeTimer.OnBerserkModeOver -= ReinitializeBerserkObjects;
         BerserkModeTimer.OnBerserkModeOver += ReinitializeBerserkObjects;
 
         if (_isShowingRankAnimation) {
