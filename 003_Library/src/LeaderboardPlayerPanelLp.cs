@@ -406,9 +406,10 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
 
     private void SetClaimButton()
     {
-        // CurrentLeaderboard is read without a null check here, unlike in the reward block.
+        // CurrentLeaderboard is null-checked here, as in the reward block.
         if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT && lbPlayerModel.rank != LB_PLAYER_RANK.JACK 
             && lbPlayerModel.coinReward > 0 && !Game.LeaderboardRewardClaimed
+            && LeaderboardDataManager.CurrentLeaderboard != null
             && LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE && lbPlayerModel.refId == UserWrapper.RefId
             && !isStickyPanel && !string.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
         {
@@ -431,6 +432,7 @@ public class LeaderboardPlayerPanelLp : MonoBehaviour
     private void SetLockIcon()
     {
         if (lbPlayerModel.tabState == LeaderboardScreen.TAB_STATE.CURRENT && 
+            LeaderboardDataManager.CurrentLeaderboard != null &&
             LeaderboardDataManager.CurrentLeaderboard.State == LEADERBOARD_STATE.INACTIVE &&
             !string.IsNullOrEmpty(Game.LeaderboardCurrentBucketId))
         {
