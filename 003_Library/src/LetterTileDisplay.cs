@@ -35,8 +35,8 @@ public class LetterTileDisplay : MonoBehaviour
                     bubbleScore.SetActive(true);
                     if (fromMovePanel)
                     {
-                        // Once reparented to the last tile, the bubble is destroyed with that
-                        // tile.
+                        // Reparented to the last tile; CheckAndDestroyTiles moves it back before
+                        // that tile is destroyed.
                         bubbleScore.transform.SetParent(tile.transform);
                         bubbleScore.transform.localScale = Constants.VECTOR3_ONE * 1.2f;
                         RectTransform bubbleRect = bubbleScore.GetComponent<RectTransform>();
@@ -63,6 +63,10 @@ public class LetterTileDisplay : MonoBehaviour
     {
         if (tiles.Count > 0)
         {
+            if (bubbleScore.transform.parent != transform)
+            {
+                bubbleScore.transform.SetParent(transform);
+            }
             for (int i = 0; i < tiles.Count; i++)
             {
                 Destroy(tiles[i]);
