@@ -203,6 +203,11 @@ public class LevelProgressionManager
                 catch (Exception e)
                 {
                     Debug.LogError("Error initializing Level Progression " + e.Message);
+                    if (_instance != null && _instance._managerData != null)
+                    {
+                        _instance._managerData.LevelProgressionRuntime = new LevelProgressionRuntimeData();
+                        SetXpsForProgressionDataMap();
+                    }
                 }
             }
 
