@@ -317,8 +317,9 @@ public class LevelUpScreen : PopupScreen
         StartCoroutine(PlayScoreAnim(Economy.TotalCash - levelConfig.RewardQty, Economy.TotalCash));
         yield return new WaitForSeconds(1);
 
-        // Assumes GameController.data is non-null, unlike PostShow.
-        GameController.data.UpdateCoins();
+        // GameController.data may be null outside a game session, as in PostShow.
+        if (GameController.data != null)
+            GameController.data.UpdateCoins();
         coinsCounterObj.gameObject.SetActive(false);
         yield return new WaitForSeconds(0.5f);
         Util.EnableUserInputs(true);
