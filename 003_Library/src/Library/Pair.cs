@@ -60,7 +60,7 @@ namespace Library
             }
             else if (yVal == pair2.getYVal())
             {
-                if (xVal == pair2.getYVal())
+                if (xVal > pair2.getXVal())
                 {
                     returnEnum = LibraryConstants.DIRECTION_WEST;
                 }
