@@ -699,7 +699,7 @@ public class LoadImage : MonoBehaviour
                             if (playerImage.gameObject.activeSelf)
                             {
                                 playerImage.sprite = Sprite.Create(newTex, new Rect(0, 0, newTex.width, newTex.height), new Vector2(0.5f, 0.5f));
-                                spriteMap[tempId] = playerImage.sprite;
+                                spriteMap[tempId.Equals("na") ? tempId + "_" + name : tempId] = playerImage.sprite;
                                 playerImage.sprite.name = name + ":" + refId;
                             }
                         }
