@@ -147,6 +147,7 @@ public class LocalNotifHandler : MonoBehaviour
             }
             var localString = PSUtil.ConvertStringListToString(mlBotGame, "[*]");
             Util.WriteTextToFile(FILE_BOT_GAME_START, localString);
+            gamesCreatedInSession = 0;
 
             //10 mp bot game requests
             for (int i = 0; i < MAX_BOT_GAME_REQUEST_COUNT; i++)
@@ -345,9 +346,11 @@ public class LocalNotifHandler : MonoBehaviour
 		}
 		catch(Exception e)
 		{
-			// After a failed load the list is never left null. gameRequestCode may still be null.
+			// After a failed load neither the list nor gameRequestCode is left null.
 			if(localNotifInfo==null)
 				localNotifInfo=new List<KeyValuePair<string, string>>();
+			if(gameRequestCode==null)
+				gameRequestCode=new Dictionary<string, string>();
                 Debug.LogError("Exception is:" + e.Message);
 		}
 
@@ -1334,7 +1337,7 @@ public class LocalNotifHandler : MonoBehaviour
 
             List<string> tempList = PSUtil.ConvertStringToStringList(botLocalGameString, "[*]");
             // Entries in autoStart.dat are taken by position. gamesCreatedInSession skips the
-            // games already created earlier in this session. For example, with 2 created before
+            // games already created since the file was last written. For example, with 2 created before
             // and 3 new reported by the native side, entries 2, 3 and 4 are loaded. This relies on
             // the file keeping the same order as the MPGAME_ requests written in ExportNotifInfo.
             for (int i = gamesCreatedInSession; i < noOfNewGames; i++)
