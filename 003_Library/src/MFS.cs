@@ -203,5 +203,6 @@ public class MFS : MonoBehaviour
             shownFriendList.Remove(obj);
             Destroy(obj.Value);
         }
+        checkedFriendList.Clear();
     }
 }
