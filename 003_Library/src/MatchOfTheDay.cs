@@ -100,6 +100,7 @@ public class MatchOfTheDay
         }
         else
         {
+            motd = null;
             int length2 = 0;
             List<ProfileData> fbFriendProfiles = new List<ProfileData>();
 
@@ -303,6 +304,8 @@ public class MatchOfTheDay
             // entry for them is replaced.
             if (refid == motd.refId && !PSUtil.passesBasicSyncChecks(timeDiff, MAX_MOTD_DAYS * MAX_MOTD_INTERVAL * 2))
             {
+                motdLastSync = PSUtil.GetCurrentTimestamp();
+                Game.dirtyBit = true;
                 return;
             }
             else if (refid == motd.refId)
