@@ -79,7 +79,11 @@ public class Message
         dict.Add("msg", msg);
         dict.Add("ts", ts);
 
-        return JsonUtility.ToJson(dict); 
+        JSONObject jsonObject = new JSONObject();
+        jsonObject.AddField("uid", refId);
+        jsonObject.AddField("msg", msg);
+        jsonObject.AddField("ts", ts);
+        return jsonObject.Print(false);
 
     }
 
@@ -113,14 +117,14 @@ public class Message
 
     public static Message DecodeData(string data)
     {
-        // Expects "uid;msg;ts". A ';' inside the text shifts the fields, and fewer than three
+        // Expects "uid;msg;ts". A ';' inside the text stays in the text, and fewer than three
         // parts throws.
         string[] substrings = data.Split(';');
         string uid = substrings[0];
-        string msg = substrings[1];
+        string msg = string.Join(";", substrings, 1, substrings.Length - 2);
         long ts = 0;
         // An unparsable timestamp leaves ts at 0 rather than throwing.
-        long.TryParse(substrings[2], out ts);
+        long.TryParse(substrings[Math.Max(2, substrings.Length - 1)], out ts);
 
         Message message = new Message(uid, msg, ts);
         return message;
@@ -178,7 +182,7 @@ public class Message
         }
         else if (values.Length >= 4)
         {
-            message = new Message(values[2], values[1], Convert.ToInt64(values[3]), values[0]);
+            message = new Message(values[values.Length - 2], string.Join("%", values, 1, values.Length - 3), Convert.ToInt64(values[values.Length - 1]), values[0]);
         }
         else if (values.Length >= 3)
         {
