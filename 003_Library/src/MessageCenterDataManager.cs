@@ -556,7 +556,7 @@ public class MessageCenterDataManager
                     MessageCenterToken request = new MessageCenterToken(requestJson, serverJson);
 
                     /* Add new Message Center Request. Also schedule local notification to show persistent dot. */
-                    if (!tokenIdsSet.Contains(request.TokenId))
+                    if (!tokenIdsSet.Contains(request.TokenId) && !request.Used && !request.IsExpired())
                     {
                         AddToTokensList(request);
                         //if a token is received
@@ -568,8 +568,8 @@ public class MessageCenterDataManager
                         }
                     }
                 }
-                // Tokens the server marks as used or expired are added above, then removed here in
-                // the same pass.
+                // Tokens the server marks as used or expired are skipped above; stored tokens that
+                // have since expired or been used are removed here.
                 UpdateTokensList();
 
                 /* Update the last fetched time */
