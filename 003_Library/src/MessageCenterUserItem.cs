@@ -168,9 +168,9 @@ public class MessageCenterUserItem : MonoBehaviour
         if (UIController.instance.CheckForInternet())
         {
             // Both buttons are turned off first so a second tap during the shrink cannot run the
-            // action twice. Line 937 has no null check, while line 940 does.
+            // action twice. The action button is optional, so it is null-checked.
             panelAction.enabled = false;
-            action.enabled = false;
+            if (action != null) action.enabled = false;
 
             MessageCenter.instance.OnChildRemoved(this);
             if (action != null)
