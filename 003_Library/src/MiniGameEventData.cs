@@ -193,14 +193,28 @@ public class MiniGameEventData
         // Only the bots still missing are drawn at random below.
         botCount -= botHashSet.Count;
 
+        HashSet<string> availableBots = new HashSet<string>();
+        for (int id = 0; id < TOTAL_BOT_PAIRS; id++)
+        {
+            string candidate = Constants.GET_BOT_INFO(id)[BOT_INFO_REFID_KEY];
+            if (!Game.BlockUserSurfacing(candidate) && !botHashSet.Contains(candidate))
+            {
+                availableBots.Add(candidate);
+            }
+        }
+        if (botCount > availableBots.Count)
+        {
+            botCount = availableBots.Count;
+        }
+
         for(int i=0;i<botCount;i++)
         {
             // The range is taken as exclusive of TOTAL_BOT_PAIRS, matching the +1 used for an
             // inclusive bound further down.
             int botId = PSUtil.getRandomIntInRange(0, TOTAL_BOT_PAIRS);
             Dictionary<string, string> botInfo = Constants.GET_BOT_INFO(botId);
-            // This loops until a distinct, unblocked bot is found. If botCount is larger than the
-            // number of bots that are available, it never ends.
+            // This loops until a distinct, unblocked bot is found. botCount is capped above at the
+            // number of bots that are available, so one always exists.
             while (Game.BlockUserSurfacing(botInfo[BOT_INFO_REFID_KEY]) || botHashSet.Contains(botInfo[BOT_INFO_REFID_KEY])) // We regenerate the bot ensuring that same bot is not used twice.
             {
                 botId = PSUtil.getRandomIntInRange(0, TOTAL_BOT_PAIRS);
