@@ -252,9 +252,10 @@ public class MultipleLoginsPopup : TweenedScreen
         }
         else
         {
-            // Throws if the server data has not arrived yet, because cachedServerData is still
-            // null.
-            LoadImage.instance.LoadLocalImage(confirmProfilePic, confirmNameLetter, newSyncCache, cachedServerData.Fbid, cachedServerData.Name, "", null, true, 0, null, cachedServerData.ProfilePicId, false);
+            // The server picture is skipped if the server data has not arrived yet, because
+            // cachedServerData is still null.
+            if (cachedServerData != null)
+                LoadImage.instance.LoadLocalImage(confirmProfilePic, confirmNameLetter, newSyncCache, cachedServerData.Fbid, cachedServerData.Name, "", null, true, 0, null, cachedServerData.ProfilePicId, false);
             confirmYes.onClick.AddListener(ConfirmChooseServer);
         }
     }
