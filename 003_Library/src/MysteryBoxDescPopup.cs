@@ -137,11 +137,11 @@ public class MysteryBoxDescPopup : PopupScreen
     //</param>
     public void init(int popupType = -1, string track_g = "")
     {
-        // This advances the design rotation, so the label below reads the index stored for the
-        // next show. Example: stored 0 shows design 0, stores 1, and the label becomes "pop_2".
-        UpdatePopupType();
-
+        // The label is read before the design rotation advances, so it names the design shown.
+        // Example: stored 0 gives "pop_1", shows design 0 and stores 1.
         popuptype = "pop_" + (PlayerPrefs.GetInt("INVITE_FLOW_POPUP_TYPE") + 1).ToString();
+
+        UpdatePopupType();
 
         popuptypeID = popupType;
 
@@ -167,7 +167,7 @@ public class MysteryBoxDescPopup : PopupScreen
             });
         }
 
-        popuptypeID = popupType = POPUP_TYPE_AUTO_TRIGGER_POPUP;
+        popuptypeID = popupType;
 
         switch (popupType)
         {
@@ -188,8 +188,6 @@ public class MysteryBoxDescPopup : PopupScreen
                 break;
 
             case POPUP_TYPE_AUTO_TRIGGER_POPUP:
-
-                UpdatePopupType();
 
                 break;
 
