@@ -114,9 +114,9 @@ public class NativeCallbackManager : MonoBehaviour
     {
         try
         {
-            // Before Start has run, each call begins a new pending list, and its entries wait for
+            // Before Start has run, the first call creates the pending list, and its entries wait for
             // PendingActionsExecutor.
-            if (!_isInitialized)
+            if (!_isInitialized && pendingActions == null)
             {
                 pendingActions = new List<string>();
             }
@@ -222,7 +222,7 @@ public class NativeCallbackManager : MonoBehaviour
         Boolean gdprConsent;
         // If TryParse fails, gdprConsent is left false.
         Boolean.TryParse(parts[0], out gdprConsent);
-        var piplName = parts[1];
+        var piplName = parts.Length > 1 ? parts[1] : string.Empty;
         
         GameEvents.RaiseOnUserConsentUpdated(gdprConsent, piplName);
     }
