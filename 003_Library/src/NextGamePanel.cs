@@ -43,6 +43,7 @@ public class NextGamePanel : PopupScreen
     bool canShowDqInNextGamePanel = false;
     public PanelState panelState = PanelState.CLOSE;
     private bool _outroAnimationCalled;
+    private GameObject soloYourMovePanelInstance;
 
     #region Content References
     [Header("Content References")]
@@ -149,6 +150,7 @@ public class NextGamePanel : PopupScreen
 
     private void OnEnable()
     {
+        _outroAnimationCalled = false;
         canShowDqInNextGamePanel = DailyQuestsManager.CanShowDqInNextGamePanel();
         // On the first turn of the D0 first-time flow, daily quests are held back even if the
         // manager allows them.
@@ -363,9 +365,15 @@ public class NextGamePanel : PopupScreen
             }
         }
 
+        if (soloYourMovePanelInstance != null)
+        {
+            Destroy(soloYourMovePanelInstance);
+            soloYourMovePanelInstance = null;
+        }
         if(SoloPlayManager.IsSoloPlaySeriesEnabled && SoloPlayManager.ShowNextGameSection)
         {
             var soloYourMovePanelGo = Instantiate(SoloPlayPanelPrefab, list.transform);
+            soloYourMovePanelInstance = soloYourMovePanelGo;
             soloYourMovePanelGo.transform.localScale = Constants.VECTOR3_ONE;
             soloYourMovePanelGo.transform.SetAsLastSibling();
             SoloPlayYourMovePanel soloYourMovePanel = soloYourMovePanelGo.GetComponent<SoloPlayYourMovePanel>();
@@ -471,6 +479,7 @@ public class NextGamePanel : PopupScreen
         else
         {
             miniGameCard.SetActive(false);
+            bestMatchButton.gameObject.SetActive(true);
         }
     }
     
@@ -519,6 +528,7 @@ public class NextGamePanel : PopupScreen
         // Picks again only when there is no pick yet or a game with that player is already open.
         if (bestMatchObj.refId == "" || (bestMatchObj.refId != "" && UIController.instance.openGameRidMap.Contains(bestMatchObj.refId)))
         {
+            bestMatchObj.isOnline = false;
             bool flag = false;
             ProfileData profileData = null;
             if (UIController.instance.randomPlayersFromServer.list.Count > 0)
