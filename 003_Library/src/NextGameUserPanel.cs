@@ -82,6 +82,12 @@ public class NextGameUserPanel : MonoBehaviour
 		expirySoon.SetActive(false);
 		broadcastIcon.SetActive(false);
 		time.gameObject.SetActive(true);
+		passSwapText.gameObject.SetActive(true);
+		motdText1.gameObject.SetActive(false);
+		motdText2.gameObject.SetActive(false);
+		acceptDeclineSection.SetActive(false);
+		matchRequestRibbon.SetActive(false);
+		letterTileDisplay.gameObject.SetActive(true);
 		
 		if (mpGame != null)
 		{
