@@ -594,7 +594,7 @@ public class NotifPanel : MonoBehaviour
         panel.DOAnchorPosY(140f, 0.3f * delayMultiplier, false);
 
         yield return new WaitForSeconds(0.1f);
-        panelButton.gameObject.SetActive(false);
+        questNotifPanel.gameObject.SetActive(false);
         questNotifInView = false;
     }
 
@@ -641,7 +641,7 @@ public class NotifPanel : MonoBehaviour
     {
         StopCoroutine("PlayQuestNotifAnimation");
 
-        panelButton.GetComponent<RectTransform>().DOAnchorPosY(140f, 0.3f, false);
+        questNotifPanel.GetComponent<RectTransform>().DOAnchorPosY(140f, 0.3f, false);
 
         playerImage.GetComponent<Image>().sprite = defaultUserImage;
         questNotifInView = false;
