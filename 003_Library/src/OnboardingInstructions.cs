@@ -188,12 +188,15 @@ public class OnboardingInstructions : MonoBehaviour
                         });
                         screens[NextScreen].DOLocalMove(currentPoint.localPosition, 0.25f).SetEase(Ease.InSine);
 
-                        // Checks only that introText is non-empty. Once it has entries, it is
-                        // indexed by page just like screens.
-                        if (introText.Count > 0)
+                        // introText may be shorter than screens or hold null gaps, so each entry
+                        // is guarded individually.
+                        if (introText.Count > PreviousScreenID && introText[PreviousScreenID] != null)
+                        {
+                            introText[PreviousScreenID].DOLocalMove(prevTextPoint.localPosition, 0.25f).SetEase(Ease.OutSine).SetDelay(0.1f).OnComplete(() => introText[PreviousScreenID].gameObject.SetActive(false));
+                        }
+                        if (introText.Count > NextScreen && introText[NextScreen] != null)
                         {
                             introText[NextScreen].gameObject.SetActive(true);
-                            introText[PreviousScreenID].DOLocalMove(prevTextPoint.localPosition, 0.25f).SetEase(Ease.OutSine).SetDelay(0.1f).OnComplete(() => introText[PreviousScreenID].gameObject.SetActive(false));
                             introText[NextScreen].DOLocalMove(currentTextPoint.localPosition, 0.25f).SetEase(Ease.InSine).SetDelay(0.1f).OnComplete(() =>
                             {
                                 swipeInProgress = false;
@@ -224,10 +227,13 @@ public class OnboardingInstructions : MonoBehaviour
                     
                     screens[NextScreen].gameObject.SetActive(true);
 
-                    if (introText.Count > 0)
+                    if (introText.Count > CurrentScreenID && introText[CurrentScreenID] != null)
+                    {
+                        introText[currentScreen - 1].DOLocalMove(nextTextPoint.localPosition, 0.25f).SetEase(Ease.InSine).SetDelay(0.1f).OnComplete(() => introText[CurrentScreenID].gameObject.SetActive(false));
+                    }
+                    if (introText.Count > NextScreen && introText[NextScreen] != null)
                     {
                         introText[NextScreen].gameObject.SetActive(true);
-                        introText[currentScreen - 1].DOLocalMove(nextTextPoint.localPosition, 0.25f).SetEase(Ease.InSine).SetDelay(0.1f).OnComplete(() => introText[CurrentScreenID].gameObject.SetActive(false));
                         introText[NextScreen].DOLocalMove(currentTextPoint.localPosition, 0.25f).SetEase(Ease.OutSine).SetDelay(0.1f).OnComplete(() =>
                         {
                             swipeInProgress = false;
