@@ -16,7 +16,7 @@ public class PSDummyManager : MonoBehaviour, PSGameManager.IGameData
     public void RestoreContent(JSONObject jObj)
     {
         // A missing or non-numeric value leaves the field at 0.
-        int.TryParse(jObj.GetField("dint").str, out _dummyInteger);
+        _dummyInteger = (int)jObj.GetField("dint").n;
     }
 
     public JSONObject SaveContent()
