@@ -45,10 +45,11 @@ public class PSGameManager : MonoBehaviour
     {
         try
         {
-            // Only logs; the save still goes ahead.
+            // Skip the save until all reads have completed.
             if (AllEntitiesRead == false)
             {
                 PSGameUtil.LoggerUtil("SavePlayerContent", "Allow save only after all reads are completed");
+                return;
             }
 
             JSONObject wholeObject = new JSONObject();
@@ -86,6 +87,10 @@ public class PSGameManager : MonoBehaviour
             Util.LoadTextFromFile("dummyInfo.dat");
 
             JSONObject obj = wholeObj.GetField("scriptsData");
+            // A missing or empty file has no "scriptsData" and is read as empty, so a first start
+            // still counts as read and may save.
+            if (obj == null)
+                return JSONObject.nullJO;
             return obj;
         }
         catch (Exception e)
