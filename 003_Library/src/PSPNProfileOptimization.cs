@@ -231,6 +231,8 @@ public class PSPNProfileOptimization
     /// </summary>
     public static void SetLastClickedGameId(int gameId)
     {
+        if (pspnLastGameIdsClicked.Count == 0 && !string.IsNullOrEmpty(GetLastClickedGameIdString()))
+            pspnLastGameIdsClicked = PSUtil.ConvertStringToIntList(GetLastClickedGameIdString(), DELIMETER_COMMA);
         if (pspnLastGameIdsClicked.Contains(gameId)) return;
         pspnLastGameIdsClicked.Add(gameId);
         Debug.LogError("Added game id :" + gameId + "to the pspn last gameids list");
