@@ -123,7 +123,10 @@ public class PSScreenManager : MonoBehaviour
     public virtual void OnDestroy()
     {
         StopAllCoroutines();
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 
     // The device back key goes to the screen in focus.
@@ -187,9 +190,9 @@ public class PSScreenManager : MonoBehaviour
 
     public virtual void Start()
     {
-        // InvokeRepeating takes seconds, so despite the _MS name this polls every 200 seconds,
-        // starting immediately.
-        InvokeRepeating("InvokeRepeatingOnStart", 0, REPEAT_COMPUTATION_DURATION_MS);
+        // InvokeRepeating takes seconds, so the _MS constant is converted and this polls every
+        // 200 milliseconds, starting immediately.
+        InvokeRepeating("InvokeRepeatingOnStart", 0, REPEAT_COMPUTATION_DURATION_MS / 1000f);
     }
 
     public void InvokeRepeatingOnStart()
