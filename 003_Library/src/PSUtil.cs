@@ -235,13 +235,14 @@ public class PSUtil
         List<string> entryList = ConvertStringToStringList(str, entryDelim);
         foreach (string entry in entryList)
         {
-            if (!entry.Contains("[:]"))
+            string entryDelim2 = keyValDelim;
+            if (keyValDelim == "[:]" && !entry.Contains("[:]"))
             {
-                keyValDelim = ":";
+                entryDelim2 = ":";
             }
             // An entry that does not contain the delimiter in use yields a one-element array, and
             // pair[1] then throws IndexOutOfRangeException.
-            string[] pair = entry.Split(new string[] { keyValDelim }, StringSplitOptions.None);
+            string[] pair = entry.Split(new string[] { entryDelim2 }, StringSplitOptions.None);
             string key = pair[0];
             long value = Convert.ToInt64(pair[1]);
             // Later entries with the same key overwrite earlier ones.
@@ -262,11 +263,12 @@ public class PSUtil
         List<string> entryList = ConvertStringToStringList(str, entryDelim);
         foreach (string entry in entryList)
         {
-            if (!entry.Contains("[:]"))
+            string entryDelim2 = keyValDelim;
+            if (keyValDelim == "[:]" && !entry.Contains("[:]"))
             {
-                keyValDelim = ":";
+                entryDelim2 = ":";
             }
-            string[] pair = entry.Split(new string[] { keyValDelim }, StringSplitOptions.None);
+            string[] pair = entry.Split(new string[] { entryDelim2 }, StringSplitOptions.None);
             string key = pair[0];
             int value = Convert.ToInt32(pair[1]);
             dict[key] = value;
@@ -286,11 +288,12 @@ public class PSUtil
         List<string> entryList = ConvertStringToStringList(str, entryDelim);
         for (int i = 0; i < entryList.Count; ++i)
         {
+            string entryDelim2 = keyValDelim;
             if (keyValDelim == "[:]" && !entryList[i].Contains("[:]"))
             {
-                keyValDelim = ":";
+                entryDelim2 = ":";
             }
-            string[] pair = entryList[i].Split(new string[] { keyValDelim }, StringSplitOptions.None);
+            string[] pair = entryList[i].Split(new string[] { entryDelim2 }, StringSplitOptions.None);
             string key = pair[0];
             // Entries with an empty key are skipped, e.g. a leading "[:]x".
             if (string.IsNullOrEmpty(key)) continue;
