@@ -56,6 +56,7 @@ public class PowerUpCounterContainer : MonoBehaviour
             SetupPowerupCount(PowerupTypes.SuperSwap);
             SetupPowerupCount(PowerupTypes.WordRadar);
         } else {
+            alliancePowerUp.SetActive(true);
             SetupPowerupCount(PowerupTypes.SuperSwap);
             SetupPowerupCount(PowerupTypes.WordRadar);
             SetupPowerupCount(PowerupTypes.Alliance);
