@@ -68,6 +68,7 @@ public class PowerupsContainer : MonoBehaviour
         }
         else
         {
+            alliancePowerUp.SetActive(true);
             SetupPowerupCount(PowerupTypes.Alliance);
         }
 
