@@ -19,7 +19,7 @@ public class PrivacyPolicyPopup : PopupScreen
 
     /// <summary>
     /// Any non-empty code other than "us" becomes "others". A null or empty code is passed through
-    /// as it is, and Init then throws when it calls Equals on null.
+    /// as it is.
     /// </summary>
     public override BaseScreen Initialize(params object[] parameters)
     {
@@ -43,7 +43,7 @@ public class PrivacyPolicyPopup : PopupScreen
     {
         this.country = country;
 
-        if (country.Equals("us"))
+        if ("us".Equals(country))
         {
             Track.TrackCounter("dialog", "", "", "ccpa", "view", "", "", "", "");
         }
