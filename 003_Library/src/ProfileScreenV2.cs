@@ -415,7 +415,7 @@ public class ProfileScreenV2 : TweenedScreen
         {
             playerName.text = Util.GetTrimmedName(Util.getFirstName(_data.Name), 16);
             if(Experiments.Subscriptions != 0) {
-                playerImage.CheckAndShowSubscriptionIcon(UserWrapper.SyncId);
+                playerImage.CheckAndShowSubscriptionIcon(_data.RefId);
             }
             LoadImage();
             // joined on
@@ -1304,7 +1304,7 @@ public class ProfileScreenV2 : TweenedScreen
     public void LoadBadgeForQuest(int id, Sprite s)
     {
         // Runs on every badge download. Only slots whose quest id matches the downloaded id are
-        // overwritten, and num_shown counts matches only.
+        // overwritten, and num_shown counts every slot, as in SetupBadges.
         if (_data.QuestsCompleted.Length == 0)
             return;
 
@@ -1327,8 +1327,8 @@ public class ProfileScreenV2 : TweenedScreen
                 badgePlaceHolder[num_shown].gameObject.transform.GetChild(0).gameObject.SetActive(false);
                 badgePlaceHolder[num_shown].gameObject.transform.GetChild(1).gameObject.SetActive(false);
                 badgePlaceHolder[num_shown].gameObject.transform.GetChild(2).gameObject.SetActive(false);
-                num_shown++;
             }
+            num_shown++;
         }
     }
 
