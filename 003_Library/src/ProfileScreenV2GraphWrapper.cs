@@ -74,8 +74,8 @@ public class ProfileScreenV2GraphWrapper : MonoBehaviour
     }
     
     /// <summary>
-    /// An empty list divides 0 by 0 and returns NaN, which fails the "&lt; 1" check below and so
-    /// takes the chart branch.
+    /// An empty list divides 0 by 0 and returns NaN, so the caller below checks for an empty list
+    /// before the "&lt; 1" check.
     /// </summary>
     private float AvgOfList(List<float> floatingList)
     {
@@ -131,7 +131,7 @@ public class ProfileScreenV2GraphWrapper : MonoBehaviour
             highestScoreText.text = Game.HighestScore.ToString();
 
             // validate if needed
-            if (AvgOfList(graphDataList) < 1f)
+            if (graphDataList.Count == 0 || AvgOfList(graphDataList) < 1f)
             {
                 disabledStateGo.SetActive(true);
             }
