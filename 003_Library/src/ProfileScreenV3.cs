@@ -149,6 +149,10 @@ public class ProfileScreenV3 : ProfileScreenV2
                 SetupOppData(_thisScreenData.pd, _thisScreenData.bbState, _thisScreenData.fromMyProfile, _thisScreenData.source, _thisScreenData.prevScreen, _thisScreenData.buttonCta);
                 tabSelectorArea.SetActive(false);
                 inventoryTabPanel.SetActive(false);
+                _inventoryCurrentlyActive = false;
+                statsTabPanel.SetActive(true);
+                profHeaderNav.SetActive(true);
+                profTopNav.SetActive(true);
             }
             else
             {
