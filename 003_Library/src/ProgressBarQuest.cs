@@ -290,8 +290,8 @@ public class ProgressBarQuest : MonoBehaviour
         {
             DoLevelCompleteAnimationExternal(prevSubId, () =>
             {
-                // Everything after the complete clip, including callBack and re-enabling input,
-                // runs only with a parent, so without one the button stays non-raycastable.
+                // The pointer move and bounce run only with a parent. Without one the sequence goes
+                // straight to the unlock clip, then restores the group, the fill and input.
                 if (parentForAnimation != null && mainPointRectTransform != null)
                 {
                     RectTransformTool.AnchorPreset anchorPreset = parentForAnimation.MainPointerAnchorBySubTaskId(currSubId);
@@ -345,6 +345,17 @@ public class ProgressBarQuest : MonoBehaviour
                                 });
                             });
                         });
+                    });
+                }
+                else
+                {
+                    DoUnlockAnimationExternal(currSubId, () =>
+                    {
+                        InitSubQuestProgressObj(currSubId);
+                        reRollButtonCanvasGroup.alpha = 1;
+                        fillBar.fillAmount = backUpFillAmount;
+                        callBack?.Invoke();
+                        rerollButton.GetComponent<Image>().raycastTarget = true;
                     });
                 }
             });
