@@ -354,7 +354,7 @@ public class PspnW2eQuestDataManager {
 			if (currentQuestStatus != "3" && clickTs + attributionWindow >= curTime) {
 				string reward = questdata.GetField ("reward").str;
 				string rewardType = reward.Split (':') [0];
-				int rewardAmount = Convert.ToInt32 (reward.Split (':') [1]);
+				int rewardAmount = Convert.ToInt32 (Convert.ToDouble (reward.Split (':') [1]));
 
 				if (rewardType == PspnW2eQuestPopup.RewardType.Coins.ToString ()) {
 					Economy.AddCash (rewardAmount);
