@@ -40,8 +40,7 @@ public class QuestBadgeShare : MonoBehaviour
     {
         if (QuestCompletePanel.instance != null)
         {
-            // Subscribes on every enable, but only Hide unsubscribes, so each enable/disable cycle
-            // without Hide adds another handler.
+            // Subscribes on every enable; OnDisable unsubscribes, so at most one handler is attached.
             GameEvents.OnSuccessfullBadgeDownload += LoadBadgeForQuest;
 
             // Quest id 0 uses a fixed badge name; other ids read the name from
@@ -65,6 +64,11 @@ public class QuestBadgeShare : MonoBehaviour
             shareInfo = Util.getFirstName(Game.Name, false) + ":" + badgeName;
             Track.TrackCounter("dialog", "", "", "quest_share", "view", "", "", "", "");
         }
+    }
+
+    void OnDisable()
+    {
+        GameEvents.OnSuccessfullBadgeDownload -= LoadBadgeForQuest;
     }
 
     string GetBadgeNameForShareInfo()
