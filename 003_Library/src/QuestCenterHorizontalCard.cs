@@ -357,7 +357,7 @@ public class QuestCenterHorizontalCard : QuestCenterCard
 			return;
 		}
 
-		if (CardData.Status != QuestCenterQuestStatus.QuestCompleted)
+		if (CardData.Status != QuestCenterQuestStatus.QuestCompleted && CardData.Status != QuestCenterQuestStatus.QuestCompletedBeforeStart)
 		{
 			return;
 		}
@@ -394,7 +394,7 @@ public class QuestCenterHorizontalCard : QuestCenterCard
             Track.TrackCounter("debug", "", "", PSUtil.GetInternetSource(), "", "");
 			// The status must be QuestClaimed before the burst callback runs Refresh, so the card
 			// redraws with the claimed background and the collect button hidden. The status guard
-			// above also rejects a second tap, because the status is no longer QuestCompleted.
+			// above also rejects a second tap, because the status is then QuestClaimed.
 			CardData.Status = QuestCenterQuestStatus.QuestClaimed;
 			if(CardData.IsSocialQuest)
 			{
@@ -448,11 +448,11 @@ public class QuestCenterHorizontalCard : QuestCenterCard
 		}
 
 		SoundController.data.playTap();
-		// crossGameData is split on ':' and must have at least three fields, or the index below
-		// throws. A null crossGameData throws on the Split itself.
-		var crossGameData = CardData.crossGameData.Split(':');
+		// crossGameData is split on ':'. appId is read only when there are at least three fields,
+		// and a null crossGameData gives a null appId.
+		var crossGameData = CardData.crossGameData?.Split(':');
 
-		var appId = crossGameData[2];
+		var appId = crossGameData != null && crossGameData.Length > 2 ? crossGameData[2] : null;
 
 		Quests.UpdateCrossGameStatus(CardData.Id, "1", 0);
 
@@ -483,9 +483,9 @@ public class QuestCenterHorizontalCard : QuestCenterCard
 		}
 
 		SoundController.data.playTap();
-		var crossGameData = CardData.crossGameData.Split(':');
+		var crossGameData = CardData.crossGameData?.Split(':');
 
-		var appId = crossGameData[2];
+		var appId = crossGameData != null && crossGameData.Length > 2 ? crossGameData[2] : null;
 
 		Quests.UpdateCrossGameStatus(CardData.Id, "1", CardData.CurProgress);
 		QuestsWrapper.ResetCrossGameDataAvailable();
