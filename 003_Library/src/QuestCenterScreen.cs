@@ -338,6 +338,7 @@ public class QuestCenterScreen : TweenedScreen
     /// </summary>
     private void SetupHorizontalCards()
     {
+        bool hasInstallCards = false;
         if (questParsedData !=null &&  questParsedData.Count > 0)
         {
             // make container visible since it is empty container that we don't 
@@ -392,6 +393,7 @@ public class QuestCenterScreen : TweenedScreen
                         && parsedData.QcQuestType == QuestCenterQuestType.installGame)
                     {
                         parent = installQuestCardsContainer.transform;
+                        hasInstallCards = true;
                     }
                     
                     GameObject hCardGo = Instantiate(HorizontalQuestCardPrefab,parent);
@@ -421,12 +423,9 @@ public class QuestCenterScreen : TweenedScreen
             }
         }
 
-        // A count of 1 means only the kept first child is left and no install cards were added, so
-        // the container is hidden.
-        if (installQuestCardsContainer.transform.childCount == 1)
-        {
-            installQuestCardsContainer.SetActive(false);
-        }
+        // The install container is shown only when install cards were added in this pass, and
+        // hidden otherwise.
+        installQuestCardsContainer.SetActive(hasInstallCards);
         LayoutRebuilder.ForceRebuildLayoutImmediate(horizontalQuestCardsContainer.GetComponent<RectTransform>());
     }
 
