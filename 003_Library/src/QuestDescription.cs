@@ -290,6 +290,7 @@ public class QuestDescription : PopupScreen
     {
         if (WeeklyQuests.CurrentQuest.QuestCompleted == false)
         {
+            mainButton.gameObject.SetActive(true);
             // A share option only makes sense once at least one task is done, so sub-id 0 hides
             // it.
             if (Game.CurrentQuestSubId > 0)
