@@ -123,6 +123,10 @@ public class QuestPanel : MonoBehaviour
             WeeklyQuests.CurrentQuest = null;
             WeeklyQuests.instance.LoadQuestData();
             Game.CheckAndUpdateQuestInProgress();
+            if (WeeklyQuests.CurrentQuest != null)
+            {
+                this.currentQuest = currentQuest = WeeklyQuests.CurrentQuest;
+            }
         }
 
         if (WeeklyQuests.CurrentQuest == null)
