@@ -2442,7 +2442,10 @@ public class Quests : QuestsWrapper
             game.GameStatus = 3;
         }
 
-        game.blockTileAnimation = true;
+        if (game != null)
+        {
+            game.blockTileAnimation = true;
+        }
         return game;
     }
 
