@@ -140,7 +140,7 @@ public class QuestsWrapper
 	/// Android sharing ids pair with DATA_SHARING_ANDROID_BUNDLES by position, and runtime updates
 	/// replace both lists together.
 	/// </summary>
-	public static List<int> DATA_SHARING_ANDROID_GAME_IDS = new List<int> { 9, 11, 8, 14, 16, 10, 15, 4, 17, 18 };
+	public static List<int> DATA_SHARING_ANDROID_GAME_IDS = new List<int> { 9, 11, 8, 14, 16, 10, 15, 4, 17, 20, 18 };
 
 	public static List<int> DATA_SHARING_IOS_GAME_IDS = new List<int> { 9, 11, 8, 14, 10, 15, 4, 17, 20 };
 
@@ -1052,13 +1052,12 @@ public class QuestsWrapper
 						foreach (QuestConfigData questNew in listBucket)
 						{
 							string newQuestId = questNew.Id;
-							// A quest with no related quests takes the bucket with the bucket's
-							// first entry, and later candidates in the same bucket fail the Add
-							// and are dropped.
+							// A quest with no related quests takes the bucket itself, and later
+							// candidates in the same bucket fail the Add and are dropped.
 							List<string> relatedQuests = GetRelatedQuestsForQuestId(newQuestId);
 							if (relatedQuests == null)
 							{
-								questData = listBucket[0];
+								questData = questNew;
 
 								// Bucket ids are kept as strings so each bucket yields at most one
 								// quest.
@@ -1198,10 +1197,9 @@ public class QuestsWrapper
 			string questId = kvp.Key;
 			QuestConfigData questData = AllQuestsDict[questId];
 
-			// Operator precedence groups this as (non-empty AND "installAnd") OR "installAction"
-			// OR "installTime", then AND the host check, so a null QuestType reaching the second
-			// IndexOf throws.
-			if ((!string.IsNullOrEmpty(questData.QuestType) && (questData.QuestType.IndexOf("installAnd") == 0) || (questData.QuestType.IndexOf("installAction") == 0) || (questData.QuestType.IndexOf("installTime") == 0))
+			// A non-empty QuestType starting with "installAnd", "installAction" or "installTime",
+			// together with the host check, selects the install quests.
+			if ((!string.IsNullOrEmpty(questData.QuestType) && ((questData.QuestType.IndexOf("installAnd") == 0) || (questData.QuestType.IndexOf("installAction") == 0) || (questData.QuestType.IndexOf("installTime") == 0)))
 			   && (questData.GameHost != -1 && questData.GameHost == 10))
 			{
 				finalCandidateListWithoutRelatedQuests.Add(questData);
@@ -1949,6 +1947,7 @@ public class QuestsWrapper
 			return;
 		}
 		List<string> keys = currQuests.keys;
+		CurrQuestsDict.Clear();
 
 		int n = keys.Count;
 		for (int i = 0; i < n; i++)
