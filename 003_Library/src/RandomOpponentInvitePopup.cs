@@ -79,7 +79,7 @@ public class RandomOpponentInvitePopup : PopupScreen
                 newMP.CreateNewGame(pi.RefId, pi.FbId, pi.Name, GRIDTYPE.CLASSIC, false, 0);
                 newMP.StoreGameStartTracking(track_o, track_f, "", "");
                 newMP.FireGameStartTracking();
-                UIController.instance.UpdateMpGameList(mp, false, true);
+                UIController.instance.UpdateMpGameList(newMP, false, true);
             }
             LocalSessionDataManager.UpdateRandomInviteClickCooldown(1);
         }
