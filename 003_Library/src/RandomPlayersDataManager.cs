@@ -109,6 +109,9 @@ public class RandomPlayersDataManager {
 
                     if (playerData.Length >= 19) {
                         Int64.TryParse(playerData[18], out elitePassStart);
+                    }
+
+                    if (playerData.Length >= 23) {
                         cosmeticAvatar = playerData[19];
                         Int32.TryParse(playerData[20], out cosmeticAbLvl);
                         Int32.TryParse(playerData[21], out currentBoardLevel);
@@ -120,6 +123,9 @@ public class RandomPlayersDataManager {
 
                     if (playerData.Length > 23) {
                         wwblitz_abLvlStatus = playerData[23];
+                    }
+
+                    if (playerData.Length > 24) {
                         wwblitz_cosmeticAbLvlStatus = playerData[24];
                     }
 
