@@ -30,6 +30,7 @@ public class RerollPopup : PopupScreen {
   }
 
   public void OnEnable() {
+    Screen = gameObject;
     // The payment mode is fixed here on enable; YesButtonClicked reads coinsIcon.activeSelf to
     // decide between charging coins and showing a video.
     if(Economy.TotalCash >= Runtime.WeeklyQuestRerollCost) {
