@@ -333,6 +333,10 @@ public class ReturningPlayer : PopupScreen
 	/// </summary>
 	void CreateMpGame(ProfileData profileData, bool showGameStartScreen = false)
 	{
+		if (profileData == null)
+		{
+			return;
+		}
 		MultiPlayerGame mMultiPlayerGame = new MultiPlayerGame();
 		mMultiPlayerGame.CreateNewGame(profileData.RefId, profileData.FbId, profileData.Name,GRIDTYPE.CLASSIC,false,0);
 		mMultiPlayerGame.StoreGameStartTracking("", "welcome_back","multi_bot", profileData.RefId);
