@@ -38,9 +38,8 @@ public class RoundInfoPanel : PopupScreen
 
     public override void HardwareBackButtonPressed()
     {
-        // The back button is ignored while round 1 is shown; round is never null here only if a
-        // parameter was a string.
-        if (round.Equals("1"))
+        // The back button is ignored while round 1 is shown.
+        if ("1".Equals(round))
         {
             return;
         }
