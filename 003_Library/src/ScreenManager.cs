@@ -22,7 +22,7 @@ public class ScreenManager : PSScreenManager
     private WELRERENGradient FullScreenBackgroundGradient;
     public Transform UnstrechtedCanvas => unstrechedtweenedCanvas;
     public Transform PopupCanvas => popupCanvas;
-    public Transform PopupUnstrechedCanvas => unstrechedtweenedCanvas;
+    public Transform PopupUnstrechedCanvas => unstrechedPopupCanvas;
 
     public override void Awake()
     {
