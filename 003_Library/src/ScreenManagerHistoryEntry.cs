@@ -16,8 +16,8 @@ public class ScreenManagerHistoryEntry
 
     public ScreenManagerHistoryEntry(Type sType)
     {
-        // Parameters stay null here, so ObjectComparer on a home entry throws if the other entry's
-        // type matches.
+        // Parameters stay null here; ObjectComparer treats a null array as having no
+        // parameters.
         ScreenType = sType;
     }
     public static bool ObjectComparer(ScreenManagerHistoryEntry a, ScreenManagerHistoryEntry b)
@@ -25,9 +25,9 @@ public class ScreenManagerHistoryEntry
         bool areEqual = true;
         if (a.ScreenType == b.ScreenType)
         {
-            if (a.Parameters.Length == b.Parameters.Length)
+            if ((a.Parameters?.Length ?? 0) == (b.Parameters?.Length ?? 0))
             {
-                for (int i = 0; i < a.Parameters.Length; i++)
+                for (int i = 0; i < (a.Parameters?.Length ?? 0); i++)
                 {
                     // Compares by reference, so boxed value types with equal values still count as
                     // different.
