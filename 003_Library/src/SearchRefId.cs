@@ -87,6 +87,7 @@ public class SearchRefId : MonoBehaviour
 
             // Subscribe before the lookup, because a network reply may arrive through this
             // callback; ShowProfileCard unsubscribes on both outcomes.
+            ProfileManager.getOnlineSingleStatusCallback -= ShowProfileCard;
             ProfileManager.getOnlineSingleStatusCallback += ShowProfileCard;
 
             // After 3 seconds, a spinner still showing means no reply came, so the not-found error
@@ -125,7 +126,10 @@ public class SearchRefId : MonoBehaviour
     {
         // The spinner serves as the pending flag: ShowProfileCard and ShowError both hide it.
         if (UIController.instance.loadingIconScreen.activeSelf)
+        {
+            ProfileManager.getOnlineSingleStatusCallback -= ShowProfileCard;
             ShowError(SERVER_ERROR);
+        }
     }
 
     public void CancelClicked()
