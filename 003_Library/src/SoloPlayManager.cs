@@ -269,10 +269,11 @@ public class SoloPlayManager {
                 // reset forced before handling the click again.
                 _lastCheckedTimeStamp = 0;
                 CheckForExpiryAndReset();
-                // Recursion relies on the reset bringing CurrentLevel back to a playable value; if
-                // no reset happened (feature off or data not loaded) this call repeats without
-                // end.
-                PanelClickInternal();
+                // Recursion relies on the reset bringing CurrentLevel back to a playable value, so
+                // it runs only when a reset happened.
+                if (_managerData.CurrentLevel <= NumberOfLevels) {
+                    PanelClickInternal();
+                }
             }
         } else if (_managerData.CurrentLevel == 0) {
             if (isFtue) {
@@ -688,9 +689,12 @@ public class SoloPlayManager {
             currGame.GeneratePossibleMoves(rackToGenPossMoves);
         }
 
+        if (currGame.PossibleMoves.Count == 0) {
+            return;
+        }
+
         currGame.PossibleMoves.Sort(GameController.data.SortPossibleMoveListByScore);
-        // After sorting, the last move holds the top score; an empty list here throws, since no
-        // move guard follows the generation.
+        // After sorting, the last move holds the top score; the list is not empty here.
         int maxScore = currGame.PossibleMoves[currGame.PossibleMoves.Count - 1].Score;
         // Only moves scoring at least 70% of the best are used; a best of 30 keeps moves of 21 or
         // more.
@@ -718,8 +722,8 @@ public class SoloPlayManager {
             if (currGame.TurnCount > 0) {
                 found = true;
             } else {
-                // Word.Length - 1 is the last row the down word covers when it starts at Y.
-                if (moveFinalized.IsAcross || moveFinalized.Y + moveFinalized.Word.Length - 1 > 4) {
+                // Word.Length - 1 is the last row the down word covers when it starts at X.
+                if (moveFinalized.IsAcross || moveFinalized.X + moveFinalized.Word.Length - 1 > 4) {
                     found = true;
                 }
             }
