@@ -33,6 +33,8 @@ public class SpawnOwl : MonoBehaviour
     /// </summary>
     public void SetOwlAssets(bool isUserTurn, float delay = 2)
     {
+        StopAllCoroutines();
+        CancelInvoke("PlayEyeBlinkAnimation");
         if (isUserTurn)
         {
             body.sprite = (Sprite)WarsAssetLoader.LoadAsset(body.sprite, AssetLoader.AssetTypes.ASSET_TYPE_SPRITE, USER_OWL_BODY, "popupassetbundle");
@@ -60,8 +62,8 @@ public class SpawnOwl : MonoBehaviour
     IEnumerator PlayIdleStateAnim(float delay)
     {
         yield return new WaitForSeconds(delay);
-        // A blink runs every 5 seconds. Calling SetOwlAssets(true) again adds another
-        // InvokeRepeating, and each one fires on its own.
+        // A blink runs every 5 seconds. SetOwlAssets cancels any earlier loop before
+        // starting a new one.
         InvokeRepeating("PlayEyeBlinkAnimation", 0, 5);
     }
 
