@@ -224,6 +224,7 @@ public class SpellTestGameScreen : TweenedScreen
     
     private void OnTimerCompleted()
     {
+        CancelInvoke(nameof(OnWrongChoiceClicked));
         timerLabel.text = "0";
         timerRectTransform.gameObject.SetActive(false);
         SpellTestManager.RoundLost();
