@@ -49,8 +49,15 @@ public class SpellTestManager {
         // With no runtime string, a default SpellTestRuntimeData is used and RuntimesSaved stays
         // false, so SetSpellTestRuntime can fill it in later.
         if(!string.IsNullOrEmpty(_instance._managerData.SpellTestRuntimeString)) {
-            _instance._managerData.SpellTestRuntime = new SpellTestRuntimeData(_instance._managerData.SpellTestRuntimeString);
-            _instance._managerData.RuntimesSaved = true;
+            try {
+                _instance._managerData.SpellTestRuntime = new SpellTestRuntimeData(_instance._managerData.SpellTestRuntimeString);
+                _instance._managerData.RuntimesSaved = true;
+            }
+            catch (Exception e) {
+                // A malformed runtime string leaves the default runtime data in place.
+                Debug.LogError("Error parsing spell test runtime " + e.Message);
+                _instance._managerData.SpellTestRuntime = new SpellTestRuntimeData();
+            }
         } else {
             _instance._managerData.SpellTestRuntime = new SpellTestRuntimeData();
         }
@@ -208,7 +215,7 @@ public class SpellTestManager {
     /// is too short.
     /// </summary>
     public static int TurnCountToActivateCurrentRound => 
-        RuntimeData.GapValues.Count >= GetCurrentRoundNumber()
+        GetCurrentRoundNumber() > 0 && RuntimeData.GapValues.Count >= GetCurrentRoundNumber()
             ? RuntimeData.GapValues[GetCurrentRoundNumber() - 1]
             : SpellTestConstants.GAP_VALUE_DEFAULT_VALUE;
 
