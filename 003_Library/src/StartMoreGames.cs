@@ -274,12 +274,17 @@ public class StartMoreGames : PopupScreen
             for (int i = 0; i < botsCount; i++)
             {
                 // Retries until the bot is online, unused, unblocked, not the current opponent and
-                // not id 56. If no bot qualifies this loops forever.
+                // not id 56. If no bot qualifies, no more bots are added.
+                if (!HasEligibleBot())
+                {
+                    break;
+                }
+
                 var id = PSUtil.getRandomIntInRange(0, 56);
                 Dictionary<string, string> info = Constants.GET_BOT_INFO(id);
                 var userProfile = ProfileManager.GetProfileData(info["refid"], false);
 
-                while (id == 56 || Constants.GET_BOT_INFO(id)["refid"] == GameController.data.CurrentGame.GetOpponentRefId() || !userProfile.isOnline() || refIdSet.Contains(userProfile.RefId) || Game.BlockUserSurfacing(userProfile.RefId))
+                while (id == 56 || Constants.GET_BOT_INFO(id)["refid"] == GameController.data.CurrentGame.GetOpponentRefId() || userProfile == null || !userProfile.isOnline() || refIdSet.Contains(userProfile.RefId) || Game.BlockUserSurfacing(userProfile.RefId))
                 {
                     id = PSUtil.getRandomIntInRange(0, 56);
                     info = Constants.GET_BOT_INFO(id);
@@ -301,6 +306,21 @@ public class StartMoreGames : PopupScreen
                 count++;
             }
         }
+    }
+
+    private bool HasEligibleBot()
+    {
+        for (int b = 0; b < 56; b++)
+        {
+            var bInfo = Constants.GET_BOT_INFO(b);
+            var bProfile = ProfileManager.GetProfileData(bInfo["refid"], false);
+            if (bInfo["refid"] != GameController.data.CurrentGame.GetOpponentRefId() && bProfile != null && bProfile.isOnline() && !refIdSet.Contains(bProfile.RefId) && !Game.BlockUserSurfacing(bProfile.RefId))
+            {
+                return true;
+            }
+        }
+
+        return false;
     }
 
     /// <summary>
