@@ -78,12 +78,16 @@ namespace StateMachine
 				if (_currentlyPlayedMiniGame == null)
 				{
 					_currentlyPlayedMiniGame = value;
-					if (_currentlyPlayedMiniGame.GameStatus == GameStates.NotSet)
+					if (_currentlyPlayedMiniGame.GameStatus == GameStates.NotSet && currentStateExtension.CurrentGameState == GameStates.NotSet)
 					{
 						machine.Fire(Events.StartGame);
 					}
 					else
 					{
+						if (_currentlyPlayedMiniGame.GameStatus == GameStates.NotSet)
+						{
+							_currentlyPlayedMiniGame.GameStatus = GameStates.PlayerTurnState;
+						}
 						LoadExistingGameContent(_currentlyPlayedMiniGame);
 					}
 
