@@ -87,6 +87,7 @@ public class StoreRewardsStickyPanel : MonoBehaviour
     {
         StoreScreenV2.onStoreScreenV2Initialised -= init;
         AdNetwork.rewardedVideoWatchSuccessful -= GrantCoinsForWatchingRewardedVideo;
+        AdNetwork.rewardedVideoWatchSuccessful -= GrantPowerupForWatchingRewardedVideo;
         PowerupAnimComplete -= PostPowerupAnim;
     }
 
