@@ -500,8 +500,9 @@ public class StoreScreen : TweenedScreen
         cur_time.enabled = false;
 
         powerupRewardTitle.text = "FREE REWARD";
-        // AddListener runs on every setup, including the re-run after each grant. Listeners pile
-        // up, and one tap can then start the handler several times.
+        // Setup runs again after each grant, so the listener is removed before being added to keep
+        // exactly one handler per tap.
+        powerupRewardAction.onClick.RemoveListener(RewardedVideoForPowerupsClicked);
         powerupRewardAction.onClick.AddListener(RewardedVideoForPowerupsClicked);
 
 
