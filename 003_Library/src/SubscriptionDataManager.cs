@@ -28,8 +28,8 @@ public class SubscriptionDataManager : MonoBehaviour
     public static string lastBannerView = "M";
 
     /// <summary>
-    /// A missing or unreadable file leaves every field at its current value. Only "dap" is checked
-    /// with HasField; every other key is read directly from the JSON.
+    /// A missing or unreadable file leaves every field at its current value. Only "dap" and "csft"
+    /// are checked with HasField; every other key is read directly from the JSON.
     /// </summary>
     public static void Load()
     {
@@ -58,7 +58,10 @@ public class SubscriptionDataManager : MonoBehaviour
             {
                 dlrAutoPopped = json.GetField("dap").b;
             }
-            canShowFeedbackText = json.GetField("csft").b;
+            if (json.HasField("csft"))
+            {
+                canShowFeedbackText = json.GetField("csft").b;
+            }
         }
     }
     public static void Save()
