@@ -58,7 +58,7 @@ namespace TcpServer
 
 		public byte[] pack(string content)
 		{
-			int length = content.Length;
+			int length = Encoding.Default.GetByteCount(content);
 			byte[] b_length = BitConverter.GetBytes(length);
 			if (!BitConverter.IsLittleEndian) Array.Reverse(b_length);
 			byte[] b_content = Encoding.Default.GetBytes(content);
