@@ -53,11 +53,13 @@ public class Toaster : MonoBehaviour
 
     public void HideToaster()
     {
-        panel.GetComponent<CanvasGroup>().DOFade(0, 0.5f).OnComplete(() =>
+        GameObject own = gameObject;
+        own.GetComponent<CanvasGroup>().DOFade(0, 0.5f).OnComplete(() =>
         {
-            panel.SetActive(false);
+            own.SetActive(false);
             // The panel object is destroyed after the fade, so each toaster shows once.
-            DestroyPanel();
+            if (panel == own) panel = null;
+            Destroy(own);
         });
     }
 
