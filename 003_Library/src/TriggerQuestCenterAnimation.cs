@@ -126,6 +126,7 @@ public class TriggerQuestCenterAnimation
 	/// </summary>
 	static bool _isChanged = false;  //  var for balance change to trigger qc  
 	static bool _isDragTile = false;  //  var for tile drag to trigger qc  
+	static long _lastSessionCheckTime = 0;  //  time up to which session time has been counted
 
 	public static void OnEconomyRefresh()
 	{
@@ -529,7 +530,10 @@ public class TriggerQuestCenterAnimation
 		//time spent in one session
 		//GameData.SessionTime is for cumulating time spent until the user reaches this rule check
 		//sessionStartTime is updated everytime you open the app
-		GameData.SessionTime = GameData.SessionTime + (PSUtil.GetCurrentTimestamp() - UIController.instance.sessionStartTime);
+		long now = PSUtil.GetCurrentTimestamp();
+		long countFrom = Math.Max(UIController.instance.sessionStartTime, _lastSessionCheckTime);
+		GameData.SessionTime = GameData.SessionTime + (now - countFrom);
+		_lastSessionCheckTime = now;
 		// TriggerOnce makes this fire at most once until the daily reset clears it.
 		if ( GameData.SessionTime > PspnTimeSpentInOneSession && GameData.TriggerOnce == 0 && PspnTimeSpentInOneSession != 1000 ){
 			GameData.TriggerOnce = 1;
