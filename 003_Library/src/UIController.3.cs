@@ -428,7 +428,7 @@ public partial class UIController : MonoBehaviour
                 }
                 else
                 {
-                    updatableGame = false;
+                    updatableGame = true;
                 }
             }
             else
