@@ -884,9 +884,9 @@ public partial class UIController : MonoBehaviour
             dynamicLink = PlayerPrefs.GetString("CONSTANT_DYNAMIC_LINK");
         }
         string postfixURL = dynamicLink;
-        // The token is the text after the first '=' in the dynamic link. A link without '=' makes
-        // index 1 out of range.
-        string data = postfixURL.Split('=')[1];
+        // The token is the text after the first '=' in the dynamic link. A link without '=' gives
+        // an empty token.
+        string data = postfixURL.Split('=').Length > 1 ? postfixURL.Split('=')[1] : "";
         Debug.LogError("After splitting dynamic link. data is: " + data);
         string url = "https://share.example/misc_web_server/wp_share?gid=10&aws=%AWS_PATH%&fb=%FIREBASE_TOKEN%&st=%TYPE%&in=%INFO%";
         url = url.Replace("%AWS_PATH%", imageName);
@@ -952,7 +952,7 @@ public partial class UIController : MonoBehaviour
             dynamicLink = PlayerPrefs.GetString("CONSTANT_DYNAMIC_LINK");
         }
         string postfixURL = dynamicLink;
-        string data = postfixURL.Split('=')[1];
+        string data = postfixURL.Split('=').Length > 1 ? postfixURL.Split('=')[1] : "";
         Debug.LogError("After splitting dynamic link. data is: " + data);
         string url = "https://share.example/misc_web_server/wp_share?gid=10&aws=%AWS_PATH%&fb=%FIREBASE_TOKEN%&st=%TYPE%&in=%INFO%";
         url = url.Replace("%AWS_PATH%", imageName);
