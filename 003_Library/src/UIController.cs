@@ -336,8 +336,9 @@ public partial class UIController : MonoBehaviour
         instanceSet = true;
         internetAvailable = true;
         networkAvailable = true;
-        // Uses the Android native class with no platform guard, so this line expects an Android
+        // Uses the Android native class, so this call runs only on an Android
         // runtime.
+        if (Application.platform == RuntimePlatform.Android)
         using (AndroidJavaClass unityNotificationUtil = new AndroidJavaClass("unitynotification.Util"))
         {
             unityNotificationUtil.CallStatic("NativeLogError", $"UI Controller Load Complete: {PSUtil.GetCurrentTimestamp()}");
