@@ -123,6 +123,7 @@ public class UsernamePanel : MonoBehaviour {
 			b = (JSONObject) obj;
 			playerName = b.GetField("n").str;
 			playerStatus = Util.GetTime(Convert.ToInt64(b.GetField("lp").str));
+			onlineImage.SetActive(false);
 			ProfileData pd1 = ProfileManager.GetProfileData(b.GetField("r").str);
 			if (pd1 != null) {
 				playButton.onClick.AddListener (delegate {
