@@ -130,6 +130,7 @@ public class UsernameScreen : MonoBehaviour
         for (int i = 0; i < curPanelLength; i++)
         {
             panel = usernamePanelList[i];
+            if (panel == null) continue;
             panel.SetActive(false);
 			// Detaching keeps hidden rows out of the container's child indices used by init.
 			panel.transform.SetParent(null, false);
