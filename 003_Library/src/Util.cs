@@ -66,7 +66,7 @@ public class Util : PSUtil
     public static int getCurrentVersionCode()
     {
         float versionCodeTmp = float.Parse(Application.version);
-        int versionCodeInt = ((int)versionCodeTmp) * 1000;
+        int versionCodeInt = (int)Math.Round(versionCodeTmp * 1000);
         versionCodeInt %= 1000;
         return versionCodeInt;
     }
@@ -101,7 +101,7 @@ public class Util : PSUtil
         }
 
         // Last Ad was shown before the recurring cooldown
-        if (LocalSessionDataManager.AdWallLastSeenAt + (Runtime.AdwallRecurringCooldown * Constants.DAY_CONSTANT) < PSUtil.GetCurrentTimestamp())
+        if ((LocalSessionDataManager.AdWallLastSeenAt >= 1) && (LocalSessionDataManager.AdWallLastSeenAt + (Runtime.AdwallRecurringCooldown * Constants.DAY_CONSTANT) < PSUtil.GetCurrentTimestamp()))
         {
             return true;
         }
