@@ -90,7 +90,7 @@ public class VintageThemeRevealPopup : PopupScreen
     {
         SoundController.data.playTap();
         Track.TrackCounter("dialog", "", "", "new_theme", "close", "vintage");
-        HardwareBackButtonPressed();
+        base.HardwareBackButtonPressed();
     }
 
     /// <summary>
