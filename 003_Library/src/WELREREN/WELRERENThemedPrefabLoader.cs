@@ -36,6 +36,12 @@ namespace WELREREN
                 return;
             }
 
+            var oldChildren = transform.GetChildren();
+            for (int i = oldChildren.Length - 1; i > -1; i--)
+            {
+                Destroy(oldChildren[i].gameObject);
+            }
+
             enabled = true;
             GameObject go = Instantiate(prefab, this.transform);
         }
