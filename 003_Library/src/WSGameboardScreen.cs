@@ -115,6 +115,7 @@ public class WSGameboardScreen : TweenedScreen
 
     private bool initInProgress = false;
     private bool isMovePlayInProgress = false;
+    private Coroutine botMoveCoroutine;
 
     private StateMachine.MiniGameStateMachineManager stateMachineManagerInstance;
 
@@ -759,10 +760,11 @@ public class WSGameboardScreen : TweenedScreen
         if (forOpponent)
         {
             // For the opponent, the move passed in is replaced by the game's chosen move. A null
-            // move ends the coroutine early with isMovePlayInProgress still true.
+            // move ends the coroutine early.
             move = associatedGame.GetMoveToPlay();
             if (move == null)
             {
+                isMovePlayInProgress = false;
                 yield break;
             }
         }
@@ -789,9 +791,9 @@ public class WSGameboardScreen : TweenedScreen
             {
                 UIController.instance.ShowInPlayNotif("", "noInternet");
                 associatedGame.ResignGame();
-                // After resigning on lost internet, this waits one frame and then goes on to
-                // animate the opponent move.
-                yield return null;
+                // After resigning on lost internet, the opponent move is not animated or played.
+                isMovePlayInProgress = false;
+                yield break;
             }
             WSGameboardTopHUD.RaiseOnDisableThinkingUi();
             PlayOpponentWordFormedAnimation(rowIndex, move);
@@ -865,7 +867,7 @@ public class WSGameboardScreen : TweenedScreen
             botMoveTime = (int)args[0];
         }
         Debug.LogError("Bot will play after : " + botMoveTime + " seconds");
-        StartCoroutine(PlayMove(associatedGame.CurrRound - 1, null, true, botMoveTime));
+        botMoveCoroutine = StartCoroutine(PlayMove(associatedGame.CurrRound - 1, null, true, botMoveTime));
     }
 
     private void OnTilePlaced()
@@ -1640,10 +1642,12 @@ public class WSGameboardScreen : TweenedScreen
             {
                 if (!associatedGame.IsMyTurn())
                 {
-                    // This is the string overload of StopCoroutine, but PlayMove is always started
-                    // with an IEnumerator, so this call does not stop a running PlayMove. The bot
-                    // move below is then raised again with a 3 second delay.
-                    StopCoroutine(nameof(PlayMove));
+                    // Stops the running bot PlayMove, if any. The bot move below is then raised
+                    // again with a 3 second delay.
+                    if (botMoveCoroutine != null)
+                    {
+                        StopCoroutine(botMoveCoroutine);
+                    }
                     RaiseOnBotTurnPlayed(3);
                 }
             }
