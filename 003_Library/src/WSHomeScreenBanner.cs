@@ -121,17 +121,17 @@ public class WSHomeScreenBanner : TweenedScreen
     }
 
     /// <summary>
-    /// Formats seconds as hours and minutes, with seconds dropped. The Hours field wraps at a day.
+    /// Formats seconds as hours and minutes, with seconds dropped. Hours are counted in total, past a day.
     /// Example: 3,725 s gives "1h 2m". Under a minute, including a negative value, gives "1m".
     /// </summary>
     static string SetTimeLeft(int time)
     {
         var sb = new StringBuilder();
         var t = new TimeSpan(0, 0, 0, time);
-        int hrsLeft = t.Hours, minLeft = t.Minutes;
+        int hrsLeft = (int)t.TotalHours, minLeft = t.Minutes;
         if (hrsLeft > 0)
         {
-            sb.Append(t.Hours);
+            sb.Append(hrsLeft);
             sb.Append("h");
             sb.Append(" ");
         }
