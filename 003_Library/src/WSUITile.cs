@@ -122,9 +122,12 @@ public class WSUITile : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
         // Put into the UI slot
         GoToUISlot(slot, animate);
         SetUISlot(slot);
-        // A fresh Init always starts outside the rack. The rack slot reference is dropped without
-        // resetting that slot.
-        _tileRackSlot = null;
+        // A fresh Init always starts outside the rack. Moving to the UI slot resets and clears the
+        // rack slot; without a slot the reference is dropped without resetting that slot.
+        if (slot == null)
+        {
+            _tileRackSlot = null;
+        }
 
         // Ghost tiles keep whatever alpha they already have. FadeInForFlyAnim later fades them
         // only to 0.5.
