@@ -50,14 +50,14 @@ public class WSYourMovePanel : MonoBehaviour
     private static string GetTimeLeft(int time)
     {
         var friendlyTime = new System.Text.StringBuilder();
-        // Days and seconds are dropped. Example: 90061s (1d 1h 1m 1s) shows "1h 1m". Anything
+        // Days are counted as hours and seconds are dropped. Example: 90061s (1d 1h 1m 1s) shows "25h 1m". Anything
         // under 60s shows "Ends soon".
         var t = new System.TimeSpan(0, 0, 0, time);
-        var hr = t.Hours;
+        var hr = (int)t.TotalHours;
         var min = t.Minutes;
         if (hr > 0)
         {
-            friendlyTime.Append(t.Hours);
+            friendlyTime.Append(hr);
             friendlyTime.Append("h");
             friendlyTime.Append(" ");
         }
