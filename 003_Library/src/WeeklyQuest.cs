@@ -86,8 +86,8 @@ public class WeeklyQuest
         }
         quests = new List<SubQuest>();
         string [] subQuestString = split[1].Split('|');
-        // When questDetails is present it replaces field 1 as the source of sub-quests.
-        if(!string.IsNullOrEmpty(questDetails)){
+        // questDetails is used as the source of sub-quests only when field 1 is empty.
+        if(string.IsNullOrEmpty(split[1]) && !string.IsNullOrEmpty(questDetails)){
             subQuestString = questDetails.Split('|');
         }
         
