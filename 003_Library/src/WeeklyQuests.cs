@@ -326,10 +326,10 @@ public class WeeklyQuests : MonoBehaviour
             }
         }
 
-        // When the file yields no quest data, a download is started and the current quest is left
-        // unchanged.
+        // When the file yields no quest data and no beginner's quest runs, a download is started
+        // and the current quest is left unchanged.
         questInfo = ParseFileForQuestInformation(questInfo);
-        if (string.IsNullOrEmpty(questInfo))
+        if (string.IsNullOrEmpty(questInfo) && !beginnersQuest)
         {
             FetchAndLoadQuestData();
         }
@@ -376,13 +376,14 @@ public class WeeklyQuests : MonoBehaviour
                 string[] sq = ql[1].Split(',');
 
                 //Workaround for Cohort index error
-                if (cohortId >= sq.Length)
+                int cohortIndex = cohortId;
+                if (cohortIndex >= sq.Length)
                 {
-                    cohortId = 0;
+                    cohortIndex = 0;
                     Debug.LogError("Issue with install day cohort computation or quest data");
                 }
 
-                individualSubQuestInfo = sq[cohortId];
+                individualSubQuestInfo = sq[cohortIndex];
 				
 				int questIdNum = Convert.ToInt32(ql[0].Trim());
 
