@@ -497,7 +497,7 @@ namespace WellaLor {
             transform.parent = UIController.instance.mainCanvas.transform;
             // This calls InvokeRepeatingOnStart right away and then keeps calling it, so actions
             // queued through DoOnStart after Start still get run later.
-            InvokeRepeating(nameof(InvokeRepeatingOnStart), 0, REPEAT_COMPUTATION_DURATION_MS);
+            InvokeRepeating(nameof(InvokeRepeatingOnStart), 0, REPEAT_COMPUTATION_DURATION_MS / 1000f);
         }
     }
 
