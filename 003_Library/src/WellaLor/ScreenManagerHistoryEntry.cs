@@ -33,9 +33,13 @@ namespace WellaLor
 			bool isEqual = true;
 			if( a.ScreenType == b.ScreenType)
 			{
-				// Both Parameters arrays must be non-null; an entry built with the type-only
-				// constructor leaves Parameters null.
-				if(a.Parameters.Length == b.Parameters.Length)
+				// An entry built with the type-only constructor leaves Parameters null;
+				// two null arrays compare equal, one null array does not.
+				if(a.Parameters == null || b.Parameters == null)
+				{
+					isEqual = a.Parameters == b.Parameters;
+				}
+				else if(a.Parameters.Length == b.Parameters.Length)
 				{
 					for(int i = 0 ;i < a.Parameters.Length ; i++)
 					{
