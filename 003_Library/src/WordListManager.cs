@@ -344,9 +344,9 @@ public static class WordListManager
 				indexWordDictMap[num + 1] = newWord.Key;
 				scoreIndexDictMap[newWord.Key] = newWord.Value;
 				wordIndexDictMap[newWord.Key] = num + 1;
-				// Unlike the initial load, extra words are not checked against the explicit list
+				// As in the initial load, extra words are checked against the explicit list
 				// before going into goodWords.
-				if (newWord.Key.Length > 3 && newWord.Key.Length < 7 && newWord.Value > 110)
+				if (newWord.Key.Length > 3 && newWord.Key.Length < 7 && newWord.Value > 110 && !explicitWords.Contains(newWord.Key))
 				{
 					goodWords.Add(newWord.Key);
 				}
