@@ -100,8 +100,11 @@ public class WordStrengthMeterPanel : MonoBehaviour
 			wordsFormedString.Append(" + ");
 		}
 		// Drops the trailing "+ " but keeps one space, e.g. "CAT + DOG + " becomes "CAT + DOG ".
-		// An empty list leaves length 0, and setting it to -2 throws.
-		wordsFormedString.Length = wordsFormedString.Length - 2;
+		// An empty list leaves length 0, so nothing is dropped.
+		if (wordsFormedString.Length >= 2)
+		{
+			wordsFormedString.Length = wordsFormedString.Length - 2;
+		}
 		wordsFormedText.text = wordsFormedString.ToString();
 	}
 
