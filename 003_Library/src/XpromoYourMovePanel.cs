@@ -30,7 +30,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             bool _showInYourMove = true;
             string _valueForEligibility = Runtime.YMQuestData;
             if (_valueForEligibility != "")
-                bool.TryParse(_valueForEligibility.Split(':')[0], out _showInYourMove);
+                _showInYourMove = ParseBoolField(_valueForEligibility, 0, _showInYourMove);
             return _showInYourMove;
         }
     }
@@ -39,7 +39,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             int _minMovesToday = 10;
             string _valueForEligibility = Runtime.YMQuestData;
             if (_valueForEligibility != "")
-                int.TryParse(_valueForEligibility.Split(':')[1], out _minMovesToday);
+                _minMovesToday = ParseIntField(_valueForEligibility, 1, _minMovesToday);
             return _minMovesToday;
         }
     }
@@ -49,7 +49,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             int _min7008 = 5;
             string _valueForEligibility = Runtime.YMQuestData;
             if (_valueForEligibility != "")
-                int.TryParse(_valueForEligibility.Split(':')[2], out _min7008);
+                _min7008 = ParseIntField(_valueForEligibility, 2, _min7008);
             return _min7008;
         }
     }
@@ -59,7 +59,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             int _status = 0;
             string _valueForEligibility = Runtime.YMQuestData;
             if (_valueForEligibility != "")
-                int.TryParse(_valueForEligibility.Split(':')[3], out _status);
+                _status = ParseIntField(_valueForEligibility, 3, _status);
             return _status;
         }
     }
@@ -69,7 +69,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             int _minDaysSinceInstall = 7;
             string _valueForEligibility = Runtime.YMQuestData;
             if (_valueForEligibility != "")
-                int.TryParse(_valueForEligibility.Split(':')[4], out _minDaysSinceInstall);
+                _minDaysSinceInstall = ParseIntField(_valueForEligibility, 4, _minDaysSinceInstall);
             return _minDaysSinceInstall;
         }
     }
@@ -79,7 +79,7 @@ public class XpromoYourMovePanel : MonoBehaviour
             int _maxQuestPanelViews = 2;
             string _valueForEligibility = Runtime.YMQuestData;
             if (_valueForEligibility != "")
-                int.TryParse(_valueForEligibility.Split(':')[5], out _maxQuestPanelViews);
+                _maxQuestPanelViews = ParseIntField(_valueForEligibility, 5, _maxQuestPanelViews);
             return _maxQuestPanelViews;
         }
     }
@@ -89,10 +89,24 @@ public class XpromoYourMovePanel : MonoBehaviour
 			int _questReward = 101;
 			string _valueForEligibility = Runtime.YMQuestData;
 			if (_valueForEligibility != "")
-				int.TryParse(_valueForEligibility.Split(':')[6], out _questReward);
+				_questReward = ParseIntField(_valueForEligibility, 6, _questReward);
 			return _questReward;
 		}
 	}
+
+    private static int ParseIntField(string config, int index, int fallback)
+    {
+        string[] fields = config.Split(':');
+        int value;
+        return index < fields.Length && int.TryParse(fields[index], out value) ? value : fallback;
+    }
+
+    private static bool ParseBoolField(string config, int index, bool fallback)
+    {
+        string[] fields = config.Split(':');
+        bool value;
+        return index < fields.Length && bool.TryParse(fields[index], out value) ? value : fallback;
+    }
     /// <summary>
     /// Show Panel on condition satisfied
     /// </summary>
@@ -228,6 +242,8 @@ public class XpromoYourMovePanel : MonoBehaviour
     /// </summary>
     private void CheckAndSetIcon()
     {
+        profileImageObject.SetActive(_questData.IsSocialQuest);
+        questIcon.gameObject.SetActive(!_questData.IsSocialQuest);
         if (_questData.IsSocialQuest)
         {
             LoadFriendProfilePic();
@@ -236,8 +252,6 @@ public class XpromoYourMovePanel : MonoBehaviour
         {
             SetGameIcon(questIcon);
         }
-        profileImageObject.SetActive(_questData.IsSocialQuest);
-        questIcon.gameObject.SetActive(!_questData.IsSocialQuest);
     }
 
     /// <summary>
