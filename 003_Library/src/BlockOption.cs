@@ -98,8 +98,8 @@ public class BlockOption : MonoBehaviour
             buttonImage.OnThemedSetup();
             maskImage.OnThemedSetup();
 
-            // A static count shared by all options. BlockPanel resets it to 0 on hide, so each
-            // select is paired with a deselect only while the panel is open.
+            // A static count shared by all options. BlockPanel recounts it from the options'
+            // states on hide, so it stays equal to the number of options selected.
             BlockPanel.selectedButtonCount++;
 
         }
