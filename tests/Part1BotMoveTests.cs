@@ -38,6 +38,27 @@ public class Part1BotMoveTests : Part1Test
 	}
 
 	[Fact]
+	public void SmartBotsMoveIsScheduledOnceItsAnimationsWereAllShown()
+	{
+		Part1World.UI();
+		int shown = Game.BotAnimShown;
+		Game.BotAnimShown = Runtime.BotAnimToShow + 1;   // the player has seen all the smart bot's animations
+		var game = new MultiPlayerGame();
+		game.CreateNewGame("%BOT%", "", "Smart Bot", GRIDTYPE.WxW, false, 0);
+		game.Bot = true;
+		game.LastPlayedBy = UserWrapper.SyncId;
+		var bots = Part1World.Add<BotMoveManager>();
+		BotMoveManager.gamesToPerform.Add(game);
+		try
+		{
+			bots.CheckAndPerformBotMoves();
+
+			Assert.True(LocalNotifHandler.instance.CheckIfGameNotifScheduled(game.GameId));
+		}
+		finally { Game.BotAnimShown = shown; }
+	}
+
+	[Fact]
 	public void BotPassesWhenNoMoveWasFound()
 	{
 		var game = NewGame("CATQQQQ");
