@@ -35,6 +35,26 @@ public class Part1LoginTests : Part1Test
 		Assert.False(PlayerPrefs.HasKey("FIRST_LAUNCH"));
 	}
 
+	// A guest whose name is still the one the game made up ("ww_" and digits) finds the name field empty when the guest
+	// login popup opens again, as one who has not chosen a name yet.
+	[Fact]
+	public void MadeUpGuestNameIsNotOfferedInTheNameField()
+	{
+		var screen = GuestScreen();
+		var submit = new GameObject("Submit", typeof(RectTransform));
+		submit.SetActive(false);
+		submit.transform.SetParent(screen.transform, false);
+		screen.submitButton = submit.AddComponent<Button>();
+		Part1World.Wire(submit.AddComponent<ButtonController>());
+		submit.SetActive(true);
+		Game.Name = "ww_48213";
+		screen.gameObject.SetActive(false);
+
+		screen.gameObject.SetActive(true);
+
+		Assert.Equal("", screen.inputfield.text);
+	}
+
 	[Fact]
 	public void ValidGuestNameBecomesProfileNameAndMarksFirstLaunch()
 	{
