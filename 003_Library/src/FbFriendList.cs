@@ -1340,8 +1340,8 @@ public class FbFriendList : MonoBehaviour
 		{
 			return;
 		}
-		// The handler is added on every accepted search and removed only by ShowUserNameScreen
-		// setting the delegate to null.
+		// The handler is removed before it is added, so only one copy is subscribed at a time.
+		onsuccessfullUsernameFetch -= this.ShowUserNameScreen;
 		onsuccessfullUsernameFetch += this.ShowUserNameScreen;
 		backButton.SetActive(true);
 		Debug.Log("Searched Username is : " + searchedName);

@@ -1101,8 +1101,8 @@ public class FriendsScreen: TweenedScreen{
         {
             return;
         }
-        // The handler is added on every search. ShowUserNameScreen sets the delegate to null,
-        // which also drops every other subscriber.
+        // The handler is removed before it is added, so only one copy is subscribed at a time.
+        onsuccessfullUsernameFetch -= ShowUserNameScreen;
         onsuccessfullUsernameFetch += ShowUserNameScreen;
         backButton.SetActive(true);
         Debug.Log("Searched Username is : " + searchedName);

@@ -1036,8 +1036,8 @@ public class FriendsScreenOld : TweenedScreen
         // overlay.
         if (String.IsNullOrEmpty(searchedName) || Util.stringStartsWithNumbers(searchedName))
             return;
-        // The handler is added for one response. ShowUserNameScreen sets the delegate back to null
-        // when it runs.
+        // The handler is removed before it is added, so only one copy is subscribed at a time.
+        onsuccessfullUsernameFetch -= ShowUserNameScreen;
         onsuccessfullUsernameFetch += ShowUserNameScreen;
         backButton.SetActive(true);
         Debug.Log("Searched Username is : " + searchedName);

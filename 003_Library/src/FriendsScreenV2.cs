@@ -1379,8 +1379,8 @@ public class FriendsScreenV2 : MonoBehaviour {
             return;
         }
 
-        // Subscribed per search. ShowUserNameScreen clears the delegate so each result is handled
-        // once.
+        // Subscribed per search, removed first so only one copy is subscribed at a time.
+        onsuccessfullUsernameFetch -= ShowUserNameScreen;
         onsuccessfullUsernameFetch += ShowUserNameScreen;
         backButton.SetActive(true);
         Debug.Log("Searched Username is : " + searchedName);
