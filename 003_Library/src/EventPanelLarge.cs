@@ -67,8 +67,8 @@ public class EventPanelLarge : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows hours and minutes, for example 5400 s as "1h 30m" and 3600 s as "1h ". Days are
-	/// dropped because TimeSpan.Hours is 0–23, and anything under a minute shows "1m".
+	/// Shows total hours and minutes, for example 5400 s as "1h 30m" and 3600 s as "1h ". Days are
+	/// counted as hours, and anything under a minute shows "1m".
 	/// </summary>
 	static string GetTimeLeft(int time)
 	{
@@ -76,12 +76,12 @@ public class EventPanelLarge : MonoBehaviour
 
 		System.TimeSpan t = new System.TimeSpan(0, 0, 0, time);
 
-		int hrs = t.Hours;
+		int hrs = (int)t.TotalHours;
 		int mins = t.Minutes;
 
 		if (hrs > 0)
 		{
-			msg.Append(t.Hours);
+			msg.Append(hrs);
 			msg.Append("h");
 			msg.Append(" ");
 		}

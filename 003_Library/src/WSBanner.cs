@@ -36,20 +36,20 @@ public class WSBanner : MonoBehaviour
     }
     
     /// <summary>
-    /// Formats seconds as hours and minutes, dropping zero parts; e.g. 5400 gives "1h 30m". Days
-    /// are dropped and under a minute yields an empty string.
+    /// Formats seconds as total hours and minutes, dropping zero parts; e.g. 5400 gives "1h 30m".
+    /// Days are counted as hours and under a minute yields an empty string.
     /// </summary>
     private static string GetTimeLeft(int time)
     {
         StringBuilder result = new StringBuilder();
         TimeSpan span = new TimeSpan(0, 0, 0, time);
 
-        var hour = span.Hours;
+        var hour = (int)span.TotalHours;
         var min = span.Minutes;
 
         if (hour > 0)
         {
-            result.Append(span.Hours);
+            result.Append(hour);
             result.Append("h");
             result.Append(" ");
         }
