@@ -26,4 +26,22 @@ public class Part1StatsTests : Part1Test
 		Assert.Equal("1", fields[1]);
 		Assert.Equal("3:4:5:6:9:0:5", fields[8]);
 	}
+
+	[Fact]
+	public void SwapOnTheDayOfATrackerFileWithoutSwapCountsIsCounted()
+	{
+		// Today's tracker file as a version that kept no swap counts saved it: every key but "mswap".
+		SetStatic("localDataLoaded", false);
+		ClassifierDataTracking.CheckForDateChange();
+		ClassifierDataTracking.Save();
+		var saved = new JSONObject(Util.LoadTextFromFile("classifierDataTracker.dat"));
+		saved.RemoveField("mswap");
+		Util.WriteTextToFile("classifierDataTracker.dat", saved.Print(false));
+		SetStatic("localDataLoaded", false);
+
+		ClassifierDataTracking.UpdateMovesSwapped(1);
+
+		string[] fields = ClassifierDataTracking.GetDataString().Split('^');
+		Assert.Equal("0:0:0:0:0:0:1", fields[10]);
+	}
 }
