@@ -88,4 +88,31 @@ public class EditProfileTests : GameTest, System.IDisposable
 		Assert.Equal("Name", Game.LastName);
 		Assert.Equal("old@mail.test", Game.Email);
 	}
+
+	// The older edit profile screen (EditProfile): a new first name does not let a bad email through to the save.
+	[Fact]
+	public void OlderEditProfileTurnsDownABadEmailBesideANewFirstName()
+	{
+		var go = new GameObject("EditProfile");
+		go.SetActive(false);
+		var edit = go.AddComponent<EditProfile>();
+		InputField Field(string name, string text)
+		{
+			var field = new GameObject(name).AddComponent<InputField>();
+			field.gameObject.AddComponent<NativeEditBox>();
+			field.text = text;
+			return field;
+		}
+		edit.firstName = Field("first", "Ada");
+		edit.lastName = Field("last", Game.LastName);
+		edit.email = Field("email", "not-an-email");
+		edit.phoneNumber = Field("phone", Game.PhoneNumber);
+		edit.savePopup = new GameObject("savePopup");
+		edit.savePopup.SetActive(false);
+
+		edit.BackButtonClicked();
+
+		Assert.False(edit.savePopup.activeSelf);
+		Assert.Equal("old@mail.test", edit.email.text);
+	}
 }
