@@ -25,6 +25,22 @@ public class ThemeInventoryTests : Part3Test
 	}
 
 	[Fact]
+	public void ThemeAddedWhileAnUpdateIsSentIsKeptAndSentNext()
+	{
+		Inventory.ResetData();
+		Inventory.ResponseHandler("{\"a\":\"getInventory\",\"s\":true,\"d\":{\"inventory\":\"{\\\\\\\"thm\\\\\\\":\\\\\\\"0|1\\\\\\\"}\"}}");
+		Inventory.AddTheme(2);
+		Inventory.AddTheme(3);
+
+		// The server answers the update that was sent before theme 3 was added.
+		Inventory.ResponseHandler("{\"a\":\"update\",\"s\":true,\"d\":{\"inventory\":\"{\\\\\\\"thm\\\\\\\":\\\\\\\"0|1|2\\\\\\\"}\"}}");
+
+		Assert.True(Inventory.HasTheme((WELRERENThemes)2));
+		Assert.True(Inventory.HasTheme((WELRERENThemes)3));
+		Assert.True((bool)Part3Fields.GetStatic(typeof(Inventory), "dirtyBit"));
+	}
+
+	[Fact]
 	public void FailedFetchFallsBackToDefaultThemes()
 	{
 		Inventory.ResetData();
