@@ -362,6 +362,17 @@ public class GameRulesTests : GameRulesTest
 	}
 
 	[Fact]
+	public void SwapOffersNoSuperSwapWhenNoneAreLeft()
+	{
+		NewGame("CATUUUU");
+		Game.PowerupSuperSwapCount = 0;
+		Pointer.Tap(GameBoardBottomHUD.instance.swap.gameObject);
+		FrameLoop.Run(60);
+
+		Assert.False(GameBoardBottomHUD.instance.superSwap.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void SwapIsRefusedWhenTheBagHoldsLessThanARack()
 	{
 		var game = NewGame("CATUUUU");
