@@ -22,6 +22,23 @@ public class ChatMessageTests : Part3Test
 		Assert.Equal("%a%b", byPercent.ChatId);
 	}
 
+	[Fact]
+	public void TextHoldingTheSeparatorsSurvivesTheSavedAndSentForms()
+	{
+		var sent = new Message("u1", "ok; 100% sure", 1700000000L, "u1_u2");
+
+		var bySemicolon = Message.DecodeData(sent.EncodeData());
+		var byPercent = Message.decodeAndConstructMessage(sent.getMinimalMessage());
+
+		foreach (var m in new[] { bySemicolon, byPercent })
+		{
+			Assert.Equal("u1", m.refId);
+			Assert.Equal("ok; 100% sure", m.msg);
+			Assert.Equal(1700000000L, m.Ts);
+		}
+		Assert.Equal("u1_u2", byPercent.ChatId);
+	}
+
 	[Theory]
 	[InlineData("%a%b%hi%%x%y%42", "%x%y", "hi", "%a%b")]
 	[InlineData("chat%hi%u9%42", "u9", "hi", "chat")]
