@@ -57,4 +57,26 @@ public class MiniGameEventTests : Part3Test, IDisposable
 		Assert.Equal(data.LeaderboardRealPlayers, saved.LeaderboardRealPlayers);
 		Assert.Equal(new[] { "p1", "me" }, saved.GetSortedLeaderboardList().Take(2).Select(e => e.Key));
 	}
+
+	[Fact]
+	public void ABlockedBotLeavesTheFullBotListOneShortInsteadOfHanging()
+	{
+		UserWrapper.SyncId = "me";
+		Part3Game.Controller();
+		string blocked = Constants.GET_BOT_INFO(3)["refid"];
+		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string> { blocked });
+		try
+		{
+			var data = new MiniGameEventData(4, "bucket-1");
+			var fill = System.Threading.Tasks.Task.Run(() => data.CreateLeaderboardBotList(100, 60));
+
+			Assert.True(fill.Wait(5000), "the bot list was never filled");
+			Assert.Equal(55, data.LeaderboardBots.Count);
+			Assert.DoesNotContain(blocked, data.LeaderboardBots.Keys);
+		}
+		finally
+		{
+			Part3Fields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string>());
+		}
+	}
 }
