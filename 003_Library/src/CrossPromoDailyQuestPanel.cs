@@ -247,10 +247,10 @@ public class CrossPromoDailyQuestPanel : MonoBehaviour
 
         SoundController.data.playTap();
 
-            // Needs at least three ':'-separated fields in crossGameData, or indexing throws
-            // before the status update and the store redirect.
-            string[] items = _questData.crossGameData.Split(':');
-            string currentQuestId = items[2];
+            // The quest id is read only when crossGameData has at least three ':'-separated
+            // fields; a null crossGameData gives a null id.
+            string[] items = _questData.crossGameData?.Split(':');
+            string currentQuestId = items != null && items.Length > 2 ? items[2] : null;
             //Update Cross Game Status Corresponding to QuestID
             Quests.UpdateCrossGameStatus(_questData.Id, "1", 0);
             QuestsWrapper.ResetCrossGameDataAvailable();
