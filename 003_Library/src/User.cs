@@ -577,7 +577,7 @@ public class User : UserWrapper
             if (UIController.isQuestCenterInviteInstall)
             {
                 MultiPlayerGame.defaultLinkGameToLaunch = Quests.CreateGameFromQuestCenterInvite();
-                MultiPlayerGame.defaultLinkGameToLaunch.syncToServer();
+                MultiPlayerGame.defaultLinkGameToLaunch?.syncToServer();
             }
 
             if (FirebaseDynamicLink.firebaseInitialized)
