@@ -48,6 +48,18 @@ public class FindOpponentTests : Part5Test
 		Assert.Equal("Cid", ProfileManager.profileMap["p4"].Name);
 	}
 
+	// A full entry with the elite pass start (19 fields) also becomes a profile.
+	[Fact]
+	public void AnEntryWithTheElitePassStartBecomesAProfile()
+	{
+		var ui = Scene();
+
+		RandomPlayersDataManager.DecodeRandomPlayers("p5:Dee:pic5:100:0:1:1200:2:3:500:7:250:3:av5:0:ok:Pro:2:1700000000");
+
+		Assert.Equal(new[] { "p5" }, ui.randomPlayerRefids);
+		Assert.Equal("Dee", ProfileManager.profileMap["p5"].Name);
+	}
+
 	[Fact]
 	public void PlayersWithOpenGamesOrBlocksAreNotSuggestedAndTheListIsKeptForTheNextStart()
 	{
