@@ -65,4 +65,16 @@ public class QuestCenterTests : Part5Test
 		Assert.DoesNotContain("q3", shown);   // already claimed
 		Assert.DoesNotContain("q4", shown);   // not this game's quest
 	}
+
+	[Fact]
+	public void AQuestDroppedFromTheNewerQuestsIsNoLongerShown()
+	{
+		SavedQuests("{" + PlayMoves + "," +
+			"\"q3\":{\"qt\":\"useRadar\",\"pa\":\"1\",\"re\":1,\"gh\":10,\"b\":2,\"p\":1,\"cg\":-1,\"d\":\"Use a radar\"}}");
+		Assert.Equal(new[] { "q1", "q3" }, Quests.GetAvailableInGameQuests().Select(q => q.Id).OrderBy(id => id));
+
+		QuestsWrapper.DownloadCurQuestsComplete("{" + PlayMoves + "}", "2");
+
+		Assert.Equal(new[] { "q1" }, Quests.GetAvailableInGameQuests().Select(q => q.Id));
+	}
 }
