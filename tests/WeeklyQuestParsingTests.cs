@@ -55,6 +55,35 @@ public class WeeklyQuestDownloadTests : AppShellTest
 		Assert.Equal(8, WeeklyQuests.GetQuestForId(8).Id);
 	}
 
+	[Fact]
+	public void AnEarlierQuestWithOneTaskListLeavesTheCurrentQuestWithThePlayersCohortsTasks()
+	{
+		Game.DaysSinceInstall = 10;
+		PlayerPrefs.SetInt("BGQ_COMPLETE", 1);
+		WeeklyTotals("");
+		long now = PSUtil.GetCurrentTimestamp();
+		var quests = new GameObject("WeeklyQuests").AddComponent<WeeklyQuests>();
+
+		quests.HandleDownloadedQuestData("header\n--QUEST_INFO--\n6:3$9:" + (now - 300) + ":" + (now - 200) + ":q6.png:Earlier;7:3$5,4$2,6$1:" + (now - 100) + ":" + (now + 100) + ":q7.png:Play more;");
+
+		Assert.Equal(7, WeeklyQuests.CurrentQuest.Id);
+		Assert.Equal("6$1", WeeklyQuests.CurrentQuest.QuestInfo);
+	}
+
+	[Fact]
+	public void AnEmptyQuestFileStartsTheNewPlayersBeginnersQuest()
+	{
+		// A new player, as the first launch leaves the quest state.
+		Game.CurrentQuestId = -1;
+		WeeklyTotals("");
+		var quests = new GameObject("WeeklyQuests").AddComponent<WeeklyQuests>();
+
+		quests.HandleDownloadedQuestData("");
+
+		Assert.Equal(0, WeeklyQuests.CurrentQuest.Id);
+		Assert.Equal("Beginner's Quest", WeeklyQuests.CurrentQuest.BadgeName);
+	}
+
 	private static void WeeklyTotals(string value)
 	{
 		foreach (var field in new[] { "weeklyTotalMovesPlayed", "weeklyTotalPointsScored" })
@@ -65,6 +94,7 @@ public class WeeklyQuestDownloadTests : AppShellTest
 	{
 		WeeklyTotals(null);
 		Game.DaysSinceInstall = -1;
+		Game.CurrentQuestId = 0;
 		WeeklyQuests.CurrentQuest = null;
 		Game.CurrentQuestInfo = null;
 	}
