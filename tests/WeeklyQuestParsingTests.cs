@@ -5,13 +5,13 @@ using Xunit;
 public class WeeklyQuestParsingTests : AppShellTest
 {
 	[Fact]
-	public void NineFieldQuestTakesSubQuestsFromDetailsSkippingUnsolvableAlternatesAndRoundTrips()
+	public void NineFieldQuestKeepsItsSavedSubQuestsAndReadsAlternatesFromDetailsAndRoundTrips()
 	{
 		var quest = new WeeklyQuest("5:3$1|4$1:100:200:badge:Weekly:Champion:Top player:3$10|20$3*6$2");
 
-		Assert.Equal(new[] { 3, 6 }, quest.Quests.Select(q => q.Type));
-		Assert.Equal("3$10|6$2", quest.QuestInfo);
-		Assert.Equal("Start 10 games", quest.Quests[0].GetReadableInfo());
+		Assert.Equal(new[] { 3, 4 }, quest.Quests.Select(q => q.Type));
+		Assert.Equal("3$1|4$1", quest.QuestInfo);
+		Assert.Equal("Start 1 game", quest.Quests[0].GetReadableInfo());
 		Assert.False(quest.isAlternateQuestAvailable(0));
 		Assert.True(quest.isAlternateQuestAvailable(1));
 		Assert.True(quest.IsAlternateQuestAlreadyInUse(1));
