@@ -55,4 +55,22 @@ public class ToasterTests : AppShellTest
 		Assert.True(first == null);
 		Assert.Equal("second", Toaster.instance.toasterText.text);
 	}
+
+	[Fact]
+	public void ToastShownWhileTheLastOneFadesOutStaysAndTheLastOneGoes()
+	{
+		ToasterPrefab();
+		var ui = AppShellTestScene.SleepingController();
+		ui.ShowToaster("first", Toaster.Type.INFO);
+		var first = Toaster.instance;
+		FrameLoop.Run(135);   // 2.25 s: the first is fading out
+
+		ui.ShowToaster("second", Toaster.Type.SUCCESS);
+		var second = Toaster.instance;
+		FrameLoop.Run(30);   // the first's fade has ended
+
+		Assert.True(first == null);
+		Assert.True(second != null && second.gameObject.activeSelf);
+		Assert.Equal("second", second.toasterText.text);
+	}
 }
