@@ -57,16 +57,29 @@ public class SpellTestScreenTests : AppShellTest
 		AppShellTestScene.Set(p, "background", Ui<WELRERENImage>(go, "Background"));
 	}
 
+	private static void BuildTimeUpPopup(GameObject go)
+	{
+		var p = go.GetComponent<SpellTestTimeUpPopup>();
+		AppShellTestScene.Set(p, "overlay", Ui<WELRERENImage>(go, "Overlay"));
+		AppShellTestScene.Set(p, "buttonPanel", Ui<CanvasGroup>(go, "Buttons"));
+		var timerBg = Ui<CanvasGroup>(go, "TimerBg");
+		AppShellTestScene.Child(timerBg.gameObject, "Holder");
+		AppShellTestScene.Set(p, "timerBg", timerBg);
+		AppShellTestScene.Set(p, "timerFill", AppShellTestScene.Child(go, "TimerFill").transform);
+		AppShellTestScene.Set(p, "tryAgainButton", Ui<DG.Tweening.DOTweenAnimation>(go, "TryAgain"));
+	}
+
 	private static void Tap(SpellTestGameScreen screen, string letter) =>
 		screen.tiles.First(t => t.TileLetter == letter && t.StGridSlot == null).OnPointerClick(new PointerEventData(null));
 
 	// The home screen's spell-test intro opens the game screen with "start"; the round starts after the 3-2-1 popup.
 	private static SpellTestGameScreen StartRound()
 	{
-		AppShellTestScene.StartScreenManager(new[] { typeof(SpellTestGameScreen), typeof(SpellTestTimerPopup), typeof(SpellTestHardLuckPopup) }, (type, go) =>
+		AppShellTestScene.StartScreenManager(new[] { typeof(SpellTestGameScreen), typeof(SpellTestTimerPopup), typeof(SpellTestHardLuckPopup), typeof(SpellTestTimeUpPopup) }, (type, go) =>
 		{
 			if (type == typeof(SpellTestGameScreen)) BuildScreen(go);
 			else if (type == typeof(SpellTestTimerPopup)) BuildTimerPopup(go);
+			else if (type == typeof(SpellTestTimeUpPopup)) BuildTimeUpPopup(go);
 			else { AppShellTestScene.Set(go.GetComponent<SpellTestHardLuckPopup>(), "panel", go.transform); AppShellTestScene.Set(go.GetComponent<SpellTestHardLuckPopup>(), "overlay", Ui<WELRERENImage>(go, "Overlay")); }
 		});
 		// The tap and tile-pick clips from the sounds bundle.
@@ -123,5 +136,23 @@ public class SpellTestScreenTests : AppShellTest
 		Assert.Equal(2, SpellTestManager.ManagerData.CurrentRoundStatus);
 		Assert.True(PSScreenManager.IsScreenAlive(typeof(SpellTestHardLuckPopup)));
 		Assert.Null(screen.GetComponentInChildren<Timer>());
+	}
+
+	[Fact]
+	public void AWrongSpellingPlayedAsTheTimeRunsOutEndsTheRoundOnTimeUp()
+	{
+		var screen = StartRound();
+		foreach (var letter in new[] { "T", "H", "A", "M", "B" }) Tap(screen, letter);
+		var timer = screen.GetComponentInChildren<Timer>();
+		Part1World.RunFramesUntil("the round's last half second", 3000, () => timer.finalTime - (double)Part1World.Get(timer, "curTime") < 0.5);
+
+		screen.PlayButtonClicked();
+		int frames = 0;
+		string exceptions = StartTests.RunFrames("the wrong answer's second", () => ++frames > 70);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal(2, SpellTestManager.ManagerData.CurrentRoundStatus);
+		Assert.True(PSScreenManager.IsScreenAlive(typeof(SpellTestTimeUpPopup)));
+		Assert.False(PSScreenManager.IsScreenAlive(typeof(SpellTestHardLuckPopup)));
 	}
 }
