@@ -631,6 +631,7 @@ public class FriendPanel : MonoBehaviour
             // "lp" must parse as a 64-bit integer or Convert.ToInt64 throws; when "r" has no
             // cached profile both buttons stay without listeners and no image loads.
             playerStatusValue = Util.GetTime(Convert.ToInt64((j.GetField("lp")).str));
+            onlineImage.SetActive(false);
             ProfileData pd1 = ProfileManager.GetProfileData((j.GetField("r")).str);
             if (pd1 != null)
             {
