@@ -88,8 +88,11 @@ public class Message
         dict.Add("uid", refId);
         dict.Add("msg", msg);
         dict.Add("ts", ts);
-        // JsonUtility does not serialize dictionaries.
-        return JsonUtility.ToJson(dict);
+        JSONObject jsonObject = new JSONObject();
+        jsonObject.AddField("uid", refId);
+        jsonObject.AddField("msg", msg);
+        jsonObject.AddField("ts", ts);
+        return jsonObject.Print(false);
     }
 
     public string getMinimalMessage()
