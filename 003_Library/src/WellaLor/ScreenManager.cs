@@ -50,8 +50,10 @@ namespace WellaLor {
         private void OnDestroy() {
             StopAllCoroutines();
             // Clearing _instance makes the static entry points log or return null rather than
-            // using a destroyed object.
-            _instance = null;
+            // using a destroyed object; a newer manager's instance is kept.
+            if (_instance == this) {
+                _instance = null;
+            }
 
             MoPubManager.OnSdkInitializedEvent -= CheckAndShowBannerAd;
         }
