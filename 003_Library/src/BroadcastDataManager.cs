@@ -198,8 +198,8 @@ public class BroadcastDataManager
 				if (jSONObject.HasField("selfGame"))
 				{
 					createdBroadcast = new BroadcastGameInfo(new JSONObject(jSONObject.GetField("selfGame").Print()));
-					// A cached own broadcast that fails the sync checks is dropped together with
-					// its local game. A valid one is refreshed from the server, and that response
+					// A cached own broadcast that passes the sync checks is dropped together with
+					// its local game. Any other is refreshed from the server, and that response
 					// also resets the expiry and cooldown.
 					if (PSUtil.passesBasicSyncChecks(createdBroadcast.StartTime, broadcastGameCoolDownTime))
 					{
