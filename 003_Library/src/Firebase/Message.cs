@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Firebase.Database;
 
@@ -84,10 +83,6 @@ public class Message
 
         public string toJson()
     {
-        Dictionary<string, object> dict = new Dictionary<string, object>();
-        dict.Add("uid", refId);
-        dict.Add("msg", msg);
-        dict.Add("ts", ts);
         JSONObject jsonObject = new JSONObject();
         jsonObject.AddField("uid", refId);
         jsonObject.AddField("msg", msg);
