@@ -371,11 +371,10 @@ public class BroadcastController : MonoBehaviour
             for (int i = 0; i < len; ++i)
             {
                 mp = l[i];
-                bool checkWordFormedWithBroadcastWord = mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && ValidateWordFormedWithBroadcastWord(mp);
                 // A game counts only when it is an open-challenge game, at least two turns are in,
                 // the opponent is a real player rather than the challenge placeholder, and our
                 // word matches the broadcast word.
-                if (mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && checkWordFormedWithBroadcastWord)
+                if (mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && ValidateWordFormedWithBroadcastWord(mp))
                 {
                     refids.Add(mp.GetOpponentRefId());
                 }
@@ -386,8 +385,7 @@ public class BroadcastController : MonoBehaviour
             for (int i = 0; i < len; ++i)
             {
                 mp = l[i];
-                bool checkWordFormedWithBroadcastWord = mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && ValidateWordFormedWithBroadcastWord(mp);
-                if (mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && checkWordFormedWithBroadcastWord)
+                if (mp.GameType.Contains(BRODCAST_USER_REFID) && mp.TurnCount >= 2 && mp.GetOpponentRefId() != BRODCAST_USER_REFID && ValidateWordFormedWithBroadcastWord(mp))
                 {
                     refids.Add(mp.GetOpponentRefId());
                 }
