@@ -235,14 +235,14 @@ public class PSUtil
         List<string> entryList = ConvertStringToStringList(str, entryDelim);
         foreach (string entry in entryList)
         {
-            string entryDelim2 = keyValDelim;
+            string pairDelim = keyValDelim;
             if (keyValDelim == "[:]" && !entry.Contains("[:]"))
             {
-                entryDelim2 = ":";
+                pairDelim = ":";
             }
             // An entry that does not contain the delimiter in use yields a one-element array, and
             // pair[1] then throws IndexOutOfRangeException.
-            string[] pair = entry.Split(new string[] { entryDelim2 }, StringSplitOptions.None);
+            string[] pair = entry.Split(new string[] { pairDelim }, StringSplitOptions.None);
             string key = pair[0];
             long value = Convert.ToInt64(pair[1]);
             // Later entries with the same key overwrite earlier ones.
@@ -263,12 +263,12 @@ public class PSUtil
         List<string> entryList = ConvertStringToStringList(str, entryDelim);
         foreach (string entry in entryList)
         {
-            string entryDelim2 = keyValDelim;
+            string pairDelim = keyValDelim;
             if (keyValDelim == "[:]" && !entry.Contains("[:]"))
             {
-                entryDelim2 = ":";
+                pairDelim = ":";
             }
-            string[] pair = entry.Split(new string[] { entryDelim2 }, StringSplitOptions.None);
+            string[] pair = entry.Split(new string[] { pairDelim }, StringSplitOptions.None);
             string key = pair[0];
             int value = Convert.ToInt32(pair[1]);
             dict[key] = value;
@@ -288,12 +288,12 @@ public class PSUtil
         List<string> entryList = ConvertStringToStringList(str, entryDelim);
         for (int i = 0; i < entryList.Count; ++i)
         {
-            string entryDelim2 = keyValDelim;
+            string pairDelim = keyValDelim;
             if (keyValDelim == "[:]" && !entryList[i].Contains("[:]"))
             {
-                entryDelim2 = ":";
+                pairDelim = ":";
             }
-            string[] pair = entryList[i].Split(new string[] { entryDelim2 }, StringSplitOptions.None);
+            string[] pair = entryList[i].Split(new string[] { pairDelim }, StringSplitOptions.None);
             string key = pair[0];
             // Entries with an empty key are skipped, e.g. a leading "[:]x".
             if (string.IsNullOrEmpty(key)) continue;
