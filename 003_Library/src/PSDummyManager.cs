@@ -15,7 +15,7 @@ public class PSDummyManager : MonoBehaviour, PSGameManager.IGameData
 
     public void RestoreContent(JSONObject jObj)
     {
-        // A missing or non-numeric value leaves the field at 0.
+        // A non-numeric value reads as 0. A missing "dint" throws, and LoadPlayerContent catches it.
         _dummyInteger = (int)jObj.GetField("dint").n;
     }
 
