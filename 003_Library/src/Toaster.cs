@@ -53,13 +53,14 @@ public class Toaster : MonoBehaviour
 
     public void HideToaster()
     {
-        GameObject own = gameObject;
-        own.GetComponent<CanvasGroup>().DOFade(0, 0.5f).OnComplete(() =>
+        GameObject toasterObject = gameObject;
+        toasterObject.GetComponent<CanvasGroup>().DOFade(0, 0.5f).OnComplete(() =>
         {
-            own.SetActive(false);
-            // The panel object is destroyed after the fade, so each toaster shows once.
-            if (panel == own) panel = null;
-            Destroy(own);
+            toasterObject.SetActive(false);
+            // This toaster's object is destroyed after the fade, so each toaster shows once. The
+            // static panel is cleared only while it still refers to this toaster.
+            if (panel == toasterObject) panel = null;
+            Destroy(toasterObject);
         });
     }
 
