@@ -3,15 +3,15 @@ using UnityEngine;
 using Xunit;
 
 // The ad wall glue the native module calls back by name (UIController.UpdateQuestStautusForAdwall).
-public class AdwallGlueTests : Part5Test
+public class AdwallGlueTests : StateRestoringTest
 {
 	private const string Quest = "{\"qt\":\"installGame\",\"pa\":\"com.other.game\",\"re\":1,\"gh\":{0},\"b\":1,\"p\":1,\"cg\":1,\"d\":\"Install\"}";
 
 	[Fact]
 	public void AdwallStartsTheNotStartedCrossGameQuestOfTheOpenedGameOnly()
 	{
-		var ui = Part1World.UI();
-		Part5Fixture.FreshSaves();
+		var ui = GameWorld.UI();
+		SharedFixture.FreshSaves();
 		Quests.Reset();
 		QuestsWrapper.CurrQuestsDict.Clear();
 		QuestsWrapper.AllQuestsDict.Clear();

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class AnalyticsTests : Part3Test
+public class AnalyticsTests : ServerValuesTest
 {
 	[Fact]
 	public void RetentionEventGoesOutOnceForTheDaySinceInstall()

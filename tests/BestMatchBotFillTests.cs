@@ -4,20 +4,20 @@ using Xunit;
 
 // The best-match list behind the carousel: slots the server's players leave
 // free are filled with numbered bots, never the bare smart bot "%BOT%".
-public class BestMatchBotFillTests : Part5Test
+public class BestMatchBotFillTests : StateRestoringTest
 {
 	[Fact]
 	public void FreeBestMatchSlotsAreFilledWithDistinctNumberedBots()
 	{
-		Part5Fixture.FreshSaves();
+		SharedFixture.FreshSaves();
 		UserWrapper.SyncId = "me";
-		Part5Fixture.SetTotalTurnCount(30);
+		SharedFixture.SetTotalTurnCount(30);
 		FriendsDataManager.fbPlayingFriends.Clear();
 		FriendsDataManager.psMutualFriends.Clear();
 		GameEvents.OnRealPlayersFetched = null;
-		Part5Fixture.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
-		Part5Fixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string> { "%BOT%_3" });
-		Part5Fixture.UIController();
+		SharedFixture.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
+		SharedFixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string> { "%BOT%_3" });
+		SharedFixture.UIController();
 
 		RandomPlayersDataManager.DecodeRandomPlayers("p1:Ann:pic1:100:0:0,p2:Bob:pic2:100:0:0");
 

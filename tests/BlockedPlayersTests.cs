@@ -5,16 +5,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class BlockedPlayersTests : Part3Test
+public class BlockedPlayersTests : ServerValuesTest
 {
 	[Fact]
 	public void BlockedListShowsOneRowPerKnownPlayerWithReasonAndNoDividerAfterTheLast()
 	{
-		Part3Game.Controller();
+		ServerValues.Controller();
 		new GameObject("LoadImage").AddComponent<LoadImage>();
-		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "a1", "ghost", "c3" });
+		PrivateFields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "a1", "ghost", "c3" });
 		// A full profile sync has just run, so the unknown id waits for the next one.
-		Part3Fields.SetStatic(typeof(ProfileManager), "lastSyncTime", PSUtil.GetCurrentTimestamp());
+		PrivateFields.SetStatic(typeof(ProfileManager), "lastSyncTime", PSUtil.GetCurrentTimestamp());
 		Game.BlockedRidsSpamOptionMap = new Dictionary<string, int> { ["a1"] = 1 };
 		foreach (var (id, name) in new[] { ("a1", "Ann Lee"), ("c3", "Cid Roe") })
 			ProfileManager.profileMap[id] = new ProfileData(id) { Name = name };
@@ -38,6 +38,6 @@ public class BlockedPlayersTests : Part3Test
 		Assert.Equal("INAPPROPRIATE PICTURE", rows[0].blockReason.text);
 		Assert.True(rows[0].divider.activeSelf);
 		Assert.False(rows[1].divider.activeSelf);
-		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
+		PrivateFields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
 	}
 }

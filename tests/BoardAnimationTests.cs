@@ -4,17 +4,17 @@ using Xunit;
 
 // The board's play-button animation after a move shrinks the fill, shows
 // the tick, and gives the button back only when the whole sequence has run.
-public class BoardAnimationTests : Part1Test
+public class BoardAnimationTests : FreshStartTest
 {
 	[Fact]
 	public void PlayButtonIsBlockedWhileItsTickAnimationRunsAndRestoredAfter()
 	{
-		var hud = Part1World.Add<GameBoardBottomHUD>(null, "GameBoardBottomHUD");
-		Part1World.Wire(hud);
+		var hud = GameWorld.Add<GameBoardBottomHUD>(null, "GameBoardBottomHUD");
+		GameWorld.Wire(hud);
 		var go = new GameObject("PlayButton", typeof(RectTransform));
 		go.SetActive(false);
 		var button = go.AddComponent<PlayButton>();
-		Part1World.Wire(button);
+		GameWorld.Wire(button);
 		button.fill.gameObject.AddComponent<Image>();
 		button.tick.gameObject.AddComponent<Image>();
 		button.fill.sizeDelta = new Vector2(302, 128);

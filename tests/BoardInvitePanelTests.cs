@@ -8,11 +8,11 @@ public class BoardInvitePanelTests : GameTest, System.IDisposable
 	[Fact]
 	public void ShareTappedBeforeTheLinkExistsWaitsThenSharesAndClosesThePanel()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
 		Game.LoadGameData();
-		Part2Kit.SilentConnection();
-		Part2Kit.Sound();
+		SceneKit.SilentConnection();
+		SceneKit.Sound();
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		new GameObject("AnimationManager").AddComponent<AnimationManager>();
 		var hud = new GameObject("GameBoardBottomHUD").AddComponent<GameBoardBottomHUD>();

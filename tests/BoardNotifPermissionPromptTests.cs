@@ -13,7 +13,7 @@ public class BoardNotifPermissionPromptTests : GameRulesTest
 		AppShellTestScene.Set(popup, "panel", AppShellTestScene.Child(go, "Panel").GetComponent<RectTransform>());
 		AppShellTestScene.Set(popup, "blackOverlay", AppShellTestScene.Child(go, "Overlay").AddComponent<Image>());
 		var profile = AppShellTestScene.Child(go, "Profile").AddComponent<QuestPanelProfileImage>();
-		Part1World.Wire(profile);
+		GameWorld.Wire(profile);
 		AppShellTestScene.Set(popup, "playerProfile", profile);
 		AppShellTestScene.Set(popup, "botGameLogo", AppShellTestScene.Child(go, "BotLogo"));
 		AppShellTestScene.Set(popup, "popupBodyText", AppShellTestScene.Child(go, "Body").AddComponent<TMPro.TextMeshProUGUI>());
@@ -29,8 +29,8 @@ public class BoardNotifPermissionPromptTests : GameRulesTest
 	[Fact]
 	public void OfferedInGamesAgainstPeopleOnlyAndShowingItStartsTheCooldown()
 	{
-		long now = Part5Fixture.Now;
-		Part5Fixture.SetTotalTurnCount(15);
+		long now = SharedFixture.Now;
+		SharedFixture.SetTotalTurnCount(15);
 		global::Game.LastMoveNotifPermissionPopupSeenAt = 0;
 		global::Game.LastSeenNotifPermissionPopupTimeStamp = 0;
 		global::Game.FirstLaunchTime = now - 60;
@@ -48,7 +48,7 @@ public class BoardNotifPermissionPromptTests : GameRulesTest
 		var popup = PSScreenManager.ShowPopup<NotifPermissionGameboardPopup>(people);
 		FrameLoop.Run(30);
 
-		Assert.Equal("Get notified when they play their move!", ((TMPro.TMP_Text)Part5Fixture.GetField(popup, "popupBodyText")).text);
+		Assert.Equal("Get notified when they play their move!", ((TMPro.TMP_Text)SharedFixture.GetField(popup, "popupBodyText")).text);
 		Assert.Equal(15, global::Game.LastMoveNotifPermissionPopupSeenAt);
 		Assert.False(NotifPermissionGameboardPopup.CanShowPopupOnGameboard);
 		popup.YesButtonPressed();

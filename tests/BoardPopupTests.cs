@@ -11,12 +11,12 @@ public class BoardPopupTests : GameTest
 
 	public BoardPopupTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
 		Game.LoadGameData();
-		Part2Kit.SilentConnection();
-		Part2Kit.Dictionary("cat", "act", "at", "ta", "tea", "eat", "ate", "rat", "tar", "art");
-		Part2Kit.Sound();
+		SceneKit.SilentConnection();
+		SceneKit.Dictionary("cat", "act", "at", "ta", "tea", "eat", "ate", "rat", "tar", "art");
+		SceneKit.Sound();
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
 		new GameObject("LoadImage").AddComponent<LoadImage>();
 		new GameObject("AnimationManager").AddComponent<AnimationManager>();

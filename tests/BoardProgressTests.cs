@@ -8,7 +8,7 @@ public class BoardProgressTests : GameRulesTest
 	public void AScoredMoveRaisesTheLeaderboardScoreAndSpendsABooster()
 	{
 		long now = PSUtil.GetCurrentTimestamp();
-		Part3Game.ServerClock(now);
+		ServerValues.ServerClock(now);
 		Game.TotalTurnCount = 1;
 		LeaderboardDataManager.LeaderboardsMap.Clear();
 		try
@@ -29,7 +29,7 @@ public class BoardProgressTests : GameRulesTest
 			LeaderboardDataManager.LeaderboardsMap.Clear();
 			LeaderboardDataManager.ResetLeaderboardData();
 			Game.SetLeaderboardCurrentBucketId("");
-			Part3Game.ClearServerClock();
+			ServerValues.ClearServerClock();
 		}
 	}
 
@@ -67,7 +67,7 @@ public class BoardProgressTests : GameRulesTest
 	[Fact]
 	public void RecallsPowerupUseAndTheTurnPlayedAreCountedForThePrompts()
 	{
-		Part3Fields.SetStatic(typeof(PowerupPromptsManager), "_gameData", null);
+		PrivateFields.SetStatic(typeof(PowerupPromptsManager), "_gameData", null);
 		Game.PowerupWordRadarCount = 1;
 		NewGame("CATUUUU");
 		for (int i = 0; i < 5; i++) board.RecallButtonClicked();
@@ -78,6 +78,6 @@ public class BoardProgressTests : GameRulesTest
 
 		Assert.Equal(0, PowerupPromptsManager.RecallShuffleCountInATurn);
 		Assert.Equal(new List<long> { 1 }, PowerupPromptsManager.GameData.PowerupsUsedInLast50Moves);
-		Part3Fields.SetStatic(typeof(PowerupPromptsManager), "_gameData", null);
+		PrivateFields.SetStatic(typeof(PowerupPromptsManager), "_gameData", null);
 	}
 }

@@ -3,14 +3,14 @@ using System.Reflection;
 using Xunit;
 
 /// <summary>The cross-promo "bubble" popups and their daily limits.</summary>
-public class BubblePopTests : Part3Test, System.IDisposable
+public class BubblePopTests : ServerValuesTest, System.IDisposable
 {
 	public new void Dispose()
 	{
 		Game.DaysSinceInstall = -1;   // computed again from the install date
 		Bubble.index = -1;
 		Quests.AdWallQuests.Clear();
-		Part3Fields.SetStatic(typeof(QuestsWrapper), "crossGameProgress", new JSONObject());
+		PrivateFields.SetStatic(typeof(QuestsWrapper), "crossGameProgress", new JSONObject());
 		base.Dispose();
 	}
 
@@ -20,8 +20,8 @@ public class BubblePopTests : Part3Test, System.IDisposable
 	// day gap, totals, sound, min balance, iap days, iap package days, low engaged, low-engaged multipliers, top games...
 	private static void BubbleSettings(string timeTriggers, string perDay = "1$1$1$1$3")
 	{
-		Part3Game.Experiment("pspn_bubble_pop", 3);
-		Part3Game.Runtime("pspn_bubble_pop_var3", "4$5$5$5:0$0$0$0:10$10$10$10$10:2$2$2$2:" + perDay +
+		ServerValues.Experiment("pspn_bubble_pop", 3);
+		ServerValues.Runtime("pspn_bubble_pop_var3", "4$5$5$5:0$0$0$0:10$10$10$10$10:2$2$2$2:" + perDay +
 			":1:1$1$1$1:2:1:0:-1$-1$-1$-1:" + timeTriggers + ":-1$-1$-1$-1:0$0$0$0:0$0$0$0:1:0:30:30:0:1$1$1$1:3:0:1:5:3");
 		foreach (var f in typeof(BubblePopDataManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
 			if (f.GetValue(null) is IList list) list.Clear();   // settings the manager parsed for an earlier test
@@ -69,7 +69,7 @@ public class BubblePopTests : Part3Test, System.IDisposable
 		Assert.False(BubblePopDataManager.CanShowBubblePopAnimation(BubblePopDataManager.BubblePopTrigger.Coin));
 
 		BubbleSettings("60$-1$-1$-1");
-		Part3Game.Experiment("pspn_bubble_pop", 0);   // not in the experiment
+		ServerValues.Experiment("pspn_bubble_pop", 0);   // not in the experiment
 		Assert.False(BubblePopDataManager.CanShowBubblePopAnimation(BubblePopDataManager.BubblePopTrigger.Coin));
 	}
 
@@ -85,7 +85,7 @@ public class BubblePopTests : Part3Test, System.IDisposable
 		Quests.AdWallQuests[2] = new QuestConfigData { Id = "x9", GameHost = 9, Creatives = "bubblePop_creative:c9.png" };
 		var progress = new JSONObject();
 		if (questStatus != null) progress.SetField("x9", new JSONObject("{\"status\":\"" + questStatus + "\"}"));
-		Part3Fields.SetStatic(typeof(QuestsWrapper), "crossGameProgress", progress);
+		PrivateFields.SetStatic(typeof(QuestsWrapper), "crossGameProgress", progress);
 
 		Assert.Equal(shown, BubblePopDataManager.CanShowBubblePopAnimation(BubblePopDataManager.BubblePopTrigger.XPromo));
 		Assert.Equal(shown ? 9 : -1, BubblePopDataManager.gameIdToShow);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class CarouselTests : Part5Test
+public class CarouselTests : StateRestoringTest
 {
 	/// <summary>A carousel card as the recycler drives it; it notes which list entry it was given.</summary>
 	public class CarouselTestCard : RecyclerElement

@@ -2,7 +2,7 @@ using Library;
 using System.Collections.Generic;
 using Xunit;
 
-public class ChatMessageTests : Part3Test
+public class ChatMessageTests : ServerValuesTest
 {
 	[Fact]
 	public void MessageSurvivesEachCodec()

@@ -8,16 +8,16 @@ public class ChatTests : GameTest
 {
 	public ChatTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 		new GameObject("LoadImage").AddComponent<LoadImage>();
 		Chat.setDatabaseRef(FirebaseDatabase.DefaultInstance.RootReference);
 	}
 
 	private static List<Dictionary<string, object>> Inbox(string refid)
 	{
-		var node = Part2Kit.DatabaseNode("chats/chat_st/" + refid) as Dictionary<string, object>;
+		var node = SceneKit.DatabaseNode("chats/chat_st/" + refid) as Dictionary<string, object>;
 		return node == null ? new List<Dictionary<string, object>>() : node.Values.Cast<Dictionary<string, object>>().ToList();
 	}
 
@@ -88,7 +88,7 @@ public class ChatScreenTests : GameRulesTest
 	{
 		if (type != typeof(ChatScreen)) return;
 		var chat = Parts(go.GetComponent<ChatScreen>(), "chatInputfield", "profile", "chatInputPanel", "chatButtonWELRERENImage", "chatButtonWELRERENGradient", "chatText", "allChatsContainer");
-		((GameObject)Part1World.Get(chat, "allChatsContainer")).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+		((GameObject)GameWorld.Get(chat, "allChatsContainer")).AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
 		var bubble = new GameObject("ChatBubble", typeof(RectTransform));
 		bubble.SetActive(false);
 		Parts(bubble.AddComponent<ChatBubble>(), "chatText", "timeText", "chatBubbleImage");
@@ -111,7 +111,7 @@ public class ChatScreenTests : GameRulesTest
 			var part = AppShellTestScene.Child(target.gameObject, name);
 			f.SetValue(target, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
 		}
-		Part1World.Wire(target);
+		GameWorld.Wire(target);
 		return target;
 	}
 
@@ -125,7 +125,7 @@ public class ChatScreenTests : GameRulesTest
 		UIController.instance.eventSystem = new GameObject("EventSystem");
 		FirebaseDB.InitializeDBRefs();
 		Screens(typeof(ChatScreen), Prefab);
-		Part5Fixture.Sound();
+		SharedFixture.Sound();
 		Object.FindObjectOfType<GameBoardTopHUD>().ChatButtonClicked();
 		FrameLoop.Run(30);
 
@@ -135,7 +135,7 @@ public class ChatScreenTests : GameRulesTest
 			ChatScreen.instance.SendChatMessage();
 		}
 
-		Assert.Equal(2, ((Dictionary<string, object>)Part2Kit.DatabaseNode("chats/chat_st/" + Opp)).Count);
+		Assert.Equal(2, ((Dictionary<string, object>)SceneKit.DatabaseNode("chats/chat_st/" + Opp)).Count);
 		Assert.True(Game.DidChatWithUserThisWeek(Opp, true));   // the quest center's chat count
 	}
 

@@ -1,13 +1,13 @@
 using Xunit;
 
-public class CrossPromoTests : Part3Test
+public class CrossPromoTests : ServerValuesTest
 {
 	[Fact]
 	public void GameOverPromoNeedsEnoughGamesThenKeepsItsDailyCap()
 	{
 		LocalSessionDataManager.LoadLocalData();
-		Part3Game.Experiment("pspn_game_over", 1);
-		Part3Game.Runtime("pspn_game_over_var1", "-1:-1:2:-1:-1:2:-1:-1:-1:1:1:50");
+		ServerValues.Experiment("pspn_game_over", 1);
+		ServerValues.Runtime("pspn_game_over_var1", "-1:-1:2:-1:-1:2:-1:-1:-1:1:1:50");
 
 		LocalSessionDataManager.GameCompleteCountSinceLastXpromoView = 1;
 		Assert.False(GameOverXpromo.TriggersForGameOverXpromo());
@@ -31,14 +31,14 @@ public class CrossPromoTests : Part3Test
 	{
 		LocalSessionDataManager.LoadLocalData();
 		Game.IsPayer = isPayer;
-		Part3Game.Experiment("pspn_game_over", 2);
-		Part3Game.Runtime("pspn_game_over_var2", "-1:-1:1:-1:-1:0:-1:-1:-1:-1:-1:50");
+		ServerValues.Experiment("pspn_game_over", 2);
+		ServerValues.Runtime("pspn_game_over_var2", "-1:-1:1:-1:-1:0:-1:-1:-1:-1:-1:50");
 
 		Assert.Equal(eligible, GameOverXpromo.EligibilitiesForGameOverXpromo());
 	}
 }
 
-public class InstagramPopupTests : Part3Test
+public class InstagramPopupTests : ServerValuesTest
 {
 	[Theory]
 	[InlineData(-1, 0, true)]
@@ -49,7 +49,7 @@ public class InstagramPopupTests : Part3Test
 	public void FollowPopupWaitsOneDayMorePerViewUpToAWeek(int daysAgo, int views, bool shown)
 	{
 		Game.Created = (PSUtil.GetCurrentTimestamp() - 30 * 86400).ToString();
-		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)Part3Fields.GetStatic(typeof(Quests), "questProgressMap");
+		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)PrivateFields.GetStatic(typeof(Quests), "questProgressMap");
 		quests.Clear();
 		quests["ig"] = new Quests.QuestCenterParsedQuestData { Id = "ig", QcQuestType = Quests.QuestCenterQuestType.followInstagram };
 		Game.InstagramPopupDataString = daysAgo < 0 ? "" : (PSUtil.GetCurrentTimestamp() - daysAgo * 86400) + ":" + views;
@@ -61,7 +61,7 @@ public class InstagramPopupTests : Part3Test
 	public void ViewIsCountedAndBlocksTheRestOfTheDay()
 	{
 		Game.Created = (PSUtil.GetCurrentTimestamp() - 30 * 86400).ToString();
-		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)Part3Fields.GetStatic(typeof(Quests), "questProgressMap");
+		var quests = (System.Collections.Generic.Dictionary<string, Quests.QuestCenterParsedQuestData>)PrivateFields.GetStatic(typeof(Quests), "questProgressMap");
 		quests.Clear();
 		quests["ig"] = new Quests.QuestCenterParsedQuestData { Id = "ig", QcQuestType = Quests.QuestCenterQuestType.followInstagram };
 		Game.InstagramPopupDataString = (PSUtil.GetCurrentTimestamp() - 5 * 86400) + ":2";

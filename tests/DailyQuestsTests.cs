@@ -10,12 +10,12 @@ public class DailyQuestsTests : GameTest
 
 	public DailyQuestsTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		Game.LoadGameData();
 		Game.TotalTurnCount = 0;
 		Game.syncInProgress = false;
 		new GameObject("NotifPanel").AddComponent<NotifPanel>();
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 		UIController.ymList = new List<MultiPlayerGame>();
 		Economy.Load(new JSONObject("{\"csh\":\"0\",\"cshi\":\"0\",\"cshd\":\"0\",\"cshit\":\"0\",\"cshdt\":\"0\"}"));
 		ForgetQuests();
@@ -115,7 +115,7 @@ public class DailyQuestsTests : GameTest
 		// Its panel, as the host builds it, shows a tile for each letter of the word, and no other.
 		var panel = (DailyQuestPanel)Prefabs.Blank(new GameObject("DailyQuestPanel"), typeof(DailyQuestPanel));
 		panel.init(quest, panel.transform, null);
-		Assert.Equal(new[] { "L", "E", "V", "E", "L" }, panel.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text));
+		Assert.Equal(new[] { "L", "E", "V", "E", "L" }, panel.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)GameWorld.Get(tile, "letterText")).text));
 	}
 
 	[Fact]

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-public class DebugUploadTests : Part5Test
+public class DebugUploadTests : StateRestoringTest
 {
 	// Constants reads the upload address once, so it points at this machine before any test touches Constants.
 	private static string uploadUrl;
@@ -40,7 +40,7 @@ public class DebugUploadTests : Part5Test
 		long before = PSUtil.GetCurrentTimestamp();
 
 		S3Uploader.UploadUserLocalFileToS3("games", "saved data");
-		Part1World.RunUntil("the upload served", () => served.IsCompleted);
+		GameWorld.RunUntil("the upload served", () => served.IsCompleted);
 
 		Assert.Contains("saved data", body);
 		Assert.Contains("userLocalData_st", body);

@@ -4,23 +4,23 @@ using UnityEngine;
 using Xunit;
 
 // The developer dashboard (opened from the settings panel): the player's counters shown for editing and saved back.
-public class DeveloperDashboardTests : Part1Test, System.IDisposable
+public class DeveloperDashboardTests : FreshStartTest, System.IDisposable
 {
 	private int cashIncrement, turns;
 
 	[Fact]
 	public void DashboardShowsThePlayersCountersAndSavesTheEditedOnes()
 	{
-		Part1World.Scene();
-		Part1World.Profile();
+		GameWorld.Scene();
+		GameWorld.Profile();
 		cashIncrement = Economy.CashIncrement;
 		turns = Game.TotalTurnCount;
 		Game.TotalTurnCount = 12;
 		Game.BlockedByRefids = new HashSet<string> { "r1" };
 		var go = new GameObject("IngameDashboardPopup", typeof(RectTransform));
 		var dashboard = go.AddComponent<IngameDashboardPopup>();
-		Part1World.Wire(dashboard);
-		TMP_InputField Field(string name) => (TMP_InputField)Part1World.Get(dashboard, name);
+		GameWorld.Wire(dashboard);
+		TMP_InputField Field(string name) => (TMP_InputField)GameWorld.Get(dashboard, name);
 
 		dashboard.PostShow();
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using ZallaVan;
 
-public class DictionaryLoadTests : Part3Test
+public class DictionaryLoadTests : ServerValuesTest
 {
 	private static void WriteAsset(string name, string script, string fields)
 	{

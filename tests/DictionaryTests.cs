@@ -11,10 +11,10 @@ public class DictionaryTests : GameTest, System.IDisposable
 
 	public DictionaryTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
-		Part2Kit.Dictionary("cat", "act", "at");
+		SceneKit.SilentConnection();
+		SceneKit.Dictionary("cat", "act", "at");
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		// A meaning looked up before: the dictionary server's reply, which the game keeps.
 		OnlineDictionaryManager.LoadLocalData();

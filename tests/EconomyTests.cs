@@ -5,14 +5,14 @@ public class EconomyTests : GameTest, System.IDisposable
 {
 	void System.IDisposable.Dispose()
 	{
-		Part2Kit.ForgetServerTime();
+		SceneKit.ForgetServerTime();
 		Dispose();
 	}
 
 	public EconomyTests()
 	{
 		Game.syncInProgress = false;
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 	}
 
 	private static void LoadWallet(int cash, int tickets, long lastRefill)

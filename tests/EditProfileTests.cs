@@ -10,10 +10,10 @@ public class EditProfileTests : GameTest, System.IDisposable
 
 	public EditProfileTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
-		Part2Kit.Sound();
+		SceneKit.SilentConnection();
+		SceneKit.Sound();
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		new GameObject("LoadImage").AddComponent<LoadImage>();
 		Game.SetFirstAndLastName("Old Name");

@@ -6,7 +6,7 @@ public class EncryptionTests : GameTest, System.IDisposable
 {
 	void System.IDisposable.Dispose()
 	{
-		Part2Kit.ForgetServerTime();
+		SceneKit.ForgetServerTime();
 		Dispose();
 	}
 

@@ -7,7 +7,7 @@ using Xunit;
 /// The social and event screens as the host builds them: from the host's start, with the servers' stand-in and a
 /// returning player on the home list, each opens through the game's own call, comes into focus and logs no exception.
 /// </summary>
-public class EventAndSocialScreensTests : Part5Test
+public class EventAndSocialScreensTests : StateRestoringTest
 {
 	string exceptions;
 
@@ -97,12 +97,12 @@ public class EventAndSocialScreensTests : Part5Test
 		UIController.instance.ShowEventsScreen();
 		Until("the events screen with the event's panel", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(EventScreen)) && Object.FindObjectOfType<EventPanelLarge>() != null);
 		Object.FindObjectOfType<EventPanelLarge>().GetComponent<Button>().onClick.Invoke();
-		Until("the event's intro", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameIntroScreen)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
-		((Button)Part1World.Get(Object.FindObjectOfType<WSGameIntroScreen>(), "playNow")).onClick.Invoke();
+		Until("the event's intro", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameIntroScreen)) && GameWorld.Shown(PSScreenManager.GetTopMostBaseScreen()));
+		((Button)GameWorld.Get(Object.FindObjectOfType<WSGameIntroScreen>(), "playNow")).onClick.Invoke();
 		Until("the Word Strike board's tutorial", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSGameboardScreen)) && WSGameboardScreen.IsFtueVisible());
 
 		var board = Object.FindObjectOfType<WSGameboardScreen>();
-		Assert.Equal(((WordStrike)Part1World.Get(board, "associatedGame")).Player1TileRack, string.Concat(board._uiTiles.Select(t => t.Ch)));
+		Assert.Equal(((WordStrike)GameWorld.Get(board, "associatedGame")).Player1TileRack, string.Concat(board._uiTiles.Select(t => t.Ch)));
 		var tile = board._uiTiles.First(t => t.Ch == WSGameboardScreen.GetNextFtueCharacterToPlay());
 		Pointer.Press(tile.gameObject);
 		Until("the tile on the rack", () => tile.WSTileRackSlot != null);
@@ -117,13 +117,13 @@ public class EventAndSocialScreensTests : Part5Test
 			next = WSGameboardScreen.GetNextFtueCharacterToPlay();
 			if (next != "") Pointer.Press(board._uiTiles.First(t => t.Ch == next && t.WSTileRackSlot == null).gameObject);
 		}
-		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "playButtonEnabled"));
+		Pointer.Press((GameObject)GameWorld.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "playButtonEnabled"));
 		Until("Word Strike's second round", () => strike.CurrRound == 2);
 		var rack = board._uiSlots.Select(s => s.WSUiTile).ToList();
 		// A shuffle may give back the order it had (one in 5,040 for seven tiles); one of three must change it.
 		for (int taps = 0; taps < 3 && rack.SequenceEqual(board._uiSlots.Select(s => s.WSUiTile)); taps++)
 		{
-			Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "shuffleButton"));
+			Pointer.Press((GameObject)GameWorld.Get(Object.FindObjectOfType<WSGameboardBottomHUD>(), "shuffleButton"));
 			float at = Time.time;
 			Until("the shuffled tiles in their places", () => Time.time > at + 0.25f);
 		}
@@ -134,17 +134,17 @@ public class EventAndSocialScreensTests : Part5Test
 		Until("the resign popup", () => Object.FindObjectOfType<ResignPopUp>() != null);
 		// Back on the board well before the turn's timer, which closes popups too, runs out.
 		float tapped = Time.time;
-		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<ResignPopUp>(), "backToGame"));
+		Pointer.Press((GameObject)GameWorld.Get(Object.FindObjectOfType<ResignPopUp>(), "backToGame"));
 		Until("the board again, or 5 s", () => PSScreenManager.IsTopBaseScreenOfType(typeof(WSGameboardScreen)) || Time.time > tapped + 5);
 		Assert.True(PSScreenManager.IsTopBaseScreenOfType(typeof(WSGameboardScreen)), "the resign popup still up 5 s after its back to the game");
 		Pointer.Press(back);
 		Until("the resign popup", () => Object.FindObjectOfType<ResignPopUp>() != null);
-		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<ResignPopUp>(), "yesButton"));
+		Pointer.Press((GameObject)GameWorld.Get(Object.FindObjectOfType<ResignPopUp>(), "yesButton"));
 		Until("the game resigned", () => strike.GameOver);
 		// Its game-over screen's see more opens the event's leaderboard: a row for each player, and no other.
 		Until("the game-over screen", () => Object.FindObjectOfType<WSGameOverScreen>() != null);
 		Pointer.Press(Stored(Object.FindObjectOfType<WSGameOverScreen>(), nameof(WSGameOverScreen.SeeMoreClicked)));
-		Until("the leaderboard", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSLeaderboardScreen)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
+		Until("the leaderboard", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(WSLeaderboardScreen)) && GameWorld.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		var players = EventsDataManager.EventDataMap[WordStrikeManager.Instance.currentEventId].GetSortedLeaderboardList();
 		Assert.Equal(players.Count, Object.FindObjectOfType<WSLeaderboardScreen>().GetComponentsInChildren<WsLeaderboardPanel>().Length);
 		Assert.True(exceptions == "", exceptions);
@@ -161,14 +161,14 @@ public class EventAndSocialScreensTests : Part5Test
 		Until("the profile", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
 		var editButton = Object.FindObjectOfType<ProfileScreenV3>().transform.Find("TopNavEditClicked").gameObject;
 		Pointer.Press(editButton);
-		Until("the edit profile popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
+		Until("the edit profile popup", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)) && GameWorld.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		var edit = Object.FindObjectOfType<EditProfileV2>();
 		Pointer.Press(edit.toggle[1].gameObject);
 		Pointer.Press(edit.doneButton.gameObject);
 		Pointer.Press(edit.transform.Find("SaveClicked").gameObject);
 		Until("the profile again", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)));
 		Pointer.Press(editButton);
-		Until("the edit profile popup again", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
+		Until("the edit profile popup again", () => PSScreenManager.IsTopBaseScreenOfType(typeof(EditProfileV2)) && GameWorld.Shown(PSScreenManager.GetTopMostBaseScreen()));
 
 		Assert.Equal("Female", Game.Gender);
 		Assert.True(Object.FindObjectOfType<EditProfileV2>().toggle[1].isOn);
@@ -204,9 +204,9 @@ public class EventAndSocialScreensTests : Part5Test
 		{
 			screen.searchInputfieldV2.Select();
 			exceptions += WiredTapsTests.Type(new string('\b', screen.searchInputfieldV2.text.Length) + word + "\r", word + "'s lookup sent",
-				() => (bool)Part1World.Get(screen, "waitingForWordMeaning"));
+				() => (bool)GameWorld.Get(screen, "waitingForWordMeaning"));
 			Assert.True(FrameLoop.WaitForWebRequests(System.TimeSpan.FromSeconds(Waits.Seconds)), Waits.Seconds + " s passed waiting for " + word + "'s lookup to be answered");
-			Until(word + "'s meaning", () => ((WordInstance)Part1World.Get(screen, "wd"))?.Wotd == word && !(bool)Part1World.Get(screen, "waitingForWordMeaning"));
+			Until(word + "'s meaning", () => ((WordInstance)GameWorld.Get(screen, "wd"))?.Wotd == word && !(bool)GameWorld.Get(screen, "waitingForWordMeaning"));
 		}
 		// A misspelt word gets its notice, and no share button to share it with.
 		screen.searchInputfieldV2.Select();

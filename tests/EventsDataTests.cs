@@ -21,9 +21,9 @@ public class EventsAllocationTests : GameTest
 
 	public EventsAllocationTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		TimeManager.CheckAndUpdateTime(now);
 		Game.TotalTurnCount = 50;

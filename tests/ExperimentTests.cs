@@ -11,9 +11,9 @@ public class ExperimentTests : GameTest
 	{
 		UserWrapper.SyncId = RefId;
 		ExperimentWrapper.Reset();
-		Part2Kit.UseThisTestsFolder();
+		SceneKit.UseThisTestsFolder();
 		new GameObject("WeeklyQuests").AddComponent<WeeklyQuests>();
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 	}
 
 	internal static void ForgetExperiments()

@@ -8,10 +8,10 @@ public class ExpiringGamesTests : GameTest
 {
 	public ExpiringGamesTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
 		Game.Name = "Me Myself";
-		Part2Kit.Sound();
+		SceneKit.Sound();
 		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>().nativeSwitch = false;
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		new GameObject("LoadImage").AddComponent<LoadImage>();
@@ -60,7 +60,7 @@ public class ExpiringGamesTests : GameTest
 			Assert.True(panel.nudgeButton.gameObject.activeSelf);
 
 			panel.NudgeAllClicked();
-			Part1World.RunUntil("the two nudges sent", () => { lock (server.Requests) return server.Requests.Count(r => r.GetField("a").str == "nudge") >= 2; });
+			GameWorld.RunUntil("the two nudges sent", () => { lock (server.Requests) return server.Requests.Count(r => r.GetField("a").str == "nudge") >= 2; });
 			FrameLoop.Run(60);
 			Assert.True(panel.nudgeButtonDisabled.gameObject.activeSelf);
 

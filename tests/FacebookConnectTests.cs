@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>A returning player's Facebook connect from inside the game, with the servers' and Facebook's stand-ins.</summary>
-public class FacebookConnectTests : Part5Test
+public class FacebookConnectTests : StateRestoringTest
 {
 	// From the home list, the friends screen: a name searched there shows a row for each player found, bob, who plays on a
 	// device of his own, and no other. Its Facebook connect: the login signs the stand-in's account in, the player has the
@@ -16,7 +16,7 @@ public class FacebookConnectTests : Part5Test
 		StartTests.SaveReturningPlayer();
 		string exceptions = StartTests.RunStart("the home list", StartTests.Home);
 		int coins = Economy.TotalCash;
-		Pointer.Press(((BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, "friendsSingleButton")).ThisButton.gameObject);
+		Pointer.Press(((BottomPanelSingleButton)GameWorld.Get(BottomButtonPanel.instance, "friendsSingleButton")).ThisButton.gameObject);
 		exceptions += StartTests.RunFrames("the friends screen", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(FriendsScreen)));
 		Object.FindObjectOfType<FriendsScreen>().searchInputfield.Select();
 		exceptions += WiredTapsTests.Type("Bob\r", "the name search's rows", () => Object.FindObjectOfType<UsernameScreen>()?.panelContainer.activeSelf == true);

@@ -10,7 +10,7 @@ public class FacebookInviteTests : AppShellTest
 		var ui = AppShellTestScene.SleepingController();
 		ui.networkAvailable = true;
 		UIController.instance = ui;
-		Part2Kit.Sound();
+		SceneKit.Sound();
 		new GameObject("FaceBookInitializer").AddComponent<FaceBookInitializer>();
 		FacebookRequests.RequestIds = "";
 		FacebookRequests.inviteGamesFetched = false;

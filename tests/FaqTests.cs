@@ -8,7 +8,7 @@ public class FaqTests : GameTest
 	[Fact]
 	public void LocalHelpPageIsCopiedBesideItsFilesAndOpenedAndReportsItsScreen()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		Directory.CreateDirectory(Application.streamingAssetsPath);
 		Directory.CreateDirectory(Application.persistentDataPath);
 		foreach (string ext in new[] { ".html", ".js", ".jpg" })

@@ -6,9 +6,9 @@ public class FbConnectPromptTests : GameTest
 {
 	public FbConnectPromptTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		PlayerPrefs.SetString("first_initiate_id", "install-1");
 		Game.TotalTurnCount = Runtime.FbPopupUnlockTurnCount;
@@ -61,12 +61,12 @@ public class FbConnectPromptTests : GameTest
 }
 
 /// <summary>The Facebook prompt on the board, from the host's start with the servers' stand-in.</summary>
-public class FbConnectPromptOnTheBoardTests : Part5Test
+public class FbConnectPromptOnTheBoardTests : StateRestoringTest
 {
 	// The day's quests an earlier test left, which this one makes anew, are put back.
-	readonly object dailyQuests = Part1World.Get(typeof(DailyQuestsManager), "dailyQuests");
+	readonly object dailyQuests = GameWorld.Get(typeof(DailyQuestsManager), "dailyQuests");
 
-	protected override void CleanUp() => Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", dailyQuests);
+	protected override void CleanUp() => SharedFixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", dailyQuests);
 
 	// Ann, 15 turns in, last here yesterday, her prompt due (her first game's id kept, the prompt's moves since played) and the
 	// day's quests, made anew once her start is done, all claimed, plays a move on bob's board by taps: the prompt comes up
@@ -78,7 +78,7 @@ public class FbConnectPromptOnTheBoardTests : Part5Test
 		string exceptions = HomeListAndBoardTests.Start(15, "the home list and Firebase", () => StartTests.Home() && FirebaseDynamicLink.firebaseInitialized);
 		PlayerPrefs.SetString("first_initiate_id", StartTests.GameWith("bob").GameId);
 		Game.FbPopupMoveIndex = Runtime.FbPopupMoves;
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new System.Collections.Generic.Dictionary<DailyQuestType, DailyQuest>());
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new System.Collections.Generic.Dictionary<DailyQuestType, DailyQuest>());
 		foreach (var quest in DailyQuestsManager.GetCurrentDailyQuests().Values) quest.status = DailyQuest.Status.CLAIMED;
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
 		exceptions += StartTests.RunFrames("the Facebook prompt after the move", () => FbLoginPopup.instance != null && FbLoginPopup.instance.gameObject.activeInHierarchy);

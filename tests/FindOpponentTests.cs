@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-public class FindOpponentTests : Part5Test
+public class FindOpponentTests : StateRestoringTest
 {
 	// refid:name:picture:last active:t:nopg, then (full profiles) elo:case:display:score:games:expected:ngp:avatar.
 	private const string Players =
@@ -14,16 +14,16 @@ public class FindOpponentTests : Part5Test
 
 	private static UIController Scene()
 	{
-		Part5Fixture.FreshSaves();
+		SharedFixture.FreshSaves();
 		UserWrapper.SyncId = "me";
-		Part5Fixture.SetTotalTurnCount(30);
+		SharedFixture.SetTotalTurnCount(30);
 		FriendsDataManager.fbPlayingFriends.Clear();
 		FriendsDataManager.psMutualFriends.Clear();
 		GameEvents.OnRealPlayersFetched = null;
 		// As loaded with the player's data: nobody blocked.
-		Part5Fixture.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
-		Part5Fixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string>());
-		return Part5Fixture.UIController();
+		SharedFixture.SetStatic(typeof(Game), "blockedRefids", new HashSet<string>());
+		SharedFixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string>());
+		return SharedFixture.UIController();
 	}
 
 	[Fact]
@@ -65,7 +65,7 @@ public class FindOpponentTests : Part5Test
 	{
 		var ui = Scene();
 		ui.openGameRidMap.Add("p1");
-		Part5Fixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string> { "p4" });
+		SharedFixture.SetStatic(typeof(Game), "blockedByRefids", new HashSet<string> { "p4" });
 		RandomPlayersDataManager.DecodeRandomPlayers(Players);
 		var suggested = BestMatchScroll.BestMatchList.Select(p => p.GetField("r").str).ToList();
 		Assert.DoesNotContain("p1", suggested);
@@ -84,7 +84,7 @@ public class FindOpponentTests : Part5Test
 	public void WelcomeBackAfterThreeDaysAway(long away, bool welcomed)
 	{
 		ReturningPlayer.instance = null;
-		Game.LastLaunchTime = Part5Fixture.Now - away;
+		Game.LastLaunchTime = SharedFixture.Now - away;
 
 		Assert.Equal(welcomed, ReturningPlayer.CheckForReturningPlayer());
 	}
@@ -103,8 +103,8 @@ public class FindOpponentTests : Part5Test
 		for (int i = 0; i < gamesWaiting; i++) UIController.ymList.Add(new MultiPlayerGame());
 		GameController.currentGame = new MultiPlayerGame { Player1RefId = "me", Player2RefId = opponent };
 		GameController.IsStartMoreGamesPopupInCd = cooldown;
-		Part5Fixture.SetTotalTurnCount(turns);
-		Game.Created = (Part5Fixture.Now - 5 * 86400).ToString();   // installed days ago: no install-day offer
+		SharedFixture.SetTotalTurnCount(turns);
+		Game.Created = (SharedFixture.Now - 5 * 86400).ToString();   // installed days ago: no install-day offer
 
 		Assert.Equal(offered, StartMoreGames.CanShowStartMoreGamesPopup());
 		GameController.currentGame = null;

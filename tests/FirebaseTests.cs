@@ -6,9 +6,9 @@ public class FirebaseTests : GameTest
 {
 	public FirebaseTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "fb-user";
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 	}
 
 	[Fact]
@@ -21,7 +21,7 @@ public class FirebaseTests : GameTest
 		new GameObject("LocalNotifHandler").AddComponent<LocalNotifHandler>();
 		new GameObject("FirebaseNotificationInitializer").AddComponent<FirebaseNotificationInitializer>();
 		new GameObject("FirebaseDynamicLink").AddComponent<FirebaseDynamicLink>();
-		Part1World.RunUntil("Firebase initialised", () => FirebaseDynamicLink.firebaseInitialized);
+		GameWorld.RunUntil("Firebase initialised", () => FirebaseDynamicLink.firebaseInitialized);
 		FrameLoop.RunFrame();
 
 		lock (Crashlytics.Records)
@@ -82,7 +82,7 @@ public class FirebaseTests : GameTest
 		typeof(FirebaseRemoteConfig).GetField("setDefaultValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 
 		FirebaseRemoteConfig.sync();
-		Part1World.RunUntil("the remote config fetched", () => FirebaseRemoteConfig.lastFetched > 0);
+		GameWorld.RunUntil("the remote config fetched", () => FirebaseRemoteConfig.lastFetched > 0);
 
 		var config = Firebase.RemoteConfig.FirebaseRemoteConfig.DefaultInstance;
 		Assert.Equal("0", config.GetValue(FirebasePredictions.d10PlusKey).StringValue);

@@ -2,14 +2,14 @@ using UnityEngine;
 using Xunit;
 
 // Forced upgrade: the blocking store popup (its check is for phone builds only) and its upgrade button.
-public class ForcedUpgradeTests : Part1Test
+public class ForcedUpgradeTests : FreshStartTest
 {
 	[Fact]
 	public void DesktopBuildIsNeverForcedAndTheUpgradeButtonNeedsAConnection()
 	{
-		var ui = Part1World.UI();
+		var ui = GameWorld.UI();
 		WarsAssetLoader.mainAtlas = new UnityEngine.U2D.SpriteAtlas();
-		Part1World.Runtime("afun,999999", "ifun,999999");   // every older build must upgrade
+		GameWorld.Runtime("afun,999999", "ifun,999999");   // every older build must upgrade
 
 		Assert.False(ui.CheckAndShowForceUpgradePopup());   // this desktop player has no store build to check
 

@@ -5,9 +5,9 @@ public class FriendsTests : GameTest
 {
 	public FriendsTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 		FriendsDataManager.Load();
 		FriendsDataManager.Reset();
 	}

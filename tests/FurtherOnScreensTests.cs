@@ -9,24 +9,24 @@ using Xunit;
 /// day's word's quest and the claim popup of a day's quest, word radar, and bob's profile compared with hers; her row on the
 /// leaderboard and its friends tab. No exception is logged.
 /// </summary>
-public class FurtherOnScreensTests : Part5Test
+public class FurtherOnScreensTests : StateRestoringTest
 {
 	// The day's quests, which these tests make anew and move on, are put back as an earlier test left them.
-	readonly object dailyQuests = Part1World.Get(typeof(DailyQuestsManager), "dailyQuests");
-	readonly object lastQuestsEnd = Part1World.Get(typeof(DailyQuestsManager), "lastDailyQuestEndTime");
+	readonly object dailyQuests = GameWorld.Get(typeof(DailyQuestsManager), "dailyQuests");
+	readonly object lastQuestsEnd = GameWorld.Get(typeof(DailyQuestsManager), "lastDailyQuestEndTime");
 	readonly bool questsPopup = DailyQuestsManager.showAutoPopupOnGameboard;
 	// So are the free booster's window, which one test ends in the day's first second, and the count of popups open on a board.
-	readonly object berserkStart = Part1World.Get(typeof(Runtime), "leaderboardBerserkModeStartTimeSeconds"), berserkLength = Part1World.Get(typeof(Runtime), "leaderboardBerserkModeDurationSeconds");
-	readonly object boardPopups = Part1World.Get(typeof(GameController), "popupsOpen");
+	readonly object berserkStart = GameWorld.Get(typeof(Runtime), "leaderboardBerserkModeStartTimeSeconds"), berserkLength = GameWorld.Get(typeof(Runtime), "leaderboardBerserkModeDurationSeconds");
+	readonly object boardPopups = GameWorld.Get(typeof(GameController), "popupsOpen");
 
 	protected override void CleanUp()
 	{
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", dailyQuests);
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", lastQuestsEnd);
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", dailyQuests);
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", lastQuestsEnd);
 		DailyQuestsManager.showAutoPopupOnGameboard = questsPopup;
-		Part1World.Runtime("lb_berserk_start," + berserkStart, "lb_berserk_dur," + berserkLength);
-		Part5Fixture.SetStatic(typeof(BerserkModeTimer), "_instance", null);
-		Part5Fixture.SetStatic(typeof(GameController), "popupsOpen", boardPopups);
+		GameWorld.Runtime("lb_berserk_start," + berserkStart, "lb_berserk_dur," + berserkLength);
+		SharedFixture.SetStatic(typeof(BerserkModeTimer), "_instance", null);
+		SharedFixture.SetStatic(typeof(GameController), "popupsOpen", boardPopups);
 	}
 
 	// Past 20 turns, with the day's word fetched at the start (her device has not fetched it yet) and the day's quests then
@@ -35,12 +35,12 @@ public class FurtherOnScreensTests : Part5Test
 	public void AMoveHoldingALetterOfTheDaysWordMovesItsQuestOn()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		Part5Fixture.SetStatic(typeof(WOTDManager), "wotd", null);
-		Part5Fixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
+		SharedFixture.SetStatic(typeof(WOTDManager), "wotd", null);
+		SharedFixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
 		string exceptions = StartTests.StartAReturningPlayer(20, "the day's word and its quest", () => WOTDManager.Wotd?.Wotd.Length > 0
 			&& QuestsWrapper.CurrQuestsDict.Values.Any(quest => quest.QuestType == nameof(DailyQuestType.dailyWarsFormWotd)));
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", 0L);
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>());
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", 0L);
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>());
 		string wotd = WOTDManager.Wotd.Wotd.ToUpper();
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"), m => m.Word.ToUpper().Any(wotd.Contains));
 		exceptions += StartTests.RunFrames("the day's word's quest moved on", () => DailyQuestsManager.GetCurrentDailyQuests()
@@ -66,7 +66,7 @@ public class FurtherOnScreensTests : Part5Test
 		var popup = Object.FindObjectOfType<DailyQuestAutoClaimPopup>();
 		if (cross)
 		{
-			var crossButton = (GameObject)Part1World.Get(popup, "crossButton");
+			var crossButton = (GameObject)GameWorld.Get(popup, "crossButton");
 			exceptions += StartTests.RunFrames("its cross", () => crossButton.activeInHierarchy);
 			Pointer.Press(crossButton);
 			exceptions += StartTests.RunFrames("the popup closed", () => popup == null);
@@ -83,8 +83,8 @@ public class FurtherOnScreensTests : Part5Test
 	// Her day's one quest: to play the tiles given, none played yet.
 	static void TileQuest(int tiles)
 	{
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", PSUtil.GetCurrentTimestamp() + 3600);
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "lastDailyQuestEndTime", PSUtil.GetCurrentTimestamp() + 3600);
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new Dictionary<DailyQuestType, DailyQuest>
 			{ [DailyQuestType.dailyWarsPlayTiles] = new DailyQuest("tiles", DailyQuestType.dailyWarsPlayTiles, "Play " + tiles + " tile" + (tiles == 1 ? "" : "s"), 0, tiles, "", "", 20, DailyQuest.Status.IN_PROGRESS, 127) });
 	}
 
@@ -110,8 +110,8 @@ public class FurtherOnScreensTests : Part5Test
 		string exceptions = StartTests.StartAReturningPlayer(0, "bob's profile", () => ProfileManager.GetProfileData("bob", false) != null);
 		exceptions += StartTests.StartAgain("bob's panel", () => StartTests.Home() && MpGameList.instance.HomePanelMap.ContainsKey(StartTests.GameWith("bob").GameId));
 		var picture = MpGameList.instance.HomePanelMap[StartTests.GameWith("bob").GameId].GetComponentInChildren<QuestPanelProfileImage>();
-		Pointer.Press(((Button)Part1World.Get(picture, "loadProfileButton")).gameObject);
-		List<TMPro.TMP_Text> Theirs() => (List<TMPro.TMP_Text>)Part1World.Get(Object.FindObjectOfType<ProfileScreenV3>(), "theirStats");
+		Pointer.Press(((Button)GameWorld.Get(picture, "loadProfileButton")).gameObject);
+		List<TMPro.TMP_Text> Theirs() => (List<TMPro.TMP_Text>)GameWorld.Get(Object.FindObjectOfType<ProfileScreenV3>(), "theirStats");
 		exceptions += StartTests.RunFrames("bob's profile with his stats", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)) && Theirs()[0].text != "");
 		Assert.Equal("12", Theirs()[0].text);
 		Assert.True(exceptions == "", exceptions);
@@ -123,7 +123,7 @@ public class FurtherOnScreensTests : Part5Test
 	public void TheLeaderboardFromTheBarListsHerRowWithTheScoreOfHerMoves()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		foreach (var time in new[] { "lastConfigDownloadTime", "lastAllocateRequestTime" }) Part5Fixture.SetStatic(typeof(LeaderboardDataManager), time, 0L);
+		foreach (var time in new[] { "lastConfigDownloadTime", "lastAllocateRequestTime" }) SharedFixture.SetStatic(typeof(LeaderboardDataManager), time, 0L);
 		StartTests.SaveReturningPlayer(60, ("%BOT%", g => { }));
 		LevelProgressionManager.CurrentLevel = 8;
 		LevelProgressionManager.Save();
@@ -137,13 +137,13 @@ public class FurtherOnScreensTests : Part5Test
 		while (PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen())
 			exceptions += StartTests.Escape("the popup closed", () => !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen());
 		exceptions += StartTests.Escape("the home list", StartTests.Home);
-		Pointer.Press(((BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, "leaderboardSingleButton")).ThisButton.gameObject);
+		Pointer.Press(((BottomPanelSingleButton)GameWorld.Get(BottomButtonPanel.instance, "leaderboardSingleButton")).ThisButton.gameObject);
 		exceptions += StartTests.RunFrames("her leaderboard row with her score", () => Object.FindObjectsOfType<LeaderboardPlayerPanelLp>().Any(row =>
-			(string)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "refId") == UserWrapper.SyncId && ((TMPro.TMP_Text)Part1World.Get(row, "playerLbScore")).text == Game.LeaderboardScore.ToString()));
+			(string)GameWorld.Get(GameWorld.Get(row, "lbPlayerModel"), "refId") == UserWrapper.SyncId && ((TMPro.TMP_Text)GameWorld.Get(row, "playerLbScore")).text == Game.LeaderboardScore.ToString()));
 		// Her friends tab lists her friends' scores: she alone, having none.
-		Pointer.Press(((Button)Part1World.Get(((GameObject)Part1World.Get(Object.FindObjectOfType<LeaderboardTabSection>(), "friendsTab")).GetComponent<LeaderboardTab>(), "button")).gameObject);
+		Pointer.Press(((Button)GameWorld.Get(((GameObject)GameWorld.Get(Object.FindObjectOfType<LeaderboardTabSection>(), "friendsTab")).GetComponent<LeaderboardTab>(), "button")).gameObject);
 		exceptions += StartTests.RunFrames("her row in the friends list", () => Object.FindObjectsOfType<LeaderboardPlayerPanelLp>().Any(row =>
-			(string)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "refId") == UserWrapper.SyncId && (LeaderboardScreen.TAB_STATE)Part1World.Get(Part1World.Get(row, "lbPlayerModel"), "tabState") == LeaderboardScreen.TAB_STATE.FRIENDS));
+			(string)GameWorld.Get(GameWorld.Get(row, "lbPlayerModel"), "refId") == UserWrapper.SyncId && (LeaderboardScreen.TAB_STATE)GameWorld.Get(GameWorld.Get(row, "lbPlayerModel"), "tabState") == LeaderboardScreen.TAB_STATE.FRIENDS));
 		Assert.True(exceptions == "", exceptions);
 	}
 
@@ -156,17 +156,17 @@ public class FurtherOnScreensTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		// A popup an earlier test showed in this process, or left open on its board, does not hold this one back.
 		PSScreenManager.lastPopupSeenAt = 0;
-		Part5Fixture.SetStatic(typeof(GameController), "popupsOpen", 0);
-		foreach (var time in new[] { "lastConfigDownloadTime", "lastAllocateRequestTime" }) Part5Fixture.SetStatic(typeof(LeaderboardDataManager), time, 0L);
-		Part1World.Runtime("lb_berserk_start,0", "lb_berserk_dur,1");
-		Part5Fixture.SetStatic(typeof(BerserkModeTimer), "_instance", null);
+		SharedFixture.SetStatic(typeof(GameController), "popupsOpen", 0);
+		foreach (var time in new[] { "lastConfigDownloadTime", "lastAllocateRequestTime" }) SharedFixture.SetStatic(typeof(LeaderboardDataManager), time, 0L);
+		GameWorld.Runtime("lb_berserk_start,0", "lb_berserk_dur,1");
+		SharedFixture.SetStatic(typeof(BerserkModeTimer), "_instance", null);
 		LevelProgressionManager.CurrentLevel = -1;
 		string exceptions = HomeListAndBoardTests.Start(60, "the leaderboard", LeaderboardDataManager.IsLeaderBoardActive);
 		exceptions += HomeListAndBoardTests.OpenBoard(StartTests.GameWith("bob"));
 		exceptions += StartTests.RunFrames("the leaderboard's notice", () => NotifPanel.instance.LeaderboardNotifInView);
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.Contains("You missed the free booster today.", ((GameObject)Part1World.Get(NotifPanel.instance, "leaderboardNotif")).GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text));
+		Assert.Contains("You missed the free booster today.", ((GameObject)GameWorld.Get(NotifPanel.instance, "leaderboardNotif")).GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text));
 	}
 
 	// Ann, 31 turns in since before the levels came, has not seen the response-time tutorial; her day's one quest is a hundred

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class GameOverDialogTests : Part3Test
+public class GameOverDialogTests : ServerValuesTest
 {
 	private static GameOverScrabble MakeDialog()
 	{

@@ -89,7 +89,7 @@ public class GameProfileTests : GameTest, System.IDisposable
 {
 	void System.IDisposable.Dispose()
 	{
-		Part2Kit.ForgetServerTime();
+		SceneKit.ForgetServerTime();
 		Dispose();
 	}
 
@@ -99,7 +99,7 @@ public class GameProfileTests : GameTest, System.IDisposable
 	{
 		UserWrapper.SyncId = RefId;
 		Game.syncInProgress = false;
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 	}
 
 	/// <summary>The sync reply's "d" as the server writes it: the stored profile as an escaped JSON string.</summary>
@@ -123,7 +123,7 @@ public class GameProfileTests : GameTest, System.IDisposable
 		using (var server = new ProfileTestServer(req => req.GetField("a").str == "save" ? SyncReply(RefId, true, Stats) : "{\"s\":false}"))
 		{
 			Game.syncToServer(true);
-			Part1World.RunUntil("the profile's save answered", () => !Game.syncInProgress);
+			GameWorld.RunUntil("the profile's save answered", () => !Game.syncInProgress);
 
 			JSONObject sent;
 			lock (server.Requests) sent = server.Requests.Find(r => r.GetField("a").str == "save");

@@ -122,7 +122,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 			return board;
 		}
 		// The scene's sound and animation managers, which the board's dialogs use.
-		if (SoundController.data == null) Part2Kit.Sound();
+		if (SoundController.data == null) SceneKit.Sound();
 		if (AnimationManager.Style == null) Single<AnimationManager>();
 		Program.RegisterScenes();
 		UIController.instance.scrabblePrefab = Object.Instantiate(UIController.instance.ScrabblePrefabContainerGetter);
@@ -141,7 +141,7 @@ public abstract class GameRulesTest : GameTest, System.IDisposable
 	protected static void BotIdle()
 	{
 		var bw = (System.ComponentModel.BackgroundWorker)typeof(BotMoveManager).GetField("bw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BotMoveManager.instance);
-		Part1World.RunUntil("the bot manager's move search done", () => !bw.IsBusy);
+		GameWorld.RunUntil("the bot manager's move search done", () => !bw.IsBusy);
 	}
 
 	/// <summary>Gives the racks named, the tiles going back into and out of the bag.</summary>
@@ -204,7 +204,7 @@ public class GameRulesTests : GameRulesTest
 		Assert.Equal('C', game.GridMatrix[7, 6]);
 		Assert.Equal(7, game.Rack.Length);
 		Assert.False(game.CheckIfSelfTurn());
-		Part1World.RunUntil("the bot's reply", game.CheckIfSelfTurn);
+		GameWorld.RunUntil("the bot's reply", game.CheckIfSelfTurn);
 		Assert.Contains(" played ", header);
 		Assert.NotEqual("0", game.Player2Info["sc"]);
 
@@ -219,7 +219,7 @@ public class GameRulesTests : GameRulesTest
 			move();
 			Assert.DoesNotContain(older, shown);
 			Assert.DoesNotContain(shown, t => System.Text.RegularExpressions.Regex.IsMatch(t, " played [0-9]"));
-			Part1World.RunUntil("the bot's reply", game.CheckIfSelfTurn);
+			GameWorld.RunUntil("the bot's reply", game.CheckIfSelfTurn);
 			Assert.Contains(" played ", header);
 		}
 
@@ -231,7 +231,7 @@ public class GameRulesTests : GameRulesTest
 		Assert.DoesNotContain(" played ", GameBoardTopHUD.instance.lastPlayedWordText.text);
 		Place("CAT", 7, 6);
 		Play();
-		Part1World.RunUntil("the bot's reply in the next game", next.CheckIfSelfTurn);
+		GameWorld.RunUntil("the bot's reply in the next game", next.CheckIfSelfTurn);
 	}
 
 	[Fact]

@@ -15,11 +15,11 @@ public class GameServerTests : GameRulesTest
 		var game = NewGame("CATUUUU");
 		Place("CAT", 7, 6);
 		Assert.True(board.ApplyTurn());
-		Part1World.RunUntil("the game's id from the servers", () => !game.GameId.Contains("nogid"));
+		GameWorld.RunUntil("the game's id from the servers", () => !game.GameId.Contains("nogid"));
 
 		UserWrapper.SyncId = Opp;
 		MultiPlayerGame.GetOpenMultiPlayerGamesData(0, true);
-		Part1World.RunUntil("the game on the opponent's list", () => UIController.instance.mlGameList.Any(g => g != game && g.GameId == game.GameId));
+		GameWorld.RunUntil("the game on the opponent's list", () => UIController.instance.mlGameList.Any(g => g != game && g.GameId == game.GameId));
 
 		var received = UIController.instance.mlGameList.Single(g => g.GameId == game.GameId);
 		Assert.NotSame(game, received);

@@ -4,36 +4,36 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Gameboard effects that carry logic, the special-bingo word panel.</summary>
-public class GameboardEffectsTests : Part1Test
+public class GameboardEffectsTests : FreshStartTest
 {
 	[Fact]
 	public void SpecialBingoSpellsTheWordInScoredTilesThenShowsItsScore()
 	{
-		var bingo = Part1World.Add<BingoDataController>();
-		Part1World.Set(bingo, "displayHeadingText", Part1World.Add<TextMeshProUGUI>(bingo.gameObject));
-		Part1World.Set(bingo, "displaySubHeadingText", Part1World.Add<TextMeshProUGUI>(bingo.gameObject));
-		Part1World.Set(bingo, "plusIcon", new GameObject("Plus"));
-		var shield = Part1World.Add<TextMeshProUGUI>(bingo.gameObject);
-		Part1World.Set(bingo, "bingoSheildText", shield);
-		Part1World.Set(bingo, "bingoSheildSubText", Part1World.Add<TextMeshProUGUI>(bingo.gameObject));
+		var bingo = GameWorld.Add<BingoDataController>();
+		GameWorld.Set(bingo, "displayHeadingText", GameWorld.Add<TextMeshProUGUI>(bingo.gameObject));
+		GameWorld.Set(bingo, "displaySubHeadingText", GameWorld.Add<TextMeshProUGUI>(bingo.gameObject));
+		GameWorld.Set(bingo, "plusIcon", new GameObject("Plus"));
+		var shield = GameWorld.Add<TextMeshProUGUI>(bingo.gameObject);
+		GameWorld.Set(bingo, "bingoSheildText", shield);
+		GameWorld.Set(bingo, "bingoSheildSubText", GameWorld.Add<TextMeshProUGUI>(bingo.gameObject));
 		// The word panel as the celebration prefab holds it: a hidden tile template, the score bubble, the container.
-		var panel = Part1World.Add<SpecialBingoWordPanel>(bingo.gameObject, "SpecialBingoWordPanel");
-		var tile = Part1World.Add<RectTransform>(null, "Tile").gameObject;
+		var panel = GameWorld.Add<SpecialBingoWordPanel>(bingo.gameObject, "SpecialBingoWordPanel");
+		var tile = GameWorld.Add<RectTransform>(null, "Tile").gameObject;
 		tile.SetActive(false);
-		Part1World.Add<RectTransform>(tile, "Face");
+		GameWorld.Add<RectTransform>(tile, "Face");
 		tile.AddComponent<CanvasGroup>().alpha = 0;
 		var tileComp = tile.AddComponent<LetterTileDisplayTile>();
-		Part1World.Set(tileComp, "letterText", Part1World.Add<TextMeshProUGUI>(tile, "Letter"));
-		Part1World.Set(tileComp, "scoreText", Part1World.Add<TextMeshProUGUI>(tile, "Score"));
-		var bubble = Part1World.Add<RectTransform>(panel.gameObject, "Bubble").gameObject;
+		GameWorld.Set(tileComp, "letterText", GameWorld.Add<TextMeshProUGUI>(tile, "Letter"));
+		GameWorld.Set(tileComp, "scoreText", GameWorld.Add<TextMeshProUGUI>(tile, "Score"));
+		var bubble = GameWorld.Add<RectTransform>(panel.gameObject, "Bubble").gameObject;
 		bubble.SetActive(false);
 		var container = new GameObject("Container");
 		container.SetActive(false);
-		Part1World.Set(panel, "tileImage", tile);
-		Part1World.Set(panel, "bubbleScore", bubble);
-		Part1World.Set(panel, "bubbleScoreText", Part1World.Add<TextMeshProUGUI>(bubble));
-		Part1World.Set(panel, "animationContainer", container);
-		Part1World.Set(bingo, "_specialBingoWordPanel", panel.gameObject);
+		GameWorld.Set(panel, "tileImage", tile);
+		GameWorld.Set(panel, "bubbleScore", bubble);
+		GameWorld.Set(panel, "bubbleScoreText", GameWorld.Add<TextMeshProUGUI>(bubble));
+		GameWorld.Set(panel, "animationContainer", container);
+		GameWorld.Set(bingo, "_specialBingoWordPanel", panel.gameObject);
 
 		bingo.Init(BingoTypes.SpecialBingo, 72, "quiz");
 		FrameLoop.RunFrame();
@@ -45,7 +45,7 @@ public class GameboardEffectsTests : Part1Test
 		Assert.Equal("72", bubble.GetComponentInChildren<TMP_Text>().text);
 		Assert.Equal("72", shield.text);
 		Assert.False(container.activeSelf);   // the container opens once the last tile has popped in
-		Part1World.RunFramesUntil("the container open", 60, () => container.activeSelf);
+		GameWorld.RunFramesUntil("the container open", 60, () => container.activeSelf);
 		Assert.Equal(1f, tiles[3].GetComponent<CanvasGroup>().alpha);
 	}
 }

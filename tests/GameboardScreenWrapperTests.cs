@@ -3,18 +3,18 @@ using Xunit;
 
 // The game board screen wrapper: opening it swaps the home camera for the board; back first closes the spinner
 // and drops the share that waited behind it.
-public class GameboardScreenWrapperTests : Part1Test, System.IDisposable
+public class GameboardScreenWrapperTests : FreshStartTest, System.IDisposable
 {
 	private readonly int screen = Util.CurScreen;
 
 	[Fact]
 	public void OpeningTheBoardShowsItAndBackFirstDismissesTheLoadingSpinnerAndItsWaitingShare()
 	{
-		var ui = Part1World.UI();
+		var ui = GameWorld.UI();
 		ui.scrabblePrefab = new GameObject("Scrabble");
 		ui.scrabblePrefab.SetActive(false);
-		Part1World.Add<LeaderboardUIManager>();
-		var board = Part1World.Add<GameController>();
+		GameWorld.Add<LeaderboardUIManager>();
+		var board = GameWorld.Add<GameController>();
 		board.spinnerLoadingScreen = new GameObject("spinner");
 		UserWrapper.SyncId = "me";
 		var game = new MultiPlayerGame();

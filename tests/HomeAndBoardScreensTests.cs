@@ -7,7 +7,7 @@ using Xunit;
 /// servers' stand-in, each with the parts its code reads from the host's prefabs. The player is a returning one past
 /// 80 turns: the home list shows the subscription banner and the challenge carousel.
 /// </summary>
-public class HomeAndBoardScreensTests : Part5Test
+public class HomeAndBoardScreensTests : StateRestoringTest
 {
 	// The store opens with the subscription experiment, which the login's experiment sync brings.
 	[Fact]
@@ -44,13 +44,13 @@ public class HomeAndBoardScreensTests : Part5Test
 	public void TheHomeCarouselsWordPageShowsTheDaysWord()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		Part5Fixture.SetStatic(typeof(WOTDManager), "wotd", null);
-		Part5Fixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
+		SharedFixture.SetStatic(typeof(WOTDManager), "wotd", null);
+		SharedFixture.SetStatic(typeof(WOTDManager), "lastSyncTime", 0L);
 		string exceptions = StartTests.StartAReturningPlayer(0, "the carousel's word page", () => StartTests.Home() && Object.FindObjectOfType<HomeCarousel>()?.wotdPage.activeInHierarchy == true);
 		var page = Object.FindObjectOfType<HomeCarousel>().wotdPage;
 
 		Assert.True(exceptions == "", exceptions);
-		Assert.Equal(WOTDManager.Wotd.Wotd.ToUpper().Select(letter => letter.ToString()), page.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)Part1World.Get(tile, "letterText")).text));
+		Assert.Equal(WOTDManager.Wotd.Wotd.ToUpper().Select(letter => letter.ToString()), page.GetComponentsInChildren<LetterTileDisplayTile>().Select(tile => ((TMPro.TMP_Text)GameWorld.Get(tile, "letterText")).text));
 		Assert.Contains(WOTDManager.Wotd.PosDefMap.Values.First().Split("$$")[0], page.GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text));
 	}
 

@@ -9,7 +9,7 @@ using Xunit;
 /// A returning player's boards and home list from the host's start with the servers' stand-in: a board opened from a
 /// panel of the home list, a reply between two players' devices, and the home list's popups on a later return.
 /// </summary>
-public class HomeListAndBoardTests : Part5Test
+public class HomeListAndBoardTests : StateRestoringTest
 {
 	// Ann, back a day after her last launch, taps bob's panel: the board that opens takes a rack tile dragged onto its
 	// centre at once.
@@ -90,7 +90,7 @@ public class HomeListAndBoardTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		// A popup an earlier test showed in this process does not hold this list's popups back.
 		PSScreenManager.lastPopupSeenAt = 0;
-		string exceptions = Start(81, "the broadcast tutorial", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
+		string exceptions = Start(81, "the broadcast tutorial", () => PSScreenManager.IsTopBaseScreenOfType(typeof(BroadcastFtue)) && GameWorld.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		exceptions += StartTests.Escape("the home list", () => PSScreenManager.IsTopBaseScreenOfType(typeof(MpGameListV2)));
 		exceptions += OpenBoard(StartTests.GameWith("bob"));
 		int frames = 0;
@@ -149,9 +149,9 @@ public class HomeListAndBoardTests : Part5Test
 	internal static string OpenBoard(MultiPlayerGame game)
 	{
 		string exceptions = StartTests.RunFrames("the game's panel shown", () => MpGameList.instance.HomePanelMap.TryGetValue(game.GameId, out var panel) && panel.activeInHierarchy);
-		Pointer.Press(((Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
+		Pointer.Press(((Button)GameWorld.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<YourMovePanel>(), "button")).gameObject);
 		return exceptions + StartTests.RunFrames("the board taking input", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.data.UITiles.Count > 0
-			&& UIController.instance.eventSystem.activeSelf && Part1World.Shown(PSScreenManager.GetTopMostTweenedScreen()));
+			&& UIController.instance.eventSystem.activeSelf && GameWorld.Shown(PSScreenManager.GetTopMostTweenedScreen()));
 	}
 
 	// Opens the game's board from its panel and plays a move the game's own search found (one which picks, if given).

@@ -2,16 +2,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-public class HomeScreenTests : Part3Test
+public class HomeScreenTests : ServerValuesTest
 {
 	private static JSONObject Player(string refId) => new JSONObject("{\"r\":\"" + refId + "\",\"n\":\"" + refId + "\",\"fb\":\"\"}");
 
 	[Fact]
 	public void BestMatchPlayersInOpenGamesOrBlockedAreSwappedForTheFirstFreeServerPlayers()
 	{
-		var ui = Part3Game.Controller();
+		var ui = ServerValues.Controller();
 		ui.openGameRidMap = new HashSet<string> { "p1" };
-		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "p3" });
+		PrivateFields.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "p3" });
 		ui.randomPlayersFromServer = new JSONObject("[" + string.Join(",", new[] { "p2", "p1", "p4", "p5", "p6" }.Select(r => Player(r).Print(false))) + "]");
 		BestMatchScroll.BestMatchList = new List<JSONObject> { Player("p1"), Player("p2"), Player("p3") };
 
@@ -23,7 +23,7 @@ public class HomeScreenTests : Part3Test
 	[Fact]
 	public void BestMatchListIsKeptWhenNobodyNeedsSwapping()
 	{
-		var ui = Part3Game.Controller();
+		var ui = ServerValues.Controller();
 		ui.randomPlayersFromServer = new JSONObject("[" + Player("p9").Print(false) + "]");
 		var before = new List<JSONObject> { Player("p1"), Player("p2") };
 		BestMatchScroll.BestMatchList = before;

@@ -3,21 +3,21 @@ using WELREREN;
 using Xunit;
 
 // The tutorial's how-to-play slides: the Next button steps through the four rules, the last one offering DONE.
-public class HowToPlaySlidesTests : Part1Test
+public class HowToPlaySlidesTests : FreshStartTest
 {
 	[Fact]
 	public void NextStepsThroughTheFourRulesAndTheLastOffersDone()
 	{
-		Part1World.Scene();
-		Part1World.Bundle("popupassetbundle");
+		GameWorld.Scene();
+		GameWorld.Bundle("popupassetbundle");
 		var go = new GameObject("HowToPlayV3", typeof(RectTransform));
 		go.SetActive(false);
 		var slides = go.AddComponent<HowToPlayV3>();
-		Part1World.Wire(slides);
-		slides.navigationDotA = Part1World.Add<WELRERENImage>(go, "DotA");
-		slides.navigationDotB = Part1World.Add<WELRERENImage>(go, "DotB");
-		slides.navigationDotC = Part1World.Add<WELRERENImage>(go, "DotC");
-		slides.navigationDotD = Part1World.Add<WELRERENImage>(go, "DotD");
+		GameWorld.Wire(slides);
+		slides.navigationDotA = GameWorld.Add<WELRERENImage>(go, "DotA");
+		slides.navigationDotB = GameWorld.Add<WELRERENImage>(go, "DotB");
+		slides.navigationDotC = GameWorld.Add<WELRERENImage>(go, "DotC");
+		slides.navigationDotD = GameWorld.Add<WELRERENImage>(go, "DotD");
 		go.SetActive(true);
 
 		Assert.Equal("Cover the center square!", slides.header.text);
@@ -34,7 +34,7 @@ public class HowToPlaySlidesTests : Part1Test
 		Assert.False(slides.info3.activeSelf);
 		Assert.True(slides.gameBoardText4.activeSelf);
 		Assert.Equal("DONE", slides.nextButtonText.text);
-		Assert.Equal(slides.navigationDotD.themedColor, Part1World.Get(slides, "highlightedColor"));
-		Assert.Equal(slides.navigationDotA.themedColor, Part1World.Get(slides, "defaultColor"));
+		Assert.Equal(slides.navigationDotD.themedColor, GameWorld.Get(slides, "highlightedColor"));
+		Assert.Equal(slides.navigationDotA.themedColor, GameWorld.Get(slides, "defaultColor"));
 	}
 }

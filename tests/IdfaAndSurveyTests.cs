@@ -1,6 +1,6 @@
 using Xunit;
 
-public class IdfaAndSurveyTests : Part3Test
+public class IdfaAndSurveyTests : ServerValuesTest
 {
 	[Theory]
 	[InlineData(1, false, false)]
@@ -9,10 +9,10 @@ public class IdfaAndSurveyTests : Part3Test
 	[InlineData(5, false, false)]
 	public void SourceSurveyShowsInsideItsDayRangeUntilSeen(int days, bool seen, bool shown)
 	{
-		Part3Game.Experiment("source_survey", 1);
-		Part3Game.Runtime("source_survey_android", "2:5:0:0:150:Where did you hear of us?^Thanks");
-		Part3Fields.SetStatic(typeof(IosIdfaV3), "sourceSurveyData", null);
-		Part3Fields.SetStatic(typeof(IosIdfaV3), "_gameData", null);
+		ServerValues.Experiment("source_survey", 1);
+		ServerValues.Runtime("source_survey_android", "2:5:0:0:150:Where did you hear of us?^Thanks");
+		PrivateFields.SetStatic(typeof(IosIdfaV3), "sourceSurveyData", null);
+		PrivateFields.SetStatic(typeof(IosIdfaV3), "_gameData", null);
 		Game.IosIdfaV3Data = new IosIdfaV3.IosIdfaV3Data { SeenSurvey = seen }.ToString();
 		Game.DaysSinceInstall = days;
 		// The first read of GameData hands out a blank record and loads the saved one on the next read.
@@ -24,7 +24,7 @@ public class IdfaAndSurveyTests : Part3Test
 	[Fact]
 	public void AttPromptStaysOffOffIos()
 	{
-		Part3Game.Experiment("idfa_attstatus", 1);
+		ServerValues.Experiment("idfa_attstatus", 1);
 
 		Assert.False(IosIdfaV3.IsEnabled());
 		Assert.False(IosIdfaV3.CheckAndShowPopup());

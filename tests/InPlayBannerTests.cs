@@ -4,21 +4,21 @@ using Xunit;
 
 // The in-play banner (UIController.ShowInPlayNotif -> NotifPanel) slides in
 // with its message, answers a tap once, and slides back out after its time.
-public class InPlayBannerTests : Part1Test
+public class InPlayBannerTests : FreshStartTest
 {
 	[Fact]
 	public void ABannerSlidesInWithItsMessageRunsItsTapOnceAndLeavesAfterFiveSeconds()
 	{
-		var ui = Part1World.UI();
+		var ui = GameWorld.UI();
 		var banner = ui.notifPanelComp;
-		var slider = Part1World.Add<RectTransform>(ui.notifPanel, "Slider").gameObject.AddComponent<NotifSliderController>();
+		var slider = GameWorld.Add<RectTransform>(ui.notifPanel, "Slider").gameObject.AddComponent<NotifSliderController>();
 		slider.gameObject.AddComponent<Button>();
 		slider.scrollRect = slider.gameObject.AddComponent<ScrollRect>();
 		banner.notifSliderController = slider;
 		var ads = new GameObject("AdNetwork");
 		ads.SetActive(false);
 		AdNetwork.instance = ads.AddComponent<AdNetwork>();
-		Part1World.Set(AdNetwork.instance, "topAdBannerBG", new GameObject("BannerBG"));
+		GameWorld.Set(AdNetwork.instance, "topAdBannerBG", new GameObject("BannerBG"));
 		AdNetwork.instance.topAdBannerBG.SetActive(false);
 		banner.notifPanel.anchoredPosition = new Vector2(0, 230);
 		int taps = 0;

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class IntentIntakeTests : Part3Test
+public class IntentIntakeTests : ServerValuesTest
 {
 	[Fact]
 	public void NotificationClickTakesSavedLinesFirstThenDeletesFile()

@@ -8,7 +8,7 @@ using Xunit;
 public class InviteChannelsPopupTests : AppShellTest
 {
 	private readonly int turns = Game.TotalTurnCount;
-	protected override void PutBack() => Part5Fixture.SetTotalTurnCount(turns);
+	protected override void PutBack() => SharedFixture.SetTotalTurnCount(turns);
 
 	private static void Prefab(System.Type type, GameObject go)
 	{
@@ -27,9 +27,9 @@ public class InviteChannelsPopupTests : AppShellTest
 		PlayerPrefs.DeleteKey("PLAYERPREF_KEY_INVITEFLOW_POPUP_CONSECUTIVE_COUNT");
 		AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), typeof(MysteryBoxDescPopup) }, Prefab);
 		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
-		Part5Fixture.SetTotalTurnCount(19);
+		SharedFixture.SetTotalTurnCount(19);
 		Assert.False(MpGameList.CheckAndShowInvitePopup());
-		Part5Fixture.SetTotalTurnCount(20);
+		SharedFixture.SetTotalTurnCount(20);
 		Assert.True(MpGameList.CheckAndShowInvitePopup());
 
 		PSScreenManager.ShowPopup<MysteryBoxDescPopup>(MysteryBoxDescPopup.POPUP_TYPE_AUTO_TRIGGER_POPUP, "");
@@ -41,11 +41,11 @@ public class InviteChannelsPopupTests : AppShellTest
 
 		// A day later: the turn count then is the baseline, ten more turns are needed.
 		PlayerPrefs.SetInt("INVITE_FLOW_POPUP_APPEAR_TIMESTAMP", (int)PSUtil.GetCurrentTimestamp() - 1);
-		Part5Fixture.SetTotalTurnCount(25);
+		SharedFixture.SetTotalTurnCount(25);
 		Assert.False(MpGameList.CheckAndShowInvitePopup());
-		Part5Fixture.SetTotalTurnCount(34);
+		SharedFixture.SetTotalTurnCount(34);
 		Assert.False(MpGameList.CheckAndShowInvitePopup());
-		Part5Fixture.SetTotalTurnCount(35);
+		SharedFixture.SetTotalTurnCount(35);
 		Assert.True(MpGameList.CheckAndShowInvitePopup());
 
 		// Showing it again starts the next cooldown.

@@ -2,18 +2,18 @@ using System;
 using System.Linq;
 using Xunit;
 
-public class LeaderboardTests : Part3Test, IDisposable
+public class LeaderboardTests : ServerValuesTest, IDisposable
 {
 	private readonly long now = PSUtil.GetCurrentTimestamp();
 
 	public LeaderboardTests()
 	{
 		UserWrapper.SyncId = "me";
-		Part3Game.Runtime("mtulb", "5");
-		Part3Game.Experiment("player_level_progression", 0);
-		Part3Fields.SetStatic(typeof(Game), "totalTurnCount", 10);
-		Part3Game.Controller();
-		Part3Game.ServerClock(now);
+		ServerValues.Runtime("mtulb", "5");
+		ServerValues.Experiment("player_level_progression", 0);
+		PrivateFields.SetStatic(typeof(Game), "totalTurnCount", 10);
+		ServerValues.Controller();
+		ServerValues.ServerClock(now);
 		LeaderboardDataManager.LeaderboardsMap.Clear();
 		LeaderboardDataManager.ResetLeaderboardData();
 		Game.SetLeaderboardCurrentBucketId("");
@@ -25,7 +25,7 @@ public class LeaderboardTests : Part3Test, IDisposable
 	{
 		LeaderboardDataManager.LeaderboardsMap.Clear();
 		LeaderboardDataManager.ResetLeaderboardData();
-		Part3Game.ClearServerClock();
+		ServerValues.ClearServerClock();
 		base.Dispose();
 	}
 
@@ -49,7 +49,7 @@ public class LeaderboardTests : Part3Test, IDisposable
 		Assert.Equal("b8", Game.LeaderboardNextBucketId);
 		Assert.False(LeaderboardDataManager.CanViewLeaderboard());
 
-		Part3Game.ServerClock(now + 2 * 86400 + 60);
+		ServerValues.ServerClock(now + 2 * 86400 + 60);
 		LeaderboardDataManager.CheckAndSetCurrentLeaderboard("tasks");
 
 		Assert.Equal(8, LeaderboardDataManager.CurrentLeaderboard.Id);

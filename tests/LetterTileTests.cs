@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-public class LetterTileTests : Part3Test
+public class LetterTileTests : ServerValuesTest
 {
 	[Fact]
 	public void WordBecomesTilesWithLetterValuesAndScoreBubble()
@@ -25,10 +25,10 @@ public class LetterTileTests : Part3Test
 
 		var tiles = display.GetComponentsInChildren<LetterTileDisplayTile>().ToList();
 		Assert.Equal(4, tiles.Count);
-		string Text(LetterTileDisplayTile t, string f) => ((TMP_Text)Part3Fields.Get(t, f)).text;
+		string Text(LetterTileDisplayTile t, string f) => ((TMP_Text)PrivateFields.Get(t, f)).text;
 		Assert.Equal(new[] { "Q", "U", "-", "Z" }, tiles.Select(t => Text(t, "letterText")));
 		Assert.Equal(new[] { "10", "1", "0", "10" }, tiles.Select(t => Text(t, "scoreText")));
 		Assert.True(bubble.activeSelf);
-		Assert.Equal("31", ((TMP_Text)Part3Fields.Get(display, "bubbleScoreText")).text);
+		Assert.Equal("31", ((TMP_Text)PrivateFields.Get(display, "bubbleScoreText")).text);
 	}
 }

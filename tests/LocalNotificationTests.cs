@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-public class LocalNotificationTests : Part3Test
+public class LocalNotificationTests : ServerValuesTest
 {
 	private static string CaptureConsole(Action action)
 	{

@@ -1,6 +1,6 @@
 using Xunit;
 
-public class LocalSessionTests : Part3Test
+public class LocalSessionTests : ServerValuesTest
 {
 	[Fact]
 	public void RandomInviteNeedsClicksAndADayAndItsCooldownSurvivesRestart()
@@ -18,7 +18,7 @@ public class LocalSessionTests : Part3Test
 		for (int i = 0; i < 4; i++) LocalSessionDataManager.IncrementRandomOpponentClicks();
 
 		Assert.False(LocalSessionDataManager.CanShowRandomInvitePopup());
-		Assert.Equal(4L, Part3Fields.GetStatic(typeof(LocalSessionDataManager), "reqdRandomOpponentCLicks"));
+		Assert.Equal(4L, PrivateFields.GetStatic(typeof(LocalSessionDataManager), "reqdRandomOpponentCLicks"));
 	}
 
 	[Theory]
@@ -29,9 +29,9 @@ public class LocalSessionTests : Part3Test
 	{
 		UserWrapper.SyncId = "me";
 		Game.IsScammer = false;
-		Part3Game.Runtime("scam_wl", "cash^paypal^western union");
-		Part3Game.Runtime("scammer_word_count", "2");
-		Part3Game.Controller().messenger = Messenger.getMessenger();
+		ServerValues.Runtime("scam_wl", "cash^paypal^western union");
+		ServerValues.Runtime("scammer_word_count", "2");
+		ServerValues.Controller().messenger = Messenger.getMessenger();
 		LocalSessionDataManager.LoadLocalData();
 
 		foreach (var m in messages) LocalSessionDataManager.RunScammersCheck(m);

@@ -15,8 +15,8 @@ public class LoginTests : GameTest, System.IDisposable
 
 	public LoginTests()
 	{
-		Part2Kit.ProfileScene();
-		Part1World.UI();
+		SceneKit.ProfileScene();
+		GameWorld.UI();
 		new GameObject("FTUE").AddComponent<FTUE>();
 		new GameObject("FaceBookInitializer").AddComponent<FaceBookInitializer>();
 		FbLogin.LoginButtonClick = 0;
@@ -64,10 +64,10 @@ public class LoginTests : GameTest, System.IDisposable
 	private static ProfileTestServer LoginServer() => new ProfileTestServer(req =>
 	{
 		if (req.GetField("a").str != "sync2")
-			return Part1World.Reply(req.GetField("c").str, req.GetField("a").str, new JSONObject(), success: false);
+			return GameWorld.Reply(req.GetField("c").str, req.GetField("a").str, new JSONObject(), success: false);
 		var d = new JSONObject();
 		d.AddField("psfriends", "{\\\"Friends\\\":\\\"Pal 2,ref2,fb2;Zed,ref27,fb27;Pal 99,ref99,fb99\\\"}");
-		return Part1World.Reply("psfriends", "sync", d);
+		return GameWorld.Reply("psfriends", "sync", d);
 	}, new Uri(PSConstants.LOGIN_SERVER_LOGIN).GetLeftPart(UriPartial.Authority) + "/");
 
 	// The last request of that action the server got (a user sync of that login type, if one is given).
@@ -82,7 +82,7 @@ public class LoginTests : GameTest, System.IDisposable
 	{
 		using var server = LoginServer();
 		screen.FbConnect();
-		Part1World.RunUntil("the Facebook login sent", () => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
+		GameWorld.RunUntil("the Facebook login sent", () => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
 
 		var login = Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB);
 		Assert.NotNull(login);
@@ -97,11 +97,11 @@ public class LoginTests : GameTest, System.IDisposable
 	{
 		using var server = LoginServer();
 		screen.FbConnect();
-		Part1World.RunUntil("the Facebook login sent", () => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
+		GameWorld.RunUntil("the Facebook login sent", () => Sent(server, "login2", UserWrapper.LoginTypeEnum.LOGIN_TYPE_FB) != null);
 		FriendsDataManager.Reset();   // no friends from earlier tests
 
 		FriendsDataManager.SyncFriendLists(true);   // as the user sync does once logged in
-		Part1World.RunUntil("the two friends who play", () => FriendsDataManager.fbPlayingFriends.Count == 2);
+		GameWorld.RunUntil("the two friends who play", () => FriendsDataManager.fbPlayingFriends.Count == 2);
 
 		Assert.Equal("tok0", Sent(server, "sync2").GetField("d").GetField("fbAccessToken").str);
 		Assert.Equal(new[] { "ref2", "ref27" }, FriendsDataManager.fbPlayingFriends);

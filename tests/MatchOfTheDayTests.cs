@@ -1,12 +1,12 @@
 using Xunit;
 
-public class MatchOfTheDayTests : Part3Test
+public class MatchOfTheDayTests : ServerValuesTest
 {
 	[Fact]
 	public void WithoutFriendsOrPlayersABotIsPickedAndKeptForTheInterval()
 	{
 		UserWrapper.SyncId = "me";
-		Part3Game.Controller();
+		ServerValues.Controller();
 		MatchOfTheDay.ResetMOTDLocalData();
 
 		var pick = MatchOfTheDay.GetMOTD();

@@ -1,14 +1,14 @@
 using System.Linq;
 using Xunit;
 
-public class MessageCenterTests : Part3Test
+public class MessageCenterTests : ServerValuesTest
 {
 	[Fact]
 	public void FetchedRequestsKeepOnlyFreshUnusedTokensOnce()
 	{
 		MessageCenterDataManager.ClearData();
 		new UnityEngine.GameObject("LoadImage").AddComponent<LoadImage>();
-		Part3Fields.SetStatic(typeof(ProfileManager), "lastSyncTime", PSUtil.GetCurrentTimestamp());
+		PrivateFields.SetStatic(typeof(ProfileManager), "lastSyncTime", PSUtil.GetCurrentTimestamp());
 		long now = PSUtil.GetCurrentTimestamp();
 		string Token(int id, bool used, long created) =>
 			"{\\\"tid\\\":" + id + ",\\\"srid\\\":\\\"f" + id + "\\\",\\\"rrid\\\":\\\"me\\\",\\\"tp\\\":0,\\\"u\\\":" + (used ? "true" : "false") + ",\\\"c\\\":" + created + "}";

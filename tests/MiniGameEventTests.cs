@@ -2,11 +2,11 @@ using System;
 using System.Linq;
 using Xunit;
 
-public class MiniGameEventTests : Part3Test, IDisposable
+public class MiniGameEventTests : ServerValuesTest, IDisposable
 {
 	public new void Dispose()
 	{
-		Part3Game.ClearServerClock();
+		ServerValues.ClearServerClock();
 		base.Dispose();
 	}
 
@@ -18,7 +18,7 @@ public class MiniGameEventTests : Part3Test, IDisposable
 	[InlineData(0, 0, "non_payer", true, false)]
 	public void EventIsShownByBuildTurnsAndPayerGroup(int minVersion, int minTurns, string payer, bool isPayer, bool shown)
 	{
-		Part3Fields.SetStatic(typeof(Game), "totalTurnCount", 3);
+		PrivateFields.SetStatic(typeof(Game), "totalTurnCount", 3);
 		Game.IsPayer = isPayer;
 		long now = PSUtil.GetCurrentTimestamp();
 
@@ -33,10 +33,10 @@ public class MiniGameEventTests : Part3Test, IDisposable
 	public void BotsBelowThePlayerCloseTheirShareOfTheGapEachIntervalAndSurviveSaving()
 	{
 		UserWrapper.SyncId = "me";
-		Part3Game.Controller();
-		Part3Game.Runtime("mini_lb_bot", "0$600$0.5$0.5");
+		ServerValues.Controller();
+		ServerValues.Runtime("mini_lb_bot", "0$600$0.5$0.5");
 		long now = PSUtil.GetCurrentTimestamp();
-		Part3Game.ServerClock(now);
+		ServerValues.ServerClock(now);
 		var data = new MiniGameEventData(4, "bucket-1");
 		data.CreateLeaderboardBotList(10, 20);
 		data.UpdateLeaderboardRealPlayers(new[] { "p1:150", "p2:40" });
@@ -47,7 +47,7 @@ public class MiniGameEventTests : Part3Test, IDisposable
 
 		data.CheckAndUpdateLeaderboardBotScores();
 		Assert.Equal(before, data.LeaderboardBots);
-		Part3Game.ServerClock(now + 601);
+		ServerValues.ServerClock(now + 601);
 		data.CheckAndUpdateLeaderboardBotScores();
 
 		foreach (var bot in before) Assert.Equal(bot.Value + (100 - bot.Value) / 2, data.LeaderboardBots[bot.Key]);
@@ -62,9 +62,9 @@ public class MiniGameEventTests : Part3Test, IDisposable
 	public void ABlockedBotLeavesTheFullBotListOneShortInsteadOfHanging()
 	{
 		UserWrapper.SyncId = "me";
-		Part3Game.Controller();
+		ServerValues.Controller();
 		string blocked = Constants.GET_BOT_INFO(3)["refid"];
-		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string> { blocked });
+		PrivateFields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string> { blocked });
 		try
 		{
 			var data = new MiniGameEventData(4, "bucket-1");
@@ -76,7 +76,7 @@ public class MiniGameEventTests : Part3Test, IDisposable
 		}
 		finally
 		{
-			Part3Fields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string>());
+			PrivateFields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string>());
 		}
 	}
 }

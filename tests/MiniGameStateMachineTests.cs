@@ -4,7 +4,7 @@ using Xunit;
 using States = StateMachine.MiniGameStateMachineManager.GameStates;
 using Events = StateMachine.MiniGameStateMachineManager.Events;
 
-public class MiniGameStateMachineTests : Part5Test
+public class MiniGameStateMachineTests : StateRestoringTest
 {
 	[Fact]
 	public void NewGameStartsOnThePlayersTurnAndTurnsPassBetweenPlayerAndBot()

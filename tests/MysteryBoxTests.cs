@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>A mystery box claimed from the home list, from the host's start with the servers' stand-in.</summary>
-public class MysteryBoxTests : Part5Test
+public class MysteryBoxTests : StateRestoringTest
 {
 	// A returning player with a bronze box taps the home list's claim, then the popup to open the box; once its rewards show,
 	// the continue in its actions section closes the popup, and the box is used, its coins and power-ups paid once: the tap

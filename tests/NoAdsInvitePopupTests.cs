@@ -42,13 +42,13 @@ public class NoAdsInvitePopupTests : AppShellTest
 		Assert.True(LocalSessionDataManager.CanShowNoAdsInvitePopup());
 		AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), typeof(NoAdsOnInvitePopup) }, Prefab);
 		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
-		Part5Fixture.UIController().networkAvailable = false;
-		Part5Fixture.Sound();
+		SharedFixture.UIController().networkAvailable = false;
+		SharedFixture.Sound();
 
 		var popup = PSScreenManager.ShowPopup<NoAdsOnInvitePopup>();
 		FrameLoop.Run(30);
 
-		Assert.Equal("For 5 days", ((WELRERENText)Part5Fixture.GetField(popup, "dayText")).text);
+		Assert.Equal("For 5 days", ((WELRERENText)SharedFixture.GetField(popup, "dayText")).text);
 		Assert.Equal(20, LocalSessionDataManager.LastSeenNoAdsOnInvitePopupDayNo);
 		Assert.Equal(0, LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup);
 		if (invite) popup.InviteNowClicked(); else popup.CloseButtonClicked();
@@ -65,7 +65,7 @@ public class NoAdsInvitePopupTests : AppShellTest
 }
 
 /// <summary>The no-ads popup on the board, from the host's start with the servers' stand-in.</summary>
-public class NoAdsInvitePopupOnTheBoardTests : Part5Test
+public class NoAdsInvitePopupOnTheBoardTests : StateRestoringTest
 {
 	protected override void CleanUp()
 	{
@@ -87,7 +87,7 @@ public class NoAdsInvitePopupOnTheBoardTests : Part5Test
 		Game.MiniPowerupCardSeen = true;
 		LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup = Runtime.AdCountToShowPopup;
 		exceptions += HomeListAndBoardTests.Play(StartTests.GameWith("bob"));
-		exceptions += StartTests.RunFrames("the no-ads popup after the move", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NoAdsOnInvitePopup)) && Part1World.Shown(PSScreenManager.GetTopMostBaseScreen()));
+		exceptions += StartTests.RunFrames("the no-ads popup after the move", () => PSScreenManager.IsTopBaseScreenOfType(typeof(NoAdsOnInvitePopup)) && GameWorld.Shown(PSScreenManager.GetTopMostBaseScreen()));
 		Assert.Equal(0, LocalSessionDataManager.AdCountSinceLastNoAdsInvitePopup);
 		Pointer.Press(Object.FindObjectOfType<NoAdsOnInvitePopup>().transform.Find(nameof(NoAdsOnInvitePopup.CloseButtonClicked)).gameObject);
 		exceptions += StartTests.RunFrames("the popup closed", () => !PSScreenManager._instance.IsAnyPopupVisibleOnCurrentScreen());

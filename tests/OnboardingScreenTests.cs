@@ -4,10 +4,10 @@ using Xunit;
 
 // The day-0 onboarding screen starts the tutorial sequence when its five
 // second bar fills; a player who has played before goes to the login screen instead.
-public class OnboardingScreenTests : Part1Test, System.IDisposable
+public class OnboardingScreenTests : FreshStartTest, System.IDisposable
 {
 	private readonly int turns = Game.TotalTurnCount;
-	public new void Dispose() { Part5Fixture.SetTotalTurnCount(turns); Part1WaitAction.Release(); base.Dispose(); }
+	public new void Dispose() { SharedFixture.SetTotalTurnCount(turns); ReleasedByTestAction.Release(); base.Dispose(); }
 
 	private static ActionSequenceManager TutorialSequence()
 	{
@@ -15,11 +15,11 @@ public class OnboardingScreenTests : Part1Test, System.IDisposable
 		var seq = ScriptableObject.CreateInstance<GameActionSequenceScriptableObject>();
 		seq.sequenceName = "FTUE_Sequence_1";
 		seq.requirements = "";
-		var wait = ScriptableObject.CreateInstance<Part1WaitAction>();
+		var wait = ScriptableObject.CreateInstance<ReleasedByTestAction>();
 		wait.blocking = true;
 		seq.actionsList.Add(wait);
 		executor.AddComponent<GameActionExecutor>().seqList = new List<GameActionSequenceScriptableObject> { seq };
-		var manager = Part1World.Add<ActionSequenceManager>();
+		var manager = GameWorld.Add<ActionSequenceManager>();
 		manager.gameActionsExecutor = executor;
 		return manager;
 	}
@@ -35,11 +35,11 @@ public class OnboardingScreenTests : Part1Test, System.IDisposable
 	[Fact]
 	public void TheFilledBarStartsTheTutorialSequence()
 	{
-		Part1World.UI();
+		GameWorld.UI();
 		var manager = TutorialSequence();
 		AppShellTestScene.StartScreenManager(new[] { typeof(OnboardingScreen) }, Prefab);
 		FrameLoop.RunFrame();
-		Part5Fixture.SetTotalTurnCount(0);
+		SharedFixture.SetTotalTurnCount(0);
 
 		var screen = PSScreenManager.ShowScreen<OnboardingScreen>("p_no_such_profile", "Let us play");
 		FrameLoop.Run(4 * 60);
@@ -47,6 +47,6 @@ public class OnboardingScreenTests : Part1Test, System.IDisposable
 		FrameLoop.Run(70);
 
 		Assert.True(manager.IsSequenceInPlay("FTUE_Sequence_1"));
-		Assert.Equal(1f, ((WELREREN.WELRERENImage)Part5Fixture.GetField(screen, "progressBar")).fillAmount, 2);
+		Assert.Equal(1f, ((WELREREN.WELRERENImage)SharedFixture.GetField(screen, "progressBar")).fillAmount, 2);
 	}
 }

@@ -7,16 +7,16 @@ public class OpenGamesTests : GameTest
 {
 	public OpenGamesTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
+		SceneKit.SilentConnection();
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		FirebaseDB.initializationNeeded = false;
 	}
 
 	private static Dictionary<string, object> Node(string path)
 	{
-		return Part2Kit.DatabaseNode(path) as Dictionary<string, object>;
+		return SceneKit.DatabaseNode(path) as Dictionary<string, object>;
 	}
 
 	[Fact]

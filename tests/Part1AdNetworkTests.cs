@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class Part1AdNetworkTests : Part1Test
+public class Part1AdNetworkTests : FreshStartTest
 {
 	[Theory]
 	[InlineData(6, 1, 0L, true)]       // past the unlock turn, banner experiment on, no ad-free days
@@ -10,10 +10,10 @@ public class Part1AdNetworkTests : Part1Test
 	[InlineData(6, 1, 100L, false)]    // ad-free days still running
 	public void BannerShowsOnlyPastUnlockTurnWithExperimentAndNoAdFreeDays(int turns, int experiment, long adFreeDaysLeft, bool shown)
 	{
-		var ads = Part1World.AdNetwork(1);
-		Part1World.ServerTime(1_700_000_000);
-		Part1World.Runtime("ad_unlock,5:8");
-		Part1World.Experiment("ads_banner_new", experiment);
+		var ads = GameWorld.AdNetwork(1);
+		GameWorld.ServerTime(1_700_000_000);
+		GameWorld.Runtime("ad_unlock,5:8");
+		GameWorld.Experiment("ads_banner_new", experiment);
 		Game.TotalTurnCount = turns;
 		Game.AdFreeDaysEndTimestamp = Game.ServerTime + adFreeDaysLeft;
 		var home = new GameObject("Home", typeof(RectTransform));
@@ -29,7 +29,7 @@ public class Part1AdNetworkTests : Part1Test
 	[Fact]
 	public void WatchedRewardedVideoGrantsTheCallersRewardOnce()
 	{
-		var ads = Part1World.AdNetwork(1);
+		var ads = GameWorld.AdNetwork(1);
 		int grants = 0;
 		int seen = LocalSessionDataManager.W2ESeenCount;
 		AdNetwork.rewardedVideoWatchSuccessful = null;
@@ -51,15 +51,15 @@ public class Part1AdNetworkTests : Part1Test
 	[InlineData("%BOT%", true, false)]
 	public void InterstitialFollowsOnlyTheRightMove(string opponent, bool playerMovedLast, bool shown)
 	{
-		var ads = Part1World.AdNetwork(1);
-		Part1World.Runtime("ad_unlock,0:2");
-		Part1World.Experiment("ads_interstital_new", 1);
+		var ads = GameWorld.AdNetwork(1);
+		GameWorld.Runtime("ad_unlock,0:2");
+		GameWorld.Experiment("ads_interstital_new", 1);
 		Game.TotalTurnCount = 50;
 		Game.TurnCountSinceLastAd = 50;
 		Game.TimeOfLastAd = 0;
 		Game.AdFreeDaysEndTimestamp = 0;
 		LocalSessionDataManager.RuxFlowsEnabled = false;    // not a returning player's ad-free moves
-		Part1World.Add<GameController>();
+		GameWorld.Add<GameController>();
 		var game = new MultiPlayerGame();
 		game.CreateNewGame(opponent, "", "Rival", GRIDTYPE.WxW, false, 0);
 		game.LastPlayedBy = playerMovedLast ? game.Player1RefId : game.Player2RefId;

@@ -5,36 +5,36 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Part1BadgesTests : Part1Test
+public class Part1BadgesTests : FreshStartTest
 {
 	static GameObject Slot(string name)
 	{
 		var slot = new GameObject(name, typeof(RectTransform));
 		slot.AddComponent<Image>();
 		slot.AddComponent<Button>();
-		Part1World.Add<TextMeshProUGUI>(slot, "Date");
+		GameWorld.Add<TextMeshProUGUI>(slot, "Date");
 		return slot;
 	}
 
 	/// <summary>The badge case as its prefab holds it: three slots in the list, a slot prefab for more.</summary>
 	static BadgeScreen BadgeCase(string questsCompleted)
 	{
-		Part1World.UI();
+		GameWorld.UI();
 		// The beginner's badge comes from the badge atlas in the popup bundle.
 		string bundle = Path.Combine(Application.streamingAssetsPath, "popupassetbundle");
 		Directory.CreateDirectory(bundle);
 		File.WriteAllText(Path.Combine(bundle, "BadgeAtlas.spriteatlas"), "q0\n");
-		Part1World.Add<WeeklyQuests>();
+		GameWorld.Add<WeeklyQuests>();
 		Game.QuestsCompleted = questsCompleted;
 		var go = new GameObject("BadgeScreen", typeof(RectTransform));
 		go.SetActive(false);
 		var screen = go.AddComponent<BadgeScreen>();
-		screen.badgeListContent = Part1World.Add<RectTransform>(go, "List").gameObject;
+		screen.badgeListContent = GameWorld.Add<RectTransform>(go, "List").gameObject;
 		for (int i = 0; i < 3; i++) Slot("Slot" + i).transform.SetParent(screen.badgeListContent.transform, false);
 		screen.badgePrefab = Slot("SlotPrefab");
-		screen.currentQuestPanel = Part1World.Add<RectTransform>(Part1World.Add<RectTransform>(go, "QuestRow").gameObject, "QuestPanel").gameObject;
-		screen.badgeCollectionPanel = Part1World.Add<RectTransform>(go, "Collection").gameObject;
-		screen.badgeCountTitle = Part1World.Add<TextMeshProUGUI>(go, "Count");
+		screen.currentQuestPanel = GameWorld.Add<RectTransform>(GameWorld.Add<RectTransform>(go, "QuestRow").gameObject, "QuestPanel").gameObject;
+		screen.badgeCollectionPanel = GameWorld.Add<RectTransform>(go, "Collection").gameObject;
+		screen.badgeCountTitle = GameWorld.Add<TextMeshProUGUI>(go, "Count");
 		go.SetActive(true);
 		return screen;
 	}

@@ -2,13 +2,13 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class Part1BoardAndAssetsTests : Part1Test
+public class Part1BoardAndAssetsTests : FreshStartTest
 {
 	[Fact]
 	public void MultiplierEffectsAreMadeOnceThenReusedFromThePool()
 	{
 		BoardTileMultiplier.ResetParticleEffectsQueue();
-		var board = Part1World.Add<GameController>();
+		var board = GameWorld.Add<GameController>();
 		board.ParticleEffect = new GameObject("Particle");
 		board.TileFlare = new GameObject("Flare");
 		board.TileBorder = new GameObject("Border");
@@ -37,7 +37,7 @@ public class Part1BoardAndAssetsTests : Part1Test
 	public void DestroyedPooledEffectsAreSkipped()
 	{
 		BoardTileMultiplier.ResetParticleEffectsQueue();
-		var board = Part1World.Add<GameController>();
+		var board = GameWorld.Add<GameController>();
 		board.ParticleEffect = new GameObject("Particle");
 		board.TileFlare = new GameObject("Flare");
 		board.TileBorder = new GameObject("Border");

@@ -4,24 +4,24 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1BoosterTests : Part1Test
+public class Part1BoosterTests : FreshStartTest
 {
 	[Fact]
 	public void BoosterBoughtWithCoinsAddsBoostedMovesAndButtonThenShowsThem()
 	{
-		Part1World.UI();
-		Part1World.Runtime("booster_value,30:5");
+		GameWorld.UI();
+		GameWorld.Runtime("booster_value,30:5");
 		Game.BoosterCount = 0;
 		Economy.AddCash(100);
-		var button = Part1World.Add<BoosterButton>();
+		var button = GameWorld.Add<BoosterButton>();
 		var parent = new GameObject("BoosterRow");
-		var uiButton = Part1World.Add<Button>(parent, "Button");
-		button.buttonText = Part1World.Add<WELRERENText>(button.gameObject, "Label");
-		button.boosterText = Part1World.Add<TextMeshProUGUI>(button.gameObject, "Count");
-		Part1World.Set(button, "boosterButton", uiButton);
-		Part1World.Set(button, "coinObj", new GameObject("Coin"));
-		Part1World.Set(button, "uiGradient", Part1World.Add<WELRERENGradient>(button.gameObject, "Gradient"));
-		Part1World.Set(button, "buttonShadow", Part1World.Add<WELRERENImage>(button.gameObject, "Shadow"));
+		var uiButton = GameWorld.Add<Button>(parent, "Button");
+		button.buttonText = GameWorld.Add<WELRERENText>(button.gameObject, "Label");
+		button.boosterText = GameWorld.Add<TextMeshProUGUI>(button.gameObject, "Count");
+		GameWorld.Set(button, "boosterButton", uiButton);
+		GameWorld.Set(button, "coinObj", new GameObject("Coin"));
+		GameWorld.Set(button, "uiGradient", GameWorld.Add<WELRERENGradient>(button.gameObject, "Gradient"));
+		GameWorld.Set(button, "buttonShadow", GameWorld.Add<WELRERENImage>(button.gameObject, "Shadow"));
 		button.InitButton(parent.transform, "leaderboard");
 		Assert.Equal("30", button.boosterText.text);
 		Assert.True(uiButton.enabled);

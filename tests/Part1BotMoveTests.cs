@@ -1,12 +1,12 @@
 using System.Linq;
 using Xunit;
 
-public class Part1BotMoveTests : Part1Test
+public class Part1BotMoveTests : FreshStartTest
 {
 	static MultiPlayerGame NewGame(string botRack)
 	{
-		Part1World.Dictionary("cat", "quiz");
-		Part1World.UI();
+		GameWorld.Dictionary("cat", "quiz");
+		GameWorld.UI();
 		var game = new MultiPlayerGame();
 		game.CreateNewGame("p1_opponent", "", "Opponent", GRIDTYPE.WxW, false, 0);
 		game.BotRack = botRack;
@@ -19,7 +19,7 @@ public class Part1BotMoveTests : Part1Test
 	public void BotMoveGoesOnBoardFromItsRackAndScoresForOpponent(string rack, string word, string fromRack)
 	{
 		var game = NewGame(rack);
-		var bots = Part1World.Add<BotMoveManager>();
+		var bots = GameWorld.Add<BotMoveManager>();
 		int centre = (game.GridDim - 1) / 2;
 		int bag = game.LetterBag.Sum();
 		int score = int.Parse(game.Player2Info["sc"]);
@@ -40,14 +40,14 @@ public class Part1BotMoveTests : Part1Test
 	[Fact]
 	public void SmartBotsMoveIsScheduledOnceItsAnimationsWereAllShown()
 	{
-		Part1World.UI();
+		GameWorld.UI();
 		int shown = Game.BotAnimShown;
 		Game.BotAnimShown = Runtime.BotAnimToShow + 1;   // the player has seen all the smart bot's animations
 		var game = new MultiPlayerGame();
 		game.CreateNewGame("%BOT%", "", "Smart Bot", GRIDTYPE.WxW, false, 0);
 		game.Bot = true;
 		game.LastPlayedBy = UserWrapper.SyncId;
-		var bots = Part1World.Add<BotMoveManager>();
+		var bots = GameWorld.Add<BotMoveManager>();
 		BotMoveManager.gamesToPerform.Add(game);
 		try
 		{
@@ -62,7 +62,7 @@ public class Part1BotMoveTests : Part1Test
 	public void BotPassesWhenNoMoveWasFound()
 	{
 		var game = NewGame("CATQQQQ");
-		var bots = Part1World.Add<BotMoveManager>();
+		var bots = GameWorld.Add<BotMoveManager>();
 
 		var move = bots.GetBotMove(game);
 

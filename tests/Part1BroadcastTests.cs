@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Part1BroadcastTests : Part1Test
+public class Part1BroadcastTests : FreshStartTest
 {
 	static JSONObject Challenge(string id, string player, int created)
 	{
@@ -24,14 +24,14 @@ public class Part1BroadcastTests : Part1Test
 	[Fact]
 	public void ServerChallengesAreListedWithBotsAndWithoutPlayersOwn()
 	{
-		Part1World.UI();
-		Part1World.Runtime("bclc,6");
+		GameWorld.UI();
+		GameWorld.Runtime("bclc,6");
 		BroadcastDataManager.Load();
 		var games = new JSONObject(new[] { Challenge("g-own", UserWrapper.SyncId, 0), Challenge("g-two", "p1_b", 2), Challenge("g-one", "p1_a", 1) });
 		var d = new JSONObject();
-		d.AddField("games", Part1World.Escaped(games));
+		d.AddField("games", GameWorld.Escaped(games));
 
-		BroadcastDataManager.responseHandler(Part1World.Reply("mpgame", "miniBroadcastGames", d));
+		BroadcastDataManager.responseHandler(GameWorld.Reply("mpgame", "miniBroadcastGames", d));
 		var shown = BroadcastDataManager.GenerateBroadcastGamesList();
 
 		Assert.Equal(7, shown.Count);

@@ -2,17 +2,17 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-public class Part1CelebrationTests : Part1Test
+public class Part1CelebrationTests : FreshStartTest
 {
 	static BingoDataController Bingo(out TMP_Text heading)
 	{
-		var bingo = Part1World.Add<BingoDataController>();
-		heading = Part1World.Add<TextMeshProUGUI>(bingo.gameObject);
-		Part1World.Set(bingo, "displayHeadingText", heading);
-		Part1World.Set(bingo, "displaySubHeadingText", Part1World.Add<TextMeshProUGUI>(bingo.gameObject));
-		Part1World.Set(bingo, "plusIcon", new GameObject("Plus"));
-		Part1World.Set(bingo, "bingoSheildText", Part1World.Add<TextMeshProUGUI>(bingo.gameObject));
-		Part1World.Set(bingo, "bingoSheildSubText", Part1World.Add<TextMeshProUGUI>(bingo.gameObject));
+		var bingo = GameWorld.Add<BingoDataController>();
+		heading = GameWorld.Add<TextMeshProUGUI>(bingo.gameObject);
+		GameWorld.Set(bingo, "displayHeadingText", heading);
+		GameWorld.Set(bingo, "displaySubHeadingText", GameWorld.Add<TextMeshProUGUI>(bingo.gameObject));
+		GameWorld.Set(bingo, "plusIcon", new GameObject("Plus"));
+		GameWorld.Set(bingo, "bingoSheildText", GameWorld.Add<TextMeshProUGUI>(bingo.gameObject));
+		GameWorld.Set(bingo, "bingoSheildSubText", GameWorld.Add<TextMeshProUGUI>(bingo.gameObject));
 		return bingo;
 	}
 

@@ -3,12 +3,12 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Part1ContactsTests : Part1Test
+public class Part1ContactsTests : FreshStartTest
 {
 	[Fact]
 	public void ContactFileIsParsedAndSearchedByNamePrefix()
 	{
-		var contacts = Part1World.Add<ContactManager>();
+		var contacts = GameWorld.Add<ContactManager>();
 		contacts.filename = Path.Combine(Application.persistentDataPath, "contacts.txt");
 		// The file the platform writes: phone::name::favourite, records split by ";;".
 		File.WriteAllText(contacts.filename, "+100::Anna::1;;+200::bob::0;;broken;;+300::Andy::0::extra;;+400::ANDREW::0");

@@ -4,20 +4,20 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1CreateGameTests : Part1Test
+public class Part1CreateGameTests : FreshStartTest
 {
 	static CreateScreen Screen(UIController ui)
 	{
-		ui.loadingText = Part1World.Add<WELRERENText>(ui.loadingIconScreen, "LoadingText");
+		ui.loadingText = GameWorld.Add<WELRERENText>(ui.loadingIconScreen, "LoadingText");
 		ui.loadingIconScreen.SetActive(false);
 		var go = new GameObject("CreateScreen", typeof(RectTransform));
 		go.SetActive(false);
 		var screen = go.AddComponent<CreateScreen>();
-		screen.searchInputfield = Part1World.Add<WELRERENInputField>(go, "Search");
+		screen.searchInputfield = GameWorld.Add<WELRERENInputField>(go, "Search");
 		screen.backButton = new GameObject("Back");
 		screen.backButton.SetActive(false);
 		screen.crossButton = new GameObject("Cross");
-		screen.content = Part1World.Add<RectTransform>(go, "Content");
+		screen.content = GameWorld.Add<RectTransform>(go, "Content");
 		screen.createGamePanel = new GameObject("CreateGamePanel");
 		go.SetActive(true);
 		return screen;
@@ -28,7 +28,7 @@ public class Part1CreateGameTests : Part1Test
 	[InlineData("42smith", false)]     // names starting with digits are not searched
 	public void UsernameSearchWithNoReplyGivesUpAfterFourSeconds(string name, bool searched)
 	{
-		var ui = Part1World.UI();
+		var ui = GameWorld.UI();
 		var screen = Screen(ui);
 		screen.searchInputfield.text = name;
 

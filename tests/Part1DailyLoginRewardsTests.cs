@@ -1,7 +1,7 @@
 using System.Reflection;
 using Xunit;
 
-public class Part1DailyLoginRewardsTests : Part1Test
+public class Part1DailyLoginRewardsTests : FreshStartTest
 {
 	const long Day = 86400;
 	const long Today = 1_700_049_600; // a server time at midday (UTC)
@@ -9,10 +9,10 @@ public class Part1DailyLoginRewardsTests : Part1Test
 	/// <summary>A fresh rewards manager (its singleton and once-a-day flags are static) with the given streak and last claim.</summary>
 	static DailyLoginRewardsManager Start(int streak, long lastClaim, int calendarDay = 3)
 	{
-		Part1World.Scene();
-		Part1World.ServerTime(Today);
-		Part1World.Runtime("dbca,100", "dbic,20");
-		Part1World.Experiment("daily_login_rewards", (int)DailyLoginRewardsManager.RewardsCalender.MONTHLY);
+		GameWorld.Scene();
+		GameWorld.ServerTime(Today);
+		GameWorld.Runtime("dbca,100", "dbic,20");
+		GameWorld.Experiment("daily_login_rewards", (int)DailyLoginRewardsManager.RewardsCalender.MONTHLY);
 		foreach (var flag in new[] { "_instance", "loginSteakUpdated", "calenderDaysUpdated" })
 		{
 			var f = typeof(DailyLoginRewardsManager).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static);

@@ -4,15 +4,15 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Part1GameListTests : Part1Test
+public class Part1GameListTests : FreshStartTest
 {
 	static QuestPanelProfileImage Picture(GameObject parent, string name)
 	{
-		var pic = Part1World.Add<QuestPanelProfileImage>(parent, name);
+		var pic = GameWorld.Add<QuestPanelProfileImage>(parent, name);
 		pic.gameObject.AddComponent<RectTransform>();
-		Part1World.Set(pic, "playerImage", Part1World.Add<Image>(pic.gameObject, "Image"));
-		Part1World.Set(pic, "nameLetter", Part1World.Add<TextMeshProUGUI>(pic.gameObject, "Letter"));
-		Part1World.Set(pic, "nameDisplay", Part1World.Add<TextMeshProUGUI>(pic.gameObject, "Name"));
+		GameWorld.Set(pic, "playerImage", GameWorld.Add<Image>(pic.gameObject, "Image"));
+		GameWorld.Set(pic, "nameLetter", GameWorld.Add<TextMeshProUGUI>(pic.gameObject, "Letter"));
+		GameWorld.Set(pic, "nameDisplay", GameWorld.Add<TextMeshProUGUI>(pic.gameObject, "Name"));
 		return pic;
 	}
 
@@ -22,16 +22,16 @@ public class Part1GameListTests : Part1Test
 		var go = new GameObject("CompletedGamePanel", typeof(RectTransform));
 		go.SetActive(false);
 		var row = go.AddComponent<CompletedGamePanelV2>();
-		row.wonLosePanel = Part1World.Add<Button>(go, "WonLose").gameObject;
-		row.timedOutPanel = Part1World.Add<Button>(go, "TimedOut").gameObject;
-		row.gameStatus = Part1World.Add<TextMeshProUGUI>(row.wonLosePanel, "Status");
+		row.wonLosePanel = GameWorld.Add<Button>(go, "WonLose").gameObject;
+		row.timedOutPanel = GameWorld.Add<Button>(go, "TimedOut").gameObject;
+		row.gameStatus = GameWorld.Add<TextMeshProUGUI>(row.wonLosePanel, "Status");
 		row.gameStatusRT = row.gameStatus.GetComponent<RectTransform>();
-		row.to_gameStatus = Part1World.Add<TextMeshProUGUI>(row.timedOutPanel, "Status");
-		row.finalScore = Part1World.Add<TextMeshProUGUI>(row.wonLosePanel, "Score");
+		row.to_gameStatus = GameWorld.Add<TextMeshProUGUI>(row.timedOutPanel, "Status");
+		row.finalScore = GameWorld.Add<TextMeshProUGUI>(row.wonLosePanel, "Score");
 		row.oppProfileImage = Picture(row.wonLosePanel, "Opponent");
 		row.userProfileImage = Picture(row.wonLosePanel, "User");
 		row.to_oppProfileImage = Picture(row.timedOutPanel, "Opponent");
-		row.rematchButton = Part1World.Add<Button>(go, "Rematch");
+		row.rematchButton = GameWorld.Add<Button>(go, "Rematch");
 		row.broadcastIcon = new GameObject("BroadcastIcon");
 		row.layoutElement = go.AddComponent<LayoutElement>();
 		go.SetActive(true);
@@ -46,7 +46,7 @@ public class Part1GameListTests : Part1Test
 	[InlineData(true, -5, "YOU TIMED OUT!", false, null)]
 	public void FinishedGameRowTellsResultFromPlayersSide(bool userIsPlayer1, int status, string text, bool wonLosePanel, string winnerPicture)
 	{
-		Part1World.UI();
+		GameWorld.UI();
 		var game = new MultiPlayerGame();
 		game.CreateNewGame("p1_rival", "", "Rival", GRIDTYPE.WxW, false, 0);
 		game.Player1Info["sc"] = "120";

@@ -3,25 +3,25 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Part1HomeHudTests : Part1Test
+public class Part1HomeHudTests : FreshStartTest
 {
 	static CoinsCounterObj Counter(out TMP_Text text, out GameObject plus, out GameObject dot)
 	{
-		Part1World.UI();
+		GameWorld.UI();
 		var go = new GameObject("CoinsCounter", typeof(RectTransform));
 		go.SetActive(false);
 		var counter = go.AddComponent<CoinsCounterObj>();
-		text = Part1World.Add<TextMeshProUGUI>(go, "Count");
+		text = GameWorld.Add<TextMeshProUGUI>(go, "Count");
 		plus = new GameObject("Plus");
 		dot = new GameObject("NotifDot");
-		Part1World.Set(counter, "coinsCountText", text);
-		Part1World.Set(counter, "coin", new GameObject("Coin"));
-		Part1World.Set(counter, "plusImage", plus);
-		Part1World.Set(counter, "coinsCounterButton", Part1World.Add<Button>(go, "Button"));
-		Part1World.Set(counter, "notifDot", dot);
-		Part1World.Set(counter, "glowImage", Part1World.Add<Image>(go, "Glow"));
-		Part1World.Set(counter, "outlineImage", Part1World.Add<Image>(go, "Outline").gameObject);
-		Part1World.Set(counter, "coinTextContainerImage", Part1World.Add<Image>(go, "Container"));
+		GameWorld.Set(counter, "coinsCountText", text);
+		GameWorld.Set(counter, "coin", new GameObject("Coin"));
+		GameWorld.Set(counter, "plusImage", plus);
+		GameWorld.Set(counter, "coinsCounterButton", GameWorld.Add<Button>(go, "Button"));
+		GameWorld.Set(counter, "notifDot", dot);
+		GameWorld.Set(counter, "glowImage", GameWorld.Add<Image>(go, "Glow"));
+		GameWorld.Set(counter, "outlineImage", GameWorld.Add<Image>(go, "Outline").gameObject);
+		GameWorld.Set(counter, "coinTextContainerImage", GameWorld.Add<Image>(go, "Container"));
 		go.SetActive(true);
 		return counter;
 	}

@@ -4,17 +4,17 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1LoginTests : Part1Test
+public class Part1LoginTests : FreshStartTest
 {
 	static AnonymousLogin GuestScreen()
 	{
-		Part1World.UI();
-		var screen = Part1World.Add<AnonymousLogin>();
-		screen.inputfield = Part1World.Add<WELRERENInputField>(screen.gameObject, "NameInput");
+		GameWorld.UI();
+		var screen = GameWorld.Add<AnonymousLogin>();
+		screen.inputfield = GameWorld.Add<WELRERENInputField>(screen.gameObject, "NameInput");
 		screen.inputfield.gameObject.AddComponent<Image>();
-		screen.warningText = Part1World.Add<TextMeshProUGUI>(screen.gameObject, "Warning");
-		screen.alertBox = Part1World.Add<Image>(screen.gameObject, "AlertBox").gameObject;
-		screen.alertImage = Part1World.Add<Image>(screen.alertBox, "AlertImage");
+		screen.warningText = GameWorld.Add<TextMeshProUGUI>(screen.gameObject, "Warning");
+		screen.alertBox = GameWorld.Add<Image>(screen.gameObject, "AlertBox").gameObject;
+		screen.alertImage = GameWorld.Add<Image>(screen.alertBox, "AlertImage");
 		return screen;
 	}
 
@@ -45,7 +45,7 @@ public class Part1LoginTests : Part1Test
 		submit.SetActive(false);
 		submit.transform.SetParent(screen.transform, false);
 		screen.submitButton = submit.AddComponent<Button>();
-		Part1World.Wire(submit.AddComponent<ButtonController>());
+		GameWorld.Wire(submit.AddComponent<ButtonController>());
 		submit.SetActive(true);
 		Game.Name = "ww_48213";
 		screen.gameObject.SetActive(false);
@@ -69,17 +69,17 @@ public class Part1LoginTests : Part1Test
 	[Fact]
 	public void AppleSignInAsksTheNativeSignInAndLeavesPlayerSignedOut()
 	{
-		var ui = Part1World.UI();
-		Part1World.Add<AppleSignIn>();
+		var ui = GameWorld.UI();
+		GameWorld.Add<AppleSignIn>();
 		FirebaseAuthManager.Init();
 		string appleId = UserWrapper.AppleId;
 		try
 		{
 			AppleSignIn.AttemptAppleSignIn();
-			Part1World.RunUntil("the native sign-in asked for", () => Part1World.Get(typeof(AppleSignIn), "s_LoginCompletedCallback") != null);
+			GameWorld.RunUntil("the native sign-in asked for", () => GameWorld.Get(typeof(AppleSignIn), "s_LoginCompletedCallback") != null);
 
 			// The credential check got no answer within 1.5 s, so the native sign-in was asked for; it answers nobody.
-			Assert.NotNull(Part1World.Get(typeof(AppleSignIn), "s_LoginCompletedCallback"));
+			Assert.NotNull(GameWorld.Get(typeof(AppleSignIn), "s_LoginCompletedCallback"));
 			Assert.Equal(appleId, UserWrapper.AppleId);
 			Assert.False(AppleSignIn.AppleIdConnected);
 		}

@@ -3,7 +3,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-public class Part1OffersTests : Part1Test
+public class Part1OffersTests : FreshStartTest
 {
 	const long Midnight = 1_700_006_400;
 
@@ -15,13 +15,13 @@ public class Part1OffersTests : Part1Test
 	[InlineData(3010, false, "Get new themes", "250", true)]                          // from 1 January
 	public void ChristmasBannerOffersByServerTime(long offset, bool claimed, string subtitle, string button, bool coinIcon)
 	{
-		Part1World.ServerTime(Midnight + offset);
-		Part1World.Runtime("xmas_theme_free," + Midnight + ":" + (Midnight + 1000) + ":" + (Midnight + 3000), "xmas_theme_coin_count,250");
+		GameWorld.ServerTime(Midnight + offset);
+		GameWorld.Runtime("xmas_theme_free," + Midnight + ":" + (Midnight + 1000) + ":" + (Midnight + 3000), "xmas_theme_coin_count,250");
 		LocalSessionDataManager.ChristmasThemeFreeClaimed = claimed;
-		var banner = Part1World.Add<ChristmasThemeBanner>();
-		banner.desc = Part1World.Add<WELRERENText>(banner.gameObject);
-		banner.subtitle = Part1World.Add<WELRERENText>(banner.gameObject);
-		banner.buttonText = Part1World.Add<WELRERENText>(banner.gameObject);
+		var banner = GameWorld.Add<ChristmasThemeBanner>();
+		banner.desc = GameWorld.Add<WELRERENText>(banner.gameObject);
+		banner.subtitle = GameWorld.Add<WELRERENText>(banner.gameObject);
+		banner.buttonText = GameWorld.Add<WELRERENText>(banner.gameObject);
 		var coin = new GameObject("Coin");
 		coin.transform.SetParent(banner.buttonText.transform, false);
 
@@ -35,9 +35,9 @@ public class Part1OffersTests : Part1Test
 	[Fact]
 	public void BerserkWindowOpensOnServerTimeAndRaisesItsEvent()
 	{
-		Part1World.ServerTime(Midnight + 72000 - 3);
-		Part1World.Runtime("lb_berserk_start,72000", "lb_berserk_dur,3600");
-		Part1World.Add<LeaderboardUIManager>();
+		GameWorld.ServerTime(Midnight + 72000 - 3);
+		GameWorld.Runtime("lb_berserk_start,72000", "lb_berserk_dur,3600");
+		GameWorld.Add<LeaderboardUIManager>();
 		typeof(BerserkModeTimer).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		int started = 0;
 		System.Action onStart = () => started++;
@@ -47,7 +47,7 @@ public class Part1OffersTests : Part1Test
 			var timer = BerserkModeTimer.Instance;
 			Assert.False(timer.HasBerserkModeTimeStarted);
 
-			Part1World.RunFramesUntil("the berserk mode started", 60 * 5, () => started > 0);
+			GameWorld.RunFramesUntil("the berserk mode started", 60 * 5, () => started > 0);
 
 			Assert.Equal(1, started);
 			Assert.True(timer.HasBerserkModeTimeStarted);

@@ -5,15 +5,15 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1PopupsTests : Part1Test
+public class Part1PopupsTests : FreshStartTest
 {
 	[Fact]
 	public void CharityAppealCountsItsViewsAndClosesAfterDonateTap()
 	{
-		Part1World.UI();
-		var popup = Part1World.Add<CharityPopup>();
-		Part1World.Set(popup, "panel", new GameObject("Panel", typeof(RectTransform)));
-		Part1World.Set(popup, "overlay", Part1World.Add<WELRERENImage>(popup.gameObject, "Overlay"));
+		GameWorld.UI();
+		var popup = GameWorld.Add<CharityPopup>();
+		GameWorld.Set(popup, "panel", new GameObject("Panel", typeof(RectTransform)));
+		GameWorld.Set(popup, "overlay", GameWorld.Add<WELRERENImage>(popup.gameObject, "Overlay"));
 		int views = LocalSessionDataManager.CharityPopupShownCounter;
 		LocalSessionDataManager.CovidCharityDonateButtonTapped = false;
 
@@ -30,10 +30,10 @@ public class Part1PopupsTests : Part1Test
 	[Fact]
 	public void PrivacyDataSharingDialogIsRecordedAsSeenOnceShown()
 	{
-		Part1World.UI();
-		var popup = Part1World.Add<CCPAv3DataSharingPopup>();
-		Part1World.Set(popup, "panel", Part1World.Add<RectTransform>(popup.gameObject, "Panel"));
-		Part1World.Set(popup, "blackOverlay", Part1World.Add<Image>(popup.gameObject, "Overlay"));
+		GameWorld.UI();
+		var popup = GameWorld.Add<CCPAv3DataSharingPopup>();
+		GameWorld.Set(popup, "panel", GameWorld.Add<RectTransform>(popup.gameObject, "Panel"));
+		GameWorld.Set(popup, "blackOverlay", GameWorld.Add<Image>(popup.gameObject, "Overlay"));
 		Game.CcpaOptOutDialogSeen = false;
 
 		popup.Initialize();
@@ -45,16 +45,16 @@ public class Part1PopupsTests : Part1Test
 	[Fact]
 	public void WordRevealPopupLaysOutEachWordAsUppercaseTiles()
 	{
-		Part1World.Scene();
+		GameWorld.Scene();
 		var tile = new GameObject("Tile", typeof(RectTransform));
-		Part1World.Add<TextMeshProUGUI>(tile, "Letter");
+		GameWorld.Add<TextMeshProUGUI>(tile, "Letter");
 		var go = new GameObject("AlliancePopup");
 		go.SetActive(false);
 		var popup = go.AddComponent<AlliancePowerupMiniPopup>();
 		popup.tileImage = tile;
-		popup.wordContainerA = Part1World.Add<RectTransform>(go, "A");
-		popup.wordContainerB = Part1World.Add<RectTransform>(go, "B");
-		popup.wordContainerC = Part1World.Add<RectTransform>(go, "C");
+		popup.wordContainerA = GameWorld.Add<RectTransform>(go, "A");
+		popup.wordContainerB = GameWorld.Add<RectTransform>(go, "B");
+		popup.wordContainerC = GameWorld.Add<RectTransform>(go, "C");
 		popup.wordA = "word";
 		popup.wordB = "tag";
 

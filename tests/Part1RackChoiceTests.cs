@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1RackChoiceTests : Part1Test, System.IDisposable
+public class Part1RackChoiceTests : FreshStartTest, System.IDisposable
 {
 	ChooseTileRackScreen shown;
 
@@ -24,9 +24,9 @@ public class Part1RackChoiceTests : Part1Test, System.IDisposable
 		go.transform.SetParent(parent.transform, false);
 		go.SetActive(false);
 		var rack = go.AddComponent<TileRack>();
-		Part1World.Set(rack, "tiles", new GameObject[0]);
-		Part1World.Set(rack, "radioButton", new GameObject("Radio"));
-		Part1World.Set(rack, "toggle", go.AddComponent<Toggle>());
+		GameWorld.Set(rack, "tiles", new GameObject[0]);
+		GameWorld.Set(rack, "radioButton", new GameObject("Radio"));
+		GameWorld.Set(rack, "toggle", go.AddComponent<Toggle>());
 		var field = typeof(TileRack).GetField("_tileRackModel", BindingFlags.NonPublic | BindingFlags.Instance);
 		var model = (TileRack.TileRackModel)field.GetValue(rack);
 		model.isSpecialTileRack = special;
@@ -41,17 +41,17 @@ public class Part1RackChoiceTests : Part1Test, System.IDisposable
 		var go = new GameObject("ChooseTileRackScreen", typeof(RectTransform));
 		go.SetActive(false);
 		var screen = go.AddComponent<ChooseTileRackScreen>();
-		var container = Part1World.Add<RectTransform>(go, "Racks").gameObject;
+		var container = GameWorld.Add<RectTransform>(go, "Racks").gameObject;
 		container.AddComponent<CanvasGroup>();
 		dealt = Rack(container, "Dealt", false);
 		upgraded = Rack(container, "Upgraded", true);
-		var play = Part1World.Add<Button>(go, "Play").gameObject;
-		Part1World.Add<WELRERENText>(play, "Label");
-		Part1World.Set(screen, "tileRackContainerObj", container);
-		Part1World.Set(screen, "tileRackObjArr", new[] { dealt.gameObject, upgraded.gameObject });
-		Part1World.Set(screen, "playButton", play);
-		Part1World.Set(screen, "coinTextOnButton", Part1World.Add<WELRERENText>(play, "Coins"));
-		Part1World.Wire(screen);
+		var play = GameWorld.Add<Button>(go, "Play").gameObject;
+		GameWorld.Add<WELRERENText>(play, "Label");
+		GameWorld.Set(screen, "tileRackContainerObj", container);
+		GameWorld.Set(screen, "tileRackObjArr", new[] { dealt.gameObject, upgraded.gameObject });
+		GameWorld.Set(screen, "playButton", play);
+		GameWorld.Set(screen, "coinTextOnButton", GameWorld.Add<WELRERENText>(play, "Coins"));
+		GameWorld.Wire(screen);
 		go.SetActive(true);
 		return shown = screen;
 	}
@@ -63,9 +63,9 @@ public class Part1RackChoiceTests : Part1Test, System.IDisposable
 		ChooseTileRackScreen.AnimationCompleteCallback = null;
 		ChooseTileRackScreen.onRewardedVideoForceClosed = null;
 		ChooseTileRackScreen.OnSpecialTilRackClicked = null;
-		Part1World.Bundle("gameboard", "ScrabblePrefab");
-		Part1World.Experiment("w2e_tile_rack_v2", 3);
-		Part1World.Experiment("w2e_tile_rack_join", 2);
+		GameWorld.Bundle("gameboard", "ScrabblePrefab");
+		GameWorld.Experiment("w2e_tile_rack_v2", 3);
+		GameWorld.Experiment("w2e_tile_rack_join", 2);
 		LocalSessionDataManager.DefaultTileRackToggle = 1;
 		var game = new MultiPlayerGame();
 		game.CreateNewGame("p1_rack_rival", "", "Rival", GRIDTYPE.WxW, false, 0);
@@ -77,7 +77,7 @@ public class Part1RackChoiceTests : Part1Test, System.IDisposable
 	[Fact]
 	public void UpgradedRackTakenForAVideoReplacesTheDealtOne()
 	{
-		var ads = Part1World.AdNetwork(1);
+		var ads = GameWorld.AdNetwork(1);
 		var game = Game();
 		var screen = Screen(out var dealt, out var upgraded);
 		string dealtRack = game.Rack;
@@ -101,7 +101,7 @@ public class Part1RackChoiceTests : Part1Test, System.IDisposable
 	[Fact]
 	public void KeepingTheDealtRackLeavesItAndCostsNothing()
 	{
-		Part1World.AdNetwork(1);
+		GameWorld.AdNetwork(1);
 		var game = Game();
 		var screen = Screen(out var dealt, out var upgraded);
 		string dealtRack = game.Rack;

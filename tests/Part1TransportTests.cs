@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-public class Part1TransportTests : Part1Test
+public class Part1TransportTests : FreshStartTest
 {
 	/// <summary>A game server on this machine: decrypts the game's request and answers with the reply built from it, encrypted.</summary>
 	sealed class Server : IDisposable
@@ -44,15 +44,15 @@ public class Part1TransportTests : Part1Test
 	[Fact]
 	public void EncryptedRequestReachesServerAndReplyIsRoutedToItsController()
 	{
-		Part1World.ServerTime(1_700_000_000);
-		var conn = Part1World.Add<ConnectionWrapper>();
+		GameWorld.ServerTime(1_700_000_000);
+		var conn = GameWorld.Add<ConnectionWrapper>();
 		var d = new JSONObject();
 		d.AddField("runtime", "{\\\"r\\\":\\\"p1_transport,ok\\\"}");
 		d.AddField("lastSync", "1700000500");
-		using var server = new Server(req => Part1World.Reply(req.GetField("c").str, "sync", d));
+		using var server = new Server(req => GameWorld.Reply(req.GetField("c").str, "sync", d));
 
 		conn.SendRequest(server.Url, "getRuntime", "runtime", new JSONObject());
-		Part1World.RunUntil("the runtime reply handled", () => RuntimeWrapper.GetRuntimeString("p1_transport") != "");
+		GameWorld.RunUntil("the runtime reply handled", () => RuntimeWrapper.GetRuntimeString("p1_transport") != "");
 
 		Assert.Equal("getRuntime", server.Request.GetField("a").str);
 		Assert.Equal("runtime", server.Request.GetField("c").str);
@@ -65,21 +65,21 @@ public class Part1TransportTests : Part1Test
 	[Fact]
 	public void RequestFailingWhileAnotherIsInFlightLeavesTheOthersReplyToItsHandler()
 	{
-		Part1World.ServerTime(1_700_000_000);
-		var conn = Part1World.Add<ConnectionWrapper>();
+		GameWorld.ServerTime(1_700_000_000);
+		var conn = GameWorld.Add<ConnectionWrapper>();
 		var d = new JSONObject();
 		d.AddField("runtime", "{\\\"r\\\":\\\"p1_overlap,ok\\\"}");
 		d.AddField("lastSync", "1700000500");
 		using var held = new System.Threading.ManualResetEventSlim();
-		using var server = new Server(req => { held.Wait(); return Part1World.Reply("runtime", "sync", d); });
+		using var server = new Server(req => { held.Wait(); return GameWorld.Reply("runtime", "sync", d); });
 		conn.SendRequest(server.Url, "getRuntime", "runtime", new JSONObject());
-		Part1World.RunUntil("the runtime request at the server", () => server.Request != null);
+		GameWorld.RunUntil("the runtime request at the server", () => server.Request != null);
 
 		UserWrapper.syncInProgress = true;
 		conn.SendRequest(TestServers.Root, "sync", "user", new JSONObject());   // nothing listens there
-		Part1World.RunUntil("the failed user request handled", () => !UserWrapper.syncInProgress);
+		GameWorld.RunUntil("the failed user request handled", () => !UserWrapper.syncInProgress);
 		held.Set();
-		Part1World.RunUntil("the held runtime reply handled", () => RuntimeWrapper.GetRuntimeString("p1_overlap") != "");
+		GameWorld.RunUntil("the held runtime reply handled", () => RuntimeWrapper.GetRuntimeString("p1_overlap") != "");
 
 		Assert.Equal("ok", RuntimeWrapper.GetRuntimeString("p1_overlap"));
 	}
@@ -87,13 +87,13 @@ public class Part1TransportTests : Part1Test
 	[Fact]
 	public void FailedInventoryReadStillReachesInventory()
 	{
-		var conn = Part1World.Add<ConnectionWrapper>();
+		var conn = GameWorld.Add<ConnectionWrapper>();
 		var fetched = typeof(Inventory).GetField("inventoryFetched", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 		fetched.SetValue(null, false);
 
 		// The Android bridge hands the reply over as a JSON string nested inside the bridge's JSON.
 		var wrapped = new JSONObject();
-		wrapped.AddField("response", Part1World.Reply("inventory", "getInventory", new JSONObject(), success: false).Replace("\"", "\\\""));
+		wrapped.AddField("response", GameWorld.Reply("inventory", "getInventory", new JSONObject(), success: false).Replace("\"", "\\\""));
 		conn.HandleResultFromAndroid(wrapped.Print(false));
 
 		Assert.True((bool)fetched.GetValue(null));

@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Part1TutorialTests : Part1Test
+public class Part1TutorialTests : FreshStartTest
 {
 	/// <summary>The scene's sequence manager with the executor prefab holding the named sequences, each one practice-match action.</summary>
 	static ActionSequenceManager Sequences(string requirement, params string[] names)
 	{
-		Part1World.UI();
+		GameWorld.UI();
 		var executor = new GameObject("GameActionsExecutor");
 		var list = new List<GameActionSequenceScriptableObject>();
 		foreach (var name in names)
@@ -22,7 +22,7 @@ public class Part1TutorialTests : Part1Test
 			list.Add(seq);
 		}
 		executor.AddComponent<GameActionExecutor>().seqList = list;
-		var manager = Part1World.Add<ActionSequenceManager>();
+		var manager = GameWorld.Add<ActionSequenceManager>();
 		manager.gameActionsExecutor = executor;
 		FrameLoop.RunFrame();
 		return manager;
@@ -57,7 +57,7 @@ public class Part1TutorialTests : Part1Test
 
 		// A running sequence holds the executor until its blocking action completes.
 		var executor = manager.gameActionsExecutor.GetComponent<GameActionExecutor>();
-		var waiting = ScriptableObject.CreateInstance<Part1WaitAction>();
+		var waiting = ScriptableObject.CreateInstance<ReleasedByTestAction>();
 		waiting.blocking = true;
 		executor.seqList[0].actionsList[0] = waiting;
 
@@ -66,7 +66,7 @@ public class Part1TutorialTests : Part1Test
 		Assert.True(manager.IsSequenceInPlay("OnboardingScreenSequence"));
 		Assert.Equal(ActionSequenceManager.ActionExecutionStatus.NONE, manager.GetSequenceStatus("FTUE_Sequence_1"));
 
-		Part1WaitAction.Release();
+		ReleasedByTestAction.Release();
 		FrameLoop.Run(5);
 
 		Assert.True(manager.IsSequenceCompleted("OnboardingScreenSequence"));
@@ -75,9 +75,9 @@ public class Part1TutorialTests : Part1Test
 }
 
 /// <summary>A blocking tutorial step that ends when the test says so (as a tap on a tutorial screen ends one).</summary>
-public class Part1WaitAction : GameAction
+public class ReleasedByTestAction : GameAction
 {
-	static Part1WaitAction running;
+	static ReleasedByTestAction running;
 	public static void Release() { var r = running; running = null; r?.OnGameActionCompleted(); }
 	public override System.Collections.IEnumerator GameActionLogicEnumerator() { running = this; yield break; }
 }

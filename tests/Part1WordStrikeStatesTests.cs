@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using StateMachine;
 using Xunit;
 
-public class Part1WordStrikeStatesTests : Part1Test
+public class Part1WordStrikeStatesTests : FreshStartTest
 {
 	/// <summary>A mini game that records which of its turn tasks the states ran.</summary>
 	class RecordingGame : MiniGame
@@ -22,7 +22,7 @@ public class Part1WordStrikeStatesTests : Part1Test
 	[Fact]
 	public void TurnPassesToBotAndBackRunningEachStatesTasks()
 	{
-		var manager = Part1World.Add<MiniGameStateMachineManager>();
+		var manager = GameWorld.Add<MiniGameStateMachineManager>();
 		var game = new RecordingGame { GameId = "ws-1" };
 
 		manager.CurrentlyPlayedMiniGame = game;
@@ -38,7 +38,7 @@ public class Part1WordStrikeStatesTests : Part1Test
 	[InlineData(false, true, new[] { "player in", "player out", "bot in" })]      // a failing bot task is logged, the machine goes on
 	public void BotTurnEndsFinishedGameAndSurvivesFailingTask(bool finishedOnBotTurn, bool botThrows, string[] ran)
 	{
-		var manager = Part1World.Add<MiniGameStateMachineManager>();
+		var manager = GameWorld.Add<MiniGameStateMachineManager>();
 		var game = new RecordingGame { GameId = "ws-2", BotTaskThrows = botThrows };
 		manager.CurrentlyPlayedMiniGame = game;
 		game.Finished = finishedOnBotTurn;

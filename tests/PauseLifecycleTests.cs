@@ -12,8 +12,8 @@ public class PauseLifecycleTests : AppShellTest
 	[Fact]
 	public void PauseSavesThePlayersDataAndGamesAndStampsThePauseTime()
 	{
-		var ui = Part1World.UI();
-		if (FirebaseNotificationInitializer.instance == null) Part1World.Add<FirebaseNotificationInitializer>();
+		var ui = GameWorld.UI();
+		if (FirebaseNotificationInitializer.instance == null) GameWorld.Add<FirebaseNotificationInitializer>();
 		UserWrapper.SyncId = "me";
 		Game.LoadGameData();
 		var game = new MultiPlayerGame();

@@ -6,12 +6,12 @@ using UnityEngine;
 using Xunit;
 
 // The profile photo upload (UIController.uploadPhotoToServer, then UploadPhoto).
-public class PhotoUploadTests : Part1Test
+public class PhotoUploadTests : FreshStartTest
 {
 	[Fact]
 	public void PickedPhotoIsPostedUnderTheNextPictureNameAndBecomesTheProfilePicture()
 	{
-		var ui = Part1World.UI();
+		var ui = GameWorld.UI();
 		UserWrapper.SyncId = "u42";
 		Game.LoadGameData();
 		Game.ProfilePic = 3;
@@ -29,7 +29,7 @@ public class PhotoUploadTests : Part1Test
 		try
 		{
 			ui.uploadPhotoToServer("picked.jpg");
-			Part1World.RunUntil("the photo's upload served and done", () => !Game.uploadPhotoInProgress && served.IsCompleted);
+			GameWorld.RunUntil("the photo's upload served and done", () => !Game.uploadPhotoInProgress && served.IsCompleted);
 
 			Assert.Contains("JPEGDATA", body);
 			Assert.Contains("u42_4.jpg", body);
@@ -44,7 +44,7 @@ public class PhotoUploadTests : Part1Test
 	[Fact]
 	public void MissingPhotoClearsTheUploadFlagsSoALaterUploadCanStart()
 	{
-		var ui = Part1World.UI();
+		var ui = GameWorld.UI();
 		UserWrapper.SyncId = "u42";
 		try
 		{

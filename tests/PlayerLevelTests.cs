@@ -2,15 +2,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class PlayerLevelTests : Part3Test
+public class PlayerLevelTests : ServerValuesTest
 {
 	public PlayerLevelTests()
 	{
 		PlayerPrefs.SetInt("D0_FTUE_FLOW", 0);
-		Part3Game.Experiment("player_level_progression", 1);
-		Part3Game.Runtime("player_level_progression_A", "4:100$200$300:200:300:500:1000:30$25$20:1:2$2:1$2:1:3:200");
-		Part3Fields.SetStatic(typeof(Game), "totalTurnCount", 0);
-		Part3Fields.SetStatic(typeof(LevelProgressionManager), "_instance", null);
+		ServerValues.Experiment("player_level_progression", 1);
+		ServerValues.Runtime("player_level_progression_A", "4:100$200$300:200:300:500:1000:30$25$20:1:2$2:1$2:1:3:200");
+		PrivateFields.SetStatic(typeof(Game), "totalTurnCount", 0);
+		PrivateFields.SetStatic(typeof(LevelProgressionManager), "_instance", null);
 		LevelProgressionManager.CurrentLevel = -1;
 		LevelProgressionManager.CurrentLevelProgress = 0;
 		LevelProgressionManager.NextLevelTarget = 0;
@@ -40,7 +40,7 @@ public class PlayerLevelTests : Part3Test
 	[Fact]
 	public void NoXpWhileTheFeatureIsOff()
 	{
-		Part3Game.Experiment("player_level_progression", 0);
+		ServerValues.Experiment("player_level_progression", 0);
 
 		LevelProgressionManager.GrantXP(50, "move");
 
@@ -51,7 +51,7 @@ public class PlayerLevelTests : Part3Test
 /// <summary>
 /// Player levels on the board, from the host's start with the servers' stand-in.
 /// </summary>
-public class PlayerLevelUpTests : Part5Test
+public class PlayerLevelUpTests : StateRestoringTest
 {
 	// From the host's start, a returning player last here yesterday (not back after days away, whose first moves show no
 	// popups), at level 0, with the power-up card seen and no daily quest done, plays against the bot by taps: a move that
@@ -64,11 +64,11 @@ public class PlayerLevelUpTests : Part5Test
 		Game.LastLaunchTime = PSUtil.GetCurrentTimestamp() - 86400;
 		Game.MiniPowerupCardSeen = true;
 		Game.SaveGameData();
-		Part5Fixture.SetStatic(typeof(LevelProgressionManager), "_instance", null);
+		SharedFixture.SetStatic(typeof(LevelProgressionManager), "_instance", null);
 		LevelProgressionManager.CurrentLevel = 0;
 		LevelProgressionManager.IsEnabled(true);
 		LevelProgressionManager.Save();
-		Part5Fixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new System.Collections.Generic.Dictionary<DailyQuestType, DailyQuest>());
+		SharedFixture.SetStatic(typeof(DailyQuestsManager), "dailyQuests", new System.Collections.Generic.Dictionary<DailyQuestType, DailyQuest>());
 		string exceptions = StartTests.RunStart("the home list with player levels on", () => StartTests.Home() && LevelProgressionManager.IsFeatureOn);
 		var game = UIController.ymList.Find(g => g.GameId == id);
 		exceptions += HomeListAndBoardTests.OpenBoard(game);
@@ -99,7 +99,7 @@ public class PlayerLevelUpTests : Part5Test
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		StartTests.SaveReturningPlayer();
-		Part5Fixture.SetStatic(typeof(LevelProgressionManager), "_instance", null);
+		SharedFixture.SetStatic(typeof(LevelProgressionManager), "_instance", null);
 		LevelProgressionManager.CurrentLevel = 2;
 		LevelProgressionManager.IsEnabled(true);
 		LevelProgressionManager.Save();

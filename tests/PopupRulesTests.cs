@@ -1,6 +1,6 @@
 using Xunit;
 
-public class PopupRulesTests : Part5Test
+public class PopupRulesTests : StateRestoringTest
 {
 	// Notification-permission prompt: seenAtTurn/seenAgo 0 mean never seen; installedAgo is seconds since first launch.
 	[Theory]
@@ -12,8 +12,8 @@ public class PopupRulesTests : Part5Test
 	[InlineData(140, 100, 86400, 0, true)]   // 40 turns but only one day since
 	public void NotificationPermissionPromptCooldown(int turns, int seenAtTurn, long seenAgo, long installedAgo, bool inCooldown)
 	{
-		long now = Part5Fixture.Now;
-		Part5Fixture.SetTotalTurnCount(turns);
+		long now = SharedFixture.Now;
+		SharedFixture.SetTotalTurnCount(turns);
 		Game.LastMoveNotifPermissionPopupSeenAt = seenAtTurn;
 		Game.LastSeenNotifPermissionPopupTimeStamp = seenAgo == 0 ? 0 : now - seenAgo;
 		Game.FirstLaunchTime = now - installedAgo;
@@ -33,7 +33,7 @@ public class PopupRulesTests : Part5Test
 	[Fact]
 	public void ReturningPlayerMoveLimitsFollowTheirRuntimesAndEndTheFlows()
 	{
-		Part5Fixture.SyncRuntimes("noads_rux,3:5:8");
+		SharedFixture.SyncRuntimes("noads_rux,3:5:8");
 		LocalSessionDataManager.RuxFlowsEnabled = true;
 		LocalSessionDataManager.MovesPlayedByReturningPlayer = 5;
 

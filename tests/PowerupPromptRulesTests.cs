@@ -6,11 +6,11 @@ public class PowerupPromptRulesTests : GameRulesTest, System.IDisposable
 {
 	private static void Forget()
 	{
-		Part3Fields.SetStatic(typeof(PowerupPromptsManager), "_gameData", null);
-		Part3Fields.SetStatic(typeof(PowerupPromptsManager), "PromptsData", string.Empty);
+		PrivateFields.SetStatic(typeof(PowerupPromptsManager), "_gameData", null);
+		PrivateFields.SetStatic(typeof(PowerupPromptsManager), "PromptsData", string.Empty);
 	}
 
-	public new void Dispose() { Forget(); Part5Fixture.SetTotalTurnCount(0); base.Dispose(); }
+	public new void Dispose() { Forget(); SharedFixture.SetTotalTurnCount(0); base.Dispose(); }
 
 	private static void ShowAndClose(int times, bool tapped = false)
 	{
@@ -25,7 +25,7 @@ public class PowerupPromptRulesTests : GameRulesTest, System.IDisposable
 	public void TenUntappedPromptsInARowLowerTheFrequencyAndTheBucketIsSaved()
 	{
 		Forget();
-		Part5Fixture.SetTotalTurnCount(100);
+		SharedFixture.SetTotalTurnCount(100);
 		var data = PowerupPromptsManager.GameData;
 		Assert.Equal(PowerupPromptsManager.PROMPT_FREQUENCY_BUCKET.HIGH_FREQUENCY, data.CurrentPromptBucket);
 

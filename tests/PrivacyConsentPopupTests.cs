@@ -26,18 +26,18 @@ public class PrivacyConsentPopupTests : AppShellTest
 		var home = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
 		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllText(Path.Combine(Application.persistentDataPath, "countryConfig.txt"), "de");
-		Part3Fields.SetStatic(typeof(UserWrapper), "privacyPolicyState", "");
+		PrivateFields.SetStatic(typeof(UserWrapper), "privacyPolicyState", "");
 		UserWrapper.ConsentStatus = "none";
 		PrivacyPolicy.PrivacyPolicyAcceptedVersion = 0;
 		PrivacyPolicy.ApplicablePrivacyLaw = "gdpr";
-		Part3Game.Controller();
+		ServerValues.Controller();
 		Assert.True(PrivacyPolicy.RecheckAndTriggerPrivacyPolicy());
 
 		var popup = PSScreenManager.ShowPopup<PrivacyPolicyPopup>();
 		FrameLoop.Run(30);
-		var accept = (GameObject)Part5Fixture.GetField(popup, "privacyAcceptFooter");
+		var accept = (GameObject)SharedFixture.GetField(popup, "privacyAcceptFooter");
 		Assert.True(accept.activeSelf);
-		Assert.False(((GameObject)Part5Fixture.GetField(popup, "ageSelectionFooter")).activeSelf);
+		Assert.False(((GameObject)SharedFixture.GetField(popup, "ageSelectionFooter")).activeSelf);
 		popup.HardwareBackButtonPressed();
 		FrameLoop.Run(60);
 		Assert.Single(home.Popups);

@@ -3,13 +3,13 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class PrivacyConsentTests : Part3Test
+public class PrivacyConsentTests : ServerValuesTest
 {
 	private static void Start(string country, string law)
 	{
 		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllText(Path.Combine(Application.persistentDataPath, "countryConfig.txt"), country);
-		Part3Fields.SetStatic(typeof(UserWrapper), "privacyPolicyState", "");
+		PrivateFields.SetStatic(typeof(UserWrapper), "privacyPolicyState", "");
 		UserWrapper.ConsentStatus = "none";
 		PrivacyPolicy.PrivacyPolicyAcceptedVersion = 0;
 		PrivacyPolicy.ApplicablePrivacyLaw = law;
@@ -33,7 +33,7 @@ public class PrivacyConsentTests : Part3Test
 	public void AdultAgeRangeAcceptsAtOnceYoungerOnesStillAsk(string ageMin, bool accepted)
 	{
 		Start("us", "ccpa");
-		Part3Game.Controller();
+		ServerValues.Controller();
 
 		PrivacyPolicy.UpdateAgeRange(new JSONObject("{\"cmin\":\"" + ageMin + "\",\"cmax\":\"99\"}"));
 

@@ -6,8 +6,8 @@ using Xunit;
 // blocking on someone else's profile and the account options on one's own.
 public class ProfileOptionsPopupTests : AppShellTest
 {
-	private readonly object blocked = Part3Fields.GetStatic(typeof(Game), "blockedRefids");
-	protected override void PutBack() => Part5Fixture.SetStatic(typeof(Game), "blockedRefids", blocked);
+	private readonly object blocked = PrivateFields.GetStatic(typeof(Game), "blockedRefids");
+	protected override void PutBack() => SharedFixture.SetStatic(typeof(Game), "blockedRefids", blocked);
 
 	private static void Prefab(System.Type type, GameObject go)
 	{
@@ -25,7 +25,7 @@ public class ProfileOptionsPopupTests : AppShellTest
 		popup.backgroundOverlay = AppShellTestScene.Child(go, "Overlay").AddComponent<UnityEngine.UI.Image>();
 	}
 
-	private static GameObject Button(ProfileChatOptionsPanel popup, string name) => (GameObject)Part5Fixture.GetField(popup, name);
+	private static GameObject Button(ProfileChatOptionsPanel popup, string name) => (GameObject)SharedFixture.GetField(popup, name);
 
 	[Theory]
 	[InlineData("r7", false)]
@@ -35,8 +35,8 @@ public class ProfileOptionsPopupTests : AppShellTest
 		AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), typeof(ProfileChatOptionsPanel) }, Prefab);
 		var home = PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
 		UserWrapper.SyncId = "me";
-		Part5Fixture.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "x1" });
-		var ui = Part5Fixture.UIController();
+		SharedFixture.SetStatic(typeof(Game), "blockedRefids", new HashSet<string> { "x1" });
+		var ui = SharedFixture.UIController();
 
 		ui.ShowChatOptionsPanel(new ProfileData(refId) { Name = "Ann Lee" });
 
@@ -44,6 +44,6 @@ public class ProfileOptionsPopupTests : AppShellTest
 		Assert.Equal(!own, Button(popup, "blockButton").activeSelf);
 		Assert.Equal(own, Button(popup, "shareProfileButton").activeSelf);
 		Assert.Equal(own, Button(popup, "manageBlockAccountButton").activeSelf);
-		if (!own) Assert.Equal("Block Ann", ((TMPro.TMP_Text)Part5Fixture.GetField(popup, "blockButtonText")).text);
+		if (!own) Assert.Equal("Block Ann", ((TMPro.TMP_Text)SharedFixture.GetField(popup, "blockButtonText")).text);
 	}
 }

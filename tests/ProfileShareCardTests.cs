@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // The profile share card fills its stats when it opens.
-public class ProfileShareCardTests : Part1Test, System.IDisposable
+public class ProfileShareCardTests : FreshStartTest, System.IDisposable
 {
 	private readonly int won = Game.WinValue, lost = Game.LossValue, best = Game.BestWordScore, high = Game.HighestScore;
 	private readonly string quests = Game.QuestsCompleted;
@@ -25,9 +25,9 @@ public class ProfileShareCardTests : Part1Test, System.IDisposable
 		var go = new GameObject("ProfileScreenShare", typeof(RectTransform));
 		go.SetActive(false);
 		var card = go.AddComponent<ProfileScreenShare>();
-		Part1World.Wire(card);
-		card.wordContainer.SetParent(Part1World.Add<RectTransform>(go, "WordRow"), false);
-		card.badgeHolder.SetParent(Part1World.Add<RectTransform>(go, "BadgeRow"), false);
+		GameWorld.Wire(card);
+		card.wordContainer.SetParent(GameWorld.Add<RectTransform>(go, "WordRow"), false);
+		card.badgeHolder.SetParent(GameWorld.Add<RectTransform>(go, "BadgeRow"), false);
 
 		go.SetActive(true);
 

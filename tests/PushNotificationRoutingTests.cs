@@ -35,7 +35,7 @@ public class PushNotificationRoutingTests : AppShellTest
 		return new MessageReceivedEventArgs(message);
 	}
 
-	private int Queued => ((List<Dictionary<string, string>>)Part3Fields.Get(push, "notifData")).Count;
+	private int Queued => ((List<Dictionary<string, string>>)PrivateFields.Get(push, "notifData")).Count;
 
 	[Fact]
 	public void InfoMessageWaitsForTheAppThenShowsAsAToastOnce()

@@ -6,20 +6,20 @@ using Xunit;
 using static Quests;
 
 /// <summary>Another game's install quest in the quest popup's cross-promo panel.</summary>
-public class QuestCenterCrossPromoTests : Part5Test
+public class QuestCenterCrossPromoTests : StateRestoringTest
 {
 	protected override void CleanUp()
 	{
 		Quests.Reset();
 		QuestsWrapper.CurrQuestsDict.Clear();
 		QuestsWrapper.AllQuestsDict.Clear();
-		Part5Fixture.SetStatic(typeof(QuestsWrapper), "crossGameProgress", new JSONObject());
+		SharedFixture.SetStatic(typeof(QuestsWrapper), "crossGameProgress", new JSONObject());
 	}
 
 	// The saved quest state: one install quest hosted by game 9, its cross-game progress at the status given.
 	private static QuestCenterParsedQuestData SavedInstallQuest(string status)
 	{
-		Part5Fixture.FreshSaves();
+		SharedFixture.FreshSaves();
 		Quests.Reset();
 		QuestsWrapper.CurrQuestsDict.Clear();
 		QuestsWrapper.AllQuestsDict.Clear();
@@ -53,13 +53,13 @@ public class QuestCenterCrossPromoTests : Part5Test
 		var root = new GameObject("CrossPromoPanel", typeof(RectTransform));
 		var panel = root.AddComponent<CrossPromoDailyQuestPanel>();
 		foreach (var name in new[] { "backgroundShadow", "background", "questIcon", "playerImage", "socialQuestIcon" })
-			Part5Fixture.SetField(panel, name, Ui<WELRERENImage>(root, name));
+			SharedFixture.SetField(panel, name, Ui<WELRERENImage>(root, name));
 		foreach (var name in new[] { "coinRewardValue", "description", "coinVaueText", "claimCoinValue", "nameLetter" })
-			Part5Fixture.SetField(panel, name, Ui<WELRERENText>(root, name));
+			SharedFixture.SetField(panel, name, Ui<WELRERENText>(root, name));
 		foreach (var name in new[] { "claimIcon", "claimButton", "coinReward", "wotdPanel", "profileImageObject" })
-			Part5Fixture.SetField(panel, name, Ui<RectTransform>(root, name).gameObject);
-		Part5Fixture.SetField(panel, "backgroundGradient", Ui<WELRERENGradient>(root, "gradient"));
-		Part5Fixture.SetField(panel, "progressBar", Ui<RectTransform>(root, "progress"));
+			SharedFixture.SetField(panel, name, Ui<RectTransform>(root, name).gameObject);
+		SharedFixture.SetField(panel, "backgroundGradient", Ui<WELRERENGradient>(root, "gradient"));
+		SharedFixture.SetField(panel, "progressBar", Ui<RectTransform>(root, "progress"));
 		return panel;
 	}
 
@@ -68,15 +68,15 @@ public class QuestCenterCrossPromoTests : Part5Test
 	{
 		ExperimentTests.ForgetExperiments();   // a player in no social quest variant
 		var quest = SavedInstallQuest("0");
-		Part5Fixture.UIController();
-		Part5Fixture.Sound();
+		SharedFixture.UIController();
+		SharedFixture.Sound();
 		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();   // sends the Adjust click and impression
 		var panel = Panel();
 
 		panel.init(quest);
 		FrameLoop.Run(10);
-		Assert.Equal("Install and play", ((WELRERENText)Part5Fixture.GetField(panel, "description")).text);
-		Assert.Equal("20", ((WELRERENText)Part5Fixture.GetField(panel, "coinRewardValue")).text);   // 2 dollars at 10 coins a dollar
+		Assert.Equal("Install and play", ((WELRERENText)SharedFixture.GetField(panel, "description")).text);
+		Assert.Equal("20", ((WELRERENText)SharedFixture.GetField(panel, "coinRewardValue")).text);   // 2 dollars at 10 coins a dollar
 
 		panel.PanelButtonClicked();
 
@@ -88,8 +88,8 @@ public class QuestCenterCrossPromoTests : Part5Test
 	public void ACompletedInstallQuestIsNotTappedAgain()
 	{
 		var quest = SavedInstallQuest("2");
-		Part5Fixture.UIController();
-		Part5Fixture.Sound();
+		SharedFixture.UIController();
+		SharedFixture.Sound();
 		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();   // sends the Adjust click and impression
 		var panel = Panel();
 		panel.init(quest);

@@ -4,12 +4,12 @@ using UnityEngine;
 using Xunit;
 using static Quests;
 
-public class QuestCenterTests : Part5Test
+public class QuestCenterTests : StateRestoringTest
 {
 	// The saved quest state and quest configs as a previous session left them (dollar value 10).
 	private static void SavedQuests(string currentQuests, string inGameProgress = "{}")
 	{
-		Part5Fixture.FreshSaves();
+		SharedFixture.FreshSaves();
 		Quests.Reset();
 		QuestsWrapper.CurrQuestsDict.Clear();
 		QuestsWrapper.AllQuestsDict.Clear();

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>A random bot's reply, as the game sends it: a local notification scheduled for the bot's move.</summary>
-public class RandomBotMoveTests : Part5Test
+public class RandomBotMoveTests : StateRestoringTest
 {
 	// A returning player whose random bot game (the bot as the game's table gives it) waits on her after the bot's pass opens
 	// its board from its panel and passes (the more panel's pass and the pass popup's): her tap leaves her own line on the
@@ -26,7 +26,7 @@ public class RandomBotMoveTests : Part5Test
 		var played = GameController.currentGame;
 		exceptions += StartTests.RunFrames("the pass synced", () => played.GameId != game.GameId);
 		exceptions += StartTests.StartAgain("the game's panel on the home list", () => StartTests.Home() && MpGameList.instance.HomePanelMap.ContainsKey(played.GameId));
-		((Button)Part1World.Get(MpGameList.instance.HomePanelMap[played.GameId].GetComponent<TheirMovePanel>(), "panelButton")).onClick.Invoke();
+		((Button)GameWorld.Get(MpGameList.instance.HomePanelMap[played.GameId].GetComponent<TheirMovePanel>(), "panelButton")).onClick.Invoke();
 		exceptions += StartTests.RunFrames("the bot's move scheduled", () => LocalNotifHandler.instance.CheckIfGameNotifScheduled(played.GameId));
 
 		Assert.True(exceptions == "", exceptions);

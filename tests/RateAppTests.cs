@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class RateAppTests : Part5Test
+public class RateAppTests : StateRestoringTest
 {
 	private const long Day = 86400;
 
@@ -15,11 +15,11 @@ public class RateAppTests : Part5Test
 	[InlineData(true, false, 1 * Day, true, 2, false)]    // rated on an older build but too recently
 	public void RatePromptAsksByAnswerCooldownBuildAndSession(bool rated, bool cooldown, long since, bool olderBuild, int session, bool asks)
 	{
-		Part5Fixture.UIController();
+		SharedFixture.UIController();
 		RatePopupV2.instance = null;
 		Game.Rated = rated;
 		Game.RateCoolDown = cooldown;
-		Game.RateCoolDownTime = Part5Fixture.Now - since;
+		Game.RateCoolDownTime = SharedFixture.Now - since;
 		Game.OldbuildVersion = Util.GetVersionCode() - (olderBuild ? 1 : 0);
 		Game.SessionCount = session;
 		PlayerPrefs.SetInt("VIEW", 4);
@@ -31,11 +31,11 @@ public class RateAppTests : Part5Test
 	[Fact]
 	public void CooldownEndsAfterThreeDaysAndTheNextCheckAsks()
 	{
-		Part5Fixture.UIController();
+		SharedFixture.UIController();
 		RatePopupV2.instance = null;
 		Game.Rated = false;
 		Game.RateCoolDown = true;
-		Game.RateCoolDownTime = Part5Fixture.Now - 4 * Day;
+		Game.RateCoolDownTime = SharedFixture.Now - 4 * Day;
 		Game.SessionCount = 2;
 		PlayerPrefs.SetInt("VIEW", 0);
 
@@ -48,7 +48,7 @@ public class RateAppTests : Part5Test
 	[Fact]
 	public void NoPromptWhileOffline()
 	{
-		Part5Fixture.UIController().networkAvailable = false;
+		SharedFixture.UIController().networkAvailable = false;
 		RatePopupV2.instance = null;
 		Game.Rated = false;
 		Game.RateCoolDown = false;

@@ -1,12 +1,12 @@
 using UnityEngine;
 using Xunit;
 
-public class ResponseTimeTests : Part5Test
+public class ResponseTimeTests : StateRestoringTest
 {
 	// Bronze 3, silver 6, gold 9, bonus 12 points; penalties bronze 1, silver 2, gold 3, forfeit 5, bonus 4.
 	private static ResponseTimeTraining StartTraining(int total, int daily)
 	{
-		Part5Fixture.SyncRuntimes("resp_time,3#6#9#12:1#2#3#5#4");
+		SharedFixture.SyncRuntimes("resp_time,3#6#9#12:1#2#3#5#4");
 		UserWrapper.SyncId = "me";
 		Game.TotalResponseTimePoints = total;
 		Game.DailyResponseTimePoints = daily;
@@ -19,7 +19,7 @@ public class ResponseTimeTests : Part5Test
 
 	private static MultiPlayerGame Game1(string opponent = "opp", long lastPlayedAgo = 60) => new MultiPlayerGame
 	{
-		Player1RefId = "me", Player2RefId = opponent, TurnCount = 5, LastPlayed = Part5Fixture.Now - lastPlayedAgo,
+		Player1RefId = "me", Player2RefId = opponent, TurnCount = 5, LastPlayed = SharedFixture.Now - lastPlayedAgo,
 	};
 
 	[Fact]

@@ -2,16 +2,16 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class RetentionNotificationTests : Part5Test
+public class RetentionNotificationTests : StateRestoringTest
 {
 	private static UIController NewPlayer(long installedAgo)
 	{
-		var ui = Part5Fixture.UIController();
+		var ui = SharedFixture.UIController();
 		UIController.ymList = new List<MultiPlayerGame>();
 		UIController.tmList = new List<MultiPlayerGame>();
 		new GameObject("LocalNotifHandler").AddComponent<LocalNotifHandler>();
 		FTUE.FtueGameStarted = false;
-		PlayerPrefs.SetString("NEW_USER_LOGIN_TIME", (Part5Fixture.Now - installedAgo).ToString());
+		PlayerPrefs.SetString("NEW_USER_LOGIN_TIME", (SharedFixture.Now - installedAgo).ToString());
 		PlayerPrefs.SetInt("CHECK_D0_QUICK_DROP_OFF", 1);
 		return ui;
 	}
@@ -28,7 +28,7 @@ public class RetentionNotificationTests : Part5Test
 
 		Assert.InRange(PlayerPrefs.GetInt("TOTAL_SESSION_TIME"), 150, 151);
 		long at = long.Parse(PlayerPrefs.GetString("D0_QUICK_DROP_OFF_NOTIF_TIME"));
-		Assert.InRange(at, Part5Fixture.Now + 59, Part5Fixture.Now + 60);
+		Assert.InRange(at, SharedFixture.Now + 59, SharedFixture.Now + 60);
 	}
 
 	[Theory]
@@ -38,7 +38,7 @@ public class RetentionNotificationTests : Part5Test
 	{
 		var ui = NewPlayer(installedAgo);
 		PlayerPrefs.SetInt("TOTAL_SESSION_TIME", playedBefore);
-		ui.sessionStartTime = Part5Fixture.Now - 50;
+		ui.sessionStartTime = SharedFixture.Now - 50;
 
 		Segmentation.CheckAndScheduleD0QuickDropOffNotif();
 
@@ -52,7 +52,7 @@ public class RetentionNotificationTests : Part5Test
 	{
 		var ui = NewPlayer(100);
 		PlayerPrefs.SetInt("TOTAL_SESSION_TIME", 100);
-		PlayerPrefs.SetString("D0_QUICK_DROP_OFF_NOTIF_TIME", (Part5Fixture.Now - 5).ToString());
+		PlayerPrefs.SetString("D0_QUICK_DROP_OFF_NOTIF_TIME", (SharedFixture.Now - 5).ToString());
 		ui.sessionStartTime = 0;
 
 		Segmentation.CheckAndResetD0QuickDropOffNotifPrefs();
@@ -82,14 +82,14 @@ public class RetentionNotificationTests : Part5Test
 		var ui = NewPlayer(0);
 		PlayerPrefs.SetInt("CHECK_D1_NON_RETURNER", 1);
 		var handler = LocalNotifHandler.instance;
-		var stored = (List<KeyValuePair<string, string>>)Part5Fixture.GetField(handler, "localNotifInfo");
+		var stored = (List<KeyValuePair<string, string>>)SharedFixture.GetField(handler, "localNotifInfo");
 		stored.Clear();
 
 		Segmentation.CheckAndScheduleD1NonReturnerNotif();
 
 		var entry = Assert.Single(stored);
 		Assert.Contains("MP_BOT_GAME_START", entry.Value);
-		long due = Part5Fixture.Now + (long)(System.DateTime.Now.Date.AddDays(1).AddHours(11) - System.DateTime.Now).TotalSeconds;
+		long due = SharedFixture.Now + (long)(System.DateTime.Now.Date.AddDays(1).AddHours(11) - System.DateTime.Now).TotalSeconds;
 		Assert.InRange(long.Parse(entry.Key), due - 2, due + 2);
 		Assert.True(PlayerPrefs.HasKey("CHECK_D1_NON_RETURNER"));
 	}

@@ -1,16 +1,16 @@
 using Xunit;
 
-public class RuntimeConfigTests : Part5Test
+public class RuntimeConfigTests : StateRestoringTest
 {
 	[Fact]
 	public void SyncReplyStoresRuntimesSavesThemAndRaisesLoaded()
 	{
-		Part5Fixture.FreshSaves();
+		SharedFixture.FreshSaves();
 		bool loaded = false;
 		GameEvents.OnRuntimesLoaded = () => loaded = true;
 
-		long serverTime = Part5Fixture.Now + 1000;
-		Part5Fixture.SyncRuntimes("popup_cd,240;;resp_time,20#50#100#150:1#2#3#5#4", serverTime);
+		long serverTime = SharedFixture.Now + 1000;
+		SharedFixture.SyncRuntimes("popup_cd,240;;resp_time,20#50#100#150:1#2#3#5#4", serverTime);
 
 		Assert.True(loaded);
 		Assert.Equal(serverTime, Game.ServerTime);
@@ -25,7 +25,7 @@ public class RuntimeConfigTests : Part5Test
 	[Fact]
 	public void FailedSyncReplyKeepsTheRuntimes()
 	{
-		Part5Fixture.SyncRuntimes("popup_cd,300");
+		SharedFixture.SyncRuntimes("popup_cd,300");
 		bool loaded = false;
 		GameEvents.OnRuntimesLoaded = () => loaded = true;
 

@@ -52,7 +52,7 @@ public class ScreenFrameworkTests : AppShellTest
 		FrameLoop.RunFrame();
 		var console = Console.In;
 		Console.SetIn(new StringReader("\u001b"));
-		try { Part1World.RunUntil("the other screen closed", () => other == null); }
+		try { GameWorld.RunUntil("the other screen closed", () => other == null); }
 		finally { Console.SetIn(console); }
 
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(ScreenFrameworkListScreen)));

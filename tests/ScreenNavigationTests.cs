@@ -4,7 +4,7 @@ using UnityEngine;
 using WellaLor;
 using Xunit;
 
-public class ScreenNavigationTests : Part5Test
+public class ScreenNavigationTests : StateRestoringTest
 {
 	private const string Bundle = "navscreens";
 
@@ -16,7 +16,7 @@ public class ScreenNavigationTests : Part5Test
 	// The login scene's screen manager with its canvases, and the screens' dictionary and prefabs as the bundles ship them.
 	private static ScreenManager Scene()
 	{
-		Part5Fixture.Bundles("contentassetbundle", Bundle);
+		SharedFixture.Bundles("contentassetbundle", Bundle);
 		PSScreenManager.ScreenHistory.Clear();
 		string content = Path.Combine(Application.streamingAssetsPath, "contentassetbundle");
 		Type[] screens = { typeof(AllFriendsScreen), typeof(HomeScreenInfo), typeof(D0ftueNextMoveIntro), typeof(IosIdfaEmptyPopup) };
@@ -31,13 +31,13 @@ public class ScreenNavigationTests : Part5Test
 		Prefab<D0ftueNextMoveIntro>();
 		Prefab<IosIdfaEmptyPopup>();
 
-		var ui = Part5Fixture.UIController();
+		var ui = SharedFixture.UIController();
 		ui.mainCanvas = new GameObject("Canvas");
 		var ads = new GameObject("AdNetwork");
 		ads.SetActive(false);
 		AdNetwork.instance = ads.AddComponent<AdNetwork>();
 		AdNetwork.isSdkInitialised = false;   // the ads SDK is not up yet: no banner work
-		Part5Fixture.Sound();
+		SharedFixture.Sound();
 
 		var go = new GameObject("ScreenManager");
 		go.SetActive(false);
@@ -158,7 +158,7 @@ public class ScreenNavigationTests : Part5Test
 		Scene();
 		var screen = PSScreenManager.ShowScreen<AllFriendsScreen>();
 		PopupScreen Kind<T>() where T : PopupScreen { var go = new GameObject(typeof(T).Name); go.SetActive(false); return go.AddComponent<T>(); }
-		PSScreenManager.lastPopupSeenAt = cooling ? Part5Fixture.Now : 0;
+		PSScreenManager.lastPopupSeenAt = cooling ? SharedFixture.Now : 0;
 
 		screen.AddPopupInQueue(Kind<IosIdfaEmptyPopup>(), null, true, false);
 		screen.AddPopupInQueue(Kind<HomeScreenInfo>(), null, true, true);

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class SettingsAndSoundTests : Part5Test
+public class SettingsAndSoundTests : StateRestoringTest
 {
 	// The settings popup's sound row as laid out in its prefab: an icon and a toggle switch with a knob. Its icons come from
 	// the main atlas, which the host's splash scene asks for as it loads (the login scene it goes on to is left empty here).
@@ -34,7 +34,7 @@ public class SettingsAndSoundTests : Part5Test
 	public void SoundButtonTurnsSoundOffAndBackOn()
 	{
 		var settings = Settings();
-		var sound = Part5Fixture.Sound();
+		var sound = SharedFixture.Sound();
 		int changed = 0;
 		SoundController.soundStateChanged = () => changed++;
 		Assert.False(sound.soundSource.mute);
@@ -61,7 +61,7 @@ public class SettingsAndSoundTests : Part5Test
 	{
 		if (savedOff) PlayerPrefs.SetInt("SOUND", 0);
 
-		var sound = Part5Fixture.Sound();
+		var sound = SharedFixture.Sound();
 		sound.PlayBackgroundMusic();
 
 		Assert.Equal(expected, PlayerPrefs.GetInt("SOUND"));
@@ -73,7 +73,7 @@ public class SettingsAndSoundTests : Part5Test
 	[Fact]
 	public void TurningSoundOffStopsTheMusic()
 	{
-		var sound = Part5Fixture.Sound();
+		var sound = SharedFixture.Sound();
 		sound.PlayBackgroundMusic();
 		Assert.True(sound.soundSourceBackground.isPlaying);
 
@@ -85,15 +85,15 @@ public class SettingsAndSoundTests : Part5Test
 	[Fact]
 	public void SocialLoginOffersTheServicesNotConnectedAndClosesForASignIn()
 	{
-		Part5Fixture.UIController();
-		Part5Fixture.Sound();
+		SharedFixture.UIController();
+		SharedFixture.Sound();
 		new GameObject("AnimationManager").AddComponent<AnimationManager>();
 		var popup = new GameObject("SocialLoginsPopup").AddComponent<SocialLoginsPopup>();
-		Part5Fixture.SetField(popup, "panel", new GameObject("Panel").AddComponent<RectTransform>());
-		Part5Fixture.SetField(popup, "blackOverlay", new GameObject("Overlay").AddComponent<Image>());
+		SharedFixture.SetField(popup, "panel", new GameObject("Panel").AddComponent<RectTransform>());
+		SharedFixture.SetField(popup, "blackOverlay", new GameObject("Overlay").AddComponent<Image>());
 		foreach (var part in new[] { "appleButton", "googleButton", "fbButton", "appleConnected", "googleConnected", "fbConnected" })
-			Part5Fixture.SetField(popup, part, new GameObject(part));
-		GameObject Part(string name) => (GameObject)Part5Fixture.GetField(popup, name);
+			SharedFixture.SetField(popup, part, new GameObject(part));
+		GameObject Part(string name) => (GameObject)SharedFixture.GetField(popup, name);
 
 		popup.Initialize();
 		FrameLoop.RunFrame();

@@ -2,7 +2,7 @@ using Library;
 using System.Collections.Generic;
 using Xunit;
 
-public class SharedHelperTests : Part3Test
+public class SharedHelperTests : ServerValuesTest
 {
 	[Fact]
 	public void PlayerListRoundTripsAndKeepsFirstOfDuplicateRefIds()

@@ -1,27 +1,27 @@
 using UnityEngine;
 using Xunit;
 
-public class SmartBotPopupTests : Part5Test
+public class SmartBotPopupTests : StateRestoringTest
 {
 	// The sleeping-bot popup as its prefab lays it out, over a scene whose ads SDK has no video to show.
 	private static (SmartBotAnimationPopup popup, Timer timer, UIController ui) SleepingBot()
 	{
-		Part5Fixture.Bundles("common");
-		var ui = Part5Fixture.UIController();
-		Part5Fixture.Toasters(ui);
-		Part5Fixture.Sound();
+		SharedFixture.Bundles("common");
+		var ui = SharedFixture.UIController();
+		SharedFixture.Toasters(ui);
+		SharedFixture.Sound();
 		var ads = new GameObject("AdNetwork");
 		ads.SetActive(false);
 		AdNetwork.instance = ads.AddComponent<AdNetwork>();
 		AdNetwork.isSdkInitialised = false;
-		Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+		SharedFixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
 
 		var popup = new GameObject("SmartBotAnimationPopup").AddComponent<SmartBotAnimationPopup>();
 		var timer = new GameObject("SleepingTimer").AddComponent<Timer>();
-		Part5Fixture.SetField(popup, "sleepingTimer", timer);
-		Game.SmartBotWakeupTime = Part5Fixture.Now + 3600;
+		SharedFixture.SetField(popup, "sleepingTimer", timer);
+		Game.SmartBotWakeupTime = SharedFixture.Now + 3600;
 		timer.finalTime = Game.SmartBotWakeupTime;
-		ui.lastCheckAndWakeUpSmartBotTime = Part5Fixture.Now + 5;
+		ui.lastCheckAndWakeUpSmartBotTime = SharedFixture.Now + 5;
 		return (popup, timer, ui);
 	}
 

@@ -7,7 +7,7 @@ public class SoloOwlTests : GameRulesTest
 	[Fact]
 	public void EachRoundPutsTheOwlOnAPlayersMoveAwayFromTheCentreAndAWordOverItCatchesIt()
 	{
-		Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+		SharedFixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
 		var solo = SoloPlayManager.ManagerData;
 		solo.CurrentLevel = 1;
 		solo.IsCatchOwlEnabledForCurrentLevel = true;   // as a game of the owl variant starts

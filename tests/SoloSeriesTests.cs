@@ -9,7 +9,7 @@ public class SoloSeriesTests : GameRulesTest
 	/// <summary>A series at the given level, its game on the board with the player to make the last move.</summary>
 	private MultiPlayerGame LastMoveOfASoloGame(int experiment, int level)
 	{
-		Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+		SharedFixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
 		SoloPlayManager.ManagerData.SavedExperiment = experiment;
 		SoloPlayManager.ManagerData.CurrentLevel = level;
 		var game = NewBotGame("CATUUUU", SoloBot);
@@ -34,7 +34,7 @@ public class SoloSeriesTests : GameRulesTest
 	[Fact]
 	public void WinningASoloGameMovesTheSeriesOnAndGrantsTheLevelsCoinsAfterTheCelebration()
 	{
-		Part5Fixture.SyncRuntimes("smart_bot_level1_coin_reward,25");
+		SharedFixture.SyncRuntimes("smart_bot_level1_coin_reward,25");
 		var game = LastMoveOfASoloGame(0, 1);
 		int cash = Economy.TotalCash, granted = 0;
 		SoloPlayManager.coinsGrantedAction = count => granted = count;
@@ -43,7 +43,7 @@ public class SoloSeriesTests : GameRulesTest
 		Assert.Equal(2, SoloPlayManager.ManagerData.CurrentLevel);
 		FrameLoop.Run(60 * 6);
 		Assert.Equal(cash, Economy.TotalCash);
-		Part1World.RunFramesUntil("the coins granted", 60 * 3, () => granted != 0);
+		GameWorld.RunFramesUntil("the coins granted", 60 * 3, () => granted != 0);
 
 		Assert.Equal(cash + 25, Economy.TotalCash);
 		Assert.Equal(25, granted);
@@ -67,7 +67,7 @@ public class SoloSeriesTests : GameRulesTest
 	[Fact]
 	public void AFiveRoundGameEndsWithTheBotsMoveOfTheFifthRound()
 	{
-		Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+		SharedFixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
 		SoloPlayManager.ManagerData.CurrentLevel = 1;
 		SoloPlayManager.ManagerData.Is5ModeGameplayEnabledForCurrentLevel = true;   // as a game of experiments 1 and 2 starts
 		var game = NewBotGame("CATUUUU", SoloBot);
@@ -88,10 +88,10 @@ public class SoloSeriesTests : GameRulesTest
 	[Fact]
 	public void ASeriesIsStartedWithTheRunningExperimentAndKeptWithTheGameData()
 	{
-		Part3Game.Experiment("solo_series_v2", 2);
+		ServerValues.Experiment("solo_series_v2", 2);
 		try
 		{
-			Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+			SharedFixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
 			Game.SaveGameData();   // game data saved before the series existed
 			Assert.True(Game.LoadGameData());
 			var data = SoloPlayManager.ManagerData;
@@ -105,7 +105,7 @@ public class SoloSeriesTests : GameRulesTest
 			data.RoundInfoPopupSeen = true;
 			Game.SaveGameData();
 
-			Part5Fixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
+			SharedFixture.SetStatic(typeof(SoloPlayManager), "_instance", null);
 			Assert.True(Game.LoadGameData());
 			var loaded = SoloPlayManager.ManagerData;
 			Assert.Equal(4, loaded.CurrentLevel);
@@ -118,8 +118,8 @@ public class SoloSeriesTests : GameRulesTest
 		}
 		finally
 		{
-			Part3Game.ExperimentNames.Remove("solo_series_v2");
-			((System.Collections.Generic.Dictionary<string, Experiment>)Part3Fields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap")).Remove("solo_series_v2");
+			ServerValues.ExperimentNames.Remove("solo_series_v2");
+			((System.Collections.Generic.Dictionary<string, Experiment>)PrivateFields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap")).Remove("solo_series_v2");
 		}
 	}
 }

@@ -43,18 +43,18 @@ public class SpecialTileRackTests : AppShellTest
 	public void WatchingTheLoadedAdSwapsInTheSpecialRackForFree()
 	{
 		var screens = AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkOtherScreen), typeof(W2ETileRackGameAccept) }, (t, go) => { if (t == typeof(W2ETileRackGameAccept)) Build(go); });
-		Part1World.AdNetwork(1);
+		GameWorld.AdNetwork(1);
 		UserWrapper.SyncId = "me";
 		Game.LoadGameData();
-		Part2Kit.SilentConnection();
-		Part2Kit.Dictionary("retains", "cat", "at");
+		SceneKit.SilentConnection();
+		SceneKit.Dictionary("retains", "cat", "at");
 		var board = new GameObject("GameController").AddComponent<GameController>();
 		board.letterTileCanvas = new GameObject("letterTileCanvas");
 		var game = new MultiPlayerGame();
 		game.CreateNewGame("opp", "", "Opponent");
 		GameController.currentGame = game;
 		board.UpdateGameBoard(game);
-		Part1World.Experiment("w2e_tile_rack_join", 2);
+		GameWorld.Experiment("w2e_tile_rack_join", 2);
 		AppShellRuntime.Set(("w2e_coins", "20"));
 		Economy.AddCash(100 - Economy.TotalCash);
 		int bagBefore = game.Alphabet.LettersFeed.Count;
@@ -65,8 +65,8 @@ public class SpecialTileRackTests : AppShellTest
 		var popup = PSScreenManager.ShowPopup<W2ETileRackGameAccept>();
 		AdNetwork.isSdkInitialised = true;
 		popup.Init(game);
-		Assert.True(((GameObject)Part1World.Get(popup, "watchAdIcon")).activeSelf);
-		Assert.False(((GameObject)Part1World.Get(popup, "coinIcon")).activeSelf);
+		Assert.True(((GameObject)GameWorld.Get(popup, "watchAdIcon")).activeSelf);
+		Assert.False(((GameObject)GameWorld.Get(popup, "coinIcon")).activeSelf);
 
 		popup.PopupClick();
 		FrameLoop.Run(30);

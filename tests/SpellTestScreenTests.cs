@@ -92,7 +92,7 @@ public class SpellTestScreenTests : AppShellTest
 		typeof(SpellTestManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 
 		var screen = PSScreenManager.ShowScreen<SpellTestGameScreen>("start");
-		Part1World.RunFramesUntil("the 3-2-1 intro's hand over to the round timer", 300, () => screen.GetComponentInChildren<Timer>() != null);
+		GameWorld.RunFramesUntil("the 3-2-1 intro's hand over to the round timer", 300, () => screen.GetComponentInChildren<Timer>() != null);
 		Assert.Equal("1/3", screen.puzzleText.text);
 		return screen;
 	}
@@ -144,7 +144,7 @@ public class SpellTestScreenTests : AppShellTest
 		var screen = StartRound();
 		foreach (var letter in new[] { "T", "H", "A", "M", "B" }) Tap(screen, letter);
 		var timer = screen.GetComponentInChildren<Timer>();
-		Part1World.RunFramesUntil("the round's last half second", 3000, () => timer.finalTime - (double)Part1World.Get(timer, "curTime") < 0.5);
+		GameWorld.RunFramesUntil("the round's last half second", 3000, () => timer.finalTime - (double)GameWorld.Get(timer, "curTime") < 0.5);
 
 		screen.PlayButtonClicked();
 		int frames = 0;

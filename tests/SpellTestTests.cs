@@ -1,13 +1,13 @@
 using UnityEngine;
 using Xunit;
 
-public class SpellTestTests : Part5Test
+public class SpellTestTests : StateRestoringTest
 {
 	// ad_mini: show-all:gaps:puzzles per round:seconds:auto-popup:quest rewards:campaigns:creatives:networks:expiry hours.
 	private static void FreshSpellTest(string runtime)
 	{
-		Part5Fixture.SyncRuntimes("ad_mini," + runtime);
-		Part5Fixture.SetStatic(typeof(SpellTestManager), "_instance", null);
+		SharedFixture.SyncRuntimes("ad_mini," + runtime);
+		SharedFixture.SetStatic(typeof(SpellTestManager), "_instance", null);
 		PlayerPrefs.SetInt("D0_FTUE_FLOW", 0);
 	}
 
@@ -15,7 +15,7 @@ public class SpellTestTests : Part5Test
 	public void WinningAQuestsRoundsGrantsItsReward()
 	{
 		FreshSpellTest("1:2$5$5:3:40:3:-2$-1$-30::::36");
-		Part5Fixture.SetTotalTurnCount(1);
+		SharedFixture.SetTotalTurnCount(1);
 		Assert.True(SpellTestManager.CanShowSpellTest());
 		int superSwaps = Game.PowerupSuperSwapCount;
 
@@ -43,7 +43,7 @@ public class SpellTestTests : Part5Test
 	public void OfferedByTurnCountAndAttribution(string runtime, int turns, bool shown)
 	{
 		FreshSpellTest(runtime);
-		Part5Fixture.SetTotalTurnCount(turns);
+		SharedFixture.SetTotalTurnCount(turns);
 
 		Assert.Equal(shown, SpellTestManager.CanShowSpellTest());
 	}
@@ -52,9 +52,9 @@ public class SpellTestTests : Part5Test
 	public void ExpiredRoundCountsAMissAndTwoMissesEndTheOffer()
 	{
 		FreshSpellTest("1:2$5:3:40:3:0::::36");
-		Part5Fixture.SetTotalTurnCount(10);   // a new player, under the classic-game move limit
-		Part5Fixture.Clock();
-		Game.ServerTime = Part5Fixture.Now;
+		SharedFixture.SetTotalTurnCount(10);   // a new player, under the classic-game move limit
+		SharedFixture.Clock();
+		Game.ServerTime = SharedFixture.Now;
 		var data = SpellTestManager.ManagerData;
 
 		data.SpellTestRoundStartedAt = Game.ServerTime - 37 * 3600;

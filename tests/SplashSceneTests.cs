@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class SplashSceneTests : Part5Test
+public class SplashSceneTests : StateRestoringTest
 {
 	// The splash scene's handler stays subscribed to the static completion event: drop it with the scene.
 	protected override void CleanUp() => Scene.animationComplete = null;
@@ -53,7 +53,7 @@ public class SplashSceneTests : Part5Test
 		var seen = new List<string> { scene.tipsText.text };
 		while (seen.Count < tipCount * 2)
 		{
-			Part1World.RunFramesUntil("the next tip", interval, () => scene.tipsText.text != seen[seen.Count - 1]);
+			GameWorld.RunFramesUntil("the next tip", interval, () => scene.tipsText.text != seen[seen.Count - 1]);
 			seen.Add(scene.tipsText.text);
 		}
 

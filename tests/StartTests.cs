@@ -33,10 +33,10 @@ public class StartTests : GameTest
 		GameboardScreen.GameBoardScreenViewCount = 0;
 		ProfileManager.profileMap.Clear();
 		ProfileManager.profileDataLoaded = false;
-		Part5Fixture.SetStatic(typeof(ProfileManager), "lastSyncTime", 0L);
-		Part5Fixture.SetStatic(typeof(WordListManager), "dictionaryLoaded", false);
+		SharedFixture.SetStatic(typeof(ProfileManager), "lastSyncTime", 0L);
+		SharedFixture.SetStatic(typeof(WordListManager), "dictionaryLoaded", false);
 		foreach (var synced in new[] { "lastSyncTimeForProfile", "lastSyncStartTimeForProfile" })
-			((System.Collections.IDictionary)Part1World.Get(typeof(ProfileManager), synced)).Clear();
+			((System.Collections.IDictionary)GameWorld.Get(typeof(ProfileManager), synced)).Clear();
 		ExperimentTests.ForgetExperiments();
 		typeof(PSScreenManager).GetField("pendingActions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		typeof(UIController).GetField("InitializedBottomPanelOnce", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
@@ -149,7 +149,7 @@ public class StartTests : GameTest
 	public void AGuestBackMidTutorialHasItOnTopAndNoGameStarted()
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
-		string exceptions = NamedGuest(() => { Part1World.Experiment("how_to_play", 0); ExperimentWrapper.Save(); });
+		string exceptions = NamedGuest(() => { GameWorld.Experiment("how_to_play", 0); ExperimentWrapper.Save(); });
 		for (int start = 0; start < 2; start++)
 		{
 			FrameLoop.SendPause(true);
@@ -327,7 +327,7 @@ public class StartTests : GameTest
 	internal static MultiPlayerGame GameWith(string opponent) => UIController.instance.mlGameList.Find(g => g.GetOpponentRefId() == opponent);
 
 	// The home list is the screen on top, shown.
-	internal static bool Home() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && Part1World.Shown(PSScreenManager.GetTopMostTweenedScreen());
+	internal static bool Home() => PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)) && GameWorld.Shown(PSScreenManager.GetTopMostTweenedScreen());
 
 	// A returning player, ann, with the given turns played, as the game's own saves leave her: her login, her profile and
 	// her open games, each made by CreateNewGame against the opponent named and then set as the action given sets it
@@ -360,8 +360,8 @@ public class StartTests : GameTest
 			game.Grid = "14G$13NO$12TO$8E1DRAW$7PAIR1X1F$1JOB1BEAR1O3O$3ICE2L1POWER$SING1D1EYE2E1U$T8Y2R1M$A4DANCE1MEG$I3T3U2E$D3AVAST1LEFT$4I2H3TOOK$4L1LUSH2U$7N4RAN$"; }),
 			("bob", game => { }), ("cy", game => game.LastPlayedBy = "ann"))[0].GameId;
 		string exceptions = RunStart("the game's panel on the home list", () => Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
-		((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
-		var worker = (System.ComponentModel.BackgroundWorker)Part1World.Get(BotMoveManager.instance, "bw");
+		((UnityEngine.UI.Button)GameWorld.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).onClick.Invoke();
+		var worker = (System.ComponentModel.BackgroundWorker)GameWorld.Get(BotMoveManager.instance, "bw");
 		exceptions += RunFrames("the board on her turn, the search done", () => GameController.currentGame != null && YourMove(GameController.currentGame.TurnCount) && !worker.IsBusy);
 		var game = GameController.currentGame;
 		int turn = game.TurnCount;
@@ -447,11 +447,11 @@ public class StartTests : GameTest
 		}))[0];
 		// As in a new process: no earlier start's listeners on the database, her games' record read from her device, Firebase
 		// not up yet.
-		Part5Fixture.SetStatic(typeof(Firebase.Database.FirebaseDatabase), "_default", null);
-		Part5Fixture.SetStatic(typeof(OpenGames), "openGames", null);
+		SharedFixture.SetStatic(typeof(Firebase.Database.FirebaseDatabase), "_default", null);
+		SharedFixture.SetStatic(typeof(OpenGames), "openGames", null);
 		FirebaseDynamicLink.firebaseInitialized = false;
 		string exceptions = RunStart("the game's panel on the home list", () => Home() && FirebaseDynamicLink.firebaseInitialized && MpGameList.instance.HomePanelMap.ContainsKey(game.GameId));
-		Pointer.Press(((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<TheirMovePanel>(), "panelButton")).gameObject);
+		Pointer.Press(((UnityEngine.UI.Button)GameWorld.Get(MpGameList.instance.HomePanelMap[game.GameId].GetComponent<TheirMovePanel>(), "panelButton")).gameObject);
 		exceptions += RunFrames("her board on bob's turn", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(GameboardScreen)) && GameController.currentGame?.GameId == game.GameId);
 		var mine = GameController.currentGame;
 		var bobs = mine.Clone();
@@ -463,7 +463,7 @@ public class StartTests : GameTest
 		Send("bob", "updategame", bobs);
 		Firebase.Database.FirebaseDatabase.DefaultInstance.GetReference("mpgames_st2/ann/" + mine.GameId).SetValueAsync(new System.Collections.Generic.Dictionary<string, object>
 			{ { "gi", mine.GameId }, { "lp", bobs.LastPlayed }, { "st", Firebase.Database.ServerValue.Timestamp } }).Wait();
-		var worker = (System.ComponentModel.BackgroundWorker)Part1World.Get(BotMoveManager.instance, "bw");
+		var worker = (System.ComponentModel.BackgroundWorker)GameWorld.Get(BotMoveManager.instance, "bw");
 		exceptions += RunFrames("bob's move on her board and the search of her moves over", () => mine.TurnCount == 2 && mine.MovesComputedForTurn == 2 && !worker.IsBusy);
 
 		Assert.True(exceptions == "", exceptions);
@@ -480,7 +480,7 @@ public class StartTests : GameTest
 	{
 		string id = SaveReturningPlayer(0, ("%BOT%", game => { }))[0].GameId;
 		string exceptions = RunStart("the game's panel on the home list", () => Home() && MpGameList.instance.HomePanelMap.ContainsKey(id));
-		Pointer.Press(((UnityEngine.UI.Button)Part1World.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).gameObject);
+		Pointer.Press(((UnityEngine.UI.Button)GameWorld.Get(MpGameList.instance.HomePanelMap[id].GetComponent<YourMovePanel>(), "button")).gameObject);
 		exceptions += RunFrames("the board on her turn", () => YourMove(0));
 		Move(GameController.currentGame);
 		Pointer.Press(GameController.data.transform.Find("MoreButtonClicked").gameObject);

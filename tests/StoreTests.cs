@@ -2,17 +2,17 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-public class StoreTests : Part3Test, System.IDisposable
+public class StoreTests : ServerValuesTest, System.IDisposable
 {
 	/// <summary>The store is set up once per process in the game; each test gets a fresh one.</summary>
 	private static void ResetStore()
 	{
 		foreach (var field in new[] { "m_StoreController", "m_StoreExtensionProvider", "currentActiveSubscription" })
-			Part3Fields.SetStatic(typeof(IAPManager), field, null);
-		Part3Fields.SetStatic(typeof(IAPManager), "initInProgress", false);
+			PrivateFields.SetStatic(typeof(IAPManager), field, null);
+		PrivateFields.SetStatic(typeof(IAPManager), "initInProgress", false);
 		foreach (var packs in new[] { "coinPackagesV2", "coinPackagesV3", "miniStoreCoinIds", "bubblePopIapIds" })
-			((System.Collections.IDictionary)Part3Fields.GetStatic(typeof(IAPManager), packs)).Clear();
-		((System.Collections.IDictionary)Part3Fields.GetStatic(typeof(IAPManager), "subscriptionPackages")).Clear();
+			((System.Collections.IDictionary)PrivateFields.GetStatic(typeof(IAPManager), packs)).Clear();
+		((System.Collections.IDictionary)PrivateFields.GetStatic(typeof(IAPManager), "subscriptionPackages")).Clear();
 	}
 
 	public StoreTests() => ResetStore();

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class StoreV3Tests : Part5Test
+public class StoreV3Tests : StateRestoringTest
 {
 	// A coin-pack card of the store screen as its prefab lays it out, with the scene's loading overlay, for the game's
 	// own 450-coin package at the price the store gives it (a store manager started as in a new process).
@@ -12,22 +12,22 @@ public class StoreV3Tests : Part5Test
 	{
 		CleanUp();
 		TestStore.Prices[IAPManager.BUNDLE_ID_2] = "$1.99";
-		Part5Fixture.Bundles("popupassetbundle", "common");
-		var ui = Part5Fixture.UIController();
+		SharedFixture.Bundles("popupassetbundle", "common");
+		var ui = SharedFixture.UIController();
 		ui.loadingIconScreen = new GameObject("LoadingIcon");
 		ui.loadingText = new GameObject("LoadingText").AddComponent<WELRERENText>();
-		Part5Fixture.Toasters(ui);
-		Part5Fixture.Sound();
+		SharedFixture.Toasters(ui);
+		SharedFixture.Sound();
 		new GameObject("Managers").AddComponent<IAPManager>();
 		FrameLoop.Run(2);
 
 		var card = new GameObject("StoreV3IAPCard").AddComponent<StoreV3IAPCard>();
-		Part5Fixture.SetField(card, "coinsImage", new GameObject("Coins").AddComponent<Image>());
+		SharedFixture.SetField(card, "coinsImage", new GameObject("Coins").AddComponent<Image>());
 		foreach (var text in new[] { "coinsValue", "coinsPrice", "coinsDescription" })
-			Part5Fixture.SetField(card, text, new GameObject(text).AddComponent<WELRERENText>());
+			SharedFixture.SetField(card, text, new GameObject(text).AddComponent<WELRERENText>());
 		var panelButton = new GameObject("Panel").AddComponent<Button>();
-		Part5Fixture.SetField(card, "panelButton", panelButton);
-		Part5Fixture.SetField(card, "coinsButton", new GameObject("Buy").AddComponent<Button>());
+		SharedFixture.SetField(card, "panelButton", panelButton);
+		SharedFixture.SetField(card, "coinsButton", new GameObject("Buy").AddComponent<Button>());
 		var store = new GameObject("StoreScreenV3");
 		store.SetActive(false);
 		card.Init(IAPManager.CoinPackages[IAPManager.BUNDLE_ID_2], store.AddComponent<StoreScreenV3>(), new GameObject("Coin"), null, 1);
@@ -40,7 +40,7 @@ public class StoreV3Tests : Part5Test
 	{
 		foreach (var list in new[] { "coinPackagesV2", "coinPackagesV3", "miniStoreCoinIds", "bubblePopIapIds", "subscriptionPackages" })
 			((System.Collections.IDictionary)typeof(IAPManager).GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-		Part5Fixture.SetStatic(typeof(IAPManager), "m_StoreController", null);
+		SharedFixture.SetStatic(typeof(IAPManager), "m_StoreController", null);
 		TestStore.Prices.Clear();
 	}
 
@@ -82,7 +82,7 @@ public class StoreV3Tests : Part5Test
 	[InlineData(3600, false)]  // claimed today: next one at the end of the day
 	public void FreePowerUpOncePerDay(long opensIn, bool canClaim)
 	{
-		Game.LastPowerupRewardVideoWatchTime = Part5Fixture.Now + opensIn;
+		Game.LastPowerupRewardVideoWatchTime = SharedFixture.Now + opensIn;
 
 		Assert.Equal(canClaim, StoreV3FreeRewardCard.CanWatchRewardedVideoForPowerups());
 	}
@@ -90,10 +90,10 @@ public class StoreV3Tests : Part5Test
 	// A power-up card of the store screen with the power-up counters above it, as the prefab lays them out.
 	private static StoreScreenV3Card PowerupCard(PowerupTypes type)
 	{
-		Part5Fixture.Bundles("popupassetbundle", "common");
-		var ui = Part5Fixture.UIController();
-		Part5Fixture.Toasters(ui);
-		Part5Fixture.Sound();
+		SharedFixture.Bundles("popupassetbundle", "common");
+		var ui = SharedFixture.UIController();
+		SharedFixture.Toasters(ui);
+		SharedFixture.Sound();
 		var countersGo = new GameObject("PowerupsContainer");
 		countersGo.SetActive(false);
 		var counters = countersGo.AddComponent<PowerupsContainer>();
@@ -101,7 +101,7 @@ public class StoreV3Tests : Part5Test
 		{
 			var go = new GameObject(pos);
 			go.AddComponent<RectTransform>();
-			Part5Fixture.SetField(counters, pos, go);
+			SharedFixture.SetField(counters, pos, go);
 		}
 		var card = new GameObject("StoreScreenV3Card").AddComponent<StoreScreenV3Card>();
 		card.panelAction = new GameObject("Panel").AddComponent<Button>();

@@ -1,11 +1,11 @@
 using Xunit;
 
-public class SubscriptionTests : Part5Test
+public class SubscriptionTests : StateRestoringTest
 {
 	[Fact]
 	public void SubscriberStateIsSavedAndLoadedAtStart()
 	{
-		Part5Fixture.FreshSaves();
+		SharedFixture.FreshSaves();
 		SubscriptionDataManager.ResetData();
 		SubscriptionDataManager.lastPopupSeenAt = 1234;
 		SubscriptionDataManager.popupViews = 1;
@@ -30,13 +30,13 @@ public class SubscriptionTests : Part5Test
 	[Fact]
 	public void EverySecondPopupViewPushesTheNextOneByTheRuntimeCooldown()
 	{
-		Part5Fixture.SyncRuntimes("sub_cdown,24$12$6");
+		SharedFixture.SyncRuntimes("sub_cdown,24$12$6");
 		SubscriptionDataManager.ResetData();
 		Game.IsPayer = false;
 		Game.IsSubscriber = false;
 
 		SubscriptionDataManager.UpdateSubscriptionPopupViewCooldown();
-		long now = Part5Fixture.Now;
+		long now = SharedFixture.Now;
 		Assert.InRange(SubscriptionDataManager.lastPopupSeenAt, now - 1, now);
 
 		SubscriptionDataManager.UpdateSubscriptionPopupViewCooldown();
@@ -48,7 +48,7 @@ public class SubscriptionTests : Part5Test
 	[Fact]
 	public void DailySubscriberRewardIsClaimedOncePerDay()
 	{
-		Part5Fixture.Clock();
+		SharedFixture.Clock();
 		Game.SubscriptionPurchaseTime = 0;
 		Game.LastSubPowerupClaimDate = "";
 		SubscriptionDataManager.ResetRewardList(0);

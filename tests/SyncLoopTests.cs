@@ -9,22 +9,22 @@ public class SyncLoopTests : AppShellTest
 	protected override void PutBack()
 	{
 		Economy.Tickets = tickets;
-		Part5Fixture.SetStatic(typeof(Economy), "ticketLastRefillTime", 0L);
+		SharedFixture.SetStatic(typeof(Economy), "ticketLastRefillTime", 0L);
 	}
 
 	[Fact]
 	public void EveryTickRefillsTicketsAndEveryThirdTickSavesTheGameData()
 	{
-		var ui = Part1World.UI();
+		var ui = GameWorld.UI();
 		UserWrapper.SyncId = "me";
 		Game.LoadGameData();
 		AppShellRuntime.Set(("ticket", "5:10"));
-		Part1World.ServerTime(1_700_000_000);
+		GameWorld.ServerTime(1_700_000_000);
 		Economy.Tickets = 1;
-		Part5Fixture.SetStatic(typeof(Economy), "ticketLastRefillTime", Game.ServerTime - 25 * 60);
+		SharedFixture.SetStatic(typeof(Economy), "ticketLastRefillTime", Game.ServerTime - 25 * 60);
 		string saved = Path.Combine(Application.persistentDataPath, "gameInfo2.dat");
 		File.Delete(saved);
-		Part1World.Set(ui, "tick", 0);
+		GameWorld.Set(ui, "tick", 0);
 
 		ui.attemptSyncs();
 		Assert.Equal(3, Economy.Tickets);    // 25 minutes at one ticket per 10 minutes: two tickets

@@ -3,7 +3,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-public class ThemeInventoryTests : Part3Test
+public class ThemeInventoryTests : ServerValuesTest
 {
 	[Fact]
 	public void LoadGivesDefaultThemesThenServerListReplacesThemAndIsSaved()
@@ -37,7 +37,7 @@ public class ThemeInventoryTests : Part3Test
 
 		Assert.True(Inventory.HasTheme((WELRERENThemes)2));
 		Assert.True(Inventory.HasTheme((WELRERENThemes)3));
-		Assert.True((bool)Part3Fields.GetStatic(typeof(Inventory), "dirtyBit"));
+		Assert.True((bool)PrivateFields.GetStatic(typeof(Inventory), "dirtyBit"));
 	}
 
 	[Fact]

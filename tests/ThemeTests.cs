@@ -56,8 +56,8 @@ public class ThemeTests : AppShellTest
 	[Fact]
 	public void EngineRestoresSavedThemeThenFallsBackWhenSeasonalThemesAreOff()
 	{
-		Part1World.Experiment("vintage_theme", 0);
-		Part1World.Experiment("christmas_theme", 0);
+		GameWorld.Experiment("vintage_theme", 0);
+		GameWorld.Experiment("christmas_theme", 0);
 		PlayerPrefs.SetInt("SELECTED_THEME_V2", 1);
 		new GameObject("ThemeEngine").AddComponent<WELRERENThemeEngine>();
 		Assert.Equal(WELRERENThemes.VintageTheme, WELRERENThemeEngine.currentTheme.Theme);

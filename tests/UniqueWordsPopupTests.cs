@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The unique words popup (UniqueWordsFormedPopup) opened from the profile.
-public class UniqueWordsPopupTests : Part1Test
+public class UniqueWordsPopupTests : FreshStartTest
 {
 	private static GameObject Tile()
 	{
@@ -40,7 +40,7 @@ public class UniqueWordsPopupTests : Part1Test
 	{
 		AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkOtherScreen), typeof(UniqueWordsFormedPopup) }, (t, go) => { if (t == typeof(UniqueWordsFormedPopup)) Build(go); });
 		string[] words = { "cat", "act", "tea", "eat", "rat", "quiz" };
-		Part1World.Dictionary(words);
+		GameWorld.Dictionary(words);
 		UserWrapper.SyncId = "me";
 		Game.LoadGameData();
 		Game.UniqueWordsFormed.Clear();
@@ -52,15 +52,15 @@ public class UniqueWordsPopupTests : Part1Test
 			var popup = PSScreenManager.ShowPopupImmediate<UniqueWordsFormedPopup>(new object[] { false });
 			FrameLoop.Run(30);
 
-			var container = ((GameObject)Part1World.Get(popup, "wordPanelContainer")).transform;
+			var container = ((GameObject)GameWorld.Get(popup, "wordPanelContainer")).transform;
 			var rows = Enumerable.Range(0, container.childCount).Select(i => container.GetChild(i)).ToList();
-			string Word(Transform row) => string.Concat(row.GetComponentsInChildren<LetterTileDisplayTile>().Select(t => ((TMP_Text)Part1World.Get(t, "letterText")).text));
+			string Word(Transform row) => string.Concat(row.GetComponentsInChildren<LetterTileDisplayTile>().Select(t => ((TMP_Text)GameWorld.Get(t, "letterText")).text));
 			Assert.Equal(new[] { "QUIZ", "RAT", "EAT", "TEA", "ACT" }, rows.Select(Word));
 			var q = rows[0].GetComponentsInChildren<LetterTileDisplayTile>()[0];
-			Assert.Equal("10", ((TMP_Text)Part1World.Get(q, "scoreText")).text);
+			Assert.Equal("10", ((TMP_Text)GameWorld.Get(q, "scoreText")).text);
 			Assert.True(rows[0].GetChild(0).gameObject.activeSelf);
 			Assert.False(rows[4].GetChild(0).gameObject.activeSelf);
-			Assert.False(((TMP_Text)Part1World.Get(popup, "defaultText")).gameObject.activeSelf);
+			Assert.False(((TMP_Text)GameWorld.Get(popup, "defaultText")).gameObject.activeSelf);
 		}
 		finally { Game.UniqueWordsFormed.Clear(); UserWrapper.SyncId = ""; }
 	}

@@ -2,14 +2,14 @@ using UnityEngine;
 using Xunit;
 
 // The match start ("versus") screen: a new game request shows both players, then offers accept and decline.
-public class VersusScreenTests : Part1Test, System.IDisposable
+public class VersusScreenTests : FreshStartTest, System.IDisposable
 {
 	private readonly int screen = Util.CurScreen;
 
 	[Fact]
 	public void GameRequestShowsBothPlayersThenOffersAcceptAndDecline()
 	{
-		Part1World.AdNetwork(1);
+		GameWorld.AdNetwork(1);
 		var manager = new GameObject("ScreenManager", typeof(RectTransform));
 		manager.SetActive(false);
 		PSScreenManager._instance = manager.AddComponent<ScreenManager>();
@@ -22,13 +22,13 @@ public class VersusScreenTests : Part1Test, System.IDisposable
 		var go = new GameObject("GameStartScreen", typeof(RectTransform));
 		go.SetActive(false);
 		var versus = go.AddComponent<GameStartScreen>();
-		Part1World.Wire(versus);
-		versus.header = Part1World.Add<WELREREN.WELRERENGradient>(go, "header");
+		GameWorld.Wire(versus);
+		versus.header = GameWorld.Add<WELREREN.WELRERENGradient>(go, "header");
 		versus.body.SetActive(true);
 		var word = versus.wordPlayedContainer.AddComponent<LetterTileDisplay>();
-		Part1World.Wire(word);
+		GameWorld.Wire(word);
 		word.tileImage.SetActive(false);
-		Part1World.Wire(word.tileImage.AddComponent<LetterTileDisplayTile>());
+		GameWorld.Wire(word.tileImage.AddComponent<LetterTileDisplayTile>());
 
 		versus.Show(game);
 		Assert.False(versus.body.activeSelf);

@@ -4,7 +4,7 @@ using Xunit;
 
 // The weekly-quest progress bar of the quest screen fills to the current
 // sub-quest's share and marks each level done, in progress or locked.
-public class WeeklyQuestProgressBarTests : Part5Test
+public class WeeklyQuestProgressBarTests : StateRestoringTest
 {
 	private static ProgressBarQuest Bar(int levels)
 	{
@@ -16,7 +16,7 @@ public class WeeklyQuestProgressBarTests : Part5Test
 		bar.rerollButton = new GameObject("Reroll", typeof(RectTransform));
 		bar.rerollButton.AddComponent<Image>();
 		bar.rerollButton.AddComponent<Coffee.UIExtensions.UIGradient>();
-		Part5Fixture.SetField(bar, "reRollButtonCanvasGroup", new GameObject("RerollOff").AddComponent<CanvasGroup>());
+		SharedFixture.SetField(bar, "reRollButtonCanvasGroup", new GameObject("RerollOff").AddComponent<CanvasGroup>());
 		bar.questLevels = new GameObject[levels];
 		for (int i = 0; i < levels; i++)
 		{
@@ -31,7 +31,7 @@ public class WeeklyQuestProgressBarTests : Part5Test
 	[Fact]
 	public void LevelsBeforeTheCurrentSubQuestAreTickedAndTheBarShowsItsProgress()
 	{
-		WeeklyQuests.CurrentQuest = new WeeklyQuest(1, "3$2|6$1|16$1", Part5Fixture.Now, Part5Fixture.Now + 86400, "badge", "This week");
+		WeeklyQuests.CurrentQuest = new WeeklyQuest(1, "3$2|6$1|16$1", SharedFixture.Now, SharedFixture.Now + 86400, "badge", "This week");
 		Game.CurrentQuestSubId = 1;
 		Game.IsAlternateQuestInUse = false;
 		var bar = Bar(3);
@@ -49,7 +49,7 @@ public class WeeklyQuestProgressBarTests : Part5Test
 	[Fact]
 	public void ACompletedWeekTicksEveryLevelAndHidesTheMarker()
 	{
-		WeeklyQuests.CurrentQuest = new WeeklyQuest(1, "3$2|6$1|16$1", Part5Fixture.Now, Part5Fixture.Now + 86400, "badge", "This week");
+		WeeklyQuests.CurrentQuest = new WeeklyQuest(1, "3$2|6$1|16$1", SharedFixture.Now, SharedFixture.Now + 86400, "badge", "This week");
 		WeeklyQuests.CurrentQuest.QuestCompleted = true;
 		Game.CurrentQuestSubId = 2;
 		var bar = Bar(3);

@@ -2,16 +2,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class WeeklyQuestRerollTests : Part5Test
+public class WeeklyQuestRerollTests : StateRestoringTest
 {
 	// The re-roll popup as its prefab lays it out, for this week's quest whose first task has an alternate.
 	private static RerollPopup Reroll(int coins)
 	{
-		Part5Fixture.SyncRuntimes("wqrc,30");
-		Part5Fixture.Bundles("common");
-		var ui = Part5Fixture.UIController();
-		Part5Fixture.Toasters(ui);
-		Part5Fixture.Sound();
+		SharedFixture.SyncRuntimes("wqrc,30");
+		SharedFixture.Bundles("common");
+		var ui = SharedFixture.UIController();
+		SharedFixture.Toasters(ui);
+		SharedFixture.Sound();
 		new GameObject("AnimationManager").AddComponent<AnimationManager>();
 		var ads = new GameObject("AdNetwork");
 		ads.SetActive(false);
@@ -19,7 +19,7 @@ public class WeeklyQuestRerollTests : Part5Test
 		AdNetwork.isSdkInitialised = false;
 		Util.CurScreen = 2;
 		Economy.AddCash(coins - Economy.TotalCash);
-		WeeklyQuests.CurrentQuest = new WeeklyQuest(1, "3$2*6$1|16$1", Part5Fixture.Now, Part5Fixture.Now + 86400, "badge", "This week");
+		WeeklyQuests.CurrentQuest = new WeeklyQuest(1, "3$2*6$1|16$1", SharedFixture.Now, SharedFixture.Now + 86400, "badge", "This week");
 		Game.CurrentQuestSubId = 0;
 
 		var go = new GameObject("RerollPopup");
@@ -28,9 +28,9 @@ public class WeeklyQuestRerollTests : Part5Test
 		popup.panel = new GameObject("Panel");
 		popup.panel.AddComponent<RectTransform>().SetParent(go.transform);
 		popup.blackOverlay = new GameObject("Overlay").AddComponent<Image>();
-		Part5Fixture.SetField(popup, "videoIcon", new GameObject("Video"));
-		Part5Fixture.SetField(popup, "coinsIcon", new GameObject("Coins"));
-		Part5Fixture.SetField(popup, "coinsText", new GameObject("CoinsText").AddComponent<TMPro.TextMeshProUGUI>());
+		SharedFixture.SetField(popup, "videoIcon", new GameObject("Video"));
+		SharedFixture.SetField(popup, "coinsIcon", new GameObject("Coins"));
+		SharedFixture.SetField(popup, "coinsText", new GameObject("CoinsText").AddComponent<TMPro.TextMeshProUGUI>());
 		go.SetActive(true);
 		return popup;
 	}
@@ -41,7 +41,7 @@ public class WeeklyQuestRerollTests : Part5Test
 		var popup = Reroll(100);
 		WeeklyQuest rerolled = null;
 		GameEvents.onWeeklyQuestRerollCompleted = quest => rerolled = quest;
-		Assert.Equal("SPEND 30 COINS", ((TMPro.TMP_Text)Part5Fixture.GetField(popup, "coinsText")).text);
+		Assert.Equal("SPEND 30 COINS", ((TMPro.TMP_Text)SharedFixture.GetField(popup, "coinsText")).text);
 
 		popup.YesButtonClicked();
 
@@ -56,7 +56,7 @@ public class WeeklyQuestRerollTests : Part5Test
 	public void WithoutEnoughCoinsItAsksForAVideoAndKeepsTheTaskWhenNoneIsAvailable()
 	{
 		var popup = Reroll(10);
-		Assert.True(((GameObject)Part5Fixture.GetField(popup, "videoIcon")).activeSelf);
+		Assert.True(((GameObject)SharedFixture.GetField(popup, "videoIcon")).activeSelf);
 
 		popup.YesButtonClicked();
 

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-public class WeeklyQuestTests : Part5Test
+public class WeeklyQuestTests : StateRestoringTest
 {
 	private static long ThisWeek() => Util.GetCurWeekMondayTimestamp(new DateTime(1970, 1, 1).AddSeconds(Game.ServerTime));
 
@@ -14,7 +14,7 @@ public class WeeklyQuestTests : Part5Test
 	[InlineData("24$5*3$2", 0, 0, 3, "2", "Start 2 games")]      // an unknown type is skipped for the next one
 	public void SubQuestTargetsGrowWithLastWeek(string data, int lastWeekPoints, int lastWeekMoves, int type, string target, string text)
 	{
-		Part5Fixture.Clock();
+		SharedFixture.Clock();
 		long week = ThisWeek();
 		Game.WeeklyTotalPointsScored = week + ":10$" + (week - 7 * 86400) + ":" + lastWeekPoints;
 		Game.WeeklyTotalMovesPlayed = week + ":10$" + (week - 7 * 86400) + ":" + lastWeekMoves;

@@ -7,9 +7,9 @@ using Xunit;
 /// Taps on the controls that the host's prefabs wire as their stored wiring does, from the host's start with the servers'
 /// stand-in and a returning player on the home list: each reaches the handler the game has for it, and only while shown.
 /// </summary>
-public class WiredTapsTests : Part5Test
+public class WiredTapsTests : StateRestoringTest
 {
-	static BottomPanelSingleButton Tab(string name) => (BottomPanelSingleButton)Part1World.Get(BottomButtonPanel.instance, name);
+	static BottomPanelSingleButton Tab(string name) => (BottomPanelSingleButton)GameWorld.Get(BottomButtonPanel.instance, name);
 
 	// On the home list of her next start, her device holding the experiments her first start synced (the level progression's
 	// among them), the quest center's tab, locked at level 0, shows its toaster.
@@ -19,10 +19,10 @@ public class WiredTapsTests : Part5Test
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		string exceptions = StartTests.StartAReturningPlayer(0, "the level progression on", () => LevelProgressionManager.IsFeatureOn);
 		exceptions += StartTests.StartAgain("the home list with the bar's quest center tab shown locked", () => StartTests.Home() && !Quests.IsQuestCenterActive
-			&& BottomButtonPanel.instance != null && Tab("questsSingleButton") is BottomPanelSingleButton tab && ((GameObject)Part1World.Get(tab, "LockedIcon")).activeInHierarchy);
+			&& BottomButtonPanel.instance != null && Tab("questsSingleButton") is BottomPanelSingleButton tab && ((GameObject)GameWorld.Get(tab, "LockedIcon")).activeInHierarchy);
 		Pointer.Press(Tab("questsSingleButton").ThisButton.gameObject);
-		var toaster = ((GameObject)Part1World.Get(BottomButtonPanel.instance, "toasterGo")).GetComponent<LevelProgressionLockedToaster>();
-		Assert.Equal("Unlocks at level " + LevelProgressionManager.GetRewardUnlockLevel(LevelReward.UnlockQC), ((TMPro.TMP_Text)Part1World.Get(toaster, "toasterText")).text);
+		var toaster = ((GameObject)GameWorld.Get(BottomButtonPanel.instance, "toasterGo")).GetComponent<LevelProgressionLockedToaster>();
+		Assert.Equal("Unlocks at level " + LevelProgressionManager.GetRewardUnlockLevel(LevelReward.UnlockQC), ((TMPro.TMP_Text)GameWorld.Get(toaster, "toasterText")).text);
 		Assert.True(toaster.gameObject.activeInHierarchy);
 		Assert.True(PSScreenManager.IsTopTweenedScreenOfType(typeof(MpGameListV2)));
 		Assert.True(exceptions == "", exceptions);
@@ -40,7 +40,7 @@ public class WiredTapsTests : Part5Test
 		var chat = ChatScreen.instance;
 		chat.chatInputfield.Select();
 		exceptions += Type("Good luck Bob", "the line typed", () => chat.chatInputfield.text == "Good luck Bob");
-		Pointer.Press((GameObject)Part1World.Get(chat, "sendButton"));
+		Pointer.Press((GameObject)GameWorld.Get(chat, "sendButton"));
 		Assert.Equal("Good luck Bob", chat.chatPanelContainer.GetComponentInChildren<ChatBubble>(true)?.chatText.text.Trim());
 		Assert.True(exceptions == "", exceptions);
 	}
@@ -54,14 +54,14 @@ public class WiredTapsTests : Part5Test
 		string exceptions = StartTests.StartAReturningPlayer();
 		FriendsDataManager.AddAsSuggestedFriend("bob");
 		UIController.instance.ShowOpponentProfile(new ProfileData("bob"));
-		GameObject Add() => ((Component)Part1World.Get(Object.FindObjectOfType<ProfileScreenV3>(), "friendButton")).gameObject;
+		GameObject Add() => ((Component)GameWorld.Get(Object.FindObjectOfType<ProfileScreenV3>(), "friendButton")).gameObject;
 		exceptions += StartTests.RunFrames("bob's profile with its add friend", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(ProfileScreenV3)) && Add().activeInHierarchy);
 		var add = Add();
 		Pointer.Press(add);
 		exceptions += StartTests.RunFrames("bob added as a friend", () => FriendsDataManager.IsGameFriend("bob"));
 		Assert.False(add.activeInHierarchy);
 		Pointer.Press(add);
-		Assert.Empty((System.Collections.IList)Part1World.Get(typeof(FriendsDataManager), "gameFriendsToSync"));
+		Assert.Empty((System.Collections.IList)GameWorld.Get(typeof(FriendsDataManager), "gameFriendsToSync"));
 		Assert.True(exceptions == "", exceptions);
 	}
 
@@ -82,7 +82,7 @@ public class WiredTapsTests : Part5Test
 		foreach (var preview in previews) Pointer.Press(preview.gameObject);
 		FrameLoop.Run(60);
 		Assert.Null(Object.FindObjectOfType<ThemePreviewPopup>());
-		Pointer.Press((GameObject)Part1World.Get(profile, "moreThemesTab"));
+		Pointer.Press((GameObject)GameWorld.Get(profile, "moreThemesTab"));
 		exceptions += StartTests.RunFrames("the store", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
 		Assert.True(exceptions == "", exceptions);
 	}
@@ -93,16 +93,16 @@ public class WiredTapsTests : Part5Test
 	{
 		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
 		// The test's data as this player's start loads it, not an earlier test's.
-		Part5Fixture.SetStatic(typeof(SpellTestManager), "_instance", null);
+		SharedFixture.SetStatic(typeof(SpellTestManager), "_instance", null);
 		string exceptions = StartTests.StartAReturningPlayer(1, "the spell test open", () => SpellTestManager.CanShowSpellTest());
 		exceptions += HomeListAndBoardTests.OpenBoard(StartTests.GameWith("bob"));
 		Pointer.Press(SpellTestButton.instance.gameObject);
 		exceptions += StartTests.RunFrames("the spell test's intro", () => PSScreenManager.IsTopBaseScreenOfType(typeof(SpellTestIntroPopup)));
-		Pointer.Press((GameObject)Part1World.Get(Object.FindObjectOfType<SpellTestIntroPopup>(), "playButton"));
+		Pointer.Press((GameObject)GameWorld.Get(Object.FindObjectOfType<SpellTestIntroPopup>(), "playButton"));
 		var screen = (SpellTestGameScreen)null;
-		exceptions += StartTests.RunFrames("the spell test's tiles dealt", () => (screen = Object.FindObjectOfType<SpellTestGameScreen>()) != null && Part1World.Shown(screen) && screen.tiles.All(t => t.TileLetter != ""));
+		exceptions += StartTests.RunFrames("the spell test's tiles dealt", () => (screen = Object.FindObjectOfType<SpellTestGameScreen>()) != null && GameWorld.Shown(screen) && screen.tiles.All(t => t.TileLetter != ""));
 		Assert.Equal("1/4", screen.puzzleText.text);
-		foreach (char letter in (string)Part1World.Get(Part1World.Get(screen, "puzzle"), "correctChoice"))
+		foreach (char letter in (string)GameWorld.Get(GameWorld.Get(screen, "puzzle"), "correctChoice"))
 			Pointer.Press(screen.tiles.First(t => t.TileLetter == letter.ToString() && t.StGridSlot == null).gameObject);
 		exceptions += StartTests.RunFrames("the spell test's play enabled", () => screen.playButtonEnabled.activeSelf);
 		Pointer.Press(screen.transform.Find("PlayButtonClicked").gameObject);
@@ -122,7 +122,7 @@ public class WiredTapsTests : Part5Test
 		string rack = game.Rack;
 		exceptions += StartTests.RunFrames("the super swap popup", () => GameBoardSuperSwapPopup.instance != null && GameBoardSuperSwapPopup.instance.gameObject.activeInHierarchy);
 		Pointer.Press(GameBoardSuperSwapPopup.instance.transform.Find("panel/ConfirmButton").gameObject);
-		var worker = (System.ComponentModel.BackgroundWorker)Part1World.Get(BotMoveManager.instance, "bw");
+		var worker = (System.ComponentModel.BackgroundWorker)GameWorld.Get(BotMoveManager.instance, "bw");
 		exceptions += StartTests.RunFrames("the rack changed and its moves found", () => game.Rack != rack && !worker.IsBusy && game.PossibleMoves.Count > 0);
 		Assert.NotEqual(rack, game.Rack);
 		Assert.Equal(game.TurnCount, game.PowerupSuperSwapTurn);

@@ -22,7 +22,7 @@ public class WordDataTests : AppShellTest
 		typeof(WordListManager).GetField("prefixes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		MainThread.Run(() => new UnityEngine.GameObject("WarsAssetLoader").AddComponent<WarsAssetLoader>());
 		// The extras are queued for the main thread once the worker is done: run frames until they are in.
-		Part1World.RunUntil("the word lists with their extras", () => Loaded() && WordListManager.GetWordId("wifi") > 0);
+		GameWorld.RunUntil("the word lists with their extras", () => Loaded() && WordListManager.GetWordId("wifi") > 0);
 	}
 
 	private static bool Loaded()

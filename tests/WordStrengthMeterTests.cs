@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The word strength meter on the classic board (WordStrengthMeterPanel).
-public class WordStrengthMeterTests : Part1Test
+public class WordStrengthMeterTests : FreshStartTest
 {
 	// The panel as the board prefab holds it: a header, and a meter whose second child holds 20 blocks.
 	private static (WordStrengthMeterPanel panel, Transform blocks) Panel()
@@ -32,7 +32,7 @@ public class WordStrengthMeterTests : Part1Test
 	[InlineData(150, 20)]   // above the best move is capped at 10
 	public void MeterLightsTwoBlocksPerStrengthLevelOfTheBestMove(int score, int blocksLit)
 	{
-		Part1World.Add<GameController>();
+		GameWorld.Add<GameController>();
 		FrameLoop.Run(1);   // the board's start, with no tiles laid, before the panel opens
 		var game = new MultiPlayerGame();
 		game.CreateNewGame("opp", "", "Rival", GRIDTYPE.WxW, false, 0);
@@ -66,7 +66,7 @@ public class WordStrengthMeterTests : Part1Test
 
 // The meter on bob's board, from the host's start with the servers' stand-in: ann, a returning player, lays on their new game's
 // board the tiles of a move the board's own search found.
-public class WordStrengthMeterBoardTests : Part5Test
+public class WordStrengthMeterBoardTests : StateRestoringTest
 {
 	string exceptions;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The Word Strike interstitial rules (WSAdsManager.CheckAndShowInterstitial).
-public class WordStrikeInterstitialTests : Part1Test
+public class WordStrikeInterstitialTests : FreshStartTest
 {
 	[Theory]
 	[InlineData(3, 4, 0L, true)]     // 3 mini-game turns x2 + 4 main-game turns = 10 reaches the cooldown of 10
@@ -11,9 +11,9 @@ public class WordStrikeInterstitialTests : Part1Test
 	[InlineData(9, 9, 100L, false)]  // ad-free days still running
 	public void InterstitialWeighsMiniGameTurnsAgainstTheCooldown(int wsTurns, int mainTurns, long adFreeDaysLeft, bool shown)
 	{
-		var ads = Part1World.AdNetwork(1);
-		Part1World.Runtime("ad_unlock,0:2", "inter_cooldown_turn,10", "minigame_inter_cooldown_multiplier,2");
-		Part1World.Experiment("ads_interstital_new", 1);
+		var ads = GameWorld.AdNetwork(1);
+		GameWorld.Runtime("ad_unlock,0:2", "inter_cooldown_turn,10", "minigame_inter_cooldown_multiplier,2");
+		GameWorld.Experiment("ads_interstital_new", 1);
 		Game.TotalTurnCount = 50;
 		Game.TurnCountSinceLastAd = mainTurns;
 		Game.AdFreeDaysEndTimestamp = Game.ServerTime + adFreeDaysLeft;

@@ -2,7 +2,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-public class WordStrikePopupTests : Part5Test
+public class WordStrikePopupTests : StateRestoringTest
 {
 	// The confirm popup as its prefab lays it out, over a running Word Strike game.
 	private static ResignPopUp Popup()
@@ -10,14 +10,14 @@ public class WordStrikePopupTests : Part5Test
 		var managerGo = new GameObject("WordStrikeManager");
 		managerGo.SetActive(false);
 		var manager = managerGo.AddComponent<WordStrikeManager>();
-		Part5Fixture.SetStatic(typeof(WordStrikeManager), "_instance", manager);
+		SharedFixture.SetStatic(typeof(WordStrikeManager), "_instance", manager);
 		manager.CurrentGame = new WordStrike { GameId = "7" };
-		Part5Fixture.Sound();
+		SharedFixture.Sound();
 
 		var popup = new GameObject("ResignPopUp").AddComponent<ResignPopUp>();
-		Part5Fixture.SetField(popup, "subjectText", new GameObject("Subject").AddComponent<WELRERENText>());
+		SharedFixture.SetField(popup, "subjectText", new GameObject("Subject").AddComponent<WELRERENText>());
 		foreach (var button in new[] { "passButton", "yesButton", "noButton", "backToGame" })
-			Part5Fixture.SetField(popup, button, new GameObject(button));
+			SharedFixture.SetField(popup, button, new GameObject(button));
 		return popup;
 	}
 
@@ -32,8 +32,8 @@ public class WordStrikePopupTests : Part5Test
 		WSGameboardScreen.OnResignClicked = () => seen = "resign";
 
 		popup.Initialize(type);
-		Assert.Equal(question, ((WELRERENText)Part5Fixture.GetField(popup, "subjectText")).text);
-		Assert.True(((GameObject)Part5Fixture.GetField(popup, confirmButton)).activeSelf);
+		Assert.Equal(question, ((WELRERENText)SharedFixture.GetField(popup, "subjectText")).text);
+		Assert.True(((GameObject)SharedFixture.GetField(popup, confirmButton)).activeSelf);
 
 		if (type == "Pass") popup.PassButtonClicked(); else popup.YesButtonClicked();
 		FrameLoop.RunFrame();
@@ -62,8 +62,8 @@ public class WordStrikePopupTests : Part5Test
 	{
 		var banner = new GameObject("RoundInfoPanel").AddComponent<RoundInfoPanel>();
 		var text = new GameObject("Round").AddComponent<WELRERENText>();
-		Part5Fixture.SetField(banner, "roundNumber", text);
-		Part5Fixture.SetField(banner, "_roundNumber", "Round {}");
+		SharedFixture.SetField(banner, "roundNumber", text);
+		SharedFixture.SetField(banner, "_roundNumber", "Round {}");
 
 		banner.Initialize("3");
 		Assert.Equal("Round 3", text.text);

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 
 /// <summary>Sets and reads the private fields that the Inspector or a scene would fill.</summary>
-internal static class Part3Fields
+internal static class PrivateFields
 {
 	const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
@@ -28,7 +28,7 @@ internal static class Part3Fields
 }
 
 /// <summary>Puts the server-sent runtime values and experiment variants in place, and the scene's UIController.</summary>
-internal static class Part3Game
+internal static class ServerValues
 {
 	internal static readonly System.Collections.Generic.List<string> RuntimeKeys = new System.Collections.Generic.List<string>();
 	internal static readonly System.Collections.Generic.List<string> ExperimentNames = new System.Collections.Generic.List<string>();
@@ -36,15 +36,15 @@ internal static class Part3Game
 	public static void Runtime(string key, string value)
 	{
 		RuntimeKeys.Add(key);
-		Part3Fields.SetStatic(typeof(RuntimeWrapper), "dataLoaded", true);
-		((JSONObject)Part3Fields.GetStatic(typeof(RuntimeWrapper), "runtimeJson")).SetField(key, value);
+		PrivateFields.SetStatic(typeof(RuntimeWrapper), "dataLoaded", true);
+		((JSONObject)PrivateFields.GetStatic(typeof(RuntimeWrapper), "runtimeJson")).SetField(key, value);
 	}
 
 	public static void Experiment(string name, int variant)
 	{
 		ExperimentNames.Add(name);
-		Part3Fields.SetStatic(typeof(ExperimentWrapper), "expLoaded", true);
-		var map = (System.Collections.Generic.Dictionary<string, Experiment>)Part3Fields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap");
+		PrivateFields.SetStatic(typeof(ExperimentWrapper), "expLoaded", true);
+		var map = (System.Collections.Generic.Dictionary<string, Experiment>)PrivateFields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap");
 		map[name] = new Experiment().Set("expName", name).Set("chosenVariant", variant).Set("version", -1);
 	}
 
@@ -58,11 +58,11 @@ internal static class Part3Game
 		ui.compGameList = new System.Collections.Generic.List<MultiPlayerGame>();
 		ui.randomPlayersFromServer = new JSONObject("[]");
 		foreach (var list in new[] { "ymList", "tmList" })
-			if (Part3Fields.GetStatic(typeof(UIController), list) == null)
-				Part3Fields.SetStatic(typeof(UIController), list, new System.Collections.Generic.List<MultiPlayerGame>());
+			if (PrivateFields.GetStatic(typeof(UIController), list) == null)
+				PrivateFields.SetStatic(typeof(UIController), list, new System.Collections.Generic.List<MultiPlayerGame>());
 		UIController.instance = ui;
-		Part3Fields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string>());
-		Part3Fields.SetStatic(typeof(Game), "blockedByRefids", new System.Collections.Generic.HashSet<string>());
+		PrivateFields.SetStatic(typeof(Game), "blockedRefids", new System.Collections.Generic.HashSet<string>());
+		PrivateFields.SetStatic(typeof(Game), "blockedByRefids", new System.Collections.Generic.HashSet<string>());
 		return ui;
 	}
 
@@ -73,31 +73,31 @@ internal static class Part3Game
 		Game.ServerTime = time;
 	}
 
-	public static void ClearServerClock() => Part3Fields.SetStatic(typeof(Game), "serverTime", 0L);
+	public static void ClearServerClock() => PrivateFields.SetStatic(typeof(Game), "serverTime", 0L);
 }
 
 /// <summary>
 /// GameTest with the game's cached file folders pointed at this test's folder: the game caches the player folder
 /// once (Util), and the native side's folder (IntentReceiver), as a device never changes them.
 /// </summary>
-public abstract class Part3Test : GameTest, IDisposable
+public abstract class ServerValuesTest : GameTest, IDisposable
 {
-	protected Part3Test()
+	protected ServerValuesTest()
 	{
-		Part3Fields.SetStatic(typeof(Util), "persistentDataPath", "");
+		PrivateFields.SetStatic(typeof(Util), "persistentDataPath", "");
 		IntentReceiver.internalPath = string.Empty;
 	}
 
 	/// <summary>Takes back the runtime values and experiments the test put in place.</summary>
 	public new void Dispose()
 	{
-		var runtime = (JSONObject)Part3Fields.GetStatic(typeof(RuntimeWrapper), "runtimeJson");
-		foreach (var key in Part3Game.RuntimeKeys) runtime.RemoveField(key);
-		var experiments = (System.Collections.Generic.Dictionary<string, Experiment>)Part3Fields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap");
-		foreach (var name in Part3Game.ExperimentNames) experiments.Remove(name);
-		Part3Game.RuntimeKeys.Clear();
-		Part3Game.ExperimentNames.Clear();
-		Part3Fields.SetStatic(typeof(Util), "persistentDataPath", "");
+		var runtime = (JSONObject)PrivateFields.GetStatic(typeof(RuntimeWrapper), "runtimeJson");
+		foreach (var key in ServerValues.RuntimeKeys) runtime.RemoveField(key);
+		var experiments = (System.Collections.Generic.Dictionary<string, Experiment>)PrivateFields.GetStatic(typeof(ExperimentWrapper), "_experimentsMap");
+		foreach (var name in ServerValues.ExperimentNames) experiments.Remove(name);
+		ServerValues.RuntimeKeys.Clear();
+		ServerValues.ExperimentNames.Clear();
+		PrivateFields.SetStatic(typeof(Util), "persistentDataPath", "");
 		base.Dispose();
 	}
 }

@@ -1,8 +1,8 @@
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>What the scene and a fresh start hold for the part-2 tests.</summary>
-public static class Part2Kit
+/// <summary>What the scene and a fresh start hold for the tests that use them.</summary>
+public static class SceneKit
 {
 	/// <summary>
 	/// Util keeps the persistent folder it first read; each test has its own, so the cache is dropped.

@@ -4,12 +4,12 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Part-1 tests: a fresh frame loop and player folders (GameTest), and the game's per-process file caches
+/// Tests from a fresh start: a fresh frame loop and player folders (GameTest), and the game's per-process file caches
 /// pointed at this test's folders, as a fresh start of the game would find them.
 /// </summary>
-public abstract class Part1Test : GameTest
+public abstract class FreshStartTest : GameTest
 {
-	protected Part1Test()
+	protected FreshStartTest()
 	{
 		typeof(Util).GetField("persistentDataPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "");
 		ZallaVan.ObsaRioAssetLoader.Instance._assetBundles?.Clear();
@@ -18,10 +18,10 @@ public abstract class Part1Test : GameTest
 }
 
 /// <summary>
-/// What the scene and the server give the game before a part-1 job runs: scene objects built as a scene
+/// What the scene and the server give the game before a job runs: scene objects built as a scene
 /// would hold them, runtime settings and experiments as their server replies set them, the server clock.
 /// </summary>
-static class Part1World
+static class GameWorld
 {
 	/// <summary>Runtime settings through the game's own runtime sync reply ("key,value" entries).</summary>
 	public static void Runtime(params string[] entries)

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>Shared setup for the part-5 tests: remote config through the game's own sync reply, scene singletons.</summary>
-public static class Part5Fixture
+/// <summary>Shared setup: remote config through the game's own sync reply, scene singletons.</summary>
+public static class SharedFixture
 {
 	/// <summary>Feeds a successful runtime sync reply ("key,value;...") to the handler the transport routes it to.</summary>
 	public static void SyncRuntimes(string pairs, long serverTime = 0)
@@ -104,10 +104,10 @@ public static class Part5Fixture
 	}
 }
 
-/// <summary>Part-5 tests: the game keeps much of its state in statics for the whole process, so the values these
+/// <summary>Tests that put state back: the game keeps much of its state in statics for the whole process, so the values these
 /// tests change that other areas read are put back afterwards, and the asset loader's bundle cache (pointing at
 /// this test's deleted folder) is dropped. CleanUp drops whatever else a test set.</summary>
-public abstract class Part5Test : GameTest, System.IDisposable
+public abstract class StateRestoringTest : GameTest, System.IDisposable
 {
 	private readonly bool adsUp = AdNetwork.isSdkInitialised;
 	private readonly long freePowerupAt = Game.LastPowerupRewardVideoWatchTime;
@@ -130,7 +130,7 @@ public abstract class Part5Test : GameTest, System.IDisposable
 		Game.LastPowerupRewardVideoWatchTime = freePowerupAt;
 		WeeklyQuests.CurrentQuest = weeklyQuest;
 		Economy.AddCash(cash - Economy.TotalCash);
-		Part5Fixture.SetTotalTurnCount(turns);
+		SharedFixture.SetTotalTurnCount(turns);
 		Game.IsPayer = payer;
 		UserWrapper.SyncId = syncId;
 		Game.LastLaunchTime = lastLaunch;
