@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class Part1BoardAndAssetsTests : FreshStartTest
+public class BoardAndAssetsTests : FreshStartTest
 {
 	[Fact]
 	public void MultiplierEffectsAreMadeOnceThenReusedFromThePool()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class Part1AdNetworkTests : FreshStartTest
+public class AdNetworkTests : FreshStartTest
 {
 	[Theory]
 	[InlineData(6, 1, 0L, true)]       // past the unlock turn, banner experiment on, no ad-free days

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
-public class Part1TransportTests : FreshStartTest
+public class TransportTests : FreshStartTest
 {
 	/// <summary>A game server on this machine: decrypts the game's request and answers with the reply built from it, encrypted.</summary>
 	sealed class Server : IDisposable

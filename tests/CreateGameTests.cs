@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1CreateGameTests : FreshStartTest
+public class CreateGameTests : FreshStartTest
 {
 	static CreateScreen Screen(UIController ui)
 	{

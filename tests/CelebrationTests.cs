@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-public class Part1CelebrationTests : FreshStartTest
+public class CelebrationTests : FreshStartTest
 {
 	static BingoDataController Bingo(out TMP_Text heading)
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using StateMachine;
 using Xunit;
 
-public class Part1WordStrikeStatesTests : FreshStartTest
+public class WordStrikeStatesTests : FreshStartTest
 {
 	/// <summary>A mini game that records which of its turn tasks the states ran.</summary>
 	class RecordingGame : MiniGame

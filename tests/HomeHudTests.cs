@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Part1HomeHudTests : FreshStartTest
+public class HomeHudTests : FreshStartTest
 {
 	static CoinsCounterObj Counter(out TMP_Text text, out GameObject plus, out GameObject dot)
 	{

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Part1GameListTests : FreshStartTest
+public class FinishedGameRowTests : FreshStartTest
 {
 	static QuestPanelProfileImage Picture(GameObject parent, string name)
 	{

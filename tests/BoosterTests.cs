@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1BoosterTests : FreshStartTest
+public class BoosterTests : FreshStartTest
 {
 	[Fact]
 	public void BoosterBoughtWithCoinsAddsBoostedMovesAndButtonThenShowsThem()

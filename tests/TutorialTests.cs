@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Part1TutorialTests : FreshStartTest
+public class TutorialTests : FreshStartTest
 {
 	/// <summary>The scene's sequence manager with the executor prefab holding the named sequences, each one practice-match action.</summary>
 	static ActionSequenceManager Sequences(string requirement, params string[] names)

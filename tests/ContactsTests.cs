@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Part1ContactsTests : FreshStartTest
+public class ContactsTests : FreshStartTest
 {
 	[Fact]
 	public void ContactFileIsParsedAndSearchedByNamePrefix()

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Part1BroadcastTests : FreshStartTest
+public class BroadcastTests : FreshStartTest
 {
 	static JSONObject Challenge(string id, string player, int created)
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-public class Part1OffersTests : FreshStartTest
+public class OffersTests : FreshStartTest
 {
 	const long Midnight = 1_700_006_400;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Part1BadgesTests : FreshStartTest
+public class BadgesTests : FreshStartTest
 {
 	static GameObject Slot(string name)
 	{

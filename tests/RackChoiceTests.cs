@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1RackChoiceTests : FreshStartTest, System.IDisposable
+public class RackChoiceTests : FreshStartTest, System.IDisposable
 {
 	ChooseTileRackScreen shown;
 

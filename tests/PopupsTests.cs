@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1PopupsTests : FreshStartTest
+public class PopupsTests : FreshStartTest
 {
 	[Fact]
 	public void CharityAppealCountsItsViewsAndClosesAfterDonateTap()

@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class Part1StatsTests : FreshStartTest
+public class StatsTests : FreshStartTest
 {
 	static void SetStatic(string field, object value) =>
 		typeof(ClassifierDataTracking).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);

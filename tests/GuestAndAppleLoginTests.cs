@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using WELREREN;
 using Xunit;
 
-public class Part1LoginTests : FreshStartTest
+public class GuestAndAppleLoginTests : FreshStartTest
 {
 	static AnonymousLogin GuestScreen()
 	{

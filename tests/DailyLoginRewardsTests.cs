@@ -1,7 +1,7 @@
 using System.Reflection;
 using Xunit;
 
-public class Part1DailyLoginRewardsTests : FreshStartTest
+public class DailyLoginRewardsTests : FreshStartTest
 {
 	const long Day = 86400;
 	const long Today = 1_700_049_600; // a server time at midday (UTC)

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class Part1BotMoveTests : FreshStartTest
+public class BotMoveTests : FreshStartTest
 {
 	static MultiPlayerGame NewGame(string botRack)
 	{
