@@ -2,7 +2,7 @@ using Library;
 using System.Collections.Generic;
 using Xunit;
 
-public class ChatMessageTests : Part3Test
+public class ChatMessageTests : ServerValuesTest
 {
 	[Fact]
 	public void MessageSurvivesEachCodec()
@@ -20,6 +20,23 @@ public class ChatMessageTests : Part3Test
 			Assert.Equal(1700000000L, m.Ts);
 		}
 		Assert.Equal("%a%b", byPercent.ChatId);
+	}
+
+	[Fact]
+	public void TextHoldingTheSeparatorsSurvivesTheSavedAndSentForms()
+	{
+		var sent = new Message("u1", "ok; 100% sure", 1700000000L, "u1_u2");
+
+		var bySemicolon = Message.DecodeData(sent.EncodeData());
+		var byPercent = Message.decodeAndConstructMessage(sent.getMinimalMessage());
+
+		foreach (var m in new[] { bySemicolon, byPercent })
+		{
+			Assert.Equal("u1", m.refId);
+			Assert.Equal("ok; 100% sure", m.msg);
+			Assert.Equal(1700000000L, m.Ts);
+		}
+		Assert.Equal("u1_u2", byPercent.ChatId);
 	}
 
 	[Theory]

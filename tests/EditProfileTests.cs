@@ -10,10 +10,10 @@ public class EditProfileTests : GameTest, System.IDisposable
 
 	public EditProfileTests()
 	{
-		Part2Kit.ProfileScene();
+		SceneKit.ProfileScene();
 		UserWrapper.SyncId = "me";
-		Part2Kit.SilentConnection();
-		Part2Kit.Sound();
+		SceneKit.SilentConnection();
+		SceneKit.Sound();
 		new GameObject("UIController").AddComponent<UIController>().eventSystem = new GameObject("EventSystem");
 		new GameObject("LoadImage").AddComponent<LoadImage>();
 		Game.SetFirstAndLastName("Old Name");
@@ -87,5 +87,32 @@ public class EditProfileTests : GameTest, System.IDisposable
 		Assert.Equal("Old", Game.FirstName);
 		Assert.Equal("Name", Game.LastName);
 		Assert.Equal("old@mail.test", Game.Email);
+	}
+
+	// The older edit profile screen (EditProfile): a new first name does not let a bad email through to the save.
+	[Fact]
+	public void OlderEditProfileTurnsDownABadEmailBesideANewFirstName()
+	{
+		var go = new GameObject("EditProfile");
+		go.SetActive(false);
+		var edit = go.AddComponent<EditProfile>();
+		InputField Field(string name, string text)
+		{
+			var field = new GameObject(name).AddComponent<InputField>();
+			field.gameObject.AddComponent<NativeEditBox>();
+			field.text = text;
+			return field;
+		}
+		edit.firstName = Field("first", "Ada");
+		edit.lastName = Field("last", Game.LastName);
+		edit.email = Field("email", "not-an-email");
+		edit.phoneNumber = Field("phone", Game.PhoneNumber);
+		edit.savePopup = new GameObject("savePopup");
+		edit.savePopup.SetActive(false);
+
+		edit.BackButtonClicked();
+
+		Assert.False(edit.savePopup.activeSelf);
+		Assert.Equal("old@mail.test", edit.email.text);
 	}
 }

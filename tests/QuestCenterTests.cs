@@ -4,12 +4,12 @@ using UnityEngine;
 using Xunit;
 using static Quests;
 
-public class QuestCenterTests : Part5Test
+public class QuestCenterTests : StateRestoringTest
 {
 	// The saved quest state and quest configs as a previous session left them (dollar value 10).
 	private static void SavedQuests(string currentQuests, string inGameProgress = "{}")
 	{
-		Part5Fixture.FreshSaves();
+		SharedFixture.FreshSaves();
 		Quests.Reset();
 		QuestsWrapper.CurrQuestsDict.Clear();
 		QuestsWrapper.AllQuestsDict.Clear();
@@ -64,5 +64,17 @@ public class QuestCenterTests : Part5Test
 		Assert.Equal(new[] { "q1" }, shown);   // bucket 1 shows its first by priority, not q2
 		Assert.DoesNotContain("q3", shown);   // already claimed
 		Assert.DoesNotContain("q4", shown);   // not this game's quest
+	}
+
+	[Fact]
+	public void AQuestDroppedFromTheNewerQuestsIsNoLongerShown()
+	{
+		SavedQuests("{" + PlayMoves + "," +
+			"\"q3\":{\"qt\":\"useRadar\",\"pa\":\"1\",\"re\":1,\"gh\":10,\"b\":2,\"p\":1,\"cg\":-1,\"d\":\"Use a radar\"}}");
+		Assert.Equal(new[] { "q1", "q3" }, Quests.GetAvailableInGameQuests().Select(q => q.Id).OrderBy(id => id));
+
+		QuestsWrapper.DownloadCurQuestsComplete("{" + PlayMoves + "}", "2");
+
+		Assert.Equal(new[] { "q1" }, Quests.GetAvailableInGameQuests().Select(q => q.Id));
 	}
 }

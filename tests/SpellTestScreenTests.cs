@@ -57,16 +57,29 @@ public class SpellTestScreenTests : AppShellTest
 		AppShellTestScene.Set(p, "background", Ui<WELRERENImage>(go, "Background"));
 	}
 
+	private static void BuildTimeUpPopup(GameObject go)
+	{
+		var p = go.GetComponent<SpellTestTimeUpPopup>();
+		AppShellTestScene.Set(p, "overlay", Ui<WELRERENImage>(go, "Overlay"));
+		AppShellTestScene.Set(p, "buttonPanel", Ui<CanvasGroup>(go, "Buttons"));
+		var timerBg = Ui<CanvasGroup>(go, "TimerBg");
+		AppShellTestScene.Child(timerBg.gameObject, "Holder");
+		AppShellTestScene.Set(p, "timerBg", timerBg);
+		AppShellTestScene.Set(p, "timerFill", AppShellTestScene.Child(go, "TimerFill").transform);
+		AppShellTestScene.Set(p, "tryAgainButton", Ui<DG.Tweening.DOTweenAnimation>(go, "TryAgain"));
+	}
+
 	private static void Tap(SpellTestGameScreen screen, string letter) =>
 		screen.tiles.First(t => t.TileLetter == letter && t.StGridSlot == null).OnPointerClick(new PointerEventData(null));
 
 	// The home screen's spell-test intro opens the game screen with "start"; the round starts after the 3-2-1 popup.
 	private static SpellTestGameScreen StartRound()
 	{
-		AppShellTestScene.StartScreenManager(new[] { typeof(SpellTestGameScreen), typeof(SpellTestTimerPopup), typeof(SpellTestHardLuckPopup) }, (type, go) =>
+		AppShellTestScene.StartScreenManager(new[] { typeof(SpellTestGameScreen), typeof(SpellTestTimerPopup), typeof(SpellTestHardLuckPopup), typeof(SpellTestTimeUpPopup) }, (type, go) =>
 		{
 			if (type == typeof(SpellTestGameScreen)) BuildScreen(go);
 			else if (type == typeof(SpellTestTimerPopup)) BuildTimerPopup(go);
+			else if (type == typeof(SpellTestTimeUpPopup)) BuildTimeUpPopup(go);
 			else { AppShellTestScene.Set(go.GetComponent<SpellTestHardLuckPopup>(), "panel", go.transform); AppShellTestScene.Set(go.GetComponent<SpellTestHardLuckPopup>(), "overlay", Ui<WELRERENImage>(go, "Overlay")); }
 		});
 		// The tap and tile-pick clips from the sounds bundle.
@@ -79,7 +92,7 @@ public class SpellTestScreenTests : AppShellTest
 		typeof(SpellTestManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 
 		var screen = PSScreenManager.ShowScreen<SpellTestGameScreen>("start");
-		Part1World.RunFramesUntil("the 3-2-1 intro's hand over to the round timer", 300, () => screen.GetComponentInChildren<Timer>() != null);
+		GameWorld.RunFramesUntil("the 3-2-1 intro's hand over to the round timer", 300, () => screen.GetComponentInChildren<Timer>() != null);
 		Assert.Equal("1/3", screen.puzzleText.text);
 		return screen;
 	}
@@ -123,5 +136,23 @@ public class SpellTestScreenTests : AppShellTest
 		Assert.Equal(2, SpellTestManager.ManagerData.CurrentRoundStatus);
 		Assert.True(PSScreenManager.IsScreenAlive(typeof(SpellTestHardLuckPopup)));
 		Assert.Null(screen.GetComponentInChildren<Timer>());
+	}
+
+	[Fact]
+	public void AWrongSpellingPlayedAsTheTimeRunsOutEndsTheRoundOnTimeUp()
+	{
+		var screen = StartRound();
+		foreach (var letter in new[] { "T", "H", "A", "M", "B" }) Tap(screen, letter);
+		var timer = screen.GetComponentInChildren<Timer>();
+		GameWorld.RunFramesUntil("the round's last half second", 3000, () => timer.finalTime - (double)GameWorld.Get(timer, "curTime") < 0.5);
+
+		screen.PlayButtonClicked();
+		int frames = 0;
+		string exceptions = StartTests.RunFrames("the wrong answer's second", () => ++frames > 70);
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.Equal(2, SpellTestManager.ManagerData.CurrentRoundStatus);
+		Assert.True(PSScreenManager.IsScreenAlive(typeof(SpellTestTimeUpPopup)));
+		Assert.False(PSScreenManager.IsScreenAlive(typeof(SpellTestHardLuckPopup)));
 	}
 }

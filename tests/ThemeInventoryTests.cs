@@ -3,7 +3,7 @@ using UnityEngine;
 using WELREREN;
 using Xunit;
 
-public class ThemeInventoryTests : Part3Test
+public class ThemeInventoryTests : ServerValuesTest
 {
 	[Fact]
 	public void LoadGivesDefaultThemesThenServerListReplacesThemAndIsSaved()
@@ -22,6 +22,22 @@ public class ThemeInventoryTests : Part3Test
 		Assert.True(Inventory.HasTheme((WELRERENThemes)2));
 		Assert.False(Inventory.HasTheme((WELRERENThemes)1));
 		Assert.Equal(2, Inventory.ThemeCount());
+	}
+
+	[Fact]
+	public void ThemeAddedWhileAnUpdateIsSentIsKeptAndSentNext()
+	{
+		Inventory.ResetData();
+		Inventory.ResponseHandler("{\"a\":\"getInventory\",\"s\":true,\"d\":{\"inventory\":\"{\\\\\\\"thm\\\\\\\":\\\\\\\"0|1\\\\\\\"}\"}}");
+		Inventory.AddTheme(2);
+		Inventory.AddTheme(3);
+
+		// The server answers the update that was sent before theme 3 was added.
+		Inventory.ResponseHandler("{\"a\":\"update\",\"s\":true,\"d\":{\"inventory\":\"{\\\\\\\"thm\\\\\\\":\\\\\\\"0|1|2\\\\\\\"}\"}}");
+
+		Assert.True(Inventory.HasTheme((WELRERENThemes)2));
+		Assert.True(Inventory.HasTheme((WELRERENThemes)3));
+		Assert.True((bool)PrivateFields.GetStatic(typeof(Inventory), "dirtyBit"));
 	}
 
 	[Fact]

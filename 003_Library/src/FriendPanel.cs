@@ -266,7 +266,8 @@ public class FriendPanel : MonoBehaviour
 
             addFriend.gameObject.SetActive(true);
             // addFriend is used without a null check here, unlike earlier in this method, so
-            // Suggested rows need that button assigned; its old listeners are not cleared here.
+            // Suggested rows need that button assigned; its old listeners are cleared before binding.
+            addFriend.onClick.RemoveAllListeners();
             addFriend.onClick.AddListener(() => AddFriend(obj));
             panelButton.onClick.AddListener(() => CreateNewGameWithFacebookFriend(obj, fromPopup, "suggested", trackF, type));
             playButton.onClick.AddListener(() => CreateNewGameWithFacebookFriend(obj, fromPopup, "suggested", trackF, type));
@@ -630,6 +631,7 @@ public class FriendPanel : MonoBehaviour
             // "lp" must parse as a 64-bit integer or Convert.ToInt64 throws; when "r" has no
             // cached profile both buttons stay without listeners and no image loads.
             playerStatusValue = Util.GetTime(Convert.ToInt64((j.GetField("lp")).str));
+            onlineImage.SetActive(false);
             ProfileData pd1 = ProfileManager.GetProfileData((j.GetField("r")).str);
             if (pd1 != null)
             {

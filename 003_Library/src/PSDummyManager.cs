@@ -15,8 +15,8 @@ public class PSDummyManager : MonoBehaviour, PSGameManager.IGameData
 
     public void RestoreContent(JSONObject jObj)
     {
-        // A missing or non-numeric value leaves the field at 0.
-        int.TryParse(jObj.GetField("dint").str, out _dummyInteger);
+        // A non-numeric value reads as 0. A missing "dint" throws, and LoadPlayerContent catches it.
+        _dummyInteger = (int)jObj.GetField("dint").n;
     }
 
     public JSONObject SaveContent()

@@ -50,8 +50,10 @@ namespace WellaLor {
         private void OnDestroy() {
             StopAllCoroutines();
             // Clearing _instance makes the static entry points log or return null rather than
-            // using a destroyed object.
-            _instance = null;
+            // using a destroyed object; a newer manager's instance is kept.
+            if (_instance == this) {
+                _instance = null;
+            }
 
             MoPubManager.OnSdkInitializedEvent -= CheckAndShowBannerAd;
         }
@@ -497,7 +499,7 @@ namespace WellaLor {
             transform.parent = UIController.instance.mainCanvas.transform;
             // This calls InvokeRepeatingOnStart right away and then keeps calling it, so actions
             // queued through DoOnStart after Start still get run later.
-            InvokeRepeating(nameof(InvokeRepeatingOnStart), 0, REPEAT_COMPUTATION_DURATION_MS);
+            InvokeRepeating(nameof(InvokeRepeatingOnStart), 0, REPEAT_COMPUTATION_DURATION_MS / 1000f);
         }
     }
 
