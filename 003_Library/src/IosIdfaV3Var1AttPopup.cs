@@ -101,9 +101,6 @@ public class IosIdfaV3Var1AttPopup : PopupScreen
 
     public override BaseScreen Initialize(params object[] parameters)
     {
-        // The view is tracked before parameters are read, so it always carries the default variant
-        // "1".
-        Track.TrackCounter("dialog", "", _trackC, "att_track_native", "view");
         bool ipad = Util.IsDeviceIPad();
         ipadGo.SetActive(ipad);
         iphoneGo.SetActive(!ipad);
@@ -116,6 +113,9 @@ public class IosIdfaV3Var1AttPopup : PopupScreen
                 _trackC = param1;
             }
         }
+        // The view is tracked after parameters are read, so it carries the same variant as the
+        // answer.
+        Track.TrackCounter("dialog", "", _trackC, "att_track_native", "view");
 
         try
         {
