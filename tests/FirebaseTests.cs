@@ -32,6 +32,21 @@ public class FirebaseTests : GameTest
 		Assert.Equal("fb-user", Crashlytics.UserId);
 	}
 
+	// The broadcast carousel asks for its mini game link (type 9) to be saved; its messenger share reads it back by that key.
+	[Fact]
+	public void MiniGameLinkIsSavedUnderTheKeyTheBroadcastShareReads()
+	{
+		PlayerPrefs.DeleteKey("CONSTANT_MINI_9_DYNAMIC_LINK");
+		FirebaseDynamicLink.firebaseInitialized = false;
+		new GameObject("FirebaseDynamicLink").AddComponent<FirebaseDynamicLink>();
+		GameWorld.RunUntil("Firebase initialised", () => FirebaseDynamicLink.firebaseInitialized);
+
+		FirebaseDynamicLink.instance.CreateAndDisplayUnguessableShortLinkAsync(User.EncodeDataForDeepLink(DeepLinkScreenName.MINI_GAME_9), true, true, DeepLinkScreenName.MINI_GAME_9);
+		GameWorld.RunUntil("the mini game link saved", () => PlayerPrefs.GetString("CONSTANT_MINI_9_DYNAMIC_LINK") != "");
+
+		Assert.StartsWith("https://game.example/wpfr?data=", PlayerPrefs.GetString("CONSTANT_MINI_9_DYNAMIC_LINK"));
+	}
+
 	[Theory]
 	[InlineData("https://l.example/?data=gna:g1_x:ref", FirebaseDynamicLink.LINK_TYPE_NON_APP_INVITE)]
 	[InlineData("https://l.example/?data=gfna:g1_x:ref", FirebaseDynamicLink.LINK_TYPE_FRIEND_NON_APP_INVITE)]

@@ -486,7 +486,7 @@ public class FirebaseDynamicLink : MonoBehaviour
                         {
                             generatedDLs.Enqueue(new KeyValuePair<string, string>("SHARE_DICTIONARY_DYNAMIC_LINK", FirebaseDynamicLink.generatedUrl));
                         }
-                        else if(type == LINK_TYPE_BROADCAST_GAME)
+                        else if(type == LINK_TYPE_MINI_9_GAME)
                         {
                             generatedDLs.Enqueue(new KeyValuePair<string, string>("CONSTANT_MINI_9_DYNAMIC_LINK", FirebaseDynamicLink.generatedUrl));
                         }
