@@ -59,10 +59,10 @@ public class XpromoUtil
         if (platform == PLATFORM_IOS && QuestsWrapper.GAME_APP_STORE_ID.ContainsKey(gameId))
         {
             var storeId = QuestsWrapper.GAME_APP_STORE_ID[gameId];
-            // A false return from the SKAdNetwork redirect falls back to opening the market URL
-            // with the iOS store id.
+            // A false return from the SKAdNetwork redirect falls back to opening the App Store page
+            // of the iOS store id.
             if(PSPNSkAdNetwork.RedirectToStore(storeId,source) == false)
-                UnityEngine.Application.OpenURL("market://details?id="+storeId);
+                UnityEngine.Application.OpenURL("https://apps.apple.com/app/id"+storeId);
         }
         else if (platform == PLATFORM_ANDROID && QuestsWrapper.PSGAMES.ContainsKey(gameId))
         {
