@@ -16,7 +16,6 @@ public class Connection : MonoBehaviour
     public delegate void CallBackFunction(string text, int version);
     private string results;
     private bool requestFinished;
-    private bool requestErrorOccurred;
 
     // http://docs.unity3d.com/ScriptReference/WWW.html
     public string url = "http://www.google.com";
@@ -132,10 +131,10 @@ public class Connection : MonoBehaviour
 
 	//server request function
     public IEnumerator PostRequest(string url, JSONObject jObj, bool canShowError, int objectListIndex) {
-        // These flags are shared fields, so with overlapping requests they reflect whichever
-        // request touched them last.
+        // requestFinished is a shared field, so with overlapping requests it reflects whichever
+        // request touched it last. Whether a request failed is kept per request.
         requestFinished = false;
-        requestErrorOccurred = false;
+        bool requestErrorOccurred = false;
 
         bool isFb = false;
         if(jObj.GetField("c").str == "user") {
