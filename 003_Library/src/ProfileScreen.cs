@@ -665,16 +665,16 @@ public class ProfileScreen : MonoBehaviour
         badgePlaceHolder[1].gameObject.SetActive(true);
         badgePlaceHolder[2].gameObject.SetActive(true);
         questIntroText.SetActive(false);
-        // Only slots whose quest id equals id receive the downloaded sprite, filled from index 0
-        // upward. Duplicates of the same id take consecutive slots, up to three.
+        // Walks the last three entries as Show fills the slots, newest in slot 0; only the slots
+        // whose quest id equals id receive the downloaded sprite.
         for (int i = array.Length - 1; i >= 0 && placeKeeeper < 3; i--)
         {
             int questId = array[i];
             if (questId == id)
             {
                 badgePlaceHolder[placeKeeeper].sprite = s;
-                placeKeeeper++;
             }
+            placeKeeeper++;
         }
     }
 
