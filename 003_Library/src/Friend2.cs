@@ -42,8 +42,7 @@ public class Friend2
 		obj.SetField ("fbId", fbId);
 		obj.SetField ("token", token);
 		obj.SetField ("url", url);
-		// A float holds integers exactly only up to 16,777,216, so larger times come back rounded.
-		obj.SetField ("lastPlayed", (float)lastPlayed);
+		obj.SetField ("lastPlayed", lastPlayed);
 		return obj;
 	}
 
