@@ -60,8 +60,8 @@ public class QuestBadgeShare : MonoBehaviour
 
             screenshotFilename = "ww_static_quest_" + QuestCompletePanel.instance.CurrentQuest.Id.ToString();
             string badgeNameForUpload = GetBadgeNameForShareInfo();
-            // Share text format is "FirstName:Badge Name".
-            shareInfo = Util.getFirstName(Game.Name, false) + ":" + badgeName;
+            // Share text format is "FirstName:Badge,Name": it rides in the share link, where a space ends it.
+            shareInfo = Util.getFirstName(Game.Name, false) + ":" + badgeNameForUpload;
             Track.TrackCounter("dialog", "", "", "quest_share", "view", "", "", "", "");
         }
     }
