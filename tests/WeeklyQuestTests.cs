@@ -1,8 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class WeeklyQuestTests : StateRestoringTest
 {
+	private readonly string playerName = (string)GameWorld.Get(typeof(Game), "name");
+
+	protected override void CleanUp() => SharedFixture.SetStatic(typeof(Game), "name", playerName);
+
 	private static long ThisWeek() => Util.GetCurWeekMondayTimestamp(new DateTime(1970, 1, 1).AddSeconds(Game.ServerTime));
 
 	// The history holds "weekStart:total$..."; this week's entry first, last week's next.
@@ -24,5 +32,47 @@ public class WeeklyQuestTests : StateRestoringTest
 		Assert.Equal(type, quest.Type);
 		Assert.Equal(target, quest.QuestInfo);
 		Assert.Equal(text, quest.GetReadableInfo());
+	}
+
+	// What the share's link says after "in=", as far as a share sheet reads it: the game logs the text and link it shares.
+	private static string SharedInfo(Action share)
+	{
+		var console = Console.Out;
+		var log = new System.IO.StringWriter();
+		Console.SetOut(log);
+		try { share(); } finally { Console.SetOut(console); }
+		var info = Regex.Match(log.ToString(), @"The url and message to share is: .*[?&]in=(\S*)");
+		Assert.True(info.Success, log.ToString());
+		return info.Groups[1].Value;
+	}
+
+	// This week's quest, done, for the player Sam Smith: the badge he earned is the "Word Wizard".
+	private static void CompletedWeek()
+	{
+		SharedFixture.UIController();
+		SharedFixture.Sound();
+		GameWorld.Add<WeeklyQuests>();
+		Game.Name = "Sam Smith";
+		WeeklyQuests.CurrentQuest = new WeeklyQuest(5, "3$1|6$1|16$1", SharedFixture.Now, SharedFixture.Now + 86400, "badge", "This week", "Word Wizard");
+		WeeklyQuests.CurrentQuest.QuestCompleted = true;
+		Game.CurrentQuestSubId = 2;
+	}
+
+	[Fact]
+	public void TheQuestCentersShareOfADoneWeekCarriesTheWholeBadgeNameInItsLink()
+	{
+		CompletedWeek();
+		var go = new GameObject("QuestCenterTopPanel", typeof(RectTransform));
+		go.SetActive(false);
+		var panel = go.AddComponent<QuestCenterTopPanel>();
+		GameWorld.Wire(panel);
+		GameWorld.Set(panel, "currentSubTaskPointerPositions", new List<Transform> { go.transform, go.transform, go.transform });
+		var bar = GameWorld.Add<ProgressBarQuest>(go, "ProgressBar");
+		GameWorld.Wire(bar);
+		bar.questLevels = new GameObject[0];
+		GameWorld.Set(panel, "pbQ", bar);
+		go.SetActive(true);
+
+		Assert.Equal("Sam:Word,Wizard", SharedInfo(() => Pointer.Press(((Button)GameWorld.Get(panel, "mainButton")).gameObject)));
 	}
 }

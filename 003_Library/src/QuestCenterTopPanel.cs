@@ -207,7 +207,7 @@ public class QuestCenterTopPanel : MonoBehaviour
         string br_img_key = "ww_static_quest_" + currentQuest.Id;
         string subText = WeeklyQuests.CurrentQuest.BadgeName;
         string underscoreBadge = subText.Replace(" ", ",");
-        string share_msg = Util.getFirstName(Game.Name) + ":" + subText;
+        string share_msg = Util.getFirstName(Game.Name) + ":" + underscoreBadge;
 
         if (!UIController.instance.CheckForInternet(false))
         {
