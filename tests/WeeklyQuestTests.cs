@@ -75,4 +75,16 @@ public class WeeklyQuestTests : StateRestoringTest
 
 		Assert.Equal("Sam:Word,Wizard", SharedInfo(() => Pointer.Press(((Button)GameWorld.Get(panel, "mainButton")).gameObject)));
 	}
+
+	[Fact]
+	public void TheQuestPopupsShareOfADoneWeekCarriesTheWholeBadgeNameInItsLink()
+	{
+		AppShellTestScene.StartScreenManager(new[] { typeof(ScreenFrameworkListScreen), typeof(QuestDescription) }, (type, go) => Prefabs.Blank(go, type));
+		PSScreenManager.ShowScreen<ScreenFrameworkListScreen>();
+		CompletedWeek();
+		UIController.instance.ShowQuestDescriptionPopup(WeeklyQuests.CurrentQuest, true);
+		FrameLoop.Run(30);
+
+		Assert.Equal("Sam:Word,Wizard", SharedInfo(() => Pointer.Press(QuestDescription.instance.shareButton.gameObject)));
+	}
 }

@@ -828,9 +828,9 @@ public class QuestDescription : PopupScreen
         string badgeWithSpace = WeeklyQuests.CurrentQuest.BadgeName;
 
 
-        // The comma-joined badge name is not used further in this method.
+        // The comma-joined badge name goes in the share link, where a space would end it.
         string badgeWithComma = badgeWithSpace.Replace(" ", ",");
-        string capsuleText = Util.getFirstName(Game.Name, false) + ":" + badgeWithSpace;
+        string capsuleText = Util.getFirstName(Game.Name, false) + ":" + badgeWithComma;
         // track_task_Id is set only on the after-play view path. Otherwise it keeps its last
         // value, 0 on a fresh instance.
         Track.TrackCounter("dialog", "", "", "wq_" + track_task_Id, "share");
