@@ -194,9 +194,9 @@ public class QuestCompletePanel : PopupScreen {
 			badgeName = "Beginner's Quest";
 		// For example, quest 12 gives the image name ww_static_quest_12.
 		screenshotFilename = "ww_static_quest_" + CurrentQuest.Id.ToString();
-		// Share text is the first name and badge name joined by a colon, such as Sam:Beginner's
-		// Quest.
-		shareInfo = Util.getFirstName(Game.Name, false) + ":" + badgeName;
+		// Share text is the first name and badge name joined by a colon, the name's spaces made
+		// commas as the share link needs, such as Sam:Beginner's,Quest.
+		shareInfo = Util.getFirstName(Game.Name, false) + ":" + badgeName.Replace(" ", ",");
 		Track.TrackCounter("dialog", "", "", "quest_share", "view", "", "", "", "");
 	}
 	
