@@ -176,7 +176,7 @@ public class QuestCompletePanelOld : PopupScreen {
 			badgeName = "Beginner's Quest";
 		// Quest 12 gives ww_static_quest_12.
 		screenshotFilename = "ww_static_quest_" + CurrentQuest.Id.ToString();
-		shareInfo = Util.getFirstName(Game.Name, false) + ":" + badgeName;
+		shareInfo = Util.getFirstName(Game.Name, false) + ":" + badgeName.Replace(" ", ",");
 		Track.TrackCounter("dialog", "", "", "quest_share", "view", "", "", "", "");
 	}
 	
