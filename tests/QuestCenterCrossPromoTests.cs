@@ -84,6 +84,25 @@ public class QuestCenterCrossPromoTests : StateRestoringTest
 		Assert.Equal("1", QuestsWrapper.GetStatusOfQuest("x1"));
 	}
 
+	// The quest was marked social while a top friend was at hand; none is found when the panel is built.
+	[Fact]
+	public void ASocialQuestWithNoTopFriendShowsTheGameIcon()
+	{
+		ExperimentTests.ForgetExperiments();   // a player in no social quest variant: no top friend
+		var quest = SavedInstallQuest("0");
+		quest.IsSocialQuest = true;
+		SharedFixture.UIController();
+		SharedFixture.Sound();
+		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();   // sends the Adjust impression
+		var panel = Panel();
+
+		panel.init(quest);
+		FrameLoop.Run(10);
+
+		Assert.True(((WELRERENImage)SharedFixture.GetField(panel, "questIcon")).gameObject.activeSelf);
+		Assert.False(((GameObject)SharedFixture.GetField(panel, "profileImageObject")).activeSelf);
+	}
+
 	[Fact]
 	public void ACompletedInstallQuestIsNotTappedAgain()
 	{

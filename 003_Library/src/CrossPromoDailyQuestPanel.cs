@@ -115,6 +115,10 @@ public class CrossPromoDailyQuestPanel : MonoBehaviour
 
     private void CheckAndSetIcon()
     {
+        // Runs before LoadFriendProfilePic, so when no friend is found its fallback shows the game
+        // icon instead.
+        profileImageObject.SetActive(_questData.IsSocialQuest);
+        questIcon.gameObject.SetActive(!_questData.IsSocialQuest);
         if (_questData.IsSocialQuest)
         {
             LoadFriendProfilePic();
@@ -123,10 +127,6 @@ public class CrossPromoDailyQuestPanel : MonoBehaviour
         {
             SetGameIcon(questIcon);
         }
-        // Runs after LoadFriendProfilePic, so when no friend is found these two lines override the
-        // fallback it set and hide the game icon again.
-        profileImageObject.SetActive(_questData.IsSocialQuest);
-        questIcon.gameObject.SetActive(!_questData.IsSocialQuest);
     }
 
     private void LoadFriendProfilePic()
