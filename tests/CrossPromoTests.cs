@@ -1,3 +1,5 @@
+using UnityEngine;
+using WELREREN;
 using Xunit;
 
 public class CrossPromoTests : ServerValuesTest
@@ -35,6 +37,37 @@ public class CrossPromoTests : ServerValuesTest
 		ServerValues.Runtime("pspn_game_over_var2", "-1:-1:1:-1:-1:0:-1:-1:-1:-1:-1:50");
 
 		Assert.Equal(eligible, GameOverXpromo.EligibilitiesForGameOverXpromo());
+	}
+
+	// The quest was marked social while a top friend was at hand; none is found when the game over panel is filled.
+	[Fact]
+	public void GameOverPromoForASocialQuestWithNoTopFriendShowsTheGameIcon()
+	{
+		LocalSessionDataManager.LoadLocalData();
+		long day = LocalSessionDataManager.GameOverXpromoLastSurfacingDay, views = LocalSessionDataManager.GameOverXpromoSameDaySurfacingCount;
+		QuestsWrapper.CurrQuestsDict["x1"] = new QuestConfigData { Id = "x1", GameHost = 9 };
+		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();   // sends the Adjust impression
+		var go = new GameObject("GameOverXpromo", typeof(RectTransform));
+		var promo = go.AddComponent<GameOverXpromo>();
+		GameWorld.Wire(promo);
+		foreach (var f in new[] { "gameIcon", "playerImage", "socialQuestGameIcon" })
+			GameWorld.Set(promo, f, GameWorld.Add<WELRERENImage>(go, f));
+		foreach (var f in new[] { "questDesc", "nameLetter", "rewardQty" })
+			GameWorld.Set(promo, f, GameWorld.Add<WELRERENText>(go, f));
+		try
+		{
+			promo.init(new Quests.QuestCenterParsedQuestData { Id = "x1", Desc = "Install and play", IsSocialQuest = true });
+			FrameLoop.Run(10);
+
+			Assert.True(((WELRERENImage)GameWorld.Get(promo, "gameIcon")).gameObject.activeSelf);
+			Assert.False(((GameObject)GameWorld.Get(promo, "profileImageObject")).activeSelf);
+		}
+		finally
+		{
+			QuestsWrapper.CurrQuestsDict.Remove("x1");
+			LocalSessionDataManager.GameOverXpromoLastSurfacingDay = day;   // the view the panel counted
+			LocalSessionDataManager.GameOverXpromoSameDaySurfacingCount = views;
+		}
 	}
 }
 

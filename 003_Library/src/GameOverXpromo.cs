@@ -371,6 +371,10 @@ public class GameOverXpromo : MonoBehaviour
 
     private void CheckAndSetIcon()
     {
+        // Social quests show the friend's picture with a small game icon. Other quests show only
+        // the game icon.
+        profileImageObject.SetActive(_questData.IsSocialQuest);
+        gameIcon.gameObject.SetActive(!_questData.IsSocialQuest);
         if (_questData.IsSocialQuest)
         {
             LoadFriendProfilePic();
@@ -379,18 +383,13 @@ public class GameOverXpromo : MonoBehaviour
         {
             SetGameIcon(gameIcon);
         }
-
-        // Social quests show the friend's picture with a small game icon. Other quests show only
-        // the game icon.
-        profileImageObject.SetActive(_questData.IsSocialQuest);
-        gameIcon.gameObject.SetActive(!_questData.IsSocialQuest);
     }
 
     private void LoadFriendProfilePic()
     {
         ProfileData friend = Quests.GetTopFriendForSocialQuest();
         // Without a friend to show, falls back to the plain game-icon layout and overrides the
-        // visibility set afterwards in CheckAndSetIcon.
+        // visibility set before in CheckAndSetIcon.
         if (friend == null)
         {
             SetGameIcon(gameIcon);
