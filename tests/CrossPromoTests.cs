@@ -69,6 +69,35 @@ public class CrossPromoTests : ServerValuesTest
 			LocalSessionDataManager.GameOverXpromoSameDaySurfacingCount = views;
 		}
 	}
+
+	// The carousel's quest was marked social while a top friend was at hand; none is found when its banner is shown.
+	[Fact]
+	public void CarouselBannerForASocialQuestWithNoTopFriendShowsTheGameIcon()
+	{
+		QuestsWrapper.CurrQuestsDict["x1"] = new QuestConfigData { Id = "x1", GameHost = 9 };
+		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();   // sends the Adjust impression
+		var go = new GameObject("PspnCarousel", typeof(RectTransform));
+		go.SetActive(false);
+		var banner = go.AddComponent<PspnCarousel>();
+		GameWorld.Wire(banner);
+		foreach (var f in new[] { "questIcon", "playerImage", "socialQuestIcon" })
+			GameWorld.Set(banner, f, GameWorld.Add<WELRERENImage>(go, f));
+		foreach (var f in new[] { "nameLetter", "questTitle", "coinValue" })
+			GameWorld.Set(banner, f, GameWorld.Add<WELRERENText>(go, f));
+		try
+		{
+			banner.init(new Quests.QuestCenterParsedQuestData { Id = "x1", Desc = "Install and play", IsSocialQuest = true });
+			go.SetActive(true);
+			FrameLoop.Run(10);
+
+			Assert.True(((WELRERENImage)GameWorld.Get(banner, "questIcon")).gameObject.activeSelf);
+			Assert.False(((GameObject)GameWorld.Get(banner, "profileImageObject")).activeSelf);
+		}
+		finally
+		{
+			QuestsWrapper.CurrQuestsDict.Remove("x1");
+		}
+	}
 }
 
 public class InstagramPopupTests : ServerValuesTest

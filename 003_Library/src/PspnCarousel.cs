@@ -37,6 +37,8 @@ public class PspnCarousel : MonoBehaviour
 
     private void CheckAndSetIcon()
     {
+        profileImageObject.SetActive(_questData.IsSocialQuest);
+        questIcon.gameObject.SetActive(!_questData.IsSocialQuest);
         if (_questData.IsSocialQuest)
         {
             LoadFriendProfilePic();
@@ -45,9 +47,6 @@ public class PspnCarousel : MonoBehaviour
         {
             SetGameIcon(questIcon);
         }
-
-        profileImageObject.SetActive(_questData.IsSocialQuest);
-        questIcon.gameObject.SetActive(!_questData.IsSocialQuest);
     }
 
     /// <summary>
