@@ -103,6 +103,30 @@ public class QuestCenterCrossPromoTests : StateRestoringTest
 		Assert.False(((GameObject)SharedFixture.GetField(panel, "profileImageObject")).activeSelf);
 	}
 
+	// The quest center's card for a social install quest, with no top friend found when it is drawn.
+	[Fact]
+	public void ASocialQuestsCardWithNoTopFriendShowsTheGameIcon()
+	{
+		ExperimentTests.ForgetExperiments();   // a player in no social quest variant: no top friend
+		var quest = SavedInstallQuest("0");
+		quest.QcQuestType = QuestCenterQuestType.installGame;
+		quest.IsSocialQuest = true;
+		new GameObject("ConnectionWrapper").AddComponent<ConnectionWrapper>();   // sends the Adjust impression
+		var go = new GameObject("QuestCenterHorizontalCard", typeof(RectTransform));
+		var card = go.AddComponent<QuestCenterHorizontalCard>();
+		GameWorld.Wire(card);
+		SharedFixture.SetField(card, "panelBackground", Ui<WELRERENImage>(go, "panelBackground"));
+		foreach (var name in new[] { "socialQuestIconBg", "socailQuestGameIconBg" })
+			SharedFixture.SetField(card, name, Ui<WELRERENGradient>(go, name));
+		((GameObject)SharedFixture.GetField(card, "questInProgressBg")).AddComponent<WELRERENGradient>();
+
+		card.Setup(quest, null);
+		FrameLoop.Run(10);
+
+		Assert.True(((UnityEngine.UI.Image)SharedFixture.GetField(card, "questIcon")).gameObject.activeSelf);
+		Assert.False(((GameObject)SharedFixture.GetField(card, "profileImageObj")).activeSelf);
+	}
+
 	[Fact]
 	public void ACompletedInstallQuestIsNotTappedAgain()
 	{

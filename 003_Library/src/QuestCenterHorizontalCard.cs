@@ -201,6 +201,10 @@ public class QuestCenterHorizontalCard : QuestCenterCard
 
 	private void CheckAndSetIcon()
 	{
+		// These two toggles run right before LoadFriendProfilePic, so its fallback choice shows
+		// questIcon for a social quest with no friend.
+		profileImageObj.SetActive(CardData.IsSocialQuest);
+		questIcon.gameObject.SetActive(!CardData.IsSocialQuest);
 		if (CardData.IsSocialQuest)
 		{
 			// Set profile pic of your friend
@@ -210,10 +214,6 @@ public class QuestCenterHorizontalCard : QuestCenterCard
 		{
 			SetGameIcon(questIcon);
 		}
-		// These two toggles run right after LoadFriendProfilePic. They overwrite its fallback
-		// choice, so a social quest with no friend still hides questIcon.
-		profileImageObj.SetActive(CardData.IsSocialQuest);
-		questIcon.gameObject.SetActive(!CardData.IsSocialQuest);
 	}
 
 	private void LoadFriendProfilePic()
