@@ -23,6 +23,33 @@ public class HomeAndBoardScreensTests : StateRestoringTest
 		Assert.Equal(IAPManager.CoinPackages.Count, Object.FindObjectOfType<StoreScreenV3>().GetComponentsInChildren<StoreV3IAPCard>().Length);
 	}
 
+	// A player outside the holiday theme's experiment, whose subscription the login server's sync reports active, opens
+	// the store on its rewards tab, as the subscription popup does once she subscribes: with no page left to show, the
+	// carousel hides, and the view scrolls to the rewards without the banner's height.
+	[Fact]
+	public void TheStoreOpenedOnItsRewardsForASubscriberScrollsPastNoBanner()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = StartTests.StartAReturningPlayer(81, "the subscriptions' experiment", () => Experiments.Subscriptions != 0);
+		GameWorld.Experiment("christmas_theme", 0);
+		try
+		{
+			Subscriptions.ResponseHandler("{\"s\":true,\"a\":\"sync\",\"c\":\"subs\",\"d\":{\"sub\":{\"s\":\"sub-1\",\"p\":\"pack.monthly\",\"g\":\"10\",\"cl\":1,\"a\":true,\"ls\":4,\"lu\":5,\"l\":6,\"cs\":true,\"c\":0,\"tc\":0,\"j\":false}}}");
+			UIController.instance.ShowStoreScreen(null, "", "rewards");
+			exceptions += StartTests.RunFrames("the store", () => PSScreenManager.IsTopTweenedScreenOfType(typeof(StoreScreenV3)));
+			FrameLoop.Run(60);   // the half-second scroll
+			var store = Object.FindObjectOfType<StoreScreenV3>();
+
+			Assert.True(exceptions == "", exceptions);
+			Assert.False(((GameObject)GameWorld.Get(store, "carouselSection")).activeSelf);
+			Assert.Equal(1685f, ((RectTransform)GameWorld.Get(store, "content")).anchoredPosition.y);
+		}
+		finally
+		{
+			SharedFixture.SetStatic(typeof(Subscriptions), "activeOnServer", false);
+		}
+	}
+
 	// The weekly quest comes with the quests' download. Its panel on the home carousel, shown while the quest center is open,
 	// opens the quest center (QuestPanel.cs:242-249), whose weekly bar offers the reroll of the task in progress.
 	[Fact]

@@ -149,6 +149,9 @@ public class StoreScreenV3 : TweenedScreen
 
         Track.TrackCounter("dialog", "", "", "subscription_popup", "view", "store", "", "", "");
         
+        // The carousel must be initialised before the tab offsets are used, since it may hide
+        // itself.
+        carouselSection.GetComponent<StoreCarousel>().Init();
         // Checked after the array was extended, so index 1 is still the caller's tab request.
         if (parameters[1] is string && parameters[1].ToString() == "rewards")
         {
@@ -158,9 +161,6 @@ public class StoreScreenV3 : TweenedScreen
                 showNotifDot = true;
             }
         }
-        // The carousel must be initialised before the tab offsets are used, since it may hide
-        // itself.
-        carouselSection.GetComponent<StoreCarousel>().Init();
 
         if (track_g == "game_board")
         {
