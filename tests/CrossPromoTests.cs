@@ -98,6 +98,34 @@ public class CrossPromoTests : ServerValuesTest
 			QuestsWrapper.CurrQuestsDict.Remove("x1");
 		}
 	}
+
+	// On an Android device the profile offers Word Trip (9) and Guess Up (12), neither installed; the player taps both, installs
+	// only Word Trip, and comes back: the app resumes and the home list offers the reward.
+	[Fact]
+	public void ProfilePromoRewardCountsOnlyTheClickedGameThatWasInstalled()
+	{
+		ServerValues.Experiment("pspnprofileopt", 2);
+		PrivateFields.SetStatic(typeof(PSUtil), "platform", 0);
+		Util.isAppInstalled["in.playsimple.wordtrip"] = false;
+		Util.isAppInstalled["in.playsimple.guessup_emoji"] = false;
+		try
+		{
+			PSPNProfileOptimization.SetPSPNInstallGameData(new System.Collections.Generic.List<int> { 9, 12 });
+			PSPNProfileOptimization.SetLastClickedGameId(9);
+			PSPNProfileOptimization.SetLastClickedGameId(12);
+			Util.isAppInstalled["in.playsimple.wordtrip"] = true;
+			PSPNProfileOptimization.UpdatePSPNInstallGameData();
+
+			Assert.True(PSPNProfileOptimization.IsRewardExperimentOn() && PSPNProfileOptimization.IsUserEligibleForReward());
+			Assert.Equal("Congratulations! you have earned 101 coins for installing other games. Keep Playing!", PSPNProfileOptimization.GetToasterText());
+		}
+		finally
+		{
+			PSPNProfileOptimization.ResetData();
+			Util.isAppInstalled.Clear();
+			PrivateFields.SetStatic(typeof(PSUtil), "platform", -2);
+		}
+	}
 }
 
 public class InstagramPopupTests : ServerValuesTest

@@ -21,8 +21,8 @@ public class PSPNProfileOptimization
     private const string REWARD_TEXT_MULTIPLE_GAMES = "Congratulation!! You have earned %REWARD% coins for  installing %GAME_NAME%";
     private const string REWARD_TEXT_SINGLE_GAME = "Congratulations! you have earned %REWARD% coins for installing other games. Keep Playing!";
     /// <summary>
-    /// Coins per clicked game; GetRewardValue multiplies this by the number of clicked ids, so two
-    /// clicks give 202.
+    /// Coins per clicked game; GetRewardValue multiplies this by the number of clicked games
+    /// installed and not yet rewarded, so two such games give 202.
     /// </summary>
     private const int REWARD_VALUE = 101;
     //key = gameId value = install and reward status of the game
@@ -265,7 +265,8 @@ public class PSPNProfileOptimization
         int count = _lastClickedGameList.Count;
         for(int index = 0; index < count; index++)
         {
-            if (!pspnProfileOptimizationMap.ContainsKey(_lastClickedGameList[index])) continue;
+            // A clicked game not installed yet was not paid for, so it stays unrewarded.
+            if (!pspnProfileOptimizationMap.ContainsKey(_lastClickedGameList[index]) || !pspnProfileOptimizationMap[_lastClickedGameList[index]].isGameInstalled) continue;
             PSPNProfileOptimizationModel _model = pspnProfileOptimizationMap[_lastClickedGameList[index]];
             _model.isRewardCollected = true;
             pspnProfileOptimizationMap[_lastClickedGameList[index]] = _model;
@@ -292,8 +293,8 @@ public class PSPNProfileOptimization
     /// </summary>
     public static int GetRewardValue()
     {
-        // Counts every clicked id, installed or not.
-        return pspnLastGameIdsClicked.Count * REWARD_VALUE;
+        // Counts the clicked ids whose game is installed and not yet rewarded.
+        return pspnLastGameIdsClicked.Count(gameId => pspnProfileOptimizationMap.ContainsKey(gameId) && pspnProfileOptimizationMap[gameId].isGameInstalled && !pspnProfileOptimizationMap[gameId].isRewardCollected) * REWARD_VALUE;
     }
 
     /// <summary>
