@@ -50,6 +50,18 @@ public class HomeAndBoardScreensTests : StateRestoringTest
 		}
 	}
 
+	// The home list's header is made anew at each show: with no data of hers retrieved, its help center jewel is off.
+	[Fact]
+	public void TheHomeListsHeaderShowsNoHelpCenterJewelWithNothingRetrieved()
+	{
+		using var server = new GameServer.Server(TestServers.Root, Constants.GAME_SERVER);
+		string exceptions = StartTests.StartAReturningPlayer();
+		var header = (MpGameListHeader)GameWorld.Get(MpGameListV2.instance, "mpGameListHeader");
+
+		Assert.True(exceptions == "", exceptions);
+		Assert.False(header.ccpaJewelNotif.activeSelf);
+	}
+
 	// The weekly quest comes with the quests' download. Its panel on the home carousel, shown while the quest center is open,
 	// opens the quest center (QuestPanel.cs:242-249), whose weekly bar offers the reroll of the task in progress.
 	[Fact]

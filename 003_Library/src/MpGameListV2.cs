@@ -728,10 +728,10 @@ public class MpGameListV2 : MpGameList
 		mpGameListHeader.coinsCounterObj.GetComponent<CoinsCounterObj>().Init();
 		
 		base.PostShow();
-		RefreshCcpaJewelNotif();
 		// Runs on every show, so a change in LevelProgressionManager.IsFeatureOn swaps the header
 		// without rebuilding the screen.
 		RefreshHeaderForPlp();
+		RefreshCcpaJewelNotif();
 	}
 
 	public void CheckAndShowFriendsIconAndNotifDot()
