@@ -39,4 +39,35 @@ public class BroadcastTests : FreshStartTest
 		Assert.Equal(new[] { "g-one", "g-two" }, real);
 		Assert.Equal(4, shown.Count(g => g != null && g.BotGame));
 	}
+
+	// The player's open challenge holds her word; the bot that joins it plays its reply on a copy of that game, and her
+	// challenge keeps its board.
+	[Fact]
+	public void BotJoiningTheOpenChallengeLeavesTheChallengesBoard()
+	{
+		GameWorld.Dictionary("cat", "at");
+		var ui = GameWorld.UI();
+		ui.notifPanelComp.imageBlock.AddComponent<QuestPanelProfileImage>();
+		SceneKit.SilentConnection();
+		GameWorld.Add<BotMoveManager>();
+		var mine = new MultiPlayerGame();
+		mine.CreateNewGame("mbna", "", "Broadcast");
+		mine.GridMatrix[7, 7] = 'A';
+		mine.GridMatrix[7, 8] = 'T';
+		mine.EncodeGrid();
+		string board = mine.Grid;
+		mine.BotRack = "CQQQQQQ";
+		mine.LastPlayedBy = UserWrapper.SyncId;
+		ui.mlGameList.Add(mine);
+		var d = new JSONObject();
+		d.AddField("game", GameWorld.Escaped(Challenge(mine.GameId, UserWrapper.SyncId, 0)));
+		BroadcastDataManager.responseHandler(GameWorld.Reply("mpgame", "updateMiniBroadcastData", d));
+		string notif = LocalNotifHandler.instance.LocalNotifInfo.Single(n => n.Value.Contains("BROADCAST_BOT_MOVE")).Value;
+
+		LocalNotifHandler.instance.HandleLocalNotifWithData(notif);
+
+		Assert.Equal('A', mine.GridMatrix[7, 7]);
+		mine.EncodeGrid();
+		Assert.Equal(board, mine.Grid);
+	}
 }

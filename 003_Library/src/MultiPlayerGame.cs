@@ -1072,7 +1072,7 @@ public class MultiPlayerGame : IComparable<MultiPlayerGame>
         clonedGame.Player2Info = (new JSONObject(player2Info)).ToDictionary();
         clonedGame.GridType = this.gridType;
         clonedGame.Grid = (string)this.grid.Clone();
-        InitGridAndLetterBag(false, clonedGame);
+        clonedGame.InitGridAndLetterBag(false);
         clonedGame.Rack = (string)this.rack.Clone();
         clonedGame.LetterBag = (int[])this.letterBag.Clone();
         clonedGame.possibleMoves = new List<Move>();
