@@ -38,8 +38,8 @@ public class TileRack : MonoBehaviour
     /// <param name="tileRack"></param>
     public void Init(string tileRack)
     {
-        // A stored value of 1 means the special rack is the default choice, so normal racks start
-        // off and the special rack starts on.
+        // A stored value of 1 means the dealt rack is the default choice, so normal racks start on
+        // and the special rack starts off; 2 (the special rack taken last) does the reverse.
         bool isev1Selected = (LocalSessionDataManager.DefaultTileRackToggle == 1);
         // With the experiment off, the toggle keeps its state from the scene.
         if (Experiments.W2ETileRackJoin != 0)
