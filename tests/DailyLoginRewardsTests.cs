@@ -61,6 +61,30 @@ public class DailyLoginRewardsTests : FreshStartTest
 		Assert.False(DailyLoginRewardsManager.rewardsData[loginDay].ClaimStatus);
 	}
 
+	// A subscriber whose subscription experiment has ended (variant 0) comes back after a missed day: the new week's
+	// rewards are power-ups, one a day, as when no per-variant subscriber bonus is set.
+	[Fact]
+	public void SubscriberOutsideTheSubscriptionExperimentGetsOnePowerupADay()
+	{
+		var dlr = Start(streak: 3, lastClaim: Today - 2 * Day);
+		GameWorld.Runtime("dbca,100", "dbic,20", "sub_dbonus,2#3$4#5");
+		GameWorld.Experiment("sub", 0);
+		SharedFixture.SetStatic(typeof(Subscriptions), "activeOnServer", true);
+		try
+		{
+			dlr.CheckAndSetResetLoginStreak();
+
+			Assert.Equal(1, dlr.LoginStreak);
+			Assert.NotEqual(DailyLoginRewardType.COIN, DailyLoginRewardsManager.rewardsData[1].Type);
+			Assert.Equal(1, DailyLoginRewardsManager.rewardsData[1].RewardCount);
+		}
+		finally
+		{
+			SharedFixture.SetStatic(typeof(Subscriptions), "activeOnServer", false);
+			GameWorld.Runtime("dbca,100", "dbic,20", "sub_dbonus,");
+		}
+	}
+
 	[Theory]
 	[InlineData(27, 28)]
 	[InlineData(28, 1)]      // the 28-day calendar wraps

@@ -526,9 +526,7 @@ public class FirebaseDynamicLink : MonoBehaviour
                 if (type == LINK_TYPE_NON_APP_INVITE)
                 {
                     UIController.isDLinkInviteInstall = true;
-                    // Each stored link is only classified. The game data decoded here comes from
-                    // receivedUrl, not from dl.
-                    Dictionary<string, string> data = MultiPlayerGame.DecodeDataForNewGameStart(receivedUrl);
+                    Dictionary<string, string> data = MultiPlayerGame.DecodeDataForNewGameStart(dl);
                     MultiPlayerGame.checkAndRemoveDLinkGame(data);
                 }
             }

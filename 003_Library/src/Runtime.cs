@@ -2484,7 +2484,7 @@ public class Runtime
             if (subsDailyBonus.Count == 0)
             {
                 string value = RuntimeWrapper.GetRuntimeString("sub_dbonus");
-                if (!value.Equals(""))
+                if (!value.Equals("") && Experiments.Subscriptions > 0)
                 {
                     string[] values = value.Split(VALUES_DELIM);
                     int index = Experiments.Subscriptions - 1;
